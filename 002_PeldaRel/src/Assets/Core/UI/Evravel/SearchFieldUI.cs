@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityGUIFramework.Essential;
+using UnityGUIFramework.UI;
+
+namespace Assets.Core.UI.Evravel
+{
+    /// <summary>
+    /// Neither class declares any members.
+    /// </summary>
+    internal class SearchFieldUI : Interactable{
+
+    }
+    internal class SearchField
+    {
+    }
+}

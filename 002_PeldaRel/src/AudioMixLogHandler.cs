@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives one log line of audio mixing text.
+/// </summary>
+public delegate void AudioMixLogHandler(string value);

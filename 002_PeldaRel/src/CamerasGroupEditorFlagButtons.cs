@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds no behaviour of its own beyond the base class.
+/// </summary>
+public class CamerasGroupEditorFlagButtons : RectMonoBehaviour
+{
+}

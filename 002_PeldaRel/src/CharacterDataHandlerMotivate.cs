@@ -1,0 +1,72 @@
+using System;
+using LitJson;
+
+[CustomDataHandler(targetType = typeof(CharacterMotivate))]
+public class CharacterDataHandlerMotivate : CharacterDataTypeHandler<CharacterMotivate>
+{
+    /// <summary>
+    /// Type, isLocal and Keys are read without key checks, unlike the optional fields in the other
+    /// handlers.
+    /// </summary>
+    public override CharacterMotivate Convert(LitJson.JsonData data)
+    {
+        CharacterMotivate characterMotivate = new CharacterMotivate();
+        LitJson.JsonData val = data["Type"];
+        // A string Type that does not parse as a NaviType falls back to NaviPath; a numeric Type
+        // is cast as is, with no range check.
+        if (val.IsString)
+        {
+            if (Enum.TryParse<NaviType>((string)val, out NaviType result))
+            {
+                characterMotivate.Type = result;
+            }
+            else
+            {
+                characterMotivate.Type = NaviType.NaviPath;
+            }
+        }
+        else if (val.IsInt)
+        {
+            characterMotivate.Type = (NaviType)(int)val;
+        }
+        characterMotivate.isLocal = (bool)data["isLocal"];
+        LitJson.JsonData val2 = data["Keys"];
+        int count = val2.Count;
+        // Keys with no "time" are skipped, but version is still incremented once per entry, so
+        // three entries give version + 3 whatever is kept.
+        if (count > 0)
+        {
+            int num = 0;
+            while (num < count)
+            {
+                LitJson.JsonData dat = val2[num];
+                if (tryConvert(dat, out var key))
+                {
+                    characterMotivate.Keys.Add(key);
+                }
+                characterMotivate.version++;
+                int num2 = num + 1;
+                num = num2;
+            }
+        }
+        return characterMotivate;
+    }
+
+    /// <summary>
+    /// Returns false and a null key when "time" is missing; position and rotation are read only
+    /// after that check.
+    /// </summary>
+    private bool tryConvert(LitJson.JsonData dat, out RoleNaviPathKey key)
+    {
+        if (!dat.Keys.Contains("time"))
+        {
+            key = null;
+            return false;
+        }
+        key = new RoleNaviPathKey();
+        key.time = CharacterDataTypeHandlerHelper.ConvertToNumer(dat["time"]);
+        key.position = CharacterDataTypeHandlerHelper.ConvertVector3(dat["position"]);
+        key.rotation = CharacterDataTypeHandlerHelper.ConvertQuaternion(dat["rotation"]);
+        return true;
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+using UnityEngine.Animations;
+using UnityGUIFramework.Core;
+using PeldaRelEditor.Editor;
+
+/// <summary>
+/// Marks a method as a debug menu entry under MenuName.
+/// </summary>
+[AttributeUsage(AttributeTargets.Method, Inherited = true)]
+public class DebugMenuAttribute : Attribute
+{
+	public DebugMenuAttribute(string menuName)
+	{
+		MenuName = menuName;
+	}
+
+	public string MenuName { get; }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, so instances carry no state.
+/// </summary>
+public class EvravelAssetPanelClip
+{
+
+}

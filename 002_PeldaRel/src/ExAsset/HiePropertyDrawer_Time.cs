@@ -1,0 +1,11 @@
+using ExAsset;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace ExAsset
+{
+    public class HiePropertyDrawer_Time
+    {
+    }
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Evravel.UI.Drawers;
+
+/// <summary>
+/// Slider paired with a number field, kept in sync both ways.
+/// </summary>
+public class HiePropertyDrawer_RangeField : HiePropertyDrawer_MAT_MODULE_FIELD
+{
+
+    [SerializeField]
+    Slider slider;
+    [SerializeField]
+    HiePropertyDrawer_NumberField number;
+
+    public UnityFloatEvent onValueChanged = new UnityFloatEvent();
+
+    public float Value => number.Value;
+
+    protected override void Start()
+    {
+        base.Start();
+        slider.onValueChanged.AddListener(SliderValueChanged);
+        number.OnValueChanged.AddListener(NumberValueChanged);
+    }
+
+    /// <summary>
+    /// The range is set after the value, so the slider may clamp the value against its previous
+    /// range.
+    /// </summary>
+    public void SetValue(float value, float min, float max)
+    {
+        number.Value = value;
+        slider.value = value;
+        SetRange(min, max);
+    }
+
+    public void SetRange(float min, float max)
+    {
+        slider.minValue = min;
+        slider.maxValue = max;
+    }
+
+    private void NumberValueChanged(float arg0)
+    {
+        // The equality checks stop each control's change from echoing back into the other.
+        if (slider.value != arg0)
+        {
+            slider.value = arg0;
+        }
+        OnValueChanged();
+    }
+
+    private void SliderValueChanged(float arg0)
+    {
+        if (number.Value != arg0)
+        {
+            number.Value = arg0;
+        }
+        OnValueChanged();
+    }
+
+    private void OnValueChanged()
+    {
+        // Reports the number field's value, which is the one both paths have synced.
+        onValueChanged?.Invoke(number.Value);
+    }
+}

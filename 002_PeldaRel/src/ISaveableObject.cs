@@ -1,0 +1,9 @@
+using PeldaRel.Common;
+using UnityEngine;
+using Vision.MovieDirector;
+
+/// <summary>
+/// Empty class with no members.
+/// </summary>
+public class ISaveableObject{
+}

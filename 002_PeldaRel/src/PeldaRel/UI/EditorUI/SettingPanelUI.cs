@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.Playables;
+using UnityEngine.UI;
+using UnityGUIFramework.Core;
+using PeldaRel.Properties;
+using PeldaRel.UI.Setting;
+using YamlDotNet.Helpers;
+
+namespace PeldaRel.UI.EditorUI
+{
+    /// <summary>
+    /// Component behind SettingPanel; it adds nothing to the base panel UI.
+    /// </summary>
+    class SettingPanelUI : EditorPanelUI
+    {
+        protected override void Start()
+        {
+            base.Start();
+        }
+    }
+}

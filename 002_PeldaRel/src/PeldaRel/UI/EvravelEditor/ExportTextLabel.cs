@@ -1,0 +1,30 @@
+using System.Collections;
+using UnityGUIFramework.Core;
+
+namespace PeldaRel.UI.EvravelEditor
+{
+    /// <summary>
+    /// Builds one static text row; the block is never stored in Element, so each layout pass loads
+    /// another.
+    /// </summary>
+    public class ExportTextLabel : UGUIElement
+    {
+        private string label;
+        public ExportTextLabel(string label) {
+            this.label = label;
+        }
+
+        protected override IEnumerator checkMe()
+        {
+            yield return base.checkMe();
+            if(Element == null)
+            {
+                var toggle = UIMgr.Load<ExportTextLabelBlock>(Parent.Rect);
+                toggle.SetArgs(label);
+            }
+            
+        }
+    }
+
+
+}

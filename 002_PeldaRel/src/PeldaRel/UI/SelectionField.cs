@@ -1,0 +1,21 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using UnityGUIFramework.Core;
+using UnityGUIFramework.Essential;
+
+namespace PeldaRel.UI
+{
+    class SelectionFieldUI : Interactable
+    {
+
+    }
+    /// <summary>
+    /// Used as the first element of the font picker panel.
+    /// </summary>
+    class SelectionField : UGUILayout
+    {
+
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using UnityGUIFramework.Core;
+using UnityGUIFramework.UI;
+using UnityEngine;
+using PeldaRel.Properties.Core;
+using PeldaRel.Enumerations;
+
+namespace PeldaRel.UI.Setting
+{
+    [Alias(prefabName = "EditorUI/SettingUI/Item/AngleItem")]
+    public class AngleItem : BaseItem
+    {
+        [SerializeField] TextSliderInputElement x;
+        [SerializeField] TextSliderInputElement y;
+        [SerializeField] TextSliderInputElement z;
+        IProperty<Vector3> property;
+        int xNumber;
+        /// <summary>
+        /// Whole numbers: fractions from the sliders are dropped by the int cast, for example 0.75
+        /// becomes 0.
+        /// </summary>
+        int yNumber;
+        int zNumber;
+        protected override void Start()
+        {
+            InitListener();
+        }
+
+        /// <summary>
+        /// 按钮被点击之后，根据property添加设置项目
+        /// </summary>
+        public override void SetData(IProperty property)
+        {
+            base.SetData(property);
+            this.property = property as IProperty<Vector3>;
+            // Percentage makes each axis range 0..1, so the int values built later can only be 0
+            // or 1.
+            x.Type = NumberFieldType.Percentage;
+            y.Type = NumberFieldType.Percentage;
+            z.Type = NumberFieldType.Percentage;
+
+            x.SetValue(this.property.Value.x);
+            y.SetValue(this.property.Value.y);
+            z.SetValue(this.property.Value.z);
+        }
+        protected override void InitListener()
+        {
+            x.DrawData = DrawX;
+            y.DrawData = DrawY;
+            z.DrawData = DrawZ;
+        }
+        private void DrawX(float value)
+        {
+            xNumber = (int)value;
+            RefreshData();
+        }
+        private void DrawY(float value)
+        {
+            yNumber = (int)value;
+            RefreshData();
+        }
+        private void DrawZ(float value)
+        {
+            zNumber = (int)value;
+            RefreshData();
+        }
+        protected override void RefreshData()
+        {
+            // Built from the three cached ints; an axis not edited since SetData keeps 0, not the
+            // loaded value.
+            var value = new Vector3((int)xNumber, (int)yNumber, (int)zNumber);
+            property.Value = value;
+            base.RefreshData();
+            // Assigns Value, then calls Set with the same vector so the change goes through the
+            // property's setter.
+            property.Set(property.Value);
+        }
+    }
+}

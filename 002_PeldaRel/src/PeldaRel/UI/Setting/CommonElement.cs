@@ -1,0 +1,17 @@
+using UnityGUIFramework.Core;
+using UnityGUIFramework.UI;
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+using PeldaRel.UI.ColorUI;
+using UnityEngine.Events;
+using PeldaRel.Datas;
+using PeldaRel.Properties.Core;
+using PeldaRel.UI.Common;
+using Color = UnityEngine.Color;
+using FontStyle = PeldaRel.Datas.FontStyle;
+using System.Xml.Schema;
+
+namespace PeldaRel.UI.Setting
+{
+}

@@ -1,0 +1,12 @@
+using TMPro;
+using UnityEngine;
+using UnityGUIFramework.Core;
+using UnityGUIFramework.UI;
+using PeldaRel.Datas;
+using PeldaRel.UI.ColorUI;
+using FontStyle = PeldaRel.Datas.FontStyle;
+
+namespace PeldaRel.UI.Setting
+{
+
+}

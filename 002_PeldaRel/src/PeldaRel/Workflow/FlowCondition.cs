@@ -1,0 +1,10 @@
+namespace PeldaRel.Workflow
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class FlowCondition
+    {
+
+    }
+}

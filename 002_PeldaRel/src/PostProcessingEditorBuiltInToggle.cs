@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.Events;
+using Evravel.Tools;
+using UnityEngine.UI;
+using UnityEssential;
+
+public class PostProcessingEditorBuiltInToggle : MonoBehaviour
+{
+    [SerializeField] Toggle aeToggle;
+
+    void Start()
+    {
+        Toggle toggle = GetComponent<Toggle>();
+        toggle.onValueChanged.AddListener(toggleValueChanged);
+        aeToggle = toggle;
+
+        // Lets the editor call SetDisable.
+        PostProcessingEditor.AeSwitch = this;
+    }
+
+    private void toggleValueChanged(bool arg0)
+    {
+        PostProcessingEditor.SetOutputPostProcessingSetting(arg0);
+    }
+
+    internal void SetDisable()
+    {
+        // Setting isOn raises onValueChanged, so this also turns output post-processing off
+        // through toggleValueChanged.
+        aeToggle.isOn = false;
+    }
+}

@@ -1,0 +1,5 @@
+using TriLibCore;
+using TriLibCore.General;
+using UnityEngine;
+using UnityEngine.Networking;
+using PeldaRel;

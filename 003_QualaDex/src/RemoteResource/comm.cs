@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace QualaDex.RemoteResource
+{
+}

@@ -1,0 +1,26 @@
+using UnityGUIFramework.Window;
+
+namespace UnityGUIFramework.Core
+{
+    public enum AutoLayoutAlign
+    {
+        /// <summary>
+        /// Declaration order matters: RectTransformDriver derives the column from value % 3 and the
+        /// row from value / 3.
+        /// </summary>
+        topleft, top, topright,
+        midleft, mid, midright,
+        lowleft, low, lowright
+    }
+
+    /// <summary>
+    /// The Elements and Rect values target one item, while the _All values target every item.
+    /// </summary>
+    public enum UILayoutAutoLayoutTarrget
+    {
+        Elements, //单个元素
+        Rect,//容器
+        Elements_All, //所有元素
+        Rect_All  //所有容器
+    }
+}

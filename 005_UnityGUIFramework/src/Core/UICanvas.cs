@@ -1,0 +1,10 @@
+namespace UnityGUIFramework.Core
+{
+    /// <summary>
+    /// Marker component for a canvas root.
+    /// </summary>
+    public class UICanvas : UIElement
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace UnityGUIFramework.Core
+{
+    /// <summary>
+    /// Component type added by UGUILayout.CreateBlankInstance.
+    /// </summary>
+    public class UILayout : UIElement { }
+}

@@ -1,0 +1,23 @@
+using UnityGUIFramework.Core;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UnityGUIFramework.Essential
+{
+    /// <summary>
+    /// unknow is -1, so Normal starts at 0.
+    /// </summary>
+    public enum ButtonState { unknow = -1, Normal, Hovered, Actived, Disabled }
+    public enum ToggleState { Unknow, Normal, Hovered, Actived, Disabled }
+    public enum GraphicState
+    {
+        /// <summary>
+        /// PointerStay is implicitly 1, so these values form bit flags that can be combined.
+        /// </summary>
+        None,
+        PointerStay,
+        PointerHold = 1 << 1,
+        PointerDrag = 1 << 2,
+        PointerStayAndHold = PointerStay | PointerHold
+    }
+}
