@@ -49,7 +49,7 @@ namespace UnityGUIFramework.Core
             for (int i = 0, len = list.Count; i < len; i++)
             {
                 var tran = list[i];
-                tran.SetPositionBySpecialAnchor(Data.align, caret);
+                tran.SetPositionBySpecialAnchor(Data.align.ToUnity(), caret);
                 if (isHorizon)
                 {
                     float w = tran.rect.width;

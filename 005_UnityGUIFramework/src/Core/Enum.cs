@@ -1,4 +1,4 @@
-using UnityGUIFramework.Window;
+
 
 namespace UnityGUIFramework.Core
 {

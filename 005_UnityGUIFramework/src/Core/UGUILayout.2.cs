@@ -1,12 +1,12 @@
 using System;
 using Object = UnityEngine.Object;
 using UnityEngine;
-using static UnityGUIFramework.UGUIHandle;
+
 
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 
-using UnityEssential;
+
 
 namespace UnityGUIFramework.Core
 {

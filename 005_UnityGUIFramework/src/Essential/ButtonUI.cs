@@ -232,7 +232,7 @@ namespace UnityGUIFramework.Essential
         {
             buttonSource = button;
             var transition = button.Transition;
-            mainGraphic = gameObject.AddComponent<Image>();
+            mainGraphic = gameObject.AddComponent<UnityEngine.UI.Image>();
             var stateTransition = gameObject.AddComponent<StateColorAnimate>();
             stateTransition.Transition = transition;
             stateTransition.asignButton(this);
@@ -259,7 +259,7 @@ namespace UnityGUIFramework.Essential
             var IconHost = new GameObject("Button Icon");
             IconHost.transform.SetParent(transform);
             RectTransformUtil_UnityGUIFramework.SetAsDefaultValue(IconHost.AddComponent<RectTransform>());
-            Icon = IconHost.AddComponent<Image>();
+            Icon = IconHost.AddComponent<UnityEngine.UI.Image>();
             Icon.raycastTarget = false;
             Icon.sprite = button.sprite;
 

@@ -18,6 +18,9 @@ namespace UnityGUIFramework.Essential
         PointerStay,
         PointerHold = 1 << 1,
         PointerDrag = 1 << 2,
-        PointerStayAndHold = PointerStay | PointerHold
+        PointerStayAndHold = PointerStay | PointerHold,
+        Pointed = PointerStay,
+        PointerDown = PointerHold,
+        SelectedOn = PointerStayAndHold
     }
 }

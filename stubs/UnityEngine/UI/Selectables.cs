@@ -1,0 +1,92 @@
+// Stand-in for uGUI's selectables (com.unity.ugui, UnityEngine.UI): Selectable with its colour
+// block, Toggle with its group, and InputField with its change and end-edit events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color selectedColor { get; set; }
+        public Color disabledColor { get; set; }
+        public float colorMultiplier { get; set; }
+        public float fadeDuration { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public Graphic targetGraphic { get; set; }
+        public ColorBlock colors { get; set; }
+        public bool interactable { get; set; } = true;
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool m_IsOn;
+        ToggleGroup m_Group;
+        public Graphic graphic { get; set; }
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set { m_Group?.UnregisterToggle(this); m_Group = value; m_Group?.RegisterToggle(this); if (m_IsOn) m_Group?.NotifyToggleOn(this); }
+        }
+        public bool isOn { get => m_IsOn; set => Set(value, true); }
+        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
+        void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            if (!value && m_Group != null && !m_Group.allowSwitchOff && m_Group.ActiveToggles().Count() == 1) return;
+            m_IsOn = value;
+            if (value) m_Group?.NotifyToggleOn(this);
+            if (notify) onValueChanged.Invoke(value);
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        readonly List<Toggle> m_Toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        internal void RegisterToggle(Toggle t) { if (!m_Toggles.Contains(t)) m_Toggles.Add(t); }
+        public void UnregisterToggle(Toggle t) => m_Toggles.Remove(t);
+        public void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (var t in m_Toggles.ToArray()) if (t != toggle && t.isOn) { var keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; }
+        }
+        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+        string m_Text = "";
+
+        /// <summary>Setting the text raises onValueChanged and updates the text graphic, as typing does.</summary>
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value = value ?? "";
+                if (m_Text == value) return;
+                m_Text = value;
+                if (textComponent != null) textComponent.text = value;
+                if (placeholder != null) placeholder.enabled = value.Length == 0;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+}
