@@ -33,6 +33,11 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly object s_Lock = new object();
 
+        static readonly System.Collections.Concurrent.ConcurrentQueue<Action> s_MainThread = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+        /// <summary>Runs the action on the main thread at the start of the next frame.</summary>
+        internal static void Post(Action action) => s_MainThread.Enqueue(action);
+
         /// <summary>Set by Application.Quit; the player stops after the current frame.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -230,6 +235,10 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.BeginFrame();
+            while (s_MainThread.TryDequeue(out var action))
+            {
+                try { action(); } catch (Exception ex) { Debug.LogException(ex); }
+            }
             foreach (var b in LiveBehaviours())
                 if (s_Awoken.Contains(b) && s_Started.Add(b) && b.isActiveAndEnabled) Invoke(b, "Start", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "FixedUpdate", null);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Evravel.TTS.Data;
 using Evravel.TTS.Data.Response;
-using Evravel.TTS.Data.EvravelUtil;
 using RestSharp;
 using Evravel.Utils;
 

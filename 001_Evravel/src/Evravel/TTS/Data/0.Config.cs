@@ -1,4 +1,3 @@
-using Evravel.TTS.Data.EvravelUtil;
 
 namespace Evravel.TTS.Data
 {
