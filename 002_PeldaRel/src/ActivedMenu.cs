@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Windows.Forms;
-using VALVAVAN.BuildingSystem;
 using Object = UnityEngine.Object;
 using RectTransform = UnityEngine.RectTransform;
-using About.Editor.Controller;
 
 public class ActivedMenu : ActivedMenuData
 {

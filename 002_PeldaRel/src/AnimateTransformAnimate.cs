@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using PeldaRel;
 
 /// <summary>
 /// Wraps one scene transform with at most one entry clip, any number of emphasis clips and at most

@@ -4,14 +4,10 @@ using PeldaRelEditor.Editor;
 using PeldaRel.UI;
 
 using v3dCharacter.Character;
-using v3dCharacter.Role;
-using v3dCharacter.V3DAnimationSystem;
 
 using PeldaRelEditor;
 using PeldaRel;
 using Evravel.AnimizRest;
-using PeldaRel.Tools;
-using PeldaRelEditor.Tools;
 
 public class AssetDeployManager : RectMonoBehaviour
 {

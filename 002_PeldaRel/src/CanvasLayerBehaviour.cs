@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ExAsset;
 using UnityEngine;
 using PeldaRel;
-using PeldaRel.Controller;
 
 public class CanvasLayerBehaviour : SceneObjectBehaviour
 {

@@ -1,10 +1,8 @@
 using TMPro;
 using ExAsset;
-using HinxCorLite;
 using UnityEngine;
 using PeldaRel.Datas;
 using UnityEngine.UI;
-using PeldaRel.Controller;
 
 public class CanvasLayerCustom : ICanvasLayer
 {

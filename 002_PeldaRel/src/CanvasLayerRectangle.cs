@@ -1,6 +1,5 @@
 using UnityEngine.EventSystems;
 using PeldaRel;
-using PeldaRel.Core;
 using PeldaRelEditor;
 using System.Collections.Generic;
 using UnityEngine;

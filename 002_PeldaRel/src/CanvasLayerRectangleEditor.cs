@@ -1,15 +1,13 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using PeldaRel;
-using PeldaRel.Core;
-using PeldaRel.Operators;
 using PeldaRelEditor;
 
 /// <summary>
 /// Owns one move, resize and rotate tool and dispatches pointer drags to the one matching the
 /// active handle.
 /// </summary>
-public class CanvasLayerRectangleEditor : PeldaRel.editorbase
+public class CanvasLayerRectangleEditor : editorbase
 {
     public CanvasEditorModule CanvasLayerEditor => Editor.CanvasModule.CanvasEditor;
 

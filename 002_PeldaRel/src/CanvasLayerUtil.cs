@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using PeldaRel.Core;
 
 public static class CanvasLayerUtil
 {

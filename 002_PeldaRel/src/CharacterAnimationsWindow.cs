@@ -4,9 +4,6 @@ using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaRel.Utility;
-using PeldaRel.ComponentFramework;
-using PeldaRel.Behaviours;
 using PeldaRel.Datas;
 using PeldaRel.UI;
 using System.Text.RegularExpressions;
@@ -674,18 +671,18 @@ public class CharacterAnimationsWindow_AnimateLi : MonoBehaviour, IRecyclable, P
         txt.text = Ctrl.OptimizeAnimationName(this.Info.name);
     }
 
-    public static PeldaRel.Datas.Translation Translation
+    public static Translation Translation
     {
         get
         {
             if (m_Translation == null )
             {
-                m_Translation = ResMgr.Data.Load<PeldaRel.Datas.Translation>("animateNameTranslate");
+                m_Translation = ResMgr.Data.Load<Translation>("animateNameTranslate");
             }
             return m_Translation;
         }
     }
-    static PeldaRel.Datas.Translation m_Translation;
+    static Translation m_Translation;
     static bool ContainsChinese(string input)
     {
         return chineseRegex.IsMatch(input);
@@ -713,7 +710,7 @@ public class CharacterAnimationsWindow_AnimateLi : MonoBehaviour, IRecyclable, P
         // directly.
         if (keywords_sp.Count < 2)
         {
-            PeldaRel.Datas.WordsTranslate newTranslate = new PeldaRel.Datas.WordsTranslate();
+            WordsTranslate newTranslate = new WordsTranslate();
             newTranslate.Key = key;
             newTranslate.Words = key;
             Translation.Add(newTranslate);
@@ -732,7 +729,7 @@ public class CharacterAnimationsWindow_AnimateLi : MonoBehaviour, IRecyclable, P
             }
             else if(!string.IsNullOrEmpty(item))
             {
-                PeldaRel.Datas.WordsTranslate newTranslate = new PeldaRel.Datas.WordsTranslate();
+                WordsTranslate newTranslate = new WordsTranslate();
                 newTranslate.Key = item;
                 newTranslate.Words = item;
                 Translation.Add(newTranslate);

@@ -1,11 +1,8 @@
 using System;
 using UnityEngine;
 using System.Security.Cryptography;
-using PeldaRel.AM3D.Drawer;
 using TMPro;
 
-public delegate O TestableMethodF<T, O>(T arg);
-public delegate O TestableMethodF<O>();
 
 internal static class ClassesHelper
 {

@@ -1,10 +1,8 @@
 using PeldaRel;
-using VALVAVAN.Timeline;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using RangeF = VALVAVAN.Timeline.RangeF;
 
 public  abstract class ClipRange
 {

@@ -1,10 +1,10 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.Profiling;
 using PeldaRel;
 using PeldaRel.Common;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 
 
 public class EditorableClipChangeEvent : UnityEvent<TimelineEditorable_Clip> { }

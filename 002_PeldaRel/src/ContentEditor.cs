@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 
 
 /// <summary>

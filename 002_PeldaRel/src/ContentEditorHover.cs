@@ -1,6 +1,7 @@
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 using TimelineGraphicState = PeldaRel.Timelines.GraphicStateBase;
 
 public class ContentEditorHover:MonoBehaviour {

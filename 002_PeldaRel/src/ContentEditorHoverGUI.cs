@@ -3,6 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using PeldaRel.Common;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 using static ContentEditorGUIHandles;
 
 

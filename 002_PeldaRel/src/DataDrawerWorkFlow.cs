@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using TriLibCore.Extensions;
 using PeldaRel.UI;
 using PeldaRel;
-using HinxCor.Log;
+using PeldaRel.GameFrame;
 
 
 /// <summary>

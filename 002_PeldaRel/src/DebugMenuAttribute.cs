@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityGUIFramework.Core;
 using PeldaRelEditor.Editor;
 

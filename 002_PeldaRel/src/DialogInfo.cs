@@ -1,10 +1,6 @@
-using QualaDex.Datas.Local;
 using System;
 using PeldaRel.Timelines;
-using PeldaRel.Timelines.Modules;
-using PeldaRel.Editor.Commands.Base;
 using UnityEngine;
-using PeldaRel.Editor.Commands.Entities;
 using PeldaRel.Editor;
 using PeldaRel.Datas;
 

@@ -18,12 +18,12 @@ public class DialogStyleTMPro : DialogStyle
     [SerializeField]
     private TMP_Text txtComponent;
 
-    private PeldaRel.Datas.FontInfo fontInfo;
+    private FontInfo fontInfo;
 
     /// <summary>
     /// When no font has been set, this logs through the base and still returns null.
     /// </summary>
-    internal override PeldaRel.Datas.FontInfo GetTextFont()
+    internal override FontInfo GetTextFont()
     {
         if (fontInfo == null)
         {
@@ -32,7 +32,7 @@ public class DialogStyleTMPro : DialogStyle
         return fontInfo;
     }
 
-    internal override void SetTextFont(PeldaRel.Datas.FontInfo fontInfo)
+    internal override void SetTextFont(FontInfo fontInfo)
     {
         this.fontInfo = fontInfo;
         // fontInfo must be non-null; its FontFile is handed to VisionFontCenter to create the

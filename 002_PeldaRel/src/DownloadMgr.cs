@@ -9,7 +9,6 @@ using UnityEngine.Video;
 using System.Collections.Generic;
 using PeldaRel;
 using UnityEngine.Networking;
-using PeldaRel.MgrAlias.Downloads;
 using Evravel.AnimizRest;
 
 struct FileRequestResponse

@@ -1,4 +1,3 @@
-using CalraRioLite;
 using Ionic.Zip;
 using System;
 using System.Collections;

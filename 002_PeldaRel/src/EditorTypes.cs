@@ -1,4 +1,5 @@
 using System;
+using PeldaRel;
 
 public enum EditorState
 {

@@ -1,5 +1,5 @@
 using Vision.MovieDirector;
-using Timeline_Camera;
+using static Timeline_Camera;
 using PeldaRel;
 
 public class FIleHandlerCameras : IFileHandlerFullName

@@ -1,4 +1,3 @@
-using Ls;
 using LitJson;
 using System.Collections;
 using System.IO;

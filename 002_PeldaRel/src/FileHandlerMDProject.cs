@@ -1,4 +1,3 @@
-using Ls;
 using System;
 using System.IO;
 using Vision.MovieDirector;

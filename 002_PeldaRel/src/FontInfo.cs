@@ -1,8 +1,5 @@
-using QualaDex.Datas.Net.RequestAndResponse;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaRel.Editor.Commands.History.Command;
-using PeldaRel.UI.Core;
 
 /// <summary>
 /// Serializable font description; uid identifies the font through the font center.
