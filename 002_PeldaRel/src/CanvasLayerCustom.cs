@@ -2,6 +2,7 @@ using TMPro;
 using ExAsset;
 using UnityEngine;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 using UnityEngine.UI;
 
 public class CanvasLayerCustom : ICanvasLayer

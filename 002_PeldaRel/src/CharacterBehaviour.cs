@@ -6,9 +6,9 @@ using UnityEngine;
 using v3dCharacter.Character;
 using Vision.MovieDirector;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Timelines;
-using PeldaRel.UIMgr.EditorPage;
 using PeldaRelEditor;
 using static PeldaRelEditor.Editor;
 
@@ -196,7 +196,7 @@ public class CharacterBehaviour : AnimatableSceneObjectBehaviour
     }
     private void onCharSelected(ExposeToEditor arg0)
     {
-        FloatingToolBar.Draw(RoleCenter.ShowQuickOptions(this));
+        PeldaRel.UIMgr.EditorPage.FloatingToolBar.Draw(RoleCenter.ShowQuickOptions(this));
     }
 
     protected override IProperty[] GetProperties()

@@ -9,13 +9,13 @@ using UnityEngine.UI;
 /// </summary>
 public class ColorPickerHistory : MonoBehaviour
 {
-    [SerializeField] ColorPickerColorPresetHistoryBlock prefab;
+    [SerializeField] ColorBlockItem prefab;
 
     Evravel.ColorPicker picker;
 
     DataStruct ds = new DataStruct();
 
-    class DataStruct : UIPanelDataStruct<ColorPickerColorPresetHistoryBlock>
+    class DataStruct : UIPanelDataStruct<ColorBlockItem>
     {
     }
 
