@@ -59,11 +59,11 @@ public static class CharacterDataTypeHandlerHelper
 
         return string.Empty;
     }
-    public static bool ConvertToBool(this JsonData dat, bool defaultValue = true)
+    public static bool ConvertToBool(this JsonData dat, bool defaultVal = true)
     {
         if (dat.IsBoolean) return (bool)dat;
 
-        return defaultValue;
+        return defaultVal;
     }
 
     public static bool IsNumber(this JsonData dat)
