@@ -54,7 +54,7 @@ public class CanvasLayerBehaviour : SceneObjectBehaviour
         OnSelectCanvas(this);
     }
 
-    private void OnSelectCanvas(PeldaRel.ExposeToEditor arg0)
+    private void OnSelectCanvas(ExposeToEditor arg0)
     {
         PeldaRel.UIMgr.EditorPage.FloatingToolBar.Draw(PeldaRelEditor.Editor.CanvasModule.ShowQuickOptions(this));
     }
