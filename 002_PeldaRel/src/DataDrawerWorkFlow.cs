@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using TriLibCore.Extensions;
 using PeldaRel.UI;
 using PeldaRel;
 using PeldaRel.GameFrame;
