@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ExAsset;
 using UnityEngine;
 using PeldaRel;
-using PeldaRel.Controller;
 
 public class CanvasLayerBehaviour : SceneObjectBehaviour
 {
@@ -55,7 +54,7 @@ public class CanvasLayerBehaviour : SceneObjectBehaviour
         OnSelectCanvas(this);
     }
 
-    private void OnSelectCanvas(PeldaRel.ExposeToEditor arg0)
+    private void OnSelectCanvas(ExposeToEditor arg0)
     {
         PeldaRel.UIMgr.EditorPage.FloatingToolBar.Draw(PeldaRelEditor.Editor.CanvasModule.ShowQuickOptions(this));
     }

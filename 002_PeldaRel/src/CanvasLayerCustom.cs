@@ -1,10 +1,9 @@
 using TMPro;
 using ExAsset;
-using HinxCorLite;
 using UnityEngine;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 using UnityEngine.UI;
-using PeldaRel.Controller;
 
 public class CanvasLayerCustom : ICanvasLayer
 {

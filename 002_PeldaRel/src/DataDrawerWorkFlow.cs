@@ -5,10 +5,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using TriLibCore.Extensions;
 using PeldaRel.UI;
 using PeldaRel;
-using HinxCor.Log;
+using PeldaRel.GameFrame;
 
 
 /// <summary>
