@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using TalbevikCor;
+using CalraRio;
 using ExAsset;
 
 namespace ExAsset

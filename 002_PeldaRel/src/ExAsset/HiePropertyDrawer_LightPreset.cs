@@ -8,7 +8,7 @@ namespace ExAsset
     /// <summary>
     /// Drawer that maps a row of toggles to a preset index, one toggle per index.
     /// </summary>
-    public class HiePropertyDrawer_LightPreset : TalbevikCor.PropertyDrawer<HieProperty_LightPreset>
+    public class HiePropertyDrawer_LightPreset : CalraRio.PropertyDrawer<HieProperty_LightPreset>
     {
         [SerializeField]
         private Toggle[] toggles;

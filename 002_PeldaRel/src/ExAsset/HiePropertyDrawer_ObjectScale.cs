@@ -10,7 +10,7 @@ namespace ExAsset
     /// Object Scale for Unuse.
     /// </summary>
     [Obsolete("未实现,暂不使用", false)]
-    public class HiePropertyDrawer_ObjectScale : TalbevikCor.PropertyDrawer<HieProperty_ObjectScale>
+    public class HiePropertyDrawer_ObjectScale : CalraRio.PropertyDrawer<HieProperty_ObjectScale>
     {
         public override void SetProperty(HieProperty_ObjectScale property)
         {

@@ -8,7 +8,7 @@ namespace ExAsset
     /// Drawer for a RectTransform: anchored position, size, and a Z rotation edited through both a
     /// slider and a number field.
     /// </summary>
-    public class HiePropertyDrawer_RectTransformBase : TalbevikCor.PropertyDrawer<HieProperty_RectTransform>
+    public class HiePropertyDrawer_RectTransformBase : CalraRio.PropertyDrawer<HieProperty_RectTransform>
     {
         [SerializeField]
         private HiePropertyVector2Field anchorPositionField;

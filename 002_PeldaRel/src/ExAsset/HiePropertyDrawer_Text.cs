@@ -7,7 +7,7 @@ namespace ExAsset
     /// <summary>
     /// Text drawer that writes the property on every keystroke and again when editing ends.
     /// </summary>
-    public class HiePropertyDrawer_Text : TalbevikCor.PropertyDrawer<HieProperty_Text>
+    public class HiePropertyDrawer_Text : CalraRio.PropertyDrawer<HieProperty_Text>
     {
         [SerializeField]
         InputField input;

@@ -7,7 +7,7 @@ namespace ExAsset
     /// Drawer that edits a Transform through three vector fields. Position and rotation are world
     /// space, scale is local.
     /// </summary>
-    public class HiePropertyDrawer_Transform : TalbevikCor.PropertyDrawer<HieProperty_Transform>
+    public class HiePropertyDrawer_Transform : CalraRio.PropertyDrawer<HieProperty_Transform>
     {
         [SerializeField]
         private HiePropertyVector3Field position;

@@ -6,7 +6,7 @@ namespace ExAsset
     /// <summary>
     /// Only the title is shown. The vector value is not displayed or edited here.
     /// </summary>
-    public class HiePropertyDrawer_Vector3 : TalbevikCor.PropertyDrawer<HieProperty_Vector3old>
+    public class HiePropertyDrawer_Vector3 : CalraRio.PropertyDrawer<HieProperty_Vector3old>
     {
         public override void SetProperty(HieProperty_Vector3old property)
         {

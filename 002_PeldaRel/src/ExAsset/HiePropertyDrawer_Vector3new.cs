@@ -1,6 +1,6 @@
 using ExAsset;
 using UnityEngine;
-using TalbevikCor;
+using CalraRio;
 using UnityEngine.UI;
 
 namespace ExAsset
@@ -9,7 +9,7 @@ namespace ExAsset
     /// Three number fields edit one Vector3. Edits are batched through a dirty flag and written
     /// once per frame in Update.
     /// </summary>
-    public class HiePropertyDrawer_Vector3new : TalbevikCor.PropertyDrawer<HieProperty_Vector3>
+    public class HiePropertyDrawer_Vector3new : CalraRio.PropertyDrawer<HieProperty_Vector3>
     {
         [SerializeField]
         private HiePropertyDrawer_NumberField x;

@@ -7,7 +7,7 @@ namespace ExAsset
     /// <summary>
     /// Toggle drawer. The Toggle is taken from this GameObject when a property is bound.
     /// </summary>
-    public class HiePropertyDrawer_bool : TalbevikCor.PropertyDrawer<HieProperty_bool>
+    public class HiePropertyDrawer_bool : CalraRio.PropertyDrawer<HieProperty_bool>
     {
         Toggle toggle;
         void toggleValueChanged(bool arg0)

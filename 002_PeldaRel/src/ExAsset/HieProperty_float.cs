@@ -16,7 +16,7 @@ namespace ExAsset
     }
 
     [AddComponentMenu("DynamicProperty/float Property")]
-    public class HiePropertyDrawer_float : TalbevikCor.PropertyDrawer<HieProperty_float>
+    public class HiePropertyDrawer_float : CalraRio.PropertyDrawer<HieProperty_float>
     {
         public InputField input;
         void Start()

@@ -15,7 +15,7 @@ namespace ExAsset
     }
 
     [AddComponentMenu("DynamicProperty/Int Property")]
-    public class HiePropertyDrawer_int : TalbevikCor.PropertyDrawer<HieProperty_int>
+    public class HiePropertyDrawer_int : CalraRio.PropertyDrawer<HieProperty_int>
     {
         public InputField input;
         void Start()

@@ -1,8 +1,6 @@
 using System;
 using System.Reflection;
-using Unity.Collections;
 using UnityEngine;
-using UnityEngine.UIElements;
 
 namespace CalraRio.Unity
 {

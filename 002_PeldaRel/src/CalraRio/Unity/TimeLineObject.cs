@@ -1,4 +1,3 @@
-using Global.Animation;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

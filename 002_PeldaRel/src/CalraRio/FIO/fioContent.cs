@@ -1,0 +1,9 @@
+namespace CalraRio.FIO
+{
+    /// <summary>
+    /// Common base of the entries a manager holds: files and directories.
+    /// </summary>
+    public interface fioContent
+    {
+    }
+}
