@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
-using PeldaRel.AM3D.program;
 using Debug = UnityEngine.Debug;
 
 namespace FFmpegWrapper

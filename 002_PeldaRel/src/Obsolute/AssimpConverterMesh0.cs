@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Assimp;
-using Evravel.Math;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Mesh = UnityEngine.Mesh;

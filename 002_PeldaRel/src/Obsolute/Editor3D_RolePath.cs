@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Security.Cryptography;
 using UnityEngine;
 using System.Threading.Tasks;
-using UnityG2.API;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using PeldaRel;
@@ -377,7 +376,7 @@ namespace Obsolute
                         motiv.version++;
                         motiv.Keys.Add(new RoleNaviPathKey()
                         {
-                            time = Obsolute.Player.Time.time,
+                            time = Player.Time.time,
                             position = ActivePath.Role.transform.position,
                             rotation = ActivePath.Role.transform.rotation
                         });
@@ -406,7 +405,7 @@ namespace Obsolute
                     motiv.Keys.Add(psc);
                     // The player seeks to the new key's time, so the character is shown at the
                     // point just placed.
-                    Obsolute.Player.Seek(psc.time);
+                    Player.Seek(psc.time);
                     ActivePath.SetDirty();
                 }
 
@@ -514,7 +513,7 @@ namespace Obsolute
                 path.version++;
                 // Keys are sorted by time before the seek, so the player jumps to the latest key.
                 path.Keys.Sort((a, b) => a.time.CompareTo(b.time));
-                Obsolute.Player.Seek(path.Keys[path.Keys.Count - 1].time);
+                Player.Seek(path.Keys[path.Keys.Count - 1].time);
             }
 
             ActivePath.Path = path;

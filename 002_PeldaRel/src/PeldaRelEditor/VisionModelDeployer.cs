@@ -1,11 +1,7 @@
 using PeldaRel;
 using PeldaRel.Editor;
-using PeldaRel.Input;
-using PeldaRel.Rendering;
 using PeldaRel.UI;
-using PeldaRel.Vision.Vision.Editor;
 using UnityEngine;
-using FendeNo.Vision;
 using UnityEngine.Rendering;
 
 namespace PeldaRelEditor

@@ -1,9 +1,5 @@
 using UnityEngine;
-using FendeNo.Vision;
-using PeldaRel.Vision.Vision.Editor;
 using PeldaRel;
-using PeldaRel.Input;
-using PeldaRel.Rendering;
 using PeldaRelEditor;
 using PeldaRel.Editor;
 using PeldaRel.UI;
@@ -166,7 +162,7 @@ namespace PeldaRelEditor
         /// </summary>
         protected void RotateKeyRotate()
         {
-            if (PeldaRel.Input.UserInputUtility.GetDown(KeyCode.R))
+            if (UserInputUtility.GetDown(KeyCode.R))
             {
                 rotationY += 90;
                 rotationY %= 360;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.UI;
 
 namespace Assets.Core.UI.Evravel
 {

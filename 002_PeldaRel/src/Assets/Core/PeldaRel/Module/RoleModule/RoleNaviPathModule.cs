@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Vision.MovieDirector.RoleComponent;
 using PeldaRel.Module.Core;
 
 namespace Assets.Core.PeldaRel.Module.RoleModule
