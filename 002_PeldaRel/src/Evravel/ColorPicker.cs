@@ -109,7 +109,7 @@ namespace Evravel
         /// Saturation and brightness come from the handle position scaled by Xmax and Ymax, e.g.
         /// x=150 with Xmax=300 gives saturation 0.5.
         /// </summary>
-        public Color GetColor(bool useAlpha)
+        public Color GetColor(bool useAlpha = false)
         {
             var _HUE = hue.value;
             Vector2 pos = Handle.Rect.anchoredPosition;

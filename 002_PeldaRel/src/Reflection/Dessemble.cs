@@ -36,7 +36,7 @@ internal partial class DessembleUtil
     {
         public class ReflectBlock : IReflectProperty
         {
-            public Dictionary<string, IReflectProperty> properties;
+            public Dictionary<string, IReflectProperty> properties = new Dictionary<string, IReflectProperty>();
         }
     }
 }
