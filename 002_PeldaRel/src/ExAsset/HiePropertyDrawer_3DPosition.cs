@@ -1,6 +1,5 @@
 namespace ExAsset
 {
-    using HId3;
     using CalraRio;
     using System;
     using UnityEngine;

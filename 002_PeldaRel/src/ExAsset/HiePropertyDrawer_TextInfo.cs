@@ -1,6 +1,5 @@
 using Evravel;
 using Evravel.Account;
-using Evravel.Animiz;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

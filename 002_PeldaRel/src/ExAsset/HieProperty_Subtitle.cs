@@ -1,4 +1,3 @@
-using ExMono;
 using Evravel;
 using Evravel.Account;
 using UnityEngine;
