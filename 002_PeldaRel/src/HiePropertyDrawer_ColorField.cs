@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Evravel.ColorPicker;
+using static Evravel.ColorPicker;
 
 /// <summary>
 /// Colour swatch that opens the shared picker and tracks it until the picker closes.

@@ -6,6 +6,7 @@ using PeldaRel;
 using PeldaRel.UI;
 using PeldaRelEditor;
 using Editor = PeldaRelEditor.Editor;
+using PathEditorStatic = PeldaRel.PathEditor.GenericPathEditorModule;
 
 /// <summary>
 /// 展示序号的UI面板
@@ -323,7 +324,7 @@ public class RoleNavDrawer : MonoBehaviour
             if (navRole.Keys.Count == 0)
             {
                 // 最后一个的时候，会发生这个状况.  导致不删除这个线路.在路线需要删除。降低复杂度
-                PathEditorStatic.OnDeleteLastAgent();
+                PathEditorStatic.Singleton.OnDeleteLastAgent();
                 return true;
             }
             print("remove an agent..");

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Evravel.Tools;
 using UnityEngine.UI;
 using UnityEssential;
 

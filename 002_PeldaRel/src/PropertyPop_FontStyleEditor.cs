@@ -1,6 +1,6 @@
 using UnityEngine;
 using QualaDex;
-using Evravel.ColorPicker;
+using static Evravel.ColorPicker;
 using Evravel.UI.Drawers;
 
 /// <summary>

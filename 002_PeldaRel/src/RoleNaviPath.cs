@@ -141,7 +141,7 @@ public class RoleNaviPathLineRenderer : RoleNaviPath
     {
         Role.TransCtrl.Remove(Path);
         ContentEditor.Singleton.ShutdownAndClear();
-        PathEditorStatic.Disable();
+        GenericPathEditorModule.Singleton.DisablePathEditor();
         // The seek is delayed by 0.2 seconds and replays the current time, so playback reflects
         // the path that was removed.
         CoroutineProcessor.Begin(() =>
@@ -238,7 +238,7 @@ public class RoleNaviPathLineRenderer : RoleNaviPath
             wayPointView.positionCount = 0;
             linePhysica?.Clear();
             wayPointView.enabled = false;
-            PathEditorStatic.Disable();
+            GenericPathEditorModule.Singleton.DisablePathEditor();
             return;
         }
 
@@ -486,7 +486,7 @@ public class RoleNaviPathPhysics : MonoBehaviour
                     GlobalCanvas.CursorGraphic.SetActive("addagent");
                     if (UserInputUtility.GetDown(0))
                     {
-                        PathEditorStatic.RoleRenderer.Insert(item.StartIndex, item.EndIndex, hit);
+                        GenericPathEditorModule.RoleRenderer.Insert(item.StartIndex, item.EndIndex, hit);
                     }
                 }
 

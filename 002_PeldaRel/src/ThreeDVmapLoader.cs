@@ -96,7 +96,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
         MessageBox.Show("导入成功", "VMAP导入通知", () =>
         {
             ViewTool_UserKeys.SetFocusTarget(root);
-            Evravel.Tools.EvravelDebug.LogError("对焦到刚刚生成的场景当中");
+            EvravelDebug.LogError("对焦到刚刚生成的场景当中");
         });
 
     }
@@ -169,7 +169,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                     break;
                 case VisionStaticObjectType.Unknow:
                 default:
-                    Evravel.Tools.EvravelDebug.LogError("未知的任务:" + o.Name);
+                    EvravelDebug.LogError("未知的任务:" + o.Name);
                     break;
             }
         };
@@ -236,11 +236,11 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
             // Failed loads get up to 5 further retry rounds, each of which re-queues only what
             // failed in the round before.
             yield return WaitErrorTskReloads(zip, root, 5);
-            Evravel.Tools.EvravelDebug.Log($"错误处理完成,{errorLoads.Count} errors", "#797");
+            EvravelDebug.Log($"错误处理完成,{errorLoads.Count} errors", "#797");
         }
         else
         {
-            Evravel.Tools.EvravelDebug.Log($"所有内容处理完成, 很完美", "#585");
+            EvravelDebug.Log($"所有内容处理完成, 很完美", "#585");
         }
 
         if (excepts.Count > 0)
@@ -249,12 +249,12 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
             {
                 string tip = e.Key;
                 tip = $"导入器: 发生{e.Value.count}次,{tip},\n{e.Value.e.StackTrace}";
-                Evravel.Tools.EvravelDebug.LogError(tip);
+                EvravelDebug.LogError(tip);
             }
         }
         else
         {
-            Evravel.Tools.EvravelDebug.Log("0 errors, 0 warnings (load vmap by trilib)", "green");
+            EvravelDebug.Log("0 errors, 0 warnings (load vmap by trilib)", "green");
         }
 
         // The scene root is notified only after loading and all retries have finished.
@@ -276,7 +276,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
         float progress = 0;
         trilib_loaded = 0;
         trilib_TotalLoadings = errorLoads.Count;
-        Evravel.Tools.EvravelDebug.Log($"尚有{trilib_TotalLoadings}待加载, 巡回:{loop}", trilib_color);
+        EvravelDebug.Log($"尚有{trilib_TotalLoadings}待加载, 巡回:{loop}", trilib_color);
         // errorLoads is copied and then cleared because FinishedDeploy appends new failures to it
         // during this round.
         var backup = new List<(VisionStaticObjectInfo obj, VisionStaticScenePart stage)>(errorLoads);
@@ -372,7 +372,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                 }
             case VisionStaticObjectType.Unknow:
             default:
-                Evravel.Tools.EvravelDebug.LogError("无法加载处理的类型");
+                EvravelDebug.LogError("无法加载处理的类型");
                 return 0;
         }
 
@@ -401,7 +401,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                 onProgressed = (s, f) => { },
             });
         }
-        Evravel.Tools.EvravelDebug.Log("推送任务完成");
+        EvravelDebug.Log("推送任务完成");
     }
 
     private void onErrorTsk(trilibLoadingTsk tsk)
@@ -473,7 +473,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
     /// </summary>
     IEnumerator loadAsyncUsingOldLoader(List<VisionStaticObjectInfo> objs, ZipFile zip, VisionStaticScenePart stage, VisionStaticObject root)
     {
-        Evravel.Tools.EvravelDebug.Log($"将要加载场景对象:{objs.Count}个");
+        EvravelDebug.Log($"将要加载场景对象:{objs.Count}个");
         if (importor == null) importor = Editor.ImporterSilence;
         var max = objs.Count;
         float progress = 0;
@@ -513,7 +513,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                 }
                 // After the retry loop, the list holds only the entries that failed again, so this
                 // reports those out of the retried count.
-                Evravel.Tools.EvravelDebug.LogError($"有{errorLoadingOptions.Count}/{max}个文件加载失败了.");
+                EvravelDebug.LogError($"有{errorLoadingOptions.Count}/{max}个文件加载失败了.");
             }
         }
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using PeldaRel;
+using PathEditorStatic = PeldaRel.PathEditor.GenericPathEditorModule;
 
 public class w2sRoleNavPointAgent : ExposeToEditor
 {

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+/// <summary>
+/// Concrete subclass because Unity cannot serialize a generic UnityEvent directly.
+/// </summary>
+public class UnityFloatEvent : UnityEvent<float> { }
