@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Evravel.UI.Drawers;
 
 /// <summary>
 /// Slider paired with a number field, kept in sync both ways.

@@ -1,4 +1,3 @@
-using AM3D.DataSystem;
 using UnityEngine;
 
 /// <summary>

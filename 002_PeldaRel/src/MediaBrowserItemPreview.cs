@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityGUIFramework.Essential;
 using PeldaRel;
 using UnityEngine.UI;
-using HinxCor.EventBus;
 using Medias.Textures;
 
 public class MediaBrowserItemPreview : Interactable, IObjectPoolObject

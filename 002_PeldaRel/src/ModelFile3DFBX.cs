@@ -4,8 +4,6 @@ using System.IO;
 using LitJson;
 using UnityEngine;
 using Vision.MovieDirector;
-using PeldaRel.VideoTrack;
-using WorkCache;
 
 public class ModelFile3DFBX : ModelFile3D<FBXImportArgs> {
     public ModelFile3DFBX() {

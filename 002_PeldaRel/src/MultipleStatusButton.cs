@@ -1,4 +1,3 @@
-using HmUI.Button;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;

@@ -7,9 +7,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityGUI.UITableView;
 using Vision.MovieDirector;
 using PeldaRel.Common;
+using PeldaRel;
 
 /// <summary>
 /// Scene object for an imported model; drives its transform track and any Animation or Animator on

@@ -1,4 +1,3 @@
-using HinxEntry;
 using System;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using CalraRio;
 using UnityEngine;
-using HinxCor.Security;
 
 public static class Program
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using QualaDex;
 using static Evravel.ColorPicker;
-using Evravel.UI.Drawers;
 
 /// <summary>
 /// Pop-up with two colour swatches and one value bounded by min and max.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using VisionSupport;
 using PeldaRel;
 using PeldaRel.Common;
 using Object = UnityEngine.Object;

@@ -1,4 +1,3 @@
-using Evravel.Utility;
 
 using System.Collections;
 using System.IO;

@@ -1,10 +1,7 @@
-using QualaDex.VBS;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using QualaDex.AIS;
 using PeldaRelEditor.Editor;
-using Evravel.Utility;
 
 public class RulerHeaderDrawer : MonoBehaviour
 {

@@ -4,6 +4,8 @@ using System;
 using ExAsset;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
+using PeldaRel;
+using Vision.MovieDirector;
 
 public abstract class SceneObjectMono : ExposeToEditor, IPropertiesProvider, ITransformTarget, PeldaRel.CopyPasteable
 {

@@ -1,15 +1,10 @@
-using CalraRio.Security;
-using CalraRio.Security.Hash;
 using LitJson;
-using Evravel.Asset;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Vision.MovieDirector;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.ExAssets.Scene;
-using PeldaRel.ExAssets.Serialization;
 
 public class SkyboxConf : VisionFileJsonSerialized
 {

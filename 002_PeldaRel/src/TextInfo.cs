@@ -1,7 +1,4 @@
 using UnityEngine.UILoader;
-using PeldaRel.Editor.Commands.History.Command;
-using PeldaRel.UI.Core;
-using PeldaRel.UI.Core.View;
 
 /// <summary>
 /// Snapshot of a text component's formatting and content.

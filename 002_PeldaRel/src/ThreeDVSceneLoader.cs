@@ -5,7 +5,6 @@ using System.Text;
 using System.Collections;
 using Ionic.Zip;
 using LitJson;
-using HinxCor.Security;
 using PeldaRel;
 using PeldaRel.SaveAndLoad;
 using PeldaRel.UI;

@@ -7,9 +7,7 @@ using UnityEngine;
 
 using PeldaRel;
 using PeldaRel.AssetLoaders;
-using PeldaRel.Exposer;
 using PeldaRel.UI;
-using PeldaRel.Mapping;
 
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.Tools;
@@ -19,10 +17,8 @@ using static PeldaRel.Program;
 using static PeldaRelEditor.Editor.Utility;
 using static PeldaRelEditor.Editor.SceneRoot;
 using System.Text.RegularExpressions;
-using PeldaRel.ElementBehaviours;
 using Evravel.AnimizRest;
 using UnityEngine.Video;
-using PeldaRel.Tools;
 
 /// <summary>
 /// 三维场景加载器 (VMAP-ViewStatic)

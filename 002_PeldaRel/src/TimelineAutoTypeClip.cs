@@ -8,7 +8,6 @@ using ExAsset;
 
 using PeldaRelEditor;
 
-using AdvanceInspector;
 
 /// <summary>
 /// Pooled view of one clip on a TimelineAutoType track; property-panel calls are passed to the

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using PeldaRel.Timeline;
 using PeldaRel.UI;
 using PeldaRelEditor.Editor;
 /// <summary>

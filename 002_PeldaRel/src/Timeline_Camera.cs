@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Vision.Timelines;
 using PeldaRel;
 using PeldaRelEditor;
 using UnityEngine;

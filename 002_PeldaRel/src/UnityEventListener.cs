@@ -1,9 +1,7 @@
 using Boo.Lang;
-using Hinx.ComponentModel;
 using System;
 using UnityEngine;
 using LitJson;
-using WorkCache;
 
 using BaseType = System.Action;
 using UnityEngine.Events;

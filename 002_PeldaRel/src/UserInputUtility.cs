@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRel.Render;
 using PeldaRelEditor.Editor;
 
 #pragma warning disable CS0168

@@ -1,5 +1,4 @@
 using LitJson;
-using RegionTrack;
 
 
 /// <summary>

@@ -1,7 +1,4 @@
 using System;
-using QualaDex.R2.PRS.Concat;
-using QualaDex.SPI;
-using QualaDex.VBS;
 using UnityEngine;
 using Vision.MovieDirector;
 using Sirenix.Utilities;

@@ -1,5 +1,3 @@
-using QualaDex.R2.PRS.Concat;
-using QualaDex.VBS;
 using UnityEngine;
 using Vision.MovieDirector;
 

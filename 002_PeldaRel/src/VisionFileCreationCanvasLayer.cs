@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Vision.MovieDirector;
-using VisionCreation;
 
 /// <summary>
 /// 2d画布文件处理(3d)

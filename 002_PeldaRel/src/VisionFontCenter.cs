@@ -1,10 +1,8 @@
 using System.Linq;
-using UGF.RuntimeToolset;
 using UnityEngine;
 using System.IO;
 using TMPro;
 using System.Collections.Generic;
-using PeldaRel.Render;
 using PeldaRel.Common;
 using UnityEngine.Rendering;
 using UnityEngine.TextCore.LowLevel;

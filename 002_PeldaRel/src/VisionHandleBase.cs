@@ -1,4 +1,3 @@
-using HinxEntry;
 using UnityEngine;
 
 public class VisionHandleBase : MonoBehaviour

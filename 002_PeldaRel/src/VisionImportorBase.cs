@@ -1,4 +1,3 @@
-using Vision.Model;
 
 
 using UnityEngine;

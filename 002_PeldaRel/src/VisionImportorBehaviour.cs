@@ -1,4 +1,3 @@
-using Vision.Model.Unity;
 
 using UnityEngine;
 

@@ -1,10 +1,5 @@
-using QualaDex.AIS;
 using System;
 using System.IO;
-using Evravel.Utility;
-using PureMVC.Patterns.Proxy;
-using PureMVC.Interfaces;
-using ThreeDModelApp;
 using TriLibCore;
 using TriLibCore.Utils;
 using UnityEngine;

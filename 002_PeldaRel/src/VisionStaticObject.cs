@@ -1,11 +1,8 @@
-using CalraRio.Assets;
-using CalraRioLite;
 using System.Collections;
 using System.Collections.Generic;
 using TriLibCore;
 using UnityEngine;
 using Vision;
-using Vision.VAssets;
 using PeldaRel;
 using PeldaRel.AssetLoaders;
 

@@ -1,4 +1,3 @@
-using CalraRioLite;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Vision.Data_Updaters.json;
 using System.IO;
 using Vision;
 using Vision.MovieDirector;

@@ -1,4 +1,3 @@
-using CalraRioLite;
 using System.Collections.Generic;
 using PeldaRel;
 

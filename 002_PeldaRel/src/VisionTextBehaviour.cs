@@ -1,5 +1,4 @@
 using DG.Tweening;
-using UI.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.Properties.Core;

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel;
 using HinxCor.Win32;
-using HinxCor.Win32.Structures;
 using UnityEngine.EventSystems;//引用命名空间            
-using Global;
 
 public class VmdWindowDragMove : UnityEngine.EventSystems.UIBehaviour, UnityEngine.EventSystems.IBeginDragHandler, UnityEngine.EventSystems.IDragHandler, UnityEngine.EventSystems.IEndDragHandler
 {
@@ -37,6 +35,6 @@ public class VmdWindowDragMove : UnityEngine.EventSystems.UIBehaviour, UnityEngi
         // different UIScale.
         isMovingWindow = false;
         //最后, 需要请求一次刷新? 比如在两个不同的显示器之间拖拽的时候, 可能需要对窗口的缩放数值发生变化
-        Program.AdaptResolutionScale();
+        Global.Program.AdaptResolutionScale();
     }
 }
