@@ -1,3 +1,4 @@
+using PeldaRel.Datas;
 using System.Collections.Generic;
 using UnityEngine;
 
