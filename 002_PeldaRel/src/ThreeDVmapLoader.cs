@@ -13,7 +13,7 @@ using PeldaRelEditor.Editor;
 using PeldaRelEditor.Tools;
 using PeldaRelEditor.UGS;
 
-using static PeldaRel.Program;
+using static Program;
 using static PeldaRelEditor.Editor.Utility;
 using static PeldaRelEditor.Editor.SceneRoot;
 using System.Text.RegularExpressions;
