@@ -1,0 +1,2 @@
+/// <summary> Hides the progress bar </summary>
+public delegate void ProgressBarClear();
