@@ -5,7 +5,7 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.UI;
-using PeldaRelEditor.Editor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// 场景资源
@@ -61,11 +61,11 @@ public abstract class ResourceContentScene : ResourceContent
         EvravelDebug.Tips("执行放置场景一次", "#339");
         // The ID is this object's hash code, and HashCodeEquals compares against it later.
         HashId = GetHashCode();
-        SceneRoot.DeploySceneObject(Scene, HashId);
-        SceneRoot.UpdateEnv(Config);
-        SceneRoot.UpdateXmlFile(this);
-        SceneRoot.OnLargeSceneLoaded();
-        PropertiesDrawer.RefreshPanel();
+        Editor.SceneRoot.DeploySceneObject(Scene, HashId);
+        Editor.SceneRoot.UpdateEnv(Config);
+        Editor.SceneRoot.UpdateXmlFile(this);
+        Editor.SceneRoot.OnLargeSceneLoaded();
+        Editor.PropertiesDrawer.RefreshPanel();
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ public abstract class ResourceContentScene : ResourceContent
 
     private void LoadAsyncThenDeploy()
     {
-        Utility.DisplayProgressBar("场景加载中", "场景加载中", 0);
+        Editor.Utility.DisplayProgressBar("场景加载中", "场景加载中", 0);
         CoroutineProcessor.Begin(LoadSceneAsync(), "加载场景");
     }
 
@@ -104,11 +104,11 @@ public abstract class ResourceContentScene : ResourceContent
             // Progress text shows the scene name only when one was given.
             if (string.IsNullOrEmpty(SceneName))
             {
-                Utility.DisplayProgressBar("场景加载中", "场景加载中", loadBundleFileRequest.progress);
+                Editor.Utility.DisplayProgressBar("场景加载中", "场景加载中", loadBundleFileRequest.progress);
             }
             else
             {
-                Utility.DisplayProgressBar("场景加载中", SceneName + " 加载中", loadBundleFileRequest.progress);
+                Editor.Utility.DisplayProgressBar("场景加载中", SceneName + " 加载中", loadBundleFileRequest.progress);
             }
         }
         AssetBundle bundle = loadBundleFileRequest.assetBundle;
@@ -116,12 +116,12 @@ public abstract class ResourceContentScene : ResourceContent
         onAssetbundleLoaded(bundle);
         if (bundle == null)
         {
-            Utility.ClearProgressBar();
+            Editor.Utility.ClearProgressBar();
             yield break;
         }
         //存储过多URP内容的问题
         bundle.Unload(false);
-        Utility.ClearProgressBar();
+        Editor.Utility.ClearProgressBar();
         DeployScene();
     }
 

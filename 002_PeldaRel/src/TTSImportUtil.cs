@@ -14,7 +14,6 @@ using PeldaRel.EditorUI;
 using PeldaRel.ExAssets;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
-using PeldaRelEditor.Editor;
 using Application = UnityEngine.Device.Application;
 using Debug = UnityEngine.Debug;
 using Task = Evravel.TTS.Data.Task.TTSTaskConfiguration;

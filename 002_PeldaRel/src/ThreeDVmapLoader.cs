@@ -9,13 +9,9 @@ using PeldaRel;
 using PeldaRel.AssetLoaders;
 using PeldaRel.UI;
 
-using PeldaRelEditor.Editor;
-using PeldaRelEditor.Tools;
-using PeldaRelEditor.UGS;
+using static PeldaRelEditor;
 
 using static Program;
-using static PeldaRelEditor.Editor.Utility;
-using static PeldaRelEditor.Editor.SceneRoot;
 using System.Text.RegularExpressions;
 using Evravel.AnimizRest;
 using UnityEngine.Video;
@@ -88,7 +84,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
         }
         // The progress bar is cleared only after the zip is disposed and the loader has finished,
         // including all retry rounds.
-        Utility.ClearProgressBar();
+        Editor.Utility.ClearProgressBar();
         MessageBox.Show("导入成功", "VMAP导入通知", () =>
         {
             ViewTool_UserKeys.SetFocusTarget(root);

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 using PeldaRel.UI;
-using PeldaRelEditor.Editor;
+using static PeldaRelEditor;
 /// <summary>
 /// 动画时间节点的调整
 /// </summary>
@@ -22,21 +22,21 @@ public class TimelineTimeAdjustBlock : MonoBehaviour, IPointerClickHandler, IEve
         float screenMovement = (eventData.position - eventData.pressPosition).x;
         // The pixel-to-time factor is scaled by 1.5; the result is cast to int, truncating toward
         // zero.
-        float timeMovement   = TimelineSystem.Pixel2Time * screenMovement * 1.5f;
+        float timeMovement   = Editor.TimelineSystem.Pixel2Time * screenMovement * 1.5f;
         Player.CaptureMaxLength = (int)(beginLength + timeMovement);
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
         GlobalCanvas.Message("时间适配已经调整", MessageType.Log);
-        TimelineSystem.Touch();
+        Editor.TimelineSystem.Touch();
     }
 
     public void OnPointerClick(PointerEventData eventData)
     {
         bool dragged = eventData.pressPosition != eventData.position;
 
-        TimelineSystem.AdjustDuration();
+        Editor.TimelineSystem.AdjustDuration();
 
     }
 

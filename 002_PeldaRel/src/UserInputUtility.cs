@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRelEditor.Editor;
+using static PeldaRelEditor;
 
 #pragma warning disable CS0168
 /// <summary>
@@ -324,7 +324,7 @@ public static class UserInputUtility
     {
         get
         {
-            return CameraModule.SceneViewPortToRay;
+            return Editor.CameraModule.SceneViewPortToRay;
         }
     }
 

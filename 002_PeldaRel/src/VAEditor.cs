@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 using PeldaRel.UI;
-using PeldaRelEditor.Editor;
 
 public class EditorDecision
 {

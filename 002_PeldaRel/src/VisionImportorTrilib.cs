@@ -5,7 +5,7 @@ using TriLibCore.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PeldaRel.AssetLoaders;
-using PeldaRelEditor.Editor;
+using static PeldaRelEditor;
 
 
 public class VisionImportorTrilib : VisionImportorBase
@@ -77,7 +77,7 @@ public class VisionImportorTrilib : VisionImportorBase
         Program.HandleException(obj?.GetInnerException());
         if (showDialog)
         {
-            Utility.ClearProgressBar();
+            Editor.Utility.ClearProgressBar();
         }
         onDoneWithError();
     }
@@ -87,7 +87,7 @@ public class VisionImportorTrilib : VisionImportorBase
         Progress = arg2;
         if (objectLoading && showDialog)
         {
-            Utility.DisplayProgressBar("导入模型中...", title, arg2);
+            Editor.Utility.DisplayProgressBar("导入模型中...", title, arg2);
         }
         // Completion is detected by progress reaching exactly 1.0.
         if (arg2 == 1.0f)
@@ -111,7 +111,7 @@ public class VisionImportorTrilib : VisionImportorBase
                     {
                         if (showDialog)
                         {
-                            Utility.ClearProgressBar();
+                            Editor.Utility.ClearProgressBar();
                         }
                     });
                 EvravelDebug.Exception(ex);
@@ -168,7 +168,7 @@ public class VisionImportorTrilib : VisionImportorBase
         // fires.
         if (showDialog)
         {
-            Utility.ClearProgressBar();
+            Editor.Utility.ClearProgressBar();
         }
     }
 
