@@ -16,7 +16,7 @@ using YamlDotNet.Serialization.NamingConventions;
 
 public static class VisionHelper
 {
-    public static Color ParseToColor(string cstr)
+    public static Color ParseToColor(this string cstr)
     {
         return default;
     }
@@ -67,15 +67,15 @@ public static class VisionHelper
         return "<color="+color+">" + str + "</color>";
     }
 
-    public static Vector4 ParseToVector4(string cstr)
+    public static Vector4 ParseToVector4(this string cstr)
     {
         return default;
     }
-    public static Spline ParseToSpline(string cstr)
+    public static Spline ParseToSpline(this string cstr)
     {
         return default;
     }
-    public static Texture ParseToTexture(string cstr)
+    public static Texture ParseToTexture(this string cstr)
     {
         return default;
     }
