@@ -1,5 +1,4 @@
 using UnityEngine;
-using PeldaRel.AM3D.Player;
 
 /// <summary>
 /// 热键控制器

@@ -7,7 +7,7 @@ using PeldaRel.Datas;
 using PeldaRel;
 using Vision.MovieDirector;
 
-public abstract class SceneObjectMono : ExposeToEditor, IPropertiesProvider, ITransformTarget, PeldaRel.CopyPasteable
+public abstract class SceneObjectMono : ExposeToEditor, PeldaRel.Properties.Core.IPropertiesProvider, ITransformTarget, PeldaRel.CopyPasteable
 {
     public VisionObjectTag Tag;
 

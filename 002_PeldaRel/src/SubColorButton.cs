@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 /// <summary>
 /// 子类按钮
