@@ -4,6 +4,7 @@ using System.IO;
 using LitJson;
 using UnityEngine;
 using Vision.MovieDirector;
+using static WorkCache;
 
 public class ModelFile3DFBX : ModelFile3D<FBXImportArgs> {
     public ModelFile3DFBX() {

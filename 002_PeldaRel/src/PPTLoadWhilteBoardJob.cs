@@ -2,6 +2,7 @@ using System.Collections;
 using QualaDex.Jobs;
 using UnityEngine;
 using PeldaRel.PowerPoint;
+using PeldaRel.BuildBoard;
 
 internal class PPTLoadWhilteBoardJob : Jobs<PPTLoadWhilteBoardJobStep>
 {

@@ -1,4 +1,3 @@
-using Boo.Lang;
 using UnityEngine;
 using Vision.MovieDirector;
 

@@ -98,6 +98,21 @@ public partial class Storage
 			}
 		}
 
+		/// <summary>
+		/// Deletes every file and subfolder inside the folder; the folder itself stays.
+		/// </summary>
+		static void ClearFolder(DirectoryInfo folder)
+		{
+			foreach (FileInfo file in folder.GetFiles())
+			{
+				file.Delete();
+			}
+			foreach (DirectoryInfo dir in folder.GetDirectories())
+			{
+				dir.Delete(true);
+			}
+		}
+
 		public static string EnsureVideoFile(string file)
 		{
 			if (string.IsNullOrWhiteSpace(file))
