@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Unity.Jobs;
 using UnityEngine;
 using UnityEngine.Events;
 using PeldaRel;

@@ -1,5 +1,4 @@
-using UnityEngine.UILoader;
-
+using PeldaRel.Datas;
 /// <summary>
 /// Snapshot of a text component's formatting and content.
 /// </summary>
