@@ -29,7 +29,7 @@ public class VisionCollectionFile<T> : VisionFile
             // Unreadable or bad JSON is swallowed, leaving list and Name unchanged.
             VisionCollectionFile<T> file = JsonMapper.ToObject<VisionCollectionFile<T>>(File.ReadAllText(filename));
             list = file.list;
-            Name = Path.GetFileName(filename);
+            Name = System.IO.Path.GetFileName(filename);
         }
         catch
         {
