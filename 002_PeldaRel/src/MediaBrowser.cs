@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Button = UnityEngine.UI.Button;
 
 [Alias(prefabName = "GlobalUI/AssetPreviewBrowser")]
 public class MediaBrowser : UIElement
