@@ -42,7 +42,7 @@ public class SkyboxConf : VisionFileJsonSerialized
             {
                 Title = "unset_skybox_title";
                 thumbnailFile = "";
-                var str = JsonMapper.ToPrettyJson(this);
+                var str = PrettyJsonMapper.ToPrettyJson(this);
                 sw.Write(str);
                 sw.Flush();
             }

@@ -555,7 +555,7 @@ public static class VisionHelper
     {
         if (isPretty)
         {
-            return LitJson.JsonMapper.ToPrettyJson(obj);
+            return LitJson.PrettyJsonMapper.ToPrettyJson(obj);
         }
         else
         {
