@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 
 using ExAsset;
 
