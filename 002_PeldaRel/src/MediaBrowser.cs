@@ -1,6 +1,5 @@
 using System.Linq;
 using Medias.Textures;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using TriLibCore;
-using TriLibCore.General;
 using UnityEngine;
 using UnityEngine.Networking;
 using PeldaRel;
