@@ -1,10 +1,7 @@
 using PeldaRel;
-using VALVAVAN.Timeline;
 using Microsoft.Win32;
 using UnityEngine.Networking;
 using UnityEngine;
-using VALVAVAN.BuildingSystem;
-using VALVAVAN;
 
 /// <summary>
 /// Currently adds nothing to SoundClip.

@@ -3,7 +3,6 @@ using Evravel.Data.Character;
 using RestSharp;
 using TMPro;
 using UnityEngine;
-using UnityEssential;
 
 /// <summary>
 /// Base for character assets; subclasses supply the source, scene object and character data.

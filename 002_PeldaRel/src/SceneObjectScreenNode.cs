@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Vision.MovieDirector;
 using LitJson;
 using UnityEngine;
-using UnityEssential;
 
 public class SceneObjectScreenNode : VisionFileJsonSerialized
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using TriLibCore;
-using TriLibCore.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PeldaRel.AssetLoaders;
