@@ -1,7 +1,5 @@
-using Sirenix.OdinInspector;
 using System;
 using UnityEngine;
-using com.evravel.animiz;
 
 [Serializable]
 public class LightingData {

@@ -1,11 +1,11 @@
 using System.Linq;
 using Medias.Textures;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Button = UnityEngine.UI.Button;
 
 [Alias(prefabName = "GlobalUI/AssetPreviewBrowser")]
 public class MediaBrowser : UIElement

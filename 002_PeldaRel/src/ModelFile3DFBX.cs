@@ -4,8 +4,7 @@ using System.IO;
 using LitJson;
 using UnityEngine;
 using Vision.MovieDirector;
-using PeldaRel.VideoTrack;
-using WorkCache;
+using static WorkCache;
 
 public class ModelFile3DFBX : ModelFile3D<FBXImportArgs> {
     public ModelFile3DFBX() {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Evravel.Tools;
 using UnityEngine.UI;
-using UnityEssential;
 
 public class PostProcessingEditorBuiltInToggle : MonoBehaviour
 {

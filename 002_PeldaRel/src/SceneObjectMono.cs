@@ -4,8 +4,10 @@ using System;
 using ExAsset;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
+using PeldaRel;
+using Vision.MovieDirector;
 
-public abstract class SceneObjectMono : ExposeToEditor, IPropertiesProvider, ITransformTarget, PeldaRel.CopyPasteable
+public abstract class SceneObjectMono : ExposeToEditor, PeldaRel.Properties.Core.IPropertiesProvider, ITransformTarget, PeldaRel.CopyPasteable
 {
     public VisionObjectTag Tag;
 

@@ -1,15 +1,10 @@
-using CalraRio.Security;
-using CalraRio.Security.Hash;
 using LitJson;
-using Evravel.Asset;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Vision.MovieDirector;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.ExAssets.Scene;
-using PeldaRel.ExAssets.Serialization;
 
 public class SkyboxConf : VisionFileJsonSerialized
 {
@@ -47,7 +42,7 @@ public class SkyboxConf : VisionFileJsonSerialized
             {
                 Title = "unset_skybox_title";
                 thumbnailFile = "";
-                var str = JsonMapper.ToPrettyJson(this);
+                var str = PrettyJsonMapper.ToPrettyJson(this);
                 sw.Write(str);
                 sw.Flush();
             }

@@ -1,8 +1,4 @@
-using UnityEngine.UILoader;
-using PeldaRel.Editor.Commands.History.Command;
-using PeldaRel.UI.Core;
-using PeldaRel.UI.Core.View;
-
+using PeldaRel.Datas;
 /// <summary>
 /// Snapshot of a text component's formatting and content.
 /// </summary>

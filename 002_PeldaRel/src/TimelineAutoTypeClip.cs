@@ -3,12 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel;
 using PeldaRel.Timelines;
+using PeldaRel.EditorUI;
 
 using ExAsset;
 
 using PeldaRelEditor;
 
-using AdvanceInspector;
 
 /// <summary>
 /// Pooled view of one clip on a TimelineAutoType track; property-panel calls are passed to the

@@ -1,4 +1,4 @@
-using Lang;
+using PeldaRel.Datas;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,9 +1,5 @@
-using CalraRio.Security;
-using CalraRio.Security.Hash;
-using CalraRio.Security.Hash.MD5;
 using LitJson;
 using MediaInfoLib;
-using Evravel.Asset;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,10 +7,8 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
-using VisionVideo.Common.Unity.Object;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.Common.MovieDirectorExtensions.RoleAnimController;
 using PeldaRel.ExAssets;
 using TMPro;
 using YamlDotNet.Serialization;
@@ -22,7 +16,7 @@ using YamlDotNet.Serialization.NamingConventions;
 
 public static class VisionHelper
 {
-    public static Color ParseToColor(string cstr)
+    public static Color ParseToColor(this string cstr)
     {
         return default;
     }
@@ -73,15 +67,15 @@ public static class VisionHelper
         return "<color="+color+">" + str + "</color>";
     }
 
-    public static Vector4 ParseToVector4(string cstr)
+    public static Vector4 ParseToVector4(this string cstr)
     {
         return default;
     }
-    public static Spline ParseToSpline(string cstr)
+    public static Spline ParseToSpline(this string cstr)
     {
         return default;
     }
-    public static Texture ParseToTexture(string cstr)
+    public static Texture ParseToTexture(this string cstr)
     {
         return default;
     }
@@ -561,7 +555,7 @@ public static class VisionHelper
     {
         if (isPretty)
         {
-            return LitJson.JsonMapper.ToPrettyJson(obj);
+            return LitJson.PrettyJsonMapper.ToPrettyJson(obj);
         }
         else
         {

@@ -1,16 +1,10 @@
-using QualaDex.AIS;
 using System;
 using System.IO;
-using Evravel.Utility;
-using PureMVC.Patterns.Proxy;
-using PureMVC.Interfaces;
-using ThreeDModelApp;
 using TriLibCore;
-using TriLibCore.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PeldaRel.AssetLoaders;
-using PeldaRelEditor.Editor;
+using static PeldaRelEditor;
 
 
 public class VisionImportorTrilib : VisionImportorBase
@@ -82,7 +76,7 @@ public class VisionImportorTrilib : VisionImportorBase
         Program.HandleException(obj?.GetInnerException());
         if (showDialog)
         {
-            Utility.ClearProgressBar();
+            Editor.Utility.ClearProgressBar();
         }
         onDoneWithError();
     }
@@ -92,7 +86,7 @@ public class VisionImportorTrilib : VisionImportorBase
         Progress = arg2;
         if (objectLoading && showDialog)
         {
-            Utility.DisplayProgressBar("导入模型中...", title, arg2);
+            Editor.Utility.DisplayProgressBar("导入模型中...", title, arg2);
         }
         // Completion is detected by progress reaching exactly 1.0.
         if (arg2 == 1.0f)
@@ -116,7 +110,7 @@ public class VisionImportorTrilib : VisionImportorBase
                     {
                         if (showDialog)
                         {
-                            Utility.ClearProgressBar();
+                            Editor.Utility.ClearProgressBar();
                         }
                     });
                 EvravelDebug.Exception(ex);
@@ -173,7 +167,7 @@ public class VisionImportorTrilib : VisionImportorBase
         // fires.
         if (showDialog)
         {
-            Utility.ClearProgressBar();
+            Editor.Utility.ClearProgressBar();
         }
     }
 
