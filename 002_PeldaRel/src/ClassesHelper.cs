@@ -3,6 +3,8 @@ using UnityEngine;
 using System.Security.Cryptography;
 using TMPro;
 
+public delegate O TestableMethodF<T, O>(T arg);
+public delegate O TestableMethodF<O>();
 
 internal static class ClassesHelper
 {
