@@ -17,7 +17,7 @@ public enum EditorState
 /// <summary>
 /// Returns a bool for each record whose reference changes from oldRef to newRef.
 /// </summary>
-public delegate bool EraseReferenceCallback(Record record, object oldRef, object newRef);
+public delegate bool EraseReferenceCallback(CalraRio.Unity.Record record, object oldRef, object newRef);
 
 public interface ExIProperty
 {

@@ -98,7 +98,7 @@ public static class Program
             HandleError(error, e, fun.Method.Name);
         }
     }
-    public static void SafeRun<T>(Action<T> fun, T arg = default, string error = safe_msg)
+    public static void SafeRun<T>(this Action<T> fun, T arg = default, string error = safe_msg)
     {
         if (fun == null)
         {
@@ -178,7 +178,7 @@ public static class Program
         EvravelDebug.LogError("网络错误，无法从" + request.url + "下载, 原因是" + request.error);
     }
 
-    public static void HandleException(Exception e)
+    public static void HandleException(this Exception e)
     {
         if (e == null) return;
         // These exception types are returned without any log.
