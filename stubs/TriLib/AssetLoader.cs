@@ -29,6 +29,9 @@ namespace TriLibCore
         public string Filename;
         public string FileExtension;
         public GameObject RootGameObject;
+
+        /// <summary>True once the load has ended, whether it succeeded or failed.</summary>
+        public bool Completed;
     }
 
     /// <summary>Kept on a loaded model's root; lists the assets (meshes, materials, textures, clips) made for it.</summary>
@@ -44,6 +47,7 @@ namespace TriLibCore
 
         internal static AssetLoaderContext Fail(AssetLoaderContext context, Action<IContextualizedError> onError)
         {
+            context.Completed = true;
             var error = new ContextualizedError(
                 new NotSupportedException("No model importer in this build: " + (context.Filename ?? context.FileExtension)));
             if (onError == null) throw error;
