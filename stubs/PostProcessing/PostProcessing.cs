@@ -121,11 +121,11 @@ namespace UnityEngine.Rendering.PostProcessing
         public Antialiasing antialiasingMode;
         public TemporalAntialiasing temporalAntialiasing;
         public bool stopNaNPropagation = true;
-        public PostProcessResources resources { get; private set; }
+        PostProcessResources m_Resources;
 
         public void Init(PostProcessResources resources)
         {
-            this.resources = resources;
+            m_Resources = resources;
         }
     }
 }

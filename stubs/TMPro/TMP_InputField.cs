@@ -1,5 +1,5 @@
-// Stand-in for TextMesh Pro's input field (TMPro.TMP_InputField): holds its text and raises its
-// events; there is no caret or keyboard input.
+// Stand-in for TextMesh Pro's input field (TMPro.TMP_InputField): holds its text and shows it in
+// its text component; there is no caret or keyboard input, so nobody types or submits here.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -8,18 +8,16 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
 
         string m_Text = "";
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public TMP_Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
         public TMP_FontAsset fontAsset { get; set; }
         public Color caretColor { get; set; } = Color.black;
         public Color selectionColor { get; set; } = new Color(0.66f, 0.81f, 1f, 0.75f);
+
+        /// <summary>True while the field takes input, between ActivateInputField and DeactivateInputField.</summary>
         public bool isFocused { get; private set; }
 
         public string text
@@ -27,20 +25,13 @@ namespace TMPro
             get => m_Text;
             set
             {
-                var v = value ?? "";
-                if (v == m_Text) return;
-                m_Text = v;
-                if (textComponent != null) textComponent.text = v;
-                onValueChanged.Invoke(v);
+                m_Text = value ?? "";
+                if (textComponent != null) textComponent.text = m_Text;
             }
         }
 
         public void ActivateInputField() => isFocused = true;
-        public void DeactivateInputField()
-        {
-            if (!isFocused) return;
-            isFocused = false;
-            onEndEdit.Invoke(m_Text);
-        }
+
+        public void DeactivateInputField(bool clearSelection = false) => isFocused = false;
     }
 }
