@@ -44,6 +44,15 @@ public class LibraryStandInTests : EngineTest
     }
 
     [Fact]
+    public void AlignmentIsAHorizontalPlusAVerticalFlag()
+    {
+        Assert.Equal(514, (int)TextAlignmentOptions.Center);
+        Assert.Equal(1 + 256, (int)TextAlignmentOptions.TopLeft);
+        Assert.Equal(4 + 1024, (int)TextAlignmentOptions.BottomRight);
+        Assert.Equal(FontStyles.Bold | FontStyles.Italic, (FontStyles)3);
+    }
+
+    [Fact]
     public void ParameterOverridesGiveTheirValueByType()
     {
         ParameterOverride p = new VignetteModeParameter { value = VignetteMode.Masked };

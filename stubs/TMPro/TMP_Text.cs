@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
+    /// <summary>Style flags; the program's own FontStyle shares the single-flag values.</summary>
     [Flags]
     public enum FontStyles
     {
@@ -22,12 +23,18 @@ namespace TMPro
         Highlight = 512,
     }
 
+    /// <summary>
+    /// A horizontal flag (left 1, center 2, right 4, justified 8, flush 16, geometry-aligned 32)
+    /// plus a vertical flag (top 256, middle 512, bottom 1024, midline 4096), as the program's
+    /// conversions to and from TextAnchor read them (e.g. Center = 2 + 512 = 514).
+    /// </summary>
     public enum TextAlignmentOptions
     {
-        TopLeft, Top, TopRight, TopJustified, TopFlush, TopGeoAligned,
-        Left, Center, Right,
-        MidlineLeft, Midline, MidlineRight, MidlineJustified,
-        BottomLeft, Bottom, BottomRight, BottomJustified,
+        TopLeft = 1 | 256, Top = 2 | 256, TopRight = 4 | 256,
+        TopJustified = 8 | 256, TopFlush = 16 | 256, TopGeoAligned = 32 | 256,
+        Left = 1 | 512, Center = 2 | 512, Right = 4 | 512,
+        BottomLeft = 1 | 1024, Bottom = 2 | 1024, BottomRight = 4 | 1024, BottomJustified = 8 | 1024,
+        MidlineLeft = 1 | 4096, Midline = 2 | 4096, MidlineRight = 4 | 4096, MidlineJustified = 8 | 4096,
     }
 
     public abstract partial class TMP_Text : MaskableGraphic
