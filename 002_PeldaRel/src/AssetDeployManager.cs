@@ -7,7 +7,7 @@ using v3dCharacter.Character;
 using v3dCharacter.Role;
 using v3dCharacter.V3DAnimationSystem;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel;
 using Evravel.AnimizRest;
 using PeldaRel.Tools;

@@ -1,7 +1,7 @@
 using UnityEngine.EventSystems;
 using PeldaRel;
 using PeldaRel.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using PeldaRel;
 using PeldaRel.Core;
 using PeldaRel.Operators;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// Owns one move, resize and rotate tool and dispatches pointer drags to the one matching the

@@ -10,7 +10,7 @@ using PeldaRel.Behaviours;
 using PeldaRel.Datas;
 using PeldaRel.UI;
 using System.Text.RegularExpressions;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using System.Text;
 using PeldaRel;

@@ -9,7 +9,7 @@ using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
 using PeldaRel.Timelines;
 using PeldaRel.UIMgr.EditorPage;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using static PeldaRelEditor.Editor;
 
 /// <summary>

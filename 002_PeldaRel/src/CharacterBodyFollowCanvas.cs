@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// A world-space UI canvas attached to a character. It turns toward the editor camera, tracks the

@@ -7,7 +7,7 @@ using PeldaRel.ExAssets;
 using PeldaRel.ExAssets.ContentData;
 
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using CalraRio;
 
 [AddComponentMenu("__hide__/角色表情组件")]

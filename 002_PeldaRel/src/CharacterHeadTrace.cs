@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 using LitJson;
 using CalraRio;

@@ -7,7 +7,7 @@ using Vision.MovieDirector;
 using PeldaRel;
 using PeldaRel.PathEditor;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Object = UnityEngine.Object;
 using v3 = UnityEngine.Vector3;
 

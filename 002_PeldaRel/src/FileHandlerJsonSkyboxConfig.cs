@@ -5,7 +5,7 @@ using System.IO;
 using Vision.MovieDirector;
 using PeldaRel;
 using PeldaRel.SaveAndLoad;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 public class FileHandlerJsonSkyboxConfig : IFileHandlerFullName
 {

@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using Vision.MovieDirector;
 using PeldaRel.SaveAndLoad;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 public class FileHandlerMDProject : IFileHandlerFullName
 {

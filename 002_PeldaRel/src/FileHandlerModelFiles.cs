@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using LitJson;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Vision.MovieDirector;
 using PeldaRel;
 

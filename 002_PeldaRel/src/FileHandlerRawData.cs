@@ -3,7 +3,7 @@ using Vision.MovieDirector;
 using PeldaRel;
 using PeldaRel.Common;
 using PeldaRel.ExAssets;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// 从任意文件转换成原始数据文件,把包含在这里的数据视为一个资源数据进行处理

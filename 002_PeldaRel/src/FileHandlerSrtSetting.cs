@@ -1,6 +1,6 @@
 using Vision.MovieDirector;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 public class FileHandlerSrtSetting : IFileHandlerFullName
 {

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Vision.MovieDirector;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 public class FileHandlerStaticScene : IFileHandlerFullName
 {

@@ -1,6 +1,6 @@
 using Vision.MovieDirector;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// 从文本类型，转换到字幕控制的文件

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Vision.MovieDirector;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 
 public class FileHandlerTTSFile : IFileHandler

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Vision.MovieDirector;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// 恢复旧的时间轴事件到新版中的方式

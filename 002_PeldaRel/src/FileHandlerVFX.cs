@@ -1,7 +1,7 @@
 using System;
 using Vision.MovieDirector;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 public class FileHandlerVFX : IFileHandlerFullName
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Editor = PeldaRelEditor.Editor;
 
 /// <summary>

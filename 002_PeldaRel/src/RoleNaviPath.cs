@@ -5,7 +5,7 @@ using UnityEngine;
 using PeldaRel;
 using PeldaRel.PathEditor;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Object = UnityEngine.Object;
 using Editor = PeldaRelEditor.Editor;
 

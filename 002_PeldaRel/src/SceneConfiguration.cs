@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Vision.MovieDirector;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Viewer = HinxCor.Win32.MessageBox;
 using XmlElement = System.Xml.Serialization.XmlElementAttribute;
 

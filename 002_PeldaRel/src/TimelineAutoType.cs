@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using PeldaRel;
 using PeldaRel.Timelines;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 using ExAsset;
 

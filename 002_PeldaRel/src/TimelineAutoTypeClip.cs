@@ -6,7 +6,7 @@ using PeldaRel.Timelines;
 
 using ExAsset;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 using AdvanceInspector;
 

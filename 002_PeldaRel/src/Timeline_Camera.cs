@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Vision.Timelines;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 using UnityEngine.UI;
 using Vision.MovieDirector;

@@ -7,7 +7,7 @@ using System.Text;
 using UnityEngine;
 using v3dCharacter;
 using Vision.MovieDirector;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// Character project file; its data lives in m_Data, which is what gets written as JSON.

@@ -8,7 +8,7 @@ using UnityG2.API;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Task = System.Threading.Tasks.Task;
 
 namespace Obsolute

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Evravel.AnimizRest;
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Module.Core;
 using UnityEngine.Networking;
 using PeldaRel.UI;

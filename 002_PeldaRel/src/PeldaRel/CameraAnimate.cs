@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -7,7 +7,7 @@ using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.Video;
 using PeldaRel.Datas;
 using PeldaRel.Module.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Color = UnityEngine.Color;
 using Display = UnityEngine.Display;
 using Object = UnityEngine.Object;

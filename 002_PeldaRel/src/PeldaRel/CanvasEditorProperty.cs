@@ -2,7 +2,7 @@ using CalraRio.Unity;
 using Evravel.AnimizRest;
 using System.IO;
 using Vision.MovieDirector;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

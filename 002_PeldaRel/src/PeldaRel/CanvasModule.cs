@@ -7,7 +7,7 @@ using Vision.MovieDirector;
 using PeldaRel.EditorUI;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 namespace PeldaRel
 {
     /// <summary>

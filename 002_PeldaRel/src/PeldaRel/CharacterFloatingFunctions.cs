@@ -1,7 +1,7 @@
 using UnityEngine;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

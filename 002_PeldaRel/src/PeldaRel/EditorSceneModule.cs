@@ -17,7 +17,7 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Module.Core;
 using PeldaRel.ResourceLoader;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -7,7 +7,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using PeldaRel.FontMats;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.Editor.Core.Infr;
 namespace PeldaRel

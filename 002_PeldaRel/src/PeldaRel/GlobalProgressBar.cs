@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;

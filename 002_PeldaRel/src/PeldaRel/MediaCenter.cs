@@ -9,7 +9,7 @@ using PeldaRel.Datas;
 using System;
 using PeldaRel.Common;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
 using PeldaRel;

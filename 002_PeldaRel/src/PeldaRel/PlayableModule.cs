@@ -2,7 +2,7 @@ using UnityEngine;
 using Vision.MovieDirector;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using static PeldaRel.UI.GlobalCanvas;
 
 namespace PeldaRel

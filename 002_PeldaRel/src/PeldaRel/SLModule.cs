@@ -11,7 +11,7 @@ using PeldaRel.Module.Core;
 using PeldaRel.SaveAndLoad;
 using PeldaRel.UI;
 using PeldaRel.Utils;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

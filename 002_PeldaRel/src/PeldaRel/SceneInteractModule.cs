@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Assets.Core.PeldaRel.Module.SaveAndLoad;
 using UnityEngine;
 using PeldaRel.Module.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using CalraRio.Unity;
 namespace PeldaRel
 {

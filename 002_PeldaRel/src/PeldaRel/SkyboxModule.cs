@@ -25,7 +25,7 @@ using PeldaRel.UI.PerfabSkyBox.Steps.Animation;
 using PeldaRel.UI.Setting;
 using PeldaRel.UI.TTS;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 using Object = UnityEngine.Object;
 

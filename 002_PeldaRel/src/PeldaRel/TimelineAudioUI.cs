@@ -3,7 +3,7 @@ using UnityGUIFramework.Core;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Common;
 using PeldaRel.Timelines;
 using PeldaRel.EditorUI;

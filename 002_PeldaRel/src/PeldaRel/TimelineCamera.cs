@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using PeldaRel.Timelines;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

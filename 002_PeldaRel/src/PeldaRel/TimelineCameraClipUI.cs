@@ -5,7 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using PeldaRel.Class.Editor.Timeline.Track;
 using PeldaRel.Module.Action;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {
@@ -254,7 +254,7 @@ namespace PeldaRel
     using PeldaRel.EditorUI;
     using PeldaRel.Module.Action;
     using PeldaRel.UI;
-    using PeldaRelEditor;
+    using static PeldaRelEditor;
     using static PeldaRel.EditorUI.TimelineUI;
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.Timelines;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Properties.Core;
 using PeldaRel.Properties;
 

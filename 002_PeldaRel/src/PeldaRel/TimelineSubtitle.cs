@@ -8,7 +8,7 @@ using PeldaRel.Module.SubtitlesModule;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

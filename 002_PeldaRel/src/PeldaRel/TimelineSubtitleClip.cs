@@ -14,7 +14,7 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using PeldaRel.UI.Setting;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -7,7 +7,7 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using PeldaRel.UI.Instantiate;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

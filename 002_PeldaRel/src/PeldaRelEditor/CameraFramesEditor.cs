@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     using PeldaRel;
     using PeldaRel.Datas;

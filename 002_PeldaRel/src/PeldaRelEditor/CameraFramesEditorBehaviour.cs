@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using PeldaRel;
 
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     public class CameraFramesEditorBehaviour : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {

@@ -8,7 +8,7 @@ using UnityEngine;
 using FendeNo.Vision;
 using UnityEngine.Rendering;
 
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     [System.Obsolete("using editor module instead. ", true)]
     public class VisionModelDeployer : VisionModelDragMove

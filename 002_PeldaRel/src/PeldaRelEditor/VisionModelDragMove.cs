@@ -4,10 +4,10 @@ using PeldaRel.Vision.Vision.Editor;
 using PeldaRel;
 using PeldaRel.Input;
 using PeldaRel.Rendering;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Editor;
 using PeldaRel.UI;
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     [System.Obsolete("using editor module instead. ",true)]
     public class VisionModelDragMove: MonoBehaviour

@@ -1,6 +1,6 @@
 using UnityEngine;
 using PeldaRel.UI.Dialog;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Vision.MovieDirector;
 using System;
 using PeldaRelEditor.Modules;

@@ -7,7 +7,7 @@ using PeldaRel.Common;
 using PeldaRel.Common.Services.Plugins.KSBridge;
 using UnityEngine;
 using UnityEngine.Events;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Datas
 {

@@ -19,7 +19,7 @@ using PeldaRel.SaveAndLoad;
 using PeldaRel.TextureCaches;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.Editor.Util;
 using PeldaRelEditor.EditorUI;

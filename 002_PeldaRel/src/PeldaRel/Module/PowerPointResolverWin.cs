@@ -6,7 +6,7 @@ using RestSharp;
 using PeldaRel.Module;
 using PeldaRel.BuildBoard;
 using PeldaRel.Common;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using LitJson;
 
 namespace PeldaRel.Module

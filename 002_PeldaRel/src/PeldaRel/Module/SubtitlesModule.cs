@@ -13,7 +13,7 @@ using PeldaRel.UI;
 using PeldaRel.UI.Setting;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Module
 {

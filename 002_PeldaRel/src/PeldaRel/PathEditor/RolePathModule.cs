@@ -10,7 +10,7 @@ using PeldaRel.Module.Core;
 using PeldaRel.PathEditor;
 using PeldaRel.PathEditor.NewVersion;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.UI;
 

@@ -7,7 +7,7 @@ using UnityEngine;
 using PeldaRel.AssetLoaders;
 using PeldaRel.Common;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.Editor.Modules;
 using PeldaRelEditor.LiteContext;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using PeldaRel.Common;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 
 namespace PeldaRel.ResourceLoader

@@ -6,7 +6,7 @@ using UnityEngine;
 using PeldaRel.AssetLoaders;
 using PeldaRel.Common;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using System.Diagnostics;
 using Evravel.AnimizRest;

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using PeldaRel.Common;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using PeldaRelEditor.Editor.Modules;
 using PeldaRelEditor.LiteContext;

@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 using UnityEngine.Rendering.PostProcessing;
 using PeldaRel.Common;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using Evravel.AnimizRest;
 

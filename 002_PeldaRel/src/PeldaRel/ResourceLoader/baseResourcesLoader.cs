@@ -1,7 +1,7 @@
 using Evravel.AnimizRest;
 using UnityEngine;
 using PeldaRel.Common;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 
 namespace PeldaRel.ResourceLoader

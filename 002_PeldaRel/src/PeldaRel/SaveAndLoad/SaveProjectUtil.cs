@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using Vision.MovieDirector;
 using PeldaRel.FIleBrowser;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.SaveAndLoad
 {

@@ -1,6 +1,6 @@
 using PeldaRel.EditorUI;
 using PeldaRel.Event;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Event;
 using PeldaRelEditor.Timelines;
 

@@ -7,7 +7,7 @@ using PeldaRel.Event;
 using PeldaRel.EventResponsors;
 using PeldaRel.Properties.Core;
 using PeldaRel.RoleModule.Properties;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Font = PeldaRel.Datas.FontInfo;
 
 namespace PeldaRel.Timelines

@@ -5,7 +5,7 @@ using PeldaRel.Event;
 using PeldaRel.EventResponsors;
 using PeldaRel.ExAssets;
 using PeldaRel.UI; 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Timelines
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 using PeldaRel.Costom;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Timelines
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using PeldaRel.Costom;
 using PeldaRel.EditorUI;
 using PeldaRel.Event;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Timelines
 {

@@ -1,6 +1,6 @@
 using UnityGUIFramework.Core;
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Common;
 
 namespace PeldaRel.UI

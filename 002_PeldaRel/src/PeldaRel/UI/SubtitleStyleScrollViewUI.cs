@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.UI.EditorUI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.UI
 {

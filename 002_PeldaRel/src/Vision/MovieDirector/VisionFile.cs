@@ -2,7 +2,7 @@ using CalraRio.FIO;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using LitJson;
 using System;
 namespace Vision.MovieDirector

@@ -5,7 +5,7 @@ using System.Linq;
 using CalraRio.FIO;
 using Object = YamlDotNet.Core.Events.Event;
 using LitJson;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace Vision.MovieDirector
 {

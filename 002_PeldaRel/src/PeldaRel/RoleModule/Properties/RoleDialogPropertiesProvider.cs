@@ -5,7 +5,7 @@ using PeldaRel.Common;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 
 namespace PeldaRel.RoleModule.Properties

@@ -7,7 +7,7 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 using PeldaRel.UI.Common;
 using PeldaRel.Utility;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using static UnityGUIFramework.Core.UILayoutTool;
 
 namespace PeldaRel.UI.EditorUI

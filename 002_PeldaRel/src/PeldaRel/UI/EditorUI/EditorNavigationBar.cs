@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using PeldaRel.UI.Common;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 using UnityGUIFramework.Core;
 

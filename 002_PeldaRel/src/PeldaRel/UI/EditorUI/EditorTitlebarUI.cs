@@ -10,7 +10,7 @@ using UnityGUIFramework.DevelopTools;
 using UnityGUIFramework.Essential;
 using PeldaRel.UI.Common;
 using PeldaRel.Utility;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Object = UnityEngine.Object;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -16,7 +16,7 @@ using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.EditorUI;
 using PeldaRel.UI.Common;
 using PeldaRel.Utility;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using LitJson;
 
 namespace PeldaRel.UI.EditorUI

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityEngine.AI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.UI.EditorUI
 {

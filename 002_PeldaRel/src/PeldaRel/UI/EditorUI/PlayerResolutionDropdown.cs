@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityGUIFramework.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -1,6 +1,6 @@
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 
 namespace PeldaRel.UI.Setting

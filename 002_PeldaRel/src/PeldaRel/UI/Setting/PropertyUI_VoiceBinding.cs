@@ -2,7 +2,7 @@ using PeldaRel.Audio;
 using PeldaRel.Datas;
 using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 
 namespace PeldaRel.UI.Setting

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Datas;
 using FontStyle = PeldaRel.Datas.FontStyle;
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityGUIFramework.Core;
 using PeldaRel.FontMats;
 using PeldaRel.PrefsModule;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.UI.Setting
 {

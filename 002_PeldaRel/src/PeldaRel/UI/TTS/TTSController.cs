@@ -16,7 +16,7 @@ using PeldaRel.DB.Nosql;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 
 /// <summary>
