@@ -141,7 +141,7 @@ namespace PeldaRel.PathEditor
             {
                 string tipText =
                 "编辑提示: 点击 <color=\"#FF5E04\">(鼠标左键)</color> 可添加路径; <color=\"#FF5E04\">(鼠标右键)</color> 或 <color=\"#FF5E04\">(空格)</color> 可快速完成";
-                EvravelEditor.NavigationBar.ShowEditTip(tipText, true, CompltePathEdit);
+                Editor.NavigationBar.ShowEditTip(tipText, true, CompltePathEdit);
                 keypointsMgr.SetModuleActive(true);
             }, "安全运行的时候发生了错误");
 
@@ -159,7 +159,7 @@ namespace PeldaRel.PathEditor
             Program.SafeRun(() =>
             {
                 keypointsMgr.SetModuleActive(false);
-                EvravelEditor.NavigationBar.HideEditTip();
+                Editor.NavigationBar.HideEditTip();
                 nviRenderer.gameObject.SetActive(false);
             }, "安全运行的时候发生了错误");
 
@@ -414,7 +414,7 @@ namespace PeldaRel.PathEditor
             {
                 // The signed character is excluded so the ray does not land on the character being
                 // routed.
-                return EvravelEditor.CameraModule.RunHitTestByCursorScience(out info, new Transform[]
+                return Editor.CameraModule.RunHitTestByCursorScience(out info, new Transform[]
                 {
                         lastSignedRole?.transform
                 });
@@ -444,7 +444,7 @@ namespace PeldaRel.PathEditor
         internal void UpdateNavPointLocation(RaycastHit info)
         {
             float dis = Vector3.Distance(
-                EvravelEditor.CameraModule.EditorCamera.transform.position, info.point);
+                Editor.CameraModule.EditorCamera.transform.position, info.point);
             navPoint.transform.up = -info.normal;
             // Offset along the normal grows with camera distance, so the arrow stays just above
             // the surface at any zoom.
@@ -469,7 +469,7 @@ namespace PeldaRel.PathEditor
         }
 
         public static RoleNaviPathLineRenderer RoleRenderer => Singleton.nviRenderer;
-        public static GenericPathEditorModule Singleton => EvravelEditor.RolePathModule;
+        public static GenericPathEditorModule Singleton => Editor.RolePathModule;
         internal void ClearPreviewPath(CharacterMotivate reference)
         {
             lastSignedRole = null;
@@ -571,7 +571,7 @@ namespace PeldaRel.PathEditor
         /// </summary>
         public override void UpdateModule()
         {
-            var mouseRay = EvravelEditor.CameraModule.SceneViewPortToRay;
+            var mouseRay = Editor.CameraModule.SceneViewPortToRay;
 
             Comparison<RayCastResult<w2sRoleNavPointAgent>> sortByCamDistance = (x, y) =>
             {
@@ -596,7 +596,7 @@ namespace PeldaRel.PathEditor
 
             if (UserInputUtility.GetDown(0))
             {
-                EvravelEditor.Selection.Select(w2sRoleNavPointAgent.PointerHited, SelectionMode.Replace);
+                Editor.Selection.Select(w2sRoleNavPointAgent.PointerHited, SelectionMode.Replace);
             }
         }
 
@@ -712,7 +712,7 @@ namespace PeldaRel.PathEditor
             // The role is captured locally because exit clears Role before undo or redo runs
             // later.
             CharacterBehaviour ref_role = Role;
-            var action = EvravelEditor.History.CreateRecord_AUTO(p, true, false, (clip, val) =>
+            var action = Editor.History.CreateRecord_AUTO(p, true, false, (clip, val) =>
             {
                 if (val)
                 {
@@ -742,7 +742,7 @@ namespace PeldaRel.PathEditor
         /// </summary>
         private void comfirmUpdateRotateAction()
         {
-            var history = EvravelEditor.History;
+            var history = Editor.History;
             var path = Role.TransCtrl.GetList();
 
             CharacterBehaviour ref_role = Role;
@@ -789,7 +789,7 @@ namespace PeldaRel.PathEditor
             Role = role;
             SetModuleActive(true);
             rotation_from = role.transform.rotation;
-            EvravelEditor.Select(null);
+            Editor.Select(null);
             comfirmEdit = comfirmUpdateRotateAction;
             cancelEdit = cancelUpdateRotateAction;
             this.targetClip = clip;
@@ -800,7 +800,7 @@ namespace PeldaRel.PathEditor
             Role = role;
             SetModuleActive(true);
             rotation_from = role.transform.rotation;
-            EvravelEditor.Select(null);
+            Editor.Select(null);
             comfirmEdit = comfirmAndInsert;
             cancelEdit = cancelAndCancelInsert;
         }
@@ -809,7 +809,7 @@ namespace PeldaRel.PathEditor
         protected override void onDeactived()
         {
             base.onDeactived();
-            EvravelEditor.NavigationBar.HideEditTip();
+            Editor.NavigationBar.HideEditTip();
             if (starObject)
             {
                 starObject.gameObject.SetActive(false);
@@ -831,7 +831,7 @@ namespace PeldaRel.PathEditor
                     "编辑提示: 移动" + VisionHelper.u_color("鼠标", color) +
                     " , 角色将朝该方向望去\n 鼠标" + VisionHelper.u_color("左键确认", color) +
                     "旋转操作, 鼠标" + VisionHelper.u_color("右键取消", color) + "旋转操作";
-                EvravelEditor.NavigationBar.ShowEditTip(tips, true, onSetExitRotateEditor);
+                Editor.NavigationBar.ShowEditTip(tips, true, onSetExitRotateEditor);
             }, "安全运行的时候发生了错误");
 
             if (starObject)
@@ -842,7 +842,7 @@ namespace PeldaRel.PathEditor
 
         private void RunHittest()
         {
-            Ray mouseRay = EvravelEditor.CameraModule.SceneViewPortToRay;
+            Ray mouseRay = Editor.CameraModule.SceneViewPortToRay;
             hitted = false;
             if (VisionRaycastHelper.HittestStaticObjects(mouseRay, out RaycastHit info))
             {

@@ -194,7 +194,7 @@ namespace PeldaRel.RoleModule.Properties
         {
             dialogContent.IsDisplayDialogBox = isOn;
             TouchTimeline();
-            EvravelEditor.PropertiesDrawer.RefreshPanel();
+            Editor.PropertiesDrawer.RefreshPanel();
         }
 
         /// <summary>
@@ -211,14 +211,14 @@ namespace PeldaRel.RoleModule.Properties
         /// <param name="voiceData"></param>
         void OnBindVoice(TTSAudioClip voiceData)
         {
-            EvravelEditor.RoleCenter.AddBindVoice(voiceData);
-            EvravelEditor.TTSModule.AddBindVoice(voiceData);
+            Editor.RoleCenter.AddBindVoice(voiceData);
+            Editor.TTSModule.AddBindVoice(voiceData);
         }
 
         private void OnUnbindVoice(VoiceBindingData value)
         {
-            EvravelEditor.RoleCenter.RemoveBoundVoice();
-            EvravelEditor.TTSModule.RemoveBoundVoice(value.ID);
+            Editor.RoleCenter.RemoveBoundVoice();
+            Editor.TTSModule.RemoveBoundVoice(value.ID);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace PeldaRel.RoleModule.Properties
         /// </summary>
         void UpdateBoundVoiceProperty()
         {
-            var boundVoice = EvravelEditor.TTSModule.GetBoundVoice(dialogContent.BoundVoiceID);
+            var boundVoice = Editor.TTSModule.GetBoundVoice(dialogContent.BoundVoiceID);
             if (boundVoice == null)
             {
                 GlobalCanvas.Message("更新已绑定语音属性失败", MessageType.Error);
