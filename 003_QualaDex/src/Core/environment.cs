@@ -34,7 +34,7 @@ namespace QualaDex.Core
 
     public enum ResourceRole
     {
-        Unknow, AssetBundle, Resource
+        Unknow, AssetBundle, Resource, IMR
     }
 
 }

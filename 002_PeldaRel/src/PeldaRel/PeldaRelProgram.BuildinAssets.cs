@@ -1,0 +1,13 @@
+namespace PeldaRel
+{
+    public partial class PeldaRelProgram
+    {
+        /// <summary>
+        /// Makes the assets of a Resources folder loadable by their name alone.
+        /// </summary>
+        void AddBuildinAssets(string folder)
+        {
+            ResMgr.AddBuildinFolder(folder);
+        }
+    }
+}
