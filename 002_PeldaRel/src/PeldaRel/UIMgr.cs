@@ -50,7 +50,7 @@ namespace PeldaRel
                 EvravelDebug.LogError($"no UI prefab for {type.Name}");
                 return null;
             }
-            var instance = Object.Instantiate(prefab.gameObject, parent, false);
+            var instance = Object.Instantiate(prefab.gameObject, parent);
             instance.name = prefab.gameObject.name;
             return instance.GetComponent(type);
         }

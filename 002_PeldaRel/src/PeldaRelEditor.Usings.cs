@@ -1,0 +1,2 @@
+// The editor's instance is reached as a bare Editor (and isEditorReady, ...) everywhere.
+global using static PeldaRelEditor;
