@@ -10,7 +10,16 @@ namespace UnityGUIFramework.Core
         /// </summary>
         topleft, top, topright,
         midleft, mid, midright,
-        lowleft, low, lowright
+        lowleft, low, lowright,
+
+        // The names the program's UI code uses for the same alignments.
+        Start = topleft,
+        Top = top, TopCenter = top, BeginVertical = top, Vertical_Horizon_UpSide = top,
+        UpperRight = topright,
+        Left = midleft, LeftCenter = midleft, Justify = midleft,
+        Mid = mid, Middle = mid, Center = mid,
+        Right = midright, right = midright, RightCenter = midright, MiddleRight = midright,
+        Bottom = low,
     }
 
     /// <summary>
@@ -21,6 +30,7 @@ namespace UnityGUIFramework.Core
         Elements, //单个元素
         Rect,//容器
         Elements_All, //所有元素
-        Rect_All  //所有容器
+        Rect_All,  //所有容器
+        Self = Rect,
     }
 }

@@ -19,7 +19,15 @@ namespace UnityGUIFramework.Core
             midright,
             lowleft,
             low,
-            lowright
+            lowright,
+
+            // The names the program's UI code uses for the same anchors.
+            Auto = none,
+            TopLeft = topleft, Top = top, TopAlign = top, MiddleTop = top, TopRight = topright,
+            Left = midleft, MiddleLeft = midleft, CenterLeft = midleft,
+            Center = mid, Middle = mid, MiddleCenter = mid, CenterAlign = mid,
+            Right = midright, right = midright, MiddleRight = midright, CenterRight = midright, RightCenter = midright,
+            Bottom = low, bottom = low, BottomAlign = low, Downside = low, BottomRight = lowright,
         }
 
         public virtual void Apply(UGUIElement element) { }

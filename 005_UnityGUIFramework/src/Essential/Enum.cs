@@ -21,6 +21,22 @@ namespace UnityGUIFramework.Essential
         PointerStayAndHold = PointerStay | PointerHold,
         Pointed = PointerStay,
         PointerDown = PointerHold,
-        SelectedOn = PointerStayAndHold
+        SelectedOn = PointerStayAndHold,
+
+        // The names the program's UI code uses for the same states.
+        Normal = None, none = None,
+        Hover = PointerStay, hover = PointerStay, Hovered = PointerStay, Hovering = PointerStay,
+        Enter = PointerStay, MouseHover = PointerStay, IsMouseIn = PointerStay,
+        onPointerHovering = PointerStay, OnOver = PointerStay, Highlighted = PointerStay,
+        Active = PointerStay, InputReceived = PointerStay,
+        Press = PointerHold, press = PointerHold, Pressed = PointerHold, OnDown = PointerHold,
+        HoverPressed = PointerStayAndHold, Highlighted2Pressed = PointerStayAndHold,
+        Select = SelectedOn, selected = SelectedOn,
+
+        /// <summary>
+        /// Not produced by the pointer: set by a control that is not interactable.
+        /// </summary>
+        Disabled = 1 << 3,
+        Disable = Disabled,
     }
 }
