@@ -17,7 +17,18 @@ namespace QualaDex.Menu
         Q, W, E, R, T, Y, U, I, O, P,
 
         A, S, D, F, G, H, J, K, L,
-        Z, X, C, V, B, N, M
+        Z, X, C, V, B, N, M,
+
+        F5,
+        /// <summary>
+        /// Ctrl and O pressed together.
+        /// </summary>
+        Ctrl_O,
+
+        // The lower-case names the program's menus use for the letter keys.
+        q = Q, w = W, e = E, r = R, t = T, y = Y, u = U, i = I, o = O, p = P,
+        a = A, s = S, d = D, f = F, g = G, h = H, j = J, k = K, l = L,
+        z = Z, x = X, c = C, v = V, b = B, n = N, m = M,
     }
 
     /// <summary>
@@ -29,6 +40,12 @@ namespace QualaDex.Menu
         Control = 1 << 0,
         Shift = 1 << 1,
         Alt = 1 << 2,
+
+        Ctrl = Control,
+        CtrlShift = Control | Shift,
+        CtrlAlt = Control | Alt,
+        ShiftAlt = Shift | Alt,
+        CtrlShiftAlt = Control | Shift | Alt,
     }
 
     public interface IMenuProvider

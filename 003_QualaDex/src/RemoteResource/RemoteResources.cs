@@ -16,6 +16,10 @@ namespace QualaDex.RemoteResource
         Loading,
         Finished,
         Error,
+
+        Pending = Loading,
+        Success = Finished,
+        Failed = Error,
     }
     /// <summary>
     /// Issues one GET for the catalogue query built from the asset and query info, and calls
