@@ -26,6 +26,11 @@ namespace UnityGUIFramework.Core
             Children = new List<UGUIElement>();
         }
 
+        // Unity's object functions, reachable unqualified from elements as from behaviours.
+        protected static T Instantiate<T>(T original, Transform parent) where T : Ed => Ed.Instantiate(original, parent);
+        protected static void Destroy(Ed obj) => Ed.Destroy(obj);
+        protected static void DontDestroyOnLoad(Ed target) => Ed.DontDestroyOnLoad(target);
+
         /// <summary>
         /// Default only logs a warning; subclasses that take input override it without calling
         /// base.

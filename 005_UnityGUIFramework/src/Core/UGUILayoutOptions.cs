@@ -52,14 +52,14 @@ namespace UnityGUIFramework.Core
         /// Padding arguments run top, right, low, left, which differs from AutoLayoutGrid's left,
         /// right, top, bottom.
         /// </summary>
-        public static UGUILayoutOption AutoLayoutHorizon(float spacing, AutoLayoutAlign align = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutHorizon(float space, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
         {
-            return new UGUILayoutAutoLayoutHorizon(spacing, align, top, right, low, left);
+            return new UGUILayoutAutoLayoutHorizon(space, alignment, top, right, low, left);
         }
 
-        public static UGUILayoutOption AutoLayoutVertical(float spacing, AutoLayoutAlign align = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutVertical(float space, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
         {
-            return new UGUILayoutAutoLayoutVertical(spacing, align, top, right, low, left);
+            return new UGUILayoutAutoLayoutVertical(space, alignment, top, right, low, left);
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace UnityGUIFramework.Core
         /// <summary>
         /// 设置组件大小，px为单位
         /// </summary>
-        public static UGUILayoutOption Size(int width, int height, UGUILayoutOption.Align align = UGUILayoutOption.Align.topleft, int posx = 0, int posy = 0)
+        public static UGUILayoutOption Size(int width, int height, UGUILayoutOption.Align anchor = UGUILayoutOption.Align.topleft, int offsetX = 0, int offsetY = 0)
         {
             return new UGUILayoutOptionBase
             {
@@ -170,9 +170,9 @@ namespace UnityGUIFramework.Core
                 customHeight = height,
                 superHeight = false,
                 superWidth = false,
-                align = align,
-                customX = posx,
-                customY = posy,
+                align = anchor,
+                customX = offsetX,
+                customY = offsetY,
                 solo = false
             };
         }
@@ -181,13 +181,13 @@ namespace UnityGUIFramework.Core
         {
             return Width(width, UGUILayoutOption.Align.midleft, offsetX, top, low);
         }
-        public static UGUILayoutOption Width(int width, UGUILayoutOption.Align align, int offsetX = 0, int top = 0, int low = 0)
+        public static UGUILayoutOption Width(int width, UGUILayoutOption.Align anchor, int offsetX = 0, int top = 0, int low = 0)
         {
             // Stretched vertically. customY and customHeight hold the top and low insets, not a
             // position and size.
             return new UGUILayoutOptionBase
             {
-                align = align,
+                align = anchor,
                 customWidth = width,
                 customX = offsetX,
                 customY = top,
@@ -202,12 +202,12 @@ namespace UnityGUIFramework.Core
             return Height(height, UGUILayoutOption.Align.top, offsetY, left, right);
         }
 
-        public static UGUILayoutOption Height(int height, UGUILayoutOption.Align align, int offsetY = 0, int left = 0, int right = 0, bool solo = true)
+        public static UGUILayoutOption Height(int height, UGUILayoutOption.Align anchor, int offsetY = 0, int left = 0, int right = 0, bool solo = true)
         {
             // Stretched horizontally. customX and customWidth hold the left and right insets.
             return new UGUILayoutOptionBase
             {
-                align = align,
+                align = anchor,
                 customHeight = height,
                 customY = offsetY,
                 customX = left,
