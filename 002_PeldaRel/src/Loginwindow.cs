@@ -326,7 +326,7 @@ public class Loginwindow : UGUILayout
 
     static string tryDecodeContent1(string content, string pwd)
     {
-        var rc4 = new CalraRio.Security.RC4(pwd);
+        var rc4 = new HinxCor.Security.RC4(pwd);
         var bbbb = Convert.FromBase64String(content);
         return rc4.Decrypt(bbbb);
     }

@@ -1,7 +1,7 @@
 using System;
 using PeldaRel.UI;
 
-public class MessageBox
+public partial class MessageBox
 {
     /// <summary>
     /// Uses the fixed default title and no callback.

@@ -83,7 +83,7 @@ public class NewWin32Api : IWindowManager
         }
         catch (Exception excetion)
         {
-            CalraRio.Win32.MessageBox.ShowTopMost("获取窗口句柄的时候发生了错误", excetion.Message);
+            HinxCor.Win32.MessageBox.ShowTopMost("获取窗口句柄的时候发生了错误", excetion.Message);
             return IntPtr.Zero;
         }
     }

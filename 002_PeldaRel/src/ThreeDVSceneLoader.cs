@@ -224,7 +224,7 @@ public class ThreeDVSceneLoader : ThreeDSceneLoader
 
     void onAbort()
     {
-        CalraRio.Win32.MessageBox.ShowTopMost("意外终止:导入VSCENE内容失败");
+        HinxCor.Win32.MessageBox.ShowTopMost("意外终止:导入VSCENE内容失败");
     }
 
 }

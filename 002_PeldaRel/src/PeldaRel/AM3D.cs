@@ -154,7 +154,7 @@ namespace PeldaRel
 
             if (list.Contains("-debug"))
             {
-                QualaDex.Const.Program.IsDebug = true;
+                global::Program.IsDebug = true;
             }
 
             return true;

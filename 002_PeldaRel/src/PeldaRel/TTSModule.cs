@@ -227,7 +227,7 @@ namespace PeldaRel
         }
         private static void TTSFileSourceLostError(FileHandlerTTSFile.Audio_TTS_File file)
         {
-            CalraRio.Win32.MessageBox.ShowTopMost(
+            HinxCor.Win32.MessageBox.ShowTopMost(
                 $"丢失素材:tts,audio@{file?.sourceMD5}\n" +
                 $"从{file?.clip?.start}到{file?.clip?.end}, 文本({file?.clip?.content})");
             EvravelDebug.TODO("检测到音频配置, 但是无法加载音频源文件, 需要重新合成");

@@ -101,7 +101,7 @@ namespace PeldaRel.Decomposing
             var msg = "您正在尝试打开不支持的文件";
             EvravelDebug.Exception(new Ionic.Zip.BadCrcException(msg));
             EvravelDebug.LogError(zipFile);
-            CalraRio.Win32.MessageBox.ShowTopMost(msg);
+            HinxCor.Win32.MessageBox.ShowTopMost(msg);
             SceneMgr.LoadHome();
         }
     }

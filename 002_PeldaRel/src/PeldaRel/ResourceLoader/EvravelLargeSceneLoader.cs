@@ -72,7 +72,7 @@ namespace PeldaRel.ResourceLoader
                             break;
 
                         default:
-                            CalraRio.Win32.MessageBox.ShowTopMost("无法加载的数据类型'" + ext + "' (" + displayName + ")");
+                            HinxCor.Win32.MessageBox.ShowTopMost("无法加载的数据类型'" + ext + "' (" + displayName + ")");
                             UnityEngine.Debug.LogError("格式 '" + ext + "' 无法正常加载");
                             break;
                     }

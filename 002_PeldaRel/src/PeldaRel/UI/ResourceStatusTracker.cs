@@ -79,7 +79,7 @@ namespace PeldaRel.UI {
             base.onGraphicStateChanged.AddListener(graphicStateChanged);
             // The local backup button is wired only when the app is in debug mode, the flag is set
             // and the button is assigned.
-            if (QualaDex.Program.IsDebug && DebugEnable && SaveLocal != null) { 
+            if (global::Program.IsDebug && DebugEnable && SaveLocal != null) { 
                 SaveLocal.transform.parent.gameObject.SetActive(true);
                 SaveLocal?.onClick.AddListener(DownloadItsToLocal);
             }
