@@ -8,7 +8,7 @@ namespace PeldaRel.UI.Common
     /// The software's name in the title bar, as a bold label sized to its text. The label shows
     /// the application's display name; the given name is the UI element's.
     /// </summary>
-    class SoftwareName : Label
+    class SoftwareName : UnityGUIFramework.Essential.Label
     {
         readonly string elementName;
 
