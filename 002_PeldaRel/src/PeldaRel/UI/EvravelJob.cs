@@ -91,7 +91,7 @@ namespace PeldaRel.UI
                 yield return job.ProcessingAsync();
                 Progress = curr / total;
 
-                Evravel.DebugToolkit.EvravelDebug.Tips($"{JobName} finished.");
+                EvravelDebug.Tips($"{JobName} finished.");
             }
             // The group name is restored once every step has finished.
             JobName = GroupName;
