@@ -20,5 +20,13 @@ namespace UnityGUIFramework.Core
                 return m_Rect;
             }
         }
+
+        /// <summary>
+        /// Lets the parent's auto layout place this element (UGUILayoutOptions.MarkAsAutoLayoutElement).
+        /// </summary>
+        public void MarkAsAutoLayoutElement()
+        {
+            UGUILayoutOptions.MarkAsAutoLayoutElement(this);
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace UnityGUIFramework.Essential
     /// unknow is -1, so Normal starts at 0.
     /// </summary>
     public enum ButtonState { unknow = -1, Normal, Hovered, Actived, Disabled }
-    public enum ToggleState { Unknow, Normal, Hovered, Actived, Disabled }
+    public enum ToggleState { Unknow, Normal, Hovered, Actived, Disabled, Hover = Hovered }
     public enum GraphicState
     {
         /// <summary>
