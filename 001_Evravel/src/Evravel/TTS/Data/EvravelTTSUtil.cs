@@ -5,7 +5,7 @@ using RestSharp;
 
 namespace Evravel.TTS.Data
 {
-    public static class EvravelTTSUtil
+    public static partial class EvravelTTSUtil
     {
         /// <summary>
         /// Signs a request for the task service: the client id, time stamp and user token go in
