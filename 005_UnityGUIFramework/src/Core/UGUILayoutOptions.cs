@@ -16,7 +16,7 @@ namespace UnityGUIFramework.Core
                 color = color
             };
         }
-        public static UGUILayoutOption Background(string sprite)
+        public static UGUILayoutOption Background(string sprite = "")
         {
             return new UGUILayoutBackground()
             {
@@ -50,16 +50,18 @@ namespace UnityGUIFramework.Core
 
         /// <summary>
         /// Padding arguments run top, right, low, left, which differs from AutoLayoutGrid's left,
-        /// right, top, bottom.
+        /// right, top, bottom. padding is added to each of the four.
         /// </summary>
-        public static UGUILayoutOption AutoLayoutHorizon(float space, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutHorizon(float space = 0, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0, float padding = 0)
         {
-            return new UGUILayoutAutoLayoutHorizon(space, alignment, top, right, low, left);
+            int p = (int)padding;
+            return new UGUILayoutAutoLayoutHorizon(space, alignment, top + p, right + p, low + p, left + p);
         }
 
-        public static UGUILayoutOption AutoLayoutVertical(float space, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutVertical(float space = 0, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0, float padding = 0)
         {
-            return new UGUILayoutAutoLayoutVertical(space, alignment, top, right, low, left);
+            int p = (int)padding;
+            return new UGUILayoutAutoLayoutVertical(space, alignment, top + p, right + p, low + p, left + p);
         }
 
         /// <summary>
@@ -144,7 +146,7 @@ namespace UnityGUIFramework.Core
         /// <summary>
         /// 设置内填充, 相对于容器四周内部填充对应方位px
         /// </summary>
-        public static UGUILayoutOption Padding(int left, int right, int top, int bottom, bool solo = true)
+        public static UGUILayoutOption Padding(int left = 0, int right = 0, int top = 0, int bottom = 0, bool solo = true)
         {
             // Inset on stretch anchors. Top and right are negated because they are offsets from
             // the top-right corner; e.g. Padding(5) gives x 5, y -5, width -5, height 5.
