@@ -5,7 +5,7 @@ using PeldaRel.UI;
 
 using v3dCharacter.Character;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel;
 using Evravel.AnimizRest;
 

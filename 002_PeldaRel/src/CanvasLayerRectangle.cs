@@ -1,6 +1,6 @@
 using UnityEngine.EventSystems;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 /// <summary>
 /// Owns one move, resize and rotate tool and dispatches pointer drags to the one matching the

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using PeldaRel.Datas;
 using PeldaRel.UI;
 using System.Text.RegularExpressions;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
 using System.Text;
 using PeldaRel;

@@ -7,7 +7,7 @@ using PeldaRel.EditorUI;
 
 using ExAsset;
 
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using UnityEngine;
 using UnityEngine.UI;
 using Vision.MovieDirector;

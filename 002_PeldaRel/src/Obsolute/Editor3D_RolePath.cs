@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Task = System.Threading.Tasks.Task;
 
 namespace Obsolute

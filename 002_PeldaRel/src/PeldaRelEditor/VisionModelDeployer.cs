@@ -4,7 +4,7 @@ using PeldaRel.UI;
 using UnityEngine;
 using UnityEngine.Rendering;
 
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     [System.Obsolete("using editor module instead. ", true)]
     public class VisionModelDeployer : VisionModelDragMove

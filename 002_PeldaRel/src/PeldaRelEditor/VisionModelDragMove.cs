@@ -1,9 +1,9 @@
 using UnityEngine;
 using PeldaRel;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRel.Editor;
 using PeldaRel.UI;
-namespace PeldaRelEditor
+namespace PeldaRel
 {
     [System.Obsolete("using editor module instead. ",true)]
     public class VisionModelDragMove: MonoBehaviour

@@ -16,7 +16,7 @@ namespace UnityGUIFramework.Core
                 color = color
             };
         }
-        public static UGUILayoutOption Background(string sprite)
+        public static UGUILayoutOption Background(string sprite = "")
         {
             return new UGUILayoutBackground()
             {
@@ -50,16 +50,18 @@ namespace UnityGUIFramework.Core
 
         /// <summary>
         /// Padding arguments run top, right, low, left, which differs from AutoLayoutGrid's left,
-        /// right, top, bottom.
+        /// right, top, bottom. padding is added to each of the four.
         /// </summary>
-        public static UGUILayoutOption AutoLayoutHorizon(float spacing, AutoLayoutAlign align = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutHorizon(float space = 0, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0, float padding = 0)
         {
-            return new UGUILayoutAutoLayoutHorizon(spacing, align, top, right, low, left);
+            int p = (int)padding;
+            return new UGUILayoutAutoLayoutHorizon(space, alignment, top + p, right + p, low + p, left + p);
         }
 
-        public static UGUILayoutOption AutoLayoutVertical(float spacing, AutoLayoutAlign align = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0)
+        public static UGUILayoutOption AutoLayoutVertical(float space = 0, AutoLayoutAlign alignment = AutoLayoutAlign.mid, int top = 0, int right = 0, int low = 0, int left = 0, float padding = 0)
         {
-            return new UGUILayoutAutoLayoutVertical(spacing, align, top, right, low, left);
+            int p = (int)padding;
+            return new UGUILayoutAutoLayoutVertical(space, alignment, top + p, right + p, low + p, left + p);
         }
 
         /// <summary>
@@ -144,7 +146,7 @@ namespace UnityGUIFramework.Core
         /// <summary>
         /// 设置内填充, 相对于容器四周内部填充对应方位px
         /// </summary>
-        public static UGUILayoutOption Padding(int left, int right, int top, int bottom, bool solo = true)
+        public static UGUILayoutOption Padding(int left = 0, int right = 0, int top = 0, int bottom = 0, bool solo = true)
         {
             // Inset on stretch anchors. Top and right are negated because they are offsets from
             // the top-right corner; e.g. Padding(5) gives x 5, y -5, width -5, height 5.
@@ -162,7 +164,7 @@ namespace UnityGUIFramework.Core
         /// <summary>
         /// 设置组件大小，px为单位
         /// </summary>
-        public static UGUILayoutOption Size(int width, int height, UGUILayoutOption.Align align = UGUILayoutOption.Align.topleft, int posx = 0, int posy = 0)
+        public static UGUILayoutOption Size(int width, int height, UGUILayoutOption.Align anchor = UGUILayoutOption.Align.topleft, int offsetX = 0, int offsetY = 0)
         {
             return new UGUILayoutOptionBase
             {
@@ -170,9 +172,9 @@ namespace UnityGUIFramework.Core
                 customHeight = height,
                 superHeight = false,
                 superWidth = false,
-                align = align,
-                customX = posx,
-                customY = posy,
+                align = anchor,
+                customX = offsetX,
+                customY = offsetY,
                 solo = false
             };
         }
@@ -181,13 +183,13 @@ namespace UnityGUIFramework.Core
         {
             return Width(width, UGUILayoutOption.Align.midleft, offsetX, top, low);
         }
-        public static UGUILayoutOption Width(int width, UGUILayoutOption.Align align, int offsetX = 0, int top = 0, int low = 0)
+        public static UGUILayoutOption Width(int width, UGUILayoutOption.Align anchor, int offsetX = 0, int top = 0, int low = 0)
         {
             // Stretched vertically. customY and customHeight hold the top and low insets, not a
             // position and size.
             return new UGUILayoutOptionBase
             {
-                align = align,
+                align = anchor,
                 customWidth = width,
                 customX = offsetX,
                 customY = top,
@@ -202,12 +204,12 @@ namespace UnityGUIFramework.Core
             return Height(height, UGUILayoutOption.Align.top, offsetY, left, right);
         }
 
-        public static UGUILayoutOption Height(int height, UGUILayoutOption.Align align, int offsetY = 0, int left = 0, int right = 0, bool solo = true)
+        public static UGUILayoutOption Height(int height, UGUILayoutOption.Align anchor, int offsetY = 0, int left = 0, int right = 0, bool solo = true)
         {
             // Stretched horizontally. customX and customWidth hold the left and right insets.
             return new UGUILayoutOptionBase
             {
-                align = align,
+                align = anchor,
                 customHeight = height,
                 customY = offsetY,
                 customX = left,
