@@ -1,0 +1,10 @@
+namespace PeldaRel.UI.Home
+{
+    public enum TemplateStatus
+    {
+        NotDownload,
+        Downloading,
+        Downloaded,
+        Unknown
+    }
+}

@@ -1,0 +1,10 @@
+namespace PeldaRel.UI
+{
+    public enum ListViewType
+    {
+        Unknow,
+        Vertical,
+        Horizon,
+        Grid
+    }
+}
