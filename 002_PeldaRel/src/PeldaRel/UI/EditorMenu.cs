@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QualaDex.Core;
 using QualaDex.Menu;
-using EvravelDebugger;
 using Sirenix.Utilities;
 using PeldaRel.Common;
 

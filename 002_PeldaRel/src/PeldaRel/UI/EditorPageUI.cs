@@ -1,9 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ApplicationLogic.Presentation.UI;
-using ApplicationLogic.Presentation.UI.Extensions;
-using ApplicationLogic.Presentation.UI.Helpers;
-using ApplicationLogic.UI.Helpers;
 using QualaDex;
 using UnityEngine;
 using UnityEngine.SceneManagement;

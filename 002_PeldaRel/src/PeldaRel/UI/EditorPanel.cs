@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityGUIFramework.Core;
 using QualaDex.Serializable;
 using UnityGUIFramework.Essential;
-using EvravelAssets;
 
 namespace PeldaRel.UI
 {

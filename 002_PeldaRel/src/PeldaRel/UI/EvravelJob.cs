@@ -1,5 +1,4 @@
 using QualaDex.Jobs;
-using Sirenix.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

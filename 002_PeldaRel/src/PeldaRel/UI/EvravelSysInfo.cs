@@ -1,7 +1,4 @@
 using QualaDex;
-using Evravel.FileUtil;
-using Evravel.Unity;
-using Sirenix.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +9,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.UI.ServiceUI;
 
-using static UnityGUIFramework.Pages.Page;
 using PeldaRel.Common;
 
 namespace PeldaRel.UI

@@ -1,4 +1,3 @@
-using QualaDex.Extension;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

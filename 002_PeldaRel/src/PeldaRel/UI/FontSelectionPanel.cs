@@ -1,4 +1,3 @@
-using Evravel.Animiz.Core;
 using QualaDex;
 using System;
 using System.Collections;

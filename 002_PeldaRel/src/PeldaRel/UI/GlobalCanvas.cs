@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using AM3D;
 using Evravel.AnimizRest;
 using QualaDex;
 using QualaDex.Serializable;
@@ -12,24 +11,20 @@ using PeldaRel.Common;
 using PeldaRel.EditorUI;
 using PeldaRel.FIleBrowser;
 using PeldaRel.Module;
-using PeldaRel.Module.Account;
 
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Serialization;
-using UnityEngine.UI.Extensions;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Instance;
-using UnityEssential;
 using PeldaRel.ExAssets;
 using PeldaRel.Module.BuildBoard;
 using PeldaRel.UI.ColorUI;
 using PeldaRel.UI.EvravelEditor;
 using PeldaRel.UI.ServiceUI;
 using PeldaRel.UI.TTS;
-using PeldaRel.UI.Window;
 using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI

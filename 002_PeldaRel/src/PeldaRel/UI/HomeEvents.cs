@@ -1,12 +1,6 @@
-using AM3D.animExpand;
-using AM3D.codeGenerator;
-using AM3D.program;
 using QualaDex.Attributes;
-using Spine;
 using UnityEngine;
-using UnityEngine.UIElements;
 using PeldaRel.Common;
-using static AM3D.program.animizService.AnimizService;
 
 namespace PeldaRel.UI {
 

@@ -8,14 +8,7 @@ using UnityEngine;
 using PeldaRel.UI.UIAlias;
 using static PeldaRel.Common.AccountCenter;
 using static QualaDex.Common.Config;
-using PeldaRel.UI.EditorUI.UIAlias;
-using SFB;
-using UnityEngine.Playables;
 using PeldaRel.Common;
-using PeldaRel.UI.Model;
-using PeldaRel.UI.Detail;
-using UnityEngine.UIElements;
-using PeldaRel.UI.Edit;
 
 namespace PeldaRel.UI
 {

@@ -1,10 +1,7 @@
 using HinxCor.Extend;
 using QualaDex;
-using QualaDex.CommonUI;
 using QualaDex.Menu;
-using QualaDex.MSG;
 using QualaDex.Serializable;
-using QualaDex.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +13,6 @@ using UnityGUIFramework.Instance;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.Home;
 using PeldaRel.UI.EvravelEditor;
-using PeldaRel.UI.Service;
 
 namespace PeldaRel.UI
 {

@@ -1,18 +1,13 @@
 using System;
 using System.Net.Sockets;
-using ICSharpCode.SharpZipLib.Zip;
 using Evravel.AnimizRest;
-using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Rendering;
-using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using Object = UnityEngine.Object;
-using static PeldaRel.UI.VisionEventHookExecutor;
-using TMPro;
 
 namespace PeldaRel.UI
 {

@@ -2,16 +2,12 @@ using Evravel.AnimizRest;
 using System;
 using System.Collections;
 using System.IO;
-using TMPro;
-using UGUIExtension;
-using UGUIExtension.UGUILayouts.UnityEssential;
 using UnityGUIFramework.Essential;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using PeldaRel.FIleBrowser;
-using PeldaRel.UGUI.Utils;
 
 namespace PeldaRel.UI {
     /// <summary>

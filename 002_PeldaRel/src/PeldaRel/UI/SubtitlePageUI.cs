@@ -1,4 +1,3 @@
-using AM3D.program;
 using PeldaRel.UI;
 using Screen = UnityEngine.Screen;
 using UnityEngine;

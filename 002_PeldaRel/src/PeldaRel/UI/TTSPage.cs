@@ -1,4 +1,3 @@
-using AM3D.program;
 using LitJson;
 using QualaDex;
 using QualaDex.Serializable;

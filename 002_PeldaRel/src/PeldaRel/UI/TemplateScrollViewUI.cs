@@ -12,9 +12,7 @@ using QualaDex.RemoteResource;
 using System.IO;
 using Evravel.AnimizRest;
 using PeldaRel.Common;
-using AM3D.program.animizService;
 using UnityEngine.SceneManagement;
-using AM3D.codeGenerator;
 
 namespace PeldaRel.UI
 {

@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using TMPro;
-using UGUIExtension;
 using UnityGUIFramework.Core;
-using UGUIExtension.UGUILayouts.UnityEssential;
 using UnityGUIFramework.Essential;
 using UnityEngine;
 using PeldaRel;

@@ -4,7 +4,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework;
 using PeldaRel.UI.Setting;
 using PeldaRel.UI.Common;
-using PeldaRel.Command;
 
 namespace PeldaRel.UI.ColorUI
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.Events;
 
 namespace PeldaRel.UI.ColorUI
 {

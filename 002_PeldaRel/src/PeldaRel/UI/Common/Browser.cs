@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityGUIFramework.Core;
+using static UnityGUIFramework.Core.UGUILayoutOptions;
 
 namespace PeldaRel.UI.Common
 {

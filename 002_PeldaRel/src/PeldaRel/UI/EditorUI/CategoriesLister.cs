@@ -3,12 +3,9 @@ using System.Linq;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using PeldaRel.UI.Common;
-using PeldaRel.Utility;
 using PeldaRelEditor;
-using static UnityGUIFramework.Core.UILayoutTool;
 
 namespace PeldaRel.UI.EditorUI
 {

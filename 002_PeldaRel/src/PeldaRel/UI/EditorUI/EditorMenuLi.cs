@@ -2,7 +2,6 @@ using QualaDex.Menu;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEssential;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 

@@ -6,6 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.EditorUI
 {

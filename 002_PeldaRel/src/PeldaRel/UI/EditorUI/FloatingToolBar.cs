@@ -1,9 +1,7 @@
 using System.Collections;
-using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.GUIDefine;
 using PeldaRel.UI.EditorUI;
 
 namespace PeldaRel.UI.EditorUI

@@ -2,10 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using CSharpUtil;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.DevelopTools;
+using static UnityGUIFramework.Core.UGUILayoutOptions;
 using UnityGUIFramework.Essential;
 using HinxCorLite.Basic;
 using UnityEngine;
@@ -15,9 +14,9 @@ using UnityEngine.UI;
 using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.EditorUI;
 using PeldaRel.UI.Common;
-using PeldaRel.Utility;
 using PeldaRelEditor;
 using LitJson;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.EditorUI
 {

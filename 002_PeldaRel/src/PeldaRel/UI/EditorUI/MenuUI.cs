@@ -1,7 +1,6 @@
 using QualaDex.Menu;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEssential;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 

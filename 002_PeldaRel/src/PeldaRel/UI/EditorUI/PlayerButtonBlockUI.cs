@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityEngine.AI;
 using PeldaRelEditor;
 
 namespace PeldaRel.UI.EditorUI

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel;
-using static PeldaRel.Serialization.SaveAndLoadModule;
 
 namespace PeldaRel.UI.EditorUI
 {

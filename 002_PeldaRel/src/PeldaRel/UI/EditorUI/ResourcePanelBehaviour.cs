@@ -10,7 +10,6 @@ using UnityGUIFramework.Essential;
 using PeldaRel.ExAssets;
 using System.Linq;
 using UnityEngine.UI;
-using TMPro;
 
 namespace PeldaRel.UI.EditorUI
 {

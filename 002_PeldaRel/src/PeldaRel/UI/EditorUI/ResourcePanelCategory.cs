@@ -1,4 +1,3 @@
-using TMPro;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

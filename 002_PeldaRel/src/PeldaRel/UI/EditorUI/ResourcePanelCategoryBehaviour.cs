@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using Evravel.AnimizRest;
-using AM3D;
 using Image = UnityEngine.UI.Image;
 using ToggleGroup = UnityGUIFramework.Essential.ToggleGroup;
 

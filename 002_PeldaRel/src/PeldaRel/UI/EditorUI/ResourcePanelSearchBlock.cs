@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Core.Layout;
 using UnityGUIFramework.Essential;
 using UnityEngine.Events;
 using Essential = UnityGUIFramework.Essential;

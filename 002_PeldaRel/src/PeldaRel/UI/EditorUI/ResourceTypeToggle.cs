@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Core.Layout;
 using UnityGUIFramework.Essential;
 using QualaDex.Serializable;
 

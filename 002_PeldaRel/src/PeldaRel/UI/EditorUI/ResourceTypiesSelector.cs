@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Core.Layout;
 using UnityGUIFramework.Essential;
 using Strong = H5.Strong;
 using UnityEngine.Serialization;

@@ -1,12 +1,11 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.Properties;
 using PeldaRel.UI.Setting;
-using YamlDotNet.Helpers;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.EditorUI
 {

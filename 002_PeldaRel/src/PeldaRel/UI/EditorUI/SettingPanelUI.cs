@@ -1,10 +1,8 @@
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using PeldaRel.Properties;
 using PeldaRel.UI.Setting;
-using YamlDotNet.Helpers;
 
 namespace PeldaRel.UI.EditorUI
 {

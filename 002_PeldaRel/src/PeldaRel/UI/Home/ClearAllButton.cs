@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.Events;
 
 namespace PeldaRel.UI.Home
 {

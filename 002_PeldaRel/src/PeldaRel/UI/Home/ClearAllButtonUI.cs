@@ -5,7 +5,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using LitJson;
 using Evravel.AnimizRest;
-using PeldaRel.UI.Controllers;
 using PeldaRel.UI.Common;
 
 namespace PeldaRel.UI.Home

@@ -1,12 +1,9 @@
 using QualaDex.Menu;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Essential.Content;
 using UnityEngine.UI;
 using UnityEngine;
 using PeldaRel.UI.EditorUI;
-using PeldaRel.UI.Controllers;
 using PeldaRel.UI.Common;
-using PeldaRel.UI.Sidebar;
 
 namespace PeldaRel.UI.Home
 {

@@ -1,11 +1,8 @@
 using System.Collections;
 using PeldaRel.UI.Common;
-using PeldaRel.UI.HintBar;
-using PeldaRel.UI.Login;
-using PeldaRel.Utility;
 using UnityEngine;
 using UnityGUIFramework.Core;
-using static Common_2023Y7M11D161131;
+using static UnityGUIFramework.Core.UGUILayoutOptions;
 
 namespace PeldaRel.UI.Home
 {

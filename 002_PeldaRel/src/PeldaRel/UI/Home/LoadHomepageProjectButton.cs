@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.Events;
 using PeldaRel.UI.UIAlias;
 
 namespace PeldaRel.UI.Home

@@ -10,7 +10,6 @@ using UnityEngine.EventSystems;
 using System.Collections;
 using LitJson;
 using PeldaRel.UI.EditorUI;
-using Sirenix.Utilities;
 using System.Linq;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.UIAlias;

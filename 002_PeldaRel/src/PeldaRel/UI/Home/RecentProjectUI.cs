@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.DevelopTools;
 using UnityGUIFramework.Essential;
 using static ResMgr;
 

@@ -2,7 +2,6 @@ using PeldaRel.UI.Common;
 using UnityGUIFramework.Core;
 using System.Collections;
 using UnityEngine;
-using UnityGUIFramework.Attributes;
 using UnityEngine.UI;
 
 namespace PeldaRel.UI.ServiceUI

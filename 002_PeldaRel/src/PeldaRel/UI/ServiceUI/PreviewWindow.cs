@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Evravel.AnimizRest;
 using UnityEngine;
-using UnityGUIFramework.Attributes;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 

@@ -1,9 +1,7 @@
 using System;
-using AM3D.program;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaRel.Utility;
 using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.ServiceUI

@@ -3,7 +3,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;
 using PeldaRel.Properties.Core;
-using PeldaRel.Enumerations;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,5 +1,4 @@
 using System;
-using Algorithm.Pool;
 using Evravel.Jsons;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
@@ -10,7 +9,6 @@ using PeldaRel.Properties.Core;
 using PeldaRelEditor.Editor;
 using UnityEngine.Events;
 using Color = UnityEngine.Color;
-using PeldaRel.UI.Setting.Candies;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using PeldaRel.Canvas;
 using PeldaRel.UI.ColorUI;
 
 namespace PeldaRel.UI.Setting

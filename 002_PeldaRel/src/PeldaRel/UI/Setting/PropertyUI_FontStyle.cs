@@ -1,4 +1,3 @@
-using TriLibCore.M3D;
 using UnityEngine;
 using PeldaRel.Datas;
 

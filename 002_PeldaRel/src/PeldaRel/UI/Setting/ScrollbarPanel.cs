@@ -1,14 +1,12 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRel.Canvas;
 using PeldaRel.UI.TTS;
 using PeldaRel.UI;
 using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
 using UnityGUIFramework.Core;
-using PeldaRel.VisualData;
 
 namespace PeldaRel.UI.Setting
 {

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRel.Canvas;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
 using PeldaRel.UI.Setting;
-using PeldaRel.UI.Setting.Active;
 
 namespace PeldaRel.UI.Setting
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRel.Canvas;
 
 namespace PeldaRel.UI.Setting
 {

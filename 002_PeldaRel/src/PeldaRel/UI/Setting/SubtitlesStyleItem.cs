@@ -1,10 +1,8 @@
-using Sirenix.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityGUIFramework.Core;
 using PeldaRel.FontMats;
-using PeldaRel.PrefsModule;
 using PeldaRelEditor;
 
 namespace PeldaRel.UI.Setting

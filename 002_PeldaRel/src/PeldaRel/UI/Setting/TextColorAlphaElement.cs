@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRel.Canvas;
 using PeldaRel.UI.ColorUI;
 
 namespace PeldaRel.UI.Setting

@@ -2,7 +2,6 @@ using System;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using PeldaRel.UI.ColorUI;
 using UnityEngine.Events;

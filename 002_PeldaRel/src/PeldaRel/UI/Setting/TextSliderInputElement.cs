@@ -2,10 +2,8 @@ using System;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 using Evravel.Jsons;
-using Algorithm.Pool;
 
 namespace PeldaRel.UI.Setting
 {

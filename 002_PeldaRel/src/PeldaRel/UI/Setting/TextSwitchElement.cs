@@ -1,7 +1,6 @@
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;
-using TMPro;
 using UnityEngine.UI;
 
 namespace PeldaRel.UI.Setting

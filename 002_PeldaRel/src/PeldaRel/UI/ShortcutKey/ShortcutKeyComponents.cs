@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Controller;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityGUIFramework.Attributes;
 using UnityGUIFramework.Essential;
 
 namespace PeldaRel.UI.ShortcutKey

@@ -12,7 +12,6 @@ using Evravel.TTS.Data.Task;
 using UnityEngine;
 using UnityEngine.Networking;
 using PeldaRel.Common;
-using PeldaRel.DB.Nosql;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Expand.Animation;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.TTS
 {

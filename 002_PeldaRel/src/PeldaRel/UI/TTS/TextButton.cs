@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.Expand.Animation;
 
 namespace PeldaRel.UI.TTS
 {

@@ -1,4 +1,3 @@
-using AM3D.program;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.EvravelEditor.Export
 {
