@@ -28,7 +28,7 @@ namespace PeldaRel.UI
 			maskRT.anchorMax = Vector2.one;
 			maskRT.offsetMin = maskRT.offsetMax = Vector2.zero;
 			mask = maskRT.gameObject.AddComponent<Image>();
-			mask.sprite = EvravelAssets.ResMgr.Load<Sprite>("BackGround_Rect_8");
+			mask.sprite = ResMgr.Load<Sprite>("BackGround_Rect_8");
 			mask.color = new Color(0, 0, 0, 0.2f);
 			mask.type = Image.Type.Sliced;
 			mask.gameObject.SetActive(false);

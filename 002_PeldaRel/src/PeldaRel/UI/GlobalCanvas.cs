@@ -1452,8 +1452,8 @@ namespace PeldaRel.UI
 
         private bool IsNeedUpdate()
         {
-            program.ensureProgramVersion();
-            if (program.App.Version.StartsWith(updateResponse.data.CurrentVersionNumber))
+            AM3D.program.ensureProgramVersion();
+            if (AM3D.program.App.Version.StartsWith(updateResponse.data.CurrentVersionNumber))
             {
                 EvravelDebug.Log("当前版本：" + updateResponse.data.CurrentVersionNumber, "#0F0");
                 return false;

@@ -58,7 +58,7 @@ namespace PeldaRel.UI {
         [HomeMenu(path = "帮助/查看帮助")]
         public static void CheckHelp() => UnityEngine.Application.OpenURL("https://docs.example/kb/topic-1.html");
         [HomeMenu(path = "帮助/反馈")]
-        public static void Feedback() => App.Invoke("HomeTitleFeedback");
+        public static void Feedback() => AM3D.program.App.Invoke("HomeTitleFeedback");
         [HomeMenu(path = "帮助/系统信息")]
         public static void SysInfo() => GlobalCanvas.Singleton.OpenSysInfoWindow();
         [HomeMenu(path = "帮助/关于")]

@@ -52,7 +52,7 @@ namespace PeldaRel.UI
 
         public TTSPage(string name)
         {
-            colors = App.Setting.Get<ColorProfile>("TTS配色");
+            colors = AM3D.program.App.Setting.Get<ColorProfile>("TTS配色");
             this.name = name;
             // The options are only stored here; they are applied in checkMe after Element exists,
             // since applying them now would have no GameObject to act on.

@@ -9,7 +9,7 @@ using UnityGUIFramework.Essential;
 using HinxCorLite.Basic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using static CSharpUtil.CSharpUtil_2023Y7M11D183118;
+using static CSharpUtil_2023Y7M11D183118;
 using UnityEngine.UI;
 using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.EditorUI;
@@ -192,7 +192,7 @@ namespace PeldaRel.UI.EditorUI
             {
                 // Checked on the physics tick; any change in the rect's hash marks the layout for
                 // refresh.
-                var hashLTRB = RectViewHash(Rect);
+                var hashLTRB = Rect.RectViewHash();
                 if (oldHash != hashLTRB)
                 {
                     refresh = true;

@@ -157,7 +157,7 @@ if (overflow.Count > 0)
 			background.sprite = ResMgr.Load<Sprite>("rectangle_r6");
 			background.type = Image.Type.Sliced;
 			trans.name = "更多选择";
-			var key = program.App.Setting.Get<ColorProfile>("素材分类Toggle颜色");    // Dropdown与toggle使用相同配色
+			var key = AM3D.program.App.Setting.Get<ColorProfile>("素材分类Toggle颜色");    // Dropdown与toggle使用相同配色
 			background.color = key["Normal"];
 			background.raycastTarget = true;
 
@@ -188,7 +188,7 @@ if (overflow.Count > 0)
 			// bg style
 			var background = trans.gameObject.AddComponent<Image>();
 			background.sprite = ResMgr.Load<Sprite>("rectangle_r6");
-			var key = program.App.Setting.Get<ColorProfile>("素材分类Toggle颜色");    // Dropdown与toggle使用相同配色
+			var key = AM3D.program.App.Setting.Get<ColorProfile>("素材分类Toggle颜色");    // Dropdown与toggle使用相同配色
 			background.color = key["Normal"];
 			background.type = Image.Type.Sliced;
 			trans.name = "下拉模板";

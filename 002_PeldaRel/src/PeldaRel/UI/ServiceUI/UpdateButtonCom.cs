@@ -27,7 +27,7 @@ namespace PeldaRel.UI.ServiceUI
             // Only an empty style skips the preset; null still goes to the lookup.
             if (textStyle != "")
             {
-                App.Setting.Get<UGUITextPreset>(new string[] { textStyle }).ApplyTo(this.text);
+                AM3D.program.App.Setting.Get<UGUITextPreset>(new string[] { textStyle }).ApplyTo(this.text);
             }
             this.onClick = onClick;
             // Each Initialize call adds another listener, so initializing twice makes one click

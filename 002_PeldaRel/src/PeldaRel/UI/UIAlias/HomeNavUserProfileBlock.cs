@@ -36,7 +36,7 @@ namespace PeldaRel.UI.UIAlias
 
         protected override void Start()
         {
-            var preset = App.Setting.Get<UGUITextPreset>("NormalTextStyle");
+            var preset = AM3D.program.App.Setting.Get<UGUITextPreset>("NormalTextStyle");
             preset?.ApplyTo(userNameText);
 
             // If the prefab has no login button assigned, one is created from a shared prefab,
