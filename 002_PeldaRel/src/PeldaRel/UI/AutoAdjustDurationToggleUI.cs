@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI
 {

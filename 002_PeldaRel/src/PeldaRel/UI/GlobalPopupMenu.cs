@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Evravel.AnimizRest;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI {
     /// <summary>

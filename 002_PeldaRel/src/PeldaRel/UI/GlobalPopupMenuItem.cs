@@ -4,6 +4,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI {
     /// <summary>

@@ -13,6 +13,7 @@ using UnityGUIFramework.Instance;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.Home;
 using PeldaRel.UI.EvravelEditor;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI
 {

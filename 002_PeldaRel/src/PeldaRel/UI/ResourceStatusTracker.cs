@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using PeldaRel.FIleBrowser;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI {
     /// <summary>

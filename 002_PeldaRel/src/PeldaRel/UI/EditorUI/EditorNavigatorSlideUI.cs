@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using Strong = H5.Strong;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -4,6 +4,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using QualaDex.Menu;
 using System.Text;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -6,6 +6,8 @@ using System;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using Evravel.AnimizRest;
+using Image = UnityEngine.UI.Image;
+using ToggleGroup = UnityGUIFramework.Essential.ToggleGroup;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
+using Toggle = UnityGUIFramework.Essential.Toggle;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -6,6 +6,7 @@ using UnityGUIFramework.Essential;
 using PeldaRel.Properties;
 using PeldaRel.UI.Setting;
 using Strong = H5.Strong;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

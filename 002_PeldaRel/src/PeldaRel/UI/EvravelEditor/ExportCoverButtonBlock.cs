@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EvravelEditor
 {

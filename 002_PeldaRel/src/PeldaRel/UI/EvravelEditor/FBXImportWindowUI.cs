@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
 using PeldaRel.FIleBrowser;
+using InputField = UnityEngine.UI.InputField;
 
 namespace PeldaRel.UI.EvravelEditor
 {

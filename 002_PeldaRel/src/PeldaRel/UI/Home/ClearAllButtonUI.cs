@@ -6,6 +6,7 @@ using UnityGUIFramework.Essential;
 using LitJson;
 using Evravel.AnimizRest;
 using PeldaRel.UI.Common;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.Home
 {

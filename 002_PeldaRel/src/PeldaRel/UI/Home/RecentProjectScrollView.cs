@@ -13,6 +13,7 @@ using PeldaRel.UI.EditorUI;
 using System.Linq;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.UIAlias;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.Home
 {

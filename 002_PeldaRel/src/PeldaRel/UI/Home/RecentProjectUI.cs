@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using static ResMgr;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.Home
 {

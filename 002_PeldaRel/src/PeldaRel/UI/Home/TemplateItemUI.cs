@@ -8,6 +8,7 @@ using System;
 using System.IO;
 using UnityEngine.Video;
 using PeldaRel.UI.EditorUI;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.Home
 {

@@ -6,6 +6,7 @@ namespace PeldaRel.UI.ServiceUI
     using UnityEngine.UI;
     using UnityGUIFramework.Core;
     using UnityGUIFramework.Essential;
+    using Image = UnityEngine.UI.Image;
     [Alias(prefabName = "HomeUi/UserProfilePanel")]
     public class UserProfilePanelCom : Interactable
     {

@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
+using InputField = UnityEngine.UI.InputField;
 namespace PeldaRel.UI.Setting
 {
     /// <summary>

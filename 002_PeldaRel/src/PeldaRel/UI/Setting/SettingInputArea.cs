@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using InputField = UnityEngine.UI.InputField;
 namespace PeldaRel.UI.Setting
 {
     /// <summary>

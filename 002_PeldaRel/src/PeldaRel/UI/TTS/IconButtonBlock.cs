@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.TTS
 {
