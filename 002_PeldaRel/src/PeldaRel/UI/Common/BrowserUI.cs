@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using ZenFulcrum.EmbeddedBrowser;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
+using Browser = ZenFulcrum.EmbeddedBrowser.Browser;
 
 namespace PeldaRel.UI.Common
 {

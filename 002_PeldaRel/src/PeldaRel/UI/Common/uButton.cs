@@ -23,7 +23,7 @@ namespace PeldaRel.UI.Common
         private Action callback;
         private bool autoSize;
 
-        private Label label;
+        private UnityGUIFramework.Essential.Label label;
         private Image icon;
 
         public float padding_left = 10f;
@@ -42,7 +42,7 @@ namespace PeldaRel.UI.Common
 
             if (!string.IsNullOrEmpty(text))
             {
-                label = new Label(text, 13, FontStyle.Normal, 1, false, TextAnchor.MiddleCenter, HorizontalWrapMode.Overflow, VerticalWrapMode.Truncate);
+                label = new UnityGUIFramework.Essential.Label(text, 13, FontStyle.Normal, 1, false, TextAnchor.MiddleCenter, HorizontalWrapMode.Overflow, VerticalWrapMode.Truncate);
             }
             if (!string.IsNullOrEmpty(spriteUrl))
             {
@@ -62,7 +62,7 @@ namespace PeldaRel.UI.Common
 
             if (!string.IsNullOrEmpty(text))
             {
-                label = new Label(text, 13, FontStyle.Normal, 1, false, TextAnchor.MiddleCenter, HorizontalWrapMode.Overflow, VerticalWrapMode.Truncate);
+                label = new UnityGUIFramework.Essential.Label(text, 13, FontStyle.Normal, 1, false, TextAnchor.MiddleCenter, HorizontalWrapMode.Overflow, VerticalWrapMode.Truncate);
             }
             if (!string.IsNullOrEmpty(spriteUrl))
             {
