@@ -2,6 +2,7 @@ using QualaDex.Jobs;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityGUIFramework;
 using UnityGUIFramework.Core;
 
 namespace PeldaRel.UI

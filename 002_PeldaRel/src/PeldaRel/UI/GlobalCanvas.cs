@@ -26,6 +26,7 @@ using PeldaRel.UI.EvravelEditor;
 using PeldaRel.UI.ServiceUI;
 using PeldaRel.UI.TTS;
 using Image = UnityEngine.UI.Image;
+using static UnityEngine.Object;
 
 namespace PeldaRel.UI
 {

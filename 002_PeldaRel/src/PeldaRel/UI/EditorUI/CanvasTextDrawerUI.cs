@@ -84,7 +84,7 @@ namespace PeldaRel.UI.EditorUI
             // The new text starts at the current playback time and lasts 2 seconds.
             float index = Player.Time.time;
             float start = index, end = index + 2f;
-            CanvasTextEntity text = CanvasEditorProperty.CreateText(PeldaRelEditor.Editor.CanvasEditor.ActiveCanvas, start, end);
+            VisionTextBehaviour text = CanvasEditorProperty.CreateText(PeldaRelEditor.Editor.CanvasEditor.ActiveCanvas, start, end);
             text.name = "新建文本";
         }
         #endregion

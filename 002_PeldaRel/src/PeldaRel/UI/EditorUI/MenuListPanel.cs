@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.UI.Common;
+using QualaDex.Menu;
 
 namespace PeldaRel.UI.EditorUI
 {

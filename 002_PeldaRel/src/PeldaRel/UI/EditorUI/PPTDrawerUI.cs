@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
+using UnityGUIFramework.Essential;
 using PeldaRel.Module.BuildBoard;
 
 namespace PeldaRel.UI.EditorUI

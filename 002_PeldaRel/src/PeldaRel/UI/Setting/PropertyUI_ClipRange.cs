@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {
