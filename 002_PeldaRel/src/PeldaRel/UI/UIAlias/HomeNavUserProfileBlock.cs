@@ -8,7 +8,7 @@ using PeldaRel.UI.UIAlias;
 namespace PeldaRel.UI.UIAlias
 {
     [Alias(prefabName = "HomeUI/UserProfileBlock")]
-    class HomeNavUserProfileBlock : UIElement
+    public class HomeNavUserProfileBlock : UIElement
     {
         [SerializeField]
         private Button loginRegister;
