@@ -2,7 +2,6 @@ using LitJson;
 using QualaDex;
 using QualaDex.Serializable;
 using Evravel.TTS.Data;
-using Evravel.TTS.Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

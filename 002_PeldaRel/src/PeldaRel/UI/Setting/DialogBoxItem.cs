@@ -1,5 +1,4 @@
 using System;
-using Evravel.Jsons;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityGUIFramework.Core;
-using Evravel.Jsons;
 using Color = UnityEngine.Color;
 
 namespace PeldaRel.UI.Setting

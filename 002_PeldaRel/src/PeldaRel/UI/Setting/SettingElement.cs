@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using static UnityEngine.Networking.UnityWebRequest;
-using Evravel.Jsons;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI.Common;
 using PeldaRel.Datas;

@@ -3,7 +3,6 @@ using UnityGUIFramework.UI;
 using UnityEngine;
 using UnityEngine.Video;
 using PeldaRel.UI;
-using Evravel.Jsons;
 using PeldaRel.Properties.Core;
 using PeldaRelEditor.Editor;
 

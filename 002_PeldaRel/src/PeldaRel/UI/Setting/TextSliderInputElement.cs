@@ -3,7 +3,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Evravel.Jsons;
 
 namespace PeldaRel.UI.Setting
 {
