@@ -1,4 +1,3 @@
-using QualaDex.Common;
 using System;
 using System.Collections;
 using UnityGUIFramework.Core;
@@ -7,7 +6,6 @@ using UnityGUIFramework.UI;
 using UnityEngine;
 using PeldaRel.UI.UIAlias;
 using static PeldaRel.Common.AccountCenter;
-using static QualaDex.Common.Config;
 using PeldaRel.Common;
 
 namespace PeldaRel.UI

@@ -64,7 +64,7 @@ namespace PeldaRel.UI
                 {
                     isTextChanged = false;
                     clipData.content = txtInputField.text;
-                    Subtitles.SetSubtitleContent(panelId, clipData.content);
+                    PeldaRelEditor.Editor.Subtitles.SetSubtitleContent(panelId, clipData.content);
                 }
             }
 
@@ -114,7 +114,7 @@ namespace PeldaRel.UI
 
         private void deleteClicked()
         {
-            Subtitles.Remove(clipData);
+            PeldaRelEditor.Editor.Subtitles.Remove(clipData);
         }
 
         private void OnClickTTS()
@@ -126,17 +126,17 @@ namespace PeldaRel.UI
 
         private void insertBefore()
         {
-            Subtitles.insertBefore(clipData);
+            PeldaRelEditor.Editor.Subtitles.insertBefore(clipData);
         }
 
         private void divideClicked()
         {
-            Subtitles.Divide(clipData);
+            PeldaRelEditor.Editor.Subtitles.Divide(clipData);
         }
 
         private void insertAfterThis()
         {
-            Subtitles.insertAfter(clipData);
+            PeldaRelEditor.Editor.Subtitles.insertAfter(clipData);
         }
 
         /// <summary>
@@ -146,14 +146,14 @@ namespace PeldaRel.UI
         {
             play.gameObject.SetActive(true);
             stop.gameObject.SetActive(false);
-            Subtitles.PausePreview(this);
+            PeldaRelEditor.Editor.Subtitles.PausePreview(this);
         }
 
         private void playClicked()
         {
             play.gameObject.SetActive(false);
             stop.gameObject.SetActive(true);
-            Subtitles.Preview(this);
+            PeldaRelEditor.Editor.Subtitles.Preview(this);
         }
 
         // 鼠标悬浮，显示字幕的操作按钮

@@ -3,6 +3,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
+using PeldaRel.GameFrame;
+using PeldaRel.Module;
 
 namespace PeldaRel.UI
 {

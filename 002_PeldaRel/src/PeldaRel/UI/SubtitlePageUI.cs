@@ -9,7 +9,6 @@ using PeldaRel.Common;
 using UnityEngine.UI;
 using PeldaRel.UI.Subtitles;
 using PeldaRel.UI.TTS;
-using PeldaRel.Module.SubtitlesModule;
 
 namespace PeldaRel.UI
 {

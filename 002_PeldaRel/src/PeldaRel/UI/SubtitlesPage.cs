@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using PeldaRel.Module.SubtitlesModule;
 using PeldaRel.UI.Subtitles;
 using PeldaRel.UI.TTS;
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 using PeldaRel.Module.BuildBoard;
 
 namespace PeldaRel.UI.EditorUI

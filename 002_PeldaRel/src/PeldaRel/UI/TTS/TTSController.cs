@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using HinxCor.util;
+using Evravel;
 using Evravel.TTS.Data;
 using Evravel.TTS.Data.Response;
 using Evravel.TTS.Data.Role;

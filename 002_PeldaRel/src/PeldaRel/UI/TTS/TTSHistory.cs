@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
+using Evravel.TTS.Data.Response;
 using Evravel.TTS.Data.Role;
 using QualaDex.Serializable;
 using UnityEngine;
