@@ -12,6 +12,7 @@ using Evravel.TTS.Data.Role;
 using Evravel.TTS.Data.Task;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityGUIFramework.Core;
 using PeldaRel.Common;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
@@ -647,7 +648,7 @@ namespace PeldaRel.UI.TTS
 
         private void CompletedTTSWindow(TTSData data)
         {
-            TTSModule.CreateTTS(data);
+            PeldaRelEditor.Editor.TTSModule.CreateTTS(data);
             GlobalCanvas.Singleton.CloseTTSWindow();
             LockPnl(true);
         }
