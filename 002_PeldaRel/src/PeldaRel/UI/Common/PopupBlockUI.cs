@@ -17,7 +17,7 @@ namespace PeldaRel.UI.Common
         /// </summary>
         protected virtual void Update()
         {
-            if (UserInputUtility.GetDown(0) || UserInputUtility.GetDown(UserInputUtility.MouseButtons.Right))
+            if (UserInputUtility.GetDown(0) || UserInputUtility.GetDown(1))
             {
                 if (!GraphicState.HasFlag(UnityGUIFramework.Essential.GraphicState.Pressed))
                 {

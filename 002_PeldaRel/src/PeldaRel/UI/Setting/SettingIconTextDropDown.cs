@@ -1,5 +1,5 @@
 using System;
-using ResMgr;
+using static ResMgr;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;

@@ -130,8 +130,8 @@ namespace PeldaRel.UI.ShortcutKey
 
         private void ClosePanel() //点击其他区域，关闭面板
         {
-            if (UserInputUtility.GetIsDown(UserInputMouseButton.Left) ||
-                UserInputUtility.GetIsDown(UserInputMouseButton.Right))
+            if (UserInputUtility.GetDown(0) ||
+                UserInputUtility.GetDown(1))
             {
                 // Any mouse press hides the panel while its graphic state carries the Disable
                 // flag.
