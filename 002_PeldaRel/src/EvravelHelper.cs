@@ -19,6 +19,11 @@ public static class EvravelHelper
         return component;
     }
 
+    public static T RawComponent<T>(Component component) where T : Component
+    {
+        return RawComponent<T>(component.gameObject);
+    }
+
     /// <summary>
     /// True when the asset service answered with code "ok" (any letter case).
     /// </summary>

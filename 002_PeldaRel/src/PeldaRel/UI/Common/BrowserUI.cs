@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using ZenFulcrum.EmbeddedBrowser;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
-using Browser = ZenFulcrum.EmbeddedBrowser.Browser;
 
 namespace PeldaRel.UI.Common
 {
@@ -16,10 +15,10 @@ namespace PeldaRel.UI.Common
         public BrowserLoadedCallback BrowserLoaded;
         public Action<JSONNode> onLoad;
         RawImage ewbUI;
-        Browser browserComponent;
+        ZenFulcrum.EmbeddedBrowser.Browser browserComponent;
         PointerUIGUI browserPointer;
         public RawImage MainGraphic => ewbUI;
-        public Browser Browser => browserComponent;
+        public ZenFulcrum.EmbeddedBrowser.Browser Browser => browserComponent;
         public BrowserEwb Component { get; internal set; }
         /// <summary>
         /// Builds a child "BrowserView" stretched over this element with the image, browser and
@@ -38,7 +37,7 @@ namespace PeldaRel.UI.Common
             rect.offsetMin = Vector2.zero;
             rect.offsetMax = Vector2.zero;
             ewbUI = rect.gameObject.AddComponent<RawImage>();
-            browserComponent = browserView.AddComponent<Browser>();
+            browserComponent = browserView.AddComponent<ZenFulcrum.EmbeddedBrowser.Browser>();
             browserPointer = browserView.AddComponent<PointerUIGUI>();
             // Raycast target stays on so mouse clicks reach the image and its pointer component.
             ewbUI.raycastTarget = ewbUI.maskable = true;
@@ -46,7 +45,7 @@ namespace PeldaRel.UI.Common
             browserComponent.baseColor = Color.white;
             // Requests to open a new window go to an InvisibleBrowser instead of loading in this
             // view.
-            browserComponent.SetNewWindowHandler(Browser.NewWindowAction.NewBrowser, new InvisibleBrowser());
+            browserComponent.SetNewWindowHandler(ZenFulcrum.EmbeddedBrowser.Browser.NewWindowAction.NewBrowser, new InvisibleBrowser());
             browserPointer.enableMouseInput = true;
             browserPointer.enableTouchInput = false;
             browserPointer.enableVRInput = false;

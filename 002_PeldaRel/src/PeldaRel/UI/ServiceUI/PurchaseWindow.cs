@@ -115,7 +115,7 @@ namespace PeldaRel.UI.ServiceUI
             //网页接口url
             var webSiteUrl = "https://www.vendor.example";
             var serverUrl = "/client/webpage/purchase/v2";
-            var token = Common.AccountCenter.AccessToken();
+            var token = PeldaRel.Common.AccountCenter.AccessToken();
             token = RemoveTimeSpan(token);
             var id = Loginwindow.SigninedUser.ID.ToString();
             var app = "YOUR_APP_ID";

@@ -91,11 +91,11 @@ namespace PeldaRel.UI.ServiceUI
         private IEnumerator SetHeadImage()
         {
             yield return null;
-            while (!Common.AccountCenter.HeadImage)
+            while (!PeldaRel.Common.AccountCenter.HeadImage)
             {
                 yield return new WaitForEndOfFrame();
             }
-            headImage.texture = Common.AccountCenter.HeadImage;
+            headImage.texture = PeldaRel.Common.AccountCenter.HeadImage;
             headImage.material = ResMgr.CreateRoundedUIMaterial(11, 22, 22);
         }
 
