@@ -167,7 +167,7 @@ namespace PeldaRel.UI
 
             // Seven categories are laid out in rows of 5, so the 57 high group holds two rows of
             // 26 high buttons.
-            dubbingCategoryToggleGroup = new TextButtonToggle("Dubbing Categories Toggle Group", new string[] { "通用", "童声", "客服", "英文", "方言", "文学", "直播" }, new Vector2(340, 57), new Vector2(46, 26), TTSController.OnSelectType, row: 5);
+            dubbingCategoryToggleGroup = new TextButtonToggle("Dubbing Categories Toggle Group", new string[] { "通用", "童声", "客服", "英文", "方言", "文学", "直播" }, new Vector2(340, 57), new Vector2(46, 26), TTSController.OnSelectType, spacing: 5);
             dubbingCategoryToggleGroup.AddDoloyoutFun(OnDoLayout);
 
             dubbingCharacterScrollView = new PeldaRel.UI.TTS.ListView("Dubbing Characters Scroll View", new Vector2(340, 230), new Vector2(165, 50));

@@ -83,7 +83,7 @@ namespace PeldaRel.UI
         {
             yield return null;
             //获取文本的资源类型
-            var mRes = CanvasEditor.GetAssetType("文本");
+            var mRes = PeldaRelEditor.Editor.CanvasEditor.GetAssetType("文本");
             if (mRes is AnimizAssetResourcesSolid animizAssetResources)
             {
                 assetType = animizAssetResources.Asset;

@@ -173,12 +173,12 @@ namespace PeldaRel.UI
                                               new[] { "通用", "童声", "客服", "英文", "方言", "文学", "直播" },
                                               new Vector2(310, 57),                                       
                                               new Vector2(46, 26),                                           
-                                              TTSController.OnSelectType, row:5);
+                                              TTSController.OnSelectType, spacing:5);
             // The list height depends on the type toggle's row layout, so it is recomputed
             // whenever the toggle lays itself out.
             typeToggle.AddDoloyoutFun(OnDoLayout);
 
-            listView = new ListView("角色列表", new Vector2(310, 290), new Vector2(150, 50), direction: (int)ListView.Direction.Vertical);
+            listView = new ListView("角色列表", new Vector2(310, 290), new Vector2(150, 50));
             listView.OnClickItem = TTSController.OnSelectItem;
 
             container.AddElements(loadingPnl);
@@ -193,7 +193,7 @@ namespace PeldaRel.UI
 
         private void CreateRemain(UGUILayout container)
         {
-            onlineTipLabel = new TipsLabel("剩余彩点:",0, 0, new Vector2(200, 36), colors["文本图标"], type: TipsType.label_value_value);
+            onlineTipLabel = new TipsLabel("剩余彩点:",0, 0, new Vector2(200, 36), colors["文本图标"], 0, type: TipsType.label_value_value);
 
             TextButton buyBtn = new TextButton("购买彩点", new[] { colors["购买背景色"], colors["购买背景色"] }, colors["购买文本色"], TTSController.OnBuy);
             buyBtn.AddGUI(UGUILayoutOptions.Size(62, 26, UGUILayoutOption.Align.Right, anchorx:-5));

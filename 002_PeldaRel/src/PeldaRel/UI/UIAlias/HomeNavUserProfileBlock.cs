@@ -102,7 +102,7 @@ namespace PeldaRel.UI.UIAlias
         internal void OnLoginOrRegister()
         {
             // Enterprise accounts are shown as pro: VIP icon, no membership button.
-            bool isProVert = AccountCenter.AuthEnterprise();
+            bool isProVert = AccountCenter.AuthEnterprise(false);
             SetUserProfileState(Loginwindow.SigninedUser.userName, true, isProVert);
         }
 
