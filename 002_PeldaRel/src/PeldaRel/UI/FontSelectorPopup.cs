@@ -220,7 +220,7 @@ namespace PeldaRel.UI
             // after a search. An entry in neither list counts as Chinese.
             var isCN = !en_Fonts.Contains(data);
             
-            var info = FontCenter.GetFontInfo(data, isCN);
+            var info = PeldaRelEditor.Editor.FontCenter.GetFontInfo(data, isCN);
             
             SetVisible(false);
 
