@@ -554,7 +554,7 @@ namespace PeldaRel.UI.TTS
             Tuple<string, string, AudioFormat, string, int, int> parm = new Tuple<string, string, AudioFormat, string, int, int>(
                         currentRole.RoleId,
                         currentService.code,
-                        AudioFormat.Mp3,
+                        AudioFormat.mp3,
                         currentSetting.text,
                         currentSetting.speed,
                         currentSetting.volume
@@ -902,7 +902,7 @@ namespace PeldaRel.UI.TTS
                    currentRole.RoleId,
                    currentSetting.text,
                    currentService,
-                   currentSetting.volume, AudioFormat.Mp3, currentSetting.speed,
+                   currentSetting.volume, AudioFormat.mp3, currentSetting.speed,
                    false
                    );
             if (!string.IsNullOrEmpty(tempFile))
