@@ -5,6 +5,7 @@ using UnityGUIFramework.Essential;
 using UnityEngine;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI {
     /// <summary>

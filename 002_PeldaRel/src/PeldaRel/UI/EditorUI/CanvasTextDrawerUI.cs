@@ -7,6 +7,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.ExAssets;
 using PeldaRel.UI;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EditorUI
 {

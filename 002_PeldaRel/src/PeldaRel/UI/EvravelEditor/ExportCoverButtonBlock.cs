@@ -7,6 +7,7 @@ using UnityEngine.Networking;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EvravelEditor
 {

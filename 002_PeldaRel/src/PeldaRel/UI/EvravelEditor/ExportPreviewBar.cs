@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
 using InputField = UnityEngine.UI.InputField;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EvravelEditor
 {

@@ -5,6 +5,7 @@ using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
 using PeldaRel.FIleBrowser;
 using InputField = UnityEngine.UI.InputField;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EvravelEditor
 {

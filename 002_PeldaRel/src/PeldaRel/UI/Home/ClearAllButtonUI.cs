@@ -7,6 +7,7 @@ using LitJson;
 using Evravel.AnimizRest;
 using PeldaRel.UI.Common;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.Home
 {

@@ -6,6 +6,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using static ResMgr;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.Home
 {

@@ -9,6 +9,7 @@ using System.IO;
 using UnityEngine.Video;
 using PeldaRel.UI.EditorUI;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.Home
 {

@@ -7,6 +7,7 @@ namespace PeldaRel.UI.ServiceUI
     using UnityGUIFramework.Core;
     using UnityGUIFramework.Essential;
     using Image = UnityEngine.UI.Image;
+    using Button = UnityEngine.UI.Button;
     [Alias(prefabName = "HomeUi/UserProfilePanel")]
     public class UserProfilePanelCom : Interactable
     {
