@@ -15,7 +15,6 @@ public class mResources
     public string Icon;
     public string AssetID;
     public bool AllowImport = true;
-    public bool AllowSearch = true;
     /// <summary>
     /// Thumbnails are scaled to fit the tile.
     /// </summary>
