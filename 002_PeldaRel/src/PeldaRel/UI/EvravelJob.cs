@@ -1,8 +1,8 @@
 using QualaDex.Jobs;
-using Sirenix.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityGUIFramework;
 using UnityGUIFramework.Core;
 
 namespace PeldaRel.UI

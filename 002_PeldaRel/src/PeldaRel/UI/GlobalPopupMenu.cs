@@ -2,14 +2,14 @@ using QualaDex;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UGUIExtension;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using UGUIExtension.UGUILayouts.UnityEssential;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Evravel.AnimizRest;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI {
     /// <summary>

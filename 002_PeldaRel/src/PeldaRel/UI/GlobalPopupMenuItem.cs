@@ -4,6 +4,8 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI {
     /// <summary>

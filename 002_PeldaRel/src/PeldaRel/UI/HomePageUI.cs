@@ -1,10 +1,7 @@
 using HinxCor.Extend;
 using QualaDex;
-using QualaDex.CommonUI;
 using QualaDex.Menu;
-using QualaDex.MSG;
 using QualaDex.Serializable;
-using QualaDex.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +13,7 @@ using UnityGUIFramework.Instance;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.Home;
 using PeldaRel.UI.EvravelEditor;
-using PeldaRel.UI.Service;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI
 {

@@ -1,4 +1,3 @@
-using AM3D.program;
 using PeldaRel.UI;
 using Screen = UnityEngine.Screen;
 using UnityEngine;
@@ -10,7 +9,6 @@ using PeldaRel.Common;
 using UnityEngine.UI;
 using PeldaRel.UI.Subtitles;
 using PeldaRel.UI.TTS;
-using PeldaRel.Module.SubtitlesModule;
 
 namespace PeldaRel.UI
 {

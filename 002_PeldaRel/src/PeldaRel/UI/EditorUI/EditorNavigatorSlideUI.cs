@@ -6,6 +6,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Strong = H5.Strong;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

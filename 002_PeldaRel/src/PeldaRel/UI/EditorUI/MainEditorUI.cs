@@ -2,22 +2,21 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using CSharpUtil;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.DevelopTools;
+using static UnityGUIFramework.Core.UGUILayoutOptions;
 using UnityGUIFramework.Essential;
 using HinxCorLite.Basic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using static CSharpUtil.CSharpUtil_2023Y7M11D183118;
+using static CSharpUtil_2023Y7M11D183118;
 using UnityEngine.UI;
 using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.EditorUI;
 using PeldaRel.UI.Common;
-using PeldaRel.Utility;
 using static PeldaRelEditor;
 using LitJson;
+using Strong = H5.Strong;
 
 namespace PeldaRel.UI.EditorUI
 {
@@ -193,7 +192,7 @@ namespace PeldaRel.UI.EditorUI
             {
                 // Checked on the physics tick; any change in the rect's hash marks the layout for
                 // refresh.
-                var hashLTRB = RectViewHash(Rect);
+                var hashLTRB = Rect.RectViewHash();
                 if (oldHash != hashLTRB)
                 {
                     refresh = true;

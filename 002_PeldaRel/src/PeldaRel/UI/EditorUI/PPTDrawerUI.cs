@@ -3,7 +3,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
+using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 using PeldaRel.Module.BuildBoard;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel;
-using static PeldaRel.Serialization.SaveAndLoadModule;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -1,4 +1,3 @@
-using TMPro;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,6 +6,8 @@ using System;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using Evravel.AnimizRest;
+using Image = UnityEngine.UI.Image;
+using ToggleGroup = UnityGUIFramework.Essential.ToggleGroup;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -6,6 +6,8 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EvravelEditor
 {

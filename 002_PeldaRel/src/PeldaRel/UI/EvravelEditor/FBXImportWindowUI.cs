@@ -4,6 +4,8 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
 using PeldaRel.FIleBrowser;
+using InputField = UnityEngine.UI.InputField;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.EvravelEditor
 {

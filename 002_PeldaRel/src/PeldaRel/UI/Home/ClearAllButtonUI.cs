@@ -5,8 +5,9 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using LitJson;
 using Evravel.AnimizRest;
-using PeldaRel.UI.Controllers;
 using PeldaRel.UI.Common;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.Home
 {

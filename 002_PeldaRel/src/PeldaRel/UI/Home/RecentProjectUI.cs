@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.DevelopTools;
 using UnityGUIFramework.Essential;
 using static ResMgr;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.UI.Home
 {

@@ -6,6 +6,8 @@ namespace PeldaRel.UI.ServiceUI
     using UnityEngine.UI;
     using UnityGUIFramework.Core;
     using UnityGUIFramework.Essential;
+    using Image = UnityEngine.UI.Image;
+    using Button = UnityEngine.UI.Button;
     [Alias(prefabName = "HomeUi/UserProfilePanel")]
     public class UserProfilePanelCom : Interactable
     {
@@ -90,11 +92,11 @@ namespace PeldaRel.UI.ServiceUI
         private IEnumerator SetHeadImage()
         {
             yield return null;
-            while (!Common.AccountCenter.HeadImage)
+            while (!PeldaRel.Common.AccountCenter.HeadImage)
             {
                 yield return new WaitForEndOfFrame();
             }
-            headImage.texture = Common.AccountCenter.HeadImage;
+            headImage.texture = PeldaRel.Common.AccountCenter.HeadImage;
             headImage.material = ResMgr.CreateRoundedUIMaterial(11, 22, 22);
         }
 

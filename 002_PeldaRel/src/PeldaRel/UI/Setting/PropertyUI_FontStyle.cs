@@ -1,6 +1,6 @@
-using TriLibCore.M3D;
 using UnityEngine;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

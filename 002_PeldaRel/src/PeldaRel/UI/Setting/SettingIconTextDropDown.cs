@@ -1,8 +1,9 @@
 using System;
-using ResMgr;
+using static ResMgr;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.UI.Setting
 {

@@ -5,14 +5,15 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using HinxCor.util;
+using Evravel;
 using Evravel.TTS.Data;
 using Evravel.TTS.Data.Response;
 using Evravel.TTS.Data.Role;
 using Evravel.TTS.Data.Task;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityGUIFramework.Core;
 using PeldaRel.Common;
-using PeldaRel.DB.Nosql;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
@@ -553,7 +554,7 @@ namespace PeldaRel.UI.TTS
             Tuple<string, string, AudioFormat, string, int, int> parm = new Tuple<string, string, AudioFormat, string, int, int>(
                         currentRole.RoleId,
                         currentService.code,
-                        AudioFormat.Mp3,
+                        AudioFormat.mp3,
                         currentSetting.text,
                         currentSetting.speed,
                         currentSetting.volume
@@ -647,7 +648,7 @@ namespace PeldaRel.UI.TTS
 
         private void CompletedTTSWindow(TTSData data)
         {
-            TTSModule.CreateTTS(data);
+            PeldaRelEditor.Editor.TTSModule.CreateTTS(data);
             GlobalCanvas.Singleton.CloseTTSWindow();
             LockPnl(true);
         }
@@ -901,7 +902,7 @@ namespace PeldaRel.UI.TTS
                    currentRole.RoleId,
                    currentSetting.text,
                    currentService,
-                   currentSetting.volume, AudioFormat.Mp3, currentSetting.speed,
+                   currentSetting.volume, AudioFormat.mp3, currentSetting.speed,
                    false
                    );
             if (!string.IsNullOrEmpty(tempFile))

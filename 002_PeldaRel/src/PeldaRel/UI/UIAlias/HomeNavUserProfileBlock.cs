@@ -1,4 +1,3 @@
-using AM3D.program;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,7 @@ using PeldaRel.UI.UIAlias;
 namespace PeldaRel.UI.UIAlias
 {
     [Alias(prefabName = "HomeUI/UserProfileBlock")]
-    class HomeNavUserProfileBlock : UIElement
+    public class HomeNavUserProfileBlock : UIElement
     {
         [SerializeField]
         private Button loginRegister;
@@ -37,7 +36,7 @@ namespace PeldaRel.UI.UIAlias
 
         protected override void Start()
         {
-            var preset = App.Setting.Get<UGUITextPreset>("NormalTextStyle");
+            var preset = AM3D.program.App.Setting.Get<UGUITextPreset>("NormalTextStyle");
             preset?.ApplyTo(userNameText);
 
             // If the prefab has no login button assigned, one is created from a shared prefab,
@@ -103,7 +102,7 @@ namespace PeldaRel.UI.UIAlias
         internal void OnLoginOrRegister()
         {
             // Enterprise accounts are shown as pro: VIP icon, no membership button.
-            bool isProVert = AccountCenter.AuthEnterprise();
+            bool isProVert = AccountCenter.AuthEnterprise(false);
             SetUserProfileState(Loginwindow.SigninedUser.userName, true, isProVert);
         }
 
