@@ -4,6 +4,8 @@ using System;
 
 namespace UnityEngine
 {
+    [Flags] public enum AdditionalCanvasShaderChannels { None = 0, TexCoord1 = 1, TexCoord2 = 2, TexCoord3 = 4, Normal = 8, Tangent = 16 }
+
     public class Texture : Object
     {
         public virtual int width { get; set; }
@@ -47,6 +49,14 @@ namespace UnityEngine
         public bool pixelPerfect { get; set; }
         public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1f;
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100f;
+        public bool overrideSorting { get; set; }
+        public bool overridePixelPerfect { get; set; }
+        public int sortingLayerID { get; set; }
+        public int targetDisplay { get; set; }
+        public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }
+        public static void ForceUpdateCanvases() { }
         public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 
         void Update()
@@ -66,6 +76,7 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
     }
 
     /// <summary>Holds a graphic's colour, which a cross-fade moves towards its target over time.</summary>
@@ -73,6 +84,7 @@ namespace UnityEngine
     {
         Color m_From = Color.white, m_To = Color.white;
         float m_Start, m_Duration;
+        public bool cull { get; set; }
         public Color GetColor()
         {
             if (m_Duration <= 0) return m_To;

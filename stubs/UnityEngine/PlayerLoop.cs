@@ -235,6 +235,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.BeginFrame();
+            Input.BeginFrame();
             while (s_MainThread.TryDequeue(out var action))
             {
                 try { action(); } catch (Exception ex) { Debug.LogException(ex); }

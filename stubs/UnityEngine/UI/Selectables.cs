@@ -20,11 +20,52 @@ namespace UnityEngine.UI
         public float fadeDuration { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    /// <summary>Tracks pointer and selection state from the pointer events it is sent.</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+
+        bool m_PointerInside, m_PointerDown, m_HasSelection;
         public Graphic targetGraphic { get; set; }
         public ColorBlock colors { get; set; }
+        public Transition transition { get; set; } = Transition.ColorTint;
         public bool interactable { get; set; } = true;
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+
+        public virtual bool IsInteractable()
+        {
+            for (var t = transform; t != null; t = t.parent)
+                foreach (var g in t.GetComponents<CanvasGroup>()) if (!g.interactable) return false;
+            return interactable;
+        }
+        protected SelectionState currentSelectionState =>
+            !IsInteractable() ? SelectionState.Disabled : m_PointerDown ? SelectionState.Pressed : m_HasSelection ? SelectionState.Selected
+            : m_PointerInside ? SelectionState.Highlighted : SelectionState.Normal;
+        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
+        void Evaluate() => DoStateTransition(currentSelectionState, false);
+
+        public virtual void Select()
+        {
+            if (EventSystem.current == null) return;
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            if (IsInteractable()) Select();
+            m_PointerDown = true; Evaluate();
+        }
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            m_PointerDown = false; Evaluate();
+        }
+        public virtual void OnPointerEnter(PointerEventData eventData) { m_PointerInside = true; Evaluate(); }
+        public virtual void OnPointerExit(PointerEventData eventData) { m_PointerInside = false; Evaluate(); }
+        public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; Evaluate(); }
+        public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; Evaluate(); }
+        protected override void OnDisable() { m_PointerInside = m_PointerDown = m_HasSelection = false; base.OnDisable(); }
     }
 
     public class Toggle : Selectable
