@@ -83,12 +83,32 @@ namespace UnityEngine
             Blend(colorKeys, time, k => k.time, k => k.color.b), Blend(alphaKeys, time, k => k.time, k => k.alpha));
     }
 
-    public class Motion : Object { }
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+
+    /// <summary>A motion's facts as its asset gives them.</summary>
+    public class Motion : Object
+    {
+        public float averageDuration { get; set; }
+        public float averageAngularSpeed { get; set; }
+        public Vector3 averageSpeed { get; set; }
+        public float apparentSpeed { get; set; }
+        public bool isLooping { get; set; }
+        public bool legacy { get; set; }
+        public bool isHumanMotion { get; set; }
+    }
 
     public sealed class AnimationClip : Motion
     {
         public float length { get; set; }
         public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public Bounds localBounds { get; set; }
+        public bool humanMotion => isHumanMotion;
+        public bool empty { get; set; } = true;
+        public bool hasRootCurves { get; set; }
+        public bool hasMotionCurves { get; set; }
+        public bool hasMotionFloatCurves { get; set; }
+        public bool hasGenericRootTransform { get; set; }
     }
 
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }

@@ -1,6 +1,9 @@
 // Stand-in for Unity's asset types and loading (UnityEngine.CoreModule): textures, sprites,
 // fonts and Resources. Nothing is drawn: an asset holds its size and name only.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -10,11 +13,110 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
+        public virtual bool isReadable => true;
+        public TextureWrapMode wrapMode { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public int anisoLevel { get; set; } = 1;
+        public virtual IntPtr GetNativeTexturePtr() => IntPtr.Zero;
     }
 
+    /// <summary>A texture holds its pixels (row 0 at the bottom, as in Unity); images are read and written with System.Drawing.</summary>
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        Color[] m_Pixels;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color[width * height]; name = ""; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
+        public Texture2D(int width, int height, UnityEngine.Experimental.Rendering.GraphicsFormat format, UnityEngine.Experimental.Rendering.TextureCreationFlags flags) : this(width, height) { }
+        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
+
+        public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
+        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
+        public void SetPixels(Color[] colors) { if (colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height"); Array.Copy(colors, m_Pixels, colors.Length); }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
+        public bool Resize(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color[width * height]; return true; }
+        /// <summary>Nothing is rendered, so the pixels read from the active render target are clear.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+            for (int y = 0; y < (int)source.height; y++) for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.clear);
+        }
+
+        public bool LoadImage(byte[] data) => LoadImage(data, false);
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            try
+            {
+                using (var ms = new System.IO.MemoryStream(data))
+                using (var bmp = new System.Drawing.Bitmap(ms))
+                {
+                    width = bmp.Width; height = bmp.Height;
+                    m_Pixels = new Color[width * height];
+                    for (int y = 0; y < height; y++)
+                        for (int x = 0; x < width; x++)
+                        {
+                            var c = bmp.GetPixel(x, height - 1 - y);
+                            m_Pixels[y * width + x] = new Color32(c.R, c.G, c.B, c.A);
+                        }
+                }
+                return true;
+            }
+            catch (ArgumentException) { return false; }
+        }
+        byte[] Encode(System.Drawing.Imaging.ImageFormat format)
+        {
+            using (var bmp = new System.Drawing.Bitmap(Math.Max(1, width), Math.Max(1, height)))
+            {
+                for (int y = 0; y < height; y++)
+                    for (int x = 0; x < width; x++)
+                    {
+                        Color32 c = m_Pixels[y * width + x];
+                        bmp.SetPixel(x, height - 1 - y, System.Drawing.Color.FromArgb(c.a, c.r, c.g, c.b));
+                    }
+                using (var ms = new System.IO.MemoryStream()) { bmp.Save(ms, format); return ms.ToArray(); }
+            }
+        }
+        public byte[] EncodeToPNG() => Encode(System.Drawing.Imaging.ImageFormat.Png);
+        public byte[] EncodeToJPG() => Encode(System.Drawing.Imaging.ImageFormat.Jpeg);
+        public byte[] EncodeToJPG(int quality) => EncodeToJPG();
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] m_Bytes;
+        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+        public string text => System.Text.Encoding.UTF8.GetString(m_Bytes);
+        public byte[] bytes => (byte[])m_Bytes.Clone();
+    }
+
+    /// <summary>Unity's bundle format is not read: a bundle is known by its name and holds no assets.</summary>
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+        internal static AssetBundle FromBytes(string name, byte[] data) => data == null ? null : new AssetBundle { name = name };
+        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? FromBytes(Path.GetFileNameWithoutExtension(path), new byte[0]) : null;
+        public static AssetBundle LoadFromStream(Stream stream) => stream == null ? null : FromBytes("", new byte[0]);
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
+        {
+            var req = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
+            req.Complete();
+            return req;
+        }
+        public bool Contains(string name) => m_Assets.ContainsKey(name);
+        public Object LoadAsset(string name) => m_Assets.TryGetValue(name, out var o) ? o : null;
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name) as T;
+        public Object[] LoadAllAssets() => m_Assets.Values.ToArray();
+        public T[] LoadAllAssets<T>() where T : Object => m_Assets.Values.OfType<T>().ToArray();
+        public void Unload(bool unloadAllLoadedObjects) { if (unloadAllLoadedObjects) foreach (var o in m_Assets.Values) Destroy(o); m_Assets.Clear(); }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
     }
 
     public sealed class Sprite : Object
@@ -32,8 +134,14 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
+    /// <summary>No asset is built in beyond GetBuiltinResource's blanks: Load finds nothing (null).</summary>
     public static class Resources
     {
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type systemTypeInstance) => null;
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+
         public static T GetBuiltinResource<T>(string path) where T : Object
         {
             var asset = (T)Activator.CreateInstance(typeof(T), true);

@@ -36,6 +36,39 @@ namespace UnityEngine
             Array.Copy(data, 0, m_Data, start, n);
             return true;
         }
+        /// <summary>Reads a PCM (8/16/24/32-bit integer or 32-bit float) WAV file; null when it is not one.</summary>
+        internal static AudioClip FromWav(byte[] d)
+        {
+            if (d == null || d.Length < 12 || System.Text.Encoding.ASCII.GetString(d, 0, 4) != "RIFF" || System.Text.Encoding.ASCII.GetString(d, 8, 4) != "WAVE") return null;
+            int format = 0, ch = 0, rate = 0, bits = 0, pos = 12;
+            while (pos + 8 <= d.Length)
+            {
+                var id = System.Text.Encoding.ASCII.GetString(d, pos, 4);
+                var size = BitConverter.ToInt32(d, pos + 4);
+                var body = pos + 8;
+                if (id == "fmt ") { format = BitConverter.ToInt16(d, body); ch = BitConverter.ToInt16(d, body + 2); rate = BitConverter.ToInt32(d, body + 4); bits = BitConverter.ToInt16(d, body + 14); }
+                else if (id == "data" && ch > 0 && bits > 0)
+                {
+                    var bytesPer = bits / 8;
+                    var count = Math.Min(size, d.Length - body) / bytesPer;
+                    var data = new float[count];
+                    for (int i = 0; i < count; i++)
+                    {
+                        var o = body + i * bytesPer;
+                        switch (bits)
+                        {
+                            case 8: data[i] = (d[o] - 128) / 128f; break;
+                            case 16: data[i] = BitConverter.ToInt16(d, o) / 32768f; break;
+                            case 24: data[i] = ((d[o] << 8 | d[o + 1] << 16 | d[o + 2] << 24) >> 8) / 8388608f; break;
+                            default: data[i] = format == 3 ? BitConverter.ToSingle(d, o) : BitConverter.ToInt32(d, o) / 2147483648f; break;
+                        }
+                    }
+                    return new AudioClip { samples = count / ch, channels = ch, frequency = rate, m_Data = data, name = "" };
+                }
+                pos = body + size + (size & 1);
+            }
+            return null;
+        }
         public bool LoadAudioData() => true;
         public bool UnloadAudioData() => true;
     }
@@ -63,6 +96,16 @@ namespace UnityEngine
         public float spatialBlend { get; set; }
         public float reverbZoneMix { get; set; } = 1f;
         public int priority { get; set; } = 128;
+        public bool ignoreListenerVolume { get; set; }
+        public bool spatialize { get; set; }
+        public bool spatializePostEffects { get; set; }
+        public bool bypassEffects { get; set; }
+        public bool bypassListenerEffects { get; set; }
+        public bool bypassReverbZones { get; set; }
+        public float dopplerLevel { get; set; } = 1f;
+        public float spread { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
 
         float Elapsed => m_Playing ? (Time.realtimeSinceStartup - m_StartedAt) * pitch : 0f;
         public bool isPlaying

@@ -109,6 +109,7 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector4[] tangents { get; set; } = new Vector4[0];
         public Color[] colors { get; set; } = new Color[0];
+        public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Vector2[] uv3 { get; set; } = new Vector2[0];
@@ -239,6 +240,8 @@ namespace UnityEngine
         public Color endColor { get; set; } = Color.white;
         public bool loop { get; set; }
         public LineTextureMode textureMode { get; set; }
+        public int numCornerVertices { get; set; }
+        public int numCapVertices { get; set; }
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, value); }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
         public Vector3 GetPosition(int index) => m_Positions[index];
@@ -278,6 +281,12 @@ namespace UnityEngine
         public LightRenderMode renderMode { get; set; }
         public LightBakingOutput bakingOutput { get; set; }
         public LightShadowCasterMode lightShadowCasterMode { get; set; }
+        public Flare flare { get; set; }
+        public Texture cookie { get; set; }
+        public float cookieSize { get; set; } = 10f;
+        public float[] layerShadowCullDistances { get; set; } = new float[32];
+        public float colorTemperature { get; set; } = 6570f;
+        public int shadowCustomResolution { get; set; } = -1;
     }
     public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
 
@@ -364,6 +373,9 @@ namespace UnityEngine
         public RenderTextureDescriptor descriptor { get; set; }
         public RenderTextureMemoryless memorylessMode { get; set; }
         public VRTextureUsage vrUsage { get; set; }
+        public TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
+        public bool useDynamicScale { get; set; }
+        public bool isPowerOfTwo { get; set; }
         public bool IsCreated() => m_Created;
         bool m_Created;
         public bool Create() => m_Created = true;

@@ -26,6 +26,7 @@ namespace UnityEngine
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception?.ToString() ?? "Null", exception?.StackTrace);
         public static void LogException(Exception exception, Object context) => LogException(exception);
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
     public static class Application
@@ -37,6 +38,19 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
+        /// <summary>The product's name and version as the player's settings give them.</summary>
+        public static string productName { get; set; } = "";
+        public static string version { get; set; } = "";
+        /// <summary>Opens the address with the system's handler (xdg-open, or the shell).</summary>
+        public static void OpenURL(string url)
+        {
+            try
+            {
+                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", url);
+                else Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            }
+            catch (Exception ex) { Debug.LogWarning("OpenURL: " + ex.Message); }
+        }
         public static void Quit() => PlayerLoop.QuitRequested = true;
     }
 
@@ -45,17 +59,20 @@ namespace UnityEngine
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         static float s_LastFrame;
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
+        /// <summary>Scaled time: it runs at timeScale from the first frame's wall-clock time.</summary>
         public static float time { get; private set; }
-        public static float unscaledTime => time;
-        public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
+        public static float unscaledTime { get; private set; }
+        public static float deltaTime => unscaledDeltaTime * timeScale;
+        public static float unscaledDeltaTime { get; private set; }
+        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static void BeginFrame()
         {
             var now = realtimeSinceStartup;
-            deltaTime = frameCount == 0 ? 0 : now - s_LastFrame;
+            unscaledDeltaTime = frameCount == 0 ? 0 : now - s_LastFrame;
             s_LastFrame = now;
-            time = now;
+            unscaledTime = now;
+            time = frameCount == 0 ? now : time + deltaTime;
             frameCount++;
         }
     }
@@ -147,9 +164,56 @@ namespace UnityEngine
         public int order { get; set; }
     }
 
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute
+    {
+        public readonly string header;
+        public HeaderAttribute(string header) { this.header = header; }
+    }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TooltipAttribute : Attribute
+    {
+        public readonly string tooltip;
+        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+    }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class TextAreaAttribute : Attribute
+    {
+        public readonly int minLines, maxLines;
+        public TextAreaAttribute() : this(3, 3) { }
+        public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
+    }
+    [AttributeUsage(AttributeTargets.Class)]
+    public class DefaultExecutionOrder : Attribute
+    {
+        public int order { get; }
+        public DefaultExecutionOrder(int order) { this.order = order; }
+    }
+
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+}
+
+namespace UnityEngine.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public string oldName { get; }
+        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+    }
+}
+
+namespace UnityEngine.Scripting
+{
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Constructor, Inherited = false)]
+    public class PreserveAttribute : Attribute { }
+}
+
+namespace UnityEngine.TextCore.LowLevel
+{
+    public enum GlyphRenderMode { SMOOTH_HINTED = 4121, SMOOTH = 4117, RASTER_HINTED = 4122, RASTER = 4118, SDF = 4134, SDF8 = 8230, SDF16 = 16422, SDF32 = 32806, SDFAA_HINTED = 4169, SDFAA = 4165 }
 }

@@ -92,6 +92,43 @@ namespace UnityEngine
             return new Vector3(Div(d.x, m_LocalScale.x), Div(d.y, m_LocalScale.y), Div(d.z, m_LocalScale.z));
         }
 
+        public bool hasChanged { get; set; } = true;
+        public int hierarchyCount { get { var n = 1; foreach (var c in m_Children) n += c.hierarchyCount; return n; } }
+        public int hierarchyCapacity => root.hierarchyCount;
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                var local = Matrix4x4.TRS(localPosition, m_LocalRotation, m_LocalScale);
+                return m_Parent != null ? m_Parent.localToWorldMatrix * local : local;
+            }
+        }
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                var inv = Matrix4x4.Scale(new Vector3(Div(1, m_LocalScale.x), Div(1, m_LocalScale.y), Div(1, m_LocalScale.z)))
+                          * Matrix4x4.Rotate(Quaternion.Inverse(m_LocalRotation)) * Matrix4x4.Translate(-localPosition);
+                return m_Parent != null ? inv * m_Parent.worldToLocalMatrix : inv;
+            }
+        }
+
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var d = worldPosition - position;
+            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+        /// <summary>Euler angles in local space (Space.Self).</summary>
+        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
         public int GetSiblingIndex() => m_Parent?.m_Children.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
@@ -144,6 +181,11 @@ namespace UnityEngine
         public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set => m_AnchoredPosition = value; }
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        public Vector3 anchoredPosition3D
+        {
+            get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z);
+            set { m_AnchoredPosition = value; m_LocalPosition.z = value.z; }
+        }
 
         Rect ParentRect => (m_Parent as RectTransform)?.rect ?? Rect.zero;
 

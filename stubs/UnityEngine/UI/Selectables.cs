@@ -111,9 +111,33 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
+        public ContentType contentType { get; set; }
+        public LineType lineType { get; set; }
+        public int characterLimit { get; set; }
         string m_Text = "";
+        int m_Caret, m_Anchor;
+
+        /// <summary>Focused from ActivateInputField (or being selected) until DeactivateInputField, which ends the edit.</summary>
+        public bool isFocused { get; private set; }
+        public void ActivateInputField() { if (IsInteractable() && isActiveAndEnabled) isFocused = true; }
+        public void DeactivateInputField()
+        {
+            if (!isFocused) return;
+            isFocused = false;
+            onEndEdit.Invoke(m_Text);
+        }
+        public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
+        public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+
+        public int caretPosition { get => m_Caret; set => m_Caret = m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); }
+        public int selectionAnchorPosition { get => m_Anchor; set => m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); }
+        public int selectionFocusPosition { get => m_Caret; set => m_Caret = Mathf.Clamp(value, 0, m_Text.Length); }
+        public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
+        public void MoveTextStart(bool shift) { m_Caret = 0; if (!shift) m_Anchor = 0; }
 
         /// <summary>Setting the text raises onValueChanged and updates the text graphic, as typing does.</summary>
         public string text
@@ -122,6 +146,7 @@ namespace UnityEngine.UI
             set
             {
                 value = value ?? "";
+                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;

@@ -31,8 +31,12 @@ namespace UnityEngine.Video
         public event EventHandler started;
         public event EventHandler loopPointReached;
         public event EventHandler seekCompleted;
+        public delegate void TimeEventHandler(VideoPlayer source, double seconds);
         public event ErrorEventHandler errorReceived;
         public event FrameReadyEventHandler frameReady;
+        /// <summary>Never raised: the stand-in drops no frame and needs no resync.</summary>
+        public event EventHandler frameDropped;
+        public event TimeEventHandler clockResyncOccurred;
 
         double m_Time;
         float m_StartedAt;
@@ -74,6 +78,8 @@ namespace UnityEngine.Video
             get { var t = m_Time + (isPlaying ? (Time.realtimeSinceStartup - m_StartedAt) * playbackSpeed : 0); return length > 0 ? Math.Min(t, length) : t; }
             set { m_Time = value; m_StartedAt = Time.realtimeSinceStartup; seekCompleted?.Invoke(this); }
         }
+        /// <summary>The playback clock: the same as time, since no frame lags behind.</summary>
+        public double clockTime => time;
         public long frame
         {
             get => (long)(time * frameRate);
