@@ -137,10 +137,12 @@ namespace UnityEngine
         public void SetTriangles(int[] triangles, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); m_SubMeshes[submesh] = triangles ?? new int[0]; }
         public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh);
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
+        public void SetVertices(Vector3[] inVertices) => vertices = (Vector3[])inVertices.Clone();
         public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
-        public void SetUVs(int channel, List<Vector2> uvs)
+        public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, uvs.ToArray());
+        public void SetUVs(int channel, Vector2[] uvs)
         {
-            var a = uvs.ToArray();
+            var a = (Vector2[])uvs.Clone();
             switch (channel) { case 0: uv = a; break; case 1: uv2 = a; break; case 2: uv3 = a; break; case 3: uv4 = a; break; case 4: uv5 = a; break; case 5: uv6 = a; break; case 6: uv7 = a; break; default: uv8 = a; break; }
         }
         public void Clear()

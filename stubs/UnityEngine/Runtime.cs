@@ -3,6 +3,7 @@
 // console; time is the wall clock since start.
 using System;
 using System.Diagnostics;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -190,6 +191,74 @@ namespace UnityEngine
         public DefaultExecutionOrder(int order) { this.order = order; }
     }
 
+    public enum TextAlignment { Left, Center, Right }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException() { }
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
+    /// <summary>Unity's random numbers, from one System.Random; max is exclusive for ints, inclusive for floats.</summary>
+    public static class Random
+    {
+        static readonly System.Random s_Random = new System.Random();
+        public static int Range(int minInclusive, int maxExclusive) { lock (s_Random) return maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive); }
+        public static float Range(float minInclusive, float maxInclusive) { lock (s_Random) return minInclusive + (float)s_Random.NextDouble() * (maxInclusive - minInclusive); }
+    }
+
+    public static class ColorUtility
+    {
+        /// <summary>Reads #RGB, #RRGGBB, #RGBA, #RRGGBBAA or a colour name.</summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = Color.black;
+            if (string.IsNullOrEmpty(htmlString)) return false;
+            if (htmlString[0] != '#')
+            {
+                switch (htmlString.ToLowerInvariant())
+                {
+                    case "red": color = Color.red; return true;
+                    case "green": color = new Color(0, 0.5f, 0); return true;
+                    case "blue": color = Color.blue; return true;
+                    case "white": color = Color.white; return true;
+                    case "black": color = Color.black; return true;
+                    case "yellow": color = new Color(1, 1, 0); return true;
+                    case "cyan": color = Color.cyan; return true;
+                    case "magenta": color = Color.magenta; return true;
+                    case "grey": case "gray": color = new Color(0.5f, 0.5f, 0.5f); return true;
+                    default: return false;
+                }
+            }
+            var hex = htmlString.Substring(1);
+            if (hex.Length == 3 || hex.Length == 4) hex = string.Concat(hex.Select(c => new string(c, 2)));
+            if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out var v)) return false;
+            if (hex.Length == 6) v = (v << 8) | 0xFF;
+            color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
+            return true;
+        }
+        public static string ToHtmlStringRGB(Color color) { Color32 c = color; return $"{c.r:X2}{c.g:X2}{c.b:X2}"; }
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor { get; set; } = Color.black;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyleState normal { get; set; } = new GUIStyleState();
+        public int fontSize { get; set; }
+    }
+
+    /// <summary>Immediate-mode GUI: the player sends no OnGUI, and these draw nothing.</summary>
+    public static class GUILayout
+    {
+        public static void BeginArea(Rect screenRect) { }
+        public static void EndArea() { }
+        public static void Label(string text, GUIStyle style) { }
+    }
+
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
@@ -216,4 +285,10 @@ namespace UnityEngine.Scripting
 namespace UnityEngine.TextCore.LowLevel
 {
     public enum GlyphRenderMode { SMOOTH_HINTED = 4121, SMOOTH = 4117, RASTER_HINTED = 4122, RASTER = 4118, SDF = 4134, SDF8 = 8230, SDF16 = 16422, SDF32 = 32806, SDFAA_HINTED = 4169, SDFAA = 4165 }
+}
+
+namespace UnityEngine.Device
+{
+    /// <summary>Unity's per-device view of Application; callers only name it.</summary>
+    public static class Application { }
 }

@@ -246,6 +246,19 @@ namespace UnityEngine
             m_SizeDelta = s;
         }
 
+        /// <summary>Anchors the rect to the parent's edge, at the inset from it, with the size along that axis.</summary>
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            var axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
+            var end = edge == Edge.Top || edge == Edge.Right;
+            var a = m_AnchorMin; a[axis] = end ? 1 : 0; m_AnchorMin = a;
+            a = m_AnchorMax; a[axis] = end ? 1 : 0; m_AnchorMax = a;
+            var s = m_SizeDelta; s[axis] = size; m_SizeDelta = s;
+            var p = m_AnchoredPosition;
+            p[axis] = end ? -inset - size * (1 - m_Pivot[axis]) : inset + size * m_Pivot[axis];
+            m_AnchoredPosition = p;
+        }
+
         public void GetLocalCorners(Vector3[] corners)
         {
             var r = rect;

@@ -109,6 +109,9 @@ namespace UnityEngine.Networking
         public ulong downloadedBytes { get; private set; }
         public int timeout { get; set; }
 
+        public UnityWebRequest() { }
+        public UnityWebRequest(string url) { this.url = url; }
+
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri, downloadHandler = new DownloadHandlerBuffer() };
         public static UnityWebRequest Head(string uri) => new UnityWebRequest { url = uri, method = kHttpVerbHEAD };
 
