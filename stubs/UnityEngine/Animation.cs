@@ -118,9 +118,7 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
         public float defaultFloat { get; set; }
-        public int defaultInt { get; set; }
         public bool defaultBool { get; set; }
-        public int nameHash => name?.GetHashCode() ?? 0;
     }
 
     /// <summary>A controller: its clips, parameters and layers, as its asset gives them.</summary>
@@ -149,8 +147,6 @@ namespace UnityEngine
         public bool GetBool(string name) => Get(name, p => p.defaultBool);
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public float GetFloat(string name) => Get(name, p => p.defaultFloat);
-        public void SetInteger(string name, int value) => m_Values[name] = value;
-        public int GetInteger(string name) => Get(name, p => p.defaultInt);
         public void SetTrigger(string name) => m_Values[name] = true;
         public void ResetTrigger(string name) => m_Values[name] = false;
         public void Play(string stateName) => currentState = stateName;
@@ -168,20 +164,16 @@ namespace UnityEngine
     {
         public struct MinMaxCurve
         {
-            public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; this.constant = constant; constantMin = constantMax = constant; }
+            public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; this.constant = constant; constantMax = constant; }
             public ParticleSystemCurveMode mode { get; set; }
             public float constant { get; set; }
-            public float constantMin { get; set; }
             public float constantMax { get; set; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
         public struct Burst
         {
-            public Burst(float time, short count) { this.time = time; minCount = maxCount = count; }
             public float time { get; set; }
-            public short minCount { get; set; }
-            public short maxCount { get; set; }
         }
 
         internal readonly List<Burst> m_Bursts = new List<Burst>();
@@ -206,23 +198,21 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { m_System = system; }
             public int burstCount => m_System.m_Bursts.Count;
             public Burst GetBurst(int index) => m_System.m_Bursts[index];
-            public void SetBurst(int index, Burst burst) { while (m_System.m_Bursts.Count <= index) m_System.m_Bursts.Add(default); m_System.m_Bursts[index] = burst; }
         }
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
         public float time { get; set; }
 
         public void Play() => Play(true);
-        public void Play(bool withChildren) { isPlaying = true; isPaused = false; if (withChildren) foreach (var c in Children()) c.Play(false); }
+        public void Play(bool withChildren) { isPlaying = true; if (withChildren) foreach (var c in Children()) c.Play(false); }
         public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { isPaused = true; isPlaying = false; if (withChildren) foreach (var c in Children()) c.Pause(false); }
+        public void Pause(bool withChildren) { isPlaying = false; if (withChildren) foreach (var c in Children()) c.Pause(false); }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
-            isPlaying = false; isPaused = false;
+            isPlaying = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) time = 0;
             if (withChildren) foreach (var c in Children()) c.Stop(false, stopBehavior);
         }
@@ -232,7 +222,7 @@ namespace UnityEngine
         public void Simulate(float t, bool withChildren, bool restart, bool fixedTimeStep)
         {
             time = restart ? t : time + t;
-            isPaused = true; isPlaying = false;
+            isPlaying = false;
             if (withChildren) foreach (var c in Children()) c.Simulate(t, false, restart, fixedTimeStep);
         }
         IEnumerable<ParticleSystem> Children() => GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this);

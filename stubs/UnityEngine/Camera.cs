@@ -12,7 +12,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.tag == "MainCamera");
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
@@ -27,8 +26,6 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public bool forceIntoRenderTexture { get; set; }
         public CameraType cameraType { get; set; } = CameraType.Game;
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
         /// <summary>The viewport in normalised screen coordinates.</summary>
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
@@ -72,7 +69,6 @@ namespace UnityEngine
             return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         /// <summary>The ray from the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)

@@ -48,7 +48,6 @@ namespace UnityEngine
     public struct TextGenerationSettings
     {
         public Font font;
-        public Color color;
         public int fontSize;
         public float lineSpacing;
         public bool richText;
@@ -56,13 +55,10 @@ namespace UnityEngine
         public FontStyle fontStyle;
         public TextAnchor textAnchor;
         public bool alignByGeometry;
-        public bool resizeTextForBestFit;
-        public bool updateBounds;
         public VerticalWrapMode verticalOverflow;
         public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
         public Vector2 pivot;
-        public bool generateOutOfBounds;
     }
 
     public sealed class TextGenerator

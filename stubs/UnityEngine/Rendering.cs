@@ -11,7 +11,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
         /// <summary>Every shader name is known; the same name gives the same shader.</summary>
         public static Shader Find(string name)
@@ -22,15 +21,6 @@ namespace UnityEngine
                 return s;
             }
         }
-        public static int PropertyToID(string name)
-        {
-            lock (s_Ids)
-            {
-                if (!s_Ids.TryGetValue(name, out var id)) s_Ids[name] = id = s_Ids.Count + 1;
-                return id;
-            }
-        }
-        internal static string IdToName(int id) { lock (s_Ids) return s_Ids.FirstOrDefault(p => p.Value == id).Key; }
     }
 
     /// <summary>A material keeps its shader, keywords and float/colour/vector/texture properties by name.</summary>
@@ -41,11 +31,10 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; name = ""; }
         public Material(Material source)
         {
-            shader = source.shader; name = source.name; renderQueue = source.renderQueue;
+            shader = source.shader; name = source.name;
             CopyPropertiesFromMaterial(source);
         }
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
@@ -54,30 +43,18 @@ namespace UnityEngine
 
         T Get<T>(string name, T fallback) => m_Props.TryGetValue(name, out var v) && v is T t ? t : fallback;
         public bool HasProperty(string name) => m_Props.ContainsKey(name);
-        public bool HasProperty(int nameID) => HasProperty(Shader.IdToName(nameID) ?? "");
         public void SetFloat(string name, float value) => m_Props[name] = value;
-        public void SetFloat(int nameID, float value) => SetFloat(Shader.IdToName(nameID), value);
         public float GetFloat(string name) => Get(name, 0f);
-        public float GetFloat(int nameID) => GetFloat(Shader.IdToName(nameID) ?? "");
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => m_Props[name] = value;
-        public void SetColor(int nameID, Color value) => SetColor(Shader.IdToName(nameID), value);
         public Color GetColor(string name) => Get(name, m_Props.ContainsKey(name) ? default : Color.white);
-        public Color GetColor(int nameID) => GetColor(Shader.IdToName(nameID) ?? "");
-        public void SetVector(string name, Vector4 value) => m_Props[name] = value;
-        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
         public void SetTexture(string name, Texture value) => m_Props[name] = value;
-        public void SetTexture(int nameID, Texture value) => SetTexture(Shader.IdToName(nameID), value);
         public Texture GetTexture(string name) => Get<Texture>(name, null);
-        public Texture GetTexture(int nameID) => GetTexture(Shader.IdToName(nameID) ?? "");
         public void SetTextureOffset(string name, Vector2 value) => m_Props[name + "_ST.offset"] = value;
         public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", Vector2.zero);
         public void SetTextureScale(string name, Vector2 value) => m_Props[name + "_ST.scale"] = value;
         public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", Vector2.one);
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
         public void CopyPropertiesFromMaterial(Material mat)
         {
             foreach (var p in mat.m_Props) m_Props[p.Key] = p.Value;
@@ -94,8 +71,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
-        public Matrix4x4 transform { get; set; }
     }
 
     /// <summary>A mesh keeps its vertex arrays and triangles; bounds are computed from the vertices.</summary>
@@ -133,12 +108,13 @@ namespace UnityEngine
             get => m_SubMeshes.SelectMany(t => t).ToArray();
             set { m_SubMeshes.Clear(); m_SubMeshes.Add(value ?? new int[0]); }
         }
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
         public void SetTriangles(int[] triangles, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); m_SubMeshes[submesh] = triangles ?? new int[0]; }
+        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds) { SetTriangles(triangles, submesh); if (calculateBounds) RecalculateBounds(); }
         public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh);
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
         public void SetVertices(Vector3[] inVertices) => vertices = (Vector3[])inVertices.Clone();
         public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
+        public void SetNormals(Vector3[] inNormals) => normals = (Vector3[])inNormals.Clone();
         public void SetUVs(int channel, List<Vector2> uvs) => SetUVs(channel, uvs.ToArray());
         public void SetUVs(int channel, Vector2[] uvs)
         {
@@ -174,7 +150,6 @@ namespace UnityEngine
         }
         public void RecalculateTangents() { }
         public void Optimize() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
     }
 
     public class Renderer : Component
@@ -187,8 +162,6 @@ namespace UnityEngine
         public Material[] materials { get => sharedMaterials; set => sharedMaterials = value; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
     }
 
@@ -213,8 +186,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
         public void BakeMesh(Mesh mesh)
         {
             if (sharedMesh == null) return;
@@ -238,8 +209,6 @@ namespace UnityEngine
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public bool loop { get; set; }
         public LineTextureMode textureMode { get; set; }
         public int numCornerVertices { get; set; }
@@ -248,21 +217,16 @@ namespace UnityEngine
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
         public Vector3 GetPosition(int index) => m_Positions[index];
         public void SetPositions(Vector3[] positions) { m_Positions = (Vector3[])positions.Clone(); }
-        public int GetPositions(Vector3[] positions) { Array.Copy(m_Positions, positions, Math.Min(positions.Length, m_Positions.Length)); return m_Positions.Length; }
     }
 
     public enum LightType { Spot, Directional, Point, Area }
     public enum LightShadows { None, Hard, Soft }
     public enum LightmapBakeType { Realtime = 4, Baked = 2, Mixed = 1 }
-    public enum MixedLightingMode { IndirectOnly = 0, Shadowmask = 2, Subtractive = 1 }
     public enum LightShadowCasterMode { Default, NonLightmappedOnly, Everything }
 
     public struct LightBakingOutput
     {
-        public int probeOcclusionLightIndex;
-        public int occlusionMaskChannel;
         public LightmapBakeType lightmapBakeType;
-        public MixedLightingMode mixedLightingMode;
         public bool isBaked;
     }
 
@@ -280,7 +244,6 @@ namespace UnityEngine
         public float shadowNormalBias { get; set; } = 0.4f;
         public float shadowNearPlane { get; set; } = 0.2f;
         public int cullingMask { get; set; } = -1;
-        public LightRenderMode renderMode { get; set; }
         public LightBakingOutput bakingOutput { get; set; }
         public LightShadowCasterMode lightShadowCasterMode { get; set; }
         public Flare flare { get; set; }
@@ -290,7 +253,6 @@ namespace UnityEngine
         public float colorTemperature { get; set; } = 6570f;
         public int shadowCustomResolution { get; set; } = -1;
     }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
 
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
@@ -342,15 +304,10 @@ namespace UnityEngine
         public int height { get; set; }
         public int msaaSamples { get; set; }
         public int depthBufferBits { get; set; }
-        public RenderTextureFormat colorFormat { get; set; }
+        public UnityEngine.Experimental.Rendering.GraphicsFormat graphicsFormat { get; set; }
         public TextureDimension dimension { get; set; }
-        public bool sRGB { get; set; }
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
         public int volumeDepth { get; set; }
         public VRTextureUsage vrUsage { get; set; }
-        public RenderTextureMemoryless memoryless { get; set; }
     }
 
     public struct RenderBuffer { }
@@ -365,26 +322,17 @@ namespace UnityEngine
             this.width = width; this.height = height; this.depth = depth; this.format = format; name = "";
         }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
-        public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits, desc.colorFormat) { descriptor = desc; }
+        public RenderTexture(RenderTextureDescriptor desc) : this(desc.width, desc.height, desc.depthBufferBits) { descriptor = desc; antiAliasing = Math.Max(1, desc.msaaSamples); dimension = desc.dimension; vrUsage = desc.vrUsage; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
         public RenderTextureDescriptor descriptor { get; set; }
         public RenderTextureMemoryless memorylessMode { get; set; }
         public VRTextureUsage vrUsage { get; set; }
         public TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
         public bool useDynamicScale { get; set; }
         public bool isPowerOfTwo { get; set; }
-        public bool IsCreated() => m_Created;
-        bool m_Created;
-        public bool Create() => m_Created = true;
-        public void Release() => m_Created = false;
-        public void DiscardContents() { }
-        public RenderBuffer colorBuffer => default;
-        public RenderBuffer depthBuffer => default;
+        public void Release() { }
         public static RenderTexture active { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default,
@@ -398,7 +346,12 @@ namespace UnityEngine
             }
             return new RenderTexture(width, height, depthBuffer, format) { antiAliasing = antiAliasing, memorylessMode = memorylessMode, vrUsage = vrUsage };
         }
-        public static RenderTexture GetTemporary(RenderTextureDescriptor desc) => GetTemporary(desc.width, desc.height, desc.depthBufferBits, desc.colorFormat);
+        public static RenderTexture GetTemporary(RenderTextureDescriptor desc)
+        {
+            var rt = GetTemporary(desc.width, desc.height, desc.depthBufferBits, RenderTextureFormat.Default, RenderTextureReadWrite.Default, Math.Max(1, desc.msaaSamples), RenderTextureMemoryless.None, desc.vrUsage);
+            rt.descriptor = desc; rt.dimension = desc.dimension;
+            return rt;
+        }
         public static void ReleaseTemporary(RenderTexture temp)
         {
             if (temp == null) return;
@@ -435,7 +388,6 @@ namespace UnityEngine
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string processorType => Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER") ?? "";
         public static int processorFrequency => 0;
-        public static int processorCount => Environment.ProcessorCount;
         public static int systemMemorySize => 0;
         public static int graphicsMemorySize => 0;
         public static string graphicsDeviceName => "Null Device";
@@ -445,13 +397,8 @@ namespace UnityEngine
     public class Display
     {
         public static Display[] displays { get; } = { new Display() };
-        public static Display main => displays[0];
         public int systemWidth => Screen.currentResolution.width;
         public int systemHeight => Screen.currentResolution.height;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
-        public bool active { get; private set; } = true;
-        public void Activate() => active = true;
         public static Vector3 RelativeMouseAt(Vector3 inputMouseCoordinates) => new Vector3(inputMouseCoordinates.x, inputMouseCoordinates.y, 0);
     }
 }
@@ -461,7 +408,6 @@ namespace UnityEngine.Rendering
     public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
     public enum DefaultReflectionMode { Skybox, Custom }
     public enum IndexFormat { UInt16, UInt32 }
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
     public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
 }
 

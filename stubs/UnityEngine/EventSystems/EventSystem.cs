@@ -73,7 +73,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldNormal { get; set; }
         public Vector2 screenPosition { get; set; }
         public int displayIndex { get; set; }
-        public bool isValid => module != null && gameObject != null;
     }
 
     /// <summary>A raycaster registers while enabled; EventSystem.RaycastAll asks each one.</summary>
@@ -111,8 +110,6 @@ namespace UnityEngine.EventSystems
         public Vector2 scrollDelta { get; set; }
         public bool dragging { get; set; }
         public bool useDragThreshold { get; set; } = true;
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
     }
 
     public interface IEventSystemHandler { }

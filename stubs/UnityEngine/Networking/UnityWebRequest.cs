@@ -28,7 +28,6 @@ namespace UnityEngine.Networking
     {
         readonly string m_Path;
         public DownloadHandlerFile(string path) { m_Path = path; }
-        public bool removeFileOnAbort { get; set; }
         internal override void Complete(UnityWebRequest request, byte[] body)
         {
             if (request.error == null)
@@ -60,7 +59,6 @@ namespace UnityEngine.Networking
         readonly AudioType m_Type;
         public DownloadHandlerAudioClip(string url, AudioType audioType) { m_Type = audioType; }
         public AudioClip audioClip { get; private set; }
-        public bool streamAudio { get; set; }
         internal override void Complete(UnityWebRequest request, byte[] body)
         {
             base.Complete(request, body);
@@ -91,7 +89,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient();
-        public const string kHttpVerbGET = "GET";
         public const string kHttpVerbHEAD = "HEAD";
 
         readonly Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

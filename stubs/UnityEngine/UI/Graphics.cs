@@ -91,7 +91,6 @@ namespace UnityEngine.UI
         public Type type { get; set; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         float m_FillAmount = 1f;
-        public bool preserveAspect { get; set; }
         public override Texture mainTexture => sprite != null ? sprite.texture : null;
         public override void SetNativeSize()
         {
@@ -124,7 +123,6 @@ namespace UnityEngine.UI
         public VerticalWrapMode verticalOverflow { get; set; }
 
         public bool alignByGeometry { get; set; }
-        public bool resizeTextForBestFit { get; set; }
 
         /// <summary>About half the font size for a narrow character, the whole size for a wide one.</summary>
         static float Advance(char c, int size) => c > 0x2E80 ? size : size * 0.55f;

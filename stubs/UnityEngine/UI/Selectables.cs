@@ -137,7 +137,6 @@ namespace UnityEngine.UI
         public int selectionAnchorPosition { get => m_Anchor; set => m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); }
         public int selectionFocusPosition { get => m_Caret; set => m_Caret = Mathf.Clamp(value, 0, m_Text.Length); }
         public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
-        public void MoveTextStart(bool shift) { m_Caret = 0; if (!shift) m_Anchor = 0; }
 
         /// <summary>Setting the text raises onValueChanged and updates the text graphic, as typing does.</summary>
         public string text

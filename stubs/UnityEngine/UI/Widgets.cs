@@ -28,24 +28,13 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         float m_Min, m_Max = 1f, m_Value;
-        bool m_WholeNumbers;
         public Direction direction { get; set; }
-        public RectTransform fillRect { get; set; }
-        public RectTransform handleRect { get; set; }
         public float minValue { get => m_Min; set { m_Min = value; Set(m_Value, true); } }
         public float maxValue { get => m_Max; set { m_Max = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_Min, m_Max) ? 0 : Mathf.InverseLerp(m_Min, m_Max, value);
-            set => this.value = Mathf.Lerp(m_Min, m_Max, value);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-        float Clamp(float v) { v = Mathf.Clamp(v, Math.Min(m_Min, m_Max), Math.Max(m_Min, m_Max)); return m_WholeNumbers ? Mathf.Round(v) : v; }
+        public virtual float value { get => m_Value; set => Set(value, true); }
         protected virtual void Set(float input, bool sendCallback)
         {
-            var v = Clamp(input);
+            var v = Mathf.Clamp(input, Math.Min(m_Min, m_Max), Math.Max(m_Min, m_Max));
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
@@ -60,26 +49,18 @@ namespace UnityEngine.UI
 
         float m_Value, m_Size = 0.2f;
         public Direction direction { get; set; }
-        public RectTransform handleRect { get; set; }
-        public int numberOfSteps { get; set; }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        /// <summary>Clamped to 0..1 and snapped to the steps, if any.</summary>
+        /// <summary>Clamped to 0..1.</summary>
         public float value
         {
-            get
+            get => m_Value;
+            set
             {
-                var v = m_Value;
-                if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
-                return v;
+                var v = Mathf.Clamp01(value);
+                if (m_Value == v) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
             }
-            set => Set(value, true);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-        void Set(float input, bool sendCallback)
-        {
-            var before = value;
-            m_Value = Mathf.Clamp01(input);
-            if (sendCallback && before != value) onValueChanged.Invoke(value);
         }
     }
 
@@ -101,28 +82,26 @@ namespace UnityEngine.UI
         int m_Value;
         public RectTransform template { get; set; }
         public Text captionText { get; set; }
-        public Image captionImage { get; set; }
-        public Text itemText { get; set; }
-        public Image itemImage { get; set; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-        void Set(int input, bool sendCallback)
+        public int value
         {
-            var v = Mathf.Clamp(input, 0, Math.Max(0, m_Options.Count - 1));
-            if (m_Value == v) return;
-            m_Value = v;
-            RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(v);
+            get => m_Value;
+            set
+            {
+                var v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
+                if (m_Value == v) return;
+                m_Value = v;
+                RefreshShownValue();
+                onValueChanged.Invoke(v);
+            }
         }
 
-        /// <summary>Shows the chosen option's text and image in the caption.</summary>
+        /// <summary>Shows the chosen option's text in the caption.</summary>
         public void RefreshShownValue()
         {
             var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : new OptionData();
             if (captionText != null) captionText.text = data.text ?? "";
-            if (captionImage != null) { captionImage.sprite = data.image; captionImage.enabled = data.image != null; }
         }
         public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) => AddOptions(options.Select(t => new OptionData(t)).ToList());
