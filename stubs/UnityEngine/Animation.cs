@@ -111,6 +111,15 @@ namespace UnityEngine
         public bool hasGenericRootTransform { get; set; }
     }
 
+    /// <summary>The legacy animation component: its clip and whether it plays; nothing is animated.</summary>
+    public sealed class Animation : Behaviour
+    {
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public bool isPlaying { get; private set; }
+        public bool Play() { isPlaying = clip != null; return isPlaying; }
+    }
+
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
 
     public class AnimatorControllerParameter

@@ -326,13 +326,17 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
+        public bool useMipMap { get; set; }
+        public bool autoGenerateMips { get; set; } = true;
         public RenderTextureDescriptor descriptor { get; set; }
         public RenderTextureMemoryless memorylessMode { get; set; }
         public VRTextureUsage vrUsage { get; set; }
         public TextureDimension dimension { get; set; } = TextureDimension.Tex2D;
         public bool useDynamicScale { get; set; }
         public bool isPowerOfTwo { get; set; }
+        public bool Create() => true;
         public void Release() { }
+        public void DiscardContents() { }
         public static RenderTexture active { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default,
