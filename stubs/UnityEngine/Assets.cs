@@ -142,9 +142,10 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
-        public static T GetBuiltinResource<T>(string path) where T : Object
+        public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
+        public static Object GetBuiltinResource(Type type, string path)
         {
-            var asset = (T)Activator.CreateInstance(typeof(T), true);
+            var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = System.IO.Path.GetFileNameWithoutExtension(path);
             return asset;
         }
