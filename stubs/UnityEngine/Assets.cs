@@ -93,13 +93,40 @@ namespace UnityEngine
         public byte[] bytes => (byte[])m_Bytes.Clone();
     }
 
-    /// <summary>Unity's bundle format is not read: a bundle is known by its name and holds no assets.</summary>
+    /// <summary>
+    /// A bundle in the stand-in's form is a zip archive of asset files (as Resources reads them), each
+    /// named by its path without extension; Unity's own bundle format is not read (such a file gives null).
+    /// </summary>
     public class AssetBundle : Object
     {
         readonly Dictionary<string, Object> m_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        internal static AssetBundle FromBytes(string name, byte[] data) => data == null ? null : new AssetBundle { name = name };
-        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? FromBytes(Path.GetFileNameWithoutExtension(path), new byte[0]) : null;
-        public static AssetBundle LoadFromStream(Stream stream) => stream == null ? null : FromBytes("", new byte[0]);
+        internal static AssetBundle FromBytes(string name, byte[] data)
+        {
+            if (data == null) return null;
+            try
+            {
+                var bundle = new AssetBundle { name = name };
+                using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(data), System.IO.Compression.ZipArchiveMode.Read))
+                    foreach (var entry in zip.Entries)
+                    {
+                        if (entry.FullName.EndsWith("/")) continue;
+                        var ms = new MemoryStream();
+                        using (var es = entry.Open()) es.CopyTo(ms);
+                        var assetName = Path.GetFileNameWithoutExtension(entry.Name);
+                        var asset = AssetFiles.Read(assetName, Path.GetExtension(entry.Name), ms.ToArray(), typeof(Object));
+                        if (asset != null) bundle.m_Assets[assetName] = asset;
+                    }
+                return bundle;
+            }
+            catch (InvalidDataException) { return null; }
+        }
+        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? FromBytes(Path.GetFileNameWithoutExtension(path), File.ReadAllBytes(path)) : null;
+        public static AssetBundle LoadFromStream(Stream stream)
+        {
+            if (stream == null) return null;
+            var ms = new MemoryStream(); stream.CopyTo(ms);
+            return FromBytes("", ms.ToArray());
+        }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             var req = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
@@ -108,7 +135,7 @@ namespace UnityEngine
         }
         public bool Contains(string name) => m_Assets.ContainsKey(name);
         public Object LoadAsset(string name) => m_Assets.TryGetValue(name, out var o) ? o : null;
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name) as T;
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name) as T ?? (T)AssetFiles.Convert(LoadAsset(name), typeof(T));
         public Object[] LoadAllAssets() => m_Assets.Values.ToArray();
         public T[] LoadAllAssets<T>() where T : Object => m_Assets.Values.OfType<T>().ToArray();
         public void Unload(bool unloadAllLoadedObjects) { if (unloadAllLoadedObjects) foreach (var o in m_Assets.Values) Destroy(o); m_Assets.Clear(); }
@@ -134,11 +161,38 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
-    /// <summary>No asset is built in beyond GetBuiltinResource's blanks: Load finds nothing (null).</summary>
+    /// <summary>Load reads the asset files under the Resources folders (see AssetFiles); built-in resources are blanks.</summary>
     public static class Resources
     {
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The folders searched, first match wins: by default "Resources" beside the program.</summary>
+        public static List<string> searchPaths { get; } = new List<string> { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources") };
+
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => null;
+        /// <summary>The asset at the path (without extension) of the type, loaded once; null when there is none.</summary>
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            lock (s_Loaded)
+            {
+                var key = path + "|" + systemTypeInstance.FullName;
+                if (s_Loaded.TryGetValue(key, out var cached) && cached) return cached;
+                foreach (var root in searchPaths)
+                {
+                    var dir = Path.Combine(root, Path.GetDirectoryName(path) ?? "");
+                    if (!Directory.Exists(dir)) continue;
+                    foreach (var file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*").OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        if (Path.GetFileNameWithoutExtension(file) != Path.GetFileName(path)) continue;
+                        Object asset;
+                        try { asset = AssetFiles.Read(Path.GetFileName(path), Path.GetExtension(file), File.ReadAllBytes(file), systemTypeInstance); }
+                        catch (FormatException ex) { Debug.LogError($"{file}: {ex.Message}"); continue; }
+                        if (asset != null) return s_Loaded[key] = asset;
+                    }
+                }
+                return null;
+            }
+        }
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 

@@ -25,7 +25,7 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
             if (parent != null) clone.transform.SetParent(parent, false);
-            clone.m_ActiveSelf = go.m_ActiveSelf;
+            clone.m_ActiveSelf = go.m_AssetActive ?? go.m_ActiveSelf;
             if (clone.activeInHierarchy) PlayerLoop.OnActiveChanged(clone, true);
             return (T)map[original];
         }

@@ -57,6 +57,8 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroy;
+        /// <summary>Set on a loaded asset's root (kept inactive, out of the scene): the active state its clones get.</summary>
+        internal bool? m_AssetActive;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
