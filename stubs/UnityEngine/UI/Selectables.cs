@@ -18,6 +18,12 @@ namespace UnityEngine.UI
         public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = new Color32(255, 255, 255, 255), highlightedColor = new Color32(245, 245, 245, 255),
+            pressedColor = new Color32(200, 200, 200, 255), selectedColor = new Color32(245, 245, 245, 255),
+            disabledColor = new Color32(200, 200, 200, 128), colorMultiplier = 1f, fadeDuration = 0.1f,
+        };
     }
 
     /// <summary>Tracks pointer and selection state from the pointer events it is sent.</summary>
@@ -28,7 +34,7 @@ namespace UnityEngine.UI
 
         bool m_PointerInside, m_PointerDown, m_HasSelection;
         public Graphic targetGraphic { get; set; }
-        public ColorBlock colors { get; set; }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public Transition transition { get; set; } = Transition.ColorTint;
         public bool interactable { get; set; } = true;
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
@@ -42,7 +48,15 @@ namespace UnityEngine.UI
         protected SelectionState currentSelectionState =>
             !IsInteractable() ? SelectionState.Disabled : m_PointerDown ? SelectionState.Pressed : m_HasSelection ? SelectionState.Selected
             : m_PointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-        protected virtual void DoStateTransition(SelectionState state, bool instant) { }
+        /// <summary>With a colour tint, fades the target graphic to the state's colour.</summary>
+        protected virtual void DoStateTransition(SelectionState state, bool instant)
+        {
+            if (transition != Transition.ColorTint || targetGraphic == null) return;
+            var c = colors;
+            var tint = state == SelectionState.Highlighted ? c.highlightedColor : state == SelectionState.Pressed ? c.pressedColor
+                : state == SelectionState.Selected ? c.selectedColor : state == SelectionState.Disabled ? c.disabledColor : c.normalColor;
+            targetGraphic.CrossFadeColor(tint * c.colorMultiplier, instant ? 0f : c.fadeDuration, true, true);
+        }
         void Evaluate() => DoStateTransition(currentSelectionState, false);
 
         public virtual void Select()
@@ -65,6 +79,7 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { m_PointerInside = false; Evaluate(); }
         public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; Evaluate(); }
         public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; Evaluate(); }
+        protected override void OnEnable() { base.OnEnable(); DoStateTransition(currentSelectionState, true); }
         protected override void OnDisable() { m_PointerInside = m_PointerDown = m_HasSelection = false; base.OnDisable(); }
     }
 
