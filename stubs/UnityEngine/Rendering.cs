@@ -46,7 +46,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Props[name] = value;
         public float GetFloat(string name) => Get(name, 0f);
         public void SetColor(string name, Color value) => m_Props[name] = value;
-        public Color GetColor(string name) => Get(name, m_Props.ContainsKey(name) ? default : Color.white);
+        public Color GetColor(string name) => Get(name, Color.white);
         public void SetTexture(string name, Texture value) => m_Props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureOffset(string name, Vector2 value) => m_Props[name + "_ST.offset"] = value;
