@@ -150,6 +150,8 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
+        /// <summary>The sprite's place in its texture: its rect, since nothing is packed into atlases.</summary>
+        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
             new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name };
