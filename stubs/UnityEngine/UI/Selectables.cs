@@ -18,13 +18,69 @@ namespace UnityEngine.UI
         public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
+        public static ColorBlock defaultColorBlock => new ColorBlock
+        {
+            normalColor = new Color32(255, 255, 255, 255), highlightedColor = new Color32(245, 245, 245, 255),
+            pressedColor = new Color32(200, 200, 200, 255), selectedColor = new Color32(245, 245, 245, 255),
+            disabledColor = new Color32(200, 200, 200, 128), colorMultiplier = 1f, fadeDuration = 0.1f,
+        };
     }
 
-    public class Selectable : UIBehaviour
+    /// <summary>Tracks pointer and selection state from the pointer events it is sent.</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+
+        bool m_PointerInside, m_PointerDown, m_HasSelection;
         public Graphic targetGraphic { get; set; }
-        public ColorBlock colors { get; set; }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public Transition transition { get; set; } = Transition.ColorTint;
         public bool interactable { get; set; } = true;
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+
+        public virtual bool IsInteractable()
+        {
+            for (var t = transform; t != null; t = t.parent)
+                foreach (var g in t.GetComponents<CanvasGroup>()) if (!g.interactable) return false;
+            return interactable;
+        }
+        protected SelectionState currentSelectionState =>
+            !IsInteractable() ? SelectionState.Disabled : m_PointerDown ? SelectionState.Pressed : m_HasSelection ? SelectionState.Selected
+            : m_PointerInside ? SelectionState.Highlighted : SelectionState.Normal;
+        /// <summary>With a colour tint, fades the target graphic to the state's colour.</summary>
+        protected virtual void DoStateTransition(SelectionState state, bool instant)
+        {
+            if (transition != Transition.ColorTint || targetGraphic == null) return;
+            var c = colors;
+            var tint = state == SelectionState.Highlighted ? c.highlightedColor : state == SelectionState.Pressed ? c.pressedColor
+                : state == SelectionState.Selected ? c.selectedColor : state == SelectionState.Disabled ? c.disabledColor : c.normalColor;
+            targetGraphic.CrossFadeColor(tint * c.colorMultiplier, instant ? 0f : c.fadeDuration, true, true);
+        }
+        void Evaluate() => DoStateTransition(currentSelectionState, false);
+
+        public virtual void Select()
+        {
+            if (EventSystem.current == null) return;
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            if (IsInteractable()) Select();
+            m_PointerDown = true; Evaluate();
+        }
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left) return;
+            m_PointerDown = false; Evaluate();
+        }
+        public virtual void OnPointerEnter(PointerEventData eventData) { m_PointerInside = true; Evaluate(); }
+        public virtual void OnPointerExit(PointerEventData eventData) { m_PointerInside = false; Evaluate(); }
+        public virtual void OnSelect(BaseEventData eventData) { m_HasSelection = true; Evaluate(); }
+        public virtual void OnDeselect(BaseEventData eventData) { m_HasSelection = false; Evaluate(); }
+        protected override void OnEnable() { base.OnEnable(); DoStateTransition(currentSelectionState, true); }
+        protected override void OnDisable() { m_PointerInside = m_PointerDown = m_HasSelection = false; base.OnDisable(); }
     }
 
     public class Toggle : Selectable
@@ -70,9 +126,32 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
+        public ContentType contentType { get; set; }
+        public LineType lineType { get; set; }
+        public int characterLimit { get; set; }
         string m_Text = "";
+        int m_Caret, m_Anchor;
+
+        /// <summary>Focused from ActivateInputField (or being selected) until DeactivateInputField, which ends the edit.</summary>
+        public bool isFocused { get; private set; }
+        public void ActivateInputField() { if (IsInteractable() && isActiveAndEnabled) isFocused = true; }
+        public void DeactivateInputField()
+        {
+            if (!isFocused) return;
+            isFocused = false;
+            onEndEdit.Invoke(m_Text);
+        }
+        public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
+        public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+
+        public int caretPosition { get => m_Caret; set => m_Caret = m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); }
+        public int selectionAnchorPosition { get => m_Anchor; set => m_Anchor = Mathf.Clamp(value, 0, m_Text.Length); }
+        public int selectionFocusPosition { get => m_Caret; set => m_Caret = Mathf.Clamp(value, 0, m_Text.Length); }
+        public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
 
         /// <summary>Setting the text raises onValueChanged and updates the text graphic, as typing does.</summary>
         public string text
@@ -81,6 +160,7 @@ namespace UnityEngine.UI
             set
             {
                 value = value ?? "";
+                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (m_Text == value) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;
