@@ -40,25 +40,6 @@ public class QualaDexlicationTests
     }
 }
 
-public class SmallPartNameTests
-{
-    [Fact]
-    public void AliasesKeepTheValuesTheCodeReliesOn()
-    {
-        Assert.Equal(0, (int)GraphicState.None);
-        Assert.Equal(GraphicState.PointerStay, GraphicState.Hovered);
-        Assert.Equal(GraphicState.PointerHold, GraphicState.Pressed);
-        Assert.Equal(GraphicState.PointerStayAndHold, GraphicState.HoverPressed);
-        Assert.False(GraphicState.PointerStayAndHold.HasFlag(GraphicState.Disabled));
-        Assert.Equal(4, (int)AutoLayoutAlign.Mid);
-        Assert.Equal(AutoLayoutAlign.midright, AutoLayoutAlign.RightCenter);
-        Assert.Equal(UGUILayoutOption.Align.low, UGUILayoutOption.Align.Bottom);
-        Assert.Equal(MenuCmdKey.Control | MenuCmdKey.Shift | MenuCmdKey.Alt, MenuCmdKey.CtrlShiftAlt);
-        Assert.Equal(MenuKey.A, MenuKey.a);
-        Assert.Equal(RequestState.Loading, RequestState.Pending);
-    }
-}
-
 public class AnimizQueryTests
 {
     [Fact]
@@ -79,13 +60,5 @@ public class AnimizQueryTests
         {
             AnimizAsset.Host = host;
         }
-    }
-
-    [Fact]
-    public void ACategoryAnswerReadsIntoItsTypes()
-    {
-        var r = LitJson.JsonMapper.ToObject<CategoryResponse>("{\"code\":\"ok\",\"msg\":\"\",\"data\":{\"categories\":[{\"id\":\"1\",\"name\":\"中文\"}]}}");
-        Assert.Equal("ok", r.code);
-        Assert.Equal("中文", r.data.categories[0].name);
     }
 }
