@@ -1,20 +1,15 @@
 namespace PeldaRel.Properties.Core
 {
     /// <summary>
-    /// A value shown in the properties panel, read and written untyped by the panel.
+    /// A value that the properties panel shows and edits, untyped.
     /// </summary>
     public interface IProperty
     {
         string PropertyType { get; }
-
         int Height { get; }
-
         int Location { get; set; }
-
         object Get();
-
         void Set(object val);
-
         void OnValueChanged();
     }
 
