@@ -14,6 +14,8 @@ public class CharacterDialogContent : CharacterClipRange
     /// </summary>
     public int BoundVoiceID;
 
+    public string DialogID => data.dialogID;
+
     /// <summary>
     /// True only when the TTS module holds audio for BoundVoiceID.
     /// </summary>

@@ -17,7 +17,6 @@ using PeldaRel.UI;
 using PeldaRel.UI.EditorUI;
 using PeldaRel.UI.Setting;
 using Object = UnityEngine.Object;
-using VisionRecord = PeldaRel.Record.VisionRecord;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using System.Threading;

@@ -7,7 +7,6 @@ using Windows.Plugin.Extensions;
 using PeldaRel;
 using PeldaRel.Common;
 using PeldaRel.Properties.Details;
-using PeldaRel.Record;
 using PeldaRel.UI;
 using PeldaRel.UI.EditorUI;
 
