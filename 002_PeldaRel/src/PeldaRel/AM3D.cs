@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HinxCor.Win32;
 using QualaDex.Menu;
-using QualaDex.Operation;
 using UnityEngine;
 
 namespace PeldaRel

@@ -9,12 +9,10 @@ using UnityEngine.Networking;
 using PeldaRel.UI;
 using System.Linq;
 using System.IO;
-using HinxCorLite.Ext;
 using PeldaRel.Audio;
 using UnityGUIFramework.Core;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using UnityEssential;
 namespace PeldaRel
 {
     public class AudioModule : EditorModule

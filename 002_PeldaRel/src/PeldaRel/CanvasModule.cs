@@ -1,4 +1,3 @@
-using Evravel.Anime.MovieDirector;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using com.evravel.unity.Host;
 using CalraRio.FIO;
 using CalraRio.Unity;
 using Evravel;
@@ -16,21 +15,9 @@ using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using PeldaRel.Common;
-using PeldaRel.Common.Animation;
-using PeldaRel.Common.Animation.Collection;
 using PeldaRel.FIleBrowser;
-using PeldaRel.Math;
 using PeldaRel.Module;
 using PeldaRel.Module.Core;
-using PeldaRel.Module.Core.Menu.MenuOption;
-using PeldaRel.Module.Core.Property.Windows;
-using PeldaRel.Module.Core.Workbench;
-using PeldaRel.Movie.Camera;
-using PeldaRel.Movie.Drawer;
-using PeldaRel.Movie.Mask;
-using PeldaRel.Movie.Media;
-using PeldaRel.Movie.Text;
-using PeldaRel.Movie.Voice;
 using PeldaRel.RoleModule.Properties;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
@@ -44,19 +31,13 @@ using PeldaRelEditor.Editor.Utils.Error;
 using YamlDotNet.Serialization;
 using static com.evravel.unity.Host.AssetHooker;
 using static PeldaRel.Common.AssetDatabase;
-using com.evravel.unity.Host.HubRuntime;
 using static com.evravel.unity.Host.HubRuntime.StoryBoard;
-using PeldaRel.VDEditor.Resource;
-using PeldaRel.VDRuntime.Resouce;
 using RenderHeads.Media.AVProVideo;
 using static PeldaRelEditor.Editor.UndoAndRedo.UndoAndRedoHistory;
-using PeldaRel.VDEditor.DataSource;
-using PeldaRel.FIleBrowser.providers;
 using PeldaRelEditor.Editor.CoreModules.TTS;
 using static PeldaRel.RoleTTS.RoleModuleTTSProperties;
 using static PeldaRel.RoleTTS.TtsNewProvider;
 using static Evravel.AnimizRest.Service;
-using com.evravel.animiz.service;
 
 namespace PeldaRel
 {

@@ -1,7 +1,5 @@
 using Collider = UnityEngine.Collider;
 using Ray3D = UnityEngine.Ray;
-using EditorUI;
-using Program_Web.Serializables;
 using UnityEngine;
 using PeldaRel.Module;
 using UnityEngine.EventSystems;

@@ -2,7 +2,6 @@ using CalraRio.Unity;
 using Unity.Profiling;
 using UnityEngine;
 using PeldaRel.Properties.Core;
-using PeldaRel.Ttf2Mesh;
 using PeldaRel.UI;
 using static PeldaRel.UI.GlobalCanvas;
 

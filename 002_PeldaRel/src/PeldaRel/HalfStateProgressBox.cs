@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using PeldaRel.TaskBox;
 
 namespace PeldaRel
 {

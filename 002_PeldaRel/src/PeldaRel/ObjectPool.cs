@@ -1,4 +1,3 @@
-using Assets.EvravelFramework;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using LitJson;
 using QualaDex;
-using QualaDex.Suggars;
-using QualaDex.Operation;
 using Vision.MovieDirector;
 using System.Collections.Generic;
 using System.IO;

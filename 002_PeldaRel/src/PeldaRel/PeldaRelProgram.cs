@@ -22,7 +22,6 @@ using Debug = UnityEngine.Debug;
 using System.Threading;
 using Global;
 using System.IO;
-using Windows.Helpers;
 
 namespace PeldaRel
 {

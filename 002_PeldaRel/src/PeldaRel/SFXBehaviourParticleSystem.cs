@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LitJson;
 using QualaDex;
-using QualaDex.Suggars;
 using Vision.MovieDirector;
 using UnityEngine;
 using PeldaRel.Common;

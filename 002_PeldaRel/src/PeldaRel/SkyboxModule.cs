@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using com.evravel.animiz.service;
 
 using CalraRio.Unity;
 
@@ -16,12 +15,7 @@ using PeldaRel.Common;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRel.Module.Core;
-using PeldaRel.Module.ExportToApp.Architecture;
-using PeldaRel.Module.TimelineModule.Clip.API;
-using PeldaRel.Module.TimelineModule.Clip.UI;
-using PeldaRel.Module.TimelineModule.Core;
 using PeldaRel.UI;
-using PeldaRel.UI.PerfabSkyBox.Steps.Animation;
 using PeldaRel.UI.Setting;
 using PeldaRel.UI.TTS;
 

@@ -1,5 +1,4 @@
 using CalraRio.Unity;
-using HinxCorLite;
 using Evravel.AnimizRest;
 using System.Collections.Generic;
 using PeldaRel.Properties.Core;

@@ -7,11 +7,9 @@ using UnityEngine.UI;
 using PeldaRel.Common;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using PeldaRel.Module.RuntimeScene;
 using PeldaRel.Module.SubtitlesModule;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
-using PeldaRel.UI.Instantiate;
 using PeldaRel.UI.Setting;
 
 using PeldaRelEditor;

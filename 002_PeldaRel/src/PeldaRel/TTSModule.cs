@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRel.Common;
-using PeldaRel.EditorUI.TimelineClipUIs;
 using PeldaRel.ExAssets;
 using PeldaRel.Module.Core;
 using PeldaRel.Timelines;

@@ -1,5 +1,4 @@
 using Evravel.AnimizRest;
-using UnityEssential;
 using UnityGUIFramework.Core;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,7 @@
-using Evravel.Logic.Xip;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRel.Class.Editor.Timeline.Track;
-using PeldaRel.Module.Action;
 using PeldaRelEditor;
 
 namespace PeldaRel
@@ -252,7 +249,6 @@ namespace PeldaRel
 namespace PeldaRel
 {
     using PeldaRel.EditorUI;
-    using PeldaRel.Module.Action;
     using PeldaRel.UI;
     using PeldaRelEditor;
     using static PeldaRel.EditorUI.TimelineUI;

@@ -6,8 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using PeldaRel.EditorUI;
-using PeldaRel.Module.TimelineModule.Clip.API;
-using PeldaRel.Module.TimelineModule.Clip.UI;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
 using PeldaRel.Timelines;

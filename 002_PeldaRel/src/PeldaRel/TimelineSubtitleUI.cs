@@ -5,7 +5,6 @@ using UnityEngine;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRel.UI.Instantiate;
 
 using PeldaRelEditor;
 

@@ -2,7 +2,6 @@ using Ray3D = UnityEngine.Ray;
 using UnityEngine;
 using PeldaRel.Module;
 using PeldaRel.Datas;
-using Program_Web.Serializables;
 using PeldaRel.Module.Core;
 using UnityEngine.EventSystems;
 

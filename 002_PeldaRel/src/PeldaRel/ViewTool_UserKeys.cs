@@ -1,4 +1,3 @@
-using EditorUI;
 using UnityEngine;
 using PeldaRel.Module;
 using UnityEngine.EventSystems;

@@ -5,23 +5,14 @@ using System;
 using UnityEngine.Networking;
 using System.Collections;
 using System.IO;
-using Animiz.AssetResChker;
-using ComLocal.AnimizRest;
 using static HierarchyEditor;
-using ComLocal.Models.Animiz;
 using v3dCharacter;
 using System.Linq;
 using v3dCharacter.Character;
-using Animiz.v3dEditor.NodeEditor.ObjNode;
 using Evravel.AnimizRest;
-using Animiz.Entry;
 using PeldaRel.UI;
-using Animiz.v3dEditor;
 using System.Security.Policy;
 using System.Collections.Concurrent;
-using PeldaRel.UI.Editor;
-using ActAidite;
-using Animiz.Common;
 using PeldaRelEditor.Material;
 
 namespace PeldaRel.AssetLoaders

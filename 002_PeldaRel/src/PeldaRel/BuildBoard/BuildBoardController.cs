@@ -9,7 +9,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Properties.Core;
 using PeldaRel.TextureCaches;
 using PeldaRel.UI;
-using PeldaRel.Vision.MovieDirector;
 using PeldaRelEditor.Editor;
 
 namespace PeldaRel.BuildBoard

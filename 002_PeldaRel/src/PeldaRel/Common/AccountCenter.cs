@@ -1,7 +1,5 @@
 using System;
-using PeldaRel.Contexts;
 using PeldaRel.UI;
-using WmPlayerMacPro;
 
 namespace PeldaRel.Common
 {

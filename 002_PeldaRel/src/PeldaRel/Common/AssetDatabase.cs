@@ -1,8 +1,6 @@
-using Evravel.Event;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using PeldaRel.Contexts;
 using PeldaRel.ExAssets;
 
 namespace PeldaRel.Common

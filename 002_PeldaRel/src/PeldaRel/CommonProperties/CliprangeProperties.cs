@@ -1,14 +1,11 @@
 using UnityGUIFramework.Essential;
 using PeldaRel.Properties.Core;
-using PeldaRel.Timeline.TimeLine_Evravel;
 using UnityEngine;
 using PeldaRel.Datas;
 using UnityGUIFramework.Core;
 using static PeldaRel.Timeline.Core._TimelineExtensions;
 using static PeldaRel.Datas.UnityUtil;
 using static AM3D.UI.ButtonBuilder;
-using QualaDex.UIElements;
-using QualaDex.Options;
 
 namespace PeldaRel.CommonProperties
 {

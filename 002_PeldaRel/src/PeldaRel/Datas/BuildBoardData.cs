@@ -2,7 +2,6 @@ using LitJson;
 using System;
 using PeldaRel.Timelines;
 using System.Linq;
-using PeldaRel.Timelines.Resources;
 namespace PeldaRel.Datas
 {
     /// <summary>

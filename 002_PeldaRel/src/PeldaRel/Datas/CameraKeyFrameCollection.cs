@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using Vision.MovieDirector;
 using PeldaRel.Common;
-using PeldaRel.Common.Services.Plugins.KSBridge;
 using UnityEngine;
 using UnityEngine.Events;
 using PeldaRelEditor;

@@ -1,4 +1,3 @@
-using PeldaRel.Extension;
 using PeldaRel.Properties.Core;
 
 namespace PeldaRel.Datas

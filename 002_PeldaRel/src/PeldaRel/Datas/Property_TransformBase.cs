@@ -1,5 +1,4 @@
 using UnityEngine;
-using PeldaRel.Extension;
 using PeldaRel.Properties.Core;
 using PeldaRel.Timelines;
 namespace PeldaRel.Datas

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PeldaRel.Extensions.Editor;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
 using PeldaRelEditor.EditorScene;

@@ -1,4 +1,3 @@
-using Evravel.Animiz.Service;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

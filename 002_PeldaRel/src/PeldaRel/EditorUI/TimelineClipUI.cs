@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
-using PeldaRel.Events;
 
 namespace PeldaRel.EditorUI
 {

@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using PeldaRel.Events;
 using PeldaRel.Timelines;
 
 namespace PeldaRel.EditorUI

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using UnityGUIFramework;
-using PeldaRel.ExAssets.ExMeshes;
 using PeldaRel.SaveAndLoad;
 
 namespace PeldaRel.ExAssets

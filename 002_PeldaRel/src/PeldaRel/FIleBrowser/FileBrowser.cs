@@ -9,7 +9,6 @@ using TriLibCore;
 using TriLibCore.SFB;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaRel.RTMPPlayer;
 using PeldaRel.UI;
 using PeldaRel.UI.Common;
 using Icon = PeldaRel.UI.Common.Icon;

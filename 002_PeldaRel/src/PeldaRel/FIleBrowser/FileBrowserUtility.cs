@@ -1,7 +1,6 @@
 using TriLibCore.SFB;
 using UnityEngine;
 using PeldaRel.UI;
-using PeldaRelCommon.Settings;
 
 namespace PeldaRel.FIleBrowser
 {

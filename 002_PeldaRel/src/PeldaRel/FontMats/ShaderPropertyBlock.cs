@@ -2,7 +2,6 @@ using System;
 using PeldaRel.Common;
 using static PeldaRel.Common.AssetDatabase;
 using UnityEngine;
-using PeldaRel.UI.Editor;
 using UnityEngine.UI;
 using LitJson;
 #pragma warning disable CS0109

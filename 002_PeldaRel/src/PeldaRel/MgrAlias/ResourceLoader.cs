@@ -3,7 +3,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.PlayerLoop;
 using UnityEngine.Rendering;
-using com.evravel.customAsset;
 
 namespace PeldaRel.MgrAlias
 {

@@ -10,7 +10,6 @@ using UnityEngine;
 using PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas;
 using PeldaRel.BuildBoard;
 using PeldaRel.Common;
-using PeldaRel.Common.AudioMixers;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRel.FIleBrowser;

@@ -1,9 +1,7 @@
 using Evravel.AnimizRest;
-using Evravel.EasyEngine;
 using RestSharp;
 using UnityEngine;
 using UnityEngine.Networking;
-using Vision.Utility;
 using Thread = System.Threading.Thread;
 using ThreadPool = System.Threading.ThreadPool;
 using PeldaRel.UI;

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using PeldaRel.BaseUI;
-using PeldaRel.Message;
-using PeldaRel.Presets;
 using PeldaRel.UI;
 using static Preset.UIC;
 

@@ -7,7 +7,6 @@ using Evravel.Plugins.PPT;
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.Medias.PowerPoints;
 using PeldaRelEditor.Editor;
 
 namespace PeldaRel.PowerPoint

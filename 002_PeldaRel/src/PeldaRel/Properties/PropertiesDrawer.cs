@@ -8,7 +8,6 @@ using UnityGUIFramework.Core;
 using PeldaRel;
 using PeldaRel.UI.EditorUI;
 using PeldaRel.UI.Setting;
-using PeldaRel.PostProcessing;
 using PeldaRel.Properties.Core;
 using PeldaRel.Workflow;
 

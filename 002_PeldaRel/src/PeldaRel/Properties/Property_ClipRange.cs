@@ -1,5 +1,4 @@
 using PeldaRel.Properties.Core;
-using PeldaRel.Timelines.Modules;
 
 namespace PeldaRel.Properties
 {

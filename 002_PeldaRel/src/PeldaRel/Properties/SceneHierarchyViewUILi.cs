@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEssential;
 using UnityGUIFramework.Essential;
 using PeldaRel;
 using PeldaRel.UI;

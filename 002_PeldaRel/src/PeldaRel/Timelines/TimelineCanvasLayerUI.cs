@@ -1,8 +1,6 @@
 using UnityGUIFramework.Core;
 using PeldaRel.EditorScene;
 using PeldaRel.EditorUI;
-using PeldaRel.EditorUI.History;
-using PeldaRel.Services.History;
 using UnityEngine;
 
 namespace PeldaRel.Timelines

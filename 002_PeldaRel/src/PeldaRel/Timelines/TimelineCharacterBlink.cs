@@ -1,5 +1,4 @@
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
 using PeldaRelEditor;
 using PeldaRelEditor.Event;
 using PeldaRelEditor.Timelines;

@@ -3,8 +3,6 @@ using System.Linq;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
 using PeldaRel.Properties.Core;
 using PeldaRel.RoleModule.Properties;
 using PeldaRelEditor;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
 using PeldaRel.ExAssets;
 using PeldaRel.UI; 
 using PeldaRelEditor;

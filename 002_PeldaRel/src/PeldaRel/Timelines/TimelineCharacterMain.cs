@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using PeldaRel.Costom;
 using PeldaRel.UI;
 using PeldaRelEditor;
 

@@ -1,8 +1,6 @@
 using HinxCor.Win32;
 using UnityEngine;
-using PeldaRel.Costom;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
 using PeldaRelEditor;
 
 namespace PeldaRel.Timelines

@@ -1,8 +1,5 @@
 using UnityEngine; 
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
-using PeldaRel.Events;
 using PeldaRel.UI;
 using PeldaRelEditor.Timelines;
 

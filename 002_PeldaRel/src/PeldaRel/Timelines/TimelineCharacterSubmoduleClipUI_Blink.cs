@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
-using UnityGUIFramework.Utility;
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
 

@@ -4,7 +4,6 @@ using PeldaRel.EditorUI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using TMPro;
-using UnityGUIFramework.Utility;
 using System.Collections.Generic;
 
 namespace PeldaRel.Timelines {

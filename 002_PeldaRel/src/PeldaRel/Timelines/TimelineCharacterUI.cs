@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityGUIFramework.Utility;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;

@@ -1,8 +1,5 @@
 using QualaDex;
-using QualaDex.Indexing;
 using UnityEngine;
-using Zalnefen;
-using Zalnefen.HtmlStyle;
 using PeldaRel;
 using PeldaRel.UI;
 using AlignArgs = UnityGUIFramework.Essential.UIElementAlignArgs;

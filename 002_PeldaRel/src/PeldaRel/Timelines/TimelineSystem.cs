@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Drag4Us;
 using QualaDex;
 using QualaDex.Serializable;
 using TriLibCore.Samples;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.Timelines;
 using UnityGUIFramework.UI;
 using UnityGUIFramework.UI.Essential;
 using UnityGUIFramework.UI.Utility;

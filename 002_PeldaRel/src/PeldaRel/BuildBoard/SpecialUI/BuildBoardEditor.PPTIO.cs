@@ -1,6 +1,5 @@
 using System.IO;
 
-using Server.EvravelSecrect;
 
 using TriLibCore.SFB;
 

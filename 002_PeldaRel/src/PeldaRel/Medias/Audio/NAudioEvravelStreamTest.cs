@@ -3,7 +3,6 @@ using UnityEngine;
 using Evravel;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.Medias.Utility;
 
 namespace PeldaRel.Medias.Audio
 {

@@ -7,11 +7,8 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PeldaRel.BaseUI;
 using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.Module;
-using PeldaRel.Player;
-using PeldaRel.Presets;
 using PeldaRel.UI;
 using PeldaRel.UI.Common;
 

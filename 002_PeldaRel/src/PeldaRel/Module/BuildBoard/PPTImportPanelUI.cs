@@ -8,19 +8,15 @@ using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
 using InputField = UnityEngine.UI.InputField;
-using PeldaRel.CoreUI;
-using PeldaRel.Presets;
 using DG.Tweening;
 using TMPro;
 using CanvasScaler = UnityEngine.UI.CanvasScaler;
-using PeldaRel.VisionBox;
 using UnityEngine.Rendering;
 using UnityEngine.Networking;
 using UnityEngine.Assertions;
 using LitJson;
 using PeldaRel.UI.Common;
 using PeldaRel.UI;
-using PeldaRel.BaseUI;
 using UnityGUIFramework.Core;
 
 namespace PeldaRel.Module.BuildBoard

@@ -1,4 +1,3 @@
-using PeldaRel.Core;
 
 namespace PeldaRel.Module.Core
 {

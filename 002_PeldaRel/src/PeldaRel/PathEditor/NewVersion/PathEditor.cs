@@ -1,5 +1,3 @@
-using Animiz.v3dEditor.NodeEditor.CameraEditor;
-using Animiz.v3dEditor.NodeEditor.ObjNode;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

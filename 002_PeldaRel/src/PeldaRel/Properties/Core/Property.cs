@@ -3,10 +3,8 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityGUIFramework.Core;
-using Windows.Plugin.Extensions;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.Properties.Details;
 using PeldaRel.UI;
 using PeldaRel.UI.EditorUI;
 
