@@ -6,7 +6,7 @@ using Vision.MovieDirector;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
 using PeldaRelEditor;
-using Properties_Function = PeldaRel.Datas.Property_Function;
+using Properties_Function = PeldaRel.Properties.Property_Function;
 
 namespace PeldaRel
 {
@@ -19,7 +19,7 @@ namespace PeldaRel
         private bool isFilterChanged = false;
         private PostProcessProfile lastActived;
         private Properties_Function clearButton;
-        private PeldaRel.Datas.Property_FloatRange weight;
+        private PeldaRel.Properties.Property_FloatRange weight;
 
         public object TargetObject => this;
 
@@ -88,7 +88,7 @@ namespace PeldaRel
             // current weight, and its range is then reset to 0–1 with a step of 0.5.
             if (weight == null)
             {
-                weight = new PeldaRel.Datas.Property_FloatRange("权重", NumberFieldType.Decimal, 0, 100, 50, GetFilterWeight());
+                weight = new PeldaRel.Properties.Property_FloatRange("权重", NumberFieldType.Decimal, 0, 100, 50, GetFilterWeight());
                 weight.SetRange(0, 1, 0.5f);
                 weight.onValueChagned.AddListener(SetFilterWeight);
             }

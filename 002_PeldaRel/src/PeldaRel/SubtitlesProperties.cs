@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using TMPro;
 
 using UnityEngine;

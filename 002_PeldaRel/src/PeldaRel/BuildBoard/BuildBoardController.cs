@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,7 +99,7 @@ namespace PeldaRel.BuildBoard
 					OnRenewStage();
 				}
 			}
-			PeldaRel.PlayerState currentState = Player.CurrentState;
+			PlayerState currentState = Player.CurrentState;
 			if (currentPlaying != null)
 			{
 				BoardGraphicType type = currentPlaying.Media.Type;
@@ -135,7 +136,7 @@ namespace PeldaRel.BuildBoard
 			{
 			case BoardGraphicType.Video:
 			{
-				if (currentState == PeldaRel.PlayerState.Playing)
+				if (currentState == PlayerState.Playing)
 				{
 					string stageUID = currentPlaying.StageUID;
 					// Indexer throws if the stage was never registered in videoCaches.

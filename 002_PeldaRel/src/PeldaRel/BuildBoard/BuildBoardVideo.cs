@@ -35,7 +35,7 @@ namespace PeldaRel.BuildBoard
 		/// <summary>
 		/// The controller is stored even when it is not ready, so a later Pause also acts on it.
 		/// </summary>
-		internal void Play(BuildBoardControllerVideo videoController, float time, PeldaRel.PlayerState state)
+		internal void Play(BuildBoardControllerVideo videoController, float time, PlayerState state)
 		{
 			this.videoController = videoController;
 			if (videoController == null || !videoController.Available)
@@ -46,13 +46,13 @@ namespace PeldaRel.BuildBoard
 			// Seek pauses and syncs; Playing resumes and syncs; Rendering uses cached frames.
 			switch (state)
 			{
-			case PeldaRel.PlayerState.Seek:
+			case PlayerState.Seek:
 				onSeekEditor(playing: false, time);
 				break;
-			case PeldaRel.PlayerState.Playing:
+			case PlayerState.Playing:
 				onSeekEditor(playing: true, time);
 				break;
-			case PeldaRel.PlayerState.Rendering:
+			case PlayerState.Rendering:
 				this.videoController.RenderSeek(time);
 				break;
 			}

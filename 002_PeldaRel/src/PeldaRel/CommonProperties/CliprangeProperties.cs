@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using UnityGUIFramework.Essential;
 using PeldaRel.Properties.Core;
 using UnityEngine;

@@ -9,7 +9,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.CommonProperties;
 using PeldaRel.UI.EditorUI;
-using static PeldaRel.Player;
+using static Player;
 using Object = UnityEngine.Object;
 
 namespace PeldaRel.EditorUI {

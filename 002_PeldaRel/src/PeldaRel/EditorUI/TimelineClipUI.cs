@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -7,7 +7,7 @@ using UGB = UnityGUIFramework.Utility.UGB;
 
 namespace PeldaRel.EditorUI {
     public abstract class TimelineEditorable_Clip : Timeline_Clip {
-        public abstract PeldaRel.ClipRange Clip { get; }
+        public abstract ClipRange Clip { get; }
         private bool isDirty;
         private float doubleClickCheckTime;
         public System.Action OnBeginEdit { get; protected set; }
@@ -100,7 +100,7 @@ namespace PeldaRel.EditorUI {
             EvravelDebug.Log ( "结束编辑的时候调用一下此方法" );
         }
 
-        protected virtual void SetClip ( PeldaRel.ClipRange clip ) {
+        protected virtual void SetClip ( ClipRange clip ) {
             EvravelDebug.LogError ( "设置片段的时候调用一下次方法" );
         }
 

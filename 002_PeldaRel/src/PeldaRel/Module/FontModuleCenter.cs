@@ -293,7 +293,7 @@ namespace PeldaRel.Module
             return Storage.EnsureExtension(Path.Combine(Path.Combine(Storage.Download, fontsPath), fontAsset.name), thumb_ext);
         }
 
-        internal Datas.FontInfo CreateInfo(TMP_FontAsset font)
+        internal FontInfo CreateInfo(TMP_FontAsset font)
         {
             if (font == null) font = defaultFont;
             // Reverse lookup by value, so each call scans every loaded font. An unknown font gives
@@ -309,7 +309,7 @@ namespace PeldaRel.Module
             string key = file2uid.Where((kvp) => kvp.Value == resultid).FirstOrDefault().Key;
             if (string.IsNullOrWhiteSpace(key))
             {
-                return Datas.FontInfo.Default;
+                return FontInfo.Default;
             }
             return new FontInfo()
             {
@@ -322,7 +322,7 @@ namespace PeldaRel.Module
             };
         }
 
-        internal Datas.FontInfo CreateInfo(UnityEngine.Font font)
+        internal FontInfo CreateInfo(UnityEngine.Font font)
         {
             if (font == null) font = defUnityFont;
             var uid = id2unityfont.Where((kvp) => kvp.Value == font).FirstOrDefault();

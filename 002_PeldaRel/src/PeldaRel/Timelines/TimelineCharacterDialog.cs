@@ -6,7 +6,7 @@ using PeldaRel.EditorUI;
 using PeldaRel.Properties.Core;
 using PeldaRel.RoleModule.Properties;
 using PeldaRelEditor;
-using Font = PeldaRel.Datas.FontInfo;
+using Font = FontInfo;
 
 namespace PeldaRel.Timelines
 {

@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRel;
