@@ -1,3 +1,4 @@
+using Vision.MovieDirector;
 using PeldaRel.Properties;
 using System;
 using System.Collections.Generic;

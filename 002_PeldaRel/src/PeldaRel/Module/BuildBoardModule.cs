@@ -1,3 +1,4 @@
+using Vision.MovieDirector;
 using System;
 using System.Collections;
 using System.Collections.Generic;
