@@ -11,7 +11,7 @@ namespace PeldaRel
         /// <summary>
         /// 过渡方式
         /// </summary>
-        public CameraFrameType Type;
+        public CameraFlag Type;
 
         /// <summary>
         /// Transitions read this field; Type is a separate field.

@@ -777,19 +777,19 @@ namespace PeldaRel
     public abstract class CameraSport
     {
         protected abstract float getTime(float input);
-        protected abstract CameraTransform getSimulateTransform(float input);
+        protected abstract CameraFrame getSimulateTransform(float input);
     }
     //未使用的
     public class CameraSportFlush : CameraSport
     {
         float[] times;
-        CameraTransform[] frames;
+        CameraFrame[] frames;
         float[] weights;
 
-        public CameraSportFlush(float start, CameraTransform startFrame, float end, CameraTransform endFrame)
+        public CameraSportFlush(float start, CameraFrame startFrame, float end, CameraFrame endFrame)
         {
             times = new float[] { start, end };
-            frames = new CameraTransform[] { startFrame, endFrame };
+            frames = new CameraFrame[] { startFrame, endFrame };
             weights = new float[] { 1, 1 };
         }
 
@@ -812,7 +812,7 @@ namespace PeldaRel
             if (durationTime is 0) return aheadTime;
             return Mathf.Clamp(aheadTime, 0f, durationTime);
         }
-        protected override CameraTransform getSimulateTransform(float input)
+        protected override CameraFrame getSimulateTransform(float input)
         {
             var time = getTime(input);
             return frames[0];

@@ -1,3 +1,4 @@
+using PeldaRel.PowerPoint;
 using System;
 using UnityEngine;
 using UnityEngine.Networking;
