@@ -1,3 +1,4 @@
+using FFmpegWrapper;
 using Vision.MovieDirector;
 using System;
 using System.Collections;
