@@ -75,6 +75,7 @@ namespace PeldaRel
             }
         }
         public Camera Camera2DRnd => renderCamera2D;
+        public Camera RenderCamera => renderCamera;
 
         /// <summary>
         /// The render camera starts inactive and only renders once OnBeginRenderOutput switches it
