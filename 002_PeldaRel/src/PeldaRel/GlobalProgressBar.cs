@@ -7,6 +7,7 @@ using UnityGUIFramework;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel
 {

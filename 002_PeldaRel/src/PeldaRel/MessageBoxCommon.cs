@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using QualaDex.Serializable;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel
 {

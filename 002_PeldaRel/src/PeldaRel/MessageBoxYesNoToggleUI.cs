@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
+using Toggle = UnityEngine.UI.Toggle;
 
 namespace PeldaRel
 {

@@ -11,6 +11,7 @@ using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRelEditor;
 using static TimelineBuildBoard;
+using Image = UnityEngine.UI.Image;
 using static PeldaRelEditor.Editor;
 
 namespace PeldaRel

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.EditorUI
 {

@@ -6,6 +6,8 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using PeldaRel.Timelines;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
+using Toggle = UnityEngine.UI.Toggle;
 
 namespace PeldaRel.EditorUI
 {

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel.Common;
 using PeldaRel.Timelines;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.EditorUI
 {

@@ -5,6 +5,8 @@ using UnityEngine.EventSystems;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.UI;
+using Image = UnityEngine.UI.Image;
+using InputField = UnityEngine.UI.InputField;
 
 namespace PeldaRel.FIleBrowser
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Essential;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.FIleBrowser
 {

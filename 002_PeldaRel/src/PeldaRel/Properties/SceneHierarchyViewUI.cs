@@ -7,6 +7,7 @@ using UnityGUIFramework.Essential;
 using PeldaRel;
 using PeldaRel.UI;
 using Object = UnityEngine.Object;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.Properties
 {

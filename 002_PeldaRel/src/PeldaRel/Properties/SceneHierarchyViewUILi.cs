@@ -4,6 +4,9 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel;
 using PeldaRel.UI;
+using Image = UnityEngine.UI.Image;
+using InputField = UnityEngine.UI.InputField;
+using Toggle = UnityEngine.UI.Toggle;
 
 namespace PeldaRel.Properties
 {

@@ -20,6 +20,7 @@ using PeldaRel;
 using PeldaRel.MgrAlias;
 using PeldaRel.FIleBrowser;
 using static PeldaRel.FIleBrowser.FileBrowserUtility;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.BuildBoard.SpecialUI
 {
