@@ -1,4 +1,4 @@
-using FileHandlerTTSFile;
+using static FileHandlerTTSFile;
 using UnityEngine;
 using Vision.MovieDirector;
 

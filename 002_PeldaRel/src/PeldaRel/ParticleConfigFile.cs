@@ -64,8 +64,8 @@ namespace PeldaRel
         {
             // The name and extension always come from the file path, whatever the JSON holds.
             var b = VisionHelper.ToObject<ParticleConfigFile>(File.ReadAllText(fileName));
-            var e = Path.GetExtension(fileName);
-            var n = Path.GetFileNameWithoutExtension(fileName);
+            var e = System.IO.Path.GetExtension(fileName);
+            var n = System.IO.Path.GetFileNameWithoutExtension(fileName);
             b.Name = n;
             b.Extension = e;
             return b;

@@ -20,7 +20,7 @@ using Object = UnityEngine.Object;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using System.Threading;
-using Global;
+using static Global;
 using System.IO;
 
 namespace PeldaRel

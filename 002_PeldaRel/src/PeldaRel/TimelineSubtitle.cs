@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 using PeldaRel.EditorUI;
-using PeldaRel.Module.SubtitlesModule;
+using static PeldaRel.Module.SubtitlesModule;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
 

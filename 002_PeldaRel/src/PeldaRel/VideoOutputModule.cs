@@ -128,7 +128,7 @@ namespace PeldaRel
         }
         internal void BeginVideoOuput()
         {
-            OutputMessageBox.UpdateCloseButtonFunction(disableCloseButton: false);
+            OutputMessageBox.UpdateCloseButtonFunction(isExportFinish: false);
             // 开启界面.
             OutputMessageBox.Active();
 

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using PeldaRel.Decomposing;
 using Vision.MovieDirector;
-using WorkCache;
+using static WorkCache;
 
 namespace PeldaRel.SaveAndLoad
 {
