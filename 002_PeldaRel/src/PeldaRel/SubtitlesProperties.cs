@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using PeldaRel.Common;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using static PeldaRel.Module.SubtitlesModule;
+using PeldaRel.Module;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
 using PeldaRel.UI.Setting;

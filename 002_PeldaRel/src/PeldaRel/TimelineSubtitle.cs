@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 using PeldaRel.EditorUI;
-using static PeldaRel.Module.SubtitlesModule;
+using PeldaRel.Module;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
 
