@@ -29,14 +29,10 @@ using PeldaRelEditor.Editor.Utils;
 using PeldaRelEditor.Editor.Utils.Json;
 using PeldaRelEditor.Editor.Utils.Error;
 using YamlDotNet.Serialization;
-using static com.evravel.unity.Host.AssetHooker;
 using static PeldaRel.Common.AssetDatabase;
-using static com.evravel.unity.Host.HubRuntime.StoryBoard;
 using RenderHeads.Media.AVProVideo;
 using static PeldaRelEditor.Editor.UndoAndRedo.UndoAndRedoHistory;
 using PeldaRelEditor.Editor.CoreModules.TTS;
-using static PeldaRel.RoleTTS.RoleModuleTTSProperties;
-using static PeldaRel.RoleTTS.TtsNewProvider;
 using static Evravel.AnimizRest.Service;
 
 namespace PeldaRel

@@ -1,3 +1,4 @@
+using PeldaRel.Timelines;
 using Collider = UnityEngine.Collider;
 using Ray3D = UnityEngine.Ray;
 using UnityEngine;
@@ -32,7 +33,7 @@ namespace PeldaRel
         /// 旋转参考对象速度
         float rotateSpeed = 25f;
 
-        PeldaRel.Datas.TransformSnap snap;
+        PeldaRel.Timelines.TransformSnap snap;
 
         PeldaRel.Module.EditorSceneAxisSpeedProvider speedProvider = new PeldaRel.Module.EditorSceneAxisSpeedProvider();
 

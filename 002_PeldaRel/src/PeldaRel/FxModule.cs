@@ -14,7 +14,6 @@ using PeldaRel.Timelines;
 
 using Object = UnityEngine.Object;
 
-using Application = QualaDex.Application;
 using Rect = UnityEngine.Rect;
 
 namespace PeldaRel

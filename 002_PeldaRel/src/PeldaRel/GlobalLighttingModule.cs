@@ -1,3 +1,4 @@
+using PeldaRel.Timelines.Data;
 using System.Collections.Generic;
 
 using UnityEngine;

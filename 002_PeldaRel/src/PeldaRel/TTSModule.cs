@@ -1,3 +1,4 @@
+using PeldaRel.EditorUI;
 using Evravel.AnimizRest;
 using Evravel.TTS.Data.Task;
 using System.Collections;

@@ -10,7 +10,7 @@ using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRelEditor;
-using static TimelineBuildBoard;
+using static PeldaRel.TimelineBuildBoard;
 using Image = UnityEngine.UI.Image;
 using static PeldaRelEditor.Editor;
 

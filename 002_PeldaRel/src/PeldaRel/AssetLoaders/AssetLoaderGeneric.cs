@@ -5,7 +5,6 @@ using System;
 using UnityEngine.Networking;
 using System.Collections;
 using System.IO;
-using static HierarchyEditor;
 using v3dCharacter;
 using System.Linq;
 using v3dCharacter.Character;

@@ -4,8 +4,6 @@ using PeldaRel.Properties.Core;
 using UnityEngine;
 using PeldaRel.Datas;
 using UnityGUIFramework.Core;
-using static PeldaRel.Timeline.Core._TimelineExtensions;
-using static PeldaRel.Datas.UnityUtil;
 using static AM3D.UI.ButtonBuilder;
 
 namespace PeldaRel.CommonProperties

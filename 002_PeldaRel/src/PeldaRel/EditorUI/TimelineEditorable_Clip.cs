@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.UI;
 using PeldaRel;
-using UGB = UnityGUIFramework.Utility.UGB;
 
 namespace PeldaRel.EditorUI {
     public abstract class TimelineEditorable_Clip : Timeline_Clip {

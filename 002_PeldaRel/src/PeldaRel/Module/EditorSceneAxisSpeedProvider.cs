@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using PeldaRel.UI;
-using static Preset.UIC;
 
 namespace PeldaRel.Module
 {

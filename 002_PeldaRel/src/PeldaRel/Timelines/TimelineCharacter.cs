@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using UGB = UnityGUIFramework.Utility.UGB;
 
 namespace PeldaRel.Timelines {
 

@@ -11,7 +11,6 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using PeldaRelEditor.Selector;
 using PeldaRelEditor.Tool;
-using UGB = UnityGUIFramework.Utility.UGB;
 
 namespace PeldaRel.Timelines {
 	/// <summary>

@@ -2,7 +2,6 @@ using QualaDex;
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.UI;
-using AlignArgs = UnityGUIFramework.Essential.UIElementAlignArgs;
 
 namespace PeldaRel.Timelines
 {

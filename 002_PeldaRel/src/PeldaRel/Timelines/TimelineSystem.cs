@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QualaDex;
 using QualaDex.Serializable;
-using TriLibCore.Samples;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Essential;

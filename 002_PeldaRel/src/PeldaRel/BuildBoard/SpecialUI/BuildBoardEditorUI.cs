@@ -14,7 +14,6 @@ using UnityEngine.EventSystems;
 using System.Linq;
 using System;
 using YamlDotNet.Core.Tokens;
-using static PeldaRel.Datas.UnityUtil;
 using PeldaRel.Datas;
 using PeldaRel;
 using PeldaRel.MgrAlias;
