@@ -24,7 +24,7 @@ namespace PeldaRel
                     mat.SetFloat(property.FieldName, (float)property.Value);
                     break;
                 case ShaderPropertyType.Texture:
-                    var texture = FontCenter.GetTexture((string)property.Value);
+                    var texture = PeldaRelEditor.Editor.FontCenter.GetTexture((string)property.Value);
                     mat.SetTexture(property.FieldName, texture);
                     break;
                 case ShaderPropertyType.Color:

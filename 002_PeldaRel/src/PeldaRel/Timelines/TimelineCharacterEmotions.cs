@@ -75,7 +75,7 @@ namespace PeldaRel.Timelines
                 return;
             }
 
-            ContentData.EmotionDetail[] myemotions = Behaviour.FaceEmotions;
+            ExAssets.ContentData.EmotionDetail[] myemotions = Behaviour.FaceEmotions;
             List<popupmenudata> menus;
             #region 创建菜单 
 
