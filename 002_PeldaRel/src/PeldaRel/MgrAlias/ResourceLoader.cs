@@ -9,7 +9,7 @@ namespace PeldaRel.MgrAlias
     /// <summary>
     /// Loads directly from Unity Resources; the result is null when the path does not exist.
     /// </summary>
-    class privateResourceAssetLoader : com.evravel.core.ResMgr.ResourceLoader
+    class privateResourceAssetLoader : ResMgr.ResourceLoader
     {
         public override T Load<T>(string path) 
         {
