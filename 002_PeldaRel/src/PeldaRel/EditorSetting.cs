@@ -22,7 +22,7 @@ namespace PeldaRel
         /// overflowing int.
         /// </summary>
         public long MaxRAMUsageTotal { get; set; } = 6 * 1024L * 1024 * 1024 - 2;
-        public Evravel.TTS.Data.AudioFormat DefaultTTSConfigFormat { get; internal set; } = Evravel.TTS.Data.AudioFormat.MP3;
+        public FFmpegWrapper.AudioFormat DefaultTTSConfigFormat { get; internal set; } = FFmpegWrapper.AudioFormat.Mp3;
         public UnityEngine.AudioType DefaultTTSConfigFormatUnity { get; internal set; } = AudioType.MPEG;
 
         internal float MinimalValueOfEditorWidth = 50;

@@ -138,7 +138,7 @@ namespace PeldaRel
             if (string.IsNullOrEmpty(fp) || !System.IO.File.Exists(fp)) { EvravelDebug.LogError("Unable to create load or instance an particle obj , source not exist :" + item?.ToJson()); }
             Common.AssetDatabase.CurrentScene.tryGetResource(fp, out var mod, out var path);
 
-            var content = new PeldaRel.ResourceContentParticleLocalBundle(path, item.particleName);
+            var content = new ResourceContentParticleLocalBundle(path, item.particleName);
             // Only logs when the prefab has no ParticleSystem; the effect is still created.
             if (!content.GetPrefab().GetComponentInChildren<ParticleSystem>())
                 EvravelDebug.LogError("無法正確創建特效對象：" + fp);

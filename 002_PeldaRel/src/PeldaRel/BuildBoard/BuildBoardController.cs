@@ -42,7 +42,7 @@ namespace PeldaRel.BuildBoard
 
 		private int seekIndex;
 
-		private PeldaRel.Evravel.AnimizRest.AnimizAssetInfo originAsset;
+		private Evravel.AnimizRest.AnimizAssetInfo originAsset;
 
 		private BuildBoardData timelineData;
 
@@ -263,7 +263,7 @@ namespace PeldaRel.BuildBoard
 			return board.Stages.Count;
 		}
 
-		public void SetOriginAsset(PeldaRel.Evravel.AnimizRest.AnimizAssetInfo info)
+		public void SetOriginAsset(Evravel.AnimizRest.AnimizAssetInfo info)
 		{
 			originAsset = info;
 			base.name = originAsset.name;

@@ -475,7 +475,7 @@ namespace PeldaRel.PowerPoint
                     continue;
                 }
                 string mediaFilePath = targetFolder + "/" +mediaMobPath;
-                BuildBoardEditor.InsertMediaFileToCurrent(mediaFilePath);
+                PeldaRelEditor.Editor.BuildBoardEditor.InsertMediaFileToCurrent(mediaFilePath);
                 EvravelDebug.Tips($"Insert {mediaFilePath}");
             }
         }
