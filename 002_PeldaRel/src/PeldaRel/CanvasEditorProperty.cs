@@ -24,7 +24,7 @@ namespace PeldaRel
             text.name = "新建文本（" + asset.name + "）";
         }
 
-        internal static void CreateImage(ICanvasLayer activeCanvas, AnimizAssetInfo asset, string preservefile, bool hittest) {
+        internal static void CreateImage(ICanvasLayer activeCanvas, AnimizAssetInfo asset, string preservefile, bool hittest = false) {
             // An empty path triggers one retry through the download cache before the file check
             // below.
             if (string.IsNullOrEmpty(preservefile)) {

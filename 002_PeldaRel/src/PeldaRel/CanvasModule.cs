@@ -150,7 +150,7 @@ namespace PeldaRel
         internal TimelineClipUI GetGraphicPrefab() {
             if (uiPrefab == null) {
                 uiPrefab = ResMgr.Load<TimelineCanvasGraphicClipUI>();
-                uiPrefab.ApplySets("");
+                GenericTimelineClipUI.ApplySets(uiPrefab, "");
             }
             return uiPrefab;
         }
