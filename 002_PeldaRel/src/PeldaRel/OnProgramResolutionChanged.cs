@@ -1,0 +1,7 @@
+namespace PeldaRel
+{
+    /// <summary>
+    /// Told the program window's new size.
+    /// </summary>
+    public delegate void OnProgramResolutionChanged(int width, int height);
+}
