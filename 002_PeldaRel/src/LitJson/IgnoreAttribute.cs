@@ -3,9 +3,9 @@ using System;
 namespace LitJson
 {
     /// <summary>
-    /// Marks a field or property that JSON (de)serialization leaves out.
+    /// Marks a field or property that is not written to or read from JSON.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class IgnoreAttribute : Attribute
     {
     }

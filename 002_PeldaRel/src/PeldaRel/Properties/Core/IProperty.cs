@@ -6,11 +6,7 @@ namespace PeldaRel.Properties.Core
     public interface IProperty
     {
         string PropertyType { get; }
-        int Height { get; }
-        int Location { get; set; }
-        object Get();
         void Set(object val);
-        void OnValueChanged();
     }
 
     public interface IProperty<T> : IProperty
