@@ -5,7 +5,7 @@ using UnityEngine.Rendering.PostProcessing;
 using Vision.MovieDirector;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Properties_Function = PeldaRel.Properties.Property_Function;
 
 namespace PeldaRel

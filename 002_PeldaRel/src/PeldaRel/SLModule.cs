@@ -10,7 +10,7 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Module.Core;
 using PeldaRel.SaveAndLoad;
 using PeldaRel.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {

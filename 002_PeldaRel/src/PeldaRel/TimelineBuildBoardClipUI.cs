@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using static PeldaRel.TimelineBuildBoard;
 using Image = UnityEngine.UI.Image;
 using static PeldaRelEditor.Editor;

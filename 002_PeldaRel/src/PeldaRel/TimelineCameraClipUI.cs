@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel
 {
@@ -250,7 +250,7 @@ namespace PeldaRel
 {
     using PeldaRel.EditorUI;
     using PeldaRel.UI;
-    using PeldaRelEditor;
+    using static PeldaRelEditor;
     using static PeldaRel.EditorUI.TimelineUI;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Vision.MovieDirector;
 using System;
 using PeldaRelEditor.Modules;

@@ -1,5 +1,5 @@
 using PeldaRel.EditorUI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using PeldaRelEditor.Event;
 using PeldaRelEditor.Timelines;
 

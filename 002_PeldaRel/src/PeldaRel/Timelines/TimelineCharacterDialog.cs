@@ -5,7 +5,7 @@ using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRel.Properties.Core;
 using PeldaRel.RoleModule.Properties;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 using Font = FontInfo;
 
 namespace PeldaRel.Timelines

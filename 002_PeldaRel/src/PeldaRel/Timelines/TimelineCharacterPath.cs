@@ -1,7 +1,7 @@
 using HinxCor.Win32;
 using UnityEngine;
 using PeldaRel.EditorUI;
-using PeldaRelEditor;
+using static PeldaRelEditor;
 
 namespace PeldaRel.Timelines
 {
