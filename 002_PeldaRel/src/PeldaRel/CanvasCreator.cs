@@ -6,7 +6,7 @@ using PeldaRel.Module.Core;
 namespace PeldaRel
 {
     using PeldaRel.EditorUI;
-    using static PeldaRelEditor;
+    using PeldaRelEditor;
     using static PeldaRel.CanvasEditorModule;
 
     public class CanvasCreator
@@ -231,7 +231,8 @@ namespace PeldaRel
 {
     using System.Linq;
     using PeldaRel.EditorUI;
-    using static PeldaRelEditor;
+    using PeldaRel.Module.Action;
+    using PeldaRelEditor;
     using static UnityEngine.RectTransform;
 
     /// <summary>

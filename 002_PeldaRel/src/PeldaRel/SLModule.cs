@@ -10,7 +10,8 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Module.Core;
 using PeldaRel.SaveAndLoad;
 using PeldaRel.UI;
-using static PeldaRelEditor;
+using PeldaRel.Utils;
+using PeldaRelEditor;
 
 namespace PeldaRel
 {

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static PeldaRelEditor;
+using PeldaRel.Module.Action;
+using PeldaRelEditor;
 
 namespace PeldaRel
 {
@@ -250,7 +251,7 @@ namespace PeldaRel
 {
     using PeldaRel.EditorUI;
     using PeldaRel.UI;
-    using static PeldaRelEditor;
+    using PeldaRelEditor;
     using static PeldaRel.EditorUI.TimelineUI;
 
     /// <summary>

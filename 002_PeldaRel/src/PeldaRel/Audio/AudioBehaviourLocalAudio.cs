@@ -1,5 +1,6 @@
 using UnityEngine;
-using static PeldaRelEditor;
+using PeldaRel.UI.Dialog;
+using PeldaRelEditor;
 using Vision.MovieDirector;
 using System;
 using PeldaRelEditor.Modules;

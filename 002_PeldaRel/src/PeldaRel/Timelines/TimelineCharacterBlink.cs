@@ -1,5 +1,6 @@
 using PeldaRel.EditorUI;
-using static PeldaRelEditor;
+using PeldaRel.Event;
+using PeldaRelEditor;
 using PeldaRelEditor.Event;
 using PeldaRelEditor.Timelines;
 

@@ -1,7 +1,8 @@
 using HinxCor.Win32;
 using UnityEngine;
 using PeldaRel.EditorUI;
-using static PeldaRelEditor;
+using PeldaRel.Event;
+using PeldaRelEditor;
 
 namespace PeldaRel.Timelines
 {
