@@ -21,18 +21,9 @@ using PeldaRel.Module.Core;
 using PeldaRel.RoleModule.Properties;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.SaveAndLoad;
-using PeldaRelEditor.Editor.ToolBar;
-using PeldaRelEditor.Editor.UndoAndRedo;
-using PeldaRelEditor.Editor.Utils;
-using PeldaRelEditor.Editor.Utils.Json;
-using PeldaRelEditor.Editor.Utils.Error;
 using YamlDotNet.Serialization;
 using static PeldaRel.Common.AssetDatabase;
 using RenderHeads.Media.AVProVideo;
-using static PeldaRelEditor.Editor.UndoAndRedo.UndoAndRedoHistory;
-using PeldaRelEditor.Editor.CoreModules.TTS;
 using static Evravel.AnimizRest.Service;
 
 namespace PeldaRel

@@ -9,7 +9,6 @@ using UnityEngine;
 using PeldaRel.FontMats;
 using PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Core.Infr;
 namespace PeldaRel
 {
     public static class FontStyleDataHelper

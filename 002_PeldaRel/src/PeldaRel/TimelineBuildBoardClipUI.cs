@@ -12,7 +12,6 @@ using PeldaRel.EditorUI;
 using static PeldaRelEditor;
 using static PeldaRel.TimelineBuildBoard;
 using Image = UnityEngine.UI.Image;
-using static PeldaRelEditor.Editor;
 
 namespace PeldaRel
 {

@@ -12,7 +12,6 @@ using Evravel.AnimizRest;
 using PeldaRel.UI;
 using System.Security.Policy;
 using System.Collections.Concurrent;
-using PeldaRelEditor.Material;
 
 namespace PeldaRel.AssetLoaders
 {

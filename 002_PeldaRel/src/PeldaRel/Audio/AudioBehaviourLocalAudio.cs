@@ -3,8 +3,6 @@ using PeldaRel.UI.Dialog;
 using PeldaRelEditor;
 using Vision.MovieDirector;
 using System;
-using PeldaRelEditor.Modules;
-using PeldaRelEditor.Command;
 namespace PeldaRel.Audio
 {
     public class AudioBehaviourLocalAudio : VisionAudioBehaviour

@@ -12,7 +12,6 @@ using PeldaRel.Audio;
 using PeldaRel.Common;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using PeldaRelEditor.Modules.Regular;
 using Utility = PeldaRelEditor.Editor.Utility;
 
 namespace PeldaRel.Audio

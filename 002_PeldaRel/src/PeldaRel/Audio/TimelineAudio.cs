@@ -1,7 +1,6 @@
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using PeldaRelEditor.Modules.Regular;
 
 namespace PeldaRel.Audio
 {

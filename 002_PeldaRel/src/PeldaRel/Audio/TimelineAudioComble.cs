@@ -2,7 +2,6 @@ using UnityEngine;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using PeldaRelEditor.Modules.Regular;
 
 namespace PeldaRel.Audio
 {

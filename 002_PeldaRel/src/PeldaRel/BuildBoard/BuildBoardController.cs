@@ -11,7 +11,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Properties.Core;
 using PeldaRel.TextureCaches;
 using PeldaRel.UI;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.BuildBoard
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
-using PeldaRelEditor.EditorScene;
 
 namespace PeldaRel.EditorScene
 {

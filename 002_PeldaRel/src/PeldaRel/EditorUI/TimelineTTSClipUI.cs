@@ -1,6 +1,5 @@
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
-using PeldaRelEditor.Editor;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -22,9 +22,6 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Util;
-using PeldaRelEditor.EditorUI;
-using PeldaRelEditor.FileManagement.UI;
 
 using Debug = EvravelDebug;
 using BuildBoardScene = PeldaRel.Common.AssetDatabase.Scene;

@@ -12,7 +12,6 @@ using PeldaRel.PathEditor.NewVersion;
 using PeldaRel.UI;
 using PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.UI;
 
 namespace PeldaRel.PathEditor
 {

@@ -7,7 +7,6 @@ using Evravel.Plugins.PPT;
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.PowerPoint
 {

@@ -9,8 +9,6 @@ using PeldaRel.Common;
 using PeldaRel.UI;
 using PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Modules;
-using PeldaRelEditor.LiteContext;
 
 namespace PeldaRel.ResourceLoader
 {

@@ -4,8 +4,6 @@ using PeldaRel.Common;
 using PeldaRel.UI;
 using PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Modules;
-using PeldaRelEditor.LiteContext;
 using Evravel.AnimizRest;
 
 namespace PeldaRel.ResourceLoader

@@ -2,7 +2,6 @@ using PeldaRel.EditorUI;
 using PeldaRel.Event;
 using PeldaRelEditor;
 using PeldaRelEditor.Event;
-using PeldaRelEditor.Timelines;
 
 namespace PeldaRel.Timelines
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
-using PeldaRelEditor.Tool;
 
 namespace PeldaRel.Timelines {
     /// <summary>

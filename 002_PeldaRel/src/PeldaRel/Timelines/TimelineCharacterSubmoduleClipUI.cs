@@ -1,7 +1,6 @@
 using UnityEngine; 
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
-using PeldaRelEditor.Timelines;
 
 namespace PeldaRel.Timelines
 {

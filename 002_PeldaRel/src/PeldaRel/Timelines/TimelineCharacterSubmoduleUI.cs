@@ -9,8 +9,6 @@ using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRelEditor.Selector;
-using PeldaRelEditor.Tool;
 
 namespace PeldaRel.Timelines {
 	/// <summary>

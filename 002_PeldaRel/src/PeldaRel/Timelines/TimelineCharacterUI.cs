@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using PeldaRelEditor.Selector;
 
 namespace PeldaRel.Timelines {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TriLibCore;
 using UnityEngine;
-using PeldaRelEditor.EditorScene;
 
 namespace PeldaRel.AssetLoaders.ex
 {
