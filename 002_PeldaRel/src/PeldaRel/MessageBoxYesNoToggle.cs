@@ -6,6 +6,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using Image = UnityEngine.UI.Image;
 using Toggle = UnityEngine.UI.Toggle;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel
 {

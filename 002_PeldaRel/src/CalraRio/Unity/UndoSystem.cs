@@ -206,12 +206,12 @@ namespace CalraRio.Unity
         }
 
         /// <summary>
-        /// A record whose redo applies NewState and whose undo applies OldState to the target
-        /// through one setter.
+        /// A record whose redo applies value and whose undo applies lazy (the state before) to the
+        /// target through one setter.
         /// </summary>
-        public Record CreateRecord_AUTO<T, S>(T target, S newState, S oldState, Func<T, S, bool> apply)
+        public Record CreateRecord_AUTO<T, S>(T target, S value, S lazy, Func<T, S, bool> apply)
         {
-            return CreateRecord(target, newState, oldState,
+            return CreateRecord(target, value, lazy,
                 rec => apply((T)rec.Target, (S)rec.NewState),
                 rec => apply((T)rec.Target, (S)rec.OldState));
         }

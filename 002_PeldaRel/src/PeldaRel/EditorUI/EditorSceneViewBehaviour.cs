@@ -9,7 +9,6 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.CommonProperties;
 using PeldaRel.UI.EditorUI;
-using static Player;
 using Object = UnityEngine.Object;
 
 namespace PeldaRel.EditorUI {

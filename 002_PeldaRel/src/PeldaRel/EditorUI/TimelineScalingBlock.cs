@@ -7,6 +7,7 @@ using System.Collections;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel.Timelines;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.EditorUI
 {

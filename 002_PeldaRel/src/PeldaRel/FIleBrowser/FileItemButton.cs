@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.FIleBrowser
 {

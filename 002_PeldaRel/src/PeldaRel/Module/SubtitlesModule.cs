@@ -227,7 +227,7 @@ namespace PeldaRel.Module
             this.globalSubtitleTMP.font = VisionFontCenter.CreateFontByFontRefer(stats.font.FontFile);
             this.globalSubtitleTMP.fontSize = stats.size;
             this.globalSubtitleTMP.color = stats.color;
-            this.globalSubtitleTMP.fontStyle = stats.fontStyle;
+            this.globalSubtitleTMP.fontStyle = (FontStyles)stats.fontStyle;
 
             NotifyPanelObservers(panelId);
         }
@@ -269,7 +269,7 @@ namespace PeldaRel.Module
         public void SetFontStyle(string panelId, PeldaRel.Datas.FontStyle style)
         {
             GlobalSubtitleFontData.fontStyle = style;
-            this.globalSubtitleTMP.fontStyle = style;
+            this.globalSubtitleTMP.fontStyle = (FontStyles)style;
 
             NotifyPanelObservers(panelId);
         }

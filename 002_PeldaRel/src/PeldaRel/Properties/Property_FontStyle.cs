@@ -1,6 +1,4 @@
 using PeldaRel.Datas;
-using PeldaRel.Editor.Commands.History;
-using PeldaRel.Editor.Commands.History.Command;
 using PeldaRel.Properties.Core;
 
 namespace PeldaRel.Properties

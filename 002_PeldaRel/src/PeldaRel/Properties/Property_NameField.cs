@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using PeldaRel.Editor.Commands.History.Command;
-using PeldaRel.Editor.Commands.Projects;
 using PeldaRel.Properties.Core;
 
 namespace PeldaRel.Properties

@@ -7,6 +7,7 @@ using PeldaRel.UI;
 using Image = UnityEngine.UI.Image;
 using InputField = UnityEngine.UI.InputField;
 using Toggle = UnityEngine.UI.Toggle;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.Properties
 {

@@ -4,8 +4,8 @@ using UnityEngine.SimpleUI;
 using UnityEngine.UI;
 using UnityEngine.UI.Properties;
 using PeldaRel.Datas;
-using PeldaRel.Editor.Commands.Entities;
 using PeldaRel.Properties.Core;
+using FontStyle = PeldaRel.Datas.FontStyle;
 namespace PeldaRel.Properties
 {
     /// <summary>

@@ -12,6 +12,7 @@ using System.Diagnostics;
 using Evravel.AnimizRest;
 using UnityEngine.Networking;
 using Ionic.Zip;
+using ZipFile = Ionic.Zip.ZipFile;
 
 namespace PeldaRel.ResourceLoader
 {

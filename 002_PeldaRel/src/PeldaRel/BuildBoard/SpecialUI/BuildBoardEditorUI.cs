@@ -20,6 +20,7 @@ using PeldaRel.MgrAlias;
 using PeldaRel.FIleBrowser;
 using static PeldaRel.FIleBrowser.FileBrowserUtility;
 using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.BuildBoard.SpecialUI
 {
