@@ -228,6 +228,37 @@ namespace CalraRio.Unity
                 rec => DestroyDeleted((SceneObjectMono[])rec.Target));
         }
 
+        /// <summary>
+        /// The same for canvas graphics: undoing hides them as deleted, and a graphic still deleted
+        /// when the step leaves the history is destroyed.
+        /// </summary>
+        public void RegisterCreatedObjects(params VisionGraphicBehaviour[] createdObjects)
+        {
+            CreateRecord(createdObjects, true, false,
+                rec => SetGraphicsAlive((VisionGraphicBehaviour[])rec.Target, true),
+                rec => SetGraphicsAlive((VisionGraphicBehaviour[])rec.Target, false),
+                rec =>
+                {
+                    foreach (var graphic in (VisionGraphicBehaviour[])rec.Target)
+                    {
+                        if (graphic != null && graphic.MarkAsDestroyed)
+                        {
+                            UnityEngine.Object.Destroy(graphic.gameObject);
+                        }
+                    }
+                });
+        }
+
+        private static bool SetGraphicsAlive(VisionGraphicBehaviour[] graphics, bool alive)
+        {
+            foreach (var graphic in graphics)
+            {
+                if (graphic == null) continue;
+                graphic.MarkAsDestroyed = !alive;
+            }
+            return true;
+        }
+
         public void Destroys(params SceneObjectMono[] destoryedObjects)
         {
             CreateRecord(destoryedObjects, false, true,

@@ -146,8 +146,8 @@ namespace PeldaRel.PathEditor
 
             Program.SafeRun(() =>
             {
-                StageEditor.AllowHitestSelect = false;
-                SceneEditor.AllowHitestSelect = false;
+                PeldaRelEditor.Editor.StageEditor.AllowHitestSelect = false;
+                PeldaRelEditor.Editor.SceneEditor.AllowHitestSelect = false;
             }, "安全运行的时候发生了错误");
         }
 
@@ -164,8 +164,8 @@ namespace PeldaRel.PathEditor
 
             Program.SafeRun(() =>
             {
-                StageEditor.AllowHitestSelect = true;
-                SceneEditor.AllowHitestSelect = true;
+                PeldaRelEditor.Editor.StageEditor.AllowHitestSelect = true;
+                PeldaRelEditor.Editor.SceneEditor.AllowHitestSelect = true;
             }, "安全运行的时候发生了错误");
         }
 
