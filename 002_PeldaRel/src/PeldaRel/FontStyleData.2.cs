@@ -656,7 +656,7 @@ namespace PeldaRel
             if (string.IsNullOrEmpty(speed_prefix) && FieldName.EndsWith("Tex"))
             {
                 // 将占位符替换为具体的贴图后缀.
-                speed_prefix = FieldName[..^3] + "UVSpeed";
+                speed_prefix = FieldName.Substring(0, FieldName.Length - 3) + "UVSpeed";
             }
 
             // Builds the same "AA…AA" text the ShaderValue string constructor parses back into a

@@ -6,7 +6,7 @@ using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using Image = UnityEngine.UI.Image;
 using Toggle = UnityEngine.UI.Toggle;
-using Button = UnityEngine.UI.Button;
+using Button = UnityGUIFramework.Essential.Button;
 
 namespace PeldaRel
 {

@@ -162,12 +162,12 @@ namespace PeldaRel.BuildBoard
 
 		protected override void onMarkAsDetroyed()
 		{
-			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isAdd: true);
+			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isDestroy: true);
 		}
 
 		protected override void onMarkAsRestore()
 		{
-			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isAdd: false);
+			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isDestroy: false);
 		}
 
 		public override void OnSelected()

@@ -37,7 +37,7 @@ namespace PeldaRel.RoleModule.Properties
             boundVoice.OnUnbindVoice.AddListener(OnUnbindVoice);
         }
 
-        Datas.TextInfoProperty tInfo;
+        TextInfoProperty tInfo;
         Property_Toggle displayDialog;
         DialogInfoProperty dInfo;
 
