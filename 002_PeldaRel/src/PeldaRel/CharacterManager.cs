@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using Vision.MovieDirector;
 using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using PeldaRel.Common;
 using PeldaRel.FIleBrowser;

@@ -1,5 +1,4 @@
 using CalraRio.Unity;
-using Unity.Profiling;
 using UnityEngine;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;

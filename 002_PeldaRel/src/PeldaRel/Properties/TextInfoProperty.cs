@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SimpleUI;
 using UnityEngine.UI;
-using UnityEngine.UI.Properties;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
 using FontStyle = PeldaRel.Datas.FontStyle;

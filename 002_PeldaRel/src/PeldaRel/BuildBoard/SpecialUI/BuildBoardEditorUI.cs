@@ -1,6 +1,5 @@
 using AM3D.program;
 using TriLibCore.SFB;
-using TriLibCore.General;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
