@@ -5,22 +5,24 @@ namespace PeldaRel
 {
     /// <summary>
     /// A resource-panel tab of an editor whose items come from the asset service by asset type;
-    /// AssetTypeCode is the service's category code of the tab.
+    /// AssetTypeCode is the service's category code of the tab; CustomPrefab: its items are drawn
+    /// with its own prefab.
     /// </summary>
     public class AmzAssset : AnimizAssetResourcesSolid
     {
         public string AssetTypeCode;
+
+        public bool AllowSearch = true;
+
+        public bool CustomPrefab;
     }
 
     /// <summary>
-    /// A tab that can draw its items with its own prefab; assetid is the service's category code
-    /// of its new items.
+    /// A tab whose assetid is the service's category code of its new items.
     /// </summary>
     public class AmzAsssetCustom : AmzAssset
     {
         public string assetid;
-
-        public bool CustomPrefab;
     }
 
     /// <summary>

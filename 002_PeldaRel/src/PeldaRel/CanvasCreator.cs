@@ -157,7 +157,7 @@ namespace PeldaRel
             var tip = "<color=\"#FF5E04\">鼠标左键</color>:放置画布 "
                 + "<color=\"#FF5E04\">鼠标右键</color>:切换放置模式 "
                 + "<color=\"#FF5E04\">鼠标滚轮</color>:缩放画布";
-            Editor.NavigationBar.ShowEditTip(tip);
+            Editor.NavigationBar.ShowEditTip(tip, false);
         }
 
         protected override void onDeactived()

@@ -92,7 +92,7 @@ namespace PeldaRel
                             Editor.SceneRoot.Cursor--;
 
                         setSelectionObject(sceneRoot.ExposedObjects[sceneRoot.Cursor]);
-                        PeldaRelEditor.ViewTool_UserKeys.SendFocus();
+                        ViewTool_UserKeys.SendFocus();
                     }
                     else if (Input.GetKeyDown(KeyCode.RightArrow) || Input.GetKeyDown(KeyCode.DownArrow))
                     {
@@ -102,7 +102,7 @@ namespace PeldaRel
                             Editor.SceneRoot.Cursor++;
 
                         setSelectionObject(sceneRoot.ExposedObjects[sceneRoot.Cursor]);
-                        PeldaRelEditor.ViewTool_UserKeys.SendFocus();
+                        ViewTool_UserKeys.SendFocus();
                     }
                 }
             }

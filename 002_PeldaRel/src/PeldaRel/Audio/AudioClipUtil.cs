@@ -465,7 +465,7 @@ namespace PeldaRel.Audio
                         }
                         if (process.ExitCode == 0)
                         {
-                            QualaDex.CoroutineProcessor.Begin(() =>
+                            CoroutineProcessor.Begin(() =>
                         {
                             string url = string.Format("file://{0}", outputName);
                             AudioClipUtil.LoadAudioAsync(url, (AudioClip clip) => {

@@ -37,7 +37,7 @@ namespace PeldaRel.EditorUI
         {
             var rt     = Rect;
             // The width is proportional to duration, so for example 2 s at 100 px/s gives 200 px.
-            var length = clip.Duration * TimelineSystem.Time2Pixels;
+            var length = clip.Duration * PeldaRelEditor.Editor.TimelineSystem.Time2Pixels;
 
             rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, length);
         }

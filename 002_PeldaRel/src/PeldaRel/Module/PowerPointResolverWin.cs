@@ -71,7 +71,7 @@ namespace PeldaRel.Module
         /// <summary>
         /// Equivalent to isEditorReady itself; the conditional only ever returns that same value.
         /// </summary>
-        public static bool IsWorkable => PeldaRelEditor.PeldaRelEditor.isEditorReady ? PeldaRelEditor.PeldaRelEditor.isEditorReady : false;
+        public static bool IsWorkable => PeldaRelEditor.isEditorReady ? PeldaRelEditor.isEditorReady : false;
 
         public static void InsertPowerPoint(string file, BuildBoardController ctrl)
         {

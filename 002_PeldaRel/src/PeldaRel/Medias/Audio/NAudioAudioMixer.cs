@@ -1,4 +1,3 @@
-using Evravel.TTS.AudioMix;
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
 using PeldaRel.Medias.Audio;

@@ -13,7 +13,6 @@ using TMPro;
 using CanvasScaler = UnityEngine.UI.CanvasScaler;
 using UnityEngine.Rendering;
 using UnityEngine.Networking;
-using UnityEngine.Assertions;
 using LitJson;
 using PeldaRel.UI.Common;
 using PeldaRel.UI;

@@ -96,7 +96,7 @@ namespace PeldaRel.PathEditor.NewVersion
             if (CanStopPathEditor())
             {
                 //停止当前逻辑会直接清理预览数据
-                Editor.RolePathModule.ClearPreviewPath();
+                Editor.RolePathModule.ClearPreviewPath(null);
                 return;
             }
 
