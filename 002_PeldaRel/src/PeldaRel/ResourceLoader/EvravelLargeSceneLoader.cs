@@ -126,9 +126,9 @@ namespace PeldaRel.ResourceLoader
             if (string.IsNullOrEmpty(filename))
                 yield break;
 
-            // For Default, the type is guessed from the stored file's extension. Anything except
+            // For Unknow, the type is guessed from the stored file's extension. Anything except
             // "vscene" becomes VMap.
-            if (type == SceneSourceType.Default)
+            if (type == SceneSourceType.Unknow)
             {
                 String extension = Path.GetExtension(filename);
                 type = SceneSourceType.VMap;

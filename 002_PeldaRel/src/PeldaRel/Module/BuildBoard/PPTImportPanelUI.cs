@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
 using Image = UnityEngine.UI.Image;
 using InputField = UnityEngine.UI.InputField;
-using DG.Tweening;
 using TMPro;
 using CanvasScaler = UnityEngine.UI.CanvasScaler;
 using UnityEngine.Rendering;
