@@ -1,3 +1,4 @@
+using PeldaRel.Timelines;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
