@@ -1,6 +1,6 @@
-using AM3D;
-using AM3D.program;
-using AM3D.uil;
+using UnityGUIFramework.Core;
+using UnityGUIFramework;
+using UnityGUIFramework.Essential;
 using QualaDex;
 using QualaDex.Serializable;
 using System;
