@@ -12,6 +12,8 @@ using UnityEngine.UI;
 using PeldaRel.UI;
 using PeldaRel.UI.Common;
 using Icon = PeldaRel.UI.Common.Icon;
+using Label = UnityGUIFramework.Essential.Label;
+using Button = UnityGUIFramework.Essential.Button;
 
 namespace PeldaRel.FIleBrowser
 {

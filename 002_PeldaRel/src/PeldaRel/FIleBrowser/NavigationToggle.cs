@@ -19,7 +19,7 @@ namespace PeldaRel.FIleBrowser
         string folderPath;
         bool defaultValue;
 
-        public NavigationToggle(string name, string icon, string text, Action<string> callback, string folderPath, bool defaultValue)
+        public NavigationToggle(string name, string icon, string text, Action<string> callback, string folderPath, bool defaultValue = false)
         {
             this.name = name;
             this.icon = icon;
