@@ -4,7 +4,6 @@ using PeldaRel.Properties.Core;
 using UnityEngine;
 using PeldaRel.Datas;
 using UnityGUIFramework.Core;
-using static AM3D.UI.ButtonBuilder;
 
 namespace PeldaRel.CommonProperties
 {

@@ -1,6 +1,5 @@
 using LitJson;
 using System;
-using AM3D;
 using PeldaRel.BuildBoard;
 namespace PeldaRel.Datas
 {

@@ -2,7 +2,6 @@ using PeldaRel.Timelines;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using PeldaRel;
 
 namespace PeldaRel.EditorUI {

@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.EditorUI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using TMPro;
 using System.Collections.Generic;
 

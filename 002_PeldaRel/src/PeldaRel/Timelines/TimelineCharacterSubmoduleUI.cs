@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;

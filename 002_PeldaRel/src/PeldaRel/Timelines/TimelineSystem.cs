@@ -6,9 +6,6 @@ using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.UI;
-using UnityGUIFramework.UI.Essential;
-using UnityGUIFramework.UI.Utility;
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
 

@@ -5,9 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.UI;
-using UnityGUIFramework.UI.Essential;
-using UnityGUIFramework.UI.States;
 
 namespace PeldaRel.Timelines
 {

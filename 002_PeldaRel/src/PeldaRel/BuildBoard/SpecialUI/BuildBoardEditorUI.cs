@@ -1,4 +1,3 @@
-using AM3D.program;
 using TriLibCore.SFB;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
@@ -7,7 +6,6 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 using QualaDex.Serializable;
-using AM3D.UI;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Linq;
