@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using FFmpeg.AutoGen.Gen;
 using HinxCor.Win32;
 using LitJson;
 using QualaDex;

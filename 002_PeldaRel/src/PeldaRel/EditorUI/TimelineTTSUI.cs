@@ -1,6 +1,5 @@
 using PeldaRel.EditorUI;
 using UnityEngine;
-using Vectrosity;
 using UnityEngine.EventSystems;
 
 namespace PeldaRel.EditorUI
