@@ -12,7 +12,6 @@ using PeldaRel.Audio;
 using PeldaRel.Common;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using Utility = PeldaRelEditor.Editor.Utility;
 
 namespace PeldaRel.Audio
 {
@@ -79,7 +78,7 @@ namespace PeldaRel.Audio
 
         IEnumerator importFileAsync (string filename,string name)
         {
-            Utility.DisplayProgressBar("导入文件", "音频导入中", 0);
+            PeldaRelEditor.Editor.Utility.DisplayProgressBar("导入文件", "音频导入中", 0);
             string fileExtension = Path.GetExtension(filename);
             // MPEG is only the fallback when there is no extension; an unrecognised extension
             // still gives UNKNOWN.
@@ -106,7 +105,7 @@ namespace PeldaRel.Audio
             while (!req.isDone)
             {
                 yield return new WaitForEndOfFrame();
-                Utility.DisplayProgressBar("导入文件", "音频导入中", ao.progress);
+                PeldaRelEditor.Editor.Utility.DisplayProgressBar("导入文件", "音频导入中", ao.progress);
             }
 
             if (!string.IsNullOrEmpty(req.error))
@@ -119,7 +118,7 @@ namespace PeldaRel.Audio
                 clip.name = name;
                 addAudioFile(filename, clip, type, name);
             }
-            Utility.ClearProgressBar();
+            PeldaRelEditor.Editor.Utility.ClearProgressBar();
         }
 
         internal IEnumerator ImportSavedAudio(SoundClip clip)
@@ -138,7 +137,7 @@ namespace PeldaRel.Audio
             while (!ao.isDone)
             {
                 yield return new WaitForEndOfFrame();
-                Utility.DisplayProgressBar("导入文件", "音频导入中", ao.progress);
+                PeldaRelEditor.Editor.Utility.DisplayProgressBar("导入文件", "音频导入中", ao.progress);
             }
             if (request.isHttpError || request.isNetworkError)
                 MessageBox.ShowTopMost(request.error, "导入音频出错");
