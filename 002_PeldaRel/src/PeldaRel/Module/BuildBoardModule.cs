@@ -24,7 +24,6 @@ using PeldaRelEditor;
 using PeldaRelEditor.Editor;
 
 using Debug = EvravelDebug;
-using BuildBoardScene = PeldaRel.Common.AssetDatabase.Scene;
 using Action = System.Action;
 using UnityEngine.Rendering;
 using System.Diagnostics;
