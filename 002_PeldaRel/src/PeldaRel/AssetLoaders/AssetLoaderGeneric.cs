@@ -440,7 +440,7 @@ namespace PeldaRel.AssetLoaders
             // Defaults make every task report exceptions and errors even when the creator sets no
             // handlers.
             onException = onExceptionRev;
-            onError = EvravelDebug.LogError;
+            onError = msg => EvravelDebug.LogError(msg);
             Complete = onComplete;
         }
 
