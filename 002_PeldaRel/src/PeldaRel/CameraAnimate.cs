@@ -29,7 +29,7 @@ namespace PeldaRel
             if (!CanAnimateCamera())
                 return;
 
-            if (PathEditorStatic.Editing)
+            if (PeldaRelEditor.Editor.RolePathModule.Editing)
                 return;
 
             UpdateCameraPosition(time);

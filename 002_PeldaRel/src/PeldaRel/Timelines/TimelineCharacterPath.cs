@@ -56,7 +56,7 @@ namespace PeldaRel.Timelines
                             Find(p => p.PointIn(preferTime));
             if (clip != null)
             {
-                PathEditorStatic.EditPath(Role, clip as CharacterMotivate,
+                PeldaRel.PathEditor.GenericPathEditorModule.EditPath(Role, clip as CharacterMotivate,
                             onFinished
                 );
             }
@@ -89,7 +89,7 @@ namespace PeldaRel.Timelines
             newPath.version++;
             newPath.Keys.Add(new RoleNaviPathKey { time = Player.Time.time, position = this.Role.transform.position, rotation = this.Role.transform.rotation });
             Role.TransCtrl.GetList().Add(newPath);
-            PathEditorStatic.EditPath(Role, newPath, finishCreatePath);
+            PeldaRel.PathEditor.GenericPathEditorModule.EditPath(Role, newPath, finishCreatePath);
         }
          
         public override TimelineClipUI GetPrefab()
