@@ -1,4 +1,3 @@
-using Evravel.Anime.MovieDirector;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -151,7 +150,7 @@ namespace PeldaRel
         internal TimelineClipUI GetGraphicPrefab() {
             if (uiPrefab == null) {
                 uiPrefab = ResMgr.Load<TimelineCanvasGraphicClipUI>();
-                uiPrefab.ApplySets("");
+                GenericTimelineClipUI.ApplySets(uiPrefab, "");
             }
             return uiPrefab;
         }

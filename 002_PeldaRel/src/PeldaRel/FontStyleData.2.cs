@@ -9,7 +9,6 @@ using UnityEngine;
 using PeldaRel.FontMats;
 using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Core.Infr;
 namespace PeldaRel
 {
     public static class FontStyleDataHelper
@@ -24,7 +23,7 @@ namespace PeldaRel
                     mat.SetFloat(property.FieldName, (float)property.Value);
                     break;
                 case ShaderPropertyType.Texture:
-                    var texture = FontCenter.GetTexture((string)property.Value);
+                    var texture = PeldaRelEditor.Editor.FontCenter.GetTexture((string)property.Value);
                     mat.SetTexture(property.FieldName, texture);
                     break;
                 case ShaderPropertyType.Color:
@@ -657,7 +656,7 @@ namespace PeldaRel
             if (string.IsNullOrEmpty(speed_prefix) && FieldName.EndsWith("Tex"))
             {
                 // 将占位符替换为具体的贴图后缀.
-                speed_prefix = FieldName[..^3] + "UVSpeed";
+                speed_prefix = FieldName.Substring(0, FieldName.Length - 3) + "UVSpeed";
             }
 
             // Builds the same "AA…AA" text the ShaderValue string constructor parses back into a

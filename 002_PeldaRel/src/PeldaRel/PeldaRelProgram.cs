@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using FFmpeg.AutoGen.Gen;
 using HinxCor.Win32;
 using LitJson;
 using QualaDex;
@@ -17,13 +16,11 @@ using PeldaRel.UI;
 using PeldaRel.UI.EditorUI;
 using PeldaRel.UI.Setting;
 using Object = UnityEngine.Object;
-using VisionRecord = PeldaRel.Record.VisionRecord;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using System.Threading;
-using Global;
+using static Global;
 using System.IO;
-using Windows.Helpers;
 
 namespace PeldaRel
 {

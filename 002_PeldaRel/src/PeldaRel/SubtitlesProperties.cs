@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using TMPro;
 
 using UnityEngine;
@@ -7,11 +8,9 @@ using UnityEngine.UI;
 using PeldaRel.Common;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using PeldaRel.Module.RuntimeScene;
-using PeldaRel.Module.SubtitlesModule;
+using PeldaRel.Module;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
-using PeldaRel.UI.Instantiate;
 using PeldaRel.UI.Setting;
 
 using static PeldaRelEditor;

@@ -1,10 +1,10 @@
+using PeldaRel.EditorUI;
 using Evravel.AnimizRest;
 using Evravel.TTS.Data.Task;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRel.Common;
-using PeldaRel.EditorUI.TimelineClipUIs;
 using PeldaRel.ExAssets;
 using PeldaRel.Module.Core;
 using PeldaRel.Timelines;

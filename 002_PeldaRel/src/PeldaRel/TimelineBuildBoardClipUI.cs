@@ -10,8 +10,8 @@ using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using static PeldaRelEditor;
-using static TimelineBuildBoard;
-using static PeldaRelEditor.Editor;
+using static PeldaRel.TimelineBuildBoard;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel
 {

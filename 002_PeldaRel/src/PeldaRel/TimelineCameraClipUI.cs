@@ -1,9 +1,7 @@
-using Evravel.Logic.Xip;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRel.Class.Editor.Timeline.Track;
 using PeldaRel.Module.Action;
 using static PeldaRelEditor;
 
@@ -252,7 +250,6 @@ namespace PeldaRel
 namespace PeldaRel
 {
     using PeldaRel.EditorUI;
-    using PeldaRel.Module.Action;
     using PeldaRel.UI;
     using static PeldaRelEditor;
     using static PeldaRel.EditorUI.TimelineUI;

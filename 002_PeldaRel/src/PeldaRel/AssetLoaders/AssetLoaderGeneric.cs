@@ -5,24 +5,13 @@ using System;
 using UnityEngine.Networking;
 using System.Collections;
 using System.IO;
-using Animiz.AssetResChker;
-using ComLocal.AnimizRest;
-using static HierarchyEditor;
-using ComLocal.Models.Animiz;
 using v3dCharacter;
 using System.Linq;
 using v3dCharacter.Character;
-using Animiz.v3dEditor.NodeEditor.ObjNode;
 using Evravel.AnimizRest;
-using Animiz.Entry;
 using PeldaRel.UI;
-using Animiz.v3dEditor;
 using System.Security.Policy;
 using System.Collections.Concurrent;
-using PeldaRel.UI.Editor;
-using ActAidite;
-using Animiz.Common;
-using PeldaRelEditor.Material;
 
 namespace PeldaRel.AssetLoaders
 {
@@ -451,7 +440,7 @@ namespace PeldaRel.AssetLoaders
             // Defaults make every task report exceptions and errors even when the creator sets no
             // handlers.
             onException = onExceptionRev;
-            onError = EvravelDebug.LogError;
+            onError = msg => EvravelDebug.LogError(msg);
             Complete = onComplete;
         }
 

@@ -1,3 +1,5 @@
+using Vision.MovieDirector;
+using PeldaRel.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +11,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Properties.Core;
 using PeldaRel.TextureCaches;
 using PeldaRel.UI;
-using PeldaRel.Vision.MovieDirector;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.BuildBoard
 {
@@ -41,7 +41,7 @@ namespace PeldaRel.BuildBoard
 
 		private int seekIndex;
 
-		private PeldaRel.Evravel.AnimizRest.AnimizAssetInfo originAsset;
+		private Evravel.AnimizRest.AnimizAssetInfo originAsset;
 
 		private BuildBoardData timelineData;
 
@@ -99,7 +99,7 @@ namespace PeldaRel.BuildBoard
 					OnRenewStage();
 				}
 			}
-			PeldaRel.PlayerState currentState = Player.CurrentState;
+			PlayerState currentState = Player.CurrentState;
 			if (currentPlaying != null)
 			{
 				BoardGraphicType type = currentPlaying.Media.Type;
@@ -136,7 +136,7 @@ namespace PeldaRel.BuildBoard
 			{
 			case BoardGraphicType.Video:
 			{
-				if (currentState == PeldaRel.PlayerState.Playing)
+				if (currentState == PlayerState.Playing)
 				{
 					string stageUID = currentPlaying.StageUID;
 					// Indexer throws if the stage was never registered in videoCaches.
@@ -162,12 +162,12 @@ namespace PeldaRel.BuildBoard
 
 		protected override void onMarkAsDetroyed()
 		{
-			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isAdd: true);
+			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isDestroy: true);
 		}
 
 		protected override void onMarkAsRestore()
 		{
-			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isAdd: false);
+			PeldaRelEditor.Editor.BuildBoard.MarkDestroy(this, isDestroy: false);
 		}
 
 		public override void OnSelected()
@@ -262,7 +262,7 @@ namespace PeldaRel.BuildBoard
 			return board.Stages.Count;
 		}
 
-		public void SetOriginAsset(PeldaRel.Evravel.AnimizRest.AnimizAssetInfo info)
+		public void SetOriginAsset(Evravel.AnimizRest.AnimizAssetInfo info)
 		{
 			originAsset = info;
 			base.name = originAsset.name;

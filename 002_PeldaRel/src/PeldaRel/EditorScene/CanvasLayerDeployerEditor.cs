@@ -1,8 +1,6 @@
 using UnityEngine;
-using PeldaRel.Extensions.Editor;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
-using PeldaRelEditor.EditorScene;
 
 namespace PeldaRel.EditorScene
 {

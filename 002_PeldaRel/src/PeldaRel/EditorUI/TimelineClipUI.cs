@@ -1,10 +1,11 @@
+using PeldaRel.Properties;
 using QualaDex.Serializable;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using PeldaRel.Datas;
-using PeldaRel.Events;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.EditorUI
 {

@@ -1,6 +1,6 @@
-using AM3D;
-using AM3D.program;
-using AM3D.uil;
+using UnityGUIFramework.Core;
+using UnityGUIFramework;
+using UnityGUIFramework.Essential;
 using QualaDex;
 using QualaDex.Serializable;
 using System.Collections;
@@ -9,10 +9,11 @@ using TriLibCore;
 using TriLibCore.SFB;
 using UnityEngine;
 using UnityEngine.UI;
-using PeldaRel.RTMPPlayer;
 using PeldaRel.UI;
 using PeldaRel.UI.Common;
 using Icon = PeldaRel.UI.Common.Icon;
+using Label = UnityGUIFramework.Essential.Label;
+using Button = UnityGUIFramework.Essential.Button;
 
 namespace PeldaRel.FIleBrowser
 {

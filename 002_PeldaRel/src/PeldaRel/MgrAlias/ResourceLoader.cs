@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using UnityEngine.Rendering;
-using com.evravel.customAsset;
 
 namespace PeldaRel.MgrAlias
 {
     /// <summary>
     /// Loads directly from Unity Resources; the result is null when the path does not exist.
     /// </summary>
-    class privateResourceAssetLoader : com.evravel.core.ResMgr.ResourceLoader
+    class privateResourceAssetLoader : ResMgr.ResourceLoader
     {
         public override T Load<T>(string path) 
         {

@@ -1,3 +1,5 @@
+using FFmpegWrapper;
+using Vision.MovieDirector;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +12,6 @@ using UnityEngine;
 using PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas;
 using PeldaRel.BuildBoard;
 using PeldaRel.Common;
-using PeldaRel.Common.AudioMixers;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
 using PeldaRel.FIleBrowser;
@@ -21,12 +22,8 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Util;
-using PeldaRelEditor.EditorUI;
-using PeldaRelEditor.FileManagement.UI;
 
 using Debug = EvravelDebug;
-using BuildBoardScene = PeldaRel.Common.AssetDatabase.Scene;
 using Action = System.Action;
 using UnityEngine.Rendering;
 using System.Diagnostics;

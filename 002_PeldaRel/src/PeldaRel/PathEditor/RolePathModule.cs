@@ -12,7 +12,6 @@ using PeldaRel.PathEditor.NewVersion;
 using PeldaRel.UI;
 using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.UI;
 
 namespace PeldaRel.PathEditor
 {
@@ -147,8 +146,8 @@ namespace PeldaRel.PathEditor
 
             Program.SafeRun(() =>
             {
-                StageEditor.AllowHitestSelect = false;
-                SceneEditor.AllowHitestSelect = false;
+                PeldaRelEditor.Editor.StageEditor.AllowHitestSelect = false;
+                PeldaRelEditor.Editor.SceneEditor.AllowHitestSelect = false;
             }, "安全运行的时候发生了错误");
         }
 
@@ -165,8 +164,8 @@ namespace PeldaRel.PathEditor
 
             Program.SafeRun(() =>
             {
-                StageEditor.AllowHitestSelect = true;
-                SceneEditor.AllowHitestSelect = true;
+                PeldaRelEditor.Editor.StageEditor.AllowHitestSelect = true;
+                PeldaRelEditor.Editor.SceneEditor.AllowHitestSelect = true;
             }, "安全运行的时候发生了错误");
         }
 

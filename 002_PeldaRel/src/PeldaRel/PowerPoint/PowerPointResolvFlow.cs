@@ -7,8 +7,6 @@ using Evravel.Plugins.PPT;
 using UnityEngine;
 using PeldaRel;
 using PeldaRel.Common;
-using PeldaRel.Medias.PowerPoints;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.PowerPoint
 {
@@ -476,7 +474,7 @@ namespace PeldaRel.PowerPoint
                     continue;
                 }
                 string mediaFilePath = targetFolder + "/" +mediaMobPath;
-                BuildBoardEditor.InsertMediaFileToCurrent(mediaFilePath);
+                PeldaRelEditor.Editor.BuildBoardEditor.InsertMediaFileToCurrent(mediaFilePath);
                 EvravelDebug.Tips($"Insert {mediaFilePath}");
             }
         }

@@ -2,12 +2,12 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEssential;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using PeldaRel;
 using PeldaRel.UI;
 using Object = UnityEngine.Object;
+using Image = UnityEngine.UI.Image;
 
 namespace PeldaRel.Properties
 {

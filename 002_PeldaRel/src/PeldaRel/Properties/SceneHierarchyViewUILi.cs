@@ -1,10 +1,13 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEssential;
 using UnityGUIFramework.Essential;
 using PeldaRel;
 using PeldaRel.UI;
+using Image = UnityEngine.UI.Image;
+using InputField = UnityEngine.UI.InputField;
+using Toggle = UnityEngine.UI.Toggle;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.Properties
 {

@@ -9,8 +9,6 @@ using PeldaRel.Common;
 using PeldaRel.UI;
 using static PeldaRelEditor;
 using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.Modules;
-using PeldaRelEditor.LiteContext;
 
 namespace PeldaRel.ResourceLoader
 {
@@ -128,9 +126,9 @@ namespace PeldaRel.ResourceLoader
             if (string.IsNullOrEmpty(filename))
                 yield break;
 
-            // For Default, the type is guessed from the stored file's extension. Anything except
+            // For Unknow, the type is guessed from the stored file's extension. Anything except
             // "vscene" becomes VMap.
-            if (type == SceneSourceType.Default)
+            if (type == SceneSourceType.Unknow)
             {
                 String extension = Path.GetExtension(filename);
                 type = SceneSourceType.VMap;

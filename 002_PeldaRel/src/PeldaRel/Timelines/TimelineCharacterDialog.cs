@@ -3,12 +3,10 @@ using System.Linq;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
 using PeldaRel.Properties.Core;
 using PeldaRel.RoleModule.Properties;
 using static PeldaRelEditor;
-using Font = PeldaRel.Datas.FontInfo;
+using Font = FontInfo;
 
 namespace PeldaRel.Timelines
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
 using PeldaRel.ExAssets;
 using PeldaRel.UI; 
 using static PeldaRelEditor;
@@ -77,7 +75,7 @@ namespace PeldaRel.Timelines
                 return;
             }
 
-            ContentData.EmotionDetail[] myemotions = Behaviour.FaceEmotions;
+            ExAssets.ContentData.EmotionDetail[] myemotions = Behaviour.FaceEmotions;
             List<popupmenudata> menus;
             #region 创建菜单 
 

@@ -1,10 +1,6 @@
 using UnityEngine; 
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
-using PeldaRel.EventResponsors;
-using PeldaRel.Events;
 using PeldaRel.UI;
-using PeldaRelEditor.Timelines;
 
 namespace PeldaRel.Timelines
 {

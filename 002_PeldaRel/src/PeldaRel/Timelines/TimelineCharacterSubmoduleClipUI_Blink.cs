@@ -2,8 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
-using UnityGUIFramework.Utility;
 using PeldaRel.EditorUI;
 using PeldaRel.UI;
 

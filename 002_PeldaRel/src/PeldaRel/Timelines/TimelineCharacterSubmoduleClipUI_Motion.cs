@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.EditorUI;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using TMPro;
-using UnityGUIFramework.Utility;
 using PeldaRel.UI;
 
 namespace PeldaRel.Timelines {

@@ -4,14 +4,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
-using PeldaRelEditor.Selector;
-using PeldaRelEditor.Tool;
-using UGB = UnityGUIFramework.Utility.UGB;
 
 namespace PeldaRel.Timelines {
 	/// <summary>

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityGUIFramework.Utility;
 using PeldaRel;
 using PeldaRel.EditorUI;
 using PeldaRel.Timelines;
-using PeldaRelEditor.Selector;
 
 namespace PeldaRel.Timelines {
     /// <summary>

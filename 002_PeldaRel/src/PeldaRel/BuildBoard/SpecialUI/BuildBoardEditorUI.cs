@@ -1,28 +1,23 @@
-using AM3D.program;
 using TriLibCore.SFB;
-using TriLibCore.General;
 using UnityGUIFramework;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using QualaDex.Options;
 using QualaDex.Serializable;
-using AM3D.UI;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using com.evravel.assetdatatool;
 using System.Linq;
 using System;
 using YamlDotNet.Core.Tokens;
-using static PeldaRel.Datas.UnityUtil;
 using PeldaRel.Datas;
 using PeldaRel;
 using PeldaRel.MgrAlias;
-using com.evravel.core;
 using PeldaRel.FIleBrowser;
 using static PeldaRel.FIleBrowser.FileBrowserUtility;
+using Image = UnityEngine.UI.Image;
+using Button = UnityEngine.UI.Button;
 
 namespace PeldaRel.BuildBoard.SpecialUI
 {

@@ -1,5 +1,3 @@
-using Animiz.v3dEditor.NodeEditor.CameraEditor;
-using Animiz.v3dEditor.NodeEditor.ObjNode;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -98,7 +96,7 @@ namespace PeldaRel.PathEditor.NewVersion
             if (CanStopPathEditor())
             {
                 //停止当前逻辑会直接清理预览数据
-                Editor.RolePathModule.ClearPreviewPath();
+                Editor.RolePathModule.ClearPreviewPath(null);
                 return;
             }
 

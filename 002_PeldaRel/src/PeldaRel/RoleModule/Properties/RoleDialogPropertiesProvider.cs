@@ -1,3 +1,4 @@
+using PeldaRel.Properties;
 using System.Collections.Generic;
 using System.Linq;
 using PeldaRel;
@@ -36,7 +37,7 @@ namespace PeldaRel.RoleModule.Properties
             boundVoice.OnUnbindVoice.AddListener(OnUnbindVoice);
         }
 
-        Datas.TextInfoProperty tInfo;
+        TextInfoProperty tInfo;
         Property_Toggle displayDialog;
         DialogInfoProperty dInfo;
 
