@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using PeldaRelEditor.Editor;
 using PeldaRel.UI;
 
 using v3dCharacter.Character;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using PeldaRelEditor.DragDrop;
 
 public class CanvasLayerHighlightRectangle : RectMonoBehaviour
 {

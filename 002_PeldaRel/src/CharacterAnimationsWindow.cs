@@ -8,7 +8,6 @@ using PeldaRel.Datas;
 using PeldaRel.UI;
 using System.Text.RegularExpressions;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 using System.Text;
 using PeldaRel;
 using YamlDotNet.Serialization;

@@ -10,7 +10,6 @@ using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Timelines;
 using static PeldaRelEditor;
-using static PeldaRelEditor.Editor;
 
 /// <summary>
 /// Scene behaviour for a placed character. Each per-track component is stored in modules under the

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityGUIFramework.Core;
-using PeldaRelEditor.Editor;
 
 /// <summary>
 /// Marks a method as a debug menu entry under MenuName.

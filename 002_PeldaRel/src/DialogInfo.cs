@@ -1,7 +1,6 @@
 using System;
 using PeldaRel.Timelines;
 using UnityEngine;
-using PeldaRel.Editor;
 using PeldaRel.Datas;
 
 /// <summary>

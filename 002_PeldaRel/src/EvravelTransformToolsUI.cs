@@ -1,6 +1,5 @@
 using PeldaRel;
 
-using PeldaRelEditor.Editor;
 using UnityEngine;
 
 public class EvravelTransformToolsUI : RectMonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Assimp;
-using Assimp.Configs;
 using UnityEngine;
 using Mesh = UnityEngine.Mesh;
 using Material = UnityEngine.Material;

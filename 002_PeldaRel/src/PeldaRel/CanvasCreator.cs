@@ -231,7 +231,6 @@ namespace PeldaRel
 {
     using System.Linq;
     using PeldaRel.EditorUI;
-    using PeldaRel.Module.Action;
     using static PeldaRelEditor;
     using static UnityEngine.RectTransform;
 

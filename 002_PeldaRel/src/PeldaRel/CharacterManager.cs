@@ -22,8 +22,6 @@ using PeldaRel.Timelines;
 using PeldaRel.UI;
 using YamlDotNet.Serialization;
 using static PeldaRel.Common.AssetDatabase;
-using RenderHeads.Media.AVProVideo;
-using static Evravel.AnimizRest.Service;
 
 namespace PeldaRel
 {

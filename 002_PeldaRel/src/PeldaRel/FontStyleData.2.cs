@@ -1,14 +1,10 @@
-using HinxCor.Types;
 using LitJson;
-using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using Sirenix.Utilities;
 using System;
 using System.Linq;
 using UnityEngine;
 using PeldaRel.FontMats;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 namespace PeldaRel
 {
     public static class FontStyleDataHelper

@@ -10,7 +10,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.Module.Core;
 using PeldaRel.SaveAndLoad;
 using PeldaRel.UI;
-using PeldaRel.Utils;
 using static PeldaRelEditor;
 
 namespace PeldaRel

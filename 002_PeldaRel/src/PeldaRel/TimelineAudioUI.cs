@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Common;
 using PeldaRel.Timelines;
 using PeldaRel.EditorUI;
 

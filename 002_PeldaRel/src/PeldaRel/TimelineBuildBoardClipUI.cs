@@ -1,5 +1,4 @@
 using CalraRio.Unity;
-using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;
 using System.Linq;

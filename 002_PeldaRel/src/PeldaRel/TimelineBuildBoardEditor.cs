@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Common;
 using PeldaRel.Timelines;
 using PeldaRel.Datas;
 using PeldaRel.BuildBoard;

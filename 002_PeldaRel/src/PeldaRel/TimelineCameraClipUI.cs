@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PeldaRel.Module.Action;
 using static PeldaRelEditor;
 
 namespace PeldaRel

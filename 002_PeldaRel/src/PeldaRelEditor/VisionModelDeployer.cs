@@ -1,5 +1,4 @@
 using PeldaRel;
-using PeldaRel.Editor;
 using PeldaRel.UI;
 using UnityEngine;
 using UnityEngine.Rendering;

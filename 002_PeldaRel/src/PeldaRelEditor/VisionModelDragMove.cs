@@ -1,7 +1,6 @@
 using UnityEngine;
 using PeldaRel;
 using static PeldaRelEditor;
-using PeldaRel.Editor;
 using PeldaRel.UI;
 namespace PeldaRel
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PeldaRel.UI.Dialog;
 using static PeldaRelEditor;
 using Vision.MovieDirector;
 using System;

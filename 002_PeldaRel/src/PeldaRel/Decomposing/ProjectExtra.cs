@@ -1,4 +1,3 @@
-using HinxCor.Controls.Progress;
 using System;
 using System.IO;
 using System.Threading.Tasks;

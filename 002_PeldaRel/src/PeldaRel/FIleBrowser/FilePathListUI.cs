@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.IO;
 using System.Collections.Generic;
 using UnityGUIFramework.Core;
-using Sirenix.OdinInspector;
 
 namespace PeldaRel.FIleBrowser
 {

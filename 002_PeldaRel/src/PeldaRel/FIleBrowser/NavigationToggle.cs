@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using Sirenix.OdinInspector;
 using UnityGUIFramework.Core;
 using System.Collections;
 using System;

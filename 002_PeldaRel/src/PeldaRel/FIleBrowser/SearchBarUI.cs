@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.IO;
 using UnityGUIFramework.Core;
-using Sirenix.OdinInspector;
 using PeldaRel.UI;
 
 namespace PeldaRel.FIleBrowser

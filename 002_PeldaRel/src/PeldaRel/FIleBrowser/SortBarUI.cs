@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using Sirenix.OdinInspector;
 
 namespace PeldaRel.FIleBrowser
 {

@@ -21,7 +21,6 @@ using PeldaRel.TextureCaches;
 using PeldaRel.Timelines;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 using Debug = EvravelDebug;
 using Action = System.Action;

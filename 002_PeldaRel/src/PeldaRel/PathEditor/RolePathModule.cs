@@ -11,7 +11,6 @@ using PeldaRel.PathEditor;
 using PeldaRel.PathEditor.NewVersion;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.PathEditor
 {

@@ -8,7 +8,6 @@ using PeldaRel.AssetLoaders;
 using PeldaRel.Common;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.ResourceLoader
 {

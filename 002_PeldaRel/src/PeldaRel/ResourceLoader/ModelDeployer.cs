@@ -1,7 +1,6 @@
 using UnityEngine;
 using PeldaRel.Common;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.ResourceLoader
 {

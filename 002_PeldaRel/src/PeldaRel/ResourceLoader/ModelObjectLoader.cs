@@ -7,7 +7,6 @@ using PeldaRel.AssetLoaders;
 using PeldaRel.Common;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 using System.Diagnostics;
 using Evravel.AnimizRest;
 using UnityEngine.Networking;

@@ -3,7 +3,6 @@ using UnityEngine;
 using PeldaRel.Common;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 using Evravel.AnimizRest;
 
 namespace PeldaRel.ResourceLoader

@@ -9,7 +9,6 @@ using UnityEngine.Rendering.PostProcessing;
 using PeldaRel.Common;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 using Evravel.AnimizRest;
 
 namespace PeldaRel.ResourceLoader

@@ -2,7 +2,6 @@ using Evravel.AnimizRest;
 using UnityEngine;
 using PeldaRel.Common;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.ResourceLoader
 {

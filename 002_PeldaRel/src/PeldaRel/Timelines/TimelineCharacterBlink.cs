@@ -1,7 +1,5 @@
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
 using static PeldaRelEditor;
-using PeldaRelEditor.Event;
 
 namespace PeldaRel.Timelines
 {

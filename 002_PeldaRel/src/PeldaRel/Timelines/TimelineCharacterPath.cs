@@ -1,7 +1,6 @@
 using HinxCor.Win32;
 using UnityEngine;
 using PeldaRel.EditorUI;
-using PeldaRel.Event;
 using static PeldaRelEditor;
 
 namespace PeldaRel.Timelines

@@ -8,7 +8,6 @@ using PeldaRel.Common;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI.EvravelEditor;
 using PeldaRel.UI.EvravelEditor.Export;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI
 {

@@ -5,8 +5,6 @@ using Evravel.AnimizRest;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using PeldaRelEditor.Editor;
-using PeldaRelEditor.Editor.UI.Timeline;
 
 namespace PeldaRel.UI
 {

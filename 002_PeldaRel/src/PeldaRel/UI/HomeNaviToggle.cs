@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using UnityGUIFramework.UI;
 using UnityEngine;
 using PeldaRel.UI.UIAlias;
 using static PeldaRel.Common.AccountCenter;

@@ -1,4 +1,3 @@
-using HinxCor.Extend;
 using QualaDex;
 using QualaDex.Menu;
 using QualaDex.Serializable;

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using PeldaRel.ExAssets;
 using PeldaRel.UI.Setting;
-using PeldaRelEditor.Editor;
 using PeldaRel.UI.EditorUI;
 
 namespace PeldaRel.UI

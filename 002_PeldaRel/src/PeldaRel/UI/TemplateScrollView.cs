@@ -10,7 +10,6 @@ using UnityGUIFramework.Essential;
 using PeldaRel.UI.Common;
 using PeldaRel.UI.EditorUI;
 using PeldaRel.UI.Home;
-using static Evravel.AnimizRest.URLSpecification;
 
 namespace PeldaRel.UI
 {

@@ -1,5 +1,4 @@
 using TriLibCore.SFB;
-using TriLibCore.Utils;
 using UnityEngine;
 
 namespace TriLibCore.Mappers {

@@ -7,7 +7,6 @@ using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.RoleModule.Properties
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Linq.Expressions;
-using HinxCorLite.Basic;
 using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
 using static UnityGUIFramework.Core.UGUILayoutOptions;

@@ -1,5 +1,4 @@
 using System.Collections;
-using HinxCorLite.Basic;
 using PeldaRel.UI.ShortcutKey;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,6 @@ using UnityGUIFramework.Animation;
 using UnityGUIFramework.Core;
 using static UnityGUIFramework.Core.UGUILayoutOptions;
 using UnityGUIFramework.Essential;
-using HinxCorLite.Basic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using static CSharpUtil_2023Y7M11D183118;

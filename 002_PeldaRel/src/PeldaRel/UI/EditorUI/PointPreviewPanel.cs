@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -3,7 +3,6 @@ using Evravel.AnimizRest;
 using UnityEngine;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using static PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI.EditorUI
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI.EditorUI
 {

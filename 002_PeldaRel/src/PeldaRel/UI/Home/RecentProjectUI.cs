@@ -4,9 +4,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
-using static ResMgr;
 using Image = UnityEngine.UI.Image;
 using Button = UnityEngine.UI.Button;
+using static PeldaRel.ResMgr;
 
 namespace PeldaRel.UI.Home
 {

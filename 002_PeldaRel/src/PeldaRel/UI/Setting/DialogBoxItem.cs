@@ -1,11 +1,9 @@
 using System;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using UnityEngine;
 using PeldaRel.UI;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor.Editor;
 using UnityEngine.Events;
 using Color = UnityEngine.Color;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using PeldaRel.Datas;
 using PeldaRel.UI.ColorUI;
 using FontStyle = PeldaRel.Datas.FontStyle;

@@ -1,5 +1,4 @@
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;

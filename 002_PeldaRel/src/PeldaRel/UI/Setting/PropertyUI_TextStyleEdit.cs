@@ -1,6 +1,5 @@
 using UnityEngine;
 using PeldaRel.Datas;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI.Setting
 {

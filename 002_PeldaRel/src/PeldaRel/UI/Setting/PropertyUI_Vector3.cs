@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
-using PeldaRelEditor.Editor;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,9 +1,9 @@
 using System;
-using static ResMgr;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using Image = UnityEngine.UI.Image;
+using static PeldaRel.ResMgr;
 
 namespace PeldaRel.UI.Setting
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using UnityGUIFramework.Core;
-using PeldaRel.Editor;
 
 namespace PeldaRel.UI.Setting
 {

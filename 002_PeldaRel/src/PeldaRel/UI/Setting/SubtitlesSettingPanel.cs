@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
-using PeldaRel.Editor;
 
 namespace PeldaRel.UI.Setting
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityGUIFramework.Core;
-using UnityGUIFramework.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using HinxCor.util;
 using Evravel;
 using Evravel.TTS.Data;
 using Evravel.TTS.Data.Response;
@@ -18,7 +17,6 @@ using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using PeldaRel.UI.TTS;
 using static PeldaRelEditor;
-using PeldaRelEditor.Editor;
 
 /// <summary>
 /// tts选择界面
