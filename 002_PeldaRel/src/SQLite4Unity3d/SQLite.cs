@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using SQLite;
 
 namespace SQLite4Unity3d
 {
