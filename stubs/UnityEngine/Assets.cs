@@ -1,5 +1,6 @@
 // Stand-in for Unity's asset types and loading (UnityEngine.CoreModule): textures, sprites,
-// fonts and Resources. Nothing is drawn: an asset holds its size and name only.
+// fonts and Resources. Nothing is drawn: a Texture2D holds its pixels, other assets their size and
+// name only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +79,26 @@ namespace UnityEngine
                         bmp.SetPixel(x, height - 1 - y, System.Drawing.Color.FromArgb(c.a, c.r, c.g, c.b));
                     }
                 using (var ms = new System.IO.MemoryStream()) { bmp.Save(ms, format); return ms.ToArray(); }
+            }
+        }
+        /// <summary>The pixels in the texture's format, row 0 first; the float format as RGBA floats.</summary>
+        public byte[] GetRawTextureData()
+        {
+            using (var ms = new MemoryStream())
+            {
+                foreach (var p in m_Pixels)
+                {
+                    Color32 c = p;
+                    switch (format)
+                    {
+                        case TextureFormat.Alpha8: ms.WriteByte(c.a); break;
+                        case TextureFormat.RGB24: ms.WriteByte(c.r); ms.WriteByte(c.g); ms.WriteByte(c.b); break;
+                        case TextureFormat.ARGB32: ms.WriteByte(c.a); ms.WriteByte(c.r); ms.WriteByte(c.g); ms.WriteByte(c.b); break;
+                        case TextureFormat.RGBAFloat: foreach (var f in new[] { p.r, p.g, p.b, p.a }) ms.Write(BitConverter.GetBytes(f), 0, 4); break;
+                        default: ms.WriteByte(c.r); ms.WriteByte(c.g); ms.WriteByte(c.b); ms.WriteByte(c.a); break;
+                    }
+                }
+                return ms.ToArray();
             }
         }
         public byte[] EncodeToPNG() => Encode(System.Drawing.Imaging.ImageFormat.Png);
@@ -196,6 +217,23 @@ namespace UnityEngine
             }
         }
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        /// <summary>Every asset of the type in the folder (and the folders under it), each loaded as Load does.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var found = new List<T>();
+            foreach (var root in searchPaths)
+            {
+                var dir = Path.Combine(root, path);
+                if (!Directory.Exists(dir)) continue;
+                foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+                {
+                    var relative = file.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar, '/');
+                    var assetPath = Path.Combine(Path.GetDirectoryName(relative), Path.GetFileNameWithoutExtension(relative)).Replace(Path.DirectorySeparatorChar, '/');
+                    if (Load(assetPath, typeof(T)) is T asset && !found.Contains(asset)) found.Add(asset);
+                }
+            }
+            return found.ToArray();
+        }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 
         public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);

@@ -1,8 +1,11 @@
 // Stand-in for Unity's Camera (UnityEngine.CoreModule): its settings, and the projections between
 // world, viewport and screen for a perspective or orthographic camera, computed for real. Render
-// draws nothing.
+// draws nothing: while it runs the camera is Camera.current and scripts get OnRenderObject. Command
+// buffers are kept by camera event.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
@@ -36,7 +39,23 @@ namespace UnityEngine
         public int pixelHeight => (int)pixelRect.height;
         public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
 
-        public void Render() { }
+        /// <summary>The camera being rendered; null outside rendering.</summary>
+        public static Camera current { get; private set; }
+
+        public void Render()
+        {
+            var previous = current;
+            current = this;
+            try { PlayerLoop.SendToAll("OnRenderObject"); }
+            finally { current = previous; }
+        }
+
+        readonly Dictionary<CameraEvent, List<CommandBuffer>> m_CommandBuffers = new Dictionary<CameraEvent, List<CommandBuffer>>();
+        public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+        {
+            if (!m_CommandBuffers.TryGetValue(evt, out var list)) m_CommandBuffers[evt] = list = new List<CommandBuffer>();
+            list.Add(buffer);
+        }
 
         /// <summary>Half the view's size at one unit of depth (perspective) or in world units (orthographic).</summary>
         Vector2 HalfExtent(float depth)

@@ -1,9 +1,11 @@
 // Stand-in for the Unity engine's maths types (UnityEngine.CoreModule): vectors, quaternions,
-// rects, colours and Mathf, computed for real. Only the members the project calls.
+// rects, colours, Mathf and the snap axes, computed for real. Only the members the project calls.
 using System;
 
 namespace UnityEngine
 {
+    [Flags] public enum SnapAxis : byte { None = 0, X = 1, Y = 2, Z = 4, All = X | Y | Z }
+
     public struct Vector2 : IEquatable<Vector2>
     {
         public float x, y;
@@ -223,6 +225,21 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
+        /// <summary>The shortest rotation that turns the direction fromDirection into toDirection.</summary>
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
+        {
+            var a = fromDirection.normalized; var b = toDirection.normalized;
+            var d = Vector3.Dot(a, b);
+            if (d < -0.999999f)
+            {
+                var axis = Vector3.Cross(Vector3.right, a);
+                if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, a);
+                return AngleAxis(180f, axis);
+            }
+            var c = Vector3.Cross(a, b);
+            return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
+        }
+
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         /// <summary>The rotation whose forward is the direction and whose up is as near the given up as can be.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -360,7 +377,14 @@ namespace UnityEngine
         public override int GetHashCode() => ((Vector4)this).GetHashCode();
         public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 
-        public static Color HSVToRGB(float H, float S, float V)
+        public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
+        /// <summary>Without hdr each channel is clamped to 0..1.</summary>
+        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        {
+            var c = HSVToRGBUnclamped(H, S, V);
+            return hdr ? c : new Color(Mathf.Clamp01(c.r), Mathf.Clamp01(c.g), Mathf.Clamp01(c.b), c.a);
+        }
+        static Color HSVToRGBUnclamped(float H, float S, float V)
         {
             if (S == 0) return new Color(V, V, V);
             H = (H - (float)Math.Floor(H)) * 6f;

@@ -231,6 +231,12 @@ namespace UnityEngine
             lock (s_Lock) return s_Behaviours.Where(b => !b.m_Destroyed && b.isActiveAndEnabled).ToArray();
         }
 
+        /// <summary>Sends a message to every active and enabled behaviour that has been awoken.</summary>
+        internal static void SendToAll(string message)
+        {
+            foreach (var b in LiveBehaviours()) if (s_Awoken.Contains(b)) Invoke(b, message, null);
+        }
+
         /// <summary>One frame: Start, FixedUpdate (once), Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void RunFrame()
         {

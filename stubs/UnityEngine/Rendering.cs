@@ -1,6 +1,7 @@
 // Stand-in for Unity's rendering objects (UnityEngine.CoreModule): shaders, materials, meshes,
-// renderers, lights, render settings, render textures, Graphics/GL and the system info. Nothing is
-// drawn: a material keeps its properties by name, a mesh its arrays, a light or renderer its state.
+// renderers, lights, render settings, render textures, Graphics/GL, command buffers and the system
+// info. Nothing is drawn: a material keeps its properties by name, a mesh its arrays, a light or
+// renderer its state, a command buffer its commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,6 +47,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Props[name] = value;
         public float GetFloat(string name) => Get(name, 0f);
         public void SetColor(string name, Color value) => m_Props[name] = value;
+        public void SetVector(string name, Vector4 value) => m_Props[name] = value;
         public Color GetColor(string name) => Get(name, Color.white);
         public void SetTexture(string name, Texture value) => m_Props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
@@ -53,6 +55,8 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", Vector2.zero);
         public void SetTextureScale(string name, Vector2 value) => m_Props[name + "_ST.scale"] = value;
         public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", Vector2.one);
+        /// <summary>Nothing is drawn, so every pass is ready.</summary>
+        public bool SetPass(int pass) => true;
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
         public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
         public void CopyPropertiesFromMaterial(Material mat)
@@ -373,9 +377,17 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
+    /// <summary>Immediate-mode drawing: every call draws nothing.</summary>
     public static class GL
     {
+        public const int LINES = 1;
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void Color(Color c) { }
+        public static void Vertex3(float x, float y, float z) { }
     }
 
     public static class Gizmos
@@ -413,6 +425,23 @@ namespace UnityEngine.Rendering
     public enum DefaultReflectionMode { Skybox, Custom }
     public enum IndexFormat { UInt16, UInt32 }
     public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
+    public enum CameraEvent
+    {
+        BeforeDepthTexture, AfterDepthTexture, BeforeDepthNormalsTexture, AfterDepthNormalsTexture, BeforeGBuffer, AfterGBuffer,
+        BeforeLighting, AfterLighting, BeforeFinalPass, AfterFinalPass, BeforeForwardOpaque, AfterForwardOpaque,
+        BeforeImageEffectsOpaque, AfterImageEffectsOpaque, BeforeSkybox, AfterSkybox, BeforeForwardAlpha, AfterForwardAlpha,
+        BeforeImageEffects, AfterImageEffects, AfterEverything, BeforeReflections, AfterReflections, BeforeHaloAndLensFlares,
+        AfterHaloAndLensFlares,
+    }
+
+    /// <summary>A list of rendering commands that a camera runs at its event; it keeps them and draws nothing.</summary>
+    public class CommandBuffer
+    {
+        internal readonly List<(Mesh mesh, Matrix4x4 matrix, Material material)> m_Draws = new List<(Mesh, Matrix4x4, Material)>();
+        public string name { get; set; } = "";
+        public void Clear() => m_Draws.Clear();
+        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) => m_Draws.Add((mesh, matrix, material));
+    }
 }
 
 namespace UnityEngine.Experimental.Rendering

@@ -1,6 +1,6 @@
 // Stand-in for Unity's runtime services (UnityEngine.CoreModule): Debug, Application, Time,
 // Screen, yield instructions, AsyncOperation and the script attributes. Debug.Log writes to the
-// console; time is the wall clock since start.
+// console; time is the wall clock since start, or steps of 1/captureFramerate while that is set.
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -67,10 +67,12 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
+        /// <summary>When above 0, each frame advances time by 1/captureFramerate whatever the wall clock says.</summary>
+        public static int captureFramerate { get; set; }
         internal static void BeginFrame()
         {
             var now = realtimeSinceStartup;
-            unscaledDeltaTime = frameCount == 0 ? 0 : now - s_LastFrame;
+            unscaledDeltaTime = frameCount == 0 ? 0 : captureFramerate > 0 ? 1f / captureFramerate : now - s_LastFrame;
             s_LastFrame = now;
             unscaledTime = now;
             time = frameCount == 0 ? now : time + deltaTime;
@@ -146,7 +148,8 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    /// <summary>Allowed on any member, as in Unity; only fields are read from asset files.</summary>
+    public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
@@ -156,7 +159,11 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+    public sealed class AddComponentMenu : Attribute
+    {
+        public AddComponentMenu(string menuName) { }
+        public AddComponentMenu(string menuName, int order) { }
+    }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
@@ -170,6 +177,12 @@ namespace UnityEngine
     {
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }
+    }
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public readonly float min, max;
+        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute

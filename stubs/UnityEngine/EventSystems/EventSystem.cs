@@ -85,7 +85,10 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { s_Raycasters.Remove(this); base.OnDisable(); }
     }
 
-    public abstract class BaseInputModule : UIBehaviour { }
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        public virtual void UpdateModule() { }
+    }
     public class StandaloneInputModule : BaseInputModule { }
     public class BaseInput : UIBehaviour { }
 
