@@ -1,5 +1,6 @@
 // Stand-in for Unity's serialized assets: the plain files that Resources.Load and asset bundles read.
 //   .prefab                      a GameObject tree in the text form below
+//   .asset                       a ScriptableObject: its type's name, then its fields, in the same form
 //   .txt .json .bytes .xml .csv  a TextAsset
 //   .png .jpg                    a Texture2D (a Sprite over the whole texture when a Sprite is asked for)
 //   .wav                         an AudioClip
@@ -15,7 +16,11 @@
 // or settable properties. Values: numbers, true/false, "strings", enum names (A|B for flags), null,
 // (x,y[,z[,w]]) for vectors, colours, rects and RectOffset (left,right,top,bottom), [a, b] for arrays
 // and lists, @path[:Type] for an object of the prefab by its child path ("." is the root), and
-// res:"Path" for another Resources asset. Lines starting with # are comments.
+// res:"Path" for another Resources asset, {key=value, ...} for a [Serializable] class or struct.
+// Lines starting with # are comments. An .asset file reads like one component line, which may go
+// on over more lines:
+//   QualaDex.Serializable.ColorProfile
+//     colors=[{name="bg", color=(0,0,0,1)}, {name="fg", color=(1,1,1,1)}]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +41,7 @@ namespace UnityEngine
             extension = extension.ToLowerInvariant();
             Object asset;
             if (extension == ".prefab") asset = ReadPrefab(name, Encoding.UTF8.GetString(data));
+            else if (extension == ".asset") asset = ReadScriptable(Encoding.UTF8.GetString(data));
             else if (s_TextExtensions.Contains(extension)) asset = new TextAsset(Encoding.UTF8.GetString(data));
             else if (extension == ".png" || extension == ".jpg" || extension == ".jpeg")
             {
@@ -110,6 +116,36 @@ namespace UnityEngine
             return root;
         }
 
+        static ScriptableObject ReadScriptable(string text)
+        {
+            ScriptableObject so = null;
+            var lineNo = 0;
+            foreach (var raw in text.Replace("\r", "").Split('\n'))
+            {
+                lineNo++;
+                var trimmed = raw.Trim();
+                if (trimmed.Length == 0 || trimmed.StartsWith("#")) continue;
+                var tokens = Tokenize(trimmed, lineNo);
+                var first = 0;
+                if (so == null)
+                {
+                    var type = FindType(tokens[0], typeof(ScriptableObject)) ?? throw new FormatException($"line {lineNo}: unknown ScriptableObject type {tokens[0]}");
+                    so = (ScriptableObject)Activator.CreateInstance(type, true);
+                    first = 1;
+                }
+                for (var i = first; i < tokens.Count; i++)
+                {
+                    var eq = tokens[i].IndexOf('=');
+                    if (eq <= 0) throw new FormatException($"line {lineNo}: expected key=value, got {tokens[i]}");
+                    Assign(so, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), null, lineNo);
+                }
+            }
+            if (so == null) throw new FormatException("an .asset file starts with its type");
+            PlayerLoop.Invoke(so, "Awake", null);
+            PlayerLoop.Invoke(so, "OnEnable", null);
+            return so;
+        }
+
         static GameObject Build(Node node, Transform parent, List<Action<GameObject>> pending)
         {
             var isRect = node.Children.Any(c => c.Head == "RectTransform" || c.Head == "UnityEngine.RectTransform");
@@ -131,7 +167,7 @@ namespace UnityEngine
             foreach (var child in node.Children)
             {
                 if (child.Head == "GameObject") { Build(child, go.transform, pending); continue; }
-                var type = FindType(child.Head) ?? throw new FormatException($"line {child.Line}: unknown component type {child.Head}");
+                var type = FindType(child.Head, typeof(Component)) ?? throw new FormatException($"line {child.Line}: unknown component type {child.Head}");
                 var component = type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
                 foreach (var (key, value) in child.Members)
                 {
@@ -145,23 +181,23 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
-        static Type FindType(string name)
+        static Type FindType(string name, Type baseType)
         {
             lock (s_Types)
             {
-                if (s_Types.TryGetValue(name, out var t)) return t;
+                if (s_Types.TryGetValue(baseType.Name + ":" + name, out var t)) return t;
                 foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                    t = types.FirstOrDefault(x => typeof(Component).IsAssignableFrom(x) && (x.FullName == name || x.Name == name));
+                    t = types.FirstOrDefault(x => baseType.IsAssignableFrom(x) && (x.FullName == name || x.Name == name));
                     if (t != null) break;
                 }
-                return s_Types[name] = t;
+                return s_Types[baseType.Name + ":" + name] = t;
             }
         }
 
-        static void Assign(Component target, string key, string value, GameObject root, int line)
+        static void Assign(object target, string key, string value, GameObject root, int line)
         {
             const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -174,7 +210,7 @@ namespace UnityEngine
             throw new FormatException($"line {line}: {target.GetType().Name} has no member {key}");
         }
 
-        static object Parse(string v, Type type, GameObject root, Component from)
+        static object Parse(string v, Type type, GameObject root, object from)
         {
             if (v == "null") return null;
             if (v.StartsWith("@"))
@@ -185,7 +221,7 @@ namespace UnityEngine
                 var t = path == "." ? root.transform : root.transform.Find(path);
                 if (t == null) throw new FormatException($"no object at {path} in the prefab");
                 if (type == typeof(GameObject)) return t.gameObject;
-                var componentType = colon < 0 ? type : FindType(spec.Substring(colon + 1));
+                var componentType = colon < 0 ? type : FindType(spec.Substring(colon + 1), typeof(Component));
                 return t.gameObject.GetComponent(componentType);
             }
             if (v.StartsWith("res:")) return Resources.Load((string)Parse(v.Substring(4), typeof(string), root, from), type);
@@ -206,6 +242,19 @@ namespace UnityEngine
                 if (type == typeof(Rect)) return new Rect(At(0), At(1), At(2), At(3));
                 if (type == typeof(Quaternion)) return Quaternion.Euler(At(0), At(1), At(2));
                 if (type == typeof(RectOffset)) return new RectOffset((int)At(0), (int)At(1), (int)At(2), (int)At(3));
+            }
+            if (v.StartsWith("{"))
+            {
+                var obj = Activator.CreateInstance(type, true);
+                foreach (var part in Split(v.Substring(1, v.Length - 2)))
+                {
+                    var eq = part.IndexOf('=');
+                    if (eq <= 0) throw new FormatException($"expected key=value in {v}");
+                    var f = type.GetField(part.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        ?? throw new FormatException($"{type.Name} has no field {part.Substring(0, eq)}");
+                    f.SetValue(obj, Parse(part.Substring(eq + 1).Trim(), f.FieldType, root, from));
+                }
+                return obj;
             }
             if (v.StartsWith("["))
             {
@@ -250,8 +299,8 @@ namespace UnityEngine
                 var c = line[i];
                 if (quoted) { sb.Append(c); if (c == '\\' && i + 1 < line.Length) sb.Append(line[++i]); else if (c == '"') quoted = false; continue; }
                 if (c == '"') quoted = true;
-                else if (c == '(' || c == '[') depth++;
-                else if (c == ')' || c == ']') depth--;
+                else if (c == '(' || c == '[' || c == '{') depth++;
+                else if (c == ')' || c == ']' || c == '}') depth--;
                 else if (char.IsWhiteSpace(c) && depth == 0) { if (sb.Length > 0) { tokens.Add(sb.ToString()); sb.Clear(); } continue; }
                 sb.Append(c);
             }
@@ -271,8 +320,8 @@ namespace UnityEngine
                 var c = inner[i];
                 if (quoted) { sb.Append(c); if (c == '\\' && i + 1 < inner.Length) sb.Append(inner[++i]); else if (c == '"') quoted = false; continue; }
                 if (c == '"') quoted = true;
-                else if (c == '(' || c == '[') depth++;
-                else if (c == ')' || c == ']') depth--;
+                else if (c == '(' || c == '[' || c == '{') depth++;
+                else if (c == ')' || c == ']' || c == '}') depth--;
                 else if (c == ',' && depth == 0) { parts.Add(sb.ToString().Trim()); sb.Clear(); continue; }
                 sb.Append(c);
             }
