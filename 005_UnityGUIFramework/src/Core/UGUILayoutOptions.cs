@@ -107,7 +107,7 @@ namespace UnityGUIFramework.Core
         /// <summary>
         /// The same padding is used on all four sides.
         /// </summary>
-        public static UGUILayoutOption AutoLayoutGrid(Vector2 size, float spacing = 10, AutoLayoutAlign align = AutoLayoutAlign.topleft, UILayoutAutoLayoutTarrget target = UILayoutAutoLayoutTarrget.Elements, int padding = 0)
+        public static UGUILayoutOption AutoLayoutGrid(Vector2 size, float spacing, AutoLayoutAlign align, UILayoutAutoLayoutTarrget target, int padding)
         {
             return AutoLayoutGrid(size, spacing, align, target, padding, padding, padding, padding);
         }
@@ -179,6 +179,18 @@ namespace UnityGUIFramework.Core
             };
         }
 
+        /// <summary>
+        /// anchor is an Align value as a number, or a TextAnchor, which has the same order.
+        /// </summary>
+        public static UGUILayoutOption Size(int width, int height, int anchor, int offsetX = 0, int offsetY = 0)
+        {
+            return Size(width, height, (UGUILayoutOption.Align)anchor, offsetX, offsetY);
+        }
+        public static UGUILayoutOption Size(int width, int height, TextAnchor anchor, int offsetX = 0, int offsetY = 0)
+        {
+            return Size(width, height, (UGUILayoutOption.Align)anchor, offsetX, offsetY);
+        }
+
         public static UGUILayoutOption Width(int width, int offsetX = 0, int top = 0, int low = 0)
         {
             return Width(width, UGUILayoutOption.Align.midleft, offsetX, top, low);
@@ -202,6 +214,11 @@ namespace UnityGUIFramework.Core
         public static UGUILayoutOption Height(int height, int offsetY = 0, int left = 0, int right = 0)
         {
             return Height(height, UGUILayoutOption.Align.top, offsetY, left, right);
+        }
+
+        public static UGUILayoutOption Height(int height, int anchor, int offsetY, int left, int right)
+        {
+            return Height(height, (UGUILayoutOption.Align)anchor, offsetY, left, right);
         }
 
         public static UGUILayoutOption Height(int height, UGUILayoutOption.Align anchor, int offsetY = 0, int left = 0, int right = 0, bool solo = true)

@@ -37,18 +37,26 @@ namespace UnityGUIFramework.Essential
         /// Same as the colour overload, with the colour fixed to white.
         /// </summary>
         public Label(string txt, int fontSize = 13, FontStyle fontStyle = FontStyle.Normal, float lineSpacing = 1, bool supportRichText = false,
-            TextAnchor align = TextAnchor.MiddleCenter, UnityEngine.HorizontalWrapMode horizontalWrap = UnityEngine.HorizontalWrapMode.Overflow, UnityEngine.VerticalWrapMode verticalWrap = UnityEngine.VerticalWrapMode.Truncate, Font font = null, bool rayCastTarget = false, bool maskable = true,
-            params UGUILayoutOption[] opts) : this(txt, Color.white, fontSize, fontStyle, lineSpacing, supportRichText, align, horizontalWrap, verticalWrap, font, rayCastTarget, maskable, opts)
+            TextAnchor align = TextAnchor.MiddleCenter, UnityEngine.HorizontalWrapMode horizontalWrap = UnityEngine.HorizontalWrapMode.Overflow, UnityEngine.VerticalWrapMode verticalWrap = UnityEngine.VerticalWrapMode.Truncate, Font font = null, bool raycastTarget = false, bool maskable = true,
+            params UGUILayoutOption[] opts) : this(txt, Color.white, fontSize, fontStyle, lineSpacing, supportRichText, align, horizontalWrap, verticalWrap, font, raycastTarget, maskable, opts)
         {
         }
 
+
+        /// <summary>
+        /// Same as the colour overload, with normal style and no rich text.
+        /// </summary>
+        public Label(string txt, Color color, int fontsize, float lineSpacing = 1, TextAnchor textalignment = TextAnchor.MiddleCenter, params UGUILayoutOption[] opts)
+            : this(txt, color, fontsize, FontStyle.Normal, lineSpacing, false, textalignment, opts: opts)
+        {
+        }
 
         /// <summary>
         /// txt becomes the element name and is also the initial text shown, because CreateElements
         /// copies name into both.
         /// </summary>
         public Label(string txt, Color color, int fontSize = 13, FontStyle fontStyle = FontStyle.Normal, float lineSpacing = 1, bool supportRichText = false,
-            TextAnchor align = TextAnchor.MiddleCenter, UnityEngine.HorizontalWrapMode horizontalWrap = UnityEngine.HorizontalWrapMode.Overflow, UnityEngine.VerticalWrapMode verticalWrap = UnityEngine.VerticalWrapMode.Truncate, Font font = null, bool rayCastTarget = false, bool maskable = true,
+            TextAnchor align = TextAnchor.MiddleCenter, UnityEngine.HorizontalWrapMode horizontalWrap = UnityEngine.HorizontalWrapMode.Overflow, UnityEngine.VerticalWrapMode verticalWrap = UnityEngine.VerticalWrapMode.Truncate, Font font = null, bool raycastTarget = false, bool maskable = true,
             params UGUILayoutOption[] opts) : base(txt, opts)
         {
 
@@ -62,7 +70,7 @@ namespace UnityGUIFramework.Essential
 
             this.verticalWrap = verticalWrap;
             this.font = font;
-            this.raycastTarget = rayCastTarget;
+            this.raycastTarget = raycastTarget;
             this.maskable = maskable;
             // A null font falls back to Unity's built-in Arial resource.
             if (this.font == null)

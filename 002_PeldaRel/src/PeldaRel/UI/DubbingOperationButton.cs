@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Core;
 using UnityGUIFramework.Essential;
+using Button = UnityGUIFramework.Essential.Button;
 
 namespace PeldaRel.UI
 {

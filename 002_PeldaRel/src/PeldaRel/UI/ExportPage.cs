@@ -96,7 +96,7 @@ namespace PeldaRel.UI
             );
 
             var head = new UGUILayout("head",
-                UGUILayoutOptions.Height(36,UGUILayoutOption.Align.TopAlign,relative:true)
+                UGUILayoutOptions.Height(36,UGUILayoutOption.Align.TopAlign,solo:true)
             );
           
             // Top padding 66 and bottom 72 leave room for the 36-high head and the 42-high tail
@@ -115,7 +115,7 @@ namespace PeldaRel.UI
             );
 
             var tail = new UGUILayout("tail",
-                UGUILayoutOptions.Height(42,UGUILayoutOption.Align.BottomAlign,relative:true)
+                UGUILayoutOptions.Height(42,UGUILayoutOption.Align.BottomAlign,solo:true)
             );
 
             AddElements(content);
@@ -136,7 +136,7 @@ namespace PeldaRel.UI
             var headGroup = new HeadToggleGroupTab("页面选择器", new Vector2(520, 36), exportToLocalToggle);
             var line = new UGUILayout("分隔线",
                 UGUILayoutOptions.Background(colors["ToogleHoverColor"], ""),
-                UGUILayoutOptions.Height(1,UGUILayoutOption.Align.BottomAlign,relative:true)
+                UGUILayoutOptions.Height(1,UGUILayoutOption.Align.BottomAlign,solo:true)
             );
             container.AddElements(line,headGroup);
         }
@@ -223,7 +223,7 @@ namespace PeldaRel.UI
         private void OnExportProject(ExportButton button)
         {
 
-            Output.BeginVideoOuput();
+            Editor.Output.BeginVideoOuput();
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace PeldaRel.UI {
             var p_old = ResMgr.GlobalUI.Load<QualaDex.Serializable.ColorProfile>("FontSelectionColor");
             return new UGUILayoutOption[]{
                 UGUILayoutOptions.Background(p_old["背景"], "rectable_r6"),
-                UGUILayoutOptions.Size(280, 420,anchorType:UGUILayoutOption.Align.Center)
+                UGUILayoutOptions.Size(280, 420,anchor:UGUILayoutOption.Align.Center)
             };
         }
     }

@@ -74,7 +74,7 @@ namespace PeldaRel.UI
             UGUILayout head = new UGUILayout("head", UGUILayoutOptions.Height(13));
             UGUILayout main = new UGUILayout("main", UGUILayoutOptions.Padding(0, 0, 36, 50));
             UGUILayout tail = new UGUILayout("tail", 
-                                             UGUILayoutOptions.Height(32, UGUILayoutOption.Align.Bottom, isKeep: true),
+                                             UGUILayoutOptions.Height(32, UGUILayoutOption.Align.Bottom, solo: true),
                                              UGUILayoutOptions.AutoLayoutHorizon(10, AutoLayoutAlign.MiddleRight));
 
             CreateHead(head);
@@ -97,11 +97,11 @@ namespace PeldaRel.UI
         {
             Label title = new Label("语言合成",
                                     colors["标题文字"], 13,
-                                    textAnchor: TextAnchor.MiddleLeft,
+                                    align: TextAnchor.MiddleLeft,
                                     opts: new[]
                                     {
                                         UGUILayoutOptions.AutoLayoutElement(),
-                                        UGUILayoutOptions.Size(100, 13, default),
+                                        UGUILayoutOptions.Size(100, 13, default(UGUILayoutOption.Align)),
                                     });
 
             Button closeBtn = new Button("", ResMgr.Load<Sprite>("CloseWindow"), Close, default, false, 
@@ -166,7 +166,7 @@ namespace PeldaRel.UI
                                                colors["深框背景色"], colors["灰色按钮色"],      
                                                TTSController.OnSelectSupplier);
             remainTips = new UGUILayout("剩余提示", UGUILayoutOptions.Background(colors["填充色"], "main_view_background"),
-                                        UGUILayoutOptions.Size(310, 36, default),                
+                                        UGUILayoutOptions.Size(310, 36, default(UGUILayoutOption.Align)),                
                                         UGUILayoutOptions.AutoLayoutElement());
 
             typeToggle = new TextButtonToggle("角色分类列表",
@@ -196,7 +196,7 @@ namespace PeldaRel.UI
             onlineTipLabel = new TipsLabel("剩余彩点:",0, 0, new Vector2(200, 36), colors["文本图标"], 0, type: TipsType.label_value_value);
 
             TextButton buyBtn = new TextButton("购买彩点", new[] { colors["购买背景色"], colors["购买背景色"] }, colors["购买文本色"], TTSController.OnBuy);
-            buyBtn.AddGUI(UGUILayoutOptions.Size(62, 26, UGUILayoutOption.Align.Right, anchorx:-5));
+            buyBtn.AddGUI(UGUILayoutOptions.Size(62, 26, UGUILayoutOption.Align.Right, offsetX:-5));
 
             container.AddElements(onlineTipLabel);
             container.AddElements(buyBtn);
@@ -207,7 +207,7 @@ namespace PeldaRel.UI
             inputArea.onTypingText = TTSController.OnWriteText;
 
             UGUILayout content = new UGUILayout("content", UGUILayoutOptions.Padding(10, 10, 10, 61));
-            UGUILayout tail = new UGUILayout("tail", UGUILayoutOptions.Height(28, UGUILayoutOption.Align.Bottom, isKeep: true));
+            UGUILayout tail = new UGUILayout("tail", UGUILayoutOptions.Height(28, UGUILayoutOption.Align.Bottom, solo: true));
             // Setting is added before content so both share the left panel; content's 61 bottom
             // padding leaves room for this 50-high bar.
             UGUILayout setting = new UGUILayout("setting", UGUILayoutOptions.Height(50, UGUILayoutOption.Align.Bottom, 

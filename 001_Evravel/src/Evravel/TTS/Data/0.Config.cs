@@ -43,6 +43,7 @@ namespace Evravel.TTS.Data
             /// </summary>
             public const string QUERY_TTS_SOURCE = "/tts-source";
             public const string QUERT_TTS_ROLE = "/api/tts/role";
+            public const string GET_TOKEN = "/api/tts/token";
             
             public const string TTS_HOST = "https://task.animation-service.example";
         }

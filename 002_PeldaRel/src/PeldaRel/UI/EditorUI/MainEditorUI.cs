@@ -75,7 +75,7 @@ namespace PeldaRel.UI.EditorUI
                 // hiding is immediate.
                 exRect.sizeDelta = new Vector2(10, 10);
                 UIAnim.tween(exRect, exRect.sizeDelta, new Vector2(580, 746)
-                    , Strong.MemberInfo((RectTransform rect) => rect.sizeDelta), time: 0.1f, "show Export panel");
+                    , Strong.MemberInfo((RectTransform rect) => rect.sizeDelta), duration: 0.1f, "show Export panel");
             }
             else
             {

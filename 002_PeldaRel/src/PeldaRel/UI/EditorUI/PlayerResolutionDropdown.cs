@@ -55,7 +55,7 @@ namespace PeldaRel.UI.EditorUI
                     config = RenderResolutionConfig.P4K;
                     break;
             }
-            PeldaRelEditor.PeldaRelEditor.Editor.AdjustRenderResolution(config);
+            PeldaRelEditor.Editor.AdjustRenderResolution(config);
         }
     }
 }

@@ -123,7 +123,7 @@ namespace PeldaRel.UI.EditorUI
         
         internal FloatingToolBar floatingToolBar;
         private IFloatingButtonDataProvider provider;
-        private PeldaRelEditor.PeldaRelEditor editor;
+        private PeldaRelEditor editor;
         private MainEditorUI mainEditorUI;
         
         /// <summary>
@@ -145,7 +145,7 @@ namespace PeldaRel.UI.EditorUI
 
         protected override void Start()
         {
-            editor = PeldaRelEditor.PeldaRelEditor.Editor;
+            editor = PeldaRelEditor.Editor;
             mainEditorUI = editor.UI;
             FloatingButtonUI.toolBarUI = this;
         }

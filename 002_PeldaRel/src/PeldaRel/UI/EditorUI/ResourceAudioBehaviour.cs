@@ -280,7 +280,7 @@ namespace PeldaRel.UI.EditorUI
             // tracker controls, with a 20 px inset at top and bottom.
             rect.offsetMin = new Vector2(52, 20);
             rect.offsetMax = new Vector2(-90, -20);
-            labelScroll.SetFontSetting(13, Color.white, pixelsPerUnitMultipler: 1);
+            labelScroll.SetFontSetting(13, Color.white);
         }
     }
 }

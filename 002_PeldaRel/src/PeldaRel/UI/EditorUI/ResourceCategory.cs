@@ -29,7 +29,7 @@ namespace PeldaRel.UI.EditorUI
             {
                 // The prototype is built once per pool type; later categories skip straight to
                 // popping an instance from the existing pool.
-                if (!ObjectPool_Contains<ResourceCategoryUI>())
+                if (!Editor.ObjectPool_Contains<ResourceCategoryUI>())
                 {
                     /* 创建原型节点 */
                     var prefab = new GameObject("CategoryUI-Prefab");
@@ -39,7 +39,7 @@ namespace PeldaRel.UI.EditorUI
                     prect.SetAsDefaultValue();
                     var cui = prect.gameObject.AddComponent<ResourceCategoryUI>();
 
-                    ObjectPool_init(cui);
+                    Editor.ObjectPool_init(cui);
 
                     // Waits one frame so the new prototype finishes setup before the pool hands
                     // out copies of it.
@@ -47,7 +47,7 @@ namespace PeldaRel.UI.EditorUI
                 }
 
                 /* 对象池弹出 */
-                var pool = GetObjectPool<ResourceCategoryUI>();
+                var pool = Editor.GetObjectPool<ResourceCategoryUI>();
                 // Element and COM point at the same pooled instance, so the base toggle and this
                 // class render through one object.
                 Element = COM = pool.Pop();

@@ -47,7 +47,7 @@ namespace PeldaRel.UI.EditorUI
                 UGUILayoutOptions.MaskGraphic(0, 0, 0, 0)
                 );
             btn = new HelpButtonInRes("帮助按钮", "快捷键",
-                UGUILayoutOptions.Size(18, 14, UGUILayoutOption.Align.Cenret, 20, 32));
+                UGUILayoutOptions.Size(18, 14, UGUILayoutOption.Align.Center, 20, 32));
             helpInfos = new ShortcutKeyView("信息条目",
                 UGUILayoutOptions.Padding(0));
 

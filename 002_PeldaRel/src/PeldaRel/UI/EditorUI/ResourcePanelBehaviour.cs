@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityGUIFramework.Core;
 using System.Collections.Generic;
-using Editor = PeldaRelEditor.Editor;
 using UnityGUIFramework.Essential;
 using PeldaRel.ExAssets;
 using System.Linq;

@@ -103,7 +103,7 @@ namespace PeldaRel.UI.EditorUI
             {
                 EvravelDebug.Tips("为 '素材菜单分类显示' 重新生成了对象池.");
                 ResourceCategoryUI instance = CreateBlankInstance<ResourceCategoryUI>();
-                instance.gameObject.MarkAsAutoLayoutElement();
+                UGUILayoutOptions.MarkAsAutoLayoutElement(instance.gameObject);
                 instance.Rect.SetAsDefaultValue();
                 var rect = instance.Rect;
                 Image img = instance.gameObject.AddComponent<Image>();

@@ -30,7 +30,7 @@ namespace PeldaRel.UI.EditorUI
         
         private void OnClickGridToggle(bool isOn)
         {
-            PeldaRelEditor.PeldaRelEditor.Editor.SetEditorGrid(isOn);
+            PeldaRelEditor.Editor.SetEditorGrid(isOn);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace PeldaRel.UI.EditorUI
         /// </summary>
         private void OnClickPointToggle(bool ison)
         {
-            PeldaRelEditor.PeldaRelEditor.Editor.SetEditorScenePoint(ison);
+            PeldaRelEditor.Editor.SetEditorScenePoint(ison);
         }
     }
 }

@@ -1,3 +1,4 @@
+using QualaDex.Events;
 namespace PeldaRel.UI.EvravelEditor
 {
     using QualaDex.Serializable;

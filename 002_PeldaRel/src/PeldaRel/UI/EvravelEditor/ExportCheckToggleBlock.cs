@@ -5,6 +5,7 @@ using UnityGUIFramework.Core;
 using UnityEngine.EventSystems;
 using QualaDex.Serializable;
 using System;
+using QualaDex.Events;
 
 namespace PeldaRel.UI.EvravelEditor
 {

@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityGUIFramework.Core;
 using UnityEngine.EventSystems;
 using QualaDex.Serializable;
+using QualaDex.Events;
 
 namespace PeldaRel.UI.EvravelEditor
 {

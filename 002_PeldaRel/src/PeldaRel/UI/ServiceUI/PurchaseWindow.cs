@@ -28,7 +28,7 @@ namespace PeldaRel.UI.ServiceUI
             this.browserEwb = new Common.BrowserEwb("Content",
                 UGUILayoutOptions.Padding(top: 40));
 
-            this.closeButton = new Button("", ResMgr.Load<Sprite>("CloseWindow"), ClosePurchaseWindow,
+            this.closeButton = new Button("", ResMgr.Load<Sprite>("CloseWindow"), ClosePurchaseWindow, Vector2.zero, false,
                     UGUILayoutOptions.Size(24, 24, anchor: UnityGUIFramework.Core.UGUILayoutOption.Align.TopRight, offsetX: -8, offsetY: -5)
                 );
 

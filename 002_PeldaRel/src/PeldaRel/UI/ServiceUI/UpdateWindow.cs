@@ -45,7 +45,7 @@ namespace PeldaRel.UI.ServiceUI
         {
             this.browserEwb = new Common.BrowserEwb("BrowserEwb", UGUILayoutOptions.Padding(0));
 
-            this.closeButton = new Button("", ResMgr.Load<Sprite>("CloseWindow"), CloseWindow,
+            this.closeButton = new Button("", ResMgr.Load<Sprite>("CloseWindow"), CloseWindow, Vector2.zero, false,
                     UGUILayoutOptions.Size(24, 24, anchor: UnityGUIFramework.Core.UGUILayoutOption.Align.TopRight, offsetX: -10, offsetY: -10)
                 );
             this.closeButton.Transition = ButtonColorBlock.Transparent;

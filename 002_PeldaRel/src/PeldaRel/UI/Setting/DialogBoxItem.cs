@@ -118,7 +118,7 @@ namespace PeldaRel.UI.Setting
             string iconURL = "_t_sp_dialog_" + preset.name;
 
             Style.dropdown.SetIcon(iconURL);
-            RoleCenter.RefreshDialogTimeline();
+            Editor.RoleCenter.RefreshDialogTimeline();
         }
 
         private void DrawColor(Color color)

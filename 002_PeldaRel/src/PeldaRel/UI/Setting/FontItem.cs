@@ -2,6 +2,7 @@ using UnityGUIFramework.Core;
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
+using PeldaRel.Properties;
 using Color = UnityEngine.Color;
 using FontStyle = PeldaRel.Datas.FontStyle;
 

@@ -2,6 +2,7 @@ using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
 using static PeldaRelEditor;
 using UnityEngine;
+using PeldaRel.Timelines.Data;
 
 namespace PeldaRel.UI.Setting
 {

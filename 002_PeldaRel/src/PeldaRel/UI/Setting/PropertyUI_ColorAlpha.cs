@@ -1,6 +1,7 @@
 using UnityEngine;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

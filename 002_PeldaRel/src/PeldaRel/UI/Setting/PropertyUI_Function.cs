@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.Datas;
 using PeldaRel.Properties.Core;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

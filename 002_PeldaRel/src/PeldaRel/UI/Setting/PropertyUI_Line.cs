@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 
 namespace PeldaRel.UI.Setting
 {

@@ -105,7 +105,7 @@ namespace PeldaRel.UI.Setting
             rect.sizeDelta=new Vector2(rect.sizeDelta.x, Height);
             rect.position = first;
             // The surrounding panel relays out after this item's height changes.
-            PropertiesDrawer.RefreshPanel();
+            Editor.PropertiesDrawer.RefreshPanel();
         }
 
 

@@ -103,7 +103,7 @@ namespace PeldaRel.UI.Setting
             }
             // While the object is dragged in the scene the boxes follow its live position every
             // frame.
-            if (p_position != null && SceneRoot.ThreeDEditor.IsDragMoving)
+            if (p_position != null && Editor.SceneRoot.ThreeDEditor.IsDragMoving)
             {
                 tmp_Vector = p_position.Target.GetPosition();
                 X.SetNumber(tmp_Vector.x);

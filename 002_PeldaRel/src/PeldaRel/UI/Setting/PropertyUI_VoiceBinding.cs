@@ -110,7 +110,7 @@ namespace PeldaRel.UI.Setting
             {
                 OnStopPlaying();
             }
-            Property.OnUnbindVoice(value);
+            Property.OnUnbindVoice.Invoke(value);
             Editor.TimelineGUI.SetDirty();
             Editor.PropertiesDrawer.RefreshPanel();
         }

@@ -35,7 +35,7 @@ namespace PeldaRel.UI.Setting
         {
             if (Element == null)
             {
-                var pnl = UnityGUIFramework.Core.UIMgr.Load<SettingChange>(Parent.Rect);
+                var pnl = UIMgr.Load<SettingChange>(Parent.Rect);
                 Element = pnl;
                 Pnl = pnl;
                 UpdateGUIOptions();

@@ -12,6 +12,7 @@ using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
 using UnityGUIFramework.Core;
+using PeldaRel.Timelines.Data;
 
 namespace PeldaRel.UI.Setting
 {

@@ -91,13 +91,13 @@ namespace PeldaRel.UI.Setting
             upDownNum = value;
             // Both calls are null-conditional, so edits made before the editor or its subtitles
             // exist are ignored.
-            Editor.Editor?.Subtitles?.SetSubtitlePosition(panelId, type, leftRightNum, upDownNum);
+            PeldaRelEditor.Editor?.Subtitles?.SetSubtitlePosition(panelId, type, leftRightNum, upDownNum);
         }
 
         private void DrawLeftRight(float value)
         {
             leftRightNum = value;
-            Editor.Editor?.Subtitles?.SetSubtitlePosition(panelId, type, leftRightNum, upDownNum);          
+            PeldaRelEditor.Editor?.Subtitles?.SetSubtitlePosition(panelId, type, leftRightNum, upDownNum);          
         }
     }
 }

@@ -26,9 +26,9 @@ namespace PeldaRel.UI.Setting
         {
             if (Element == null)
             {
-                var pnl = UnityGUIFramework.Core.UIMgr.Load<ScrollbarPanel>(Parent.Rect);
+                var pnl = UIMgr.Load<ScrollbarPanel>(Parent.Rect);
                 Element = pnl;
-                var sub = UnityGUIFramework.Core.UIMgr.Load<SubtitlesSettingPanel>(pnl.Rect);
+                var sub = UIMgr.Load<SubtitlesSettingPanel>(pnl.Rect);
                 // The settings panel is set as the scroll content, so its height drives the
                 // scrollbar.
                 pnl.SetContent(sub.Rect);

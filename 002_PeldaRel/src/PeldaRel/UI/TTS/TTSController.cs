@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Evravel;
 using Evravel.TTS.Data;
 using Evravel.TTS.Data.Response;
 using Evravel.TTS.Data.Role;

@@ -96,14 +96,14 @@ namespace PeldaRel.UI.TTS
             // The height shrinks by the padding on both sides and is shifted down by one padding.
             AddGUI(
                 UGUILayoutOptions.AutoLayoutElement(),
-                UGUILayoutOptions.Size((int)size.x, (int)size.y - padding * 2, UGUILayoutOption.Align.MiddleTop, top: -padding),
+                UGUILayoutOptions.Size((int)size.x, (int)size.y - padding * 2, UGUILayoutOption.Align.MiddleTop, offsetY: -padding),
                 UGUILayoutOptions.Background(bgColor, "main_view_background"));
         }
         private void initBar()
         {
             bar = new ListViewBar();
             bar.onRefersh = OnRefershBar;
-            bar.AddGUI(UGUILayoutOptions.Width(6, UGUILayoutOption.Align.MiddleRight, right: 6));
+            bar.AddGUI(UGUILayoutOptions.Width(6, UGUILayoutOption.Align.MiddleRight, offsetX: 6));
             AddElements(bar);
         }
 
@@ -111,7 +111,7 @@ namespace PeldaRel.UI.TTS
         {
             content = new UGUILayout("content",
                 UGUILayoutOptions.AutoLayoutElement(),
-                UGUILayoutOptions.Size((int)size.x - padding * 2, (int)size.y - padding * 2, UGUILayoutOption.Align.MiddleTop, left: padding),
+                UGUILayoutOptions.Size((int)size.x - padding * 2, (int)size.y - padding * 2, UGUILayoutOption.Align.MiddleTop, offsetX: padding),
                 UGUILayoutOptions.AutoLayoutGrid(new Vector2(itemSize.x, itemSize.y), 10, AutoLayoutAlign.Left)
                 );
             // Extra space below the last row, equal to one row height plus the 10 gap. For

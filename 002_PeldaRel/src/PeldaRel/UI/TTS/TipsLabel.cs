@@ -24,7 +24,7 @@ namespace PeldaRel.UI.TTS
             this.value = value;
             // The label starts with the plain caption; the numbers are written in AfterCheckUI
             // once the UI is built.
-            label = new Label(text, color, fontSize: 13, wrap: HorizontalWrapMode.Overflow, opts: new UGUILayoutOption[]
+            label = new Label(text, color, fontSize: 13, horizontalWrap: HorizontalWrapMode.Overflow, opts: new UGUILayoutOption[]
             {
                 UGUILayoutOptions.Padding(0),
                 UGUILayoutOptions.AutoLayoutElement()
@@ -47,7 +47,7 @@ namespace PeldaRel.UI.TTS
             this.value = value;
             this.value2 = value2;
             this.type = type;
-            label = new Label(text, color, fontSize: 13, wrap: HorizontalWrapMode.Overflow, opts: new UGUILayoutOption[]
+            label = new Label(text, color, fontSize: 13, horizontalWrap: HorizontalWrapMode.Overflow, opts: new UGUILayoutOption[]
             {
                 UGUILayoutOptions.Padding(0),
                 UGUILayoutOptions.AutoLayoutElement()

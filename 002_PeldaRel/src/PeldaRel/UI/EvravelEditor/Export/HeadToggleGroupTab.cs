@@ -16,7 +16,7 @@ namespace PeldaRel.UI.EvravelEditor.Export
         public Action<HeadToggle> Action;
         public List<HeadToggle> items = new List<HeadToggle>();
         UGUILayoutOption[] customOptions;
-        UILayout selectLine;
+        UGUILayout selectLine;
         AnimateTask slideAnim;
 
         QualaDex.Serializable.ColorProfile colors = AM3D.program.App.Setting.Get<QualaDex.Serializable.ColorProfile>();

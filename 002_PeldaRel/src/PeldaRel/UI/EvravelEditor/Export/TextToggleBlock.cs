@@ -3,6 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityGUIFramework.Core;
+using QualaDex.Events;
 
 namespace PeldaRel.UI.EvravelEditor.Export
 {
