@@ -33,7 +33,7 @@ namespace Evravel.TTS.Data
             }
             var signString = new KeyChain { { "uid", uid }, { "sid", sid ?? string.Empty } }.ToString().TrimEnd('&');
             return Post<ResponseToken>(EvravelTTSConfig.API.GET_TOKEN, null, signString,
-                JsonProvider.ToJson(new TokenRequest { uid = uid, sid = sid ?? string.Empty }));
+                JsonProvider.ToJson(new { uid, sid = sid ?? string.Empty }));
         }
 
         /// <summary>
@@ -61,18 +61,7 @@ namespace Evravel.TTS.Data
         {
             var signString = "source=" + service.code;
             return Post<ResponseTTSSpeckerList>(EvravelTTSConfig.API.QUERT_TTS_ROLE, null, signString,
-                JsonProvider.ToJson(new RoleRequest { source = service.code }));
-        }
-
-        class TokenRequest
-        {
-            public string uid;
-            public string sid;
-        }
-
-        class RoleRequest
-        {
-            public string source;
+                JsonProvider.ToJson(new { source = service.code }));
         }
 
         static T Post<T>(string path, string token, string signString, string body)
