@@ -55,7 +55,7 @@ namespace UnityEngine
         public static void Quit() => PlayerLoop.QuitRequested = true;
     }
 
-    public static class Time
+    public sealed class Time
     {
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         static float s_LastFrame;
