@@ -345,7 +345,7 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         var rt = preview.rectTransform;
 
         Program.SafeRun(tryReleaseTex, "安全运行的时候发生了错误");
-        var ch = RoleCenter.ClonePreview(characterBehaviour);
+        var ch = Editor.RoleCenter.ClonePreview(characterBehaviour);
         previewRoot = ch.gameObject;
         preview.texture = previewCache.SetOn(previewRoot, (int)rt.rect.width, (int)rt.rect.height);
         var cb = previewRoot.RawComponent<CharacterBehaviour>();

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using v3dCharacter.Character;
 using Vision.MovieDirector;
+using PeldaRel;
 using PeldaRel.Datas;
 using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
@@ -138,7 +139,7 @@ public class CharacterBehaviour : AnimatableSceneObjectBehaviour
             // so it can return null.
             if (this.registered == null)
             {
-                this.registered = RoleCenter.EnsureTimelineForCharacter(this);
+                this.registered = Editor.RoleCenter.EnsureTimelineForCharacter(this);
             }
             return this.registered;
         }
@@ -195,7 +196,7 @@ public class CharacterBehaviour : AnimatableSceneObjectBehaviour
     }
     private void onCharSelected(ExposeToEditor arg0)
     {
-        PeldaRel.UIMgr.EditorPage.FloatingToolBar.Draw(RoleCenter.ShowQuickOptions(this));
+        PeldaRel.UIMgr.EditorPage.FloatingToolBar.Draw(Editor.RoleCenter.ShowQuickOptions(this));
     }
 
     protected override IProperty[] GetProperties()
@@ -409,17 +410,17 @@ public class CharacterBehaviour : AnimatableSceneObjectBehaviour
     }
     public override void DoDelete()
     {
-        RoleCenter.Delete(this);
+        Editor.RoleCenter.Delete(this);
     }
 
     protected override void onMarkAsDetroyed()
     {
-        RoleCenter.UnregisterTimeline(this, registered);
+        Editor.RoleCenter.UnregisterTimeline(this, registered);
     }
 
     protected override void onMarkAsRestore()
     {
-        RoleCenter.RegisterTimeline(this, registered);
+        Editor.RoleCenter.RegisterTimeline(this, registered);
     }
 
     public override void OnSaveFlush()

@@ -257,7 +257,7 @@ public class ContentEditor : MonoBehaviour, IHotkeyHandler
         int endCompare = (int)(focus.Clip.end * ratio);
         // With no clip after the focus, the limit is the capture length; with none before it,
         // zero.
-        var maxLength = Player.CaptureMaxLength;
+        float maxLength = Player.CaptureMaxLength;
         mmin.RemoveAll((t) => (int)(t * ratio) < endCompare);
         if (mmin.Count > 0)
         {

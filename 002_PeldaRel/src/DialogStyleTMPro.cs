@@ -62,12 +62,12 @@ public class DialogStyleTMPro : DialogStyle
 
     internal override PeldaRel.Datas.FontStyle GetTextStyle()
     {
-        return txtComponent.fontStyle;
+        return txtComponent.fontStyle.convertTMPro();
     }
 
     internal override void SetTextStyle(PeldaRel.Datas.FontStyle fontStyle)
     {
-        txtComponent.fontStyle = fontStyle;
+        txtComponent.fontStyle = (TMPro.FontStyles)fontStyle;
     }
 
     /// <summary>

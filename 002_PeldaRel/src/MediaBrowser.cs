@@ -1,5 +1,6 @@
 using System.Linq;
 using Medias.Textures;
+using PeldaRel.GameFrame;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

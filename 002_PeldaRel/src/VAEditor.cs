@@ -73,6 +73,12 @@ public class VAEditor : MonoBehaviour
 
     private static int raycastSelectStopFrame;
 
+    /// <summary> Records this frame, so selection by raycast stays blocked for the next few frames. </summary>
+    public static void StopRaycastSelectForAwhile()
+    {
+        raycastSelectStopFrame = Time.frameCount;
+    }
+
     private void SetEditorDirty()
     {
         EditorVersion++;

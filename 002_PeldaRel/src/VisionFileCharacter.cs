@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using v3dCharacter;
+using Character = v3dCharacter.Character;
 using Vision.MovieDirector;
 using static PeldaRelEditor;
 
