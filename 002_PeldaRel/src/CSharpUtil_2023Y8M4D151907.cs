@@ -89,6 +89,10 @@ public static class CSharpUtil_2023Y8M4D151907
     {
         return ori.MixHash(value.w).MixHash(value.x).MixHash(value.y).MixHash(value.z);
     }
+    public static long MixHash(this long ori, Color value)
+    {
+        return ori.MixHash(value.r).MixHash(value.g).MixHash(value.b).MixHash(value.a);
+    }
     public static long MixHash(this int ori, Vector3 value)
     {
         return ori.MixHash(value.x).MixHash(value.y).MixHash(value.z);

@@ -14,6 +14,8 @@ public abstract class CustomFolderLibrary : DependencyLibrary
         this.Refresh();
     }
     protected abstract string GetCustomFolder();
+    /// <summary> The folder this library scans. </summary>
+    public string FolderPath => GetCustomFolder();
 
 
     /// <summary>

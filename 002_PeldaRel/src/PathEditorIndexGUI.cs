@@ -5,7 +5,6 @@ using UnityEngine;
 using PeldaRel;
 using PeldaRel.UI;
 using static PeldaRelEditor;
-using Editor = PeldaRelEditor.Editor;
 using PathEditorStatic = PeldaRel.PathEditor.GenericPathEditorModule;
 
 /// <summary>

@@ -402,7 +402,7 @@ class PeldaRelEditor
         if (SceneRoot.isLargeSceneLoaded())
         {
             list.Add(
-            new PeldaRel.Datas.Property_Function(
+            new PeldaRel.Properties.Property_Function(
                 "卸载场景",
                 SceneRoot.UnloadLargeScene
             )

@@ -7,7 +7,6 @@ using PeldaRel.PathEditor;
 using PeldaRel.UI;
 using static PeldaRelEditor;
 using Object = UnityEngine.Object;
-using Editor = PeldaRelEditor.Editor;
 
 /// <summary>
 /// 一个路径的实体.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using ExAsset;
+using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Datas;
 using PeldaRel;

@@ -388,7 +388,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                 formats = Path.GetExtension(file).Replace(".", "").Trim(),
                 name = Path.GetFileName(file),
                 onError = msg => { },
-                onException = HandleException,
+                onException = Program.HandleException,
                 onFinished = obj => { EvravelDebug.LogError("finished."); },
                 onProgressed = (s, f) => { },
             });
@@ -415,7 +415,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
     /// </summary>
     private void AddExceptions(Exception e)
     {
-        HandleException(e);
+        Program.HandleException(e);
         var key = e.Message;
         if (!excepts.ContainsKey(key))
         {

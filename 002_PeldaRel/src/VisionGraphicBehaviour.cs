@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using PeldaRel;
 using PeldaRel.Datas;
+using PeldaRel.Properties;
 using PeldaRel.Properties.Core;
 using PeldaRel.Timelines;
 

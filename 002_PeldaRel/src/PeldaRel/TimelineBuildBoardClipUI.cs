@@ -126,7 +126,7 @@ namespace PeldaRel
 
                 // A left press that is not on the caret starts moving the whole clip; a press on
                 // the caret is left to the caret's own drag handlers.
-                if (UserInputUtility.GetDown(MouseButton.Left))
+                if (UserInputUtility.GetDown((int)MouseButton.Left))
                     if (!caretUI.IsHover)
                     {
                         beginDragMoveClip();
@@ -138,11 +138,11 @@ namespace PeldaRel
             {
                 // Release is checked before the held state, so the frame the button comes up ends
                 // the move without applying another offset.
-                if (isDragMoving && UserInputUtility.GetUp(MouseButton.Left))
+                if (isDragMoving && UserInputUtility.GetUp((int)MouseButton.Left))
                 {
                     endDragMoveClip();
                 }
-                if (UserInputUtility.Get(MouseButton.Left))
+                if (UserInputUtility.Get((int)MouseButton.Left))
                 {
                     onTimelineClipDragMove();
                 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+
 namespace CalraRio.FIO
 {
     /// <summary>
@@ -8,5 +11,8 @@ namespace CalraRio.FIO
         string Path { get; }
         string Name { get;  }
         string Extension { get; }
+        string RelativePath { get; }
+        void CopyThisTo(Stream s);
+        List<string> ListDependence();
     }
 }

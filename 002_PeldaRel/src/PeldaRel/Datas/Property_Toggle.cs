@@ -1,3 +1,4 @@
+using QualaDex.Events;
 using PeldaRel.Properties.Core;
 
 namespace PeldaRel.Datas

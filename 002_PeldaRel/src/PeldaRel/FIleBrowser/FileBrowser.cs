@@ -178,7 +178,7 @@ namespace PeldaRel.FIleBrowser
             // Waits one frame so the title's Text component exists before the preset is applied.
             yield return null;
 
-            UGUITextPreset ugap = App.Setting.Get<UGUITextPreset>("FileBrowserTitleStyle");
+            UGUITextPreset ugap = AM3D.program.App.Setting.Get<UGUITextPreset>("FileBrowserTitleStyle");
             if (ugap != null)
             {
                 ugap.ApplyTo(title.Text);

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using QualaDex.Events;
 using UnityGUIFramework.Core;
 using System.Collections;
 using System;

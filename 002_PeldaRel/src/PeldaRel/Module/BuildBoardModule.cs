@@ -301,7 +301,7 @@ namespace PeldaRel.Module
                         {
                             isDone = true;
                         },
-                        mute: true
+                        async: true
                     );
                     // Waits frame by frame for the FFmpeg exit callback; if the callback never
                     // fires, this coroutine never ends.

@@ -467,7 +467,7 @@ namespace PeldaRel.PathEditor
         }
 
         public static RoleNaviPathLineRenderer RoleRenderer => Singleton.nviRenderer;
-        public static GenericPathEditorModule Singleton => Editor.RolePathModule;
+        public static GenericPathEditorModule Singleton => PeldaRelEditor.Editor.RolePathModule;
         internal void ClearPreviewPath(CharacterMotivate reference)
         {
             lastSignedRole = null;

@@ -72,7 +72,7 @@ namespace PeldaRel.Properties
             delete.onClick.AddListener(onDeleteItemClicked);
         }
 
-        void graphicStateChanged(GraphicState uiState = GraphicState.Noraml)
+        void graphicStateChanged(GraphicState uiState = GraphicState.Normal)
         {
             if( Background == null )
             {

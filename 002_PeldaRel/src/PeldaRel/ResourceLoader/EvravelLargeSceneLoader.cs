@@ -141,7 +141,7 @@ namespace PeldaRel.ResourceLoader
             }
             else
             {
-                CalraRio.Win32.MessageBox.Show(string.Format("不支持的类型({0}),未能导入:{1}", type, filename));
+                HinxCor.Win32.MessageBox.ShowTopMost(string.Format("不支持的类型({0}),未能导入:{1}", type, filename));
             }
             // The progress bar is cleared on both the success path and the unsupported-type path.
             Editor.Utility.ClearProgressBar();

@@ -230,13 +230,13 @@ namespace PeldaRel.TextureCaches
               videofile, outputlocation, processLog,
               start_sec: sec,//开始点
               end_sec: sec + 1,
-              hasEndpoint: true,//不解析下一秒的内容
+              hw: true,
               onProcessExit,
-              compile: true,
+              async: true,
               fps: fps,
-              prefix: prefix,
-              frame_pattern: pattern,
-              file_formation: format
+              name_prefix: prefix,
+              pattern: pattern,
+              format: format
             );
         }
     }

@@ -3,6 +3,7 @@ using UnityEngine;
 using PeldaRel.EditorUI;
 using PeldaRel.Module.Core;
 using PeldaRel.UI;
+using QualaDex.Events;
 namespace PeldaRel.Timelines
 {
     public class TimelineCanvasLayer : Timeline, ITimelinePopup

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CalraRio.FIO;
-using Object = YamlDotNet.Core.Events.Event;
 using LitJson;
 using static PeldaRelEditor;
 

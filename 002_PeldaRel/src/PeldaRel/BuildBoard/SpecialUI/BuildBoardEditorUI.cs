@@ -38,7 +38,7 @@ namespace PeldaRel.BuildBoard.SpecialUI
         {
             PrefabSize = new Vector2(202, 118);
 
-            ColorProfile current = App.Setting.Get<ColorProfile>();
+            ColorProfile current = AM3D.program.App.Setting.Get<ColorProfile>();
 
             AddCustomOptions(new UGUILayoutOption[]{
                     UGUILayoutOptions.Background(current["主窗体背景色1"], "main_view_background"),
