@@ -42,7 +42,7 @@ namespace PeldaRel
                 HorizontalWrapMode.Wrap,
                 VerticalWrapMode.Truncate,
                 font: null,
-                raycastTarget: false, isVisiable: true,
+                raycastTarget: false, maskable: true,
                 UGUILayoutOptions.Height(oldSize.y / 2, UGUILayoutOption.Align.Top, 15, 20, -20));
 
             msgField = new Label("This is an message.",
@@ -56,7 +56,7 @@ namespace PeldaRel
                 HorizontalWrapMode.Wrap,
                 VerticalWrapMode.Truncate,
                 font: null,
-                raycastTarget: false, isVisiable: true,
+                raycastTarget: false, maskable: true,
                 UGUILayoutOptions.Height(oldSize.y / 2, UGUILayoutOption.Align.Bottom, 15, 20, -20));
 
             AddElements(titleLabel, msgField);

@@ -480,9 +480,9 @@ namespace PeldaRel.EditorUI {
                     UnityGUIFramework.Core.UGUILayoutOptions.AutoLayoutGrid(
                         //主体
                         22,
-                        control : UnityGUIFramework.Core.UILayoutAutoLayoutTarrget.X,
+                        target : UnityGUIFramework.Core.UILayoutAutoLayoutTarrget.Elements,
                         //子项
-                        control_gap: 15),
+                        spacing: 15),
                     UnityGUIFramework.Core.UGUILayoutOptions.Background(pf["前景1"],"rectangle_r8_top")
                 };
         }

@@ -32,7 +32,7 @@ namespace PeldaRel.UI.TTS
         /// <summary>
         /// Lists the unbound voices; the one the user confirms goes to onBind.
         /// </summary>
-        public void BindVoice(Subtitle subtitle, Action<TTSAudioClip> onBind)
+        public void BindVoice(ClipRange clip, Action<TTSAudioClip> onBind)
         {
             this.onBind = onBind;
             view.Draw(PeldaRelEditor.Editor.TTSModule.GetUnbindVoices());
