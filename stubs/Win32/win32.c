@@ -110,6 +110,35 @@ BOOL GetWindowRect(HWND h, RECT *rect)
     return 1;
 }
 
+/* No dialog is shown: the message goes to the standard error and the box answers with its
+ * default (first) button: OK for MB_OK, Yes for MB_YESNO and MB_YESNOCANCEL. */
+static void put_utf8(FILE *f, const WCHAR *s)
+{
+    for (; s && *s; s++)
+    {
+        unsigned c = *s;
+        if (c >= 0xD800 && c < 0xDC00 && s[1] >= 0xDC00 && s[1] < 0xE000) { c = 0x10000 + ((c - 0xD800) << 10) + (s[1] - 0xDC00); s++; }
+        if (c < 0x80) fputc(c, f);
+        else if (c < 0x800) { fputc(0xC0 | c >> 6, f); fputc(0x80 | (c & 0x3F), f); }
+        else if (c < 0x10000) { fputc(0xE0 | c >> 12, f); fputc(0x80 | (c >> 6 & 0x3F), f); fputc(0x80 | (c & 0x3F), f); }
+        else { fputc(0xF0 | c >> 18, f); fputc(0x80 | (c >> 12 & 0x3F), f); fputc(0x80 | (c >> 6 & 0x3F), f); fputc(0x80 | (c & 0x3F), f); }
+    }
+}
+
+int MessageBox(HWND h, const WCHAR *text, const WCHAR *caption, unsigned type)
+{
+    fputs("[MessageBox] ", stderr);
+    put_utf8(stderr, caption);
+    fputs(": ", stderr);
+    put_utf8(stderr, text);
+    fputc('\n', stderr);
+    switch (type & 0xF)
+    {
+        case 3: case 4: return 6; /* MB_YESNOCANCEL, MB_YESNO: IDYES */
+        default: return 1;        /* IDOK */
+    }
+}
+
 BOOL BringWindowToTop(HWND h) { return valid(h); }
 BOOL GetCursorPos(POINT *p) { *p = cursor; return 1; }
 BOOL ReleaseCapture(void) { return 1; }
