@@ -18,7 +18,7 @@
 // and lists, @path[:Type] for an object of the prefab by its child path ("." is the root), and
 // res:"Path" for another Resources asset, {key=value, ...} for a [Serializable] class or struct.
 // Lines starting with # are comments. An .asset file reads like one component line, which may go
-// on over more lines:
+// on over more lines (they are read as one):
 //   QualaDex.Serializable.ColorProfile
 //     colors=[{name="bg", color=(0,0,0,1)}, {name="fg", color=(1,1,1,1)}]
 using System;
@@ -118,29 +118,17 @@ namespace UnityEngine
 
         static ScriptableObject ReadScriptable(string text)
         {
-            ScriptableObject so = null;
-            var lineNo = 0;
-            foreach (var raw in text.Replace("\r", "").Split('\n'))
+            var lines = text.Replace("\r", "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToList();
+            if (lines.Count == 0) throw new FormatException("an .asset file starts with its type");
+            var tokens = Tokenize(string.Join(" ", lines), 1);
+            var type = FindType(tokens[0], typeof(ScriptableObject)) ?? throw new FormatException($"unknown ScriptableObject type {tokens[0]}");
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            foreach (var token in tokens.Skip(1))
             {
-                lineNo++;
-                var trimmed = raw.Trim();
-                if (trimmed.Length == 0 || trimmed.StartsWith("#")) continue;
-                var tokens = Tokenize(trimmed, lineNo);
-                var first = 0;
-                if (so == null)
-                {
-                    var type = FindType(tokens[0], typeof(ScriptableObject)) ?? throw new FormatException($"line {lineNo}: unknown ScriptableObject type {tokens[0]}");
-                    so = (ScriptableObject)Activator.CreateInstance(type, true);
-                    first = 1;
-                }
-                for (var i = first; i < tokens.Count; i++)
-                {
-                    var eq = tokens[i].IndexOf('=');
-                    if (eq <= 0) throw new FormatException($"line {lineNo}: expected key=value, got {tokens[i]}");
-                    Assign(so, tokens[i].Substring(0, eq), tokens[i].Substring(eq + 1), null, lineNo);
-                }
+                var eq = token.IndexOf('=');
+                if (eq <= 0) throw new FormatException($"expected key=value, got {token}");
+                Assign(so, token.Substring(0, eq), token.Substring(eq + 1), null, 1);
             }
-            if (so == null) throw new FormatException("an .asset file starts with its type");
             PlayerLoop.Invoke(so, "Awake", null);
             PlayerLoop.Invoke(so, "OnEnable", null);
             return so;

@@ -196,6 +196,7 @@ namespace UnityEngine
         /// <summary>The asset at the path (without extension) of the type, loaded once; null when there is none.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (string.IsNullOrEmpty(path)) return null;
             lock (s_Loaded)
             {
                 var key = path + "|" + systemTypeInstance.FullName;

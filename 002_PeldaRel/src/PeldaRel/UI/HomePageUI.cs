@@ -262,6 +262,7 @@ namespace PeldaRel.UI
         {
             // The canvas's GraphicRaycaster is removed and replaced with
             // GraphicRaycasterBugFixedByHm, so only the replacement raycaster stays on the canvas.
+            canvas = ((UGUICanvas)mainWind).Canvas;
             GraphicRaycaster raycaster = canvas.RawComponent<GraphicRaycaster>();
 
             if (raycaster != null)

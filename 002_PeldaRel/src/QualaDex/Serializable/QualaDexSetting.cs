@@ -24,11 +24,13 @@ namespace QualaDex.Serializable
         }
 
         /// <summary>
-        /// The first asset of type T that was registered, or null.
+        /// The default asset of type T: the one with the name its [CreateAssetMenu] gives a new
+        /// asset of the type, else the first registered, or null.
         /// </summary>
         public T Get<T>() where T : Object
         {
-            return assets.OfType<T>().FirstOrDefault();
+            var menu = (CreateAssetMenuAttribute)System.Attribute.GetCustomAttribute(typeof(T), typeof(CreateAssetMenuAttribute));
+            return assets.OfType<T>().FirstOrDefault(a => menu != null && a.name == menu.fileName) ?? assets.OfType<T>().FirstOrDefault();
         }
 
         /// <summary>
