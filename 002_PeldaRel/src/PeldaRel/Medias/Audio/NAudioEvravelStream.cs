@@ -76,9 +76,9 @@ namespace PeldaRel.Medias.Audio
             ISampleProvider concatenating = new ConcatenatingSampleProvider(new ISampleProvider[] { sampler });
             while ((--repeat)>0)
             {
-                // Each pass chains the current chain again, so the copy count doubles every time
-                // (2, 4, 8…). The Take below cuts it back to duration.
-                concatenating = concatenating.FollowedBy(concatenating);
+                // Each copy is a fresh reader over the same trimmed part: a reader that has reached
+                // its end gives no more samples. The Take below cuts the last copy to duration.
+                concatenating = concatenating.FollowedBy(Process(new AudioMixOption(options.filename, options.duration) { volume = options.volume, speed = options.speed, offset = options.offset, end = fileDuration }));
             }
 
             concatenating = concatenating.Take(TimeSpan.FromSeconds(duration));
