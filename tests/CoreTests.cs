@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using CalraRio.Unity;
+using NAudio.Wave;
+using PeldaRel;
+using PeldaRel.Common;
+using PeldaRel.Medias.Audio;
+using PeldaRel.PowerPoint;
+using Xunit;
+
+/// <summary>A temp folder made the working directory for one test, then removed.</summary>
+sealed class TempWorkDir : IDisposable
+{
+    public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "core-" + Guid.NewGuid().ToString("N"));
+    readonly string previous = Environment.CurrentDirectory;
+    public TempWorkDir() { Directory.CreateDirectory(Path); Environment.CurrentDirectory = Path; }
+    public void Dispose() { Environment.CurrentDirectory = previous; Directory.Delete(Path, true); }
+}
+
+public class UndoHistoryTests
+{
+    class Box { public int Value; }
+
+    [Fact]
+    public void UndoAndRedoApplyTheRecordedStatesAndANewStepDropsTheUndoneOnes()
+    {
+        var history = new UndoSystem();
+        var box = new Box();
+        bool Apply(Box b, int v) { b.Value = v; return true; }
+        int purged = 0;
+        history.CreateRecord_AUTO(box, 1, 0, Apply).Redo();
+        history.CreateRecord(box, 2, 1, r => Apply(box, 2), r => Apply(box, 1), r => purged++).Redo();
+        history.Undo();
+        Assert.Equal(1, box.Value);
+        history.Redo();
+        Assert.Equal(2, box.Value);
+
+        history.Undo();
+        history.CreateRecord_AUTO(box, 5, 1, Apply).Redo();
+        Assert.Equal(1, purged);
+        Assert.False(history.CanRedo);
+        history.Undo();
+        history.Undo();
+        Assert.Equal(0, box.Value);
+        Assert.False(history.CanUndo);
+    }
+
+    [Fact]
+    public void AGroupIsOneStepUndoneInReverseAndAnUnchangedValueRecordsNothing()
+    {
+        var history = new UndoSystem();
+        var order = new List<string>();
+        history.BeginRecord();
+        history.CreateRecord(r => true, r => { order.Add("first"); return true; });
+        history.CreateRecord(r => true, r => { order.Add("second"); return true; });
+        history.EndRecord();
+        Assert.Equal(1, history.Count);
+        history.Undo();
+        Assert.Equal(new[] { "second", "first" }, order);
+
+        var box = new Box { Value = 3 };
+        var field = typeof(Box).GetField("Value");
+        history.BeginRecordValue(box, field);
+        history.EndRecordValue(box, field);
+        Assert.Equal(1, history.Count);
+        history.BeginRecordValue(box, field);
+        box.Value = 4;
+        history.EndRecordValue(box, field);
+        history.Undo();
+        Assert.Equal(3, box.Value);
+        history.Redo();
+        Assert.Equal(4, box.Value);
+    }
+}
+
+public class EncryptedConfigTests : IDisposable
+{
+    readonly string root = Path.Combine(Path.GetTempPath(), "core-cfg-" + Guid.NewGuid().ToString("N"));
+    readonly string oldRoot = Storage.DocumentRoot;
+    readonly EwbConfig oldConfig = AM3D.Config;
+
+    public EncryptedConfigTests() { Directory.CreateDirectory(root); Storage.DocumentRoot = root; }
+
+    public void Dispose()
+    {
+        Storage.DocumentRoot = oldRoot;
+        AM3D.Config = oldConfig;
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void AnEditorFlagIsKeptEncryptedInSysdatAndReadBackAfterARestart()
+    {
+        AM3D.Config = new EwbConfig();
+        Assert.False(new EditorSetting().AllowDrop3DOntheGround);
+        new EditorSetting().AllowDrop3DOntheGround = true;
+
+        var bytes = File.ReadAllBytes(Path.Combine(root, "sysdat.dat"));
+        Assert.DoesNotContain("AllowDrop3DOntheGround", Encoding.UTF8.GetString(bytes));
+        AM3D.Config = new EwbConfig();
+        Assert.True(new EditorSetting().AllowDrop3DOntheGround);
+        Assert.Equal("True", AM3D.Config.Read("AllowDrop3DOntheGround"));
+    }
+
+    [Fact]
+    public void ADamagedFileReadsAsEmptyAndTheNextWriteReplacesIt()
+    {
+        File.WriteAllBytes(Path.Combine(root, "sysdat.dat"), new byte[] { 1, 2, 3, 4, 5 });
+        AM3D.Config = new EwbConfig();
+        Assert.False(new EditorSetting().AllowDrop3DOntheGround);
+        Assert.Equal("", AM3D.Config.GetAutoLoginToken());
+
+        AM3D.Config.SetAutoLoginToken("t-123");
+        Assert.Equal("t-123", new EwbConfig().GetAutoLoginToken());
+    }
+}
+
+public class PowerPointImportTests : EngineTest
+{
+    [Fact]
+    public void WithoutASignedInUserTheImportIsCancelledBeforeAnyServerStep()
+    {
+        var task = new LoadPPTTask();
+        var statuses = new List<LoadStatus>();
+        string error = null; bool cancelled = false;
+        task.OnStatusChanged = statuses.Add;
+        task.OnError = e => error = e;
+        task.OnCancelled = () => cancelled = true;
+        Run(PowerPointResolvFlow.ValidateLogin(task));
+        Assert.Equal(LoadStatus.Cancelled, task.Status);
+        Assert.DoesNotContain(LoadStatus.Logined, statuses);
+        Assert.True(cancelled);
+        Assert.Contains("登录", error);
+    }
+
+    static LoadPPTTask Extract(string zip, string folder, Action<string> onError = null)
+    {
+        var task = new LoadPPTTask();
+        task.Args.zip_package = zip;
+        task.Args.target_folder = folder;
+        task.OnComplete = () => { };
+        task.OnCancelled = () => { };
+        task.OnError = onError ?? (e => { });
+        return task;
+    }
+
+    [Fact]
+    public void TheConvertedSlidesAreExtractedIntoTheTargetFolder()
+    {
+        using (var dir = new TempWorkDir())
+        {
+            var zipPath = Path.Combine(dir.Path, "deck.zip");
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("ppt-info.json", "{\"slides\":[]}");
+                zip.AddEntry("img/1.png", new byte[] { 1, 2, 3 });
+                zip.Save(zipPath);
+            }
+            var folder = Path.Combine(dir.Path, "deck");
+            var task = Extract(zipPath, folder);
+            Run(PowerPointResolvFlow.ProcessingExtracting(task));
+            Assert.Equal(LoadStatus.Complete, task.Status);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(folder, "img", "1.png")));
+        }
+    }
+
+    [Fact]
+    public void AnArchiveWithAnEntryOutsideTheFolderIsRejectedWhole()
+    {
+        using (var dir = new TempWorkDir())
+        {
+            var zipPath = Path.Combine(dir.Path, "evil.zip");
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("ok.txt", "fine");
+                zip.AddEntry("x.txt", "escape").FileName = "../escaped.txt";
+                zip.Save(zipPath);
+            }
+            var folder = Path.Combine(dir.Path, "out", "deck");
+            string error = null;
+            var task = Extract(zipPath, folder, e => error = e);
+            Run(PowerPointResolvFlow.ProcessingExtracting(task));
+            Assert.Equal(LoadStatus.Error, task.Status);
+            Assert.NotNull(error);
+            Assert.False(File.Exists(Path.Combine(dir.Path, "out", "escaped.txt")));
+            Assert.False(File.Exists(Path.Combine(folder, "ok.txt")));
+        }
+    }
+}
+
+public class AudioMixdownTests
+{
+    static void WriteTone(string path, int rate, int channels, float seconds)
+    {
+        using (var w = new WaveFileWriter(path, WaveFormat.CreateIeeeFloatWaveFormat(rate, channels)))
+        {
+            var samples = new float[(int)(rate * seconds) * channels];
+            for (int i = 0; i < samples.Length; i++) samples[i] = 0.25f;
+            w.WriteSamples(samples, 0, samples.Length);
+        }
+    }
+
+    [Fact]
+    public void ClipsOfOtherFormatsAreMixedAtTheirStartTimesIntoOneStereoWave()
+    {
+        using (new TempWorkDir())
+        {
+            Directory.CreateDirectory("Temp");
+            WriteTone("Temp/a.wav", 22050, 1, 1f);
+            WriteTone("Temp/b.wav", 44100, 2, 1f);
+            AudioMixNAudio.Process(new List<AudioMixOption>
+            {
+                new AudioMixOption("a.wav", 0) { start = 0, end = 1 },
+                new AudioMixOption("b.wav", 0) { start = 2, end = 3 },
+            });
+            using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
+            {
+                Assert.Equal(2, mixed.WaveFormat.Channels);
+                Assert.Equal(44100, mixed.WaveFormat.SampleRate);
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 2.95, 3.05);
+            }
+        }
+    }
+
+    [Fact]
+    public void ALoopedClipRepeatsToFillItsSpan()
+    {
+        using (new TempWorkDir())
+        {
+            Directory.CreateDirectory("Temp");
+            WriteTone("Temp/a.wav", 44100, 2, 1f);
+            AudioMixNAudio.Process(new List<AudioMixOption>
+            {
+                new AudioMixOption("a.wav", 0) { start = 0, end = 3.5f, loop = true },
+            });
+            using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
+            {
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 3.45, 3.55);
+                var buffer = new float[mixed.WaveFormat.SampleRate * 2];
+                mixed.CurrentTime = TimeSpan.FromSeconds(3.0);
+                int read = mixed.Read(buffer, 0, 2000);
+                Assert.Equal(2000, read);
+                Assert.All(new ArraySegment<float>(buffer, 0, read), s => Assert.InRange(s, 0.2f, 0.3f));
+            }
+        }
+    }
+}
