@@ -247,3 +247,85 @@ public class AudioMixdownTests
         }
     }
 }
+
+public class PlanCheckTests : IDisposable
+{
+    static readonly System.Reflection.PropertyInfo signedIn = typeof(Loginwindow).GetProperty("SigninedUser");
+
+    static void SignIn(string type) => signedIn.SetValue(null, new Evravel.Account.User { ID = 7, Type = type });
+
+    public void Dispose() => signedIn.SetValue(null, null);
+
+    [Fact]
+    public void EachPlanOpensOnlyItsOwnFeaturesAndTheEnterprisePlanOpensAll()
+    {
+        SignIn("2");
+        Assert.True(AccountCenter.Auth(0));
+        Assert.True(AccountCenter.Auth(2));
+        Assert.False(AccountCenter.Auth(1));
+        Assert.False(AccountCenter.AuthParticulary(false));
+        Assert.False(AccountCenter.AuthEnterprise(false));
+
+        SignIn("4");
+        Assert.True(AccountCenter.AuthParticulary(false));
+        Assert.False(AccountCenter.AuthEnterprise(false));
+
+        SignIn("3");
+        Assert.True(AccountCenter.Auth(1));
+        Assert.True(AccountCenter.AuthParticulary(false));
+        Assert.True(AccountCenter.AuthEnterprise(false));
+
+        SignIn("vip");
+        Assert.False(AccountCenter.Auth(1));
+        Assert.False(AccountCenter.AuthParticulary(false));
+    }
+}
+
+public class SelectionTests
+{
+    class Item : ISelectableObject
+    {
+        public readonly List<string> Calls = new List<string>();
+        public void OnSelected() => Calls.Add("selected");
+        public void OnDeselected() => Calls.Add("deselected");
+        public void DoDelete() { }
+    }
+
+    [Fact]
+    public void ReplacingTheSelectionTellsOnlyTheObjectsThatLeaveIt()
+    {
+        var selection = new Selection(new UndoSystem());
+        var seen = new List<int>();
+        selection.onSelectionChanged += list => seen.Add(list.Count);
+        Item a = new Item(), b = new Item();
+        selection.Select(a);
+        selection.Select(a, b, b);
+        selection.Select(b);
+        selection.Select((ISelectableObject)null);
+        Assert.Equal(new[] { "selected", "selected", "deselected" }, a.Calls);
+        Assert.Equal(new[] { "selected", "selected", "deselected" }, b.Calls);
+        Assert.Equal(new[] { 1, 2, 1, 0 }, seen);
+        Assert.Null(selection.activeObject);
+    }
+}
+
+public class RuntimeLogTests
+{
+    [Fact]
+    public void EveryMessageGoesToTheRunLogAndOnlyErrorsWithTheirStackToTheErrorLog()
+    {
+        using (var dir = new TempWorkDir())
+        {
+            LogHandler.Application_logMessageReceived("plain note", "", UnityEngine.LogType.Log);
+            LogHandler.Application_logMessageReceived("it broke", "at Somewhere()", UnityEngine.LogType.Error);
+            string Read(string pattern) => File.ReadAllText(Assert.Single(Directory.GetFiles(dir.Path, pattern, SearchOption.AllDirectories)));
+            var all = Read("*lwlog_*.log");
+            var errors = Read("*err_*.log");
+            Assert.Contains("plain note", all);
+            Assert.Contains("it broke", all);
+            Assert.DoesNotContain("plain note", errors);
+            Assert.Contains("it broke", errors);
+            Assert.Contains("at Somewhere()", errors);
+        }
+    }
+}
