@@ -7,6 +7,7 @@ using NAudio.Wave;
 using PeldaRel;
 using PeldaRel.Common;
 using PeldaRel.Medias.Audio;
+using PeldaRel.Module;
 using PeldaRel.PowerPoint;
 using Xunit;
 
@@ -120,7 +121,7 @@ public class EncryptedConfigTests : IDisposable
 public class PowerPointImportTests : EngineTest
 {
     [Fact]
-    public void WithoutASignedInUserTheImportIsCancelledBeforeAnyServerStep()
+    public void WithoutASignedInUserTheImportStopsAfterTheLoginStep()
     {
         var task = new LoadPPTTask();
         var statuses = new List<LoadStatus>();
@@ -128,11 +129,40 @@ public class PowerPointImportTests : EngineTest
         task.OnStatusChanged = statuses.Add;
         task.OnError = e => error = e;
         task.OnCancelled = () => cancelled = true;
-        Run(PowerPointResolvFlow.ValidateLogin(task));
+        var job = PowerPointResolved.CreateTTPLoadJob();
+        Run(job.ProcessingAsync(task));
         Assert.Equal(LoadStatus.Cancelled, task.Status);
         Assert.DoesNotContain(LoadStatus.Logined, statuses);
+        Assert.EndsWith("验证服务可用", job.JobName);
         Assert.True(cancelled);
         Assert.Contains("登录", error);
+    }
+
+    [Fact]
+    public void ARepeatedImportReusesTheDownloadedZipAndExtractsIt()
+    {
+        var oldRoot = Storage.DocumentRoot;
+        using (var dir = new TempWorkDir())
+        {
+            Storage.DocumentRoot = dir.Path;
+            var saved = Path.Combine(dir.Path, "Download", "PowerPoint");
+            Directory.CreateDirectory(saved);
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("ppt-info.json", "{\"slides\":[]}");
+                zip.Save(Path.Combine(saved, "abc.zip"));
+            }
+            var task = Extract(null, null);
+            task.secssion.exit_response = new Evravel.UpLoad.OSSUploadResponse { data = new Evravel.UpLoad.OSSUploadResponseData { url = "http://127.0.0.1:1/task/abc/" } };
+            try
+            {
+                Run(PowerPointResolvFlow.ProcessingDownloading(task));
+                Run(PowerPointResolvFlow.ProcessingExtracting(task));
+            }
+            finally { Storage.DocumentRoot = oldRoot; }
+            Assert.Equal(LoadStatus.Complete, task.Status);
+            Assert.True(File.Exists(Path.Combine(saved, "abc", "ppt-info.json")));
+        }
     }
 
     static LoadPPTTask Extract(string zip, string folder, Action<string> onError = null)
