@@ -222,13 +222,17 @@ public class PowerPointImportTests : EngineTest
 
 public class AudioMixdownTests
 {
-    static void WriteTone(string path, int rate, int channels, float seconds)
+    /// <summary>Writes a constant level for each given second.</summary>
+    static void WriteTone(string path, int rate, int channels, params float[] secondLevels)
     {
         using (var w = new WaveFileWriter(path, WaveFormat.CreateIeeeFloatWaveFormat(rate, channels)))
         {
-            var samples = new float[(int)(rate * seconds) * channels];
-            for (int i = 0; i < samples.Length; i++) samples[i] = 0.25f;
-            w.WriteSamples(samples, 0, samples.Length);
+            foreach (var level in secondLevels)
+            {
+                var samples = new float[rate * channels];
+                for (int i = 0; i < samples.Length; i++) samples[i] = level;
+                w.WriteSamples(samples, 0, samples.Length);
+            }
         }
     }
 
@@ -238,8 +242,8 @@ public class AudioMixdownTests
         using (new TempWorkDir())
         {
             Directory.CreateDirectory("Temp");
-            WriteTone("Temp/a.wav", 22050, 1, 1f);
-            WriteTone("Temp/b.wav", 44100, 2, 1f);
+            WriteTone("Temp/a.wav", 22050, 1, 0.25f);
+            WriteTone("Temp/b.wav", 44100, 2, 0.25f);
             AudioMixNAudio.Process(new List<AudioMixOption>
             {
                 new AudioMixOption("a.wav", 0) { start = 0, end = 1 },
@@ -255,25 +259,31 @@ public class AudioMixdownTests
     }
 
     [Fact]
-    public void ALoopedClipRepeatsToFillItsSpan()
+    public void ALoopedClipRepeatsItsTrimmedPartToFillItsSpan()
     {
         using (new TempWorkDir())
         {
             Directory.CreateDirectory("Temp");
-            WriteTone("Temp/a.wav", 44100, 2, 1f);
+            WriteTone("Temp/a.wav", 44100, 2, 0.5f, 0.25f);
             AudioMixNAudio.Process(new List<AudioMixOption>
             {
-                new AudioMixOption("a.wav", 0) { start = 0, end = 3.5f, loop = true },
+                new AudioMixOption("a.wav", 1) { offset = 1, start = 0, end = 3.5f, loop = true },
             });
             using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
             {
                 Assert.InRange(mixed.TotalTime.TotalSeconds, 3.45, 3.55);
-                var buffer = new float[mixed.WaveFormat.SampleRate * 2];
-                mixed.CurrentTime = TimeSpan.FromSeconds(3.0);
-                int read = mixed.Read(buffer, 0, 2000);
-                Assert.Equal(2000, read);
-                Assert.All(new ArraySegment<float>(buffer, 0, read), s => Assert.InRange(s, 0.2f, 0.3f));
+                var buffer = new float[2000];
+                foreach (var at in new[] { 0.1, 1.5, 3.0 })
+                {
+                    mixed.CurrentTime = TimeSpan.FromSeconds(at);
+                    Assert.Equal(buffer.Length, mixed.Read(buffer, 0, buffer.Length));
+                    Assert.All(buffer, s => Assert.InRange(s, 0.2f, 0.3f));
+                }
             }
+            Assert.Throws<ArgumentOutOfRangeException>(() => AudioMixNAudio.Process(new List<AudioMixOption>
+            {
+                new AudioMixOption("a.wav", 1) { offset = -1, end = 1 },
+            }));
         }
     }
 }
