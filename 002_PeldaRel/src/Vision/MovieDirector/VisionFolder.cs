@@ -487,6 +487,7 @@ namespace Vision.MovieDirector
             public asyncFIOResFolder(Func<VisionFolder> p)
             {
                 this.p = p;
+                obj = p();
             }
             public asyncFIOResFolder() { }
             public VisionFolder obj { get; set; }
@@ -506,6 +507,7 @@ namespace Vision.MovieDirector
         {
             public asyncFIOResFile(Func<VisionFile> p)
             {
+                obj = p();
             }
             public asyncFIOResFile() { }
             public VisionFile obj { get; set; }
