@@ -1,0 +1,322 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FFMPEG.Helper;
+using FFmpegWrapper;
+using UnityEngine;
+using UnityEngine.UI;
+using Vision.MovieDirector;
+using Xunit;
+
+public class AABBHitTestTests
+{
+    [Fact]
+    public void DraggedEdgeSnapsToTheNeighbourItRunsInto()
+    {
+        var clip = new AABB.Object(10, 20);
+        // forward onto the clip: stops at its start; backward: at its end
+        Assert.True(AABB.HitTest.TestHit(0, 15, clip, out var p));
+        Assert.Equal(10, p);
+        Assert.True(AABB.HitTest.TestHit(30, 15, clip, out p));
+        Assert.Equal(20, p);
+        // jumping over the whole clip still hits it
+        Assert.True(AABB.HitTest.TestHit(0, 30, clip, out p));
+        Assert.Equal(10, p);
+        // no overlap: the edge goes where it was dragged; touching ends do not count
+        Assert.False(AABB.HitTest.TestHit(0, 10, clip, out p));
+        Assert.Equal(10, p);
+    }
+
+    [Fact]
+    public void AClipWithNegativeLengthIsNormalisedBeforeSnapping()
+    {
+        // ContentEditorGUI writes start and length directly, so the length can be negative
+        var clip = new AABB.Object(0, 0) { start = 20, length = -10 };
+        Assert.True(AABB.HitTest.TestHit(0, 15, clip, out var p));
+        Assert.Equal(10, p);
+        Assert.Equal(10, clip.start);
+        Assert.Equal(10, clip.length);
+    }
+}
+
+public class FFmpegLogTests
+{
+    [Fact]
+    public void TheDurationLineOfTheLogGivesTheLengthInSeconds()
+    {
+        Assert.True(FFmpegLogAnalyzer.tryReadDuration("  Duration: 00:01:30.50, start: 0.000000, bitrate: 1661 kb/s", out var sec));
+        Assert.Equal(90.5f, sec, 3);
+        // a progress line holds no Duration parameter
+        Assert.False(FFmpegLogAnalyzer.tryReadDuration("frame=   25 fps=0.0 q=-1.0 size=384kB time=00:00:01.80 bitrate=1661.3kbits/s", out sec));
+    }
+
+    [Fact]
+    public void ParamsAreTheCommaPartsSplitAtTheFirstColon()
+    {
+        var ps = FFmpegLogParam.ConvertToParams("Stream #0:0: Video: h264,size=384kB");
+        Assert.Equal(2, ps.Length);
+        Assert.Equal("Stream #0", ps[0].propertyName);
+        Assert.Equal("0: Video: h264", ps[0].value);
+        Assert.Equal("size=384kB", ps[1].propertyName);
+        Assert.Null(ps[1].value);
+        Assert.Empty(FFmpegLogParam.ConvertToParams(""));
+    }
+}
+
+public class FFmpegCommandTests
+{
+    [Fact]
+    public void FrameAndImageArrayArgumentsGiveFFmpegCommandLines()
+    {
+        var frame = new FrameExtraArgs { InputFile = "in.mp4", OutputFile = "f.png", StartTime = new FFmpegTime(3661.5f), Height = 144 };
+        Assert.Equal("-hide_banner -ss 01:01:01.500 -i \"in.mp4\" -frames:v 1 -vf scale=-1:144 -y \"f.png\"", frame.ToString());
+
+        var frames = new ImageArrayExtraArgs(new FFmpegTime(1), null, "in.mp4", "out/frame_%06d.png", 2.5f)
+        {
+            Hwaccels = new[] { "vdpau", "qsv", "cuda" }
+        };
+        Assert.Equal("-hide_banner -hwaccel qsv -ss 00:00:01.000 -i \"in.mp4\" -vf fps=2.5 -y \"out/frame_%06d.png\"", frames.GetFFmpegCommand());
+        Assert.Equal("-hide_banner -i \"in.mp4\" -y \"o.png\"", new ImageArrayExtraArgs(null, null, "in.mp4", "o.png", null).GetFFmpegCommand());
+    }
+
+    [Fact]
+    public void DownResolutionChainsItsFiltersAndPutsTheHardwareDecoderBeforeTheInput()
+    {
+        var one = new Args { InputFilePath = "in.mp4", OutputFilePath = "out.mp4", Width = 640, Height = 360 };
+        Assert.Equal("-hide_banner -i \"in.mp4\" -vf \"[0:v]scale=640:360[scaled]\" -y \"out.mp4\"", one.CompleteFFmpegCMD());
+
+        var mark = Path.GetTempFileName();
+        try
+        {
+            var chain = new Args
+            {
+                InputFilePath = "in.mp4", OutputFilePath = "out.mp4", Width = 640, Height = 360,
+                IsCropped = true, Crop = new CropArgs { Width = 320, Height = 200, X = 4, Y = 8 },
+                AddWatermark = true, Watermark = new WatermarkArgs { FileName = mark, Alignment = WatermarkAlignment.BottomLeft },
+                Hwaccels = new[] { "cuda" },
+            };
+            Assert.Equal("-hwaccel cuda -c:v h264_cuvid -hide_banner -i \"in.mp4\" -i \"" + mark + "\""
+                + " -filter_complex \"[0:v]scale=640:360[scaled];[scaled]crop=320:200:4:8[cropped];[cropped][1:v]overlay=10:main_h-overlay_h-10[watermark]\""
+                + " -map \"[watermark]\" -c:v h264_nvenc -y \"out.mp4\"", chain.CompleteFFmpegCMD());
+            // a watermark file that is missing is left out
+            chain.Watermark.FileName = mark + ".missing";
+            Assert.DoesNotContain("overlay", chain.CompleteFFmpegCMD());
+        }
+        finally { File.Delete(mark); }
+    }
+}
+
+/// <summary>
+/// FFMPEG_Util runs "Managed\ffmpeg.exe" from the working directory: here a temp working directory
+/// holding Managed/ffmpeg.exe, a link to Debian's ffmpeg (Mono starts the path with '/' for '\').
+/// </summary>
+public sealed class FFmpegRunFixture : IDisposable
+{
+    public readonly string Dir = Path.Combine(Path.GetTempPath(), "ffmpeg-run-" + Guid.NewGuid().ToString("N"));
+    public string Video => Path.Combine(Dir, "clip.mp4");
+
+    public FFmpegRunFixture()
+    {
+        Directory.CreateDirectory(Path.Combine(Dir, "Managed"));
+        Run("ln", $"-s /usr/bin/ffmpeg \"{Path.Combine(Dir, "Managed", "ffmpeg.exe")}\"");
+        Run("/usr/bin/ffmpeg", "-hide_banner -loglevel error -f lavfi -i testsrc=size=320x240:rate=25:duration=1 "
+            + $"-f lavfi -i sine=frequency=440:duration=1 -c:v mpeg4 -c:a aac -shortest \"{Video}\"");
+    }
+
+    static void Run(string file, string args)
+    {
+        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    public void Dispose() { Directory.Delete(Dir, true); }
+}
+
+public class FFmpegRunTests : IClassFixture<FFmpegRunFixture>, IDisposable
+{
+    readonly FFmpegRunFixture fx;
+    readonly string oldDir = Environment.CurrentDirectory;
+
+    public FFmpegRunTests(FFmpegRunFixture fx)
+    {
+        this.fx = fx;
+        Environment.CurrentDirectory = fx.Dir;
+    }
+
+    public void Dispose() { Environment.CurrentDirectory = oldDir; }
+
+    [Fact]
+    public void VideoMetadataIsReadFromFFmpegsInputReport()
+    {
+        Assert.True(FFMPEG_Util.TryParseVideoMeta(fx.Video, out var meta));
+        Assert.Equal(1.0, meta.Duration.Value.TotalSeconds, 1);
+        var video = meta.MainVideoStream;
+        Assert.Equal((320, 240), (video.Width, video.Height));
+        Assert.Equal(25.0, video.FrameRate);
+        Assert.True(meta.TestAudioStream());
+        // the accelerators are listed without ffmpeg's heading
+        var accels = FFMPEG_Util.TryReadFFmpegHardwareFeatures();
+        Assert.DoesNotContain(accels, a => a.StartsWith("Hardware") || a != a.Trim());
+    }
+
+    [Fact]
+    public void FramesAudioAndSmallerVideosAreWrittenByFFmpeg()
+    {
+        var log = new ConcurrentQueue<string>();
+        bool exited = false;
+        var thumb = Path.Combine(fx.Dir, "thumb.png");
+        FFMPEG_Util.TryExtractAFrame(fx.Video, thumb, 0.5f, log.Enqueue, () => exited = true, false, null, 120);
+        Assert.True(exited);
+        Assert.True(FFMPEG_Util.TryParseVideoMeta(thumb, out var meta));
+        Assert.Equal((160, 240 / 2), (meta.MainVideoStream.Width, meta.MainVideoStream.Height));
+
+        var frames = Path.Combine(fx.Dir, "frames");
+        FFMPEG_Util.ExtractFrames(fx.Video, frames, log.Enqueue, hw: false, fps: 5);
+        Assert.InRange(Directory.GetFiles(frames, "frame_*.png").Length, 5, 6);
+        Assert.True(File.Exists(Path.Combine(frames, "frame_000001.png")));
+
+        var small = Path.Combine(fx.Dir, "small.mp4");
+        FFMPEG_Util.DownResolution(new Args { InputFilePath = fx.Video, OutputFilePath = small, Width = 160, Height = 120 }, log.Enqueue);
+        Assert.True(FFMPEG_Util.TryParseVideoMeta(small, out meta));
+        Assert.Equal((160, 120), (meta.MainVideoStream.Width, meta.MainVideoStream.Height));
+
+        var mp3 = Path.Combine(fx.Dir, "sound.mp3");
+        FFMPEG_Util.TryExtractAudioFromVideo(fx.Video, mp3, "mp3", async: false);
+        Assert.True(FFMPEG_Util.TryParseVideoMeta(mp3, out meta));
+        Assert.True(meta.TestAudioStream());
+        Assert.Null(meta.MainVideoStream);
+        Assert.Contains("ffmpeg Running", log);
+    }
+}
+
+public class VisionFolderTests : IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "vision-cache-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose() { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
+
+    [Fact]
+    public void TheCacheTreeCreatesFindsSavesAndRemovesFilesOnDisk()
+    {
+        var cache = WorkCache.Create(dir);
+        var skies = VisionFolder.CreateOrFind(cache.Root, "Skies");
+        Assert.Same(skies, VisionFolder.CreateOrFind(cache.Root, "Skies"));
+        Assert.Null(VisionFolder.CreateOrFind(cache.Root, ""));
+        skies.createFolderIfNotExist();
+        Assert.True(Directory.Exists(Path.Combine(dir, "Skies")));
+
+        var sky = new SkyboxConf { Title = "dawn", md5 = "d41d8" };
+        skies.Add(sky);
+        Assert.Equal(Path.Combine(dir, "Skies", "sky.json"), sky.Path);
+        Assert.Equal(Path.Combine("Skies", "sky.json"), sky.RelativePath);
+        cache.Root.SaveRecursize();
+        Assert.True(File.Exists(sky.Path));
+
+        Assert.Contains("\"Title\":\"dawn\"", File.ReadAllText(sky.Path));
+
+        Assert.Empty(cache.Root.GetFiles(true));
+        Assert.Same(sky, cache.Root.GetFiles(false).Single());
+        cache.Root.FindAll((VisionFile f) => f.Name == "sky", out VisionFile[] found);
+        Assert.Same(sky, found.Single());
+        Assert.Same(sky, skies.AsyncFind((VisionFile f) => f.Name == "sky").obj);
+        Assert.Same(skies, cache.Root.AsyncFind((VisionFolder f) => f.Name == "Skies").obj);
+
+        skies.Remove(sky);
+        Assert.False(File.Exists(Path.Combine(dir, "Skies", "sky.json")));
+        Assert.Empty(skies.GetFiles(true));
+    }
+}
+
+public class ColorPickerTests : EngineTest
+{
+    static T Child<T>(Transform parent, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>The picker window as its prefab holds it: a 100x100 saturation/brightness square.</summary>
+    static Evravel.ColorPicker CreatePicker(out UserDetectable body)
+    {
+        var root = new GameObject("ColorPicker", typeof(RectTransform));
+        var window = new GameObject("window", typeof(RectTransform)).transform;
+        window.SetParent(root.transform);
+        var picker = root.AddComponent<Evravel.ColorPicker>();
+        picker.Xmax = picker.Ymax = 100;
+        body = Child<UserDetectable>(window, "body");
+        var square = Child<UnityEngine.UI.Image>(window, "sv");
+        var handle = Child<ColorPickerDragHandle>(square.transform, "handle");
+        handle.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var fields = new (string name, object value)[]
+        {
+            ("svImage", square), ("hue", Child<Slider>(window, "hue")), ("alpha", Child<Slider>(window, "alpha")),
+            ("HexInputField", Child<InputField>(window, "hex")), ("Handle", handle),
+            ("ColorDisplay", Child<UnityEngine.UI.Image>(window, "display")), ("TakeAnSnap", Child<Button>(window, "snap")),
+            ("CloseButton", Child<Button>(window, "close")), ("PickerBody", body),
+        };
+        foreach (var (name, value) in fields)
+            typeof(Evravel.ColorPicker).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(picker, value);
+        return picker;
+    }
+
+    [Fact]
+    public void HexEntryIsCleanedExpandedAndShownWithTheAlphaPercentage()
+    {
+        var picker = CreatePicker(out _);
+        PlayerLoop.RunFrames(1);
+        Assert.Same(picker, Evravel.ColorPicker.Picker);
+        Assert.False(picker.gameObject.activeSelf);
+
+        picker.SetOn(Color.red);
+        var hex = (InputField)typeof(Evravel.ColorPicker).GetField("HexInputField", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(picker);
+        // typing keeps the hex digits before the first space, upper-cased, after one '#'
+        hex.text = "zz#f0f 99%";
+        Assert.Equal("#F0F", hex.text);
+        // submitting doubles each digit of a three-digit colour
+        hex.onEndEdit.Invoke(hex.text);
+        Assert.Equal("#FF00FF     100%", picker.GetColorString());
+        var c = picker.GetColor(true);
+        Assert.Equal((1f, 0f, 1f, 1f), (c.r, c.g, c.b, c.a));
+        hex.onEndEdit.Invoke("4");
+        Assert.Equal("#444444     100%", picker.GetColorString());
+    }
+
+    [Fact]
+    public void AClickOutsideThePickerBodyClosesIt()
+    {
+        var picker = CreatePicker(out var body);
+        PlayerLoop.RunFrames(1);
+        picker.SetOn(Color.white);
+        Input.mousePosition = body.transform.position + new Vector3(10, 10);
+        picker.OnPointerClick(null);
+        Assert.True(picker.gameObject.activeSelf);
+        Input.mousePosition = body.transform.position + new Vector3(300, 0);
+        picker.OnPointerClick(null);
+        Assert.False(picker.gameObject.activeSelf);
+    }
+}
+
+public class ShortcutKeysConfigTests
+{
+    [Fact]
+    public void SearchMatchesPartOfTheNameAndLookupFallsBackToTheDefaultKeys()
+    {
+        var config = ScriptableObject.CreateInstance<QualaDex.Serializable.ShortcutKeysConfig>();
+        config.ShortcutKeyConfigs = new List<QualaDex.Serializable.ShortcutKeyConfig>
+        {
+            new QualaDex.Serializable.ShortcutKeyConfig { KeyName = "撤销 Undo", KeyCodes = new List<KeyCode> { KeyCode.LeftControl, KeyCode.Z } },
+            new QualaDex.Serializable.ShortcutKeyConfig { KeyName = "重做 Redo", KeyCodes = new List<KeyCode> { KeyCode.LeftControl, KeyCode.Y } },
+        };
+        config.defaultKeyCodes = new List<KeyCode> { KeyCode.None };
+        Assert.Equal(new[] { "撤销 Undo", "重做 Redo" }, config.GetShortcutKeyConfig("do").Select(k => k.KeyName));
+        Assert.Empty(config.GetShortcutKeyConfig("undo"));
+        Assert.Equal(new List<KeyCode> { KeyCode.LeftControl, KeyCode.Y }, config["重做 Redo"]);
+        Assert.Same(config.defaultKeyCodes, config["Redo"]);
+    }
+}
