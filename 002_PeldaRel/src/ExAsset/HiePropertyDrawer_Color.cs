@@ -211,7 +211,7 @@ namespace ExAsset
             // write back to the property.
             if (updateValue && allowCallback)
             {
-                reference.Value = Color;
+                reference.Value = new Color(baseColor.r, baseColor.g, baseColor.b, Color.a);
             }
         }
 
