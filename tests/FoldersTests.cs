@@ -320,3 +320,54 @@ public class ShortcutKeysConfigTests
         Assert.Same(config.defaultKeyCodes, config["Redo"]);
     }
 }
+
+public class ColorRowTests : EngineTest
+{
+    static void Set(object target, Type type, string field, object value) =>
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+    static T Child<T>(Transform parent, string name) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent);
+        return go.AddComponent<T>();
+    }
+
+    [Fact]
+    public void HexAndAlphaEntriesWriteTheColourProperty()
+    {
+        var row = new GameObject("color row", typeof(RectTransform));
+        row.SetActive(false);
+        var drawer = row.AddComponent<ExAsset.HiePropertyDrawer_Color>();
+        var alpha = Child<HiePropertyDrawer_NumberField>(row.transform, "alpha");
+        Set(alpha, typeof(HiePropertyDrawer_NumberField), "input", Child<InputField>(row.transform, "alpha input"));
+        var pick = Child<Button>(row.transform, "pick");
+        pick.targetGraphic = pick.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var outline = Child<UnityEngine.UI.Image>(row.transform, "outline");
+        var hex = Child<InputField>(row.transform, "hex");
+        var type = typeof(ExAsset.HiePropertyDrawer_Color);
+        Set(drawer, type, "alpha", alpha);
+        Set(drawer, type, "pickColor", pick);
+        Set(drawer, type, "pickerOutlineObj", outline);
+        Set(drawer, type, "hexString", hex);
+        Set(drawer, typeof(CalraRio.PropertyDrawer), "FieldText", Child<Text>(row.transform, "title"));
+        row.SetActive(true);
+
+        var property = new ExAsset.HieProperty_Color { FieldName = "颜色" };
+        int changes = 0;
+        property.OnValueChanged = () => changes++;
+        drawer.SetProperty(property);
+        PlayerLoop.RunFrames(1);
+        // loading the row shows the value without writing it back; a near-white swatch gets an outline
+        Assert.Equal(0, changes);
+        Assert.Equal("#FFFFFF", hex.text);
+        Assert.True(outline.gameObject.activeSelf);
+
+        alpha.Value = 50;
+        Assert.Equal(new Color(1, 1, 1, 0.5f), property.Value);
+        hex.text = "#00ff00";
+        Assert.Equal(new Color(0, 1, 0, 0.5f), property.Value);
+        Assert.Equal(Color.green, pick.targetGraphic.color);
+        Assert.False(outline.gameObject.activeSelf);
+    }
+}
