@@ -371,3 +371,55 @@ public class ColorRowTests : EngineTest
         Assert.False(outline.gameObject.activeSelf);
     }
 }
+
+public class CanvasRaycasterTests : EngineTest
+{
+    static Canvas NewCanvas(string name)
+    {
+        var canvas = new GameObject(name, typeof(RectTransform)).AddComponent<Canvas>();
+        canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        return canvas;
+    }
+
+    static UnityEngine.UI.Image Box(Component parent, string name, float x, float y)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform);
+        var image = go.AddComponent<UnityEngine.UI.Image>();
+        image.rectTransform.sizeDelta = new Vector2(100, 100);
+        image.rectTransform.position = new Vector3(x, y);
+        return image;
+    }
+
+    [Fact]
+    public void EachCanvasReportsOnlyItsOwnGraphicsUnderThePointerTopmostFirst()
+    {
+        var page = NewCanvas("page");
+        var raycaster = page.RawComponent<GraphicRaycasterBugFixedByHm>();
+        Box(page, "back", 200, 200);
+        Box(page, "front", 220, 200);
+        Box(page, "away", 600, 600);
+        Box(page, "no target", 200, 200).raycastTarget = false;
+        Box(NewCanvas("other page"), "other", 200, 200);
+
+        var hits = new List<UnityEngine.EventSystems.RaycastResult>();
+        raycaster.Raycast(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(210, 200) }, hits);
+        Assert.Equal(new[] { "front", "back" }, hits.Select(h => h.gameObject.name));
+        Assert.All(hits, h => Assert.Same(raycaster, h.module));
+
+        hits.Clear();
+        raycaster.Raycast(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(-10, 200) }, hits);
+        Assert.Empty(hits);
+    }
+}
+
+public class SpeechServiceTests
+{
+    [Fact]
+    public void WithoutASignedInUserNoTokenIsAskedFor()
+    {
+        var answer = Evravel.TTS.Data.EvravelUtil.GetToken("", "session");
+        Assert.Equal("401", answer.code);
+        Assert.Null(answer.data);
+    }
+}
