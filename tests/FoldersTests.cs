@@ -159,6 +159,12 @@ public class FFmpegRunTests : IClassFixture<FFmpegRunFixture>, IDisposable
         Assert.Equal((320, 240), (video.Width, video.Height));
         Assert.Equal(25.0, video.FrameRate);
         Assert.True(meta.TestAudioStream());
+        // a board video saves its metadata as ffmpeg's text and parses it again when read
+        VisionMetaExtension.Touch();
+        var json = VisionHelper.ToJson(new PeldaRel.Datas.BoardVideo { meta = meta });
+        var back = VisionHelper.ToObject<PeldaRel.Datas.BoardVideo>(json).meta;
+        Assert.Equal(meta.Source, back.Source);
+        Assert.Equal(320, back.MainVideoStream.Width);
         // the accelerators are listed without ffmpeg's heading
         var accels = FFMPEG_Util.TryReadFFmpegHardwareFeatures();
         Assert.DoesNotContain(accels, a => a.StartsWith("Hardware") || a != a.Trim());
@@ -321,7 +327,7 @@ public class ShortcutKeysConfigTests
     }
 }
 
-public class ColorRowTests : EngineTest
+public class PropertyRowTests : EngineTest
 {
     static void Set(object target, Type type, string field, object value) =>
         type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
@@ -369,6 +375,54 @@ public class ColorRowTests : EngineTest
         Assert.Equal(new Color(0, 1, 0, 0.5f), property.Value);
         Assert.Equal(Color.green, pick.targetGraphic.color);
         Assert.False(outline.gameObject.activeSelf);
+    }
+
+    static HiePropertyDrawer_NumberField Number(Transform parent, string name, out InputField input)
+    {
+        var field = Child<HiePropertyDrawer_NumberField>(parent, name);
+        input = Child<InputField>(field.transform, "input");
+        Set(field, typeof(HiePropertyDrawer_NumberField), "input", input);
+        return field;
+    }
+
+    static ExAsset.HiePropertyVector3Field Vector(Transform parent, string name, out InputField xInput)
+    {
+        var field = Child<ExAsset.HiePropertyVector3Field>(parent, name);
+        Set(field, field.GetType(), "x", Number(field.transform, "x", out xInput));
+        Set(field, field.GetType(), "y", Number(field.transform, "y", out _));
+        Set(field, field.GetType(), "z", Number(field.transform, "z", out _));
+        return field;
+    }
+
+    [Fact]
+    public void TheTransformRowMovesTurnsAndScalesItsObject()
+    {
+        var row = new GameObject("transform row", typeof(RectTransform));
+        row.SetActive(false);
+        var drawer = row.AddComponent<ExAsset.HiePropertyDrawer_Transform>();
+        var type = typeof(ExAsset.HiePropertyDrawer_Transform);
+        Set(drawer, type, "position", Vector(row.transform, "position", out var positionX));
+        Set(drawer, type, "rotation", Vector(row.transform, "rotation", out var rotationX));
+        Set(drawer, type, "scale", Vector(row.transform, "scale", out _));
+        var resetScale = Child<Button>(row.transform, "reset scale");
+        Set(drawer, type, "reset_scale", resetScale);
+        row.SetActive(true);
+
+        var target = new GameObject("model").transform;
+        target.position = new Vector3(1, 2, 3);
+        target.localScale = new Vector3(2, 2, 2);
+        drawer.SetProperty(new ExAsset.HieProperty_Transform { Value = target });
+        Assert.Equal("1", positionX.text);
+        PlayerLoop.RunFrames(2);
+
+        positionX.onEndEdit.Invoke("5");
+        rotationX.onEndEdit.Invoke("30");
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(new Vector3(5, 2, 3), target.position);
+        Assert.Equal(30, target.eulerAngles.x, 3);
+        resetScale.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(Vector3.one, target.localScale);
     }
 }
 
