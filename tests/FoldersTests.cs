@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Vision.MovieDirector;
 using Xunit;
+using static FolderPrefab;
 
 public class AABBHitTestTests
 {
@@ -238,17 +239,24 @@ public class VisionFolderTests : IDisposable
     }
 }
 
-public class ColorPickerTests : EngineTest
+/// <summary>Builds what a prefab holds: child objects and the serialized fields that point at them.</summary>
+static class FolderPrefab
 {
-    static T Child<T>(Transform parent, string name) where T : Component
+    public static T Child<T>(Transform parent, string name) where T : Component
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent);
         return go.AddComponent<T>();
     }
 
+    public static void Set(object target, Type type, string field, object value) =>
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+}
+
+public class ColorPickerTests : EngineTest
+{
     /// <summary>The picker window as its prefab holds it: a 100x100 saturation/brightness square.</summary>
-    static Evravel.ColorPicker CreatePicker(out UserDetectable body)
+    static Evravel.ColorPicker CreatePicker(out UserDetectable body, out InputField hex)
     {
         var root = new GameObject("ColorPicker", typeof(RectTransform));
         var window = new GameObject("window", typeof(RectTransform)).transform;
@@ -256,31 +264,31 @@ public class ColorPickerTests : EngineTest
         var picker = root.AddComponent<Evravel.ColorPicker>();
         picker.Xmax = picker.Ymax = 100;
         body = Child<UserDetectable>(window, "body");
+        hex = Child<InputField>(window, "hex");
         var square = Child<UnityEngine.UI.Image>(window, "sv");
         var handle = Child<ColorPickerDragHandle>(square.transform, "handle");
         handle.gameObject.AddComponent<UnityEngine.UI.Image>();
         var fields = new (string name, object value)[]
         {
             ("svImage", square), ("hue", Child<Slider>(window, "hue")), ("alpha", Child<Slider>(window, "alpha")),
-            ("HexInputField", Child<InputField>(window, "hex")), ("Handle", handle),
+            ("HexInputField", hex), ("Handle", handle),
             ("ColorDisplay", Child<UnityEngine.UI.Image>(window, "display")), ("TakeAnSnap", Child<Button>(window, "snap")),
             ("CloseButton", Child<Button>(window, "close")), ("PickerBody", body),
         };
         foreach (var (name, value) in fields)
-            typeof(Evravel.ColorPicker).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(picker, value);
+            Set(picker, typeof(Evravel.ColorPicker), name, value);
         return picker;
     }
 
     [Fact]
     public void HexEntryIsCleanedExpandedAndShownWithTheAlphaPercentage()
     {
-        var picker = CreatePicker(out _);
+        var picker = CreatePicker(out _, out var hex);
         PlayerLoop.RunFrames(1);
         Assert.Same(picker, Evravel.ColorPicker.Picker);
         Assert.False(picker.gameObject.activeSelf);
 
         picker.SetOn(Color.red);
-        var hex = (InputField)typeof(Evravel.ColorPicker).GetField("HexInputField", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(picker);
         // typing keeps the hex digits before the first space, upper-cased, after one '#'
         hex.text = "zz#f0f 99%";
         Assert.Equal("#F0F", hex.text);
@@ -296,7 +304,7 @@ public class ColorPickerTests : EngineTest
     [Fact]
     public void AClickOutsideThePickerBodyClosesIt()
     {
-        var picker = CreatePicker(out var body);
+        var picker = CreatePicker(out var body, out _);
         PlayerLoop.RunFrames(1);
         picker.SetOn(Color.white);
         Input.mousePosition = body.transform.position + new Vector3(10, 10);
@@ -329,16 +337,6 @@ public class ShortcutKeysConfigTests
 
 public class PropertyRowTests : EngineTest
 {
-    static void Set(object target, Type type, string field, object value) =>
-        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
-    static T Child<T>(Transform parent, string name) where T : Component
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent);
-        return go.AddComponent<T>();
-    }
-
     [Fact]
     public void HexAndAlphaEntriesWriteTheColourProperty()
     {
