@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -180,7 +180,7 @@ public class FFmpegRunTests : IClassFixture<FFmpegRunFixture>, IDisposable
         FFMPEG_Util.TryExtractAFrame(fx.Video, thumb, 0.5f, log.Enqueue, () => exited = true, false, null, 120);
         Assert.True(exited);
         Assert.True(FFMPEG_Util.TryParseVideoMeta(thumb, out var meta));
-        Assert.Equal((160, 240 / 2), (meta.MainVideoStream.Width, meta.MainVideoStream.Height));
+        Assert.Equal((160, 120), (meta.MainVideoStream.Width, meta.MainVideoStream.Height));
 
         var frames = Path.Combine(fx.Dir, "frames");
         FFMPEG_Util.ExtractFrames(fx.Video, frames, log.Enqueue, hw: false, fps: 5);
