@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Evravel.TTS.Data;
+using PeldaRel;
+using PeldaRel.UI;
+using PeldaRel.UI.EvravelEditor.Export;
+using PeldaRel.UI.TTS;
+using QualaDex.Menu;
+using UnityEngine;
+using UnityGUIFramework.Core;
+using Xunit;
+
+/// <summary>The jobs of the UI area whose rules run without the editor page: each test starts a program object over a temp folder.</summary>
+public class UiTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "ui-tests-" + Guid.NewGuid().ToString("N"));
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly string oldRoot = Storage.DocumentRoot;
+    readonly List<string> logs = new List<string>();
+
+    /// <summary>
+    /// The few assets the global overlay reads while it builds (its shared colours and the cursor graphic), written once
+    /// per run; ResMgr loads its shared colours once per process.
+    /// </summary>
+    static readonly string sharedResources = Path.Combine(Path.GetTempPath(), "ui-tests-resources-" + Guid.NewGuid().ToString("N"));
+
+    static UiTests()
+    {
+        Directory.CreateDirectory(Path.Combine(sharedResources, "Settings"));
+        Directory.CreateDirectory(Path.Combine(sharedResources, "Prefabs", "GUIPrefab"));
+        File.WriteAllText(Path.Combine(sharedResources, "Settings", "GenericColors.asset"), "QualaDex.Serializable.ColorProfile");
+        File.WriteAllText(Path.Combine(sharedResources, "Prefabs", "GUIPrefab", "cursorGraphic.prefab"), "GameObject \"cursorGraphic\"\n  RectTransform\n");
+        Resources.searchPaths.Add(sharedResources);
+        ResMgr.Init();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(sharedResources, true);
+    }
+
+    public UiTests()
+    {
+        Directory.CreateDirectory(dir);
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        // As ProgramInit registers the colour profiles of the settings folder.
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string condition, string stackTrace, LogType type) => logs.Add(condition);
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Application.logMessageReceived -= OnLog;
+        AM3D.program = oldProgram;
+        Storage.DocumentRoot = oldRoot;
+        Directory.Delete(dir, true);
+    }
+
+    static IEnumerable<UGUIElement> Descendants(UGUIElement e) => e.Children.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+    [Fact]
+    public void ExportGivesAnUnsignedUserOnlyTheFreeOptionsAndSendsHimToLogin()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        Assert.Null(Loginwindow.SigninedUser);
+        var page = new ExportPage("导出");
+        var tabs = Descendants(page).OfType<CheckToggleGroupTab>().ToList();
+        string Allowed(CheckToggleGroupTab tab) => string.Join(",", tab.items.Where(t => t.CheckLevel(t.limit)).Select(t => t.ToggleText));
+
+        Assert.Equal(3, tabs.Count);
+        Assert.Equal("MP4,AVI,FLV", Allowed(tabs[0]));
+        Assert.Equal("15FPS,24FPS,25FPS", Allowed(tabs[1]));
+        Assert.Equal("450P,720P", Allowed(tabs[2]));
+        Assert.Equal(Limit.particularly, tabs[1].items.Single(t => t.ToggleText == "30FPS").limit);
+        Assert.All(tabs[2].items.Skip(2), t => Assert.Equal(Limit.vip, t.limit));
+        PlayerLoop.RunFrames(3);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoginwindowUI>());
+    }
+
+    [Fact]
+    public void ExportConfigTakesTheChosenFormatRateAndResolutionSize()
+    {
+        var page = new ExportPage("导出");
+        var tabs = Descendants(page).OfType<CheckToggleGroupTab>().ToList();
+
+        var first = page.GetVideoConfig();
+        Assert.Equal((VideoFormat.MP4, 15, 800, 450), (first.videoType, (int)first.frameRate, first.Width, first.Height));
+        Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "新建动画视频.mp4"), first.outputDir);
+
+        tabs[0].SelectIndex = 2;
+        tabs[1].SelectIndex = 5;
+        var sizes = new List<string>();
+        for (int i = 0; i < tabs[2].items.Count; i++)
+        {
+            tabs[2].SelectIndex = i;
+            var c = page.GetVideoConfig();
+            Assert.Equal((VideoFormat.FLV, 60), (c.videoType, (int)c.frameRate));
+            sizes.Add(tabs[2].items[i].ToggleText + "=" + c.Width + "x" + c.Height);
+        }
+        Assert.Equal(new[] { "450P=800x450", "720P=1280x720", "1080(HD)=1920x1080", "HD 2K=2560x1440", "HD 4K=3840x2160", "自定义=800x450" }, sizes);
+    }
+
+    [Fact]
+    public void HomeMenuRegistersTheHomeEventsUnderFileAndHelpWithTheirKeys()
+    {
+        var menu = HomeMenu.Create().GetMenu();
+        var file = menu.Single(m => m.name == "文件").Menu.SelectMany(g => g).ToList();
+        var help = menu.Single(m => m.name == "帮助").Menu.SelectMany(g => g).ToList();
+
+        Assert.Equal(new[] { "打开", "新建", "登录", "退出程序" }.OrderBy(n => n), file.Select(l => l.name).OrderBy(n => n));
+        Assert.Equal(9, help.Count);
+        Assert.Equal(MenuKey.Ctrl_O, file.Single(l => l.name == "打开").Trigger);
+        Assert.Equal(MenuKey.F5, help.Single(l => l.name == "检查更新").Trigger);
+        Assert.All(file.Concat(help), l => Assert.True(l.IsCallable));
+
+        var invoked = new List<string>();
+        AM3D.program.App.ExposeEvent(() => invoked.Add("new"), "NewBlankProject");
+        AM3D.program.App.ExposeEvent(() => invoked.Add("open"), "BrowserAndOpenProject");
+        file.Single(l => l.name == "新建").Invoke();
+        file.Single(l => l.name == "打开").Invoke();
+        Assert.Equal(new[] { "new", "open" }, invoked);
+    }
+}
