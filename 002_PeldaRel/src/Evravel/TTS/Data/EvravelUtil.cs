@@ -23,13 +23,13 @@ namespace Evravel.TTS.Data
 
         /// <summary>
         /// The user's token for the speech service, asked for under the session id sid. An empty
-        /// uid gives the "not signed in" answer, which holds no token.
+        /// uid gives the "not signed in" answer, whose token is empty.
         /// </summary>
         public static ResponseToken GetToken(string uid, string sid)
         {
             if (string.IsNullOrEmpty(uid))
             {
-                return new ResponseToken { code = "401", msg = "not signed in" };
+                return new ResponseToken { code = "401", msg = "not signed in", data = new TokenData { token = string.Empty } };
             }
             var signString = new KeyChain { { "uid", uid }, { "sid", sid ?? string.Empty } }.ToString().TrimEnd('&');
             return Post<ResponseToken>(EvravelTTSConfig.API.GET_TOKEN, null, signString,
