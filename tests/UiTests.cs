@@ -49,7 +49,7 @@ public class UiTests : EngineTest, IDisposable
         Application.logMessageReceived += OnLog;
     }
 
-    void OnLog(string condition, string stackTrace, LogType type) => logs.Add(condition);
+    void OnLog(string condition, string stackTrace, LogType type) { lock (logs) logs.Add(condition); }
 
     void IDisposable.Dispose()
     {
@@ -123,5 +123,42 @@ public class UiTests : EngineTest, IDisposable
         file.Single(l => l.name == "新建").Invoke();
         file.Single(l => l.name == "打开").Invoke();
         Assert.Equal(new[] { "new", "open" }, invoked);
+    }
+
+    [Fact]
+    public void TtsHistoryKeepsEachSavedRequestInItsOwnFileAndSkipsIncompleteOnes()
+    {
+        var folder = Path.Combine(dir, "TTS", "History");
+        var data = new TTSData
+        {
+            role = new TTSRole { RoleName = "晓晓", RoleId = "r1", RoleSupplier = "s1" },
+            setting = new TTSSetting { text = "你好", speed = 250, volume = 55 },
+            task = new TTSTask { TaskID = "t1", LocalUrl = Path.Combine(dir, "a.mp3") },
+        };
+        bool saved = false;
+        TTSHistoryMgr.SaveTTSHistoryData(data, () => saved = true);
+        Assert.True(PlayerLoop.RunUntil(() => saved, 5));
+        File.WriteAllText(Path.Combine(folder, "1.json"), "{\"role\":{\"RoleName\":\"x\"}}");
+
+        var list = TTSHistoryMgr.GetTTSHistoryDatas();
+        var back = Assert.Single(list);
+        Assert.Equal(1, TTSHistoryMgr.Count);
+        Assert.Equal(Path.Combine(folder, Path.GetFileName(data.historyUrl)), back.historyUrl);
+        Assert.Equal(("晓晓", "你好", 250, 55, AudioFormat.mp3, "t1"), (back.role.RoleName, back.setting.text, back.setting.speed, back.setting.volume, back.setting.format, back.task.TaskID));
+
+        TTSHistoryMgr.DeleteTTSHistoryData(back);
+        Assert.False(File.Exists(back.historyUrl));
+        Assert.Empty(TTSHistoryMgr.GetTTSHistoryDatas());
+    }
+
+    [Fact]
+    public void TtsCreditsAreNotAskedForWithoutASignedInUser()
+    {
+        Assert.Null(Loginwindow.SigninedUser);
+        var controller = new TTSController(null);
+        Run(controller.OnDrawOnlineTips(0));
+        Assert.False(controller.IsUpdateCorlorfulDots);
+        Assert.Contains("未登录,请稍后....-1", logs);
+        Assert.Contains("无法获取彩点余量信息", logs);
     }
 }
