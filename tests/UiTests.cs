@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Evravel.AnimizRest;
 using Evravel.TTS.Data;
 using PeldaRel;
 using PeldaRel.UI;
@@ -160,5 +164,65 @@ public class UiTests : EngineTest, IDisposable
         Assert.False(controller.IsUpdateCorlorfulDots);
         Assert.Contains("未登录,请稍后....-1", logs);
         Assert.Contains("无法获取彩点余量信息", logs);
+    }
+
+    /// <summary>An asset service on 127.0.0.1 that answers each path (with its query) from the table and records what was asked.</summary>
+    sealed class AssetService : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        readonly string oldHost = AnimizAsset.Host;
+        public readonly List<string> Asked = new List<string>();
+
+        public AssetService(Dictionary<string, string> answers)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            AnimizAsset.Host = $"http://127.0.0.1:{port}";
+            listener.Prefixes.Add(AnimizAsset.Host + "/");
+            listener.Start();
+            listener.BeginGetContext(Serve, answers);
+        }
+
+        void Serve(IAsyncResult ar)
+        {
+            HttpListenerContext ctx;
+            try { ctx = listener.EndGetContext(ar); } catch (Exception) { return; }
+            listener.BeginGetContext(Serve, ar.AsyncState);
+            var key = ctx.Request.Url.PathAndQuery;
+            lock (Asked) Asked.Add(key);
+            var answers = (Dictionary<string, string>)ar.AsyncState;
+            ctx.Response.StatusCode = answers.ContainsKey(key) ? 200 : 404;
+            var body = Encoding.UTF8.GetBytes(answers.ContainsKey(key) ? answers[key] : "");
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+            ctx.Response.Close();
+        }
+
+        public void Dispose() { listener.Close(); AnimizAsset.Host = oldHost; }
+    }
+
+    static string Fonts(params string[] names) =>
+        "{\"code\":\"ok\",\"data\":{\"total\":" + names.Length + ",\"list\":[" + string.Join(",", names.Select(n => "{\"name\":\"" + n + "\",\"url\":\"u/" + n + "\"}")) + "]}}";
+
+    [Fact]
+    public void FontListJobSplitsTheServersFontsIntoTheChineseAndEnglishLists()
+    {
+        using (var service = new AssetService(new Dictionary<string, string>
+        {
+            ["/categories/font"] = "{\"code\":\"ok\",\"data\":{\"categories\":[{\"id\":\"1\",\"name\":\"黑体\"},{\"id\":\"2\",\"name\":\"英文\"},{\"id\":\"3\",\"name\":\"英文手写\"}]}}",
+            ["/assets/font?category=1&page=1&pagesize=999"] = Fonts("思源黑体", "站酷黑"),
+            ["/assets/font?category=2&page=1&pagesize=999"] = Fonts("Arial"),
+            ["/assets/font?category=3&page=1&pagesize=999"] = Fonts("Brush"),
+        }))
+        {
+            VisionFontSelector.ReloadGlobalFontList();
+            var en = VisionFontSelector.GetFontTemplistLocation_En();
+            Assert.True(PlayerLoop.RunUntil(() => File.Exists(en), 10));
+            string Names(string file) => string.Join(",", VisionHelper.ToObject<AnimizAssetInfo[]>(File.ReadAllText(file)).Select(f => f.name));
+            Assert.Equal("思源黑体,站酷黑", Names(VisionFontSelector.GetFontTemplistLocation_Cn()));
+            Assert.Equal("Arial,Brush", Names(en));
+            Assert.Equal(4, service.Asked.Count);
+        }
     }
 }
