@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -224,5 +225,25 @@ public class UiTests : EngineTest, IDisposable
             Assert.Equal("Arial,Brush", Names(en));
             Assert.Equal(4, service.Asked.Count);
         }
+    }
+
+    [Fact]
+    public void PageConstructionRunsEachStepToItsEndBeforeTheNextAndCountsFinishedSteps()
+    {
+        var job = new UIConstructionJob { GroupName = "主页" };
+        var seen = new List<string>();
+        IEnumerator Step(string name)
+        {
+            seen.Add($"{name} starts as '{job.JobName}' at {job.Progress}");
+            yield return null;
+            yield return new WaitForSeconds(0.05f);
+            seen.Add($"{name} ends");
+        }
+        job.AddStep("标题栏", Step("title"));
+        job.AddStep("菜单", Step("menu"));
+
+        UIMgr.Processing(job);
+        Assert.True(PlayerLoop.RunUntil(() => job.Progress == 1f && job.JobName == "主页"));
+        Assert.Equal(new[] { "title starts as '主页 - 标题栏' at 0", "title ends", "menu starts as '主页 - 菜单' at 0.5", "menu ends" }, seen);
     }
 }
