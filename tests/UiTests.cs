@@ -37,6 +37,14 @@ public class UiTests : EngineTest, IDisposable
         Directory.CreateDirectory(Path.Combine(sharedResources, "Prefabs", "GUIPrefab"));
         File.WriteAllText(Path.Combine(sharedResources, "Settings", "GenericColors.asset"), "QualaDex.Serializable.ColorProfile");
         File.WriteAllText(Path.Combine(sharedResources, "Prefabs", "GUIPrefab", "cursorGraphic.prefab"), "GameObject \"cursorGraphic\"\n  RectTransform\n");
+        Directory.CreateDirectory(Path.Combine(sharedResources, "HomeUi"));
+        File.WriteAllText(Path.Combine(sharedResources, "HomeUi", "NoProject.prefab"), "GameObject \"NoProject\"\n  RectTransform\n  PeldaRel.UI.Home.NoProjectUI\n");
+        var card = new StringBuilder("GameObject \"RecentProject\"\n  RectTransform\n  PeldaRel.UI.Home.RecentProjectUI recentProjectRect=@.:RectTransform");
+        var parts = new[] { ("projectName", "Text"), ("writeTime", "Text"), ("thumbnail", "RawImage"), ("noThumbnail", "RawImage"), ("rectmask", "Image"),
+            ("highlightBox", "Image"), ("vipIcon", "Image"), ("commercialIcon", "Image"), ("open", "Button"), ("delete", "Button") };
+        foreach (var (field, type) in parts) card.Append($" {field}=@{field}:UnityEngine.UI.{type}");
+        foreach (var (field, type) in parts) card.Append($"\n  GameObject \"{field}\"\n    RectTransform\n    UnityEngine.UI.{type}");
+        File.WriteAllText(Path.Combine(sharedResources, "HomeUi", "RecentProject.prefab"), card + "\n");
         Resources.searchPaths.Add(sharedResources);
         ResMgr.Init();
         AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(sharedResources, true);
@@ -245,5 +253,36 @@ public class UiTests : EngineTest, IDisposable
         UIMgr.Processing(job);
         Assert.True(PlayerLoop.RunUntil(() => job.Progress == 1f && job.JobName == "主页"));
         Assert.Equal(new[] { "title starts as '主页 - 标题栏' at 0", "title ends", "menu starts as '主页 - 菜单' at 0.5", "menu ends" }, seen);
+    }
+
+    [Fact]
+    public void RecentProjectsShowNewestFirstAndSearchRemoveAndClearWorkOnTheRecordFiles()
+    {
+        var view = new PeldaRel.UI.Home.RecentProjectScrollView("最近项目", UGUILayoutOptions.Size(800, 600));
+        var now = DateTime.Now;
+        foreach (var (name, age) in new[] { ("旧项目", 3), ("新项目", 1), ("Demo", 2) })
+            view.AddRecentProject(new PeldaRel.UI.Home.RecentProjectData { Name = name, WriteTime = now.AddDays(-age), Commercial = "N", ProjectFilePath = name + ".vmd" });
+        view.AddRecentProject(new PeldaRel.UI.Home.RecentProjectData { Name = "旧项目", WriteTime = now, Commercial = "N" });
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(view);
+        Run(canvas.CheckUI());
+
+        string Shown()
+        {
+            PlayerLoop.RunFrames(3);
+            var cards = UnityEngine.Object.FindObjectsOfType<PeldaRel.UI.Home.RecentProjectUI>().Where(c => c.gameObject.activeInHierarchy);
+            return string.Join(",", cards.OrderBy(c => -c.Rect.anchoredPosition.y).ThenBy(c => c.Rect.anchoredPosition.x).Select(c => c.name));
+        }
+        Assert.True(PlayerLoop.RunUntil(() => Shown() != ""));
+        Assert.Equal("旧项目,新项目,Demo", Shown());
+        view.SearchRecentProject("项目");
+        Assert.Equal("旧项目,新项目", Shown());
+        view.RemoveRecentProject("新项目");
+        Assert.Equal("旧项目,Demo", Shown());
+        Assert.False(view.IsNoRecentProject);
+        view.ClearAll();
+        Assert.Equal("", Shown());
+        Assert.True(view.IsNoRecentProject);
+        Assert.Empty(Directory.GetFiles(Path.Combine(Storage.Temp, "History")));
     }
 }
