@@ -26,25 +26,53 @@ public class UiTests : EngineTest, IDisposable
     readonly List<string> logs = new List<string>();
 
     /// <summary>
-    /// The few assets the global overlay reads while it builds (its shared colours and the cursor graphic), written once
-    /// per run; ResMgr loads its shared colours once per process.
+    /// The assets the tested jobs read (the overlay's shared colours and cursor, the views of the home page's recent
+    /// projects and of the shortcut list, the shortcut table), written once per run: ResMgr loads its colours once per process.
     /// </summary>
     static readonly string sharedResources = Path.Combine(Path.GetTempPath(), "ui-tests-resources-" + Guid.NewGuid().ToString("N"));
 
+    static void Resource(string path, string text)
+    {
+        var file = Path.Combine(sharedResources, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, text);
+    }
+
+    /// <summary>
+    /// A view: a root with the component, whose fields point at children of the same names (a field of type "." at the
+    /// root); a child whose type ends in " hidden" starts inactive.
+    /// </summary>
+    static void View(string path, string component, params (string field, string type)[] fields)
+    {
+        var text = new StringBuilder($"GameObject \"{Path.GetFileNameWithoutExtension(path)}\"\n  RectTransform\n  {component}");
+        foreach (var (field, type) in fields) text.Append(type == "." ? $" {field}=@.:RectTransform" : $" {field}=@{field}:{type.Replace(" hidden", "")}");
+        foreach (var (field, type) in fields.Where(f => f.type != "."))
+        {
+            var hidden = type.EndsWith(" hidden");
+            var child = type.Replace(" hidden", "");
+            text.Append($"\n  GameObject \"{field}\"" + (hidden ? " active=false" : "") + "\n    RectTransform" + (child == "RectTransform" ? "" : "\n    " + child));
+        }
+        Resource(path, text + "\n");
+    }
+
     static UiTests()
     {
-        Directory.CreateDirectory(Path.Combine(sharedResources, "Settings"));
-        Directory.CreateDirectory(Path.Combine(sharedResources, "Prefabs", "GUIPrefab"));
-        File.WriteAllText(Path.Combine(sharedResources, "Settings", "GenericColors.asset"), "QualaDex.Serializable.ColorProfile");
-        File.WriteAllText(Path.Combine(sharedResources, "Prefabs", "GUIPrefab", "cursorGraphic.prefab"), "GameObject \"cursorGraphic\"\n  RectTransform\n");
-        Directory.CreateDirectory(Path.Combine(sharedResources, "HomeUi"));
-        File.WriteAllText(Path.Combine(sharedResources, "HomeUi", "NoProject.prefab"), "GameObject \"NoProject\"\n  RectTransform\n  PeldaRel.UI.Home.NoProjectUI\n");
-        var card = new StringBuilder("GameObject \"RecentProject\"\n  RectTransform\n  PeldaRel.UI.Home.RecentProjectUI recentProjectRect=@.:RectTransform");
-        var parts = new[] { ("projectName", "Text"), ("writeTime", "Text"), ("thumbnail", "RawImage"), ("noThumbnail", "RawImage"), ("rectmask", "Image"),
-            ("highlightBox", "Image"), ("vipIcon", "Image"), ("commercialIcon", "Image"), ("open", "Button"), ("delete", "Button") };
-        foreach (var (field, type) in parts) card.Append($" {field}=@{field}:UnityEngine.UI.{type}");
-        foreach (var (field, type) in parts) card.Append($"\n  GameObject \"{field}\"\n    RectTransform\n    UnityEngine.UI.{type}");
-        File.WriteAllText(Path.Combine(sharedResources, "HomeUi", "RecentProject.prefab"), card + "\n");
+        Resource("Settings/GenericColors.asset", "QualaDex.Serializable.ColorProfile");
+        Resource("Prefabs/GUIPrefab/cursorGraphic.prefab", "GameObject \"cursorGraphic\"\n  RectTransform\n");
+        View("HomeUi/NoProject.prefab", "PeldaRel.UI.Home.NoProjectUI");
+        View("HomeUi/RecentProject.prefab", "PeldaRel.UI.Home.RecentProjectUI", ("recentProjectRect", "."),
+            ("projectName", "UnityEngine.UI.Text"), ("writeTime", "UnityEngine.UI.Text"), ("thumbnail", "UnityEngine.UI.RawImage"),
+            ("noThumbnail", "UnityEngine.UI.RawImage"), ("rectmask", "UnityEngine.UI.Image"), ("highlightBox", "UnityEngine.UI.Image"),
+            ("vipIcon", "UnityEngine.UI.Image"), ("commercialIcon", "UnityEngine.UI.Image"), ("open", "UnityEngine.UI.Button"), ("delete", "UnityEngine.UI.Button"));
+        View("ShortcutKeyUI/ShortcutKeyScrollView.prefab", "PeldaRel.UI.ShortcutKey.ShortcutKeyScrollView",
+            ("viewport", "RectTransform"), ("noResult", "RectTransform"), ("scrollBar", "UnityEngine.UI.Scrollbar"));
+        View("ShortcutKeyUI/ShortcutKey.prefab", "PeldaRel.UI.ShortcutKey.ShortcutKeyCom", ("keyName", "UnityEngine.UI.Text"));
+        View("ShortcutKeyUI/KeyCode.prefab", "PeldaRel.UI.ShortcutKey.ShortcutKeyCode", ("keyCode", "."),
+            ("background", "RectTransform"), ("keyValue", "UnityEngine.UI.Text"), ("mouseButton", "UnityEngine.UI.Image hidden"));
+        Resource("Settings/ShortcutKeyTextStyle.asset", "QualaDex.Serializable.UGUITextPreset fontSize=13");
+        Resource("Profile/ShortcutKeyConfig.asset", "QualaDex.Serializable.ShortcutKeysConfig ShortcutKeyConfigs=[" +
+            "{KeyName=\"撤销\", KeyCodes=[LeftControl, Z]}, {KeyName=\"删除\", KeyCodes=[Delete]}, " +
+            "{KeyName=\"播放\", KeyCodes=[Space]}, {KeyName=\"旋转视角\", KeyCodes=[RightAlt, Mouse1]}, {KeyName=\"正视图\", KeyCodes=[Keypad5]}]");
         Resources.searchPaths.Add(sharedResources);
         ResMgr.Init();
         AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(sharedResources, true);
@@ -284,5 +312,21 @@ public class UiTests : EngineTest, IDisposable
         Assert.Equal("", Shown());
         Assert.True(view.IsNoRecentProject);
         Assert.Empty(Directory.GetFiles(Path.Combine(Storage.Temp, "History")));
+    }
+
+    [Fact]
+    public void ShortcutHelpListsEveryConfiguredShortcutWithItsKeyCaps()
+    {
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(new PeldaRel.UI.ShortcutKey.ShortcutKeyView("信息条目"));
+        Run(canvas.CheckUI());
+        PlayerLoop.RunFrames(3);
+
+        string Cap(PeldaRel.UI.ShortcutKey.ShortcutKeyCode cap) =>
+            cap.transform.Find("mouseButton").gameObject.activeSelf ? "[mouse]" : cap.transform.Find("keyValue").GetComponent<UnityEngine.UI.Text>().text;
+        var rows = UnityEngine.Object.FindObjectsOfType<PeldaRel.UI.ShortcutKey.ShortcutKeyCom>().OrderBy(r => r.transform.GetSiblingIndex())
+            .Select(r => r.transform.Find("keyName").GetComponent<UnityEngine.UI.Text>().text + ": "
+                + string.Join(" ", r.GetComponentsInChildren<PeldaRel.UI.ShortcutKey.ShortcutKeyCode>().Select(Cap)));
+        Assert.Equal(new[] { "撤销: Ctrl Z", "删除: Del", "播放: 空格", "旋转视角: Alt [mouse]", "正视图: 5" }, rows);
     }
 }
