@@ -106,6 +106,7 @@ public class UiTests : EngineTest, IDisposable
     [Fact]
     public void ExportGivesAnUnsignedUserOnlyTheFreeOptionsAndSendsHimToLogin()
     {
+        // The login prompt greys the screen with the overlay's mask, the last part the overlay builds here.
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
         Assert.Null(Loginwindow.SigninedUser);
         var page = new ExportPage("导出");
