@@ -1,0 +1,376 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Evravel.AnimizRest;
+using HinxCor.Security;
+using Ionic.Zip;
+using PeldaRel;
+using PeldaRel.Common;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Points Storage at a fresh temp folder for one test and puts it back after.</summary>
+sealed class TempStorage : IDisposable
+{
+    readonly string old = Storage.DocumentRoot;
+    public readonly string Root = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+    public TempStorage() { Directory.CreateDirectory(Root); Storage.DocumentRoot = Root; }
+    public void Dispose() { Storage.DocumentRoot = old; try { Directory.Delete(Root, true); } catch { } }
+}
+
+public class DownloadCacheTests : EngineTest
+{
+    /// <summary>Serves /clip.mp3 with a quoted ETag; any other path is 404.</summary>
+    static HttpListener Serve(out string host, byte[] body)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        host = $"http://127.0.0.1:{port}/";
+        var server = new HttpListener();
+        server.Prefixes.Add(host);
+        server.Start();
+        new Thread(() =>
+        {
+            while (server.IsListening)
+            {
+                HttpListenerContext c;
+                try { c = server.GetContext(); } catch { return; }
+                if (c.Request.Url.AbsolutePath == "/clip.mp3")
+                {
+                    c.Response.AddHeader("ETag", "FileName=\"abc123.mp3\"");
+                    if (c.Request.HttpMethod == "GET") c.Response.OutputStream.Write(body, 0, body.Length);
+                }
+                else c.Response.StatusCode = 404;
+                c.Response.Close();
+            }
+        }) { IsBackground = true }.Start();
+        return server;
+    }
+
+    static void StartDownloader()
+    {
+        DownloadMgr.init();
+        Assert.True(PlayerLoop.RunUntil(() => DownloadMgr.isReady));
+    }
+
+    [Fact]
+    public void DownloadItsCacheStoresTheFileUnderItsSaltedNameWithAMeta()
+    {
+        var body = Encoding.UTF8.GetBytes("mp3 bytes");
+        using (var storage = new TempStorage())
+        using (var server = Serve(out var host, body))
+        {
+            StartDownloader();
+            var url = host + "clip.mp3";
+            var asset = new AnimizAssetInfo { url = url, name = "clip" };
+            Assert.Equal(AnimizAssetState.Notdownload, DownloadMgr.Test(asset));
+            bool? ok = null; string result = null;
+            DownloadMgr.DownloadItsCache(url, null, (s, r) => { ok = s; result = r; });
+            Assert.True(PlayerLoop.RunUntil(() => ok.HasValue));
+
+            var md5 = CryptographyUtil.SaltedMD5(url);
+            Assert.True(ok, result);
+            Assert.Equal(Path.Combine(storage.Root, "Download", md5), result);
+            Assert.Equal(body, File.ReadAllBytes(result));
+            var meta = VisionHelper.ToObject<DownloadCacheMeta>(File.ReadAllText(Path.Combine(storage.Root, "Library", "dl_" + md5 + ".meta")));
+            Assert.Equal(url, Encoding.UTF8.GetString(Convert.FromBase64String(meta.destination)));
+            Assert.Equal("abc123.mp3", meta.etag);
+            Assert.Equal(".mp3", meta.formats);
+            Assert.Equal(md5, meta.md5);
+            Assert.Equal(AnimizAssetState.Ready, DownloadMgr.Test(asset));
+            // The etag learned by the HEAD request names the file in the etag store.
+            Assert.Equal("abc123.mp3", DownloadMgr.TryResolveLocalFile(url));
+            Assert.False(DownloadMgr.tryAssetToLocalFile(asset, out var local));
+            Assert.Equal(Path.Combine(storage.Root, "Download", "Temp", "abc123.mp3"), local);
+        }
+    }
+
+    [Fact]
+    public void AFailedDownloadReportsFalseAndLeavesNoMeta()
+    {
+        using (var storage = new TempStorage())
+        using (var server = Serve(out var host, new byte[0]))
+        {
+            StartDownloader();
+            var url = host + "missing.mp3";
+            bool? ok = null;
+            DownloadMgr.DownloadItsCache(url, null, (s, r) => ok = s);
+            Assert.True(PlayerLoop.RunUntil(() => ok.HasValue));
+            Assert.False(ok);
+            Assert.False(File.Exists(Path.Combine(storage.Root, "Library", "dl_" + CryptographyUtil.SaltedMD5(url) + ".meta")));
+            var asset = new AnimizAssetInfo { url = url };
+            Assert.Equal(AnimizAssetState.Notdownload, DownloadMgr.Test(asset));
+            // A TTS meta can only be made for an asset already in the cache.
+            Assert.Null(new TTSImportUtil(null).CreateMeta(asset));
+        }
+    }
+
+    [Fact]
+    public void TrimEtagKeepsWhatIsBetweenTheOuterQuotes()
+    {
+        Assert.Equal("xxx.jpg.mp4", DownloadMgr.trimEtag("FileName=\"xxx.jpg.mp4\""));
+        Assert.Equal("\"inner\"", DownloadMgr.trimEtag("W/\"\"inner\"\""));
+        Assert.Equal("plain", DownloadMgr.trimEtag("plain"));
+        Assert.Equal("", DownloadMgr.trimEtag("\"open"));
+        Assert.Equal("", DownloadMgr.trimEtag(null));
+    }
+}
+
+public class SettingsFileTests
+{
+    [Fact]
+    public void Rc4MatchesTheStandardCipherAndUndoesItself()
+    {
+        var rc4 = new RC4("Key");
+        var cipher = rc4.encrypt(Encoding.UTF8.GetBytes("Plaintext"));
+        Assert.Equal("BBF316E8D940AF0AD3", BitConverter.ToString(cipher).Replace("-", ""));
+        Assert.Equal("Plaintext", rc4.Decrypt(cipher));
+    }
+
+    [Fact]
+    public void EwbConfigKeepsValuesEncryptedAcrossInstances()
+    {
+        using (var storage = new TempStorage())
+        {
+            var config = new EwbConfig();
+            config.SetAutoLoginToken("token-1");
+            config.Write("answer", "41");
+            config.Write("answer", "42");
+            var file = Path.Combine(storage.Root, "sysdat.dat");
+            Assert.DoesNotContain("token-1", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
+            var again = new EwbConfig();
+            Assert.Equal("token-1", again.GetAutoLoginToken());
+            Assert.Equal("42", again.Read("answer"));
+            Assert.Equal("", again.GetLoginPwd());
+        }
+    }
+
+    [Fact]
+    public void AnUnreadableSettingsFileGivesEmptyValuesAndIsRewritten()
+    {
+        using (var storage = new TempStorage())
+        {
+            File.WriteAllBytes(Path.Combine(storage.Root, "sysdat.dat"), new byte[] { 1, 2, 3, 4, 5 });
+            var config = new EwbConfig();
+            Assert.Equal("", config.GetAutoLoginToken());
+            config.SetLoginPwd("pw");
+            Assert.Equal("pw", new EwbConfig().GetLoginPwd());
+        }
+    }
+}
+
+public class ProjectFileTests
+{
+    static byte[] Zip(params (string name, string text)[] entries)
+    {
+        using (var zip = new ZipFile(Encoding.UTF8))
+        using (var ms = new MemoryStream())
+        {
+            foreach (var (name, text) in entries) zip.AddEntry(name, Encoding.UTF8.GetBytes(text));
+            zip.Save(ms);
+            return ms.ToArray();
+        }
+    }
+
+    static bool Extract(byte[] zip)
+    {
+        var stream = new MemoryStream();
+        new VisionScene { contentType = 1, desc = "test", datas = zip }.Save0(stream);
+        bool? result = null;
+        VisionSceneHelper.LoadLocalCache(stream, e => { }, ok => result = ok);
+        Assert.True(SpinWait.SpinUntil(() => result.HasValue, 10000));
+        return result.Value;
+    }
+
+    [Fact]
+    public void AVsenContainerIsDetectedReadBackAndExtractedToTheCache()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        var entry = "root-tests-" + Guid.NewGuid().ToString("N") + ".json";
+        try
+        {
+            var zip = Zip(("project.json", "{}"), (entry, "payload"));
+            var file = Path.Combine(dir, "old.vproj");
+            using (var fs = File.Create(file))
+                new VisionScene { contentType = 1, desc = "talbevikCreated.", datas = zip }.Save0(fs);
+
+            var meta = SaveAndLoad.GetMetas(file);
+            Assert.Equal("VisionProjLoader", meta.CustomLoader);
+            var loader = SaveAndLoad.GetCustomLoader(meta);
+            var scene = Assert.IsType<VisionScene>(Assert.IsType<VisionProjLoader>(loader).Load(file));
+            Assert.Equal(1, scene.contentType);
+            Assert.Equal(zip, scene.datas);
+
+            Assert.True(Extract(zip));
+            var extracted = Path.Combine(Global.Environment.GetTempCacheFolder(), entry);
+            Assert.Equal("payload", File.ReadAllText(extracted));
+            File.Delete(extracted);
+        }
+        finally { Directory.Delete(dir, true); }
+    }
+
+    [Fact]
+    public void AnEntryLeavingTheCacheFolderFailsTheWholeExtraction()
+    {
+        var name = "root-tests-" + Guid.NewGuid().ToString("N") + ".txt";
+        Assert.False(Extract(Zip(("../" + name, "out"))));
+        Assert.False(File.Exists(Path.Combine(Global.Environment.GetTempFolder(), name)));
+    }
+
+    [Fact]
+    public void TheMetaLoaderIsChosenByExtensionOrByContent()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        try
+        {
+            var noExtZip = Path.Combine(dir, "zipped");
+            using (var zip = new ZipFile(Encoding.UTF8) { Comment = "a scene" })
+            {
+                zip.AddEntry("index.vproj", new byte[] { 1 });
+                zip.Save(noExtZip);
+            }
+            var vscene = SaveAndLoad.GetMetas(noExtZip);
+            Assert.Equal("VisionSceneLoader", vscene.CustomLoader);
+            Assert.Equal("a scene", vscene.Hinted);
+
+            var notVsen = Path.Combine(dir, "plain.vproj");
+            File.WriteAllText(notVsen, "not a project");
+            Assert.Null(SaveAndLoad.GetMetas(notVsen));
+            var noExtPlain = Path.Combine(dir, "plain");
+            File.WriteAllText(noExtPlain, "not a project");
+            Assert.Null(SaveAndLoad.GetMetas(noExtPlain));
+
+            var unknown = SaveAndLoad.GetMetas(Path.Combine(dir, "other.abc"));
+            Assert.Equal("", unknown.Format);
+            Assert.Null(SaveAndLoad.GetCustomLoader(unknown));
+        }
+        finally { Directory.Delete(dir, true); }
+    }
+}
+
+public class ContentEditorSnapTests : EngineTest
+{
+    [Fact]
+    public void ADraggedEdgeStopsAtTheFreeWindowOfTheClip()
+    {
+        var oldScale = Global.Program.UIScale;
+        var oldOffset = Player.Offset;
+        try
+        {
+            Global.Program.UIScale = 1;
+            Player.Offset = 0;
+            var editor = new GameObject("content editor").AddComponent<ContentEditor>();
+            editor.minTestTime = 1;
+            editor.maxTestTime = 3;
+            // 200 anchored units per second at UIScale 1.
+            Assert.False(ContentEditor.TestHit(300, 500, out var p));
+            Assert.Equal(500, p);
+            Assert.True(ContentEditor.TestHit(300, 800, out p));
+            Assert.Equal(600, p, 3);
+            Assert.True(ContentEditor.TestHit(300, 100, out p));
+            Assert.Equal(200, p, 3);
+            // An edge already outside the window does not move.
+            Assert.True(ContentEditor.TestHit(900, 500, out p));
+            Assert.Equal(900, p);
+        }
+        finally
+        {
+            Global.Program.UIScale = oldScale;
+            Player.Offset = oldOffset;
+        }
+    }
+}
+
+public class ColourAndTextStyleTests
+{
+    [Fact]
+    public void AnHdrColourSplitsIntoAColourAndAnIntensityThatRebuildIt()
+    {
+        var hdr = new Color(3f, 1.5f, 0.3f);
+        var low = ColorTool.HDR(hdr, out float intensity);
+        Assert.True(Mathf.Max(low.r, low.g, low.b) <= 0.75f);
+        Assert.Equal(2f, intensity, 1);
+        var back = ColorTool.HDR(low, intensity);
+        Assert.Equal(hdr.r, back.r, 2);
+        Assert.Equal(hdr.g, back.g, 1);
+        Assert.Equal(hdr.b, back.b, 1);
+
+        var plain = new Color(0.2f, 0.4f, 0.6f, 0.5f);
+        Assert.Equal(plain, ColorTool.HDR(plain, out intensity));
+        Assert.Equal(0f, intensity);
+    }
+
+    [Fact]
+    public void RecentColoursKeepTheNewest26AndDropAnUnreadableFile()
+    {
+        var oldDir = Environment.CurrentDirectory;
+        var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(dir, "Managed"));
+        try
+        {
+            Environment.CurrentDirectory = dir;
+            var colours = Enumerable.Range(0, 30).Select(i => new Color(i / 30f, 0, 0)).ToArray();
+            using (var collection = new ColorCollection())
+            {
+                Assert.True(collection.AddColors(colours));
+                Assert.False(collection.AddColors(new Color(1, 1, 1), colours[3]));
+            }
+            using (var collection = new ColorCollection())
+            {
+                Assert.Equal(colours.Skip(5).Concat(new[] { new Color(1, 1, 1) }), collection.GetColors());
+                Assert.Equal(new Color(), collection.GetColor(26));
+            }
+            var file = Path.Combine(dir, "Managed", "ColorUsage.dat");
+            File.WriteAllBytes(file, new byte[] { 200, 0, 0, 0, 1 });
+            Assert.Equal(0, new ColorCollection().Count);
+            Assert.False(File.Exists(file));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = oldDir;
+            Directory.Delete(dir, true);
+        }
+    }
+
+    [Fact]
+    public void TextAnchorsAndFontStylesSurviveTheTmpConversions()
+    {
+        foreach (TextAnchor anchor in Enum.GetValues(typeof(TextAnchor)))
+            Assert.Equal(anchor, anchor.Convert().Convert());
+        Assert.Equal(TMPro.TextAlignmentOptions.Center, TextAnchor.MiddleCenter.Convert());
+        foreach (PeldaRel.Datas.FontStyle style in Enum.GetValues(typeof(PeldaRel.Datas.FontStyle)))
+            Assert.Equal(style, style.convertTMPro().convertTMPro());
+        Assert.Equal(TMPro.FontStyles.Bold | TMPro.FontStyles.Underline, PeldaRel.Datas.FontStyle.BoldAndUnderline.convertTMPro());
+    }
+}
+
+public class ProgramLimitTests
+{
+    [Fact]
+    public void TheManagedMemoryBudgetStaysBetween3And6Gigabytes()
+    {
+        // The constructor starts the whole program; the budget needs none of it.
+        var program = (PeldaRelProgram)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PeldaRelProgram));
+        var share = Program.ScheduledMemoryUsage;
+        try
+        {
+            const long GB = 1L << 30;
+            Program.ScheduledMemoryUsage = 1000;
+            program.RunAdaptManagedMemory();
+            Assert.Equal(6 * GB, Program.ScheduledMemory);
+            Assert.True(Program.SystemMaxPhysicMem > 0);
+            Program.ScheduledMemoryUsage = 0;
+            program.RunAdaptManagedMemory();
+            Assert.Equal(3 * GB, Program.ScheduledMemory);
+        }
+        finally { Program.ScheduledMemoryUsage = share; }
+    }
+}
