@@ -196,7 +196,7 @@ public class ProjectFileTests
         var entry = "root-tests-" + Guid.NewGuid().ToString("N") + ".json";
         try
         {
-            var zip = Zip(("project.json", "{}"), (entry, "payload"));
+            var zip = Zip((entry, "payload"));
             var file = Path.Combine(dir, "old.vproj");
             using (var fs = File.Create(file))
                 new VisionScene { contentType = 1, desc = "talbevikCreated.", datas = zip }.Save0(fs);
@@ -372,5 +372,52 @@ public class ProgramLimitTests
             Assert.Equal(3 * GB, Program.ScheduledMemory);
         }
         finally { Program.ScheduledMemoryUsage = share; }
+    }
+}
+
+public class SubtitleFileTests
+{
+    [Fact]
+    public void SubtitlesAreSavedInTimeOrderAndReadBackWithPositionDefaults()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+        // The subtitle file lives in the open editor's work cache; plant one without the rest of the editor.
+        var instance = typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var editor = (PeldaRelEditor)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PeldaRelEditor));
+        editor.cache = WorkCache.Create(dir);
+        instance.SetValue(null, editor);
+        try
+        {
+            var srt = new VisionFileSrt();
+            srt.SetString(5, 6, "second");
+            srt.SetString(1, 2, "first");
+            Assert.Equal("first", srt.SetString(1.5f, 9, "ignored").content);
+            srt.SetString(1.5f, "edited");
+            srt.SetString(3, "new");
+            srt.Flush();
+            var file = Path.Combine(dir, VisionFileSrt.SRTConfigFileName);
+            Assert.True(new FileHandlerSubtitle().CanHandle(file));
+
+            // Loaded as the subtitle file handler loads it, into a fresh work cache.
+            editor.cache = WorkCache.Create(dir, false);
+            var again = editor.cache.GetOrCreate<VisionFileSrt>(file);
+            Assert.Equal(new[] { "edited", "new", "second" }, again.list.Select(l => l.content));
+            Assert.Equal(new[] { 1f, 3f, 5f }, again.list.Select(l => l.start));
+            Assert.Equal(4f, again.list[1].end);
+            Assert.Null(again.GetSubtitle(2.5f));
+
+            File.WriteAllText(file, "{\"list\":[]}");
+            editor.cache = WorkCache.Create(dir, false);
+            var bare = editor.cache.GetOrCreate<VisionFileSrt>(file);
+            Assert.Equal(PeldaRel.UI.Setting.Position2DType.down, bare.positionType);
+            Assert.Equal(0.5f, bare.horizontalPostion);
+            Assert.Equal(0.1f, bare.verticalPostiion);
+            Assert.NotNull(bare.fontStyle);
+        }
+        finally
+        {
+            instance.SetValue(null, null);
+            Directory.Delete(dir, true);
+        }
     }
 }
