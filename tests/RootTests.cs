@@ -289,6 +289,47 @@ public class ContentEditorSnapTests : EngineTest
     }
 }
 
+public class ContentEditorWindowTests : EngineTest
+{
+    class SnapClip : PeldaRel.EditorUI.TimelineEditorable_Clip
+    {
+        public readonly Subtitle Range = new Subtitle();
+        public override ClipRange Clip => Range;
+        public override ExIProperty[] GetProperties() => new ExIProperty[0];
+        public override void Delete() { }
+    }
+
+    [Fact]
+    public void EditingAClipBoundsItsMovesByTheNearestActiveNeighbours()
+    {
+        var track = new GameObject("track", typeof(RectTransform));
+        SnapClip Add(float start, float end, bool active = true)
+        {
+            var go = new GameObject("clip", typeof(RectTransform));
+            go.transform.SetParent(track.transform);
+            var clip = go.AddComponent<SnapClip>();
+            clip.Range.start = start;
+            clip.Range.end = end;
+            go.SetActive(active);
+            return clip;
+        }
+        Add(0, 1);
+        Add(0.5f, 2.015f);          // ends within the same 1/60 s step as the focus starts: counts as before it
+        var focus = Add(2.01f, 3);
+        Add(3.5f, 4, false);        // hidden clips do not count
+        Add(5, 6);
+        Add(7, 8);
+        var editor = new GameObject("editor").AddComponent<ContentEditor>();
+        editor.gui = new GameObject("gui", typeof(RectTransform)).AddComponent<ContentEditorGUI>();
+        PlayerLoop.RunFrames(1);
+
+        editor.Edit(focus);
+        Assert.Same(focus, editor.Selection.CurrentActive);
+        Assert.Equal(2.015f, editor.minTestTime);
+        Assert.Equal(5f, editor.maxTestTime);
+    }
+}
+
 public class ColourAndTextStyleTests
 {
     [Fact]
@@ -372,6 +413,27 @@ public class ProgramLimitTests
             Assert.Equal(3 * GB, Program.ScheduledMemory);
         }
         finally { Program.ScheduledMemoryUsage = share; }
+    }
+}
+
+public class TtsMetaTests
+{
+    [Fact]
+    public void ATtsMetaFileReadsBackAsItWasWritten()
+    {
+        var file = Path.GetTempFileName();
+        try
+        {
+            var meta = new TTSMeta { name = "hello", md5 = "abc", location = "/a/b.mp3", originName = "http://x/b.mp3" };
+            meta.Data.Codec = "MPEG Audio";
+            meta.Data.Duration = 1234;
+            meta.Data.SamplingRate = 44100;
+            File.WriteAllText(file, meta.ToYaml());
+            var read = new TTSImportUtil(null).CreateMeta(file);
+            Assert.Equal(("hello", "abc", "/a/b.mp3", "http://x/b.mp3", "TTSMetaData"), (read.name, read.md5, read.location, read.originName, read.ContentType));
+            Assert.Equal(("MPEG Audio", 1234L, 44100), (read.Data.Codec, read.Data.Duration, read.Data.SamplingRate));
+        }
+        finally { File.Delete(file); }
     }
 }
 
