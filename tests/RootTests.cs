@@ -393,8 +393,56 @@ public class ColourAndTextStyleTests
     }
 }
 
-public class ProgramLimitTests
+public class ProgramLimitTests : EngineTest
 {
+    class Window : IWindowManager
+    {
+        public bool isFullScreen => false;
+        public Vector2Int localtion { get; set; }
+        public Vector2Int size { get; set; }
+        public Vector2Int maxSize => size;
+        public Vector2Int minSize => size;
+        public void DragMove() { }
+        public void Minisize() { }
+        public void FlexSize() { }
+        public void MaxSize() { }
+        public void Close() { }
+        public void ReTestCurrentDisplay() { }
+    }
+
+    [Fact]
+    public void TheUiScaleGoesToEveryCanvasClampedTo075Through25()
+    {
+        var program = (PeldaRelProgram)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PeldaRelProgram));
+        program.WmdMgr = new Window { size = new Vector2Int(3000, 1600) };
+        var oldProgram = AM3D.program;
+        var oldPolicy = UnityGUIFramework.Core.UGUIScaler.Policy;
+        try
+        {
+            AM3D.program = program;
+            // As ProgramInit sets it up.
+            var policy = new UIPolicy();
+            typeof(PeldaRelProgram).GetField("lastUIPolicy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(program, policy);
+            UnityGUIFramework.Core.UGUIScaler.Policy = policy;
+            var canvas = new GameObject("canvas");
+            var scaler = canvas.AddComponent<UnityGUIFramework.Core.UGUIScaler>();
+            scaler.Scaler = canvas.AddComponent<UnityEngine.UI.CanvasScaler>();
+            float After(float v) { program.UpdateUIScale(v); PlayerLoop.RunFrames(2); return scaler.Scaler.scaleFactor; }
+
+            PlayerLoop.RunFrames(2);
+            Assert.Equal(1.5f, scaler.Scaler.scaleFactor);   // wider than 2560
+            Assert.Equal(2.5f, After(3));
+            Assert.Equal(0.75f, After(0.5f));
+            Assert.Equal(1.25f, After(1.25f));
+            Assert.Equal(1f, After(float.NaN));
+        }
+        finally
+        {
+            AM3D.program = oldProgram;
+            UnityGUIFramework.Core.UGUIScaler.Policy = oldPolicy;
+        }
+    }
+
     [Fact]
     public void TheManagedMemoryBudgetStaysBetween3And6Gigabytes()
     {
@@ -413,6 +461,49 @@ public class ProgramLimitTests
             Assert.Equal(3 * GB, Program.ScheduledMemory);
         }
         finally { Program.ScheduledMemoryUsage = share; }
+    }
+}
+
+public class MediaPathTests
+{
+    [Fact]
+    public void MediaFilesAreCopiedToANameTheirDecoderAccepts()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string copied = null;
+        try
+        {
+            var plus = Path.Combine(dir, "a+b.wav");
+            File.WriteAllText(plus, "w");
+            var file = plus;
+            Storage.EnsureAudioFile(ref file, AudioType.WAV);
+            copied = file;
+            Assert.DoesNotContain("+", file);
+            Assert.EndsWith(".wav", file);
+            Assert.Equal("w", File.ReadAllText(file));
+            Assert.True(File.Exists(plus));
+
+            var mp3 = Path.Combine(dir, "c.mp3");
+            file = mp3;
+            Storage.EnsureAudioFile(ref file, AudioType.MPEG);
+            Assert.Equal(mp3, file);
+
+            var video = Path.Combine(dir, "clip");
+            File.WriteAllText(video, "v");
+            Assert.Equal(video + ".mp4", Storage.EnsureVideoFile(video));
+            Assert.Equal("v", File.ReadAllText(video + ".mp4"));
+            Assert.Equal(mp3, Storage.EnsureVideoFile(mp3));
+
+            Assert.Equal("a.MP4", Storage.EnsureExtension("a.MP4", "mp4"));
+            Assert.Equal("a.mp4", Storage.EnsureExtension("a", "MP4"));
+            Assert.Equal("", Storage.EnsureExtension("a", " "));
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+            if (copied != null) { File.Delete(copied); File.Delete(copied.Substring(0, copied.Length - 4)); }
+        }
     }
 }
 
