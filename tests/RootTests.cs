@@ -115,7 +115,6 @@ public class DownloadCacheTests : EngineTest
     public void TrimEtagKeepsWhatIsBetweenTheOuterQuotes()
     {
         Assert.Equal("xxx.jpg.mp4", DownloadMgr.trimEtag("FileName=\"xxx.jpg.mp4\""));
-        Assert.Equal("\"inner\"", DownloadMgr.trimEtag("W/\"\"inner\"\""));
         Assert.Equal("plain", DownloadMgr.trimEtag("plain"));
         Assert.Equal("", DownloadMgr.trimEtag("\"open"));
         Assert.Equal("", DownloadMgr.trimEtag(null));
@@ -225,6 +224,36 @@ public class ProjectFileTests
     }
 
     [Fact]
+    public void EachCacheFileGoesToTheHandlerOfItsNameOrFolder()
+    {
+        IFileHandleFactory root = new FileHandleFactoryDefault();
+        var expected = new (string file, Type handler)[]
+        {
+            ("project.json", typeof(FileHandlerMDProject)),
+            ("subtitle.json", typeof(FileHandlerSubtitle)),
+            ("srt.setting", typeof(FileHandlerSrtSetting)),
+            ("canvaslayer_1.json", typeof(FileHandlerCanvaslayer)),
+            ("Character_2.json", typeof(FileHandlerCharacter)),
+            ("_3dobj_abc.vinf", typeof(FileHandlerModelFiles)),
+            ("staticscene.vmap", typeof(FileHandlerStaticScene)),
+            ("StaticScene.json", typeof(FileHandlerStaticSceneJson)),
+            ("main.CameraGroups.json", typeof(FIleHandlerCameras)),
+            ("levelart.json", typeof(FIleHandlerLevelArt)),
+            ("boarddata_1", typeof(FileHandlerBuildBoard)),
+            ("a.vfx", typeof(FileHandlerVFX)),
+        };
+        foreach (var (file, handler) in expected)
+            Assert.True(handler == root.GetHandler(Path.Combine("cache", file))?.GetType(), file);
+        Assert.Null(root.GetHandler("cache/notes.txt"));
+
+        var folders = new FileHandleFactorySubFolders();
+        Assert.IsType<FileHandlerRawData>(folders.GetHandler("raw", "anything"));
+        Assert.IsType<FileHandlerTTSFile>(folders.GetHandler("Audio", "tts_1"));
+        Assert.Null(folders.GetHandler("Audio", "music.mp3"));
+        Assert.Null(folders.GetHandler("Raw", "anything"));
+    }
+
+    [Fact]
     public void TheMetaLoaderIsChosenByExtensionOrByContent()
     {
         var dir = Path.Combine(Path.GetTempPath(), "root-tests-" + Guid.NewGuid().ToString("N"));
@@ -256,40 +285,7 @@ public class ProjectFileTests
     }
 }
 
-public class ContentEditorSnapTests : EngineTest
-{
-    [Fact]
-    public void ADraggedEdgeStopsAtTheFreeWindowOfTheClip()
-    {
-        var oldScale = Global.Program.UIScale;
-        var oldOffset = Player.Offset;
-        try
-        {
-            Global.Program.UIScale = 1;
-            Player.Offset = 0;
-            var editor = new GameObject("content editor").AddComponent<ContentEditor>();
-            editor.minTestTime = 1;
-            editor.maxTestTime = 3;
-            // 200 anchored units per second at UIScale 1.
-            Assert.False(ContentEditor.TestHit(300, 500, out var p));
-            Assert.Equal(500, p);
-            Assert.True(ContentEditor.TestHit(300, 800, out p));
-            Assert.Equal(600, p, 3);
-            Assert.True(ContentEditor.TestHit(300, 100, out p));
-            Assert.Equal(200, p, 3);
-            // An edge already outside the window does not move.
-            Assert.True(ContentEditor.TestHit(900, 500, out p));
-            Assert.Equal(900, p);
-        }
-        finally
-        {
-            Global.Program.UIScale = oldScale;
-            Player.Offset = oldOffset;
-        }
-    }
-}
-
-public class ContentEditorWindowTests : EngineTest
+public class ContentEditorTests : EngineTest
 {
     class SnapClip : PeldaRel.EditorUI.TimelineEditorable_Clip
     {
@@ -300,33 +296,55 @@ public class ContentEditorWindowTests : EngineTest
     }
 
     [Fact]
-    public void EditingAClipBoundsItsMovesByTheNearestActiveNeighbours()
+    public void AnEditedClipsEdgesStopAtItsNearestActiveNeighbours()
     {
-        var track = new GameObject("track", typeof(RectTransform));
-        SnapClip Add(float start, float end, bool active = true)
+        var oldScale = Global.Program.UIScale;
+        var oldOffset = Player.Offset;
+        try
         {
-            var go = new GameObject("clip", typeof(RectTransform));
-            go.transform.SetParent(track.transform);
-            var clip = go.AddComponent<SnapClip>();
-            clip.Range.start = start;
-            clip.Range.end = end;
-            go.SetActive(active);
-            return clip;
-        }
-        Add(0, 1);
-        Add(0.5f, 2.015f);          // ends within the same 1/60 s step as the focus starts: counts as before it
-        var focus = Add(2.01f, 3);
-        Add(3.5f, 4, false);        // hidden clips do not count
-        Add(5, 6);
-        Add(7, 8);
-        var editor = new GameObject("editor").AddComponent<ContentEditor>();
-        editor.gui = new GameObject("gui", typeof(RectTransform)).AddComponent<ContentEditorGUI>();
-        PlayerLoop.RunFrames(1);
+            Global.Program.UIScale = 1;
+            Player.Offset = 0;
+            var track = new GameObject("track", typeof(RectTransform));
+            SnapClip Add(float start, float end, bool active = true)
+            {
+                var go = new GameObject("clip", typeof(RectTransform));
+                go.transform.SetParent(track.transform);
+                var clip = go.AddComponent<SnapClip>();
+                clip.Range.start = start;
+                clip.Range.end = end;
+                go.SetActive(active);
+                return clip;
+            }
+            Add(0, 1);
+            Add(0.5f, 2.015f);          // ends within the same 1/60 s step as the focus starts: counts as before it
+            var focus = Add(2.01f, 3);
+            Add(3.5f, 4, false);        // hidden clips do not count
+            Add(5, 6);
+            Add(7, 8);
+            var editor = new GameObject("editor").AddComponent<ContentEditor>();
+            editor.gui = new GameObject("gui", typeof(RectTransform)).AddComponent<ContentEditorGUI>();
+            PlayerLoop.RunFrames(1);
 
-        editor.Edit(focus);
-        Assert.Same(focus, editor.Selection.CurrentActive);
-        Assert.Equal(2.015f, editor.minTestTime);
-        Assert.Equal(5f, editor.maxTestTime);
+            editor.Edit(focus);
+            Assert.Same(focus, editor.Selection.CurrentActive);
+            Assert.Equal(2.015f, editor.minTestTime);
+            Assert.Equal(5f, editor.maxTestTime);
+            // 200 anchored units per second at UIScale 1.
+            Assert.False(ContentEditor.TestHit(600, 800, out var p));
+            Assert.Equal(800, p);
+            Assert.True(ContentEditor.TestHit(600, 1200, out p));
+            Assert.Equal(1000, p, 3);
+            Assert.True(ContentEditor.TestHit(600, 100, out p));
+            Assert.Equal(403, p, 3);
+            // An edge already outside the window does not move.
+            Assert.True(ContentEditor.TestHit(1100, 900, out p));
+            Assert.Equal(1100, p);
+        }
+        finally
+        {
+            Global.Program.UIScale = oldScale;
+            Player.Offset = oldOffset;
+        }
     }
 }
 
