@@ -24,9 +24,12 @@ sealed class TempStorage : IDisposable
 
 public class DownloadCacheTests : EngineTest
 {
-    /// <summary>Serves /clip.mp3 with a quoted ETag; any other path is 404.</summary>
+    static int gets;
+
+    /// <summary>Serves body at /clip.mp3 and /thumb.png with a quoted ETag; any other path is 404.</summary>
     static HttpListener Serve(out string host, byte[] body)
     {
+        gets = 0;
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -41,10 +44,10 @@ public class DownloadCacheTests : EngineTest
             {
                 HttpListenerContext c;
                 try { c = server.GetContext(); } catch { return; }
-                if (c.Request.Url.AbsolutePath == "/clip.mp3")
+                if (c.Request.Url.AbsolutePath == "/clip.mp3" || c.Request.Url.AbsolutePath == "/thumb.png")
                 {
                     c.Response.AddHeader("ETag", "FileName=\"abc123.mp3\"");
-                    if (c.Request.HttpMethod == "GET") c.Response.OutputStream.Write(body, 0, body.Length);
+                    if (c.Request.HttpMethod == "GET") { Interlocked.Increment(ref gets); c.Response.OutputStream.Write(body, 0, body.Length); }
                 }
                 else c.Response.StatusCode = 404;
                 c.Response.Close();
@@ -57,6 +60,7 @@ public class DownloadCacheTests : EngineTest
     {
         DownloadMgr.init();
         Assert.True(PlayerLoop.RunUntil(() => DownloadMgr.isReady));
+        PlayerLoop.RunFrames(1);    // the helper's workers start
     }
 
     [Fact]
@@ -108,6 +112,27 @@ public class DownloadCacheTests : EngineTest
             Assert.Equal(AnimizAssetState.Notdownload, DownloadMgr.Test(asset));
             // A TTS meta can only be made for an asset already in the cache.
             Assert.Null(new TTSImportUtil(null).CreateMeta(asset));
+        }
+    }
+
+    [Fact]
+    public void AThumbnailIsCachedOnDiskAndThenServedFromMemory()
+    {
+        using (var storage = new TempStorage())
+        using (var server = Serve(out var host, new Texture2D(3, 2).EncodeToPNG()))
+        {
+            StartDownloader();
+            var url = host + "thumb.png";
+            Texture2D first = null;
+            Assert.True(DownloadMgr.DownloadThumbnailAsync(url, t => first = t, true));
+            Assert.True(PlayerLoop.RunUntil(() => first != null));
+            Assert.Equal((3, 2), (first.width, first.height));
+            Assert.True(File.Exists(Path.Combine(storage.Root, "Download", CryptographyUtil.SaltedMD5(url))));
+            var served = gets;
+            Texture2D second = null;
+            DownloadMgr.DownloadThumbnailAsync(url, t => second = t);
+            Assert.Same(first, second);
+            Assert.Equal(served, gets);
         }
     }
 
