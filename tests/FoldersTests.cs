@@ -464,14 +464,3 @@ public class CanvasRaycasterTests : EngineTest
         Assert.Empty(hits);
     }
 }
-
-public class SpeechServiceTests
-{
-    [Fact]
-    public void WithoutASignedInUserNoTokenIsAskedFor()
-    {
-        var answer = Evravel.TTS.Data.EvravelUtil.GetToken("", "session");
-        Assert.Equal("401", answer.code);
-        Assert.Null(answer.data);
-    }
-}

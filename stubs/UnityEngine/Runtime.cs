@@ -34,7 +34,15 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        internal static void RaiseLog(string text, string stack, LogType type) => logMessageReceived?.Invoke(text, stack, type);
+        /// <summary>Each listener is called on its own; one that throws does not reach the code that logged.</summary>
+        internal static void RaiseLog(string text, string stack, LogType type)
+        {
+            foreach (LogCallback listener in logMessageReceived?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { listener(text, stack, type); }
+                catch (Exception ex) { Console.WriteLine($"[Exception] {ex}"); }
+            }
+        }
 
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
