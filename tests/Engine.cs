@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -18,4 +19,22 @@ public abstract class EngineTest : IDisposable
         var host = CoroutineProcessor.Begin(routine, "test");
         Assert.True(PlayerLoop.RunUntil(() => !host, timeout), "the routine did not end in time");
     }
+}
+
+/// <summary>The tests run the program in a temporary working folder, so that no run writes its logs into the checkout.</summary>
+static class TestWorkingFolder
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Enter()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.CurrentDirectory = dir;
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }

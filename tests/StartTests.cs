@@ -6,18 +6,24 @@ using Xunit;
 
 public class StartTests
 {
-    /// <summary>Runs the player as the README's start command does, in a fresh working folder.</summary>
-    static (int code, string output) StartPlayer(int frames)
+    /// <summary>
+    /// Runs the player as the README's start command does, in a fresh working folder with a fresh
+    /// home folder (the program's settings); prepare may write into the home folder first.
+    /// </summary>
+    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --frames {frames}")
+        var home = Path.Combine(dir, "home");
+        Directory.CreateDirectory(home);
+        prepare?.Invoke(home);
+        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow {arguments}")
         {
             WorkingDirectory = dir,
             UseShellExecute = false,
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
+        info.EnvironmentVariables["HOME"] = home;
         using (var p = Process.Start(info))
         {
             var error = p.StandardError.ReadToEndAsync();
@@ -31,7 +37,7 @@ public class StartTests
     [Fact]
     public void TheProgramStartsItsJobsInOrderAndShowsTheHomePage()
     {
-        var (code, output) = StartPlayer(40000);
+        var (code, output) = StartPlayer("--frames 40000");
         Assert.Equal(0, code);
         var steps = new[]
         {

@@ -132,17 +132,28 @@ static class Script
     /// <summary>The active objects in hierarchy order.</summary>
     static IEnumerable<Transform> Active() => Roots().SelectMany(Below);
 
-    /// <summary>A path of names from a root object down (or from the first active object of the first name), or one name.</summary>
+    /// <summary>
+    /// A path of names from a root object down (or from the first active object of the first name),
+    /// or one name; NAME#N is the N-th active object of that name there.
+    /// </summary>
     static GameObject Find(string path)
     {
         var names = path.Split('/');
-        foreach (var start in Active().Where(t => t.name == names[0]).OrderBy(t => t.parent == null ? 0 : 1))
+        foreach (var start in Named(Active().OrderBy(t => t.parent == null ? 0 : 1), names[0]))
         {
             var t = start;
-            for (var i = 1; t != null && i < names.Length; i++) t = Children(t).FirstOrDefault(c => c.name == names[i]);
+            for (var i = 1; t != null && i < names.Length; i++) t = Named(Children(t), names[i]).FirstOrDefault();
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    static IEnumerable<Transform> Named(IEnumerable<Transform> list, string name)
+    {
+        var hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out var n))
+            return list.Where(t => t.name == name.Substring(0, hash)).Skip(n - 1).Take(1);
+        return list.Where(t => t.name == name);
     }
 
     static Vector2 ScreenPoint(GameObject go) =>

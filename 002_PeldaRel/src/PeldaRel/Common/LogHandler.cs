@@ -31,7 +31,7 @@ namespace PeldaRel.Common
                     Directory.CreateDirectory(VisionReporterUtility.LogRoot);
                     Thread.Sleep(100);
                 }
-                fileName = $"{VisionReporterUtility.LogRoot}\\lwlog_" + VisionReporterUtility.Now().Replace(':', '-') + ".log";
+                fileName = $"{VisionReporterUtility.LogRoot}/lwlog_" + VisionReporterUtility.Now().Replace(':', '-') + ".log";
             }
             public void AppendLog(LogType type, string message, string stackTrace)
             {
@@ -53,7 +53,7 @@ namespace PeldaRel.Common
                     Directory.CreateDirectory(VisionReporterUtility.LogRoot);
                     Thread.Sleep(100);
                 }
-                fileName = $"{VisionReporterUtility.LogRoot}\\err_" + VisionReporterUtility.Now().Replace(':','-') + ".log";
+                fileName = $"{VisionReporterUtility.LogRoot}/err_" + VisionReporterUtility.Now().Replace(':','-') + ".log";
             }
             public void AppendLog(LogType type, string message, string stackTrace)
             {
