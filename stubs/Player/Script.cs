@@ -63,16 +63,16 @@ static class Script
                         if (!frame()) return false;
                     }
                 }
-            case "click": return With(Unquote(rest), go => Click(go, PointerEventData.InputButton.Left, 1, frame));
-            case "double-click": return With(Unquote(rest), go => Click(go, PointerEventData.InputButton.Left, 2, frame));
-            case "right-click": return With(Unquote(rest), go => Click(go, PointerEventData.InputButton.Right, 1, frame));
+            case "click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Left, 1, frame));
+            case "double-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Left, 2, frame));
+            case "right-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Right, 1, frame));
             case "drag":
                 if (words.Count < 3) { Console.WriteLine("[script] drag takes PATH DX DY"); return true; }
-                return With(words[0], go => Drag(go, float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), frame));
+                return With(words[0], frame, go => Drag(go, float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), frame));
             case "type":
                 {
                     var text = rest.Substring(Math.Min(rest.Length, rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOf(' ') < 0 ? rest.Length : rest.IndexOf(' '))).TrimStart();
-                    return With(words.FirstOrDefault() ?? "", go => Type(words[0], go, text, frame));
+                    return With(words.FirstOrDefault() ?? "", null, go => Type(words[0], go, text, frame));
                 }
             case "key": return Key(rest, frame);
             case "answer":
@@ -84,14 +84,14 @@ static class Script
                     foreach (var t in Active().Where(t => t.GetComponent<Canvas>() is Canvas c && c.isRootCanvas)) Dump(t, 0);
                     return true;
                 }
-                return With(Unquote(rest), go => { Dump(go.transform, 0); return true; });
+                return With(Unquote(rest), null, go => { Dump(go.transform, 0); return true; });
             case "scene":
                 if (words.Count == 0)
                 {
                     foreach (var t in Roots()) Scene(t, 0);
                     return true;
                 }
-                return With(Unquote(rest), go => { Scene(go.transform, 0); return true; });
+                return With(Unquote(rest), null, go => { Scene(go.transform, 0); return true; });
             case "quit":
                 Application.Quit();
                 return false;
@@ -119,33 +119,51 @@ static class Script
 
     static string Unquote(string s) => s.Length > 1 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
 
-    static bool With(string path, Func<GameObject, bool> act)
+    /// <summary>Acts on the object of the path; with frame, the pointer goes to it.</summary>
+    static bool With(string path, Func<bool> frame, Func<GameObject, bool> act)
     {
-        var go = Find(path);
+        var go = frame != null ? Reach(path, frame) : Find(path);
         if (go == null) { Console.WriteLine("[script] not found: " + path); return true; }
         return act(go);
     }
 
     static IEnumerable<Transform> Roots() => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null);
-    static IEnumerable<Transform> Children(Transform t) => t.Cast<Transform>().Where(c => c.gameObject.activeSelf);
-    static IEnumerable<Transform> Below(Transform t) => new[] { t }.Concat(Children(t).SelectMany(Below));
-    /// <summary>The active objects in hierarchy order.</summary>
-    static IEnumerable<Transform> Active() => Roots().SelectMany(Below);
+    static IEnumerable<Transform> Children(Transform t, bool hidden = false) => t.Cast<Transform>().Where(c => hidden || c.gameObject.activeSelf);
+    static IEnumerable<Transform> Below(Transform t, bool hidden = false) => new[] { t }.Concat(Children(t, hidden).SelectMany(c => Below(c, hidden)));
+    /// <summary>The active objects in hierarchy order (with hidden, the inactive ones below them too).</summary>
+    static IEnumerable<Transform> Active(bool hidden = false) => Roots().SelectMany(t => Below(t, hidden));
 
     /// <summary>
     /// A path of names from a root object down (or from the first active object of the first name),
     /// or one name; NAME#N is the N-th active object of that name there.
     /// </summary>
-    static GameObject Find(string path)
+    static GameObject Find(string path, bool hidden = false)
     {
         var names = path.Split('/');
-        foreach (var start in Named(Active().OrderBy(t => t.parent == null ? 0 : 1), names[0]))
+        foreach (var start in Named(Active(hidden).OrderBy(t => t.parent == null ? 0 : 1), names[0]))
         {
             var t = start;
-            for (var i = 1; t != null && i < names.Length; i++) t = Named(Children(t), names[i]).FirstOrDefault();
+            for (var i = 1; t != null && i < names.Length; i++) t = Named(Children(t, hidden), names[i]).FirstOrDefault();
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>
+    /// What the pointer goes to: an active object, or a hidden one that shows once the pointer is
+    /// over its nearest active parent (as a button that shows on hover).
+    /// </summary>
+    static GameObject Reach(string path, Func<bool> frame)
+    {
+        var go = Find(path);
+        if (go != null) return go;
+        go = Find(path, true);
+        if (go == null) return null;
+        var over = go.transform;
+        while (!over.gameObject.activeInHierarchy) over = over.parent;
+        Pointer(over.gameObject, PointerEventData.InputButton.Left);
+        frame();
+        return go.activeInHierarchy ? go : null;
     }
 
     static IEnumerable<Transform> Named(IEnumerable<Transform> list, string name)
@@ -234,7 +252,7 @@ static class Script
         return frame();
     }
 
-    /// <summary>The field takes the text one character a frame, then its edit ends.</summary>
+    /// <summary>The field's text is replaced by the text typed one character a frame, then its edit ends.</summary>
     static bool Type(string path, GameObject go, string text, Func<bool> frame)
     {
         var field = go.GetComponent<InputField>() ?? go.GetComponentInChildren<InputField>();
@@ -243,7 +261,7 @@ static class Script
         if (selectable == null) { Console.WriteLine("[script] not an input field: " + path); return true; }
         if (!selectable.IsInteractable()) { Console.WriteLine("[script] not interactable: " + path); return true; }
         EventSystem.current?.SetSelectedGameObject(selectable.gameObject);
-        if (field != null) field.ActivateInputField(); else tmp.ActivateInputField();
+        if (field != null) { field.ActivateInputField(); field.text = ""; } else { tmp.ActivateInputField(); tmp.text = ""; }
         foreach (var c in text)
         {
             if (field != null) field.text += c; else tmp.text += c;
