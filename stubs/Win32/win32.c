@@ -1,7 +1,8 @@
 /* Stand-in for the Windows DLLs user32.dll and kernel32.dll that the program calls through
  * P/Invoke (mapped here by <dllmap> in PeldaRel.dll.config). It keeps a table of top-level
  * windows with their titles, owner process, rectangle and show state, as set through these calls;
- * the player adds its main window with Stub_CreateWindow. Memory figures come from /proc/meminfo.
+ * the player adds its main window with Stub_CreateWindow, and a change of a window's show state
+ * or rectangle is written to the standard error. Memory figures come from /proc/meminfo.
  * Strings are UTF-16, as .NET marshals CharSet.Unicode. */
 #include <stdint.h>
 #include <stdio.h>
@@ -81,11 +82,26 @@ HWND FindWindow(const WCHAR *cls, const WCHAR *title)
     return 0;
 }
 
+static void put_utf8(FILE *f, const WCHAR *s);
+
+/* Writes the window's title, show state (SW_ number and name) and rectangle. */
+static void report(HWND h)
+{
+    static const char *names[] = { "hidden", "normal", "minimized", "maximized" };
+    RECT *r = &windows[h - 1].rect;
+    int show = windows[h - 1].show;
+    fputs("[window] ", stderr);
+    put_utf8(stderr, windows[h - 1].title);
+    fprintf(stderr, ": %s (%d) at %d,%d size %dx%d\n", show >= 0 && show < 4 ? names[show] : "shown", show,
+            r->left, r->top, r->right - r->left, r->bottom - r->top);
+}
+
 BOOL ShowWindow(HWND h, int cmd)
 {
     if (!valid(h)) return 0;
-    int was = windows[h - 1].show != 0;
+    int was = windows[h - 1].show != 0, changed = windows[h - 1].show != cmd;
     windows[h - 1].show = cmd;
+    if (changed) report(h);
     return was;
 }
 
@@ -98,8 +114,10 @@ BOOL SetWindowPos(HWND h, HWND after, int x, int y, int cx, int cy, unsigned fla
     int w = r->right - r->left, ht = r->bottom - r->top;
     if (!(flags & SWP_NOMOVE)) { r->left = x; r->top = y; }
     if (!(flags & SWP_NOSIZE)) { w = cx; ht = cy; }
+    RECT old = *r;
     r->right = r->left + w;
     r->bottom = r->top + ht;
+    if (memcmp(&old, r, sizeof old)) report(h);
     return 1;
 }
 
