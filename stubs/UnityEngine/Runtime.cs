@@ -58,7 +58,7 @@ namespace UnityEngine
                 if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", url);
                 else Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
-            catch (Exception ex) { Debug.LogWarning("OpenURL: " + ex.Message); }
+            catch (Exception ex) { Debug.LogWarning($"OpenURL {url}: {ex.Message}"); }
         }
         public static void Quit() => PlayerLoop.QuitRequested = true;
     }

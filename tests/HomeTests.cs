@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Linq;
+using LitJson;
+using PeldaRel.UI.Home;
+using Xunit;
+
+/// <summary>The home page's jobs, run from the start through the player with a script, as a user runs them.</summary>
+public class HomeTests
+{
+    /// <summary>Up to the home page, with the sign-in window open.</summary>
+    const string ToTheSignInWindow = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\n";
+    const string CloseTheSignInWindow = "click evravel.login.main/Button (UGUI-FW)\nwait-for 初始化主页界面 - 自动登录 finished 600\n";
+    /// <summary>Each message box that the later steps show (failed checks) is confirmed, until the last step.</summary>
+    static readonly string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\n"
+        + string.Concat(Enumerable.Repeat("wait 60\nclick Button-是\n", 3)) + "wait-for 初始化主页界面 - 结束设置 finished 600\n";
+
+    static string Run(string script, Action<string> prepare = null, int exitCode = 0)
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, script);
+        var (code, output) = StartTests.StartPlayer($"--frames 40000 --script \"{file}\"", prepare);
+        File.Delete(file);
+        Assert.True(exitCode == code, output);
+        return output;
+    }
+
+    /// <summary>The lines that a dump action printed.</summary>
+    static string Dump(string output, int index) =>
+        output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+
+    [Fact]
+    public void TheSignInWindowClosesByItsButtonThenTheLaterHomeStepsRunAndTheLogInButtonOpensItAgain()
+    {
+        var output = Run(ToTheSignInWindow + "dump\n" + CloseTheSignInWindow + ToTheEnd
+            + "dump\nclick UserProfileBlock/loginRegister\nwait 60\ndump\nclick NoSuchButton\nwait-for never-logged 5\nquit\n");
+        Assert.Contains("evravel.login.main", Dump(output, 0));
+        Assert.DoesNotContain("evravel.login.main", Dump(output, 1));
+        Assert.Contains("evravel.login.main", Dump(output, 2));
+        // Signed out: the profile block offers the log-in button and shows no name.
+        Assert.Contains("loginRegister interactable=True", Dump(output, 1));
+        Assert.Contains("userNameText text=\"\"", Dump(output, 1));
+        var steps = new[] { "自动登录", "检查公告", "检查系统运行状态", "结束设置" }
+            .Select(s => output.IndexOf($"初始化主页界面 - {s} finished", StringComparison.Ordinal)).ToArray();
+        Assert.All(steps, i => Assert.True(i >= 0, output));
+        Assert.Equal(steps.OrderBy(i => i), steps);
+        Assert.Contains("[script] not found: NoSuchButton", output);
+        Assert.Contains("[script] timed out: never-logged", output);
+    }
+
+    [Fact]
+    public void TheNavigationShowsEachPageAndTheTitleBarButtonsActOnTheWindow()
+    {
+        var output = Run(ToTheSignInWindow + CloseTheSignInWindow
+            + "click HomeNaviToggleBlock#2\nwait 10\ndump [Main]\nclick HomeNaviToggleBlock#3\nwait 10\nclick HomeNaviToggleBlock#1\nwait 10\ndump [Main]\n"
+            + "click ControlBox/minisize\nwait 10\nclick ControlBox/windowed\nwait 10\ndump ControlBox\nclick ControlBox/maxsized\nwait 10\ndump ControlBox\nclick ControlBox/close\nwait 100\n",
+            exitCode: 137);
+        Assert.Contains("最近工程页面", Dump(output, 0));
+        Assert.DoesNotContain("[Template]", Dump(output, 0));
+        Assert.Contains("OpenURL https://docs.example/kb/topic-1.html", output);
+        Assert.Contains("新建空白项目", Dump(output, 1));
+        Assert.DoesNotContain("[History]", Dump(output, 1));
+        Assert.Contains("[window] PeldaRel: minimized", output);
+        Assert.Contains("maxsized", Dump(output, 2));
+        Assert.DoesNotContain("windowed", Dump(output, 2));
+        Assert.Contains("windowed", Dump(output, 3));
+        // Close goes through the program's own quit path, which ends the process at once.
+        Assert.Contains("检查下是否有需要存储的内容", output);
+    }
+
+    [Fact]
+    public void RecentProjectsAreListedNewestFirstFilteredRemovedAndCleared()
+    {
+        void Record(string home, string name, int daysAgo) =>
+            File.WriteAllText(Path.Combine(home, "万彩3D", "Temp", "History", name + ".json"), JsonMapper.ToJson(new RecentProjectData
+            { Name = name, WriteTime = DateTime.Now.AddDays(-daysAgo), Commercial = "N", ProjectFilePath = name + ".vscene" }));
+        var output = Run(ToTheSignInWindow + CloseTheSignInWindow
+            + "click HomeNaviToggleBlock#2\nwait 10\ndump Recent Project Scroll View\n"
+            + "type \"最近工程页面/Title Bar/Search Box\" 城市\nwait 10\ndump Recent Project Scroll View\n"
+            + "click 城市夜景/delete\nwait 10\ndump Recent Project Scroll View\n"
+            + "click clearAllButton\nwait 10\nclick Button-是\nwait 10\ndump 最近工程页面\nquit\n",
+            home =>
+            {
+                Directory.CreateDirectory(Path.Combine(home, "万彩3D", "Temp", "History"));
+                Record(home, "城市夜景", 2);
+                Record(home, "产品介绍", 1);
+                Record(home, "城市白天", 3);
+            });
+        string Names(string dump) => string.Join(",", new[] { "产品介绍", "城市夜景", "城市白天" }
+            .Where(n => dump.Contains($"projectName text=\"{n}\"")).OrderBy(n => dump.IndexOf(n, StringComparison.Ordinal)));
+        Assert.Equal("产品介绍,城市夜景,城市白天", Names(Dump(output, 0)));
+        Assert.Equal("城市夜景,城市白天", Names(Dump(output, 1)));
+        Assert.Equal("产品介绍,城市白天", Names(Dump(output, 2)));
+        Assert.Equal("", Names(Dump(output, 3)));
+        Assert.Contains("NoProject", Dump(output, 3));
+        Assert.Contains("clearAllButton interactable=False", Dump(output, 3));
+    }
+}
