@@ -66,7 +66,7 @@ namespace PeldaRel.FIleBrowser
 		private void UpdateList(string path)
 		{
 			curPath = path;
-			string[] pathNodes = path.Split('\\');
+			string[] pathNodes = path.Split('\\', '/');
 			List<string> showPath = new List<string>();
 			float width = 0f;
 			int length = pathNodes.Length;
@@ -114,9 +114,9 @@ namespace PeldaRel.FIleBrowser
             {
 				if (string.IsNullOrWhiteSpace(fullName))
                 {
-					// The first node gets a trailing backslash so a drive like "C:" becomes "C:\"
+					// The first node gets a trailing separator so a drive like "C:" becomes "C:/"
 					// and Path.Combine roots against it.
-					fullName = pathNodes[i] + "\\";
+					fullName = pathNodes[i] + "/";
 				}
 				else
                 {

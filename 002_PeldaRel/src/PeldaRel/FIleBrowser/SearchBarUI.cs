@@ -116,10 +116,10 @@ namespace PeldaRel.FIleBrowser
         // 记录浏览路径
         internal void RecordPath(string path)
         {
+            curFolderPath = path;
             if (isNewPath)
             {
-                curFolderPath = path;
-                string[] temp = path.Split('\\');
+                string[] temp = path.Split('\\', '/');
                 string pathNode = null;
                 // Takes the last non-empty node so a trailing backslash still gives a folder name
                 // for the dropdown.
@@ -278,7 +278,7 @@ namespace PeldaRel.FIleBrowser
         {
             // The new folder always gets the same fixed name, so a second creation in one folder
             // hits the message box.
-            string path = $"{curFolderPath}\\新建文件夹";
+            string path = $"{curFolderPath}/新建文件夹";
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);

@@ -10,10 +10,7 @@ namespace PeldaRel.FIleBrowser
     {
         public static string DefaultFolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
         public static string Documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-        /// <summary>
-        /// Downloads is built from the user profile with a backslash, so it assumes Windows paths.
-        /// </summary>
-        public static string Downloads = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Downloads";
+        public static string Downloads = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Downloads";
         public string desktop = DefaultFolder;
         public string documents = Documents;
         public string downloads = Downloads;

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PeldaRel;
+using PeldaRel.FIleBrowser;
+using PeldaRel.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Projects on disk: the in-app file browser, the project file, its opening and the scene files.</summary>
+public class ProjectTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "project-tests-" + Guid.NewGuid().ToString("N"));
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly List<string> logs = new List<string>();
+
+    public ProjectTests()
+    {
+        Directory.CreateDirectory(dir);
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        ResMgr.Init();
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.UGUITextPreset>("Settings");
+        Application.logMessageReceived += OnLog;
+    }
+
+    void OnLog(string condition, string stackTrace, LogType type) { lock (logs) logs.Add(type + " " + condition + "\n" + stackTrace); }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Application.logMessageReceived -= OnLog;
+        AM3D.program = oldProgram;
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>The browser the program builds with its overlay, as the home page's global UI step does.</summary>
+    FileBrowser Browser()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        try { Run(GlobalCanvas.InitializedGlobalUIContent()); } catch (Exception e) { throw new Exception(string.Join("\n", logs), e); }
+        var browser = GlobalCanvas.Singleton.fileBrowser;
+        Assert.True(PlayerLoop.RunUntil(() => browser.statusBarControl.statusBarUI != null && browser.fileProfileList.fileProfileListUI != null));
+        PlayerLoop.RunFrames(5);
+        return browser;
+    }
+
+    static T Field<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+
+    /// <summary>The items the list shows, in their order on screen (rows down, then left to right).</summary>
+    static string[] Shown(FileBrowser browser) => browser.fileProfileList.fileProfileListUI.GetComponentsInChildren<FileItemUI>()
+        .OrderByDescending(i => i.Rect.anchoredPosition.y).ThenBy(i => i.Rect.anchoredPosition.x).Select(i => i.name).ToArray();
+
+    static void Click(UnityEngine.UI.Button button) => button.onClick.Invoke();
+
+    [Fact]
+    public void BrowserListsTheFolderWithTheFilterAndReturnsTheChosenFile()
+    {
+        var desk = Directory.CreateDirectory(Path.Combine(dir, "Desktop")).FullName;
+        File.WriteAllText(Path.Combine(desk, "b.vscene"), "xx");
+        File.WriteAllText(Path.Combine(desk, "a.vscene"), "x");
+        File.WriteAllText(Path.Combine(desk, "c.txt"), "x");
+        Directory.CreateDirectory(Path.Combine(desk, "sub"));
+        File.WriteAllText(Path.Combine(desk, "sub", "d.vscene"), "x");
+        StorageInfoProvider.DefaultFolder = desk;
+        var browser = Browser();
+        var status = browser.statusBarControl.statusBarUI;
+        var search = browser.searchBarControl.searchBarUI;
+        string chosen = null;
+        new FileBrowserUtility().BrowserAndOpenProject(f => chosen = f);
+        PlayerLoop.RunFrames(2);
+        // The project filter first, then all files.
+        Assert.Equal(new[] { "a.vscene", "b.vscene", "sub" }, Shown(browser).OrderBy(n => n));
+        status.fileTypeDropdown.value = 1;
+        Assert.Equal(new[] { "a.vscene", "b.vscene", "c.txt", "sub" }, Shown(browser).OrderBy(n => n));
+        status.fileTypeDropdown.value = 0;
+
+        // The path bar ends with the folder's own name; its parent's node opens the parent.
+        var nodes = browser.filePathList.filePathListUI.GetComponentsInChildren<FilePathUI>().Where(n => n.gameObject.activeSelf).ToList();
+        Assert.Equal("Desktop", nodes.Last().name);
+        Click(Field<UnityEngine.UI.Button>(nodes[nodes.Count - 2], "filePathBtn"));
+        Assert.Equal(dir, search.GetCurFolderPath());
+        Assert.Equal(new[] { "Desktop" }, Shown(browser));
+        // Back, then into a folder by double click, and up.
+        Click(Field<UnityEngine.UI.Button>(search, "returnBtn"));
+        Assert.Equal(desk, search.GetCurFolderPath());
+        var list = browser.fileProfileList.fileProfileListUI;
+        list.OnPointerDown(Path.Combine(desk, "sub"));
+        list.OnPointerDown(Path.Combine(desk, "sub"));
+        Assert.Equal(new[] { "d.vscene" }, Shown(browser));
+        Click(Field<UnityEngine.UI.Button>(search, "moveUpBtn"));
+        Assert.Equal(desk, search.GetCurFolderPath());
+
+        // A new folder, then renamed by a second, slower click on it.
+        Click(Field<UnityEngine.UI.Button>(search, "newFolderBtn"));
+        Assert.True(Directory.Exists(Path.Combine(desk, "新建文件夹")));
+        Assert.Contains("新建文件夹", Shown(browser));
+        var created = Path.Combine(desk, "新建文件夹");
+        list.OnPointerDown(created);
+        PlayerLoop.RunUntil(() => false, 0.6f);
+        list.OnPointerDown(created);
+        var item = list.GetComponentsInChildren<FileItemUI>().Single(i => i.name == "新建文件夹");
+        var input = Field<UnityEngine.UI.InputField>(item, "nameInputField");
+        Assert.True(input.gameObject.activeSelf);
+        input.onEndEdit.Invoke("renamed");
+        Assert.True(Directory.Exists(Path.Combine(desk, "renamed")));
+        Assert.False(Directory.Exists(created));
+
+        // Search in the folder, sort by name, date and size both ways.
+        Click(Field<UnityEngine.UI.Button>(search, "refreshBtn"));
+        browser.SearchFile("VSC");
+        Assert.Equal(new[] { "a.vscene", "b.vscene" }, Shown(browser).OrderBy(n => n));
+        File.SetLastWriteTime(Path.Combine(desk, "a.vscene"), DateTime.Now.AddDays(-1));
+        browser.RefreshFileList(desk);
+        var sort = Field<SortBarUI>(browser.sortBar, "sortBarUI");
+        Click(Field<UnityEngine.UI.Button>(sort, "nameBox"));
+        Assert.Equal(new[] { "b.vscene", "a.vscene", "sub", "renamed" }, Shown(browser));
+        Click(Field<UnityEngine.UI.Button>(sort, "nameBox"));
+        Assert.Equal(new[] { "renamed", "sub", "a.vscene", "b.vscene" }, Shown(browser));
+        Click(Field<UnityEngine.UI.Button>(sort, "updateTimeBox"));
+        Assert.Equal("a.vscene", Shown(browser)[2]);
+        Click(Field<UnityEngine.UI.Button>(sort, "updateTimeBox"));
+        Assert.Equal("b.vscene", Shown(browser)[0]);
+        Click(Field<UnityEngine.UI.Button>(sort, "sizeBox"));
+        Assert.Equal(new[] { "renamed", "sub", "a.vscene", "b.vscene" }, Shown(browser));
+        Click(Field<UnityEngine.UI.Button>(sort, "sizeBox"));
+        Assert.Equal(new[] { "b.vscene", "a.vscene", "renamed", "sub" }, Shown(browser));
+
+        // Large icons, then the chosen file on confirm (the path bar's last node drops the folder clicked before).
+        Click(Field<UnityEngine.UI.Button>(browser.filePathList.filePathListUI.GetComponentsInChildren<FilePathUI>().Last(n => n.gameObject.activeSelf), "filePathBtn"));
+        Field<UnityEngine.UI.Toggle>(status, "largeIcon").isOn = true;
+        Assert.All(list.GetComponentsInChildren<FileItemUI>(), i => Assert.IsType<FileLargeIconUI>(i));
+        list.OnPointerDown(Path.Combine(desk, "a.vscene"));
+        Assert.Equal("a.vscene", status.fileNameInputField.text);
+        Click(Field<UnityEngine.UI.Button>(status, "open"));
+        Assert.Equal(Path.Combine(desk, "a.vscene"), chosen);
+        Assert.False(browser.Element.gameObject.activeSelf);
+
+        // Cancel gives nothing; the browser opens again at the folder browsed last.
+        chosen = null;
+        new FileBrowserUtility().BrowserAndOpenProject(f => chosen = f);
+        Assert.Equal(desk, search.GetCurFolderPath());
+        Click(Field<UnityEngine.UI.Button>(status, "cancel"));
+        Assert.Null(chosen);
+        Assert.False(browser.Element.gameObject.activeSelf);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+    }
+}
