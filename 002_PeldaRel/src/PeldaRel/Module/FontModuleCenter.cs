@@ -51,7 +51,7 @@ namespace PeldaRel.Module
 
         private IEnumerator DownloadDefaultFont()
         {
-            string defaultFontSource = "http://files.fontcdn.example/material/2023/5/15/c59bc8c955317c4f9e740e68c285771d.ttf";
+            string defaultFontSource = NetworkMgr.At("http://files.fontcdn.example/material/2023/5/15/c59bc8c955317c4f9e740e68c285771d.ttf");
             // The buffer holds the whole font in memory and writes it only after a successful
             // response, so a failed request leaves no partial file.
             using (UnityWebRequest request = new UnityWebRequest(defaultFontSource))

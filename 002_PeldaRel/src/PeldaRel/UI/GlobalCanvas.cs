@@ -1193,7 +1193,7 @@ namespace PeldaRel.UI
         {
             isGetNotificationDone = false;
             isCancelGetNotification = false;
-            var url = "https://files.vendor.example/api/notification/api.json";
+            var url = NetworkMgr.At("https://files.vendor.example/api/notification/api.json");
             UnityWebRequest request = new UnityWebRequest(url);
             request.downloadHandler = new DownloadHandlerBuffer();
             UnityWebRequestAsyncOperation asyncOperation = request.SendWebRequest();
@@ -1425,7 +1425,7 @@ namespace PeldaRel.UI
         {
             if (updateResponse == null)
             {
-                string uri = "https://www.vendor.example/webapis/appupdate/client-latest?app=visionmoviedirector";
+                string uri = NetworkMgr.At("https://www.vendor.example/webapis/appupdate/client-latest?app=visionmoviedirector");
                 UnityWebRequest webRequest = new UnityWebRequest(uri);
                 isCancelCheckUpdate = false;
                 isNetworkError = false;
