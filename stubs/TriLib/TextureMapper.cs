@@ -1,5 +1,5 @@
 // Stand-in for TriLib 2's texture mapper asset base (TriLibCore.Mappers.TextureMapper), which the
-// program subclasses; with no model importer, nothing asks a mapper for textures.
+// program subclasses; the stand-in reads textures itself and asks no mapper.
 using UnityEngine;
 
 namespace TriLibCore.Mappers

@@ -197,6 +197,7 @@ namespace PeldaRel.AssetLoaders
             {
                 fs.CopyTo(ms);
             }
+            ms.Position = 0;
 
             switch (overkey)
             {
