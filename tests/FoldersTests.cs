@@ -256,7 +256,7 @@ static class FolderPrefab
 public class ColorPickerTests : EngineTest
 {
     /// <summary>The picker window as its prefab holds it: a 100x100 saturation/brightness square.</summary>
-    static Evravel.ColorPicker CreatePicker(out UserDetectable body, out InputField hex)
+    internal static Evravel.ColorPicker CreatePicker(out UserDetectable body, out InputField hex)
     {
         var root = new GameObject("ColorPicker", typeof(RectTransform));
         var window = new GameObject("window", typeof(RectTransform)).transform;

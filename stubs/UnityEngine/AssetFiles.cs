@@ -5,6 +5,7 @@
 //   .png .jpg                    a Texture2D (a Sprite over the whole texture when a Sprite is asked for)
 //   .wav                         an AudioClip
 //   .ttf .otf                    a blank Font named after the file
+//   .mat                         a Material over the shader its text names
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
 //     RectTransform anchorMin=(0,0) anchorMax=(1,1) sizeDelta=(0,0)
@@ -50,6 +51,7 @@ namespace UnityEngine
             }
             else if (extension == ".wav") asset = AudioClip.FromWav(data);
             else if (extension == ".ttf" || extension == ".otf") asset = new Font(name);
+            else if (extension == ".mat") asset = new Material(Shader.Find(Encoding.UTF8.GetString(data).Trim()));
             else asset = null;
             if (asset == null) return null;
             asset.name = name;

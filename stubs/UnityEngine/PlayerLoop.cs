@@ -246,8 +246,9 @@ namespace UnityEngine
             {
                 try { action(); } catch (Exception ex) { Debug.LogException(ex); }
             }
+            // Start waits until the behaviour is first active and enabled, as in Unity.
             foreach (var b in LiveBehaviours())
-                if (s_Awoken.Contains(b) && s_Started.Add(b) && b.isActiveAndEnabled) Invoke(b, "Start", null);
+                if (s_Awoken.Contains(b) && b.isActiveAndEnabled && s_Started.Add(b)) Invoke(b, "Start", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "FixedUpdate", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "Update", null);
             ResumeCoroutines(false);

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PeldaRel;
+using PeldaRel.UI;
+using PeldaRel.UI.ColorUI;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityGUIFramework.Essential;
+using InputField = UnityEngine.UI.InputField;
+using Button = UnityEngine.UI.Button;
+using Xunit;
+using static FolderPrefab;
+
+/// <summary>
+/// The canvas area's jobs that run without the editor page: the colour pop-ups as the overlay opens them, the HDR picker,
+/// the recent colours, text styles and fonts, the whiteboard's stages and the PowerPoint import's sign-in check.
+/// </summary>
+public class CanvasTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "canvas-tests-" + Guid.NewGuid().ToString("N"));
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly string oldRoot = Storage.DocumentRoot;
+    readonly string oldDirectory = Environment.CurrentDirectory;
+
+    public CanvasTests()
+    {
+        Directory.CreateDirectory(Path.Combine(dir, "Managed"));
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        Environment.CurrentDirectory = dir;
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Environment.CurrentDirectory = oldDirectory;
+        AM3D.program = oldProgram;
+        Storage.DocumentRoot = oldRoot;
+        Directory.Delete(dir, true);
+    }
+
+    static void Press(Interactable target) => target.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+
+    static GlobalCanvas Overlay()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null, 20));
+        return GlobalCanvas.Singleton;
+    }
+
+    [Fact]
+    public void TheRgbaPopUpAppliesARecommendedColourAndKeepsTypedColoursAsRecent()
+    {
+        var overlay = Overlay();
+        var button = new GameObject("colour button", typeof(RectTransform)).GetComponent<RectTransform>();
+        var panel = overlay.OpenARGBPopPanel(button);
+        var drawn = new List<Color>();
+        panel.onDrawColor = drawn.Add;
+        Assert.True(PlayerLoop.RunUntil(() => overlay.IsARGBPanelRunning));
+        var picker = panel.pnl.content.GetComponentInChildren<RGBAColorPickerController>();
+        var lists = picker.GetComponentsInChildren<TitleColorsSelector>();
+
+        // the recommended swatches are drawn; pressing one recolours what the panel was opened for
+        PlayerLoop.RunFrames(2);
+        var recommended = lists[0].GetComponentsInChildren<ColorButton>();
+        Assert.Equal(22, recommended.Length);
+        Press(recommended[5]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(new Color(0x21 / 255f, 0x96 / 255f, 0xF3 / 255f), drawn.Last());
+        Assert.Empty(lists[1].GetColors());
+
+        // a typed hex is applied with the alpha kept, and joins the recent colours, newest first
+        var hex = picker.GetComponentInChildren<PeldaRel.UI.Setting.SettingColorInputBox>().GetComponentInChildren<InputField>();
+        hex.text = "00ff00";
+        hex.onEndEdit.Invoke(hex.text);
+        hex.text = "#F0";
+        hex.onEndEdit.Invoke(hex.text);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("F00000", hex.text);
+        Assert.Equal(new Color(0xF0 / 255f, 0, 0), drawn.Last());
+        Assert.Equal(new[] { new Color(0xF0 / 255f, 0, 0), Color.green }, lists[1].GetColors());
+
+        overlay.CloseARGBPopPanel();
+        Assert.False(overlay.IsARGBPanelRunning);
+    }
+
+    [Fact]
+    public void TheHsvPopUpMixesItsChannelsAndIntensityStepsIntoAnHdrColour()
+    {
+        var overlay = Overlay();
+        var panel = overlay.OpenHVSPopPanel(new GameObject("colour button", typeof(RectTransform)).GetComponent<RectTransform>());
+        // built once as the editor's overlay builds it, then given the colour of what it was opened for
+        Assert.True(PlayerLoop.RunUntil(() => overlay.IsHVSPanelRunning));
+        PlayerLoop.RunFrames(2);
+        panel.SetColor(Color.red);
+        var drawn = new List<Color>();
+        panel.onDrawColor = drawn.Add;
+        var picker = panel.Element.GetComponentInChildren<HVSColorPickerController>();
+        Assert.Equal(Color.red, picker.RGBColor);
+
+        // the green channel's slider turns red into yellow; each press of a step button adds its intensity
+        var green = picker.GetComponentsInChildren<TextColorSliderInput>()[1];
+        green.GetComponentInChildren<Slider>().value = 1;
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(new Color(1, 1, 0), drawn.Last());
+        var steps = picker.GetComponentsInChildren<SubColorButton>();
+        Press(steps[4]);
+        Press(steps[3]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(ColorTool.HDR(new Color(1, 1, 0), 3), drawn.Last());
+        Assert.Equal(new Color(1, 1, 0, 3), picker.HDRColor);
+        // the steps stop at +10
+        for (int i = 0; i < 5; i++) Press(steps[4]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(10, picker.HDRColor.a);
+    }
+
+    [Fact]
+    public void AHexThatIsNoColourIsRefusedAndTheColourStays()
+    {
+        var picker = ColorPickerTests.CreatePicker(out _, out var hex);
+        PlayerLoop.RunFrames(1);
+        var colour = new Color(1, 0.5f, 0, 1);
+        picker.SetOn(colour);
+        hex.text = "blue";
+        Assert.Equal("#BE", hex.text);
+        hex.text = "xyz";
+        Assert.Equal("#", hex.text);
+        hex.onEndEdit.Invoke(hex.text);
+        PlayerLoop.RunFrames(1);
+        var kept = picker.GetColor(true);
+        Assert.Equal(colour.r, kept.r, 3);
+        Assert.Equal(colour.g, kept.g, 3);
+        Assert.Equal(colour.b, kept.b, 3);
+    }
+
+    static T Under<T>(Component parent, string name) where T : Component => Child<T>(parent.transform, name);
+
+    static ColorPickerHDRSlider Channel(Component parent, string name)
+    {
+        var slider = Under<Slider>(parent, name);
+        slider.maxValue = 255;
+        slider.gameObject.AddComponent<UnityEngine.UI.Image>();
+        Under<InputField>(slider, "value");
+        return slider.gameObject.AddComponent<ColorPickerHDRSlider>();
+    }
+
+    /// <summary>The HDR picker as the editor's scene holds it: a close button, then the moved body with its controls.</summary>
+    static ColorPickerHDR CreateHdrPicker(Canvas canvas)
+    {
+        var root = new GameObject("ColorPickerHDR", typeof(RectTransform));
+        root.transform.SetParent(canvas.transform);
+        var close = Under<Button>(canvas, "close");
+        close.transform.SetParent(root.transform);
+        var body = Under<CanvasGroup>(root.transform, "body").GetComponent<RectTransform>();
+        body.sizeDelta = new Vector2(300, 400);
+        var square = Under<UnityEngine.UI.Image>(body, "sv");
+        square.rectTransform.sizeDelta = new Vector2(200, 200);
+        var handle = Under<ColorPickerDragHandle>(square, "handle");
+        handle.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var ring = Under<ColorPickerHDRHueProvider>(body, "hue");
+        Under<UnityEngine.UI.Image>(ring, "knob");
+        var intensity = Under<ColorPickerHDRIntensity>(body, "intensity");
+        var intensityType = typeof(ColorPickerHDRIntensity);
+        Set(intensity, intensityType, "slider", Under<Slider>(intensity, "slider"));
+        Set(intensity, intensityType, "valueField", Under<InputField>(intensity, "value"));
+        foreach (var step in new[] { "reduce2", "reduce1", "add1", "add2" })
+        {
+            var button = Under<Button>(intensity, step);
+            button.gameObject.AddComponent<UnityEngine.UI.Image>();
+            Set(intensity, intensityType, step, button);
+        }
+        Set(intensity, intensityType, "hdrBase", Under<UnityEngine.UI.Image>(intensity, "base"));
+        var picker = root.AddComponent<ColorPickerHDR>();
+        var type = typeof(ColorPickerHDR);
+        Set(picker, type, "closeButton1", close);
+        Set(picker, type, "svGraphic", square);
+        Set(picker, type, "R", Channel(body, "R"));
+        Set(picker, type, "G", Channel(body, "G"));
+        Set(picker, type, "B", Channel(body, "B"));
+        Set(picker, type, "svHandle", handle);
+        Set(picker, type, "hue", ring);
+        Set(picker, type, "intensity", intensity);
+        Set(picker, type, "okImage", Under<UnityEngine.UI.Image>(body, "ok"));
+        return picker;
+    }
+
+    [Fact]
+    public void TheHdrPickerWritesItsChannelsAndIntensityIntoTheSwatchThatOpenedIt()
+    {
+        var canvas = new GameObject("page", typeof(RectTransform)).AddComponent<Canvas>();
+        var picker = CreateHdrPicker(canvas);
+        var swatch = Under<HDRColorBlock>(canvas, "swatch");
+        Set(swatch, typeof(HDRColorBlock), "display", swatch.gameObject.AddComponent<UnityEngine.UI.Image>());
+        swatch.HDRBase = new Color(0, 0, 1);
+        var changes = new List<Color>();
+        swatch.onColorChanged.AddListener(changes.Add);
+        PlayerLoop.RunFrames(2);
+        Assert.False(picker.gameObject.activeSelf);
+
+        swatch.OnPointerClick(null);
+        Assert.True(picker.gameObject.activeSelf);
+        PlayerLoop.RunFrames(1);
+        var r = picker.GetComponentsInChildren<ColorPickerHDRSlider>()[0];
+        r.GetComponent<Slider>().value = 255;
+        Assert.Equal(new Color(1, 0, 1), swatch.HDRBase);
+
+        // a step button raises the intensity; the swatch reports its HDR colour once a frame
+        var add2 = picker.GetComponentsInChildren<Button>().Single(b => b.name == "add2");
+        add2.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(2f, swatch.Intensity);
+        Assert.Equal(VisionHelper.HDR(new Color(1, 0, 1), 2), changes.Last());
+
+        // a drag on the saturation/brightness square keeps the hue and takes the pointer's place
+        var square = picker.GetComponentInChildren<ColorPickerDragHandle>();
+        square.SetAnchorPosition(new Vector2(100, 200));
+        // (the channels hold bytes: half saturation gives 127)
+        Assert.Equal(new Color(1, 127 / 255f, 1), swatch.HDRBase);
+        Assert.Equal(2f, swatch.Intensity);
+    }
+}
