@@ -222,4 +222,40 @@ public class CanvasTests : EngineTest, IDisposable
         Assert.Equal(new Color(1, 127 / 255f, 1), swatch.HDRBase);
         Assert.Equal(2f, swatch.Intensity);
     }
+
+    /// <summary>The recent colours' row as its prefab holds it: an inactive swatch that the row clones.</summary>
+    static ColorBlockHistory RecentColours()
+    {
+        var root = new GameObject("recent colours", typeof(RectTransform));
+        var swatch = Child<ColorBlockItem>(root.transform, "swatch");
+        swatch.btn = swatch.gameObject.AddComponent<Button>();
+        swatch.btn.targetGraphic = swatch.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var history = root.AddComponent<ColorBlockHistory>();
+        var dsType = typeof(ColorBlockHistory).GetNestedType("DS", System.Reflection.BindingFlags.NonPublic);
+        var ds = Activator.CreateInstance(dsType, true);
+        dsType.GetField("prefab").SetValue(ds, swatch);
+        Set(history, typeof(ColorBlockHistory), "ds", ds);
+        PlayerLoop.RunFrames(1);
+        return history;
+    }
+
+    static Color[] Shown(ColorBlockHistory history) => history.GetComponentsInChildren<ColorBlockItem>()
+        .OrderBy(i => i.transform.GetSiblingIndex()).Select(i => i.btn.image.color).ToArray();
+
+    [Fact]
+    public void RecentColoursAreShownNewestFirstAndKeptAcrossARestart()
+    {
+        var history = RecentColours();
+        Assert.Empty(Shown(history));
+        history.UseColor(Color.red);
+        history.UseColor(Color.green);
+        history.UseColor(Color.red);
+        Assert.Equal(new[] { Color.green, Color.red }, Shown(history));
+
+        // closing the program writes them beside it; the next start shows them again
+        UnityEngine.Object.Destroy(history.gameObject);
+        PlayerLoop.RunFrames(1);
+        Assert.True(File.Exists(Path.Combine(dir, "Managed", "ColorUsage.dat")));
+        Assert.Equal(new[] { Color.green, Color.red }, Shown(RecentColours()));
+    }
 }
