@@ -1,25 +1,18 @@
 // Stand-in for RenderHeads AVPro Movie Capture (RenderHeads.Media.AVProMovieCapture): the capture
 // component base that the program subclasses, its motion-blur and audio helpers, and the native
-// encoder's entry points. This build has no native encoder: no encoder handle is ever opened
-// (_handle stays -1), so a capture runs its frame timing and states but encodes no frame and
-// writes no file.
+// encoder's entry points. The encoder is ffmpeg (Encoder.cs): a capture opens it when it starts,
+// sends it a frame on each CaptureFrameBuffer event and closes the file when it stops.
 using System;
 using System.IO;
 using UnityEngine;
 
 namespace RenderHeads.Media.AVProMovieCapture
 {
-    public static class NativePlugin
+    public static partial class NativePlugin
     {
         public enum PluginEvent { CaptureFrameBuffer }
 
         public enum PixelFormat { RGBA32 }
-
-        /// <summary>Hands the encoder the texture to read; without the encoder nothing reads it.</summary>
-        public static void SetTexturePointer(int handle, IntPtr texture) { }
-
-        /// <summary>Sends interleaved audio samples to the encoder; without the encoder they are dropped.</summary>
-        public static void EncodeAudio(int handle, IntPtr data, uint length) { }
     }
 
     /// <summary>Accumulates several rendered sub-frames into one motion-blurred frame.</summary>
@@ -93,6 +86,9 @@ namespace RenderHeads.Media.AVProMovieCapture
 
         public bool IsCapturing() => _capturing;
 
+        /// <summary>The file of the last capture started.</summary>
+        public string LastFilePath => _filePath;
+
         public bool IsUsingMotionBlur() => _useMotionBlur && _motionBlur != null;
 
         protected bool IsRecordingUnityAudio() => _audioCapture != null;
@@ -113,11 +109,25 @@ namespace RenderHeads.Media.AVProMovieCapture
             UnprepareCapture();
         }
 
-        /// <summary>Checks the settings before a capture; true when the capture may begin.</summary>
-        public virtual bool PrepareCapture() => true;
+        /// <summary>Stops the capture and deletes its file.</summary>
+        public void CancelCapture()
+        {
+            if (!_capturing) return;
+            UnprepareCapture();
+            if (File.Exists(_filePath)) File.Delete(_filePath);
+        }
 
+        /// <summary>Opens the encoder for the file, size and frame rate set; true when the capture may begin.</summary>
+        public virtual bool PrepareCapture()
+        {
+            _handle = NativePlugin.CreateRecorder(_filePath, _targetWidth, _targetHeight, (int)_frameRate);
+            return _handle >= 0;
+        }
+
+        /// <summary>Closes the encoder, which finishes the file.</summary>
         public virtual void UnprepareCapture()
         {
+            if (_handle >= 0) NativePlugin.StopRecorder(_handle);
             _capturing = false;
             _paused = false;
             _handle = -1;
@@ -158,8 +168,8 @@ namespace RenderHeads.Media.AVProMovieCapture
             }
         }
 
-        /// <summary>Asks the encoder to run the event on the render thread; without the encoder nothing runs.</summary>
-        protected void RenderThreadEvent(NativePlugin.PluginEvent renderEvent) { }
+        /// <summary>Runs the event in the encoder: CaptureFrameBuffer sends it the target's frame.</summary>
+        protected void RenderThreadEvent(NativePlugin.PluginEvent renderEvent) => NativePlugin.EncodeFrame(_handle);
 
         protected void SelectRecordingResolution(int width, int height)
         {
@@ -172,6 +182,7 @@ namespace RenderHeads.Media.AVProMovieCapture
         {
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.MyVideos);
             if (string.IsNullOrEmpty(folder)) folder = Path.GetTempPath();
+            Directory.CreateDirectory(folder);
             _filePath = Path.Combine(folder, string.Format("MovieCapture_{0:yyyy-MM-dd_HH-mm-ss}_{1}x{2}.mp4", DateTime.Now, _targetWidth, _targetHeight));
         }
     }
