@@ -9,9 +9,9 @@ using UnityEngine;
 using PeldaRel;
 
 /// <summary>
-/// One video export: plays the timeline from 0 at the export frame rate, renders each frame
-/// with the render cameras (the capture component's cameras, in its order) and pipes it to
-/// ffmpeg, then mixes the project's sound and muxes it into the file.
+/// One video export: plays the timeline from 0 at the export frame rate while the output module's
+/// capture component records each frame with its cameras, then mixes the project's sound and
+/// muxes it with the captured video into the chosen file. The progress box's cancel stops it.
 /// </summary>
 public class VideoOutputManager
 {
@@ -44,54 +44,49 @@ public class VideoOutputManager
 
     internal IEnumerator Render()
     {
-        int width = config.Width;
-        int height = config.Height;
-        int fps = (int)config.frameRate;
+        var editor = PeldaRelEditor.Editor;
+        var box = editor.Output.OutputMessageBox;
+        var capture = editor.Output.Capture;
         string output = config.outputDir;
-        string videoOnly = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(output)), Path.GetFileNameWithoutExtension(output) + ".video" + Path.GetExtension(output));
+        bool cancelled = false;
+        box.onCancelClick = () => cancelled = true;
 
-        var cameras = new[] { PeldaRelEditor.Editor.CameraModule.RenderCamera, PeldaRelEditor.Editor.CameraModule.Camera2DRnd };
-        var target = RenderTexture.GetTemporary(width, height, 24);
-        var frame = new Texture2D(width, height, TextureFormat.RGBA32, false);
-
-        var encoder = Process.Start(new ProcessStartInfo(new FileInfo(FFMPEG).FullName)
-        {
-            Arguments = $"-y -f rawvideo -pix_fmt rgba -s {width}x{height} -r {fps} -i - -vf vflip -pix_fmt yuv420p \"{videoOnly}\"",
-            UseShellExecute = false,
-            RedirectStandardInput = true,
-            CreateNoWindow = true
-        });
-        var frames = encoder.StandardInput.BaseStream;
-
-        PeldaRelEditor.Editor.CameraModule.OnBeginRenderOutput();
-        Time.captureFramerate = fps;
+        capture._renderSize = new Vector2(config.Width, config.Height);
+        capture._frameRate = config.frameRate;
+        editor.CameraModule.OnBeginRenderOutput();
+        Time.captureFramerate = (int)config.frameRate;
         Player.Replay();
-        try
+        bool started = capture.StartCapture();
+        // The frame in which the player reaches the end is still captured, at the end of that
+        // frame; the capture stops on the next one.
+        bool ended = false;
+        while (started && !cancelled && !ended)
         {
-            while (true)
-            {
-                yield return new WaitForEndOfFrame();
-                RenderFrame(cameras, target, frame);
-                var bytes = frame.GetRawTextureData();
-                frames.Write(bytes, 0, bytes.Length);
-                if (config.endPointChecker())
-                {
-                    break;
-                }
-            }
-        }
-        finally
-        {
-            Time.captureFramerate = 0;
-            PeldaRelEditor.Editor.CameraModule.OnEndRenderOutput();
-            RenderTexture.ReleaseTemporary(target);
-            frames.Close();
-        }
-        while (!encoder.HasExited)
-        {
+            ended = config.endPointChecker();
             yield return null;
         }
+        if (cancelled)
+        {
+            capture.CancelCapture();
+            Player.Stop();
+        }
+        else
+        {
+            capture.StopCapture();
+        }
+        Time.captureFramerate = 0;
+        editor.CameraModule.OnEndRenderOutput();
         isRenderingVideo = false;
+        string video = capture.LastFilePath;
+        if (cancelled || !started || !File.Exists(video))
+        {
+            Stop();
+            if (!cancelled)
+            {
+                box.PrintResult(false, "视频渲染失败", editor.Output.CancelAndCloseMessageBox, editor.Output.RetryInSecounds);
+            }
+            yield break;
+        }
 
         string audio = null;
         if (isAddingAudio)
@@ -113,7 +108,7 @@ public class VideoOutputManager
             : $"-i \"{Path.GetFullPath(audio)}\" -c:v copy -c:a {(config.audioType == audioType.mp3 ? "libmp3lame" : "aac")} -shortest";
         var muxer = Process.Start(new ProcessStartInfo(new FileInfo(FFMPEG).FullName)
         {
-            Arguments = $"-y -i \"{videoOnly}\" {audioArgs} \"{Path.GetFullPath(output)}\"",
+            Arguments = $"-y -i \"{video}\" {audioArgs} \"{Path.GetFullPath(output)}\"",
             UseShellExecute = false,
             CreateNoWindow = true
         });
@@ -121,7 +116,13 @@ public class VideoOutputManager
         {
             yield return null;
         }
-        File.Delete(videoOnly);
+        File.Delete(video);
+        if (muxer.ExitCode != 0)
+        {
+            Stop();
+            box.PrintResult(false, "视频文件无法写入:\n" + output, editor.Output.CancelAndCloseMessageBox, editor.Output.RetryInSecounds);
+            yield break;
+        }
         VideoOutputUtil.UpdateProgress(1f, false);
 
         result.captureFile = Path.GetFullPath(output);
@@ -129,28 +130,13 @@ public class VideoOutputManager
     }
 
     /// <summary>
-    /// Draws the cameras in order into the target, a camera that does not clear to the skybox
-    /// drawing over the one before it, and reads the target into the frame.
+    /// Ends an export that did not finish: the flags are cleared and the views go back to editing.
     /// </summary>
-    private static void RenderFrame(Camera[] cameras, RenderTexture target, Texture2D frame)
+    private static void Stop()
     {
-        foreach (var camera in cameras)
-        {
-            var cachedTarget = camera.targetTexture;
-            var cachedFlags = camera.clearFlags;
-            if (camera.clearFlags != CameraClearFlags.Skybox)
-            {
-                camera.clearFlags = CameraClearFlags.Nothing;
-            }
-            camera.targetTexture = target;
-            camera.Render();
-            camera.targetTexture = cachedTarget;
-            camera.clearFlags = cachedFlags;
-        }
-        var active = RenderTexture.active;
-        RenderTexture.active = target;
-        frame.ReadPixels(new Rect(0, 0, target.width, target.height), 0, 0);
-        frame.Apply();
-        RenderTexture.active = active;
+        VideoOutputUtil.isVideoRendering = false;
+        isRenderingVideo = false;
+        isAddingAudio = false;
+        PeldaRelEditor.Editor.Output.afterVideoRendering.Invoke();
     }
 }

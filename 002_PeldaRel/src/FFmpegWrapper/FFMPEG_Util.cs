@@ -274,7 +274,7 @@ namespace FFmpegWrapper
 
         private static string get_ffmpeg_tools()
         {
-            FileInfo archor = new FileInfo(@"Managed\ffmpeg.exe");
+            FileInfo archor = new FileInfo(@"Managed/ffmpeg.exe");
             return archor.FullName;
         }
         /// <summary>

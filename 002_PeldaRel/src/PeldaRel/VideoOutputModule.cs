@@ -15,6 +15,8 @@ namespace PeldaRel
 
         VisionVideoCapturePro capture;
 
+        internal VisionVideoCapturePro Capture => capture;
+
         public UnityEvent
             beforeVideoRendering = new UnityEvent(),
             afterVideoRendering = new UnityEvent();

@@ -292,8 +292,8 @@ namespace PeldaRel.UI
         {
             if (!string.IsNullOrWhiteSpace(path))
             {
-                // Forward slashes become backslashes so the shown path uses Windows separators.
-                path = path.Replace('/', '\\');
+                // Forward slashes become the system's separators, backslashes on Windows.
+                path = path.Replace('/', Path.DirectorySeparatorChar);
                 EvravelDebug.Log("修改保存路径为:"+path, "#0F0");
                 exportPreview.exportPreviewBar.SetUrl(path);
             }

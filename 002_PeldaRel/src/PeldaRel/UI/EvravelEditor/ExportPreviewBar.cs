@@ -22,10 +22,10 @@ namespace PeldaRel.UI.EvravelEditor
         public UnityEvent unityEvent = new UnityEvent();
         internal ExportPreview exportPreview;
         /// <summary>
-        /// Requires a drive root like C:\ followed by backslash-separated names of word characters,
-        /// CJK letters, spaces and a set of punctuation.
+        /// Requires a root, a drive like C:\ (or / where the system has no drives), followed by
+        /// separated names of word characters, CJK letters, spaces and a set of punctuation.
         /// </summary>
-        const string pathPattern = @"^([a-zA-Z]:\\)([-\u4e00-\u9fa5\w\s.()~!@#$%^&()\[\]{}+=]+\\?)*$";
+        const string pathPattern = @"^([a-zA-Z]:\\|/)([-\u4e00-\u9fa5\w\s.()~!@#$%^&()\[\]{}+=]+[\\/]?)*$";
         public Button.ButtonClickedEvent onClick => button.onClick;
 
         protected override void Start()
