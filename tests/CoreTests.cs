@@ -356,6 +356,7 @@ public class RuntimeLogTests
     {
         using (var dir = new TempWorkDir())
         {
+            Directory.CreateDirectory("Runtime Log"); // made by the first log of the run, in the working folder of then
             LogHandler.Application_logMessageReceived("plain note", "", UnityEngine.LogType.Log);
             LogHandler.Application_logMessageReceived("it broke", "at Somewhere()", UnityEngine.LogType.Error);
             string Read(string pattern) => File.ReadAllText(Assert.Single(Directory.GetFiles(dir.Path, pattern, SearchOption.AllDirectories)));
