@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PeldaRel;
+using PeldaRel.Decomposing;
 using PeldaRel.FIleBrowser;
 using PeldaRel.UI;
 using UnityEngine;
@@ -148,5 +149,26 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.Null(chosen);
         Assert.False(browser.Element.gameObject.activeSelf);
         Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+    }
+
+    [Fact]
+    public void FilesThatAreNotProjectsFailThroughTheLoadingScreenBackToTheHomePage()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        var text = Path.Combine(dir, "notes.vscene");
+        File.WriteAllText(text, "just some text");
+        var empty = Path.Combine(dir, "empty.vscene");
+        File.WriteAllBytes(empty, new byte[0]);
+        SLModule.SetSaveFileName("");
+        foreach (var file in new[] { text, empty })
+        {
+            logs.Clear();
+            SceneMgr.LoadProjectExtra(file, false);
+            Assert.True(PlayerLoop.RunUntil(() => UIMgr.Homepage != null, 20), string.Join("\n", logs));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<PeldaRel.Decomposing.ProjectExtra>());
+            Assert.Contains(logs, l => l.Contains("您正在尝试打开不支持的文件"));
+            Assert.Equal("", ProjectExtra.markAsToLoad);
+        }
+        Assert.True(string.IsNullOrEmpty(new SLModule().GetSavePath()));
     }
 }

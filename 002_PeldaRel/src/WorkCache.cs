@@ -259,9 +259,9 @@ public class WorkCache : Ifio
     //根据相对路径, 分析并找到此目录对应的对象
     VisionFolder AnalyzeFolder(string path)
     {
-        // Only backslash is split on, so the relative path must use that separator; the last part
-        // is the file name and is not walked, which is why the loop stops one short of the length.
-        var pathParts = path.Split('\\');
+        // The last part is the file name and is not walked, which is why the loop stops one short
+        // of the length.
+        var pathParts = path.Split('\\', '/');
         var index = pathParts.Length - 1;
 
         var folder = Root;

@@ -525,12 +525,11 @@ namespace PeldaRel
 
         /// <summary>
         /// Walks or creates one folder per segment except the last, which is the file name. For
-        /// example, "roles\a\b.x" ends at root/roles/a. Only '\' separates segments, so a name
-        /// without one resolves to root.
+        /// example, "roles\a\b.x" ends at root/roles/a; a name without a separator resolves to root.
         /// </summary>
         VisionFolder AnalyzeFolder(string path, VisionFolder root)
         {
-            string[] split = path.Split('\\');
+            string[] split = path.Split('\\', '/');
             int length = split.Length - 1;
             VisionFolder lastFolder = root;
             for (int i = 0; i < length; i++)
