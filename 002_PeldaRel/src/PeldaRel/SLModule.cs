@@ -157,6 +157,7 @@ namespace PeldaRel
                     projectSaver.Save(lastSaveName);
 
                     SaveSceneViewAsThumbnail(Path.GetFileNameWithoutExtension(newName));
+                    AddToRecentProjects(lastSaveName);
                 }
                 //否则提示用户保存被取消啦.
                 else
@@ -189,6 +190,7 @@ namespace PeldaRel
                             lastSaveName = newSaveName;
                             projectSaver.Save(lastSaveName);
                             SaveSceneViewAsThumbnail(Path.GetFileNameWithoutExtension(lastSaveName));
+                            AddToRecentProjects(lastSaveName);
                         }
 
                     }
@@ -198,7 +200,27 @@ namespace PeldaRel
             {
                 projectSaver.Save(lastSaveName);
                 SaveSceneViewAsThumbnail(Path.GetFileNameWithoutExtension(lastSaveName));
+                AddToRecentProjects(lastSaveName);
             }
+        }
+
+        /// <summary>
+        /// The saved project goes to the home page's recent projects (one record per name, as the
+        /// home page keeps them), with the scene view's capture as its thumbnail.
+        /// </summary>
+        static void AddToRecentProjects(string file)
+        {
+            var name = Path.GetFileNameWithoutExtension(file);
+            var history = Path.Combine(Storage.Temp, "History");
+            Storage.EnsureFolder(history);
+            var record = new UI.Home.RecentProjectData
+            {
+                Name = name,
+                WriteTime = DateTime.Now,
+                ThumbnailFilePath = Path.Combine(Storage.Temp, "Thumbnail", Storage.EnsureExtension(name, "jpg")),
+                ProjectFilePath = file
+            };
+            File.WriteAllText(Path.Combine(history, name + ".json"), LitJson.JsonMapper.ToJson(record));
         }
 
         /// <summary>
