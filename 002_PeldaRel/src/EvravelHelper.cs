@@ -25,10 +25,12 @@ public static class EvravelHelper
     }
 
     /// <summary>
-    /// True when the asset service answered with code "ok" (any letter case).
+    /// True when the response holds a result and no error message: a failed request or parse
+    /// (EvravelNetworkUtil.LoadAssets) or the service's refusal sets msg, and the merged answer of
+    /// a search (ResourcePanelBehaviour) has a result and an empty msg but no code.
     /// </summary>
     public static bool isOk(this AnimizQueryResponse response)
     {
-        return response != null && string.Equals(response.code?.ToLower(), "ok");
+        return response?.data != null && string.IsNullOrEmpty(response.msg);
     }
 }

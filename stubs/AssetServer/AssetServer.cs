@@ -26,6 +26,8 @@ namespace AssetServer
         readonly HttpListener listener = new HttpListener();
         readonly string content;
         public string Address { get; }
+        /// <summary>The paths and queries asked, in order.</summary>
+        public readonly List<string> Asked = new List<string>();
 
         /// <summary>Starts serving the content folder on 127.0.0.1:port.</summary>
         public Server(int port, string contentFolder)
@@ -76,6 +78,7 @@ namespace AssetServer
                 var host = "http://" + request.Url.Authority;
                 var parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                 Console.WriteLine($"[asset server] {request.HttpMethod} {request.Url.PathAndQuery}");
+                lock (Asked) Asked.Add(request.HttpMethod + " " + request.Url.PathAndQuery);
                 if (parts.Length == 2 && parts[0] == "categories")
                     Json(response, Kind(parts[1]) == null ? NotFound(parts[1]) : Ok(new { categories = Categories(parts[1]).Select((c, i) => new { id = (i + 1).ToString(), name = c }) }));
                 else if (parts.Length == 2 && parts[0] == "assets")

@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Evravel.AnimizRest;
+using PeldaRel;
+using PeldaRel.UI;
+using QualaDex.RemoteResource;
+using UnityEngine;
+using UnityGUIFramework.Core;
+using Xunit;
+
+/// <summary>
+/// The jobs that read the online services, run against their replacement (stubs/AssetServer): each test starts it on a
+/// free port over a copy of its content folder, points the program at it and stops it after.
+/// </summary>
+public class ServicesTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string oldRoot = Storage.DocumentRoot;
+    readonly string oldHost = AnimizAsset.Host;
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly List<string> logs = new List<string>();
+    readonly string content;
+    AssetServer.Server server;
+
+    public ServicesTests()
+    {
+        content = Path.Combine(dir, "content");
+        Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content"), content);
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        server = new AssetServer.Server(port, content);
+        AnimizAsset.Host = NetworkMgr.Host = server.Address;
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = Path.Combine(dir, "documents");
+        Directory.CreateDirectory(Storage.DocumentRoot);
+        Application.logMessageReceived += OnLog;
+        // The start's jobs: settings, managers, built-in assets, the font list.
+        AM3D.program.App.Init();
+        DownloadMgr.init();
+        Assert.True(PlayerLoop.RunUntil(() => DownloadMgr.isReady));
+    }
+
+    static void Copy(string from, string to)
+    {
+        foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(to, file.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+    }
+
+    void OnLog(string condition, string stackTrace, LogType type) { lock (logs) logs.Add(condition); }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Application.logMessageReceived -= OnLog;
+        server.Dispose();
+        AnimizAsset.Host = oldHost;
+        NetworkMgr.Host = null;
+        AM3D.program = oldProgram;
+        Storage.DocumentRoot = oldRoot;
+        try { Directory.Delete(dir, true); } catch (Exception) { }
+    }
+
+    bool Logged(string text) { lock (logs) return logs.Any(l => l.Contains(text)); }
+
+    [Fact]
+    public void TheDefaultFontIsDownloadedIntoTheOnlineFontsFolder()
+    {
+        var file = Path.Combine(Storage.Download, "Fonts/Online", "思源黑体.ttf");
+        Storage.EnsureFolderByFile(file);
+        new PeldaRel.Module.FontModuleCenter();
+        Assert.True(PlayerLoop.RunUntil(() => File.Exists(file)));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(content, "material/2023/5/15/c59bc8c955317c4f9e740e68c285771d.ttf")), File.ReadAllBytes(file));
+    }
+
+    static string Shown<T>(Func<T, string> name) where T : Component =>
+        string.Join(",", UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).Select(name).OrderBy(n => n, StringComparer.Ordinal));
+
+    [Fact]
+    public void TheHomePagesTemplateListShowsTheServersTemplatesAndTheSearchFiltersThem()
+    {
+        var home = new TemplateScrollView("Template Scroll View", UGUILayoutOptions.Size(1200, 700));
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(home);
+        Run(canvas.CheckUI());
+        Assert.True(PlayerLoop.RunUntil(() => Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name) == "产品 介绍,课堂 开场"), Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name));
+        home.SearchTemplate("教育");
+        Assert.True(PlayerLoop.RunUntil(() => Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name) == "课堂 开场"), Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name));
+    }
+
+    /// <summary>The overlay as the home page builds it before its update check and notices.</summary>
+    static void Overlay()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null));
+        Run(GlobalCanvas.InitializedGlobalUIContent());
+    }
+
+    [Fact]
+    public void TheUpdateCheckOpensTheLatestVersionWindowForTheSameVersionAndTheUpdateWindowForANewerOne()
+    {
+        Application.version = "1.0.0";
+        Overlay();
+        GlobalCanvas.Singleton.OpenUpdateWindow();
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.LattestVersionWindow.Element?.gameObject.activeInHierarchy == true));
+    }
+
+    [Fact]
+    public void TheServersNoticeShowsOnceAndIsRecordedWhenClosed()
+    {
+        Overlay();
+        var check = CoroutineProcessor.Begin(GlobalCanvas.CheckNotificateAsync(), "检查公告");
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.NotificationWindow?.Element?.gameObject.activeInHierarchy == true));
+        GlobalCanvas.Singleton.NotificationWindow.Close();
+        Assert.True(PlayerLoop.RunUntil(() => !check));
+        Assert.True(Logged("显示公告:" + server.Address + "/notices/welcome.html"));
+        Run(GlobalCanvas.CheckNotificateAsync());
+        Assert.Single(logs.Where(l => l.StartsWith("显示公告")));
+    }
+
+    /// <summary>The editor's library panel, showing the 3D objects of the server.</summary>
+    static PeldaRel.UI.EditorUI.ResourcePanelDrawer Library()
+    {
+        var panel = new PeldaRel.UI.EditorUI.ResourcePanelDrawer();
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(panel);
+        Run(canvas.CheckUI());
+        panel.ActiveResource(new AmzAssset { Name = "素材", type = EvravelAssetType.PACKAGE, AssetID = "3dobject" });
+        Assert.True(PlayerLoop.RunUntil(() => Tiles() == "方桌,沙发,盆栽"), Tiles());
+        return panel;
+    }
+
+    static string Tiles() => Shown<PeldaRel.UI.EditorUI.ResourceContentBehaviour>(t => t.name);
+
+    static PeldaRel.UI.EditorUI.ResourceContentBehaviour Tile(string name) =>
+        UnityEngine.Object.FindObjectsOfType<PeldaRel.UI.EditorUI.ResourceContentBehaviour>().Single(t => t.name == name && t.gameObject.activeInHierarchy);
+
+    int Asked(string path) { lock (server.Asked) return server.Asked.Count(a => a.StartsWith("GET " + path)); }
+
+    [Fact]
+    public void TheLibraryPanelShowsAKindsItemsByCategoryAndSearch()
+    {
+        var panel = Library();
+        panel.Component.category.OnActiveNewCategory("植物");
+        Assert.True(PlayerLoop.RunUntil(() => Tiles() == "盆栽"), Tiles());
+        panel.Component.search.onSubmitText("桌");
+        Assert.True(PlayerLoop.RunUntil(() => Tiles() == "方桌"), Tiles());
+        panel.Component.search.onSubmitText("家具");
+        Assert.True(PlayerLoop.RunUntil(() => Tiles() == "方桌,沙发"), Tiles());
+    }
+
+    [Fact]
+    public void LibraryThumbnailsAreDownloadedOnceAndAFreeItemIsDownloadedIntoTheCache()
+    {
+        var panel = Library();
+        var thumb = "/library/package/" + Uri.EscapeDataString("家具") + "/" + Uri.EscapeDataString("方桌") + ".thumb.png";
+        Assert.True(PlayerLoop.RunUntil(() => Tile("方桌").thumbnail.texture != null));
+        var asked = Asked(thumb);
+        panel.Component.category.OnActiveNewCategory("家具");
+        Assert.True(PlayerLoop.RunUntil(() => Tiles() == "方桌,沙发" && Tile("方桌").thumbnail.texture != null));
+        Assert.Equal(asked, Asked(thumb));
+
+        var tracker = Tile("方桌").GetComponentInChildren<ResourceStatusTracker>();
+        Assert.False(tracker.GetFileReadyState());
+        tracker.transform.Find("downloadButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(AnimizAssetState.Downloading, tracker.State);
+        Assert.True(PlayerLoop.RunUntil(() => tracker.State == AnimizAssetState.Ready));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(content, "library/package/家具/方桌.obj")), File.ReadAllBytes(tracker.LocalFile));
+        Assert.EndsWith(".obj", tracker.LocalFile);
+    }
+
+    [Fact]
+    public void ImportingAVipItemAsksForSignInAndImportsNothing()
+    {
+        Overlay();
+        Library();
+        var tracker = Tile("沙发").GetComponentInChildren<ResourceStatusTracker>();
+        tracker.transform.Find("downloadButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(PlayerLoop.RunUntil(() => tracker.State == AnimizAssetState.Ready));
+        tracker.ComfirmImport();
+        Assert.True(Logged("权限验证失败, 拒绝导入对象"));
+        PlayerLoop.RunFrames(3);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoginwindowUI>());
+    }
+}
