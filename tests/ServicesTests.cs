@@ -75,14 +75,23 @@ public class ServicesTests : EngineTest, IDisposable
     bool Logged(string text) { lock (logs) return logs.Any(l => l.Contains(text)); }
 
     [Fact]
-    public void TheDefaultFontIsDownloadedIntoTheOnlineFontsFolder()
+    public void TheFontJobsFillTheFontListsFromTheServerAndDownloadTheDefaultFont()
     {
+        var en = VisionFontSelector.GetFontTemplistLocation_En();
+        Assert.True(PlayerLoop.RunUntil(() => File.Exists(en)));
+        string Names(string file) => string.Join(",", VisionHelper.ToObject<AnimizAssetInfo[]>(File.ReadAllText(file)).Select(f => f.name));
+        Assert.Equal("思源黑体", Names(VisionFontSelector.GetFontTemplistLocation_Cn()));
+        Assert.Equal("Arial", Names(en));
+
         var file = Path.Combine(Storage.Download, "Fonts/Online", "思源黑体.ttf");
         Storage.EnsureFolderByFile(file);
         new PeldaRel.Module.FontModuleCenter();
         Assert.True(PlayerLoop.RunUntil(() => File.Exists(file)));
         Assert.Equal(File.ReadAllBytes(Path.Combine(content, "material/2023/5/15/c59bc8c955317c4f9e740e68c285771d.ttf")), File.ReadAllBytes(file));
     }
+
+    static bool Showing(string text) =>
+        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Any(t => t.gameObject.activeInHierarchy && t.text.Contains(text));
 
     static string Shown<T>(Func<T, string> name) where T : Component =>
         string.Join(",", UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).Select(name).OrderBy(n => n, StringComparer.Ordinal));
@@ -191,5 +200,69 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.True(Logged("权限验证失败, 拒绝导入对象"));
         PlayerLoop.RunFrames(3);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoginwindowUI>());
+    }
+
+    [Fact]
+    public void ATemplateIsDownloadedOnceIntoTheTemplateFolder()
+    {
+        var home = new TemplateScrollView("Template Scroll View", UGUILayoutOptions.Size(1200, 700));
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(home);
+        Run(canvas.CheckUI());
+        PeldaRel.UI.Home.TemplateItemUI Item() => UnityEngine.Object.FindObjectsOfType<PeldaRel.UI.Home.TemplateItemUI>().SingleOrDefault(t => t.name == "产品 介绍" && t.gameObject.activeInHierarchy);
+        Assert.True(PlayerLoop.RunUntil(() => Item() != null));
+        var url = "/library/template/" + Uri.EscapeDataString("商务") + "/" + Uri.EscapeDataString("产品 介绍") + ".vscene";
+        var file = Path.Combine(Storage.Download, "Template", Path.GetFileName(server.Address + url));
+        Item().OnDownload();
+        Assert.True(PlayerLoop.RunUntil(() => File.Exists(file)));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(content, "library/template/商务/产品 介绍.vscene")), File.ReadAllBytes(file));
+        Assert.True(PlayerLoop.RunUntil(() => Item().transform.Find("openButton").gameObject.activeSelf));
+        Assert.Equal(1, Asked(url));
+    }
+
+    [Fact]
+    public void TheStartsUpdateCheckOpensTheUpdateWindowForANewerVersion()
+    {
+        Application.version = "1.0.0";
+        File.WriteAllText(Path.Combine(content, "update/version.txt"), "1.2.0\n");
+        Overlay();
+        CoroutineProcessor.Begin(GlobalCanvas.CheckUpdatesAsync(), "检查软件更新");
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.UpdateWindow.Element?.gameObject.activeInHierarchy == true));
+    }
+
+    [Fact]
+    public void WithTheServerStoppedTheTemplatesTheUpdateCheckAndTheNoticesEndInTheirErrorPaths()
+    {
+        server.Dispose();
+        Overlay();
+        var home = new TemplateScrollView("Template Scroll View", UGUILayoutOptions.Size(1200, 700));
+        var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+        canvas.AddElements(home);
+        Run(canvas.CheckUI());
+        Assert.True(PlayerLoop.RunUntil(() => Logged("获取模板分类错误")));
+        Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<PeldaRel.UI.Home.ReloadButtonUI>()?.gameObject.activeInHierarchy == true));
+        Run(GlobalCanvas.CheckUpdatesAsync());
+        Assert.True(PlayerLoop.RunUntil(() => Showing("无法连接到互联网，检查更新失败")));
+        Run(GlobalCanvas.CheckNotificateAsync());
+        Assert.True(PlayerLoop.RunUntil(() => Showing("无法连接到互联网，获取公告信息失败")));
+        Assert.Null(GlobalCanvas.Singleton.NotificationWindow);
+    }
+
+    [Fact]
+    public void AMissingKindAndABrokenNoticesFileGoThroughTheCodesErrorPaths()
+    {
+        string error = null;
+        AnimizHelper.DownloadCategory(new AnimizAsset("nothing"), (r, e) => error = e);
+        Assert.True(PlayerLoop.RunUntil(() => error != null));
+        Assert.Contains("404", error);
+
+        var broken = Path.Combine(content, "broken", "api", "notification", "api.json");
+        Directory.CreateDirectory(Path.GetDirectoryName(broken));
+        File.WriteAllText(broken, "[{\"id\":");
+        NetworkMgr.Host = server.Address + "/broken";
+        Overlay();
+        Run(GlobalCanvas.CheckNotificateAsync());
+        Assert.True(Logged("公告数据转换异常"));
+        Assert.Null(GlobalCanvas.Singleton.NotificationWindow);
     }
 }
