@@ -1,7 +1,7 @@
 // Stand-in for the vendor's online services that the program reads without signing in: the asset
 // library (categories and queries per asset kind), the home page's templates, the fonts, the update
 // check and the notices. An HTTP server on 127.0.0.1 that computes every answer from its content
-// folder (see README and content/README.md):
+// folder (see README):
 //   GET  /categories/{code}                 the sub-folders of library/{code}
 //   GET  /assets/{code}?keyword&contain&category&page&pagesize   a page of the kind's items
 //   GET  /api/notification/api.json         the notices of notices.txt
