@@ -42,9 +42,8 @@ public class ServicesTests : EngineTest, IDisposable
         Storage.DocumentRoot = Path.Combine(dir, "documents");
         Directory.CreateDirectory(Storage.DocumentRoot);
         Application.logMessageReceived += OnLog;
-        // The start's jobs: settings, managers, built-in assets, the font list.
+        // The start's jobs: settings, managers (the network manager's downloader), built-in assets, the font list.
         AM3D.program.App.Init();
-        DownloadMgr.init();
         Assert.True(PlayerLoop.RunUntil(() => DownloadMgr.isReady));
     }
 
@@ -118,7 +117,7 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheUpdateCheckOpensTheLatestVersionWindowForTheSameVersionAndTheUpdateWindowForANewerOne()
     {
-        Application.version = "1.0.0";
+        Application.version = "1.0.0.0 Release";
         Overlay();
         GlobalCanvas.Singleton.OpenUpdateWindow();
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.LattestVersionWindow.Element?.gameObject.activeInHierarchy == true));
@@ -223,8 +222,8 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheStartsUpdateCheckOpensTheUpdateWindowForANewerVersion()
     {
-        Application.version = "1.0.0";
-        File.WriteAllText(Path.Combine(content, "update/version.txt"), "1.2.0\n");
+        Application.version = "1.0.0.0 Release";
+        File.WriteAllText(Path.Combine(content, "update/version.txt"), "1.2.0.0\n");
         Overlay();
         CoroutineProcessor.Begin(GlobalCanvas.CheckUpdatesAsync(), "检查软件更新");
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.UpdateWindow.Element?.gameObject.activeInHierarchy == true));

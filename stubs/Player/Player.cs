@@ -41,7 +41,7 @@ static class Player
         s_Frames = Arg(args, "--frames", -1);
         var script = Array.IndexOf(args, "--script") is int at && at >= 0 && at + 1 < args.Length ? System.IO.File.ReadAllLines(args[at + 1]) : null;
         Application.productName = "PeldaRel";
-        Application.version = "1.0.0";
+        Application.version = "1.0.0.0 Release";   // the player settings' version, in the form the program reads (numbers, then the build state)
         Screen.SetResolution(Arg(args, "-screen-width", Screen.width), Arg(args, "-screen-height", Screen.height), false);
         Stub_CreateWindow(Application.productName, Screen.width, Screen.height);
 

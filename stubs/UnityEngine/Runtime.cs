@@ -13,7 +13,8 @@ namespace UnityEngine
     {
         static void Write(LogType type, string text, string stack)
         {
-            Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}");
+            // A log written once the console has closed (a finalizer at exit) is lost.
+            try { Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}"); } catch (NotSupportedException) { }
             Application.RaiseLog(text, stack ?? "", type);
         }
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", null);

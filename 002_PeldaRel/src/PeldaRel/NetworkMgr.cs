@@ -26,6 +26,8 @@ namespace PeldaRel
             var i = Array.IndexOf(args, "-assethost");
             if (i >= 0 && i + 1 < args.Length) host = args[i + 1];
             if (!string.IsNullOrEmpty(host)) AnimizAsset.Host = Host = host.TrimEnd('/');
+            // The downloader of the files, thumbnails and templates that the services name.
+            DownloadMgr.init();
             isReady = true;
         }
     }
