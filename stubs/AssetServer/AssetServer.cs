@@ -1,7 +1,7 @@
 // Stand-in for the vendor's online services that the program reads without signing in: the asset
 // library (categories and queries per asset kind), the home page's templates, the fonts, the update
 // check and the notices. An HTTP server on 127.0.0.1 that computes every answer from its content
-// folder (see README and content/README.md):
+// folder (see README):
 //   GET  /categories/{code}                 the sub-folders of library/{code}
 //   GET  /assets/{code}?keyword&contain&category&page&pagesize   a page of the kind's items
 //   GET  /api/notification/api.json         the notices of notices.txt
@@ -26,6 +26,8 @@ namespace AssetServer
         readonly HttpListener listener = new HttpListener();
         readonly string content;
         public string Address { get; }
+        /// <summary>The paths and queries asked, in order.</summary>
+        public readonly List<string> Asked = new List<string>();
 
         /// <summary>Starts serving the content folder on 127.0.0.1:port.</summary>
         public Server(int port, string contentFolder)
@@ -76,6 +78,7 @@ namespace AssetServer
                 var host = "http://" + request.Url.Authority;
                 var parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                 Console.WriteLine($"[asset server] {request.HttpMethod} {request.Url.PathAndQuery}");
+                lock (Asked) Asked.Add(request.HttpMethod + " " + request.Url.PathAndQuery);
                 if (parts.Length == 2 && parts[0] == "categories")
                     Json(response, Kind(parts[1]) == null ? NotFound(parts[1]) : Ok(new { categories = Categories(parts[1]).Select((c, i) => new { id = (i + 1).ToString(), name = c }) }));
                 else if (parts.Length == 2 && parts[0] == "assets")
