@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityWebRequest (UnityEngine.UnityWebRequestModule and its Audio, Texture and
 // AssetBundle parts): the request runs on HttpClient in the background (a file:// address or a plain
 // path is read from disk), and its operation completes on the main thread at the next frame. The
-// download handler then makes its content: bytes, a file, a texture, a WAV audio clip (other audio
-// formats give a clip without samples) or an asset bundle.
+// download handler then makes its content: bytes, a file, a texture, an audio clip (a WAV or MPEG body
+// is decoded, other audio formats give a clip without samples) or an asset bundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -63,9 +63,10 @@ namespace UnityEngine.Networking
         {
             base.Complete(request, body);
             if (request.error != null) return;
-            audioClip = (m_Type == AudioType.WAV || m_Type == AudioType.UNKNOWN ? AudioClip.FromWav(body) : null)
-                        ?? AudioClip.Create(Path.GetFileNameWithoutExtension(request.url ?? ""), 0, 1, 44100, false);
-            if (string.IsNullOrEmpty(audioClip.name)) audioClip.name = Path.GetFileNameWithoutExtension(request.url ?? "");
+            var name = Path.GetFileNameWithoutExtension(request.url ?? "");
+            var decodable = m_Type == AudioType.WAV || m_Type == AudioType.MPEG || m_Type == AudioType.UNKNOWN;
+            audioClip = decodable ? AudioClipDecoding.Decode(body, name) : AudioClip.Create(name, 0, 1, 44100, false);
+            if (audioClip == null) throw new InvalidDataException("Cannot create FMOD::Sound instance for clip \"" + name + "\" (FMOD error: Unsupported file or audio format.)");
         }
         public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?.audioClip;
     }

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using NAudio.Wave;
+using PeldaRel.Medias.Audio;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The sound jobs that run without the editor page, each in a temp working folder laid out as the program's install
+/// folder (Managed/ffmpeg.exe runs Debian's ffmpeg; the mixing tool and the bundled files beside the program). The
+/// audio files are made by ffmpeg.
+/// </summary>
+public class AudioTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "audio-tests-" + Guid.NewGuid().ToString("N"));
+    readonly string oldDir = Environment.CurrentDirectory;
+
+    public AudioTests()
+    {
+        Directory.CreateDirectory(Path.Combine(dir, "Managed"));
+        Directory.CreateDirectory(Path.Combine(dir, "Temp"));
+        Environment.CurrentDirectory = dir;
+        Run("ln", $"-s /usr/bin/ffmpeg \"{Path.Combine(dir, "Managed", "ffmpeg.exe")}\"");
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Managed", "MixingAudio.exe"), Path.Combine(dir, "Managed", "MixingAudio.exe"));
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Environment.CurrentDirectory = oldDir;
+        Directory.Delete(dir, true);
+    }
+
+    static void Run(string file, string args)
+    {
+        var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardError = true });
+        p.StandardError.ReadToEnd();
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    /// <summary>A stereo 44.1 kHz tone of the given seconds, written by ffmpeg in the format of the file's extension.</summary>
+    string Tone(string file, double seconds)
+    {
+        Run("/usr/bin/ffmpeg", $"-hide_banner -loglevel error -f lavfi -i sine=frequency=440:duration={seconds} -ac 2 -ar 44100 \"{file}\"");
+        return file;
+    }
+
+    /// <summary>The root mean square of the samples between the two times.</summary>
+    static double Level(AudioFileReader wave, double from, double to)
+    {
+        wave.CurrentTime = TimeSpan.FromSeconds(from);
+        var samples = new float[(int)((to - from) * wave.WaveFormat.SampleRate) * wave.WaveFormat.Channels];
+        var n = wave.Read(samples, 0, samples.Length);
+        return Math.Sqrt(samples.Take(n).Sum(x => (double)x * x) / n);
+    }
+
+    [Fact]
+    public void MixDownPlacesAnMp3AndAWavAtTheirStartsWithTheirVolumes()
+    {
+        Tone("Temp/song.mp3", 2);
+        Tone("Temp/tone.wav", 1);
+        AudioMixNAudio.Process(new List<AudioMixOption>
+        {
+            new AudioMixOption("song.mp3", 0) { start = 0, end = 2, volume = 1 },
+            new AudioMixOption("tone.wav", 0) { start = 3, end = 4, volume = 0.5f },
+        });
+        using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
+        {
+            Assert.InRange(mixed.TotalTime.TotalSeconds, 3.95, 4.05);
+            var song = Level(mixed, 0.2, 1.8);
+            Assert.InRange(song, 0.05, 0.15);
+            Assert.InRange(Level(mixed, 2.2, 2.8), 0, 0.001);
+            Assert.InRange(Level(mixed, 3.2, 3.8) / song, 0.45, 0.55);
+        }
+    }
+
+    [Fact]
+    public void TheMixerSelfTestPassesThroughItsOwnCheckAndFailsWithoutTheBundledSilence()
+    {
+        (bool done, string log)? result = null;
+        AudioMixerTest.TestAudioMixxing((done, log) => result = result ?? (done, log));
+        Assert.True(PlayerLoop.RunUntil(() => result != null, 20));
+        Assert.Equal((false, "未能找到静音音频文件, 请检查路径是否正确."), result.Value);
+
+        Directory.CreateDirectory(Path.Combine(dir, "Data_RT", "Bundled"));
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data_RT", "Bundled", "muted.wav"), Path.Combine(dir, "Data_RT", "Bundled", "muted.wav"));
+        result = null;
+        AudioMixerTest.TestAudioMixxing((done, log) => result = result ?? (done, log));
+        Assert.True(PlayerLoop.RunUntil(() => result != null, 20));
+        Assert.Equal((true, "success"), result.Value);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes("Temp\\mxaudio.wav"), 0, 4));
+    }
+}
