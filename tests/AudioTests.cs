@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using NAudio.Wave;
+using PeldaRel;
+using PeldaRel.Common;
+using PeldaRel.UI;
 using PeldaRel.Medias.Audio;
 using UnityEngine;
 using Xunit;
@@ -93,5 +96,45 @@ public class AudioTests : EngineTest, IDisposable
         Assert.True(PlayerLoop.RunUntil(() => result != null, 20));
         Assert.Equal((true, "success"), result.Value);
         Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes("Temp\\mxaudio.wav"), 0, 4));
+    }
+}
+
+/// <summary>The speech jobs up to their sign-in check, on the home page's overlay (nobody signs in here).</summary>
+public class SpeechSignInTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "speech-tests-" + Guid.NewGuid().ToString("N"));
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly string oldRoot = Storage.DocumentRoot;
+
+    public SpeechSignInTests()
+    {
+        Directory.CreateDirectory(dir);
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
+        ResMgr.Init();
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        AM3D.program = oldProgram;
+        Storage.DocumentRoot = oldRoot;
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void AskingForSpeechUnsignedOpensTheSignInWindowAndNoTokenIsMade()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        Assert.False(AccountCenter.IsLogin);
+        GlobalCanvas.Singleton.OpenTTSWindow();
+        PlayerLoop.RunFrames(3);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoginwindowUI>());
+        Assert.False(GlobalCanvas.Singleton.IsTTSPanelRunning);
+        // the speech service's token of a user who has not signed in is empty, and no server is asked for it
+        Assert.Equal("", Evravel.TTS.Data.EvravelUtil.GetToken(AccountCenter.User?.ID.ToString(), _ => { }).data.token);
     }
 }
