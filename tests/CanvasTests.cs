@@ -32,6 +32,9 @@ public class CanvasTests : EngineTest, IDisposable
         CoroutineProcessor.exceptionHandler = handler;
         Storage.DocumentRoot = dir;
         Environment.CurrentDirectory = dir;
+        // as the program's start does
+        ResMgr.Init();
+        ShaderProperty.Touch();
     }
 
     void IDisposable.Dispose()
@@ -257,5 +260,81 @@ public class CanvasTests : EngineTest, IDisposable
         PlayerLoop.RunFrames(1);
         Assert.True(File.Exists(Path.Combine(dir, "Managed", "ColorUsage.dat")));
         Assert.Equal(new[] { Color.green, Color.red }, Shown(RecentColours()));
+    }
+
+    const string RedOutlinedStyle = "{\"Shader\":\"TextMeshPro/Distance Field\",\"Fields\":[{\"FieldName\":\"_FaceColor\",\"Type\":3,\"Value\":\"RGBA(1.000, 0.000, 0.000, 1.000)\"},"
+        + "{\"FieldName\":\"_OutlineColor\",\"Type\":3,\"Value\":\"RGBA(0.000, 0.000, 1.000, 1.000)\"},{\"FieldName\":\"_OutlineWidth\",\"Type\":1,\"Value\":\"0.2\"}]}";
+
+    [Fact]
+    public void ATextTakesItsClipsWordsStyleAndBoxAndSavesItsEditsBackIntoTheClip()
+    {
+        var clip = new TextClip();
+        clip.ExtraData.Text = "你好";
+        clip.ExtraData.FontSize = 30;
+        clip.ExtraData.FontStyle = (int)(TMPro.FontStyles.Bold | TMPro.FontStyles.Italic);
+        clip.ExtraData.Alignment = (int)TMPro.TextAlignmentOptions.Center;
+        clip.ExtraData.Style = RedOutlinedStyle;
+        clip.data = new VisionGraphicData { Size = new Vector2(240, 80), Position = new Vector2(10, 20) };
+        var text = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        text.SetText(clip);
+
+        var tmp = text.TextComponent;
+        Assert.Equal(("你好", 30f, TMPro.FontStyles.Bold | TMPro.FontStyles.Italic, TMPro.TextAlignmentOptions.Center),
+            (tmp.text, tmp.fontSize, tmp.fontStyle, tmp.alignment));
+        // no font named: the default font, with the clip's style on its material
+        Assert.Same(ResMgr.DefaultFont, tmp.font);
+        Assert.Equal(Color.red, tmp.fontMaterial.GetColor("_FaceColor"));
+        Assert.Equal(0.2f, tmp.fontMaterial.GetFloat("_OutlineWidth"));
+        Assert.Equal(new Vector2(240, 80), text.Rect.sizeDelta);
+        Assert.Equal(new Vector2(10, 20), text.Rect.anchoredPosition);
+
+        // typed, restyled, moved and resized, then saved: a new text made from the saved clip looks the same
+        tmp.text = "新的文字";
+        tmp.fontSize = 48;
+        tmp.alignment = TMPro.TextAlignmentOptions.Right;
+        tmp.fontMaterial.SetColor("_FaceColor", Color.green);
+        text.Rect.anchoredPosition = new Vector2(-50, 5);
+        text.Rect.sizeDelta = new Vector2(300, 90);
+        var saved = VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip()));
+        Assert.Equal(("新的文字", 48f, "Right"), (saved.ExtraData.Text, saved.ExtraData.FontSize, saved.ExtraData.AlignmentString));
+        var again = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        again.SetText(saved);
+        Assert.Equal(Color.green, again.TextComponent.fontMaterial.GetColor("_FaceColor"));
+        Assert.Equal(new Color(0, 0, 1), again.TextComponent.fontMaterial.GetColor("_OutlineColor"));
+        Assert.Equal((TMPro.TextAlignmentOptions.Right, TMPro.FontStyles.Bold | TMPro.FontStyles.Italic), (again.TextComponent.alignment, again.TextComponent.fontStyle));
+        Assert.Equal((new Vector2(300, 90), new Vector2(-50, 5)), (again.Rect.sizeDelta, again.Rect.anchoredPosition));
+    }
+
+    [Fact]
+    public void FontsOnThisMachineAreReadyAndAChosenOneIsSetOnTheText()
+    {
+        var online = Path.Combine(Storage.Download, "Fonts", "Online");
+        Directory.CreateDirectory(online);
+        File.WriteAllText(Path.Combine(online, "思源黑体.ttf"), "default font");
+        File.WriteAllText(Path.Combine(online, "站酷黑.ttf"), "a downloaded font");
+        PeldaRel.Common.AssetDatabase.Init();
+        var fonts = new PeldaRel.Module.FontModuleCenter();
+        var here = new Evravel.AnimizRest.AnimizAssetInfo { name = "站酷黑", url = "http://fonts.test/1.ttf" };
+        var away = new Evravel.AnimizRest.AnimizAssetInfo { name = "Arial", url = "http://fonts.test/2.ttf" };
+        Assert.Equal(AnimizAssetState.Ready, fonts.TestAssetState(here));
+        Assert.Equal(AnimizAssetState.Notdownload, fonts.TestAssetState(away));
+        Assert.Equal(AnimizAssetState.Unknow, fonts.TestAssetState(null));
+
+        // the chosen font goes to the text as the text's properties hand it on, and the text is drawn with that file
+        var info = fonts.GetFontInfo(here, true);
+        Assert.Equal(Path.Combine(online, "站酷黑.ttf"), info.SourceFile);
+        var text = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        var clip = new TextClip { data = new VisionGraphicData() };
+        clip.ExtraData.Text = "字";
+        clip.ExtraData.Style = RedOutlinedStyle;
+        clip.ExtraData.FontName = info.DisplayName;
+        clip.ExtraData.FontRefer = info.SourceFile;
+        text.SetText(clip);
+        Assert.Equal(("站酷黑", info.SourceFile), (text.TextComponent.font.name, text.TextComponent.font.sourceFontFile.name));
+        Assert.Equal(info.SourceFile, VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip())).ExtraData.FontRefer);
+        // a font whose file is gone falls back to the default font
+        clip.ExtraData.FontRefer = Path.Combine(online, "gone.ttf");
+        text.SetText(clip);
+        Assert.Same(ResMgr.DefaultFont, text.TextComponent.font);
     }
 }

@@ -4,7 +4,7 @@
 //   .txt .json .bytes .xml .csv  a TextAsset
 //   .png .jpg                    a Texture2D (a Sprite over the whole texture when a Sprite is asked for)
 //   .wav                         an AudioClip
-//   .ttf .otf                    a blank Font named after the file
+//   .ttf .otf                    a blank Font named after the file (a TMP font asset made from it when one is asked for)
 //   .mat                         a Material over the shader its text names
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
@@ -69,6 +69,7 @@ namespace UnityEngine
                 return sprite;
             }
             if (asset is GameObject go && typeof(Component).IsAssignableFrom(wanted)) return go.GetComponent(wanted);
+            if (wanted == typeof(TMPro.TMP_FontAsset) && asset is Font font) return TMPro.TMP_FontAsset.CreateFontAsset(font);
             return null;
         }
 
