@@ -337,4 +337,35 @@ public class CanvasTests : EngineTest, IDisposable
         text.SetText(clip);
         Assert.Same(ResMgr.DefaultFont, text.TextComponent.font);
     }
+
+    [Fact]
+    public void PowerPointImportStopsAtTheSignInCheckAndUploadsNothing()
+    {
+        // a conversion of this deck is already in the download cache
+        var deck = Path.Combine(dir, "课件.pptx");
+        File.WriteAllText(deck, "slides");
+        var cache = Path.Combine(Storage.Download, "PowerPoint");
+        Directory.CreateDirectory(cache);
+        using (var zip = new Ionic.Zip.ZipFile())
+        {
+            zip.AddEntry("ppt-info.json", "{\"count\":0,\"slides\":[]}");
+            zip.Save(Path.Combine(cache, "课件.zip"));
+        }
+
+        var task = new PeldaRel.PowerPoint.LoadPPTTask();
+        task.Args.ppt_file = deck;
+        var seen = new List<string>();
+        task.OnLog = seen.Add;
+        task.OnError = e => seen.Add("error: " + e);
+        task.OnCancelled = () => seen.Add("cancelled");
+        task.OnUploadProgress = task.OnDownloadProgress = p => seen.Add("progress");
+        Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
+        Run(PeldaRel.Module.PowerPointResolved.CreateTTPLoadJob().ProcessingAsync(task));
+
+        Assert.Equal(new[] { "用户未登录", "error: 用户未登录，请先登录后再重新导入PPT。", "cancelled" }, seen);
+        Assert.Equal(PeldaRel.PowerPoint.LoadStatus.Cancelled, task.Status);
+        Assert.Null(task.secssion.policy);
+        Assert.Null(task.Args.zip_package);
+        Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+    }
 }
