@@ -11,15 +11,18 @@ public class HomeTests
     /// <summary>Up to the home page, with the sign-in window open.</summary>
     const string ToTheSignInWindow = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\n";
     const string CloseTheSignInWindow = "click evravel.login.main/Button (UGUI-FW)\nwait-for 初始化主页界面 - 自动登录 finished 600\n";
-    /// <summary>Each message box that the later steps show (failed checks) is confirmed, until the last step.</summary>
-    static readonly string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\n"
-        + string.Concat(Enumerable.Repeat("wait 60\nclick Button-是\n", 3)) + "wait-for 初始化主页界面 - 结束设置 finished 600\n";
+    /// <summary>
+    /// The later steps to the last: the message boxes of the checks that fail here (the notices with no
+    /// server, the free space of drive C:, which Mono does not know) are confirmed.
+    /// </summary>
+    const string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\nwait-for 音频输出功能测试成功 400000\n"
+        + "wait-for The drive name does not exist 400000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished 600\n";
 
     static string Run(string script, Action<string> prepare = null, int exitCode = 0)
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, script);
-        var (code, output) = StartTests.StartPlayer($"--frames 40000 --script \"{file}\"", prepare);
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", prepare);
         File.Delete(file);
         Assert.True(exitCode == code, output);
         return output;

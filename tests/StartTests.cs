@@ -7,14 +7,25 @@ using Xunit;
 public class StartTests
 {
     /// <summary>
-    /// Runs the player as the README's start command does, in a fresh working folder with a fresh
-    /// home folder (the program's settings); prepare may write into the home folder first.
+    /// Runs the player as the README's start command does, in a fresh working folder that holds the
+    /// install folder's data (Data_RT, Managed), with a fresh home folder (the program's settings);
+    /// prepare may write into the home folder first.
     /// </summary>
     internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var home = Path.Combine(dir, "home");
         Directory.CreateDirectory(home);
+        foreach (var folder in new[] { "Data_RT", "Managed" })
+        {
+            var from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(dir, folder, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+        }
         prepare?.Invoke(home);
         var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow {arguments}")
         {
