@@ -18,11 +18,11 @@ public class HomeTests
     const string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\nwait-for 音频输出功能测试成功 400000\n"
         + "wait-for The drive name does not exist 400000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished 600\n";
 
-    static string Run(string script, Action<string> prepare = null, int exitCode = 0)
+    static string Run(string script, Action<string> prepare = null, int exitCode = 0, string assetHost = null)
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, script);
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", prepare);
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", prepare, assetHost);
         File.Delete(file);
         Assert.True(exitCode == code, output);
         return output;
@@ -97,5 +97,22 @@ public class HomeTests
         Assert.Equal("", Names(Dump(output, 3)));
         Assert.Contains("NoProject", Dump(output, 3));
         Assert.Contains("clearAllButton interactable=False", Dump(output, 3));
+    }
+
+    [Fact]
+    public void TheHomeSearchBoxFiltersTheTemplateList()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using (var server = new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content")))
+        {
+            var output = Run(ToTheSignInWindow + CloseTheSignInWindow + "wait-for 可以加载1页 600\ndump Template Scroll View\n"
+                + "type \"主页/TitleBar1/Search Box\" 教育\nwait-for 可以加载1页 600\ndump Template Scroll View\nquit\n", assetHost: server.Address);
+            Assert.Contains("templateName text=\"产品 介绍\"", Dump(output, 0));
+            Assert.Contains("templateName text=\"课堂 开场\"", Dump(output, 1));
+            Assert.DoesNotContain("产品 介绍", Dump(output, 1));
+        }
     }
 }

@@ -9,9 +9,9 @@ public class StartTests
     /// <summary>
     /// Runs the player as the README's start command does, in a fresh working folder that holds the
     /// install folder's data (Data_RT, Managed), with a fresh home folder (the program's settings);
-    /// prepare may write into the home folder first.
+    /// prepare may write into the home folder first; assetHost points the program at a service.
     /// </summary>
-    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null)
+    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var home = Path.Combine(dir, "home");
@@ -35,6 +35,7 @@ public class StartTests
             RedirectStandardError = true,
         };
         info.EnvironmentVariables["HOME"] = home;
+        if (assetHost != null) info.EnvironmentVariables["PELDAREL_ASSET_HOST"] = assetHost;
         using (var p = Process.Start(info))
         {
             var error = p.StandardError.ReadToEndAsync();
