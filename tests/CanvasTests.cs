@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PeldaRel;
+using PeldaRel.Datas;
 using PeldaRel.UI;
 using PeldaRel.UI.ColorUI;
 using UnityEngine;
@@ -35,6 +36,8 @@ public class CanvasTests : EngineTest, IDisposable
         // as the program's start does
         ResMgr.Init();
         ShaderProperty.Touch();
+        FFmpegWrapper.VisionMetaExtension.Touch();
+        PeldaRel.BuildBoard.BuildBoardUtil.Touch();
     }
 
     void IDisposable.Dispose()
@@ -367,5 +370,90 @@ public class CanvasTests : EngineTest, IDisposable
         Assert.Null(task.secssion.policy);
         Assert.Null(task.Args.zip_package);
         Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+    }
+
+    /// <summary>
+    /// The open editor with what a whiteboard's jobs reach (its history, stage, timelines, board module and media centre),
+    /// built by the editor's own constructor and the module constructors its start runs.
+    /// </summary>
+    static PeldaRelEditor PlantEditor()
+    {
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(PeldaRelEditor).GetProperty("TimelineSystem").SetValue(editor, new PeldaRel.Timelines.TimelineSystem());
+        typeof(PeldaRelEditor).GetField("editorSceneRootModule", flags).SetValue(editor, new PeldaRel.EditorSceneModule());
+        typeof(PeldaRelEditor).GetField("m_BuildBoard", flags).SetValue(editor, new PeldaRel.Module.BuildBoardModule());
+        typeof(PeldaRelEditor).GetField("m_MediaCenter", flags).SetValue(editor, new MediaCenter());
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, editor);
+        return editor;
+    }
+
+    static void ClearEditor() =>
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+
+    /// <summary>A whiteboard as its asset holds it: a panel whose material shows a 640x360 picture.</summary>
+    static GameObject BoardAsset()
+    {
+        var board = new GameObject("白板");
+        var panel = new GameObject("panel");
+        panel.transform.SetParent(board.transform);
+        var material = new Material(Shader.Find("Unlit/Texture")) { name = "panel_material", mainTexture = new Texture2D(640, 360) };
+        panel.AddComponent<MeshRenderer>().materials = new[] { material };
+        return board;
+    }
+
+    static void Ffmpeg(string args)
+    {
+        var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", "-hide_banner -loglevel error -y " + args) { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    [Fact]
+    public void ABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndIsSavedWithThem()
+    {
+        Overlay();
+        // the message boxes and progress bar, as the program's start builds them
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        // the program runs Managed/ffmpeg.exe from its folder: here Debian's ffmpeg
+        System.Diagnostics.Process.Start("ln", $"-s /usr/bin/ffmpeg \"{Path.Combine(dir, "Managed", "ffmpeg.exe")}\"").WaitForExit();
+        var picture = Path.Combine(dir, "画.png");
+        var clip = Path.Combine(dir, "片.mp4");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{picture}\"");
+        Ffmpeg($"-f lavfi -i testsrc=size=960x540:rate=25:duration=2 -c:v mpeg4 \"{clip}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var board = editor.BuildBoard.Prepare(BoardAsset());
+            Assert.Equal(new Vector2(640, 360), board.OriginalSize);
+            editor.BuildBoardEditor.Current = board;
+
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(picture, 9999);
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(clip, 9999);
+            Assert.True(PlayerLoop.RunUntil(() => board.GetStageCount() == 2, 30), "the video stage was not added");
+            Assert.Equal(new[] { BoardGraphicType.Image, BoardGraphicType.Video }, new[] { board.Get(0).Media.Type, board.Get(1).Media.Type });
+            Assert.Equal(2.0f, board.Get(1).Duration, 1);
+
+            // the thumbnail is a frame that ffmpeg cut, 144 high
+            var thumbnail = Directory.GetFiles(Path.Combine(dir, "thumbnails"), "video_thumbnail_*.jpg").Single();
+            Assert.True(FFmpegWrapper.FFMPEG_Util.TryParseVideoMeta(thumbnail, out var meta));
+            Assert.Equal(144, meta.MainVideoStream.Height);
+
+            // the stage shown follows the time: the image first, the video after its two seconds
+            board.Seek(1);
+            Assert.Equal(new Vector2(640, 360), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
+
+            // saved with the project as its save writes each file, and read back as its load reads it
+            board.transform.position = new Vector3(1, 2, 3);
+            board.OnSaveFlush();
+            var saved = new MemoryStream();
+            board.GetConfigFile().CopyThisTo(saved);
+            var back = BuildBoardData.CreateFrom(VisionHelper.ToObject(System.Text.Encoding.UTF8.GetString(saved.ToArray())));
+            Assert.Equal(new[] { "画", "片" }, back.Board.Stages.Select(stage => stage.Description));
+            Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
+            Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
+            Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+        }
+        finally { ClearEditor(); }
     }
 }

@@ -2,11 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A saved pose of a transform: world position and rotation, and local scale.
+/// A saved pose of a transform: world position and rotation, and local scale. A value, as its
+/// holders read a transform into their field of this type without making one first.
 /// </summary>
 [Serializable]
-public class TransformData
+public struct TransformData
 {
+    public TransformData() { }
+
     public Vector3 Position { get; set; }
 
     public Vector3 EulerAngles { get; set; }
