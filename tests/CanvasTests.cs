@@ -384,12 +384,23 @@ public class CanvasTests : EngineTest, IDisposable
         typeof(PeldaRelEditor).GetField("editorSceneRootModule", flags).SetValue(editor, new PeldaRel.EditorSceneModule());
         typeof(PeldaRelEditor).GetField("m_BuildBoard", flags).SetValue(editor, new PeldaRel.Module.BuildBoardModule());
         typeof(PeldaRelEditor).GetField("m_MediaCenter", flags).SetValue(editor, new MediaCenter());
+        typeof(PeldaRelEditor).GetField("canvasModule", flags).SetValue(editor, new CanvasModule());
+        var timelineView = new GameObject("timeline view", typeof(RectTransform));
+        timelineView.SetActive(false);
+        editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
         typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, editor);
+        // its component, still switched off as the editor's start leaves it until the modules start
+        var component = (Behaviour)new GameObject("Editor").AddComponent(typeof(PeldaRelEditor).GetNestedType("EditorComponent", System.Reflection.BindingFlags.NonPublic));
+        component.enabled = false;
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, component);
         return editor;
     }
 
-    static void ClearEditor() =>
+    static void ClearEditor()
+    {
         typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
 
     /// <summary>A whiteboard as its asset holds it: a panel whose material shows a 640x360 picture.</summary>
     static GameObject BoardAsset()
@@ -453,6 +464,50 @@ public class CanvasTests : EngineTest, IDisposable
             Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
             Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
             Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ALayerWithAnImageAtItsRealSizeAndATextIsSavedAndBuiltAgainFromItsFile()
+    {
+        var picture = Path.Combine(dir, "图.png");
+        Ffmpeg($"-f lavfi -i color=c=blue:s=300x150 -frames:v 1 \"{picture}\"");
+        var editor = PlantEditor();
+        try
+        {
+            // a new layer, dropped where the user clicks, as the deployer finishes it
+            var layer = editor.CanvasModule.CreateBlankCanvas().Source;
+            PlayerLoop.RunFrames(1);
+            layer.PrecheckComponents();
+            layer.OnCreateNew();
+            layer.OnCanvasCreateFinished();
+            Assert.NotNull(layer.File);
+            typeof(CanvasEditorModule).GetField("activeCanvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(editor.CanvasModule.CanvasEditor, layer);
+
+            // an image at its own size, and a new text, as the canvas editor adds them
+            CanvasEditorProperty.CreateImage(layer, null, picture);
+            var text = CanvasEditorProperty.CreateText(layer, 0, 2);
+            Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
+            layer.name = "标题层";
+
+            // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
+            layer.File.Flush();
+            var saved = CanvasLayerProfile.CreateFromFile(layer.File.Path);
+            Assert.Equal(("标题层", layer.guid), (saved.ComponentName, saved.guid));
+            Assert.Equal(new Vector2(300, 150), saved.images.Single().data.Size);
+            Assert.Equal(layer.guid, saved.texts.Single().CanvasGUID);
+            Assert.Contains(saved.images.Single().ExtraData.ImageID, layer.File.ListDependence());
+
+            UnityEngine.Object.DestroyImmediate(layer.gameObject);
+            new VisionFileCreationCanvasLayer().Handle(saved);
+            PlayerLoop.RunFrames(12);
+            var again = UnityEngine.Object.FindObjectsOfType<CanvasLayerCustom>().Single();
+            Assert.Equal("标题层", again.name);
+            Assert.Equal(new Vector2(300, 150), again.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)again.Texts.Single()).TextComponent.text);
         }
         finally { ClearEditor(); }
     }
