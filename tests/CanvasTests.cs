@@ -354,22 +354,26 @@ public class CanvasTests : EngineTest, IDisposable
             zip.AddEntry("ppt-info.json", "{\"count\":0,\"slides\":[]}");
             zip.Save(Path.Combine(cache, "课件.zip"));
         }
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        PlantEditor();
+        try
+        {
+            // the import panel, as the editor's overlay makes it, takes the chosen deck
+            typeof(GlobalCanvas).GetMethod("CreatePPTImportPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null);
+            var panel = overlay.PPTImportPanel;
+            Assert.True(PlayerLoop.RunUntil(() => panel.Element != null));
+            Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
+            panel.LoadPPTFile(deck);
+            Assert.True(panel.Element.gameObject.activeSelf);
 
-        var task = new PeldaRel.PowerPoint.LoadPPTTask();
-        task.Args.ppt_file = deck;
-        var seen = new List<string>();
-        task.OnLog = seen.Add;
-        task.OnError = e => seen.Add("error: " + e);
-        task.OnCancelled = () => seen.Add("cancelled");
-        task.OnUploadProgress = task.OnDownloadProgress = p => seen.Add("progress");
-        Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
-        Run(PeldaRel.Module.PowerPointResolved.CreateTTPLoadJob().ProcessingAsync(task));
-
-        Assert.Equal(new[] { "用户未登录", "error: 用户未登录，请先登录后再重新导入PPT。", "cancelled" }, seen);
-        Assert.Equal(PeldaRel.PowerPoint.LoadStatus.Cancelled, task.Status);
-        Assert.Null(task.secssion.policy);
-        Assert.Null(task.Args.zip_package);
-        Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+            // an unsigned user is told to sign in, the panel closes, and nothing is uploaded, downloaded or unpacked
+            Assert.True(PlayerLoop.RunUntil(() => !panel.Element.gameObject.activeSelf, 10));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == "用户未登录，请先登录后再重新导入PPT。" && t.gameObject.activeInHierarchy);
+            Assert.Null(panel.CurPPTFolderPath);
+            Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+        }
+        finally { ClearEditor(); }
     }
 
     /// <summary>
