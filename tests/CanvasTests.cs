@@ -6,6 +6,7 @@ using PeldaRel;
 using PeldaRel.Datas;
 using PeldaRel.UI;
 using PeldaRel.UI.ColorUI;
+using PeldaRel.Timelines;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
@@ -389,6 +390,11 @@ public class CanvasTests : EngineTest, IDisposable
         typeof(PeldaRelEditor).GetField("m_BuildBoard", flags).SetValue(editor, new PeldaRel.Module.BuildBoardModule());
         typeof(PeldaRelEditor).GetField("m_MediaCenter", flags).SetValue(editor, new MediaCenter());
         typeof(PeldaRelEditor).GetField("canvasModule", flags).SetValue(editor, new CanvasModule());
+        // the font module, with its default font already downloaded
+        var defaultFont = Path.Combine(Storage.Download, "Fonts", "Online", "思源黑体.ttf");
+        Directory.CreateDirectory(Path.GetDirectoryName(defaultFont));
+        if (!File.Exists(defaultFont)) File.WriteAllText(defaultFont, "default font");
+        typeof(PeldaRelEditor).GetField("fontModule", flags).SetValue(editor, new PeldaRel.Module.FontModuleCenter());
         var timelineView = new GameObject("timeline view", typeof(RectTransform));
         timelineView.SetActive(false);
         editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
@@ -472,6 +478,19 @@ public class CanvasTests : EngineTest, IDisposable
         finally { ClearEditor(); }
     }
 
+    /// <summary>A new layer, dropped where the user clicks as the deployer finishes it, and opened in the canvas editor.</summary>
+    static ICanvasLayer DropLayer(PeldaRelEditor editor)
+    {
+        var layer = editor.CanvasModule.CreateBlankCanvas().Source;
+        PlayerLoop.RunFrames(1);
+        layer.PrecheckComponents();
+        layer.OnCreateNew();
+        layer.OnCanvasCreateFinished();
+        typeof(CanvasEditorModule).GetField("activeCanvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(editor.CanvasModule.CanvasEditor, layer);
+        return layer;
+    }
+
     [Fact]
     public void ALayerWithAnImageAtItsRealSizeAndATextIsSavedAndBuiltAgainFromItsFile()
     {
@@ -480,15 +499,8 @@ public class CanvasTests : EngineTest, IDisposable
         var editor = PlantEditor();
         try
         {
-            // a new layer, dropped where the user clicks, as the deployer finishes it
-            var layer = editor.CanvasModule.CreateBlankCanvas().Source;
-            PlayerLoop.RunFrames(1);
-            layer.PrecheckComponents();
-            layer.OnCreateNew();
-            layer.OnCanvasCreateFinished();
+            var layer = DropLayer(editor);
             Assert.NotNull(layer.File);
-            typeof(CanvasEditorModule).GetField("activeCanvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(editor.CanvasModule.CanvasEditor, layer);
 
             // an image at its own size, and a new text, as the canvas editor adds them
             CanvasEditorProperty.CreateImage(layer, null, picture);
@@ -512,6 +524,48 @@ public class CanvasTests : EngineTest, IDisposable
             Assert.Equal("标题层", again.name);
             Assert.Equal(new Vector2(300, 150), again.Images.Single().Rect.sizeDelta);
             Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)again.Texts.Single()).TextComponent.text);
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ATextIsTypedAndStyledThroughItsPropertiesRowAndRecolouredThroughThePicker()
+    {
+        var overlay = Overlay();
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var text = (ExAsset.VisionTextBehaviourTMPro)CanvasEditorProperty.CreateText(layer, 0, 2);
+            // its clip as the timeline view draws it, whose properties the panel shows
+            text.timeline.ComputeNeedToDrawItem();
+            var info = text.timeline.GetClipProperties().OfType<PeldaRel.Properties.TextInfoProperty>().Single();
+            var row = UIMgr.Load<PeldaRel.UI.Setting.FontItem>(overlay.uiCanvas.Rect);
+            PlayerLoop.RunFrames(1);
+            row.SetData(info);
+            var tmp = text.TextComponent;
+
+            // typed words, a size and bold reach the text
+            var words = row.GetComponentInChildren<PeldaRel.UI.Setting.SettingInputArea>().GetComponentInChildren<InputField>();
+            words.text = "你好世界";
+            words.onEndEdit.Invoke(words.text);
+            Assert.Equal("你好世界", tmp.text);
+            var size = row.transform.Find("font/sizeCon").GetComponentInChildren<InputField>();
+            size.onEndEdit.Invoke("60");
+            Assert.Equal(60, tmp.fontSize);
+            Press(row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>());
+            Assert.Equal(TMPro.FontStyles.Bold, tmp.fontStyle);
+            Assert.Equal((int)TMPro.FontStyles.Bold, text.TextData.FontStyle);
+
+            // the colour button opens the RGBA picker; a recommended colour recolours the text
+            Press(row.transform.Find("font/colorCon/icon").GetComponent<Interactable>());
+            Assert.True(PlayerLoop.RunUntil(() => overlay.IsARGBPanelRunning));
+            PlayerLoop.RunFrames(2);
+            var swatch = overlay.ARGBPopPanel.pnl.GetComponentsInChildren<ColorButton>()[2];
+            Press(swatch);
+            PlayerLoop.RunFrames(1);
+            Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
+            Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
         }
         finally { ClearEditor(); }
     }

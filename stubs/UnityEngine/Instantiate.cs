@@ -55,6 +55,9 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    // a field of a class Unity does not serialize keeps what the clone's own constructor gave it
+                    if (f.FieldType.IsClass && !f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && f.FieldType != typeof(string) && !f.FieldType.IsArray && !typeof(IList).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
