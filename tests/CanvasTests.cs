@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PeldaRel;
+using PeldaRel.Datas;
 using PeldaRel.UI;
 using PeldaRel.UI.ColorUI;
+using PeldaRel.Timelines;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
@@ -35,6 +37,8 @@ public class CanvasTests : EngineTest, IDisposable
         // as the program's start does
         ResMgr.Init();
         ShaderProperty.Touch();
+        FFmpegWrapper.VisionMetaExtension.Touch();
+        PeldaRel.BuildBoard.BuildBoardUtil.Touch();
     }
 
     void IDisposable.Dispose()
@@ -351,21 +355,218 @@ public class CanvasTests : EngineTest, IDisposable
             zip.AddEntry("ppt-info.json", "{\"count\":0,\"slides\":[]}");
             zip.Save(Path.Combine(cache, "课件.zip"));
         }
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        PlantEditor();
+        try
+        {
+            // the import panel, as the editor's overlay makes it, takes the chosen deck
+            typeof(GlobalCanvas).GetMethod("CreatePPTImportPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null);
+            var panel = overlay.PPTImportPanel;
+            Assert.True(PlayerLoop.RunUntil(() => panel.Element != null));
+            Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
+            panel.LoadPPTFile(deck);
+            Assert.True(panel.Element.gameObject.activeSelf);
 
-        var task = new PeldaRel.PowerPoint.LoadPPTTask();
-        task.Args.ppt_file = deck;
-        var seen = new List<string>();
-        task.OnLog = seen.Add;
-        task.OnError = e => seen.Add("error: " + e);
-        task.OnCancelled = () => seen.Add("cancelled");
-        task.OnUploadProgress = task.OnDownloadProgress = p => seen.Add("progress");
-        Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
-        Run(PeldaRel.Module.PowerPointResolved.CreateTTPLoadJob().ProcessingAsync(task));
+            // an unsigned user is told to sign in, the panel closes, and nothing is uploaded, downloaded or unpacked
+            Assert.True(PlayerLoop.RunUntil(() => !panel.Element.gameObject.activeSelf, 10));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == "用户未登录，请先登录后再重新导入PPT。" && t.gameObject.activeInHierarchy);
+            Assert.Null(panel.CurPPTFolderPath);
+            Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+        }
+        finally { ClearEditor(); }
+    }
 
-        Assert.Equal(new[] { "用户未登录", "error: 用户未登录，请先登录后再重新导入PPT。", "cancelled" }, seen);
-        Assert.Equal(PeldaRel.PowerPoint.LoadStatus.Cancelled, task.Status);
-        Assert.Null(task.secssion.policy);
-        Assert.Null(task.Args.zip_package);
-        Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+    /// <summary>
+    /// The open editor with what a whiteboard's jobs reach (its history, stage, timelines, board module and media centre),
+    /// built by the editor's own constructor and the module constructors its start runs.
+    /// </summary>
+    static PeldaRelEditor PlantEditor()
+    {
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(PeldaRelEditor).GetProperty("TimelineSystem").SetValue(editor, new PeldaRel.Timelines.TimelineSystem());
+        typeof(PeldaRelEditor).GetField("editorSceneRootModule", flags).SetValue(editor, new PeldaRel.EditorSceneModule());
+        typeof(PeldaRelEditor).GetField("m_BuildBoard", flags).SetValue(editor, new PeldaRel.Module.BuildBoardModule());
+        typeof(PeldaRelEditor).GetField("m_MediaCenter", flags).SetValue(editor, new MediaCenter());
+        typeof(PeldaRelEditor).GetField("canvasModule", flags).SetValue(editor, new CanvasModule());
+        // the font module, with its default font already downloaded
+        var defaultFont = Path.Combine(Storage.Download, "Fonts", "Online", "思源黑体.ttf");
+        Directory.CreateDirectory(Path.GetDirectoryName(defaultFont));
+        if (!File.Exists(defaultFont)) File.WriteAllText(defaultFont, "default font");
+        typeof(PeldaRelEditor).GetField("fontModule", flags).SetValue(editor, new PeldaRel.Module.FontModuleCenter());
+        var timelineView = new GameObject("timeline view", typeof(RectTransform));
+        timelineView.SetActive(false);
+        editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, editor);
+        // its component, still switched off as the editor's start leaves it until the modules start
+        var component = (Behaviour)new GameObject("Editor").AddComponent(typeof(PeldaRelEditor).GetNestedType("EditorComponent", System.Reflection.BindingFlags.NonPublic));
+        component.enabled = false;
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, component);
+        return editor;
+    }
+
+    static void ClearEditor()
+    {
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>A whiteboard as its asset holds it: a panel whose material shows a 640x360 picture.</summary>
+    static GameObject BoardAsset()
+    {
+        var board = new GameObject("白板");
+        var panel = new GameObject("panel");
+        panel.transform.SetParent(board.transform);
+        var material = new Material(Shader.Find("Unlit/Texture")) { name = "panel_material", mainTexture = new Texture2D(640, 360) };
+        panel.AddComponent<MeshRenderer>().materials = new[] { material };
+        return board;
+    }
+
+    static void Ffmpeg(string args)
+    {
+        var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", "-hide_banner -loglevel error -y " + args) { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    [Fact]
+    public void ABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndIsSavedWithThem()
+    {
+        Overlay();
+        // the message boxes and progress bar, as the program's start builds them
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        // the program runs Managed/ffmpeg.exe from its folder: here Debian's ffmpeg
+        System.Diagnostics.Process.Start("ln", $"-s /usr/bin/ffmpeg \"{Path.Combine(dir, "Managed", "ffmpeg.exe")}\"").WaitForExit();
+        var picture = Path.Combine(dir, "画.png");
+        var clip = Path.Combine(dir, "片.mp4");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{picture}\"");
+        Ffmpeg($"-f lavfi -i testsrc=size=960x540:rate=25:duration=2 -c:v mpeg4 \"{clip}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var board = editor.BuildBoard.Prepare(BoardAsset());
+            Assert.Equal(new Vector2(640, 360), board.OriginalSize);
+            editor.BuildBoardEditor.Current = board;
+
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(picture, 9999);
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(clip, 9999);
+            Assert.True(PlayerLoop.RunUntil(() => board.GetStageCount() == 2, 30), "the video stage was not added");
+            Assert.Equal(new[] { BoardGraphicType.Image, BoardGraphicType.Video }, new[] { board.Get(0).Media.Type, board.Get(1).Media.Type });
+            Assert.Equal(2.0f, board.Get(1).Duration, 1);
+
+            // the thumbnail is a frame that ffmpeg cut, 144 high
+            var thumbnail = Directory.GetFiles(Path.Combine(dir, "thumbnails"), "video_thumbnail_*.jpg").Single();
+            Assert.True(FFmpegWrapper.FFMPEG_Util.TryParseVideoMeta(thumbnail, out var meta));
+            Assert.Equal(144, meta.MainVideoStream.Height);
+
+            // the stage shown follows the time: the image first, the video after its two seconds
+            board.Seek(1);
+            Assert.Equal(new Vector2(640, 360), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
+
+            // saved with the project as its save writes each file, and read back as its load reads it
+            board.transform.position = new Vector3(1, 2, 3);
+            board.OnSaveFlush();
+            var saved = new MemoryStream();
+            board.GetConfigFile().CopyThisTo(saved);
+            var back = BuildBoardData.CreateFrom(VisionHelper.ToObject(System.Text.Encoding.UTF8.GetString(saved.ToArray())));
+            Assert.Equal(new[] { "画", "片" }, back.Board.Stages.Select(stage => stage.Description));
+            Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
+            Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
+            Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+        }
+        finally { ClearEditor(); }
+    }
+
+    /// <summary>A new layer, dropped where the user clicks as the deployer finishes it, and opened in the canvas editor.</summary>
+    static ICanvasLayer DropLayer(PeldaRelEditor editor)
+    {
+        var layer = editor.CanvasModule.CreateBlankCanvas().Source;
+        PlayerLoop.RunFrames(1);
+        layer.PrecheckComponents();
+        layer.OnCreateNew();
+        layer.OnCanvasCreateFinished();
+        typeof(CanvasEditorModule).GetField("activeCanvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(editor.CanvasModule.CanvasEditor, layer);
+        return layer;
+    }
+
+    [Fact]
+    public void ALayerWithAnImageAtItsRealSizeAndATextIsSavedAndBuiltAgainFromItsFile()
+    {
+        var picture = Path.Combine(dir, "图.png");
+        Ffmpeg($"-f lavfi -i color=c=blue:s=300x150 -frames:v 1 \"{picture}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            Assert.NotNull(layer.File);
+
+            // an image at its own size, and a new text, as the canvas editor adds them
+            CanvasEditorProperty.CreateImage(layer, null, picture);
+            var text = CanvasEditorProperty.CreateText(layer, 0, 2);
+            Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
+            layer.name = "标题层";
+
+            // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
+            layer.File.Flush();
+            var saved = CanvasLayerProfile.CreateFromFile(layer.File.Path);
+            Assert.Equal(("标题层", layer.guid), (saved.ComponentName, saved.guid));
+            Assert.Equal(new Vector2(300, 150), saved.images.Single().data.Size);
+            Assert.Equal(layer.guid, saved.texts.Single().CanvasGUID);
+            Assert.Contains(saved.images.Single().ExtraData.ImageID, layer.File.ListDependence());
+
+            UnityEngine.Object.DestroyImmediate(layer.gameObject);
+            new VisionFileCreationCanvasLayer().Handle(saved);
+            PlayerLoop.RunFrames(12);
+            var again = UnityEngine.Object.FindObjectsOfType<CanvasLayerCustom>().Single();
+            Assert.Equal("标题层", again.name);
+            Assert.Equal(new Vector2(300, 150), again.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)again.Texts.Single()).TextComponent.text);
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ATextIsTypedAndStyledThroughItsPropertiesRowAndRecolouredThroughThePicker()
+    {
+        var overlay = Overlay();
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var text = (ExAsset.VisionTextBehaviourTMPro)CanvasEditorProperty.CreateText(layer, 0, 2);
+            // its clip as the timeline view draws it, whose properties the panel shows
+            text.timeline.ComputeNeedToDrawItem();
+            var info = text.timeline.GetClipProperties().OfType<PeldaRel.Properties.TextInfoProperty>().Single();
+            var row = UIMgr.Load<PeldaRel.UI.Setting.FontItem>(overlay.uiCanvas.Rect);
+            PlayerLoop.RunFrames(1);
+            row.SetData(info);
+            var tmp = text.TextComponent;
+
+            // typed words, a size and bold reach the text
+            var words = row.GetComponentInChildren<PeldaRel.UI.Setting.SettingInputArea>().GetComponentInChildren<InputField>();
+            words.text = "你好世界";
+            words.onEndEdit.Invoke(words.text);
+            Assert.Equal("你好世界", tmp.text);
+            var size = row.transform.Find("font/sizeCon").GetComponentInChildren<InputField>();
+            size.onEndEdit.Invoke("60");
+            Assert.Equal(60, tmp.fontSize);
+            Press(row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>());
+            Assert.Equal(TMPro.FontStyles.Bold, tmp.fontStyle);
+            Assert.Equal((int)TMPro.FontStyles.Bold, text.TextData.FontStyle);
+
+            // the colour button opens the RGBA picker; a recommended colour recolours the text
+            Press(row.transform.Find("font/colorCon/icon").GetComponent<Interactable>());
+            Assert.True(PlayerLoop.RunUntil(() => overlay.IsARGBPanelRunning));
+            PlayerLoop.RunFrames(2);
+            var swatch = overlay.ARGBPopPanel.pnl.GetComponentsInChildren<ColorButton>()[2];
+            Press(swatch);
+            PlayerLoop.RunFrames(1);
+            Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
+            Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
+        }
+        finally { ClearEditor(); }
     }
 }
