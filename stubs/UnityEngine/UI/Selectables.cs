@@ -1,5 +1,5 @@
 // Stand-in for uGUI's selectables (com.unity.ugui, UnityEngine.UI): Selectable with its colour
-// block, Toggle with its group, and InputField with its change and end-edit events.
+// block, Toggle with its group (flipped by a click), and InputField with its change and end-edit events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,8 +83,14 @@ namespace UnityEngine.UI
         protected override void OnDisable() { m_PointerInside = m_PointerDown = m_HasSelection = false; base.OnDisable(); }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
+        /// <summary>A left click flips the toggle (a group that allows no switch-off keeps it on).</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            isOn = !isOn;
+        }
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool m_IsOn;
