@@ -1,6 +1,6 @@
 // Stand-in for uGUI's value widgets (com.unity.ugui, UnityEngine.UI): Button, Slider, Scrollbar and
 // Dropdown. Values clamp and raise their change events as uGUI does; a click on a button invokes
-// onClick. Nothing is drawn.
+// onClick, one on a dropdown shows its list of options. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,8 +64,29 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
+        GameObject m_List;
+
+        /// <summary>
+        /// A left click shows the list: a child "Dropdown List" with a toggle "Item N: text" per
+        /// option (the chosen one on); a click on an item chooses it and hides the list.
+        /// </summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable() || m_List != null) return;
+            m_List = new GameObject("Dropdown List", typeof(RectTransform));
+            m_List.transform.SetParent(transform, false);
+            for (var i = 0; i < m_Options.Count; i++)
+            {
+                var item = new GameObject($"Item {i}: {m_Options[i].text}", typeof(RectTransform)).AddComponent<Toggle>();
+                item.transform.SetParent(m_List.transform, false);
+                item.SetIsOnWithoutNotify(i == m_Value);
+                var index = i;
+                item.onValueChanged.AddListener(_ => { value = index; Hide(); });
+            }
+        }
+        public void Hide() { if (m_List != null) Destroy(m_List); m_List = null; }
         public class OptionData
         {
             public OptionData() { }
