@@ -15,8 +15,8 @@ public class HomeTests
     /// The later steps to the last: the message boxes of the checks that fail here (the notices with no
     /// server, the free space of drive C:, which Mono does not know) are confirmed.
     /// </summary>
-    const string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\nwait-for 音频输出功能测试成功 400000\n"
-        + "wait-for The drive name does not exist 400000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished 600\n";
+    const string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\nwait-for 音频输出功能测试成功 60000\n"
+        + "wait-for The drive name does not exist 60000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished 600\n";
 
     static string Run(string script, Action<string> prepare = null, int exitCode = 0, string assetHost = null)
     {

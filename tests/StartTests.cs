@@ -39,10 +39,12 @@ public class StartTests
         using (var p = Process.Start(info))
         {
             var error = p.StandardError.ReadToEndAsync();
-            var output = p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(240000), "the player did not stop");
+            var output = p.StandardOutput.ReadToEndAsync();
+            var stopped = p.WaitForExit(240000);
+            if (!stopped) p.Kill();
+            Assert.True(stopped, "the player did not stop: " + output.Result);
             Directory.Delete(dir, true);
-            return (p.ExitCode, output + error.Result);
+            return (p.ExitCode, output.Result + error.Result);
         }
     }
 
