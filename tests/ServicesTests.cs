@@ -107,11 +107,12 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.True(PlayerLoop.RunUntil(() => Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name) == "课堂 开场"), Shown<PeldaRel.UI.Home.TemplateItemUI>(t => t.name));
     }
 
-    /// <summary>The overlay as the home page builds it before its update check and notices.</summary>
+    /// <summary>The overlay as the home page builds it before its update check and notices (the home page's later steps give its windows the time to be built).</summary>
     static void Overlay()
     {
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null));
         Run(GlobalCanvas.InitializedGlobalUIContent());
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.LattestVersionWindow.Element != null));
     }
 
     [Fact]
