@@ -169,7 +169,6 @@ namespace PeldaRel.Properties
         void CallSubmitNewName(string arg0)
         {
             var obj = Object.target;
-            obj.name = arg0;
             // The rename is recorded in the editor history and applied through Redo with the value
             // in arg0.
             PeldaRelEditor.Editor.History.CreateRecord_AUTO(obj, arg0, obj.name, (m, s) =>
