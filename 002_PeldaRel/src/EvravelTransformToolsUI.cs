@@ -54,5 +54,7 @@ public class EvravelTransformToolsUI : RectMonoBehaviour
 
 	internal void SetTarget(ISelectableObject target)
 	{
+		this.target = (target as Component)?.transform;
+		gameObject.SetActive(this.target);
 	}
 }
