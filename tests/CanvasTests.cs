@@ -474,6 +474,15 @@ public class CanvasTests : EngineTest, IDisposable
             Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
             Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
             Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+
+            // deleted, the board leaves the timeline and the project's files; undone, it comes back
+            var timelines = editor.TimelineSystem.Timelines.Count;
+            editor.Delete(board);
+            Assert.Empty(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines - 1, editor.TimelineSystem.Timelines.Count);
+            editor.History.Undo();
+            Assert.Single(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines, editor.TimelineSystem.Timelines.Count);
         }
         finally { ClearEditor(); }
     }
