@@ -412,17 +412,6 @@ public class CanvasTests : EngineTest, IDisposable
         typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
-    /// <summary>A whiteboard as its asset holds it: a panel whose material shows a 640x360 picture.</summary>
-    static GameObject BoardAsset()
-    {
-        var board = new GameObject("白板");
-        var panel = new GameObject("panel");
-        panel.transform.SetParent(board.transform);
-        var material = new Material(Shader.Find("Unlit/Texture")) { name = "panel_material", mainTexture = new Texture2D(640, 360) };
-        panel.AddComponent<MeshRenderer>().materials = new[] { material };
-        return board;
-    }
-
     static void Ffmpeg(string args)
     {
         var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", "-hide_banner -loglevel error -y " + args) { UseShellExecute = false });
@@ -445,8 +434,14 @@ public class CanvasTests : EngineTest, IDisposable
         var editor = PlantEditor();
         try
         {
-            var board = editor.BuildBoard.Prepare(BoardAsset());
-            Assert.Equal(new Vector2(640, 360), board.OriginalSize);
+            // the scene editor's whiteboard tab asks the library for its kind by the tab's code, whose folder holds the board
+            var tab = editor.SceneEditor.cloudResource.OfType<AmzAssset>().Single(t => t.AssetID == "white-board");
+            Assert.EndsWith("/categories/idy0oeq99z", tab.Asset.GetCategoryUrl());
+            // the library's whiteboard, loaded from its downloaded bundle as the whiteboard loader loads it
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            Assert.Equal(("教室白板", new Vector2(1280, 720)), (board.name, board.OriginalSize));
             editor.BuildBoardEditor.Current = board;
 
             editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(picture, 9999);
@@ -462,7 +457,7 @@ public class CanvasTests : EngineTest, IDisposable
 
             // the stage shown follows the time: the image first, the video after its two seconds
             board.Seek(1);
-            Assert.Equal(new Vector2(640, 360), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
+            Assert.Equal(new Vector2(1280, 720), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
 
             // saved with the project as its save writes each file, and read back as its load reads it
             board.transform.position = new Vector3(1, 2, 3);
@@ -471,7 +466,7 @@ public class CanvasTests : EngineTest, IDisposable
             board.GetConfigFile().CopyThisTo(saved);
             var back = BuildBoardData.CreateFrom(VisionHelper.ToObject(System.Text.Encoding.UTF8.GetString(saved.ToArray())));
             Assert.Equal(new[] { "画", "片" }, back.Board.Stages.Select(stage => stage.Description));
-            Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
+            Assert.Equal((1280, 720, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
             Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
             Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
 

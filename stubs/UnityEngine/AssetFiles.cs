@@ -5,7 +5,7 @@
 //   .png .jpg                    a Texture2D (a Sprite over the whole texture when a Sprite is asked for)
 //   .wav                         an AudioClip
 //   .ttf .otf                    a blank Font named after the file (a TMP font asset made from it when one is asked for)
-//   .mat                         a Material over the shader its text names
+//   .mat                         a Material over the shader its first line names, then its properties as key=value lines
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
 //     RectTransform anchorMin=(0,0) anchorMax=(1,1) sizeDelta=(0,0)
@@ -17,7 +17,8 @@
 // or settable properties. Values: numbers, true/false, "strings", enum names (A|B for flags), null,
 // (x,y[,z[,w]]) for vectors, colours, rects and RectOffset (left,right,top,bottom), [a, b] for arrays
 // and lists, @path[:Type] for an object of the prefab by its child path ("." is the root), and
-// res:"Path" for another Resources asset, {key=value, ...} for a [Serializable] class or struct.
+// res:"Path" for another Resources asset (in a bundle, first another asset of that bundle), {key=value, ...} for a
+// [Serializable] class or struct.
 // Lines starting with # are comments. An .asset file reads like one component line, which may go
 // on over more lines (they are read as one):
 //   QualaDex.Serializable.ColorProfile
@@ -51,7 +52,7 @@ namespace UnityEngine
             }
             else if (extension == ".wav") asset = AudioClip.FromWav(data);
             else if (extension == ".ttf" || extension == ".otf") asset = new Font(name);
-            else if (extension == ".mat") asset = new Material(Shader.Find(Encoding.UTF8.GetString(data).Trim()));
+            else if (extension == ".mat") asset = ReadMaterial(Encoding.UTF8.GetString(data));
             else asset = null;
             if (asset == null) return null;
             asset.name = name;
@@ -117,6 +118,22 @@ namespace UnityEngine
             foreach (var p in pending) p(root);
             foreach (var t in root.GetComponentsInChildren<Transform>(true)) PlayerLoop.Unregister(t.gameObject);
             return root;
+        }
+
+        /// <summary>While a bundle is read: its asset of a name and type, for the res: references of its other assets.</summary>
+        [ThreadStatic] internal static Func<string, Type, Object> BundleAsset;
+
+        static Material ReadMaterial(string text)
+        {
+            var lines = text.Replace("\r", "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToList();
+            var material = new Material(Shader.Find(lines.Count > 0 ? lines[0] : ""));
+            foreach (var token in lines.Skip(1).SelectMany(l => Tokenize(l, 1)))
+            {
+                var eq = token.IndexOf('=');
+                if (eq <= 0) throw new FormatException($"expected key=value, got {token}");
+                Assign(material, token.Substring(0, eq), token.Substring(eq + 1), null, 1);
+            }
+            return material;
         }
 
         static ScriptableObject ReadScriptable(string text)
@@ -215,7 +232,11 @@ namespace UnityEngine
                 var componentType = colon < 0 ? type : FindType(spec.Substring(colon + 1), typeof(Component));
                 return t.gameObject.GetComponent(componentType);
             }
-            if (v.StartsWith("res:")) return Resources.Load((string)Parse(v.Substring(4), typeof(string), root, from), type);
+            if (v.StartsWith("res:"))
+            {
+                var resPath = (string)Parse(v.Substring(4), typeof(string), root, from);
+                return BundleAsset?.Invoke(resPath, type) ?? Resources.Load(resPath, type);
+            }
             if (type == typeof(string)) return v.StartsWith("\"") ? Unquote(v) : v;
             if (type == typeof(bool)) return bool.Parse(v);
             if (type.IsEnum) return Enum.Parse(type, v.Replace("|", ","));

@@ -127,16 +127,29 @@ namespace UnityEngine
             try
             {
                 var bundle = new AssetBundle { name = name };
+                var files = new Dictionary<string, (string extension, byte[] data)>(StringComparer.OrdinalIgnoreCase);
                 using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(data), System.IO.Compression.ZipArchiveMode.Read))
                     foreach (var entry in zip.Entries)
                     {
                         if (entry.FullName.EndsWith("/")) continue;
                         var ms = new MemoryStream();
                         using (var es = entry.Open()) es.CopyTo(ms);
-                        var assetName = Path.GetFileNameWithoutExtension(entry.Name);
-                        var asset = AssetFiles.Read(assetName, Path.GetExtension(entry.Name), ms.ToArray(), typeof(Object));
+                        files[Path.GetFileNameWithoutExtension(entry.Name)] = (Path.GetExtension(entry.Name), ms.ToArray());
+                    }
+                // an asset's res: reference to another of the bundle's assets gets that one, read once
+                Object Get(string assetName, Type type)
+                {
+                    if (!bundle.m_Assets.TryGetValue(assetName, out var asset) && files.TryGetValue(assetName, out var file))
+                    {
+                        asset = AssetFiles.Read(assetName, file.extension, file.data, typeof(Object));
                         if (asset != null) bundle.m_Assets[assetName] = asset;
                     }
+                    return AssetFiles.Convert(asset, type);
+                }
+                var outer = AssetFiles.BundleAsset;
+                AssetFiles.BundleAsset = Get;
+                try { foreach (var assetName in files.Keys.ToList()) Get(assetName, typeof(Object)); }
+                finally { AssetFiles.BundleAsset = outer; }
                 return bundle;
             }
             catch (InvalidDataException) { return null; }
