@@ -573,4 +573,37 @@ public class CanvasTests : EngineTest, IDisposable
         }
         finally { ClearEditor(); }
     }
+
+    /// <summary>A colour that a style's text form (three decimals) keeps exactly.</summary>
+    static readonly Color Gold = new Color(1, 0.75f, 0);
+
+    [Fact]
+    public void ATextMadeFromATextPresetTakesItsStyleAndKeepsItInItsClip()
+    {
+        // a text style of the library's canvas text tab, as its downloaded file holds it
+        var preset = PeldaRel.FontStyleData.Template_TMPro_SDF();
+        preset.Name = "黄字蓝边";
+        preset.Properties[0].Fields = preset.Properties[0].Fields.Where(f => f.FieldName != PeldaRel.FontStyleData._FaceColor)
+            .Append(new PeldaRel.ShaderProperty(PeldaRel.FontStyleData._FaceColor, Gold)).ToArray();
+        var file = Path.Combine(dir, "黄字蓝边" + PeldaRel.FontStyleData.FILE_EXTENSION);
+        File.WriteAllText(file, VisionHelper.ToJson(preset));
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            CanvasEditorProperty.CreateText(layer, new Evravel.AnimizRest.AnimizAssetInfo { name = "黄字蓝边" }, file, false);
+            var text = (ExAsset.VisionTextBehaviourTMPro)layer.Texts.Single();
+            Assert.Equal("新建文本（黄字蓝边）", text.name);
+            var material = text.TextComponent.fontMaterial;
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold), (material.shader.name, material.GetColor("_FaceColor")));
+
+            // the saved clip carries the style, and a text made from it again looks the same
+            var saved = VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip()));
+            var again = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+            again.SetText(saved);
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold),
+                (again.TextComponent.fontMaterial.shader.name, again.TextComponent.fontMaterial.GetColor("_FaceColor")));
+        }
+        finally { ClearEditor(); }
+    }
 }
