@@ -506,9 +506,17 @@ public class CanvasTests : EngineTest, IDisposable
             var layer = DropLayer(editor);
             Assert.NotNull(layer.File);
 
-            // an image at its own size, and a new text, as the canvas editor adds them
+            // an image at its own size as the canvas editor adds it, and a new text from the text drawer's button
             CanvasEditorProperty.CreateImage(layer, null, picture);
-            var text = CanvasEditorProperty.CreateText(layer, 0, 2);
+            var drawer = new PeldaRel.UI.EditorUI.CanvasTextDrawer();
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "text drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.CanvasTextDrawerUI != null && drawer.Rect.GetComponentInChildren<Button>() != null));
+            var addText = drawer.Rect.GetComponentInChildren<Button>();
+            PlayerLoop.RunFrames(1);
+            addText.onClick.Invoke();
+            var text = layer.Texts.Single();
             Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
             Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
             layer.name = "标题层";
