@@ -412,17 +412,6 @@ public class CanvasTests : EngineTest, IDisposable
         typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
-    /// <summary>A whiteboard as its asset holds it: a panel whose material shows a 640x360 picture.</summary>
-    static GameObject BoardAsset()
-    {
-        var board = new GameObject("白板");
-        var panel = new GameObject("panel");
-        panel.transform.SetParent(board.transform);
-        var material = new Material(Shader.Find("Unlit/Texture")) { name = "panel_material", mainTexture = new Texture2D(640, 360) };
-        panel.AddComponent<MeshRenderer>().materials = new[] { material };
-        return board;
-    }
-
     static void Ffmpeg(string args)
     {
         var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", "-hide_banner -loglevel error -y " + args) { UseShellExecute = false });
@@ -445,8 +434,14 @@ public class CanvasTests : EngineTest, IDisposable
         var editor = PlantEditor();
         try
         {
-            var board = editor.BuildBoard.Prepare(BoardAsset());
-            Assert.Equal(new Vector2(640, 360), board.OriginalSize);
+            // the scene editor's whiteboard tab asks the library for its kind by the tab's code, whose folder holds the board
+            var tab = editor.SceneEditor.cloudResource.OfType<AmzAssset>().Single(t => t.AssetID == "white-board");
+            Assert.EndsWith("/categories/idy0oeq99z", tab.Asset.GetCategoryUrl());
+            // the library's whiteboard, loaded from its downloaded bundle as the whiteboard loader loads it
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            Assert.Equal(("教室白板", new Vector2(1280, 720)), (board.name, board.OriginalSize));
             editor.BuildBoardEditor.Current = board;
 
             editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(picture, 9999);
@@ -462,7 +457,7 @@ public class CanvasTests : EngineTest, IDisposable
 
             // the stage shown follows the time: the image first, the video after its two seconds
             board.Seek(1);
-            Assert.Equal(new Vector2(640, 360), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
+            Assert.Equal(new Vector2(1280, 720), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
 
             // saved with the project as its save writes each file, and read back as its load reads it
             board.transform.position = new Vector3(1, 2, 3);
@@ -471,9 +466,18 @@ public class CanvasTests : EngineTest, IDisposable
             board.GetConfigFile().CopyThisTo(saved);
             var back = BuildBoardData.CreateFrom(VisionHelper.ToObject(System.Text.Encoding.UTF8.GetString(saved.ToArray())));
             Assert.Equal(new[] { "画", "片" }, back.Board.Stages.Select(stage => stage.Description));
-            Assert.Equal((640, 360, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
+            Assert.Equal((1280, 720, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
             Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
             Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+
+            // deleted, the board leaves the timeline and the project's files; undone, it comes back
+            var timelines = editor.TimelineSystem.Timelines.Count;
+            editor.Delete(board);
+            Assert.Empty(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines - 1, editor.TimelineSystem.Timelines.Count);
+            editor.History.Undo();
+            Assert.Single(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines, editor.TimelineSystem.Timelines.Count);
         }
         finally { ClearEditor(); }
     }
@@ -502,9 +506,17 @@ public class CanvasTests : EngineTest, IDisposable
             var layer = DropLayer(editor);
             Assert.NotNull(layer.File);
 
-            // an image at its own size, and a new text, as the canvas editor adds them
+            // an image at its own size as the canvas editor adds it, and a new text from the text drawer's button
             CanvasEditorProperty.CreateImage(layer, null, picture);
-            var text = CanvasEditorProperty.CreateText(layer, 0, 2);
+            var drawer = new PeldaRel.UI.EditorUI.CanvasTextDrawer();
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "text drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.CanvasTextDrawerUI != null && drawer.Rect.GetComponentInChildren<Button>() != null));
+            var addText = drawer.Rect.GetComponentInChildren<Button>();
+            PlayerLoop.RunFrames(1);
+            addText.onClick.Invoke();
+            var text = layer.Texts.Single();
             Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
             Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
             layer.name = "标题层";
@@ -566,6 +578,39 @@ public class CanvasTests : EngineTest, IDisposable
             PlayerLoop.RunFrames(1);
             Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
             Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
+        }
+        finally { ClearEditor(); }
+    }
+
+    /// <summary>A colour that a style's text form (three decimals) keeps exactly.</summary>
+    static readonly Color Gold = new Color(1, 0.75f, 0);
+
+    [Fact]
+    public void ATextMadeFromATextPresetTakesItsStyleAndKeepsItInItsClip()
+    {
+        // a text style of the library's canvas text tab, as its downloaded file holds it
+        var preset = PeldaRel.FontStyleData.Template_TMPro_SDF();
+        preset.Name = "黄字蓝边";
+        preset.Properties[0].Fields = preset.Properties[0].Fields.Where(f => f.FieldName != PeldaRel.FontStyleData._FaceColor)
+            .Append(new PeldaRel.ShaderProperty(PeldaRel.FontStyleData._FaceColor, Gold)).ToArray();
+        var file = Path.Combine(dir, "黄字蓝边" + PeldaRel.FontStyleData.FILE_EXTENSION);
+        File.WriteAllText(file, VisionHelper.ToJson(preset));
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            CanvasEditorProperty.CreateText(layer, new Evravel.AnimizRest.AnimizAssetInfo { name = "黄字蓝边" }, file, false);
+            var text = (ExAsset.VisionTextBehaviourTMPro)layer.Texts.Single();
+            Assert.Equal("新建文本（黄字蓝边）", text.name);
+            var material = text.TextComponent.fontMaterial;
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold), (material.shader.name, material.GetColor("_FaceColor")));
+
+            // the saved clip carries the style, and a text made from it again looks the same
+            var saved = VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip()));
+            var again = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+            again.SetText(saved);
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold),
+                (again.TextComponent.fontMaterial.shader.name, again.TextComponent.fontMaterial.GetColor("_FaceColor")));
         }
         finally { ClearEditor(); }
     }
