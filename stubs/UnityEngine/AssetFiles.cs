@@ -18,7 +18,7 @@
 // (x,y[,z[,w]]) for vectors, colours, rects and RectOffset (left,right,top,bottom), [a, b] for arrays
 // and lists, @path[:Type] for an object of the prefab by its child path ("." is the root), and
 // res:"Path" for another Resources asset (in a bundle, first another asset of that bundle), {key=value, ...} for a
-// [Serializable] class or struct.
+// [Serializable] class or struct, or an object of settable properties (an animator controller with its clips).
 // Lines starting with # are comments. An .asset file reads like one component line, which may go
 // on over more lines (they are read as one):
 //   QualaDex.Serializable.ColorProfile
@@ -262,9 +262,7 @@ namespace UnityEngine
                 {
                     var eq = part.IndexOf('=');
                     if (eq <= 0) throw new FormatException($"expected key=value in {v}");
-                    var f = type.GetField(part.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                        ?? throw new FormatException($"{type.Name} has no field {part.Substring(0, eq)}");
-                    f.SetValue(obj, Parse(part.Substring(eq + 1).Trim(), f.FieldType, root, from));
+                    Assign(obj, part.Substring(0, eq).Trim(), part.Substring(eq + 1).Trim(), root, 0);
                 }
                 return obj;
             }

@@ -59,6 +59,23 @@ namespace PeldaRel
 
         #endregion
 
+        /// <summary>
+        /// Builds the camera root, the key list and its track (the first track of the timeline),
+        /// the keys' player and the editor camera.
+        /// </summary>
+        public CameraModule()
+        {
+            traceRoot = new GameObject("[摄像机]");
+            DestnateFile = new CameraKeyFrameCollection();
+            loadedClipUIs = new List<TimelineCameraClipUI>();
+            frameEditor = new CameraFramesEditor();
+            timeline = new TimelineCamera { module = this };
+            Editor.TimelineSystem.Timelines.Insert(0, timeline);
+            cameraAnimate = new CameraAnimate { module = this };
+            Player.RegisterObject(cameraAnimate);
+            InitCameraModule();
+        }
+
         #region   //公共接口
         public bool SyncCamera { get; set; }                        //  同步
         public CameraKeyFrameCollection DestnateFile { get; }       //  设置预览镜头的摄像机配置文件

@@ -283,6 +283,11 @@ namespace PeldaRel
                         yield return loadBundleRequest;
                         Editor.Utility.ClearProgressBar();
                         var roleBundle = loadBundleRequest.assetBundle;
+                        if (roleBundle == null)
+                        {
+                            tsk.error = "该文件不是角色对象";
+                            goto loaded;
+                        }
                         var roleAssets = roleBundle.LoadAllAssets();
                         
                         foreach (var asset in roleAssets)
@@ -319,6 +324,7 @@ namespace PeldaRel
 
                 // The callback is delayed by one frame after loading, for cached and new tasks
                 // alike.
+                loaded:
                 yield return new WaitForEndOfFrame();
 
                 // A cached task supplies its result, but the callback comes from the task just

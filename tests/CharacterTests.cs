@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using PeldaRel;
+using PeldaRel.FIleBrowser;
+using PeldaRel.UI;
+using TriLibCore.SFB;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Characters, their tracks and paths, the camera's keys and the timeline, on the editor opened as the home page opens it.</summary>
+public class CharacterTests : EngineTest, IDisposable
+{
+    readonly List<string> log = new List<string>();
+    readonly string dir = Path.Combine(Path.GetTempPath(), "chars-" + Guid.NewGuid().ToString("N"));
+
+    public CharacterTests()
+    {
+        Directory.CreateDirectory(dir);
+        Application.logMessageReceived += Listen;
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        ResMgr.Init();
+    }
+
+    void Listen(string text, string stack, LogType type) { lock (log) log.Add(text); }
+
+    public new void Dispose()
+    {
+        Application.logMessageReceived -= Listen;
+        base.Dispose();
+    }
+
+    static PeldaRelEditor Editor => PeldaRelEditor.Editor;
+
+    const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+    const System.Reflection.BindingFlags PrivateStatic = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+
+    /// <summary>The editor with its modules as its start builds them (the editor page's own views aside).</summary>
+    static PeldaRelEditor PlantEditor()
+    {
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var timelineView = new GameObject("timeline view", typeof(RectTransform));
+        timelineView.SetActive(false);
+        editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
+        typeof(PeldaRelEditor).GetProperty("editorInstance", PrivateStatic).SetValue(null, editor);
+        var component = (Behaviour)new GameObject("Editor").AddComponent(typeof(PeldaRelEditor).GetNestedType("EditorComponent", System.Reflection.BindingFlags.NonPublic));
+        component.enabled = false;
+        typeof(PeldaRelEditor).GetField("singleton", PrivateStatic).SetValue(null, component);
+        // the modules that the characters, the camera and the timeline reach, in the order the editor's start builds them
+        typeof(PeldaRelEditor).GetProperty("TimelineSystem").SetValue(editor, new PeldaRel.Timelines.TimelineSystem());
+        foreach (var (field, module) in new (string, Func<object>)[] {
+            ("cameraModule", () => new CameraModule()), ("editorSceneRootModule", () => new EditorSceneModule()),
+            ("sceneViewModule", () => new EditorSceneViewModule()), ("characterModule", () => new CharacterManager()),
+            ("playableModule", () => new PlayableModule()),
+            ("srlModule", () => new SLModule()), ("timelineModule", () => new PeldaRel.TimelineEditor()) })
+            typeof(PeldaRelEditor).GetField(field, Private).SetValue(editor, module());
+        typeof(PeldaRelEditor).GetField("actived", Private).SetValue(editor, typeof(PeldaRelEditor).GetField("sceneEditor", Private).GetValue(editor));
+        return editor;
+    }
+
+    /// <summary>A character bundle as the README says a user makes one: a zip of the character's asset files.</summary>
+    string WriteBundle(string name)
+    {
+        var path = Path.Combine(dir, name + ".vcab");
+        var files = new Dictionary<string, string>
+        {
+            ["Character.prefab"] = "GameObject \"Character\"\n" +
+                "  UnityEngine.Animator runtimeAnimatorController={parameters=[{name=\"Idle\", type=Trigger}, {name=\"Wave\", type=Trigger}, " +
+                "{name=\"_hide_blink\", type=Trigger}, {name=\"_hide_angry\", type=Float}, {name=\"_hide_happiness\", type=Float}], " +
+                "animationClips=[{name=\"Idle\", length=2, isLooping=true}, {name=\"Wave\", length=1.5}]}\n" +
+                "  GameObject \"Body\"\n    GameObject \"Head\"\n",
+            ["characterdataobject.json"] = "{\"Name\":\"" + name + "\",\"CharacterDesciptions\":[\"默认\"],\"CharacterSelections\":[{\"Hiden\":[],\"Shown\":[]}],\"baseMotions\":\"Idle\"}",
+            ["config.json"] = "{\"Emotions\":[{\"name\":\"happy\",\"displayName\":\"开心\",\"values\":[{\"Name\":\"_hide_happiness\",\"value\":1}]}]}",
+        };
+        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            foreach (var f in files)
+                using (var w = new StreamWriter(zip.CreateEntry(f.Key).Open(), new UTF8Encoding(false))) w.Write(f.Value);
+        return path;
+    }
+
+    static T Field<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+
+    FileBrowser browser;
+
+    /// <summary>The user's import: 导入角色 opens the in-app file browser at the folder, the file is clicked and opened.</summary>
+    CharacterBehaviour Import(string file)
+    {
+        if (browser == null)
+        {
+            Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+            Run(GlobalCanvas.InitializedGlobalUIContent());
+            browser = GlobalCanvas.Singleton.fileBrowser;
+            Assert.True(PlayerLoop.RunUntil(() => browser.statusBarControl.statusBarUI != null && browser.fileProfileList.fileProfileListUI != null));
+        }
+        StorageInfoProvider.DefaultFolder = dir;
+        var before = Editor.RoleCenter.Roles.Count;
+        Editor.RoleCenter.ImportRoleFromFile();
+        PlayerLoop.RunFrames(2);
+        browser.fileProfileList.fileProfileListUI.OnPointerDown(file);
+        Field<UnityEngine.UI.Button>(browser.statusBarControl.statusBarUI, "open").onClick.Invoke();
+        PlayerLoop.RunUntil(() => Editor.RoleCenter.Roles.Count > before || log.Any(l => l.Contains("使用失败")), 30);
+        PlayerLoop.RunFrames(2);
+        return Editor.RoleCenter.Roles.Skip(before).LastOrDefault();
+    }
+
+    /// <summary>The blank character of the library, placed as the stage's character library places one (its loader, on the file).</summary>
+    CharacterBehaviour Place(string name)
+    {
+        var blank = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "AssetServer", "content", "library", "role", "角色", "空白角色.vcab");
+        Editor.SceneRoot.GetCustomLoader("role").load(new Evravel.AnimizRest.AnimizAssetInfo { name = name }, blank);
+        Assert.True(PlayerLoop.RunUntil(() => Editor.RoleCenter.Roles.Any(r => r.name == name), 30));
+        PlayerLoop.RunFrames(2);
+        return Editor.RoleCenter.Roles.Single(r => r.name == name);
+    }
+
+    [Fact]
+    public void ACharacterBundleIsImportedWithItsTracksAndAnotherFileFails()
+    {
+        PlantEditor();
+        var notBundle = Path.Combine(dir, "notes.vcab");
+        File.WriteAllText(notBundle, "not a bundle");
+        Assert.Null(Import(notBundle));
+        Assert.Contains(log, l => l.Contains("notes.vcab使用失败"));
+        Assert.Empty(Editor.RoleCenter.Roles);
+
+        var role = Import(WriteBundle("Blank"));
+        Assert.NotNull(role);
+        Assert.Equal("导入测试-Blank", role.name);
+        Assert.Equal(Editor.SceneRoot.Characters, role.transform.parent);
+        Assert.Equal(3, Place("Library").Motions.Length);
+        Assert.NotNull(role.transform.Find("Body/Head"));
+        // the bundle's parts: its data, the emotions of its config, the motions and blink of its animator
+        Assert.Equal("Idle", role.ReferenceFile.GetBaseMotion());
+        Assert.Equal("happy", role.Source.CharacterData.Emotions.Single().name);
+        Assert.Equal(new[] { "Idle", "Wave" }, role.Motions);
+        Assert.NotNull(role.BlinkCtrl);
+        var timeline = Editor.TimelineSystem.Timelines.OfType<PeldaRel.Timelines.TimelineCharacter>().Single(t => t.Role == role);
+        Assert.Same(role, timeline.Role);
+    }
+}
