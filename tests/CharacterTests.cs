@@ -44,6 +44,9 @@ public class CharacterTests : EngineTest, IDisposable
     /// <summary>The editor with its modules as its start builds them (the editor page's own views aside).</summary>
     static PeldaRelEditor PlantEditor()
     {
+        // the global overlay (message boxes, progress bar, file browser), as the home page builds it
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        Run(GlobalCanvas.InitializedGlobalUIContent());
         var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
         var timelineView = new GameObject("timeline view", typeof(RectTransform));
         timelineView.SetActive(false);
@@ -57,7 +60,7 @@ public class CharacterTests : EngineTest, IDisposable
         foreach (var (field, module) in new (string, Func<object>)[] {
             ("cameraModule", () => new CameraModule()), ("editorSceneRootModule", () => new EditorSceneModule()),
             ("sceneViewModule", () => new EditorSceneViewModule()), ("characterModule", () => new CharacterManager()),
-            ("playableModule", () => new PlayableModule()),
+            ("pathEditor", () => new PeldaRel.PathEditor.GenericPathEditorModule { Actived = false }), ("playableModule", () => new PlayableModule()),
             ("srlModule", () => new SLModule()), ("timelineModule", () => new PeldaRel.TimelineEditor()) })
             typeof(PeldaRelEditor).GetField(field, Private).SetValue(editor, module());
         typeof(PeldaRelEditor).GetField("actived", Private).SetValue(editor, typeof(PeldaRelEditor).GetField("sceneEditor", Private).GetValue(editor));
@@ -87,18 +90,11 @@ public class CharacterTests : EngineTest, IDisposable
     static T Field<T>(object o, string name) =>
         (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 
-    FileBrowser browser;
-
     /// <summary>The user's import: 导入角色 opens the in-app file browser at the folder, the file is clicked and opened.</summary>
     CharacterBehaviour Import(string file)
     {
-        if (browser == null)
-        {
-            Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
-            Run(GlobalCanvas.InitializedGlobalUIContent());
-            browser = GlobalCanvas.Singleton.fileBrowser;
-            Assert.True(PlayerLoop.RunUntil(() => browser.statusBarControl.statusBarUI != null && browser.fileProfileList.fileProfileListUI != null));
-        }
+        var browser = GlobalCanvas.Singleton.fileBrowser;
+        Assert.True(PlayerLoop.RunUntil(() => browser.statusBarControl.statusBarUI != null && browser.fileProfileList.fileProfileListUI != null));
         StorageInfoProvider.DefaultFolder = dir;
         var before = Editor.RoleCenter.Roles.Count;
         Editor.RoleCenter.ImportRoleFromFile();
@@ -143,5 +139,89 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.NotNull(role.BlinkCtrl);
         var timeline = Editor.TimelineSystem.Timelines.OfType<PeldaRel.Timelines.TimelineCharacter>().Single(t => t.Role == role);
         Assert.Same(role, timeline.Role);
+    }
+
+    [Fact]
+    public void MotionEmotionBlinkAndDialogClipsGoAtThePlayheadAndPlayWhenSought()
+    {
+        PlantEditor();
+        var role = Place("Sam");
+        Player.Seek(1);
+        role.AnimCtrl.AddMotion("Wave");
+        var motion = role.ReferenceFile.GetContents<CharacterMotion>().Cast<CharacterMotion>().Single();
+        Assert.Equal((1f, 2.5f), (motion.start, motion.end));
+        role.BlinkCtrl.AddEmotionOrder("happy", Player.Time.time);
+        Assert.Equal((1f, 2f), (role.BlinkCtrl.emotions.Single().start, role.BlinkCtrl.emotions.Single().end));
+        role.BlinkCtrl.AddAutoBlink();
+        Assert.NotEmpty(role.ReferenceFile.GetContents<CharacterBlink>());
+        // a dialog at the playhead that would run into the next one is moved back before it
+        var dialogs = role.ReferenceTimeline.dialogTimeline;
+        dialogs.CreateOrSelectDialogs(3.5f);
+        dialogs.CreateOrSelectDialogs(3f);
+        var contents = role.ReferenceFile.GetContents<CharacterDialogContent>().Cast<CharacterDialogContent>().OrderBy(d => d.start).ToList();
+        Assert.Equal((2.5f, 3.5f), (contents[0].start, contents[0].end));
+        contents[0].text = "你好";
+
+        // sought into the clips: the animator plays the motion, the emotion's switch is set, the bubble shows the text
+        Player.Seek(1.5f);
+        var animator = role.GetComponent<Animator>();
+        Assert.Equal("Wave", animator.currentState);
+        Assert.Equal(1f, animator.GetFloat("_hide_happiness"));
+        Player.Seek(3.2f);
+        Assert.Contains(role.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "你好");
+
+        // the selected dialog is deleted
+        dialogs.CreateOrSelectDialogs(3.2f);
+        Editor.SendDelete();
+        Assert.Single(role.ReferenceFile.GetContents<CharacterDialogContent>());
+    }
+
+    [Fact]
+    public void CameraKeysAreFollowedBetweenTheirPosesWhenTheCameraIsSynced()
+    {
+        PlantEditor();
+        var camera = Editor.CameraModule;
+        camera.Add(new CameraFrame { time = 0, type = CameraFlag.Roaming, position = Vector3.zero, rotation = Quaternion.identity });
+        camera.Add(new CameraFrame { time = 2, type = CameraFlag.Roaming, position = new Vector3(4, 0, 0), rotation = Quaternion.Euler(0, 90, 0) });
+        camera.Add(new CameraFrame { time = 4, type = CameraFlag.Flash, position = new Vector3(0, 8, 0), rotation = Quaternion.identity });
+        Assert.Equal(3, camera.Timeline.TimelineClips.Count);
+        camera.SyncCamera = true;
+        Player.Seek(1);
+        Assert.Equal(new Vector3(2, 0, 0), camera.CameraTraceRoot.position);
+        Assert.Equal(45f, camera.CameraTraceRoot.eulerAngles.y, 3);
+        // a flash key is jumped to when reached, not moved towards
+        Player.Seek(3);
+        Assert.Equal(new Vector3(4, 0, 0), camera.CameraTraceRoot.position);
+        Player.Seek(4);
+        Assert.Equal(new Vector3(0, 8, 0), camera.CameraTraceRoot.position);
+        camera.Delete((TimelineClipCamera)camera.Timeline.TimelineClips[2]);
+        Assert.Equal(2, camera.flags.Count);
+    }
+
+    [Fact]
+    public void AClipMovedIntoANeighbourStopsAtItsNearEdge()
+    {
+        // moving right into a clip at 3..6 stops at its start, moving left into 2..5 at its end; a free move goes where it is sent
+        Assert.True(AABB.HitTest.TestHit(0, 5, new AABB.Object(3, 6), out var right));
+        Assert.Equal(3, right);
+        Assert.True(AABB.HitTest.TestHit(10, 4, new AABB.Object(2, 5), out var left));
+        Assert.Equal(5, left);
+        Assert.False(AABB.HitTest.TestHit(0, 2, new AABB.Object(3, 6), out var free));
+        Assert.Equal(2, free);
+        // a new clip is fitted into the gap it starts in: 8..13 in 0..10 gives 5..10
+        var fitted = ClipRangeHelper.adjust(new RangeF { Min = 0, Max = 10 }, new RangeF { Min = 8, Max = 13 });
+        Assert.Equal((5f, 10f), (fitted.Min, fitted.Max));
+    }
+
+    [Fact]
+    public void TimeAndRulerPositionFollowTheZoom()
+    {
+        var system = new PeldaRel.Timelines.TimelineSystem();
+        Assert.Equal(300, system.Time2Pixels);
+        system.TimelineScale = 2;
+        Assert.Equal(600, system.Time2Pixels);
+        Assert.Equal(1f / 600, system.Pixel2Time, 6);
+        system.RepresentStart = 3;
+        Assert.Equal(1800, system.PixelsOffset);
     }
 }
