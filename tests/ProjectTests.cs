@@ -171,4 +171,38 @@ public class ProjectTests : EngineTest, IDisposable
         }
         Assert.True(string.IsNullOrEmpty(new SLModule().GetSavePath()));
     }
+
+    [Fact]
+    public void AProjectFileIsUnpackedIntoTheWorkCacheAndBecomesTheProjectsFile()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        // A project as the save packs it: index.vproj (the container of the work cache's zip) and a raw dependency, under the password.
+        var inner = new Ionic.Zip.ZipFile(System.Text.Encoding.UTF8);
+        inner.AddEntry("project.json", "{}");
+        inner.AddEntry("Subtitle/subtitle.json", "[]");
+        var scene = new VisionScene { contentType = 1, desc = "test" };
+        using (var ms = new MemoryStream()) { inner.Save(ms); scene.datas = ms.ToArray(); }
+        var index = new MemoryStream();
+        scene.Save0(index);
+        index.Position = 0;
+        var file = Path.Combine(dir, "p.vscene");
+        using (var outer = new Ionic.Zip.ZipFile(System.Text.Encoding.UTF8) { Password = "<zip-password>" })
+        {
+            outer.AddEntry("index.vproj", index);
+            outer.AddEntry("raw/abc", "dependency");
+            outer.Save(file);
+        }
+        var cache = Global.Environment.GetTempCacheFolder();
+        File.WriteAllText(Path.Combine(cache, "stale.txt"), "from another project");
+        SLModule.SetSaveFileName("");
+
+        SceneMgr.LoadProjectExtra(file, false);
+        Assert.True(PlayerLoop.RunUntil(() => UIMgr.EditorPage != null, 20), string.Join("\n", logs));
+        Assert.Equal("{}", File.ReadAllText(Path.Combine(cache, "project.json")));
+        Assert.Equal("[]", File.ReadAllText(Path.Combine(cache, "Subtitle", "subtitle.json")));
+        Assert.Equal("dependency", File.ReadAllText(Path.Combine(cache, "raw", "abc")));
+        Assert.False(File.Exists(Path.Combine(cache, "stale.txt")));
+        Assert.False(File.Exists(Path.Combine(cache, "index.vproj")));
+        Assert.Equal(file, new SLModule().GetSavePath());
+    }
 }
