@@ -76,6 +76,56 @@ public class StageTests : EngineTest, IDisposable
         return Editor.SceneRoot.ExposedObjects.Skip(before).OfType<NormalSceneObject3D>().LastOrDefault();
     }
 
+    /// <summary>The program started and its editor core made, as the editor page makes it first.</summary>
+    static void StartEditorCore()
+    {
+        AM3D.program = new PeldaRelProgram();
+        AM3D.program.MainWindowHwd = NewWin32Api.GetMainWindowHwd();
+        AM3D.w32 = new NewWin32Api(AM3D.program.MainWindowHwd);
+        AM3D.Config = new PeldaRel.Common.EwbConfig();
+        AM3D.program.Run();
+        Assert.True(PlayerLoop.RunUntil(() => UIMgr.Homepage != null, 60), "the home page did not open");
+        Assert.True(PlayerLoop.RunUntil(() => { try { return PeldaRel.UI.GlobalCanvas.Singleton.ProgressBar != null; } catch (NullReferenceException) { return false; } }, 30));
+        Run(PeldaRelEditor.CheckEditorInstance());
+    }
+
+    /// <summary>The stage's model loader (what EditorSceneModule.GetLoader("fbx") hands out), as the import calls it.</summary>
+    NormalSceneObject3D Load(string file)
+    {
+        NormalSceneObject3D loaded = null;
+        var done = false;
+        Run(new PeldaRel.AssetLoaders.fbx3dmodelloader().LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
+            Path.GetFileNameWithoutExtension(file), (text, progress) => { }), 30);
+        Assert.True(done);
+        return loaded;
+    }
+
+    [Fact]
+    public void ObjFbxAndGltfModelsLoadWithTheirPartsAndANonModelFails()
+    {
+        StartEditorCore();
+        var obj = WriteObj("house");
+        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2") })
+        {
+            var model = Load(file);
+            Assert.NotNull(model);
+            Assert.Equal(Path.GetFileNameWithoutExtension(file), model.name);
+            var parts = model.GetComponentsInChildren<MeshFilter>();
+            Assert.Equal(new[] { 4, 3 }, parts.Select(p => p.sharedMesh.vertexCount));
+            Assert.Equal(new[] { 6, 3 }, parts.Select(p => p.sharedMesh.triangles.Length));
+            var box = parts[0].GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.Equal("Red", box.name);
+            Assert.Equal(Color.red, box.color);
+            Assert.Equal("red.png", box.mainTexture.name);
+            Assert.Equal(new Vector2(1, 1), parts[0].sharedMesh.uv[2]);
+            Assert.Equal(2f, parts[1].GetComponent<MeshRenderer>().bounds.max.y - model.transform.position.y, 3);
+        }
+        var bad = Path.Combine(dir, "notes.fbx");
+        File.WriteAllText(bad, "these are notes, not a model");
+        Assert.Null(Load(bad));
+        Assert.Contains(log, l => l.Contains("No suitable reader found"));
+    }
+
     [Fact]
     public void ACopyIsNamedWithTheNextNumberAfterTheLastUnderscore()
     {
