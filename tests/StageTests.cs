@@ -127,6 +127,21 @@ public class StageTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void TheFilterSwitchRunsThePlanCheckWhichOpensTheSignInAndLeavesTheEffectOff()
+    {
+        StartEditorCore();
+        GameObject login() => GameObject.Find("evravel.login.main");
+        Assert.Null(login());
+        var effect = new GameObject("filters", typeof(PostProcessingEditor));
+        var toggle = new GameObject("switch", typeof(RectTransform), typeof(UnityEngine.UI.Toggle), typeof(PostProcessingEditorBuiltInToggle)).GetComponent<UnityEngine.UI.Toggle>();
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        toggle.isOn = true;
+        Assert.True(PlayerLoop.RunUntil(() => login() != null, 10), "the sign-in window did not open");
+        Assert.False(toggle.isOn);
+        Assert.False(effect.activeSelf);
+    }
+
+    [Fact]
     public void ACopyIsNamedWithTheNextNumberAfterTheLastUnderscore()
     {
         Assert.Equal("Chair_4", PeldaRel.EditorSceneModule.Rename("Chair_3"));

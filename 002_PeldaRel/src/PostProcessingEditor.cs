@@ -62,13 +62,13 @@ public class PostProcessingEditor : MonoBehaviour
     }
 
     /// <summary>
-    /// When the license check and the request both hold, the request is forced off, the toggle is
-    /// disabled and a message is shown. The non-short-circuit &amp; evaluates AuthParticulary every
-    /// call.
+    /// When the plan check fails and the effect is asked for, the request is forced off, the
+    /// toggle is turned off and a message is shown. The non-short-circuit &amp; evaluates
+    /// AuthParticulary every call.
     /// </summary>
     internal static void SetOutputPostProcessingSetting(bool val)
     {
-        if (AccountCenter.AuthParticulary(true) & val)
+        if (!AccountCenter.AuthParticulary(true) & val)
         {
             val = false;
             AeSwitch.SetDisable();
