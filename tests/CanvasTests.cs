@@ -357,15 +357,32 @@ public class CanvasTests : EngineTest, IDisposable
         }
         var overlay = Overlay();
         Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
-        PlantEditor();
+        var editor = PlantEditor();
         try
         {
-            // the import panel, as the editor's overlay makes it, takes the chosen deck
+            // the import panel, as the editor's overlay makes it
             typeof(GlobalCanvas).GetMethod("CreatePPTImportPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null);
             var panel = overlay.PPTImportPanel;
             Assert.True(PlayerLoop.RunUntil(() => panel.Element != null));
             Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
-            panel.LoadPPTFile(deck);
+
+            // the whiteboard editor's PowerPoint drawer lists the deck's earlier import; a click on it imports the deck again
+            File.WriteAllText(Path.Combine(editor.BuildBoardEditor.PPTHistoryPath, "课件.json"), VisionHelper.ToJson(new PeldaRel.Module.BuildBoard.PPTHistoryInfo
+            {
+                pptFilePath = deck, thumbnailPath = Path.Combine(cache, "课件", "thumb.png"),
+                transitionFilePath = Path.Combine(cache, "课件"), transitionFileZipPath = Path.Combine(cache, "课件.zip"),
+            }));
+            var drawer = new PeldaRel.UI.EditorUI.PPTDrawer("PPT");
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "ppt drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.Element != null));
+            PlayerLoop.RunFrames(2);
+            drawer.ActiveResource(null);
+            PlayerLoop.RunFrames(2);
+            var record = drawer.Element.GetComponentsInChildren<PeldaRel.UI.EditorUI.PPTHistoryItemUI>().Single();
+            Assert.Equal("课件", record.name);
+            record.OnPointerClick(null);
             Assert.True(panel.Element.gameObject.activeSelf);
 
             // an unsigned user is told to sign in, the panel closes, and nothing is uploaded, downloaded or unpacked

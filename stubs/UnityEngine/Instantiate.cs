@@ -20,7 +20,7 @@ namespace UnityEngine
             var go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
-            var clone = CloneTree(go, map, true);
+            var clone = CloneTree(go, map, null);
             clone.name = go.name + "(Clone)";
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
@@ -30,17 +30,20 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, bool root)
+        /// <summary>The clone of src under parent (none for the root, which stays inactive until it is whole), so that no
+        /// component of the clone wakes before its fields are copied.</summary>
+        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, Transform parent)
         {
             var types = src.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0];
             var dst = new GameObject(src.name, types) { layer = src.layer, tag = src.tag };
-            dst.m_ActiveSelf = root ? false : src.m_ActiveSelf;
+            dst.m_ActiveSelf = parent != null && src.m_ActiveSelf;
+            if (parent != null) dst.transform.SetParent(parent, false);
             map[src] = dst;
             map[src.transform] = dst.transform;
             foreach (var c in src.m_Components)
                 if (!(c is Transform) && !c.m_Destroyed) map[c] = dst.AddComponent(c.GetType()) ?? dst.GetComponent(c.GetType());
             foreach (Transform child in src.transform)
-                CloneTree(child.gameObject, map, false).transform.SetParent(dst.transform, false);
+                CloneTree(child.gameObject, map, dst.transform);
             return dst;
         }
 
