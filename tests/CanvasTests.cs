@@ -631,4 +631,36 @@ public class CanvasTests : EngineTest, IDisposable
         }
         finally { ClearEditor(); }
     }
+
+    [Fact]
+    public void ALayersQuickOptionsLockItAgainstDeletingAndDeleteItFromTheProjectUndoably()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var file = layer.File;
+            string Options() => string.Join(",", editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Select(b => b.text));
+            void Touch(string name) => editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Single(b => b.text == name).callback();
+            Assert.Equal("编辑,锁定,删除", Options());
+
+            // locked, it offers only unlocking, and deleting it is refused
+            Touch("锁定");
+            Assert.Equal("解锁", Options());
+            editor.Delete(layer.Component);
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Touch("解锁");
+
+            // deleted, it leaves the project's work cache; undone, it comes back
+            Touch("删除");
+            Assert.True(layer.Component.MarkAsDestroyed);
+            Assert.DoesNotContain(file, editor.cache.Root.GetFiles(false));
+            editor.History.Undo();
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Assert.Contains(file, editor.cache.Root.GetFiles(false));
+        }
+        finally { ClearEditor(); }
+    }
 }
