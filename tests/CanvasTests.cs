@@ -35,6 +35,7 @@ public class CanvasTests : EngineTest, IDisposable
         Storage.DocumentRoot = dir;
         Environment.CurrentDirectory = dir;
         // as the program's start does
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
         ResMgr.Init();
         ShaderProperty.Touch();
         FFmpegWrapper.VisionMetaExtension.Touch();
@@ -660,6 +661,45 @@ public class CanvasTests : EngineTest, IDisposable
             editor.History.Undo();
             Assert.False(layer.Component.MarkAsDestroyed);
             Assert.Contains(file, editor.cache.Root.GetFiles(false));
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void TheWhiteboardEditorShowsATileAStageAndATilesDeleteButtonRemovesItsStage()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var first = Path.Combine(dir, "第一页.png");
+        var second = Path.Combine(dir, "第二页.jpg");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{first}\"");
+        Ffmpeg($"-f lavfi -i color=c=green:s=320x200 -frames:v 1 \"{second}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            editor.BuildBoardEditor.Current = board;
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(first);
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(second);
+
+            // the stage list below the view, as the editor's page builds it
+            var panel = new PeldaRel.BuildBoard.SpecialUI.BuildBoardEditorPanel();
+            overlay.uiCanvas.AddElements(panel);
+            Run(panel.CheckUI());
+            PlayerLoop.RunFrames(3);
+            PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI[] Tiles() =>
+                panel.Rect.GetComponentsInChildren<PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI>().OrderBy(t => t.Rect.anchoredPosition.x).ToArray();
+            Assert.Equal(new[] { "第一页", "第二页" }, Tiles().Select(t => t.name));
+            Assert.Equal(new[] { "1", "2" }, Tiles().Select(t => t.transform.Find("indexLabel").GetComponent<Text>().text));
+            Assert.Equal("2秒", Tiles()[0].transform.Find("timeLabel").GetComponent<Text>().text);
+            Assert.NotNull(panel.Rect.GetComponentsInChildren<Button>().SingleOrDefault(b => b.name.StartsWith("AddStageButton")));
+
+            Tiles()[0].transform.Find("deleteButton").GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.RunFrames(3);
+            Assert.Equal("第二页", board.Get(0).Description);
+            Assert.Equal(new[] { "第二页" }, Tiles().Select(t => t.name));
         }
         finally { ClearEditor(); }
     }
