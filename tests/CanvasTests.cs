@@ -537,6 +537,16 @@ public class CanvasTests : EngineTest, IDisposable
             var text = layer.Texts.Single();
             Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
             Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
+
+            // each shows at its time: the image for its second, the text for its two
+            string Shown(float time)
+            {
+                Player.Seek(time);
+                return string.Join(",", new VisionGraphicBehaviour[] { layer.Images.Single(), text }.Where(g => g.gameObject.activeSelf).Select(g => g is VisionTextBehaviour ? "text" : "image"));
+            }
+            Assert.Equal("image,text", Shown(0.5f));
+            Assert.Equal("text", Shown(1.5f));
+            Assert.Equal("", Shown(2.5f));
             layer.name = "标题层";
 
             // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
