@@ -606,6 +606,23 @@ public class CanvasTests : EngineTest, IDisposable
             PlayerLoop.RunFrames(1);
             Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
             Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
+
+            // the font button lists the fonts as the start-up font list wrote them; the one on this machine is chosen
+            var online = Path.Combine(Storage.Download, "Fonts", "Online");
+            File.WriteAllText(Path.Combine(online, "站酷黑.ttf"), "a downloaded font");
+            var fonts = new[] { new Evravel.AnimizRest.AnimizAssetInfo { name = "站酷黑", url = "http://fonts.test/1.ttf" },
+                new Evravel.AnimizRest.AnimizAssetInfo { name = "庞门正道", url = "http://fonts.test/2.ttf" } };
+            Directory.CreateDirectory(Path.GetDirectoryName(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn()));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn(), VisionHelper.ToJson(fonts, false));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_En(), "[]");
+            Press(row.transform.Find("font/fontCon").GetComponent<Interactable>());
+            PlayerLoop.RunFrames(5);
+            var items = UnityEngine.Object.FindObjectOfType<PeldaRel.UI.FontSelectorPopup>().GetComponentsInChildren<PeldaRel.UI.FontSelectorPopupItem>().Where(i => i.Data != null).ToArray();
+            Assert.Equal(new[] { "站酷黑", "庞门正道" }, items.Select(i => i.name));
+            Assert.Equal(new[] { false, true }, items.Select(i => i.transform.Find("downloadButton").gameObject.activeSelf));
+            Press(items[0]);
+            Assert.Equal(Path.Combine(online, "站酷黑.ttf"), text.TextData.FontRefer);
+            Assert.Equal(("站酷黑", Path.Combine(online, "站酷黑.ttf")), (tmp.font.name, tmp.font.sourceFontFile.name));
         }
         finally { ClearEditor(); }
     }
