@@ -547,7 +547,8 @@ public class CanvasTests : EngineTest, IDisposable
             Assert.Equal("image,text", Shown(0.5f));
             Assert.Equal("text", Shown(1.5f));
             Assert.Equal("", Shown(2.5f));
-            layer.name = "标题层";
+            // renamed through its name in the properties panel
+            layer.Component.Properties.OfType<PeldaRel.Properties.Property_NameField>().Single().SetName("标题层");
 
             // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
             layer.File.Flush();
@@ -569,7 +570,7 @@ public class CanvasTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void ATextIsTypedAndStyledThroughItsPropertiesRowAndRecolouredThroughThePicker()
+    public void ATextIsTypedStyledGivenAFontAndRecolouredThroughItsPropertiesRowAndThePicker()
     {
         var overlay = Overlay();
         var editor = PlantEditor();
