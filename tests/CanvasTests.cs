@@ -35,6 +35,7 @@ public class CanvasTests : EngineTest, IDisposable
         Storage.DocumentRoot = dir;
         Environment.CurrentDirectory = dir;
         // as the program's start does
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
         ResMgr.Init();
         ShaderProperty.Touch();
         FFmpegWrapper.VisionMetaExtension.Touch();
@@ -357,15 +358,32 @@ public class CanvasTests : EngineTest, IDisposable
         }
         var overlay = Overlay();
         Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
-        PlantEditor();
+        var editor = PlantEditor();
         try
         {
-            // the import panel, as the editor's overlay makes it, takes the chosen deck
+            // the import panel, as the editor's overlay makes it
             typeof(GlobalCanvas).GetMethod("CreatePPTImportPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null);
             var panel = overlay.PPTImportPanel;
             Assert.True(PlayerLoop.RunUntil(() => panel.Element != null));
             Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
-            panel.LoadPPTFile(deck);
+
+            // the whiteboard editor's PowerPoint drawer lists the deck's earlier import; a click on it imports the deck again
+            File.WriteAllText(Path.Combine(editor.BuildBoardEditor.PPTHistoryPath, "课件.json"), VisionHelper.ToJson(new PeldaRel.Module.BuildBoard.PPTHistoryInfo
+            {
+                pptFilePath = deck, thumbnailPath = Path.Combine(cache, "课件", "thumb.png"),
+                transitionFilePath = Path.Combine(cache, "课件"), transitionFileZipPath = Path.Combine(cache, "课件.zip"),
+            }));
+            var drawer = new PeldaRel.UI.EditorUI.PPTDrawer("PPT");
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "ppt drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.Element != null));
+            PlayerLoop.RunFrames(2);
+            drawer.ActiveResource(null);
+            PlayerLoop.RunFrames(2);
+            var record = drawer.Element.GetComponentsInChildren<PeldaRel.UI.EditorUI.PPTHistoryItemUI>().Single();
+            Assert.Equal("课件", record.name);
+            record.OnPointerClick(null);
             Assert.True(panel.Element.gameObject.activeSelf);
 
             // an unsigned user is told to sign in, the panel closes, and nothing is uploaded, downloaded or unpacked
@@ -519,7 +537,18 @@ public class CanvasTests : EngineTest, IDisposable
             var text = layer.Texts.Single();
             Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
             Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
-            layer.name = "标题层";
+
+            // each shows at its time: the image for its second, the text for its two
+            string Shown(float time)
+            {
+                Player.Seek(time);
+                return string.Join(",", new VisionGraphicBehaviour[] { layer.Images.Single(), text }.Where(g => g.gameObject.activeSelf).Select(g => g is VisionTextBehaviour ? "text" : "image"));
+            }
+            Assert.Equal("image,text", Shown(0.5f));
+            Assert.Equal("text", Shown(1.5f));
+            Assert.Equal("", Shown(2.5f));
+            // renamed through its name in the properties panel
+            layer.Component.Properties.OfType<PeldaRel.Properties.Property_NameField>().Single().SetName("标题层");
 
             // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
             layer.File.Flush();
@@ -541,7 +570,7 @@ public class CanvasTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void ATextIsTypedAndStyledThroughItsPropertiesRowAndRecolouredThroughThePicker()
+    public void ATextIsTypedStyledGivenAFontAndRecolouredThroughItsPropertiesRowAndThePicker()
     {
         var overlay = Overlay();
         var editor = PlantEditor();
@@ -578,6 +607,23 @@ public class CanvasTests : EngineTest, IDisposable
             PlayerLoop.RunFrames(1);
             Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
             Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
+
+            // the font button lists the fonts as the start-up font list wrote them; the one on this machine is chosen
+            var online = Path.Combine(Storage.Download, "Fonts", "Online");
+            File.WriteAllText(Path.Combine(online, "站酷黑.ttf"), "a downloaded font");
+            var fonts = new[] { new Evravel.AnimizRest.AnimizAssetInfo { name = "站酷黑", url = "http://fonts.test/1.ttf" },
+                new Evravel.AnimizRest.AnimizAssetInfo { name = "庞门正道", url = "http://fonts.test/2.ttf" } };
+            Directory.CreateDirectory(Path.GetDirectoryName(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn()));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn(), VisionHelper.ToJson(fonts, false));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_En(), "[]");
+            Press(row.transform.Find("font/fontCon").GetComponent<Interactable>());
+            PlayerLoop.RunFrames(5);
+            var items = UnityEngine.Object.FindObjectOfType<PeldaRel.UI.FontSelectorPopup>().GetComponentsInChildren<PeldaRel.UI.FontSelectorPopupItem>().Where(i => i.Data != null).ToArray();
+            Assert.Equal(new[] { "站酷黑", "庞门正道" }, items.Select(i => i.name));
+            Assert.Equal(new[] { false, true }, items.Select(i => i.transform.Find("downloadButton").gameObject.activeSelf));
+            Press(items[0]);
+            Assert.Equal(Path.Combine(online, "站酷黑.ttf"), text.TextData.FontRefer);
+            Assert.Equal(("站酷黑", Path.Combine(online, "站酷黑.ttf")), (tmp.font.name, tmp.font.sourceFontFile.name));
         }
         finally { ClearEditor(); }
     }
@@ -611,6 +657,77 @@ public class CanvasTests : EngineTest, IDisposable
             again.SetText(saved);
             Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold),
                 (again.TextComponent.fontMaterial.shader.name, again.TextComponent.fontMaterial.GetColor("_FaceColor")));
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ALayersQuickOptionsLockItAgainstDeletingAndDeleteItFromTheProjectUndoably()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var file = layer.File;
+            string Options() => string.Join(",", editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Select(b => b.text));
+            void Touch(string name) => editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Single(b => b.text == name).callback();
+            Assert.Equal("编辑,锁定,删除", Options());
+
+            // locked, it offers only unlocking, and deleting it is refused
+            Touch("锁定");
+            Assert.Equal("解锁", Options());
+            editor.Delete(layer.Component);
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Touch("解锁");
+
+            // deleted, it leaves the project's work cache; undone, it comes back
+            Touch("删除");
+            Assert.True(layer.Component.MarkAsDestroyed);
+            Assert.DoesNotContain(file, editor.cache.Root.GetFiles(false));
+            editor.History.Undo();
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Assert.Contains(file, editor.cache.Root.GetFiles(false));
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void TheWhiteboardEditorShowsATileAStageAndATilesDeleteButtonRemovesItsStage()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var first = Path.Combine(dir, "第一页.png");
+        var second = Path.Combine(dir, "第二页.jpg");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{first}\"");
+        Ffmpeg($"-f lavfi -i color=c=green:s=320x200 -frames:v 1 \"{second}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            editor.BuildBoardEditor.Current = board;
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(first);
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(second);
+
+            // the stage list below the view, as the editor's page builds it
+            var panel = new PeldaRel.BuildBoard.SpecialUI.BuildBoardEditorPanel();
+            overlay.uiCanvas.AddElements(panel);
+            Run(panel.CheckUI());
+            PlayerLoop.RunFrames(3);
+            PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI[] Tiles() =>
+                panel.Rect.GetComponentsInChildren<PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI>().OrderBy(t => t.Rect.anchoredPosition.x).ToArray();
+            Assert.Equal(new[] { "第一页", "第二页" }, Tiles().Select(t => t.name));
+            Assert.Equal(new[] { "1", "2" }, Tiles().Select(t => t.transform.Find("indexLabel").GetComponent<Text>().text));
+            Assert.Equal("2秒", Tiles()[0].transform.Find("timeLabel").GetComponent<Text>().text);
+            Assert.NotNull(panel.Rect.GetComponentsInChildren<Button>().SingleOrDefault(b => b.name.StartsWith("AddStageButton")));
+
+            Tiles()[0].transform.Find("deleteButton").GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.RunFrames(3);
+            Assert.Equal("第二页", board.Get(0).Description);
+            Assert.Equal(new[] { "第二页" }, Tiles().Select(t => t.name));
         }
         finally { ClearEditor(); }
     }
