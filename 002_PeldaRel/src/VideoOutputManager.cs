@@ -101,11 +101,12 @@ public class VideoOutputManager
             isAddingAudio = false;
         }
 
+        // The file keeps the project's length, whether its sound ends sooner or later.
         VideoOutputUtil.UpdateProgress(0.9f, false);
         VideoOutputUtil.UpdateText("正在合成视频文件...");
         string audioArgs = audio == null
             ? "-c:v copy"
-            : $"-i \"{Path.GetFullPath(audio)}\" -c:v copy -c:a {(config.audioType == audioType.mp3 ? "libmp3lame" : "aac")} -shortest";
+            : $"-i \"{Path.GetFullPath(audio)}\" -c:v copy -c:a {(config.audioType == audioType.mp3 ? "libmp3lame" : "aac")} -t {Player.CaptureMaxLength}";
         var muxer = Process.Start(new ProcessStartInfo(new FileInfo(FFMPEG).FullName)
         {
             Arguments = $"-y -i \"{video}\" {audioArgs} \"{Path.GetFullPath(output)}\"",
