@@ -196,6 +196,11 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Equal(new Vector3(0, 8, 0), camera.CameraTraceRoot.position);
         camera.Delete((TimelineClipCamera)camera.Timeline.TimelineClips[2]);
         Assert.Equal(2, camera.flags.Count);
+        // the screenshot is the render camera's view, at its size (blank: nothing is drawn)
+        camera.Start();
+        var snap = new Texture2D(1, 1);
+        Assert.True(snap.LoadImage(camera.TakeSnap().EncodeToJPG()));
+        Assert.Equal((1920, 1080), (snap.width, snap.height));
     }
 
     [Fact]
@@ -223,5 +228,33 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Equal(1f / 600, system.Pixel2Time, 6);
         system.RepresentStart = 3;
         Assert.Equal(1800, system.PixelsOffset);
+    }
+
+    [Fact]
+    public void AWalkingPathIsDrawnByMovingTheCharacterAtTimesAndSampledBetweenItsPoints()
+    {
+        PlantEditor();
+        var role = Place("Walker");
+        var target = new GameObject("gizmo").transform;
+        // the first move at 0 starts the path at the character's place, each later move adds a point, a move near a point moves it
+        Player.Seek(0);
+        role.UpdateRoleData(0, role.transform);
+        foreach (var (time, x, z) in new[] { (0f, 0f, 0f), (2f, 4f, 0f), (4f, 4f, 4f), (2.05f, 6f, 0f) })
+        {
+            target.position = new Vector3(x, 0, z);
+            role.UpdateRoleData(time, target);
+        }
+        var path = role.TransCtrl.GetList().Cast<CharacterMotivate>().Single();
+        Assert.Equal(new[] { 0f, 2.05f, 4f }, path.Keys.Select(k => k.time).OrderBy(t => t));
+        Assert.Equal((0f, 4f), (path.start, path.end));
+        // the path's clip on the timeline spans its points
+        var track = role.ReferenceTimeline.pathTimeline;
+        track.UpdateVirtualView();
+        Assert.Equal((0f, 4f), (track.TimelineClips.Single().StartTime, track.TimelineClips.Single().EndTime));
+        // sought between two points, the character is on the line between them; past the last, at it
+        Player.Seek(1.025f);
+        Assert.Equal(3f, role.transform.position.x, 3);
+        Player.Seek(5);
+        Assert.Equal(new Vector3(4, 0, 4), role.transform.position);
     }
 }
