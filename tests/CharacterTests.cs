@@ -257,4 +257,18 @@ public class CharacterTests : EngineTest, IDisposable
         Player.Seek(5);
         Assert.Equal(new Vector3(4, 0, 4), role.transform.position);
     }
+
+    [Fact]
+    public void ATurnMadeAtThePlayheadIsARotationClipEndingThere()
+    {
+        PlantEditor();
+        var role = Place("Turner");
+        Player.Seek(4);
+        role.makeRotateAtThisTime(Quaternion.identity, Quaternion.Euler(0, 90, 0));
+        var turn = role.TransCtrl.GetList().Cast<CharacterMotivate>().Single();
+        Assert.True(VisionHelper.IsRotatePath(turn));
+        Assert.Equal((3.875f, 4f), (turn.start, turn.end));
+        Player.Seek(5);
+        Assert.Equal(90f, role.transform.eulerAngles.y, 2);
+    }
 }
