@@ -271,4 +271,17 @@ public class CharacterTests : EngineTest, IDisposable
         Player.Seek(5);
         Assert.Equal(90f, role.transform.eulerAngles.y, 2);
     }
+
+    [Fact]
+    public void TheProjectLengthIsAtLeastFiveSecondsAndSeeksStayInIt()
+    {
+        PlantEditor();
+        Player.CaptureMaxLength = 3;
+        Assert.Equal(5, Player.CaptureMaxLength);
+        Player.CaptureMaxLength = 40;
+        Player.Seek(55);
+        Assert.Equal(40, Player.Time.time);
+        Player.Seek(-1);
+        Assert.Equal(0, Player.Time.time);
+    }
 }
