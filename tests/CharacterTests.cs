@@ -185,6 +185,13 @@ public class CharacterTests : EngineTest, IDisposable
         camera.Add(new CameraFrame { time = 2, type = CameraFlag.Roaming, position = new Vector3(4, 0, 0), rotation = Quaternion.Euler(0, 90, 0) });
         camera.Add(new CameraFrame { time = 4, type = CameraFlag.Flash, position = new Vector3(0, 8, 0), rotation = Quaternion.identity });
         Assert.Equal(3, camera.Timeline.TimelineClips.Count);
+        // a key's view on the timeline gets its thumbnail: the key's view, drawn (blank) by the preview camera at the key
+        var key = UnityEngine.Object.Instantiate(camera.GetTimelineUIPrefab()) as TimelineCameraClipUI;
+        key.OnInstantiate();
+        key.SetTimelineClip(camera.Timeline.TimelineClips[1]);
+        camera.UpdateModule();
+        Assert.Equal((160, 90), (key.RenderTexture.width, key.RenderTexture.height));
+        Assert.Equal(new Vector3(4, 0, 0), Field<Camera>(camera.FrameEditor, "flagPreviewCamera").transform.position);
         camera.SyncCamera = true;
         Player.Seek(1);
         Assert.Equal(new Vector3(2, 0, 0), camera.CameraTraceRoot.position);
