@@ -135,6 +135,7 @@ public class ProjectTests : EngineTest, IDisposable
         Click(Field<UnityEngine.UI.Button>(browser.filePathList.filePathListUI.GetComponentsInChildren<FilePathUI>().Last(n => n.gameObject.activeSelf), "filePathBtn"));
         Field<UnityEngine.UI.Toggle>(status, "largeIcon").isOn = true;
         Assert.All(list.GetComponentsInChildren<FileItemUI>(), i => Assert.IsType<FileLargeIconUI>(i));
+        Assert.False(Field<UnityEngine.UI.Toggle>(status, "detail").isOn);
         list.OnPointerDown(Path.Combine(desk, "a.vscene"));
         Assert.Equal("a.vscene", status.fileNameInputField.text);
         Click(Field<UnityEngine.UI.Button>(status, "open"));
