@@ -79,7 +79,7 @@ public class ServicesTests : EngineTest, IDisposable
         var en = VisionFontSelector.GetFontTemplistLocation_En();
         Assert.True(PlayerLoop.RunUntil(() => File.Exists(en)));
         string Names(string file) => string.Join(",", VisionHelper.ToObject<AnimizAssetInfo[]>(File.ReadAllText(file)).Select(f => f.name));
-        Assert.Equal("思源黑体", Names(VisionFontSelector.GetFontTemplistLocation_Cn()));
+        Assert.Equal("思源黑体,站酷黑", Names(VisionFontSelector.GetFontTemplistLocation_Cn()));
         Assert.Equal("Arial", Names(en));
 
         var file = Path.Combine(Storage.Download, "Fonts/Online", "思源黑体.ttf");
@@ -264,5 +264,34 @@ public class ServicesTests : EngineTest, IDisposable
         Run(GlobalCanvas.CheckNotificateAsync());
         Assert.True(Logged("公告数据转换异常"));
         Assert.Null(GlobalCanvas.Singleton.NotificationWindow);
+    }
+
+    [Fact]
+    public void AFontChosenInTheFontListIsDownloadedOnceAndApplied()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => File.Exists(VisionFontSelector.GetFontTemplistLocation_En())));
+        // the open editor's font module
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(PeldaRelEditor).GetField("fontModule", flags).SetValue(editor, new PeldaRel.Module.FontModuleCenter());
+        var instance = typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        instance.SetValue(null, editor);
+        try
+        {
+            var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+            var popup = UnityEngine.Object.Instantiate(ResMgr.GlobalUI.Load<FontSelectorPopup>("FontSelectionPanel"), canvas.transform);
+            UnityFontInfo chosen = null;
+            popup.onFontSelected = f => chosen = f;
+            FontSelectorPopupItem Item() => popup.GetComponentsInChildren<FontSelectorPopupItem>().FirstOrDefault(i => i.name == "站酷黑");
+            Assert.True(PlayerLoop.RunUntil(() => Item() != null));
+            var url = "/library/font/" + Uri.EscapeDataString("黑体") + "/" + Uri.EscapeDataString("站酷黑") + ".ttf";
+            Item().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+            var file = Path.Combine(Storage.Download, "Fonts", "Online", "站酷黑.ttf");
+            Assert.True(PlayerLoop.RunUntil(() => File.Exists(file) && !Item().transform.Find("downloadButton").gameObject.activeSelf));
+            Item().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+            Assert.Equal(file, chosen?.SourceFile);
+            Assert.Equal(1, Asked(url));
+        }
+        finally { instance.SetValue(null, null); }
     }
 }
