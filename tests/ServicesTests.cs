@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using Evravel.AnimizRest;
 using PeldaRel;
 using PeldaRel.UI;
-using QualaDex.RemoteResource;
 using UnityEngine;
 using UnityGUIFramework.Core;
 using Xunit;
@@ -21,6 +20,7 @@ public class ServicesTests : EngineTest, IDisposable
     readonly string dir = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
     readonly string oldRoot = Storage.DocumentRoot;
     readonly string oldHost = AnimizAsset.Host;
+    readonly string oldVersion = Application.version;
     readonly PeldaRelProgram oldProgram = AM3D.program;
     readonly List<string> logs = new List<string>();
     readonly string content;
@@ -65,6 +65,7 @@ public class ServicesTests : EngineTest, IDisposable
         Application.logMessageReceived -= OnLog;
         server.Dispose();
         AnimizAsset.Host = oldHost;
+        Application.version = oldVersion;
         NetworkMgr.Host = null;
         AM3D.program = oldProgram;
         Storage.DocumentRoot = oldRoot;
