@@ -4,11 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using PeldaRel;
-using TriLibCore.SFB;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The stage's jobs, on the editor opened as the home page opens it.</summary>
+/// <summary>The stage's jobs, on the program as it starts, with the editor core its editor page makes.</summary>
 public class StageTests : EngineTest, IDisposable
 {
     readonly List<string> log = new List<string>();
@@ -26,21 +25,7 @@ public class StageTests : EngineTest, IDisposable
     {
         Application.logMessageReceived -= Listen;
         base.Dispose();
-    }
-
-    static PeldaRelEditor Editor => PeldaRelEditor.Editor;
-
-    /// <summary>Starts the program as the player's startup object does (past its launch check) and opens the editor.</summary>
-    static void OpenEditor()
-    {
-        AM3D.program = new PeldaRelProgram();
-        AM3D.program.MainWindowHwd = NewWin32Api.GetMainWindowHwd();
-        AM3D.w32 = new NewWin32Api(AM3D.program.MainWindowHwd);
-        AM3D.Config = new PeldaRel.Common.EwbConfig();
-        AM3D.program.Run();
-        Assert.True(PlayerLoop.RunUntil(() => UIMgr.Homepage != null, 60), "the home page did not open");
-        SceneMgr.LoadEditorWithCache();
-        Assert.True(PlayerLoop.RunUntil(() => PeldaRelEditor.isEditorReady, 60), "the editor did not open");
+        Directory.Delete(dir, true);
     }
 
     /// <summary>A two-part model (a quad and a triangle, each with its material) as OBJ with its MTL.</summary>
@@ -64,16 +49,6 @@ public class StageTests : EngineTest, IDisposable
         }
         Assert.True(File.Exists(path), "assimp did not write " + file);
         return path;
-    }
-
-    /// <summary>The user's import: the menu's 导入模型 asks for a file, the dialog answers with it.</summary>
-    NormalSceneObject3D Import(string file)
-    {
-        var before = Editor.SceneRoot.ExposedObjects.Count;
-        StandaloneFileBrowser.Answers.Enqueue(new[] { file });
-        Editor.SceneRoot.ImportFbxFromFile();
-        PlayerLoop.RunUntil(() => Editor.SceneRoot.ExposedObjects.Count > before || log.Any(l => l.Contains("加载失败")), 30);
-        return Editor.SceneRoot.ExposedObjects.Skip(before).OfType<NormalSceneObject3D>().LastOrDefault();
     }
 
     /// <summary>The program started and its editor core made, as the editor page makes it first.</summary>
