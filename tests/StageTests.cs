@@ -102,6 +102,33 @@ public class StageTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void ThePropertiesPanelShowsTheObjectsTransformAndTypingIntoItMovesTurnsAndScalesIt()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var panel = UIMgr.Load<PeldaRel.UI.Setting.StatsPanel>((RectTransform)canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        panel.DrawPropertys(model);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        void Type(string row, string box, string text)
+        {
+            var input = panel.transform.Find("content/" + row + "/" + box).GetComponentInChildren<UnityEngine.UI.InputField>();
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            PlayerLoop.RunUntil(() => false, 0.1f);
+        }
+        Assert.Equal("box", panel.transform.Find("content/Property_NameField").GetComponentInChildren<UnityEngine.UI.InputField>().text);
+        Type("Property_Position", "X", "3");
+        Type("Property_Position", "Z", "-2");
+        Assert.Equal(new Vector3(3, 0, -2), model.transform.position);
+        Type("Property_Rotation", "y", "90");
+        Assert.Equal(90f, model.transform.eulerAngles.y, 3);
+        Type("Property_Scale", "x", "2");
+        Assert.Equal(0f, (model.transform.localScale - Vector3.one * 2).magnitude, 3);
+    }
+
+    [Fact]
     public void TheFilterSwitchRunsThePlanCheckWhichOpensTheSignInAndLeavesTheEffectOff()
     {
         StartEditorCore();
