@@ -129,6 +129,26 @@ public class StageTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void ARenameInTheHierarchyIsUndoneAndRedone()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var row = UnityEngine.Object.Instantiate(ResMgr.HierarchyUI.Load<PeldaRel.Properties.SceneHierarchyViewUILi>("liPrefab"), canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        row.SetData(HierarchyData.CreateFrom(model));
+        var field = row.GetComponentInChildren<UnityEngine.UI.InputField>();
+        Assert.Equal("box", field.text);
+        field.text = "crate";
+        field.onEndEdit.Invoke("crate");
+        Assert.Equal("crate", model.name);
+        PeldaRelEditor.Editor.SendUndo();
+        Assert.Equal("box", model.name);
+        PeldaRelEditor.Editor.SendRedo();
+        Assert.Equal("crate", model.name);
+    }
+
+    [Fact]
     public void TheFilterSwitchRunsThePlanCheckWhichOpensTheSignInAndLeavesTheEffectOff()
     {
         StartEditorCore();
