@@ -149,6 +149,25 @@ public class StageTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void ALockedObjectOffersOnlyUnlockAndIsNotDeleted()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var options = new Object3DManager().ShowQuickOptions(model);
+        string[] Buttons() => options.GetItems().Select(b => b.text).ToArray();
+        Assert.Equal(new[] { "克隆", "放置", "锁定", "删除" }, Buttons());
+        options.GetItems()[2].callback();
+        Assert.True(model.Locked);
+        Assert.Equal(new[] { "解锁" }, Buttons());
+        PeldaRelEditor.Editor.Delete(model);
+        Assert.True(model.gameObject.activeSelf);
+        Assert.False(PeldaRelEditor.Editor.History.CanUndo);
+        options.GetItems()[0].callback();
+        Assert.False(model.Locked);
+        Assert.Equal(4, Buttons().Length);
+    }
+
+    [Fact]
     public void TheFilterSwitchRunsThePlanCheckWhichOpensTheSignInAndLeavesTheEffectOff()
     {
         StartEditorCore();
