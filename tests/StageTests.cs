@@ -65,24 +65,26 @@ public class StageTests : EngineTest, IDisposable
     }
 
     /// <summary>The stage's model loader (what EditorSceneModule.GetLoader("fbx") hands out), as the import calls it.</summary>
-    NormalSceneObject3D Load(string file)
+    NormalSceneObject3D Load(string file, PeldaRel.AssetLoaders.ModelLoaderBase loader = null)
     {
         NormalSceneObject3D loaded = null;
         var done = false;
-        Run(new PeldaRel.AssetLoaders.fbx3dmodelloader().LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
+        Run((loader ?? new PeldaRel.AssetLoaders.fbx3dmodelloader()).LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
             Path.GetFileNameWithoutExtension(file), (text, progress) => { }), 30);
         Assert.True(done);
         return loaded;
     }
 
     [Fact]
-    public void ObjFbxAndGltfModelsLoadWithTheirPartsAndANonModelFails()
+    public void ObjFbxGltfAndZippedModelsLoadWithTheirPartsAndANonModelFails()
     {
         StartEditorCore();
         var obj = WriteObj("house");
-        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2") })
+        var zip = Path.Combine(dir, "house-zip.zip");
+        using (var z = new Ionic.Zip.ZipFile()) { z.AddFile(obj, ""); z.AddFile(Path.ChangeExtension(obj, ".mtl"), ""); z.Save(zip); }
+        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2"), zip })
         {
-            var model = Load(file);
+            var model = Load(file, file == zip ? new PeldaRel.AssetLoaders.zip3dmodelloader() : null);
             Assert.NotNull(model);
             Assert.Equal(Path.GetFileNameWithoutExtension(file), model.name);
             var parts = model.GetComponentsInChildren<MeshFilter>();
