@@ -474,8 +474,11 @@ public class CanvasTests : EngineTest, IDisposable
             Assert.Equal(144, meta.MainVideoStream.Height);
 
             // the stage shown follows the time: the image first, the video after its two seconds
-            board.Seek(1);
-            Assert.Equal(new Vector2(1280, 720), new Vector2(board.Get(0).Media.texture.width, board.Get(0).Media.texture.height));
+            PlayerLoop.RunFrames(1);
+            Player.Seek(1);
+            var panel = board.transform.Find("panel").GetComponent<MeshRenderer>().materials[0];
+            Assert.Same(board.Get(0).Media.texture, panel.mainTexture);
+            Assert.Equal(new Vector2(1280, 720), new Vector2(panel.mainTexture.width, panel.mainTexture.height));
 
             // saved with the project as its save writes each file, and read back as its load reads it
             board.transform.position = new Vector3(1, 2, 3);
