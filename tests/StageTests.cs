@@ -4,11 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using PeldaRel;
-using TriLibCore.SFB;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The stage's jobs, on the editor opened as the home page opens it.</summary>
+/// <summary>The stage's jobs, on the program as it starts, with the editor core its editor page makes.</summary>
 public class StageTests : EngineTest, IDisposable
 {
     readonly List<string> log = new List<string>();
@@ -26,21 +25,7 @@ public class StageTests : EngineTest, IDisposable
     {
         Application.logMessageReceived -= Listen;
         base.Dispose();
-    }
-
-    static PeldaRelEditor Editor => PeldaRelEditor.Editor;
-
-    /// <summary>Starts the program as the player's startup object does (past its launch check) and opens the editor.</summary>
-    static void OpenEditor()
-    {
-        AM3D.program = new PeldaRelProgram();
-        AM3D.program.MainWindowHwd = NewWin32Api.GetMainWindowHwd();
-        AM3D.w32 = new NewWin32Api(AM3D.program.MainWindowHwd);
-        AM3D.Config = new PeldaRel.Common.EwbConfig();
-        AM3D.program.Run();
-        Assert.True(PlayerLoop.RunUntil(() => UIMgr.Homepage != null, 60), "the home page did not open");
-        SceneMgr.LoadEditorWithCache();
-        Assert.True(PlayerLoop.RunUntil(() => PeldaRelEditor.isEditorReady, 60), "the editor did not open");
+        Directory.Delete(dir, true);
     }
 
     /// <summary>A two-part model (a quad and a triangle, each with its material) as OBJ with its MTL.</summary>
@@ -66,16 +51,6 @@ public class StageTests : EngineTest, IDisposable
         return path;
     }
 
-    /// <summary>The user's import: the menu's 导入模型 asks for a file, the dialog answers with it.</summary>
-    NormalSceneObject3D Import(string file)
-    {
-        var before = Editor.SceneRoot.ExposedObjects.Count;
-        StandaloneFileBrowser.Answers.Enqueue(new[] { file });
-        Editor.SceneRoot.ImportFbxFromFile();
-        PlayerLoop.RunUntil(() => Editor.SceneRoot.ExposedObjects.Count > before || log.Any(l => l.Contains("加载失败")), 30);
-        return Editor.SceneRoot.ExposedObjects.Skip(before).OfType<NormalSceneObject3D>().LastOrDefault();
-    }
-
     /// <summary>The program started and its editor core made, as the editor page makes it first.</summary>
     static void StartEditorCore()
     {
@@ -90,24 +65,26 @@ public class StageTests : EngineTest, IDisposable
     }
 
     /// <summary>The stage's model loader (what EditorSceneModule.GetLoader("fbx") hands out), as the import calls it.</summary>
-    NormalSceneObject3D Load(string file)
+    NormalSceneObject3D Load(string file, PeldaRel.AssetLoaders.ModelLoaderBase loader = null)
     {
         NormalSceneObject3D loaded = null;
         var done = false;
-        Run(new PeldaRel.AssetLoaders.fbx3dmodelloader().LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
+        Run((loader ?? new PeldaRel.AssetLoaders.fbx3dmodelloader()).LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
             Path.GetFileNameWithoutExtension(file), (text, progress) => { }), 30);
         Assert.True(done);
         return loaded;
     }
 
     [Fact]
-    public void ObjFbxAndGltfModelsLoadWithTheirPartsAndANonModelFails()
+    public void ObjFbxGltfAndZippedModelsLoadWithTheirPartsAndANonModelFails()
     {
         StartEditorCore();
         var obj = WriteObj("house");
-        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2") })
+        var zip = Path.Combine(dir, "house-zip.zip");
+        using (var z = new Ionic.Zip.ZipFile()) { z.AddFile(obj, ""); z.AddFile(Path.ChangeExtension(obj, ".mtl"), ""); z.Save(zip); }
+        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2"), zip })
         {
-            var model = Load(file);
+            var model = Load(file, file == zip ? new PeldaRel.AssetLoaders.zip3dmodelloader() : null);
             Assert.NotNull(model);
             Assert.Equal(Path.GetFileNameWithoutExtension(file), model.name);
             var parts = model.GetComponentsInChildren<MeshFilter>();
@@ -124,6 +101,72 @@ public class StageTests : EngineTest, IDisposable
         File.WriteAllText(bad, "these are notes, not a model");
         Assert.Null(Load(bad));
         Assert.Contains(log, l => l.Contains("No suitable reader found"));
+    }
+
+    [Fact]
+    public void ThePropertiesPanelShowsTheObjectsTransformAndTypingIntoItMovesTurnsAndScalesIt()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var panel = UIMgr.Load<PeldaRel.UI.Setting.StatsPanel>((RectTransform)canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        panel.DrawPropertys(model);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        void Type(string row, string box, string text)
+        {
+            var input = panel.transform.Find("content/" + row + "/" + box).GetComponentInChildren<UnityEngine.UI.InputField>();
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            PlayerLoop.RunUntil(() => false, 0.1f);
+        }
+        Assert.Equal("box", panel.transform.Find("content/Property_NameField").GetComponentInChildren<UnityEngine.UI.InputField>().text);
+        Type("Property_Position", "X", "3");
+        Type("Property_Position", "Z", "-2");
+        Assert.Equal(new Vector3(3, 0, -2), model.transform.position);
+        Type("Property_Rotation", "y", "90");
+        Assert.Equal(90f, model.transform.eulerAngles.y, 3);
+        Type("Property_Scale", "x", "2");
+        Assert.Equal(0f, (model.transform.localScale - Vector3.one * 2).magnitude, 3);
+    }
+
+    [Fact]
+    public void ARenameInTheHierarchyIsUndoneAndRedone()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var row = UnityEngine.Object.Instantiate(ResMgr.HierarchyUI.Load<PeldaRel.Properties.SceneHierarchyViewUILi>("liPrefab"), canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        row.SetData(HierarchyData.CreateFrom(model));
+        var field = row.GetComponentInChildren<UnityEngine.UI.InputField>();
+        Assert.Equal("box", field.text);
+        field.text = "crate";
+        field.onEndEdit.Invoke("crate");
+        Assert.Equal("crate", model.name);
+        PeldaRelEditor.Editor.SendUndo();
+        Assert.Equal("box", model.name);
+        PeldaRelEditor.Editor.SendRedo();
+        Assert.Equal("crate", model.name);
+    }
+
+    [Fact]
+    public void ALockedObjectOffersOnlyUnlockAndIsNotDeleted()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var options = new Object3DManager().ShowQuickOptions(model);
+        string[] Buttons() => options.GetItems().Select(b => b.text).ToArray();
+        Assert.Equal(new[] { "克隆", "放置", "锁定", "删除" }, Buttons());
+        options.GetItems()[2].callback();
+        Assert.True(model.Locked);
+        Assert.Equal(new[] { "解锁" }, Buttons());
+        PeldaRelEditor.Editor.Delete(model);
+        Assert.True(model.gameObject.activeSelf);
+        Assert.False(PeldaRelEditor.Editor.History.CanUndo);
+        options.GetItems()[0].callback();
+        Assert.False(model.Locked);
+        Assert.Equal(4, Buttons().Length);
     }
 
     [Fact]
