@@ -237,7 +237,7 @@ public class RoleNaviPathLineRenderer : RoleNaviPath
             wayPointView.positionCount = 0;
             linePhysica?.Clear();
             wayPointView.enabled = false;
-            GenericPathEditorModule.Singleton.DisablePathEditor();
+            GenericPathEditorModule.Singleton?.DisablePathEditor();
             return;
         }
 

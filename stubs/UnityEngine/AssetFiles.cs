@@ -5,6 +5,7 @@
 //   .png .jpg                    a Texture2D (a Sprite over the whole texture when a Sprite is asked for)
 //   .wav                         an AudioClip
 //   .ttf .otf                    a blank Font named after the file
+//   .mat .shader                 a Material with no shader and no properties; the Shader of the file's name
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
 //     RectTransform anchorMin=(0,0) anchorMax=(1,1) sizeDelta=(0,0)
@@ -50,6 +51,8 @@ namespace UnityEngine
             }
             else if (extension == ".wav") asset = AudioClip.FromWav(data);
             else if (extension == ".ttf" || extension == ".otf") asset = new Font(name);
+            else if (extension == ".mat") asset = new Material((Shader)null);
+            else if (extension == ".shader") asset = Shader.Find(name);
             else asset = null;
             if (asset == null) return null;
             asset.name = name;
@@ -157,6 +160,7 @@ namespace UnityEngine
                 if (child.Head == "GameObject") { Build(child, go.transform, pending); continue; }
                 var type = FindType(child.Head, typeof(Component)) ?? throw new FormatException($"line {child.Line}: unknown component type {child.Head}");
                 var component = type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
+                FillSerializedLists(component);
                 foreach (var (key, value) in child.Members)
                 {
                     var target = component; var line = child.Line;
@@ -166,6 +170,18 @@ namespace UnityEngine
             }
             if (parent == null) go.m_AssetActive = activeAsAsset ?? true;
             return go;
+        }
+
+        /// <summary>As Unity's serializer: a serialized list or array of a component is never null.</summary>
+        static void FillSerializedLists(Component component)
+        {
+            for (var t = component.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(component) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.FieldType.IsArray) f.SetValue(component, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(component, Activator.CreateInstance(f.FieldType));
+                }
         }
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();

@@ -34,13 +34,18 @@ namespace UnityEngine
         {
             var types = src.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0];
             var dst = new GameObject(src.name, types) { layer = src.layer, tag = src.tag };
-            dst.m_ActiveSelf = root ? false : src.m_ActiveSelf;
+            // Inactive while it is built, so that no component wakes before the clone is whole.
+            dst.m_ActiveSelf = false;
             map[src] = dst;
             map[src.transform] = dst.transform;
             foreach (var c in src.m_Components)
                 if (!(c is Transform) && !c.m_Destroyed) map[c] = dst.AddComponent(c.GetType()) ?? dst.GetComponent(c.GetType());
             foreach (Transform child in src.transform)
-                CloneTree(child.gameObject, map, false).transform.SetParent(dst.transform, false);
+            {
+                var clone = CloneTree(child.gameObject, map, false);
+                clone.transform.SetParent(dst.transform, false);
+                clone.m_ActiveSelf = child.gameObject.m_ActiveSelf;
+            }
             return dst;
         }
 
@@ -55,11 +60,15 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    f.SetValue(to, CopyValue(f.GetValue(from), map));
+                    // A field of a class that is not serialized keeps the value the clone was made with.
+                    var value = CopyValue(f.GetValue(from), map);
+                    if (value != s_NotSerialized) f.SetValue(to, value);
                 }
             }
             if (from is Behaviour b) ((Behaviour)to).m_Enabled = b.m_Enabled;
         }
+
+        static readonly object s_NotSerialized = new object();
 
         static object CopyValue(object v, Dictionary<Object, Object> map)
         {
@@ -70,16 +79,18 @@ namespace UnityEngine
                 case string _: return v;
                 case Array a:
                     var arr = (Array)a.Clone();
-                    for (int i = 0; i < arr.Length; i++) arr.SetValue(CopyValue(arr.GetValue(i), map), i);
+                    for (int i = 0; i < arr.Length; i++) arr.SetValue(Element(arr.GetValue(i), map), i);
                     return arr;
                 case IList list when v.GetType().IsGenericType:
                     var copy = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var item in list) copy.Add(CopyValue(item, map));
+                    foreach (var item in list) copy.Add(Element(item, map));
                     return copy;
                 default:
-                    return v.GetType().IsValueType ? v : v.GetType().IsSerializable ? MemberwiseCopy(v) : null;
+                    return v.GetType().IsValueType ? v : v.GetType().IsSerializable ? MemberwiseCopy(v) : s_NotSerialized;
             }
         }
+
+        static object Element(object v, Dictionary<Object, Object> map) { var c = CopyValue(v, map); return c == s_NotSerialized ? null : c; }
 
         static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
         static object MemberwiseCopy(object v) => s_MemberwiseClone.Invoke(v, null);

@@ -96,6 +96,8 @@ namespace UnityEngine.UI
             set { m_Group?.UnregisterToggle(this); m_Group = value; m_Group?.RegisterToggle(this); if (m_IsOn) m_Group?.NotifyToggleOn(this); }
         }
         public bool isOn { get => m_IsOn; set => Set(value, true); }
+        // As in uGUI, a toggle joins its group when it is enabled (so does a clone of a grouped toggle).
+        protected override void OnEnable() { base.OnEnable(); m_Group?.RegisterToggle(this); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
         void Set(bool value, bool notify)
         {

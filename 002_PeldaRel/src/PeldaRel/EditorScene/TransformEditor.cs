@@ -18,7 +18,7 @@ namespace PeldaRel.EditorScene
         {
             base.Start();
 
-            var prefab = ResMgr.Load<EvravelTransformToolsUI>(@"EditorUI\SceneViewUI\TransformTools");
+            var prefab = ResMgr.Load<EvravelTransformToolsUI>("EditorUI/SceneViewUI/TransformTools");
             var raw = Editor.UI.MainView.Component.SceneViewUIDisplay;
             handleGraphic = UnityEngine.Object.Instantiate(prefab, raw.transform);
             var rect = handleGraphic.Rect;

@@ -255,6 +255,7 @@ namespace PeldaRel.UI.EditorUI
 
             // On error cats is still empty, so only the "全部" entry is drawn, yet the category is
             // still marked ready.
+            loadedCats = cats;
             category.DrawOptions(cats);
             category.isReady = true;
             yield return new WaitForEndOfFrame();

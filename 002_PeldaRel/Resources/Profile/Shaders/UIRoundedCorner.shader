@@ -1,0 +1,1 @@
+// the rounded-corner UI shader (nothing is drawn here)
