@@ -6,32 +6,52 @@ using Xunit;
 
 public class StartTests
 {
-    /// <summary>Runs the player as the README's start command does, in a fresh working folder.</summary>
-    static (int code, string output) StartPlayer(int frames)
+    /// <summary>
+    /// Runs the player as the README's start command does, in a fresh working folder that holds the
+    /// install folder's data (Data_RT, Managed), with a fresh home folder (the program's settings);
+    /// prepare may write into the home folder first; assetHost points the program at a service.
+    /// </summary>
+    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --frames {frames}")
+        var home = Path.Combine(dir, "home");
+        Directory.CreateDirectory(home);
+        foreach (var folder in new[] { "Data_RT", "Managed" })
+        {
+            var from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(dir, folder, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+        }
+        prepare?.Invoke(home);
+        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow {arguments}")
         {
             WorkingDirectory = dir,
             UseShellExecute = false,
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
+        info.EnvironmentVariables["HOME"] = home;
+        if (assetHost != null) info.EnvironmentVariables["PELDAREL_ASSET_HOST"] = assetHost;
         using (var p = Process.Start(info))
         {
             var error = p.StandardError.ReadToEndAsync();
-            var output = p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(240000), "the player did not stop");
+            var output = p.StandardOutput.ReadToEndAsync();
+            var stopped = p.WaitForExit(240000);
+            if (!stopped) p.Kill();
+            Assert.True(stopped, "the player did not stop: " + output.Result);
             Directory.Delete(dir, true);
-            return (p.ExitCode, output + error.Result);
+            return (p.ExitCode, output.Result + error.Result);
         }
     }
 
     [Fact]
     public void TheProgramStartsItsJobsInOrderAndShowsTheHomePage()
     {
-        var (code, output) = StartPlayer(40000);
+        var (code, output) = StartPlayer("--frames 40000");
         Assert.Equal(0, code);
         var steps = new[]
         {

@@ -20,7 +20,7 @@ namespace UnityEngine
             var go = original as GameObject ?? (original as Component)?.gameObject;
             if (go == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
-            var clone = CloneTree(go, map, true);
+            var clone = CloneTree(go, map, null);
             clone.name = go.name + "(Clone)";
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
@@ -30,22 +30,20 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, bool root)
+        /// <summary>The clone of src under parent (none for the root, which stays inactive until it is whole), so that no
+        /// component of the clone wakes before its fields are copied.</summary>
+        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, Transform parent)
         {
             var types = src.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0];
             var dst = new GameObject(src.name, types) { layer = src.layer, tag = src.tag };
-            // Inactive while it is built, so that no component wakes before the clone is whole.
-            dst.m_ActiveSelf = false;
+            dst.m_ActiveSelf = parent != null && src.m_ActiveSelf;
+            if (parent != null) dst.transform.SetParent(parent, false);
             map[src] = dst;
             map[src.transform] = dst.transform;
             foreach (var c in src.m_Components)
                 if (!(c is Transform) && !c.m_Destroyed) map[c] = dst.AddComponent(c.GetType()) ?? dst.GetComponent(c.GetType());
             foreach (Transform child in src.transform)
-            {
-                var clone = CloneTree(child.gameObject, map, false);
-                clone.transform.SetParent(dst.transform, false);
-                clone.m_ActiveSelf = child.gameObject.m_ActiveSelf;
-            }
+                CloneTree(child.gameObject, map, dst.transform);
             return dst;
         }
 
@@ -60,15 +58,14 @@ namespace UnityEngine
                     if (f.IsInitOnly || f.IsNotSerialized) continue;
                     if (!engine && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    // A field of a class that is not serialized keeps the value the clone was made with.
-                    var value = CopyValue(f.GetValue(from), map);
-                    if (value != s_NotSerialized) f.SetValue(to, value);
+                    // a field of a class Unity does not serialize keeps what the clone's own constructor gave it
+                    if (f.FieldType.IsClass && !f.FieldType.IsSerializable && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && f.FieldType != typeof(string) && !f.FieldType.IsArray && !typeof(IList).IsAssignableFrom(f.FieldType)) continue;
+                    f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
             if (from is Behaviour b) ((Behaviour)to).m_Enabled = b.m_Enabled;
         }
-
-        static readonly object s_NotSerialized = new object();
 
         static object CopyValue(object v, Dictionary<Object, Object> map)
         {
@@ -79,18 +76,16 @@ namespace UnityEngine
                 case string _: return v;
                 case Array a:
                     var arr = (Array)a.Clone();
-                    for (int i = 0; i < arr.Length; i++) arr.SetValue(Element(arr.GetValue(i), map), i);
+                    for (int i = 0; i < arr.Length; i++) arr.SetValue(CopyValue(arr.GetValue(i), map), i);
                     return arr;
                 case IList list when v.GetType().IsGenericType:
                     var copy = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var item in list) copy.Add(Element(item, map));
+                    foreach (var item in list) copy.Add(CopyValue(item, map));
                     return copy;
                 default:
-                    return v.GetType().IsValueType ? v : v.GetType().IsSerializable ? MemberwiseCopy(v) : s_NotSerialized;
+                    return v.GetType().IsValueType ? v : v.GetType().IsSerializable ? MemberwiseCopy(v) : null;
             }
         }
-
-        static object Element(object v, Dictionary<Object, Object> map) { var c = CopyValue(v, map); return c == s_NotSerialized ? null : c; }
 
         static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
         static object MemberwiseCopy(object v) => s_MemberwiseClone.Invoke(v, null);

@@ -13,7 +13,8 @@ namespace UnityEngine
     {
         static void Write(LogType type, string text, string stack)
         {
-            Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}");
+            // A log written once the console has closed (a finalizer at exit) is lost.
+            try { Console.WriteLine(type == LogType.Log ? text : $"[{type}] {text}"); } catch (NotSupportedException) { }
             Application.RaiseLog(text, stack ?? "", type);
         }
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", null);
@@ -58,7 +59,7 @@ namespace UnityEngine
                 if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", url);
                 else Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
             }
-            catch (Exception ex) { Debug.LogWarning("OpenURL: " + ex.Message); }
+            catch (Exception ex) { Debug.LogWarning($"OpenURL {url}: {ex.Message}"); }
         }
         public static void Quit() => PlayerLoop.QuitRequested = true;
     }

@@ -1,1 +1,0 @@
-// the rounded-corner UI shader (nothing is drawn here)

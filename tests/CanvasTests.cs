@@ -1,0 +1,737 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PeldaRel;
+using PeldaRel.Datas;
+using PeldaRel.UI;
+using PeldaRel.UI.ColorUI;
+using PeldaRel.Timelines;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityGUIFramework.Essential;
+using InputField = UnityEngine.UI.InputField;
+using Button = UnityEngine.UI.Button;
+using Xunit;
+using static FolderPrefab;
+
+/// <summary>
+/// The canvas area's jobs that run without the editor page: the colour pop-ups as the overlay opens them, the HDR picker,
+/// the recent colours, text styles and fonts, the whiteboard's stages and the PowerPoint import's sign-in check.
+/// </summary>
+public class CanvasTests : EngineTest, IDisposable
+{
+    readonly string dir = Path.Combine(Path.GetTempPath(), "canvas-tests-" + Guid.NewGuid().ToString("N"));
+    readonly PeldaRelProgram oldProgram = AM3D.program;
+    readonly string oldRoot = Storage.DocumentRoot;
+    readonly string oldDirectory = Environment.CurrentDirectory;
+
+    public CanvasTests()
+    {
+        Directory.CreateDirectory(Path.Combine(dir, "Managed"));
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        Environment.CurrentDirectory = dir;
+        // as the program's start does
+        AM3D.program.App.Setting.AddFromFolder<QualaDex.Serializable.ColorProfile>("Settings");
+        ResMgr.Init();
+        ShaderProperty.Touch();
+        FFmpegWrapper.VisionMetaExtension.Touch();
+        PeldaRel.BuildBoard.BuildBoardUtil.Touch();
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Environment.CurrentDirectory = oldDirectory;
+        AM3D.program = oldProgram;
+        Storage.DocumentRoot = oldRoot;
+        Directory.Delete(dir, true);
+    }
+
+    static void Press(Interactable target) => target.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+
+    static GlobalCanvas Overlay()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null, 20));
+        return GlobalCanvas.Singleton;
+    }
+
+    [Fact]
+    public void TheRgbaPopUpAppliesARecommendedColourAndKeepsTypedColoursAsRecent()
+    {
+        var overlay = Overlay();
+        var button = new GameObject("colour button", typeof(RectTransform)).GetComponent<RectTransform>();
+        var panel = overlay.OpenARGBPopPanel(button);
+        var drawn = new List<Color>();
+        panel.onDrawColor = drawn.Add;
+        Assert.True(PlayerLoop.RunUntil(() => overlay.IsARGBPanelRunning));
+        var picker = panel.pnl.content.GetComponentInChildren<RGBAColorPickerController>();
+        var lists = picker.GetComponentsInChildren<TitleColorsSelector>();
+
+        // the recommended swatches are drawn; pressing one recolours what the panel was opened for
+        PlayerLoop.RunFrames(2);
+        var recommended = lists[0].GetComponentsInChildren<ColorButton>();
+        Assert.Equal(22, recommended.Length);
+        Press(recommended[5]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(new Color(0x21 / 255f, 0x96 / 255f, 0xF3 / 255f), drawn.Last());
+        Assert.Empty(lists[1].GetColors());
+
+        // a typed hex is applied with the alpha kept, and joins the recent colours, newest first
+        var hex = picker.GetComponentInChildren<PeldaRel.UI.Setting.SettingColorInputBox>().GetComponentInChildren<InputField>();
+        hex.text = "00ff00";
+        hex.onEndEdit.Invoke(hex.text);
+        hex.text = "#F0";
+        hex.onEndEdit.Invoke(hex.text);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal("F00000", hex.text);
+        Assert.Equal(new Color(0xF0 / 255f, 0, 0), drawn.Last());
+        Assert.Equal(new[] { new Color(0xF0 / 255f, 0, 0), Color.green }, lists[1].GetColors());
+
+        overlay.CloseARGBPopPanel();
+        Assert.False(overlay.IsARGBPanelRunning);
+    }
+
+    [Fact]
+    public void TheHsvPopUpMixesItsChannelsAndIntensityStepsIntoAnHdrColour()
+    {
+        var overlay = Overlay();
+        var panel = overlay.OpenHVSPopPanel(new GameObject("colour button", typeof(RectTransform)).GetComponent<RectTransform>());
+        // built once as the editor's overlay builds it, then given the colour of what it was opened for
+        Assert.True(PlayerLoop.RunUntil(() => overlay.IsHVSPanelRunning));
+        PlayerLoop.RunFrames(2);
+        panel.SetColor(Color.red);
+        var drawn = new List<Color>();
+        panel.onDrawColor = drawn.Add;
+        var picker = panel.Element.GetComponentInChildren<HVSColorPickerController>();
+        Assert.Equal(Color.red, picker.RGBColor);
+
+        // the green channel's slider turns red into yellow; each press of a step button adds its intensity
+        var green = picker.GetComponentsInChildren<TextColorSliderInput>()[1];
+        green.GetComponentInChildren<Slider>().value = 1;
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(new Color(1, 1, 0), drawn.Last());
+        var steps = picker.GetComponentsInChildren<SubColorButton>();
+        Press(steps[4]);
+        Press(steps[3]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(ColorTool.HDR(new Color(1, 1, 0), 3), drawn.Last());
+        Assert.Equal(new Color(1, 1, 0, 3), picker.HDRColor);
+        // the steps stop at +10
+        for (int i = 0; i < 5; i++) Press(steps[4]);
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(10, picker.HDRColor.a);
+    }
+
+    [Fact]
+    public void AHexThatIsNoColourIsRefusedAndTheColourStays()
+    {
+        var picker = ColorPickerTests.CreatePicker(out _, out var hex);
+        PlayerLoop.RunFrames(1);
+        var colour = new Color(1, 0.5f, 0, 1);
+        picker.SetOn(colour);
+        hex.text = "blue";
+        Assert.Equal("#BE", hex.text);
+        hex.text = "xyz";
+        Assert.Equal("#", hex.text);
+        hex.onEndEdit.Invoke(hex.text);
+        PlayerLoop.RunFrames(1);
+        var kept = picker.GetColor(true);
+        Assert.Equal(colour.r, kept.r, 3);
+        Assert.Equal(colour.g, kept.g, 3);
+        Assert.Equal(colour.b, kept.b, 3);
+    }
+
+    static T Under<T>(Component parent, string name) where T : Component => Child<T>(parent.transform, name);
+
+    static ColorPickerHDRSlider Channel(Component parent, string name)
+    {
+        var slider = Under<Slider>(parent, name);
+        slider.maxValue = 255;
+        slider.gameObject.AddComponent<UnityEngine.UI.Image>();
+        Under<InputField>(slider, "value");
+        return slider.gameObject.AddComponent<ColorPickerHDRSlider>();
+    }
+
+    /// <summary>The HDR picker as the editor's scene holds it: a close button, then the moved body with its controls.</summary>
+    static ColorPickerHDR CreateHdrPicker(Canvas canvas)
+    {
+        var root = new GameObject("ColorPickerHDR", typeof(RectTransform));
+        root.transform.SetParent(canvas.transform);
+        var close = Under<Button>(canvas, "close");
+        close.transform.SetParent(root.transform);
+        var body = Under<CanvasGroup>(root.transform, "body").GetComponent<RectTransform>();
+        body.sizeDelta = new Vector2(300, 400);
+        var square = Under<UnityEngine.UI.Image>(body, "sv");
+        square.rectTransform.sizeDelta = new Vector2(200, 200);
+        var handle = Under<ColorPickerDragHandle>(square, "handle");
+        handle.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var ring = Under<ColorPickerHDRHueProvider>(body, "hue");
+        Under<UnityEngine.UI.Image>(ring, "knob");
+        var intensity = Under<ColorPickerHDRIntensity>(body, "intensity");
+        var intensityType = typeof(ColorPickerHDRIntensity);
+        Set(intensity, intensityType, "slider", Under<Slider>(intensity, "slider"));
+        Set(intensity, intensityType, "valueField", Under<InputField>(intensity, "value"));
+        foreach (var step in new[] { "reduce2", "reduce1", "add1", "add2" })
+        {
+            var button = Under<Button>(intensity, step);
+            button.gameObject.AddComponent<UnityEngine.UI.Image>();
+            Set(intensity, intensityType, step, button);
+        }
+        Set(intensity, intensityType, "hdrBase", Under<UnityEngine.UI.Image>(intensity, "base"));
+        var picker = root.AddComponent<ColorPickerHDR>();
+        var type = typeof(ColorPickerHDR);
+        Set(picker, type, "closeButton1", close);
+        Set(picker, type, "svGraphic", square);
+        Set(picker, type, "R", Channel(body, "R"));
+        Set(picker, type, "G", Channel(body, "G"));
+        Set(picker, type, "B", Channel(body, "B"));
+        Set(picker, type, "svHandle", handle);
+        Set(picker, type, "hue", ring);
+        Set(picker, type, "intensity", intensity);
+        Set(picker, type, "okImage", Under<UnityEngine.UI.Image>(body, "ok"));
+        return picker;
+    }
+
+    [Fact]
+    public void TheHdrPickerWritesItsChannelsAndIntensityIntoTheSwatchThatOpenedIt()
+    {
+        var canvas = new GameObject("page", typeof(RectTransform)).AddComponent<Canvas>();
+        var picker = CreateHdrPicker(canvas);
+        var swatch = Under<HDRColorBlock>(canvas, "swatch");
+        Set(swatch, typeof(HDRColorBlock), "display", swatch.gameObject.AddComponent<UnityEngine.UI.Image>());
+        swatch.HDRBase = new Color(0, 0, 1);
+        var changes = new List<Color>();
+        swatch.onColorChanged.AddListener(changes.Add);
+        PlayerLoop.RunFrames(2);
+        Assert.False(picker.gameObject.activeSelf);
+
+        swatch.OnPointerClick(null);
+        Assert.True(picker.gameObject.activeSelf);
+        PlayerLoop.RunFrames(1);
+        var r = picker.GetComponentsInChildren<ColorPickerHDRSlider>()[0];
+        r.GetComponent<Slider>().value = 255;
+        Assert.Equal(new Color(1, 0, 1), swatch.HDRBase);
+
+        // a step button raises the intensity; the swatch reports its HDR colour once a frame
+        var add2 = picker.GetComponentsInChildren<Button>().Single(b => b.name == "add2");
+        add2.onClick.Invoke();
+        PlayerLoop.RunFrames(1);
+        Assert.Equal(2f, swatch.Intensity);
+        Assert.Equal(VisionHelper.HDR(new Color(1, 0, 1), 2), changes.Last());
+
+        // a drag on the saturation/brightness square keeps the hue and takes the pointer's place
+        var square = picker.GetComponentInChildren<ColorPickerDragHandle>();
+        square.SetAnchorPosition(new Vector2(100, 200));
+        // (the channels hold bytes: half saturation gives 127)
+        Assert.Equal(new Color(1, 127 / 255f, 1), swatch.HDRBase);
+        Assert.Equal(2f, swatch.Intensity);
+    }
+
+    /// <summary>The recent colours' row as its prefab holds it: an inactive swatch that the row clones.</summary>
+    static ColorBlockHistory RecentColours()
+    {
+        var root = new GameObject("recent colours", typeof(RectTransform));
+        var swatch = Child<ColorBlockItem>(root.transform, "swatch");
+        swatch.btn = swatch.gameObject.AddComponent<Button>();
+        swatch.btn.targetGraphic = swatch.gameObject.AddComponent<UnityEngine.UI.Image>();
+        var history = root.AddComponent<ColorBlockHistory>();
+        var dsType = typeof(ColorBlockHistory).GetNestedType("DS", System.Reflection.BindingFlags.NonPublic);
+        var ds = Activator.CreateInstance(dsType, true);
+        dsType.GetField("prefab").SetValue(ds, swatch);
+        Set(history, typeof(ColorBlockHistory), "ds", ds);
+        PlayerLoop.RunFrames(1);
+        return history;
+    }
+
+    static Color[] Shown(ColorBlockHistory history) => history.GetComponentsInChildren<ColorBlockItem>()
+        .OrderBy(i => i.transform.GetSiblingIndex()).Select(i => i.btn.image.color).ToArray();
+
+    [Fact]
+    public void RecentColoursAreShownNewestFirstAndKeptAcrossARestart()
+    {
+        var history = RecentColours();
+        Assert.Empty(Shown(history));
+        history.UseColor(Color.red);
+        history.UseColor(Color.green);
+        history.UseColor(Color.red);
+        Assert.Equal(new[] { Color.green, Color.red }, Shown(history));
+
+        // closing the program writes them beside it; the next start shows them again
+        UnityEngine.Object.Destroy(history.gameObject);
+        PlayerLoop.RunFrames(1);
+        Assert.True(File.Exists(Path.Combine(dir, "Managed", "ColorUsage.dat")));
+        Assert.Equal(new[] { Color.green, Color.red }, Shown(RecentColours()));
+    }
+
+    const string RedOutlinedStyle = "{\"Shader\":\"TextMeshPro/Distance Field\",\"Fields\":[{\"FieldName\":\"_FaceColor\",\"Type\":3,\"Value\":\"RGBA(1.000, 0.000, 0.000, 1.000)\"},"
+        + "{\"FieldName\":\"_OutlineColor\",\"Type\":3,\"Value\":\"RGBA(0.000, 0.000, 1.000, 1.000)\"},{\"FieldName\":\"_OutlineWidth\",\"Type\":1,\"Value\":\"0.2\"}]}";
+
+    [Fact]
+    public void ATextTakesItsClipsWordsStyleAndBoxAndSavesItsEditsBackIntoTheClip()
+    {
+        var clip = new TextClip();
+        clip.ExtraData.Text = "你好";
+        clip.ExtraData.FontSize = 30;
+        clip.ExtraData.FontStyle = (int)(TMPro.FontStyles.Bold | TMPro.FontStyles.Italic);
+        clip.ExtraData.Alignment = (int)TMPro.TextAlignmentOptions.Center;
+        clip.ExtraData.Style = RedOutlinedStyle;
+        clip.data = new VisionGraphicData { Size = new Vector2(240, 80), Position = new Vector2(10, 20) };
+        var text = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        text.SetText(clip);
+
+        var tmp = text.TextComponent;
+        Assert.Equal(("你好", 30f, TMPro.FontStyles.Bold | TMPro.FontStyles.Italic, TMPro.TextAlignmentOptions.Center),
+            (tmp.text, tmp.fontSize, tmp.fontStyle, tmp.alignment));
+        // no font named: the default font, with the clip's style on its material
+        Assert.Same(ResMgr.DefaultFont, tmp.font);
+        Assert.Equal(Color.red, tmp.fontMaterial.GetColor("_FaceColor"));
+        Assert.Equal(0.2f, tmp.fontMaterial.GetFloat("_OutlineWidth"));
+        Assert.Equal(new Vector2(240, 80), text.Rect.sizeDelta);
+        Assert.Equal(new Vector2(10, 20), text.Rect.anchoredPosition);
+
+        // typed, restyled, moved and resized, then saved: a new text made from the saved clip looks the same
+        tmp.text = "新的文字";
+        tmp.fontSize = 48;
+        tmp.alignment = TMPro.TextAlignmentOptions.Right;
+        tmp.fontMaterial.SetColor("_FaceColor", Color.green);
+        text.Rect.anchoredPosition = new Vector2(-50, 5);
+        text.Rect.sizeDelta = new Vector2(300, 90);
+        var saved = VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip()));
+        Assert.Equal(("新的文字", 48f, "Right"), (saved.ExtraData.Text, saved.ExtraData.FontSize, saved.ExtraData.AlignmentString));
+        var again = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        again.SetText(saved);
+        Assert.Equal(Color.green, again.TextComponent.fontMaterial.GetColor("_FaceColor"));
+        Assert.Equal(new Color(0, 0, 1), again.TextComponent.fontMaterial.GetColor("_OutlineColor"));
+        Assert.Equal((TMPro.TextAlignmentOptions.Right, TMPro.FontStyles.Bold | TMPro.FontStyles.Italic), (again.TextComponent.alignment, again.TextComponent.fontStyle));
+        Assert.Equal((new Vector2(300, 90), new Vector2(-50, 5)), (again.Rect.sizeDelta, again.Rect.anchoredPosition));
+    }
+
+    [Fact]
+    public void FontsOnThisMachineAreReadyAndAChosenOneIsSetOnTheText()
+    {
+        var online = Path.Combine(Storage.Download, "Fonts", "Online");
+        Directory.CreateDirectory(online);
+        File.WriteAllText(Path.Combine(online, "思源黑体.ttf"), "default font");
+        File.WriteAllText(Path.Combine(online, "站酷黑.ttf"), "a downloaded font");
+        PeldaRel.Common.AssetDatabase.Init();
+        var fonts = new PeldaRel.Module.FontModuleCenter();
+        var here = new Evravel.AnimizRest.AnimizAssetInfo { name = "站酷黑", url = "http://fonts.test/1.ttf" };
+        var away = new Evravel.AnimizRest.AnimizAssetInfo { name = "Arial", url = "http://fonts.test/2.ttf" };
+        Assert.Equal(AnimizAssetState.Ready, fonts.TestAssetState(here));
+        Assert.Equal(AnimizAssetState.Notdownload, fonts.TestAssetState(away));
+        Assert.Equal(AnimizAssetState.Unknow, fonts.TestAssetState(null));
+
+        // the chosen font goes to the text as the text's properties hand it on, and the text is drawn with that file
+        var info = fonts.GetFontInfo(here, true);
+        Assert.Equal(Path.Combine(online, "站酷黑.ttf"), info.SourceFile);
+        var text = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+        var clip = new TextClip { data = new VisionGraphicData() };
+        clip.ExtraData.Text = "字";
+        clip.ExtraData.Style = RedOutlinedStyle;
+        clip.ExtraData.FontName = info.DisplayName;
+        clip.ExtraData.FontRefer = info.SourceFile;
+        text.SetText(clip);
+        Assert.Equal(("站酷黑", info.SourceFile), (text.TextComponent.font.name, text.TextComponent.font.sourceFontFile.name));
+        Assert.Equal(info.SourceFile, VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip())).ExtraData.FontRefer);
+        // a font whose file is gone falls back to the default font
+        clip.ExtraData.FontRefer = Path.Combine(online, "gone.ttf");
+        text.SetText(clip);
+        Assert.Same(ResMgr.DefaultFont, text.TextComponent.font);
+    }
+
+    [Fact]
+    public void PowerPointImportStopsAtTheSignInCheckAndUploadsNothing()
+    {
+        // a conversion of this deck is already in the download cache
+        var deck = Path.Combine(dir, "课件.pptx");
+        File.WriteAllText(deck, "slides");
+        var cache = Path.Combine(Storage.Download, "PowerPoint");
+        Directory.CreateDirectory(cache);
+        using (var zip = new Ionic.Zip.ZipFile())
+        {
+            zip.AddEntry("ppt-info.json", "{\"count\":0,\"slides\":[]}");
+            zip.Save(Path.Combine(cache, "课件.zip"));
+        }
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var editor = PlantEditor();
+        try
+        {
+            // the import panel, as the editor's overlay makes it
+            typeof(GlobalCanvas).GetMethod("CreatePPTImportPanel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(overlay, null);
+            var panel = overlay.PPTImportPanel;
+            Assert.True(PlayerLoop.RunUntil(() => panel.Element != null));
+            Assert.False(PeldaRel.Common.AccountCenter.IsLogin);
+
+            // the whiteboard editor's PowerPoint drawer lists the deck's earlier import; a click on it imports the deck again
+            File.WriteAllText(Path.Combine(editor.BuildBoardEditor.PPTHistoryPath, "课件.json"), VisionHelper.ToJson(new PeldaRel.Module.BuildBoard.PPTHistoryInfo
+            {
+                pptFilePath = deck, thumbnailPath = Path.Combine(cache, "课件", "thumb.png"),
+                transitionFilePath = Path.Combine(cache, "课件"), transitionFileZipPath = Path.Combine(cache, "课件.zip"),
+            }));
+            var drawer = new PeldaRel.UI.EditorUI.PPTDrawer("PPT");
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "ppt drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.Element != null));
+            PlayerLoop.RunFrames(2);
+            drawer.ActiveResource(null);
+            PlayerLoop.RunFrames(2);
+            var record = drawer.Element.GetComponentsInChildren<PeldaRel.UI.EditorUI.PPTHistoryItemUI>().Single();
+            Assert.Equal("课件", record.name);
+            record.OnPointerClick(null);
+            Assert.True(panel.Element.gameObject.activeSelf);
+
+            // an unsigned user is told to sign in, the panel closes, and nothing is uploaded, downloaded or unpacked
+            Assert.True(PlayerLoop.RunUntil(() => !panel.Element.gameObject.activeSelf, 10));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.text == "用户未登录，请先登录后再重新导入PPT。" && t.gameObject.activeInHierarchy);
+            Assert.Null(panel.CurPPTFolderPath);
+            Assert.Equal(new[] { Path.Combine(cache, "课件.zip") }, Directory.GetFileSystemEntries(cache));
+        }
+        finally { ClearEditor(); }
+    }
+
+    /// <summary>
+    /// The open editor with what a whiteboard's jobs reach (its history, stage, timelines, board module and media centre),
+    /// built by the editor's own constructor and the module constructors its start runs.
+    /// </summary>
+    static PeldaRelEditor PlantEditor()
+    {
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(PeldaRelEditor).GetProperty("TimelineSystem").SetValue(editor, new PeldaRel.Timelines.TimelineSystem());
+        typeof(PeldaRelEditor).GetField("editorSceneRootModule", flags).SetValue(editor, new PeldaRel.EditorSceneModule());
+        typeof(PeldaRelEditor).GetField("m_BuildBoard", flags).SetValue(editor, new PeldaRel.Module.BuildBoardModule());
+        typeof(PeldaRelEditor).GetField("m_MediaCenter", flags).SetValue(editor, new MediaCenter());
+        typeof(PeldaRelEditor).GetField("canvasModule", flags).SetValue(editor, new CanvasModule());
+        // the font module, with its default font already downloaded
+        var defaultFont = Path.Combine(Storage.Download, "Fonts", "Online", "思源黑体.ttf");
+        Directory.CreateDirectory(Path.GetDirectoryName(defaultFont));
+        if (!File.Exists(defaultFont)) File.WriteAllText(defaultFont, "default font");
+        typeof(PeldaRelEditor).GetField("fontModule", flags).SetValue(editor, new PeldaRel.Module.FontModuleCenter());
+        var timelineView = new GameObject("timeline view", typeof(RectTransform));
+        timelineView.SetActive(false);
+        editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, editor);
+        // its component, still switched off as the editor's start leaves it until the modules start
+        var component = (Behaviour)new GameObject("Editor").AddComponent(typeof(PeldaRelEditor).GetNestedType("EditorComponent", System.Reflection.BindingFlags.NonPublic));
+        component.enabled = false;
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, component);
+        return editor;
+    }
+
+    static void ClearEditor()
+    {
+        typeof(PeldaRelEditor).GetProperty("editorInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        typeof(PeldaRelEditor).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+    }
+
+    static void Ffmpeg(string args)
+    {
+        var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", "-hide_banner -loglevel error -y " + args) { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    [Fact]
+    public void ABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndIsSavedWithThem()
+    {
+        Overlay();
+        // the message boxes and progress bar, as the program's start builds them
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        // the program runs Managed/ffmpeg.exe from its folder: here Debian's ffmpeg
+        System.Diagnostics.Process.Start("ln", $"-s /usr/bin/ffmpeg \"{Path.Combine(dir, "Managed", "ffmpeg.exe")}\"").WaitForExit();
+        var picture = Path.Combine(dir, "画.png");
+        var clip = Path.Combine(dir, "片.mp4");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{picture}\"");
+        Ffmpeg($"-f lavfi -i testsrc=size=960x540:rate=25:duration=2 -c:v mpeg4 \"{clip}\"");
+        var editor = PlantEditor();
+        try
+        {
+            // the scene editor's whiteboard tab asks the library for its kind by the tab's code, whose folder holds the board
+            var tab = editor.SceneEditor.cloudResource.OfType<AmzAssset>().Single(t => t.AssetID == "white-board");
+            Assert.EndsWith("/categories/idy0oeq99z", tab.Asset.GetCategoryUrl());
+            // the library's whiteboard, loaded from its downloaded bundle as the whiteboard loader loads it
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            Assert.Equal(("教室白板", new Vector2(1280, 720)), (board.name, board.OriginalSize));
+            editor.BuildBoardEditor.Current = board;
+
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(picture, 9999);
+            editor.BuildBoardEditor.InsertMediaFileToCurrentWithIndex(clip, 9999);
+            Assert.True(PlayerLoop.RunUntil(() => board.GetStageCount() == 2, 30), "the video stage was not added");
+            Assert.Equal(new[] { BoardGraphicType.Image, BoardGraphicType.Video }, new[] { board.Get(0).Media.Type, board.Get(1).Media.Type });
+            Assert.Equal(2.0f, board.Get(1).Duration, 1);
+
+            // the thumbnail is a frame that ffmpeg cut, 144 high
+            var thumbnail = Directory.GetFiles(Path.Combine(dir, "thumbnails"), "video_thumbnail_*.jpg").Single();
+            Assert.True(FFmpegWrapper.FFMPEG_Util.TryParseVideoMeta(thumbnail, out var meta));
+            Assert.Equal(144, meta.MainVideoStream.Height);
+
+            // the stage shown follows the time: the image first, the video after its two seconds
+            PlayerLoop.RunFrames(1);
+            Player.Seek(1);
+            var panel = board.transform.Find("panel").GetComponent<MeshRenderer>().materials[0];
+            Assert.Same(board.Get(0).Media.texture, panel.mainTexture);
+            Assert.Equal(new Vector2(1280, 720), new Vector2(panel.mainTexture.width, panel.mainTexture.height));
+
+            // saved with the project as its save writes each file, and read back as its load reads it
+            board.transform.position = new Vector3(1, 2, 3);
+            board.OnSaveFlush();
+            var saved = new MemoryStream();
+            board.GetConfigFile().CopyThisTo(saved);
+            var back = BuildBoardData.CreateFrom(VisionHelper.ToObject(System.Text.Encoding.UTF8.GetString(saved.ToArray())));
+            Assert.Equal(new[] { "画", "片" }, back.Board.Stages.Select(stage => stage.Description));
+            Assert.Equal((1280, 720, new Vector3(1, 2, 3)), (back.Width, back.Height, back.transform.Position));
+            Assert.Equal(BoardGraphicType.Video, back.Board.Stages[1].Media.Type);
+            Assert.Equal(2.0, ((BoardVideo)back.Board.Stages[1].Media).meta.Duration.Value.TotalSeconds, 1);
+
+            // deleted, the board leaves the timeline and the project's files; undone, it comes back
+            var timelines = editor.TimelineSystem.Timelines.Count;
+            editor.Delete(board);
+            Assert.Empty(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines - 1, editor.TimelineSystem.Timelines.Count);
+            editor.History.Undo();
+            Assert.Single(editor.BuildBoard.GetFilesToSave());
+            Assert.Equal(timelines, editor.TimelineSystem.Timelines.Count);
+        }
+        finally { ClearEditor(); }
+    }
+
+    /// <summary>A new layer, dropped where the user clicks as the deployer finishes it, and opened in the canvas editor.</summary>
+    static ICanvasLayer DropLayer(PeldaRelEditor editor)
+    {
+        var layer = editor.CanvasModule.CreateBlankCanvas().Source;
+        PlayerLoop.RunFrames(1);
+        layer.PrecheckComponents();
+        layer.OnCreateNew();
+        layer.OnCanvasCreateFinished();
+        typeof(CanvasEditorModule).GetField("activeCanvas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(editor.CanvasModule.CanvasEditor, layer);
+        return layer;
+    }
+
+    [Fact]
+    public void ALayerWithAnImageAtItsRealSizeAndATextIsSavedAndBuiltAgainFromItsFile()
+    {
+        var picture = Path.Combine(dir, "图.png");
+        Ffmpeg($"-f lavfi -i color=c=blue:s=300x150 -frames:v 1 \"{picture}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            Assert.NotNull(layer.File);
+
+            // an image at its own size as the canvas editor adds it, and a new text from the text drawer's button
+            CanvasEditorProperty.CreateImage(layer, null, picture);
+            var drawer = new PeldaRel.UI.EditorUI.CanvasTextDrawer();
+            var canvas = new UnityGUIFramework.Instance.UGUICanvas(3);
+            canvas.AddElements(drawer);
+            CoroutineProcessor.Begin(canvas.CheckUI(), "text drawer");
+            Assert.True(PlayerLoop.RunUntil(() => drawer.CanvasTextDrawerUI != null && drawer.Rect.GetComponentInChildren<Button>() != null));
+            var addText = drawer.Rect.GetComponentInChildren<Button>();
+            PlayerLoop.RunFrames(1);
+            addText.onClick.Invoke();
+            var text = layer.Texts.Single();
+            Assert.Equal(new Vector2(300, 150), layer.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)text).TextComponent.text);
+
+            // each shows at its time: the image for its second, the text for its two
+            string Shown(float time)
+            {
+                Player.Seek(time);
+                return string.Join(",", new VisionGraphicBehaviour[] { layer.Images.Single(), text }.Where(g => g.gameObject.activeSelf).Select(g => g is VisionTextBehaviour ? "text" : "image"));
+            }
+            Assert.Equal("image,text", Shown(0.5f));
+            Assert.Equal("text", Shown(1.5f));
+            Assert.Equal("", Shown(2.5f));
+            // renamed through its name in the properties panel
+            layer.Component.Properties.OfType<PeldaRel.Properties.Property_NameField>().Single().SetName("标题层");
+
+            // saved to its file in the work cache, and built again from it as a project's load does, in a scene without it
+            layer.File.Flush();
+            var saved = CanvasLayerProfile.CreateFromFile(layer.File.Path);
+            Assert.Equal(("标题层", layer.guid), (saved.ComponentName, saved.guid));
+            Assert.Equal(new Vector2(300, 150), saved.images.Single().data.Size);
+            Assert.Equal(layer.guid, saved.texts.Single().CanvasGUID);
+            Assert.Contains(saved.images.Single().ExtraData.ImageID, layer.File.ListDependence());
+
+            UnityEngine.Object.DestroyImmediate(layer.gameObject);
+            new VisionFileCreationCanvasLayer().Handle(saved);
+            PlayerLoop.RunFrames(12);
+            var again = UnityEngine.Object.FindObjectsOfType<CanvasLayerCustom>().Single();
+            Assert.Equal("标题层", again.name);
+            Assert.Equal(new Vector2(300, 150), again.Images.Single().Rect.sizeDelta);
+            Assert.Equal("新建文本", ((ExAsset.VisionTextBehaviourTMPro)again.Texts.Single()).TextComponent.text);
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ATextIsTypedStyledGivenAFontAndRecolouredThroughItsPropertiesRowAndThePicker()
+    {
+        var overlay = Overlay();
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var text = (ExAsset.VisionTextBehaviourTMPro)CanvasEditorProperty.CreateText(layer, 0, 2);
+            // its clip as the timeline view draws it, whose properties the panel shows
+            text.timeline.ComputeNeedToDrawItem();
+            var info = text.timeline.GetClipProperties().OfType<PeldaRel.Properties.TextInfoProperty>().Single();
+            var row = UIMgr.Load<PeldaRel.UI.Setting.FontItem>(overlay.uiCanvas.Rect);
+            PlayerLoop.RunFrames(1);
+            row.SetData(info);
+            var tmp = text.TextComponent;
+
+            // typed words, a size and bold reach the text
+            var words = row.GetComponentInChildren<PeldaRel.UI.Setting.SettingInputArea>().GetComponentInChildren<InputField>();
+            words.text = "你好世界";
+            words.onEndEdit.Invoke(words.text);
+            Assert.Equal("你好世界", tmp.text);
+            var size = row.transform.Find("font/sizeCon").GetComponentInChildren<InputField>();
+            size.onEndEdit.Invoke("60");
+            Assert.Equal(60, tmp.fontSize);
+            Press(row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>());
+            Assert.Equal(TMPro.FontStyles.Bold, tmp.fontStyle);
+            Assert.Equal((int)TMPro.FontStyles.Bold, text.TextData.FontStyle);
+
+            // the colour button opens the RGBA picker; a recommended colour recolours the text
+            Press(row.transform.Find("font/colorCon/icon").GetComponent<Interactable>());
+            Assert.True(PlayerLoop.RunUntil(() => overlay.IsARGBPanelRunning));
+            PlayerLoop.RunFrames(2);
+            var swatch = overlay.ARGBPopPanel.pnl.GetComponentsInChildren<ColorButton>()[2];
+            Press(swatch);
+            PlayerLoop.RunFrames(1);
+            Assert.Equal(new Color(0x9C / 255f, 0x27 / 255f, 0xB0 / 255f), tmp.color);
+            Assert.Equal("你好世界", text.GetClip().ExtraData.Text);
+
+            // the font button lists the fonts as the start-up font list wrote them; the one on this machine is chosen
+            var online = Path.Combine(Storage.Download, "Fonts", "Online");
+            File.WriteAllText(Path.Combine(online, "站酷黑.ttf"), "a downloaded font");
+            var fonts = new[] { new Evravel.AnimizRest.AnimizAssetInfo { name = "站酷黑", url = "http://fonts.test/1.ttf" },
+                new Evravel.AnimizRest.AnimizAssetInfo { name = "庞门正道", url = "http://fonts.test/2.ttf" } };
+            Directory.CreateDirectory(Path.GetDirectoryName(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn()));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_Cn(), VisionHelper.ToJson(fonts, false));
+            File.WriteAllText(PeldaRel.UI.VisionFontSelector.GetFontTemplistLocation_En(), "[]");
+            Press(row.transform.Find("font/fontCon").GetComponent<Interactable>());
+            PlayerLoop.RunFrames(5);
+            var items = UnityEngine.Object.FindObjectOfType<PeldaRel.UI.FontSelectorPopup>().GetComponentsInChildren<PeldaRel.UI.FontSelectorPopupItem>().Where(i => i.Data != null).ToArray();
+            Assert.Equal(new[] { "站酷黑", "庞门正道" }, items.Select(i => i.name));
+            Assert.Equal(new[] { false, true }, items.Select(i => i.transform.Find("downloadButton").gameObject.activeSelf));
+            Press(items[0]);
+            Assert.Equal(Path.Combine(online, "站酷黑.ttf"), text.TextData.FontRefer);
+            Assert.Equal(("站酷黑", Path.Combine(online, "站酷黑.ttf")), (tmp.font.name, tmp.font.sourceFontFile.name));
+        }
+        finally { ClearEditor(); }
+    }
+
+    /// <summary>A colour that a style's text form (three decimals) keeps exactly.</summary>
+    static readonly Color Gold = new Color(1, 0.75f, 0);
+
+    [Fact]
+    public void ATextMadeFromATextPresetTakesItsStyleAndKeepsItInItsClip()
+    {
+        // a text style of the library's canvas text tab, as its downloaded file holds it
+        var preset = PeldaRel.FontStyleData.Template_TMPro_SDF();
+        preset.Name = "黄字蓝边";
+        preset.Properties[0].Fields = preset.Properties[0].Fields.Where(f => f.FieldName != PeldaRel.FontStyleData._FaceColor)
+            .Append(new PeldaRel.ShaderProperty(PeldaRel.FontStyleData._FaceColor, Gold)).ToArray();
+        var file = Path.Combine(dir, "黄字蓝边" + PeldaRel.FontStyleData.FILE_EXTENSION);
+        File.WriteAllText(file, VisionHelper.ToJson(preset));
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            CanvasEditorProperty.CreateText(layer, new Evravel.AnimizRest.AnimizAssetInfo { name = "黄字蓝边" }, file, false);
+            var text = (ExAsset.VisionTextBehaviourTMPro)layer.Texts.Single();
+            Assert.Equal("新建文本（黄字蓝边）", text.name);
+            var material = text.TextComponent.fontMaterial;
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold), (material.shader.name, material.GetColor("_FaceColor")));
+
+            // the saved clip carries the style, and a text made from it again looks the same
+            var saved = VisionHelper.ToObject<TextClip>(VisionHelper.ToJson(text.GetClip()));
+            var again = (ExAsset.VisionTextBehaviourTMPro)GraphicSystemManager.CreateText();
+            again.SetText(saved);
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold),
+                (again.TextComponent.fontMaterial.shader.name, again.TextComponent.fontMaterial.GetColor("_FaceColor")));
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void ALayersQuickOptionsLockItAgainstDeletingAndDeleteItFromTheProjectUndoably()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var editor = PlantEditor();
+        try
+        {
+            var layer = DropLayer(editor);
+            var file = layer.File;
+            string Options() => string.Join(",", editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Select(b => b.text));
+            void Touch(string name) => editor.CanvasModule.ShowQuickOptions(layer.Component).GetItems().Single(b => b.text == name).callback();
+            Assert.Equal("编辑,锁定,删除", Options());
+
+            // locked, it offers only unlocking, and deleting it is refused
+            Touch("锁定");
+            Assert.Equal("解锁", Options());
+            editor.Delete(layer.Component);
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Touch("解锁");
+
+            // deleted, it leaves the project's work cache; undone, it comes back
+            Touch("删除");
+            Assert.True(layer.Component.MarkAsDestroyed);
+            Assert.DoesNotContain(file, editor.cache.Root.GetFiles(false));
+            editor.History.Undo();
+            Assert.False(layer.Component.MarkAsDestroyed);
+            Assert.Contains(file, editor.cache.Root.GetFiles(false));
+        }
+        finally { ClearEditor(); }
+    }
+
+    [Fact]
+    public void TheWhiteboardEditorShowsATileAStageAndATilesDeleteButtonRemovesItsStage()
+    {
+        var overlay = Overlay();
+        Run(GlobalCanvas.InitializedGlobalUIContent(), 20);
+        var first = Path.Combine(dir, "第一页.png");
+        var second = Path.Combine(dir, "第二页.jpg");
+        Ffmpeg($"-f lavfi -i color=c=red:s=320x200 -frames:v 1 \"{first}\"");
+        Ffmpeg($"-f lavfi -i color=c=green:s=320x200 -frames:v 1 \"{second}\"");
+        var editor = PlantEditor();
+        try
+        {
+            var bundle = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content", "library", "idy0oeq99z", "白板", "教室白板.ab");
+            PeldaRel.BuildBoard.BuildBoardController board = null;
+            Run(PeldaRel.BuildBoard.BuildBoardLoader.LoadWhiteBoardAsync(bundle, "教室白板", ctrl => board = ctrl));
+            editor.BuildBoardEditor.Current = board;
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(first);
+            editor.BuildBoardEditor.InsertMediaFileToCurrent(second);
+
+            // the stage list below the view, as the editor's page builds it
+            var panel = new PeldaRel.BuildBoard.SpecialUI.BuildBoardEditorPanel();
+            overlay.uiCanvas.AddElements(panel);
+            Run(panel.CheckUI());
+            PlayerLoop.RunFrames(3);
+            PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI[] Tiles() =>
+                panel.Rect.GetComponentsInChildren<PeldaRel.BuildBoard.SpecialUI.BuildBoardStageUI>().OrderBy(t => t.Rect.anchoredPosition.x).ToArray();
+            Assert.Equal(new[] { "第一页", "第二页" }, Tiles().Select(t => t.name));
+            Assert.Equal(new[] { "1", "2" }, Tiles().Select(t => t.transform.Find("indexLabel").GetComponent<Text>().text));
+            Assert.Equal("2秒", Tiles()[0].transform.Find("timeLabel").GetComponent<Text>().text);
+            Assert.NotNull(panel.Rect.GetComponentsInChildren<Button>().SingleOrDefault(b => b.name.StartsWith("AddStageButton")));
+
+            Tiles()[0].transform.Find("deleteButton").GetComponent<Button>().onClick.Invoke();
+            PlayerLoop.RunFrames(3);
+            Assert.Equal("第二页", board.Get(0).Description);
+            Assert.Equal(new[] { "第二页" }, Tiles().Select(t => t.name));
+        }
+        finally { ClearEditor(); }
+    }
+}

@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using PeldaRel;
+using PeldaRel.FIleBrowser;
+using PeldaRel.UI;
+using TriLibCore.SFB;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Characters, their tracks and paths, the camera's keys and the timeline, on the editor opened as the home page opens it.</summary>
+public class CharacterTests : EngineTest, IDisposable
+{
+    readonly List<string> log = new List<string>();
+    readonly string dir = Path.Combine(Path.GetTempPath(), "chars-" + Guid.NewGuid().ToString("N"));
+
+    public CharacterTests()
+    {
+        Directory.CreateDirectory(dir);
+        Application.logMessageReceived += Listen;
+        var handler = CoroutineProcessor.exceptionHandler;
+        AM3D.program = new PeldaRelProgram();
+        CoroutineProcessor.exceptionHandler = handler;
+        Storage.DocumentRoot = dir;
+        ResMgr.Init();
+    }
+
+    void Listen(string text, string stack, LogType type) { lock (log) log.Add(text); }
+
+    public new void Dispose()
+    {
+        Application.logMessageReceived -= Listen;
+        base.Dispose();
+    }
+
+    static PeldaRelEditor Editor => PeldaRelEditor.Editor;
+
+    const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+    const System.Reflection.BindingFlags PrivateStatic = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+
+    /// <summary>The editor with its modules as its start builds them (the editor page's own views aside).</summary>
+    static PeldaRelEditor PlantEditor()
+    {
+        // the global overlay (message boxes, progress bar, file browser), as the home page builds it
+        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton != null && GameObject.Find("Mask") != null));
+        Run(GlobalCanvas.InitializedGlobalUIContent());
+        var editor = (PeldaRelEditor)Activator.CreateInstance(typeof(PeldaRelEditor), true);
+        var timelineView = new GameObject("timeline view", typeof(RectTransform));
+        timelineView.SetActive(false);
+        editor.TimelineGUI = timelineView.AddComponent<PeldaRel.EditorUI.TimelineGUIManager>();
+        typeof(PeldaRelEditor).GetProperty("editorInstance", PrivateStatic).SetValue(null, editor);
+        var component = (Behaviour)new GameObject("Editor").AddComponent(typeof(PeldaRelEditor).GetNestedType("EditorComponent", System.Reflection.BindingFlags.NonPublic));
+        component.enabled = false;
+        typeof(PeldaRelEditor).GetField("singleton", PrivateStatic).SetValue(null, component);
+        // the modules that the characters, the camera and the timeline reach, in the order the editor's start builds them
+        typeof(PeldaRelEditor).GetProperty("TimelineSystem").SetValue(editor, new PeldaRel.Timelines.TimelineSystem());
+        foreach (var (field, module) in new (string, Func<object>)[] {
+            ("cameraModule", () => new CameraModule()), ("editorSceneRootModule", () => new EditorSceneModule()),
+            ("sceneViewModule", () => new EditorSceneViewModule()), ("characterModule", () => new CharacterManager()),
+            ("pathEditor", () => new PeldaRel.PathEditor.GenericPathEditorModule { Actived = false }), ("playableModule", () => new PlayableModule()),
+            ("srlModule", () => new SLModule()), ("timelineModule", () => new PeldaRel.TimelineEditor()) })
+            typeof(PeldaRelEditor).GetField(field, Private).SetValue(editor, module());
+        typeof(PeldaRelEditor).GetField("actived", Private).SetValue(editor, typeof(PeldaRelEditor).GetField("sceneEditor", Private).GetValue(editor));
+        return editor;
+    }
+
+    /// <summary>A character bundle as the README says a user makes one: a zip of the character's asset files.</summary>
+    string WriteBundle(string name)
+    {
+        var path = Path.Combine(dir, name + ".vcab");
+        var files = new Dictionary<string, string>
+        {
+            ["Character.prefab"] = "GameObject \"Character\"\n" +
+                "  UnityEngine.Animator runtimeAnimatorController={parameters=[{name=\"Idle\", type=Trigger}, {name=\"Wave\", type=Trigger}, " +
+                "{name=\"_hide_blink\", type=Trigger}, {name=\"_hide_angry\", type=Float}, {name=\"_hide_happiness\", type=Float}], " +
+                "animationClips=[{name=\"Idle\", length=2, isLooping=true}, {name=\"Wave\", length=1.5}]}\n" +
+                "  GameObject \"Body\"\n    GameObject \"Head\"\n",
+            ["characterdataobject.json"] = "{\"Name\":\"" + name + "\",\"CharacterDesciptions\":[\"默认\"],\"CharacterSelections\":[{\"Hiden\":[],\"Shown\":[]}],\"baseMotions\":\"Idle\"}",
+            ["config.json"] = "{\"Emotions\":[{\"name\":\"happy\",\"displayName\":\"开心\",\"values\":[{\"Name\":\"_hide_happiness\",\"value\":1}]}]}",
+        };
+        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            foreach (var f in files)
+                using (var w = new StreamWriter(zip.CreateEntry(f.Key).Open(), new UTF8Encoding(false))) w.Write(f.Value);
+        return path;
+    }
+
+    static T Field<T>(object o, string name) =>
+        (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+
+    /// <summary>The user's import: 导入角色 opens the in-app file browser at the folder, the file is clicked and opened.</summary>
+    CharacterBehaviour Import(string file)
+    {
+        var browser = GlobalCanvas.Singleton.fileBrowser;
+        Assert.True(PlayerLoop.RunUntil(() => browser.statusBarControl.statusBarUI != null && browser.fileProfileList.fileProfileListUI != null));
+        StorageInfoProvider.DefaultFolder = dir;
+        var before = Editor.RoleCenter.Roles.Count;
+        Editor.RoleCenter.ImportRoleFromFile();
+        PlayerLoop.RunFrames(2);
+        browser.fileProfileList.fileProfileListUI.OnPointerDown(file);
+        Field<UnityEngine.UI.Button>(browser.statusBarControl.statusBarUI, "open").onClick.Invoke();
+        PlayerLoop.RunUntil(() => Editor.RoleCenter.Roles.Count > before || log.Any(l => l.Contains("使用失败")), 30);
+        PlayerLoop.RunFrames(2);
+        return Editor.RoleCenter.Roles.Skip(before).LastOrDefault();
+    }
+
+    /// <summary>The blank character of the library, placed as the stage's character library places one (its loader, on the file).</summary>
+    CharacterBehaviour Place(string name)
+    {
+        var blank = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "AssetServer", "content", "library", "role", "角色", "空白角色.vcab");
+        Editor.SceneRoot.GetCustomLoader("role").load(new Evravel.AnimizRest.AnimizAssetInfo { name = name }, blank);
+        Assert.True(PlayerLoop.RunUntil(() => Editor.RoleCenter.Roles.Any(r => r.name == name), 30));
+        PlayerLoop.RunFrames(2);
+        return Editor.RoleCenter.Roles.Single(r => r.name == name);
+    }
+
+    [Fact]
+    public void ACharacterBundleIsImportedWithItsTracksAndAnotherFileFails()
+    {
+        PlantEditor();
+        var notBundle = Path.Combine(dir, "notes.vcab");
+        File.WriteAllText(notBundle, "not a bundle");
+        Assert.Null(Import(notBundle));
+        Assert.Contains(log, l => l.Contains("notes.vcab使用失败"));
+        Assert.Empty(Editor.RoleCenter.Roles);
+
+        var role = Import(WriteBundle("Blank"));
+        Assert.NotNull(role);
+        Assert.Equal("导入测试-Blank", role.name);
+        Assert.Equal(Editor.SceneRoot.Characters, role.transform.parent);
+        Assert.Equal(3, Place("Library").Motions.Length);
+        Assert.NotNull(role.transform.Find("Body/Head"));
+        // the bundle's parts: its data, the emotions of its config, the motions and blink of its animator
+        Assert.Equal("Idle", role.ReferenceFile.GetBaseMotion());
+        Assert.Equal("happy", role.Source.CharacterData.Emotions.Single().name);
+        Assert.Equal(new[] { "Idle", "Wave" }, role.Motions);
+        Assert.NotNull(role.BlinkCtrl);
+        var timeline = Editor.TimelineSystem.Timelines.OfType<PeldaRel.Timelines.TimelineCharacter>().Single(t => t.Role == role);
+        Assert.Same(role, timeline.Role);
+    }
+
+    [Fact]
+    public void MotionEmotionBlinkAndDialogClipsGoAtThePlayheadAndPlayWhenSought()
+    {
+        PlantEditor();
+        var role = Place("Sam");
+        Player.Seek(1);
+        role.AnimCtrl.AddMotion("Wave");
+        var motion = role.ReferenceFile.GetContents<CharacterMotion>().Cast<CharacterMotion>().Single();
+        Assert.Equal((1f, 2.5f), (motion.start, motion.end));
+        role.BlinkCtrl.AddEmotionOrder("happy", Player.Time.time);
+        Assert.Equal((1f, 2f), (role.BlinkCtrl.emotions.Single().start, role.BlinkCtrl.emotions.Single().end));
+        role.BlinkCtrl.AddAutoBlink();
+        Assert.NotEmpty(role.ReferenceFile.GetContents<CharacterBlink>());
+        // a dialog at the playhead that would run into the next one is moved back before it
+        var dialogs = role.ReferenceTimeline.dialogTimeline;
+        dialogs.CreateOrSelectDialogs(3.5f);
+        dialogs.CreateOrSelectDialogs(3f);
+        var contents = role.ReferenceFile.GetContents<CharacterDialogContent>().Cast<CharacterDialogContent>().OrderBy(d => d.start).ToList();
+        Assert.Equal((2.5f, 3.5f), (contents[0].start, contents[0].end));
+        contents[0].text = "你好";
+
+        // sought into the clips: the animator plays the motion, the emotion's switch is set, the bubble shows the text
+        Player.Seek(1.5f);
+        var animator = role.GetComponent<Animator>();
+        Assert.Equal("Wave", animator.currentState);
+        Assert.Equal(1f, animator.GetFloat("_hide_happiness"));
+        Player.Seek(3.2f);
+        Assert.Contains(role.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "你好");
+
+        // the selected dialog is deleted
+        dialogs.CreateOrSelectDialogs(3.2f);
+        Editor.SendDelete();
+        Assert.Single(role.ReferenceFile.GetContents<CharacterDialogContent>());
+    }
+
+    [Fact]
+    public void CameraKeysAreFollowedBetweenTheirPosesWhenTheCameraIsSynced()
+    {
+        PlantEditor();
+        var camera = Editor.CameraModule;
+        camera.Add(new CameraFrame { time = 0, type = CameraFlag.Roaming, position = Vector3.zero, rotation = Quaternion.identity });
+        camera.Add(new CameraFrame { time = 2, type = CameraFlag.Roaming, position = new Vector3(4, 0, 0), rotation = Quaternion.Euler(0, 90, 0) });
+        camera.Add(new CameraFrame { time = 4, type = CameraFlag.Flash, position = new Vector3(0, 8, 0), rotation = Quaternion.identity });
+        Assert.Equal(3, camera.Timeline.TimelineClips.Count);
+        camera.SyncCamera = true;
+        Player.Seek(1);
+        Assert.Equal(new Vector3(2, 0, 0), camera.CameraTraceRoot.position);
+        Assert.Equal(45f, camera.CameraTraceRoot.eulerAngles.y, 3);
+        // a flash key is jumped to when reached, not moved towards
+        Player.Seek(3);
+        Assert.Equal(new Vector3(4, 0, 0), camera.CameraTraceRoot.position);
+        Player.Seek(4);
+        Assert.Equal(new Vector3(0, 8, 0), camera.CameraTraceRoot.position);
+        camera.Delete((TimelineClipCamera)camera.Timeline.TimelineClips[2]);
+        Assert.Equal(2, camera.flags.Count);
+        // the screenshot is the render camera's view, at its size (blank: nothing is drawn)
+        camera.Start();
+        var snap = new Texture2D(1, 1);
+        Assert.True(snap.LoadImage(camera.TakeSnap().EncodeToJPG()));
+        Assert.Equal((1920, 1080), (snap.width, snap.height));
+    }
+
+    [Fact]
+    public void AClipMovedIntoANeighbourStopsAtItsNearEdge()
+    {
+        // moving right into a clip at 3..6 stops at its start, moving left into 2..5 at its end; a free move goes where it is sent
+        Assert.True(AABB.HitTest.TestHit(0, 5, new AABB.Object(3, 6), out var right));
+        Assert.Equal(3, right);
+        Assert.True(AABB.HitTest.TestHit(10, 4, new AABB.Object(2, 5), out var left));
+        Assert.Equal(5, left);
+        Assert.False(AABB.HitTest.TestHit(0, 2, new AABB.Object(3, 6), out var free));
+        Assert.Equal(2, free);
+        // a new clip is fitted into the gap it starts in: 8..13 in 0..10 gives 5..10
+        var fitted = ClipRangeHelper.adjust(new RangeF { Min = 0, Max = 10 }, new RangeF { Min = 8, Max = 13 });
+        Assert.Equal((5f, 10f), (fitted.Min, fitted.Max));
+    }
+
+    [Fact]
+    public void TimeAndRulerPositionFollowTheZoom()
+    {
+        var system = new PeldaRel.Timelines.TimelineSystem();
+        Assert.Equal(300, system.Time2Pixels);
+        system.TimelineScale = 2;
+        Assert.Equal(600, system.Time2Pixels);
+        Assert.Equal(1f / 600, system.Pixel2Time, 6);
+        system.RepresentStart = 3;
+        Assert.Equal(1800, system.PixelsOffset);
+    }
+
+    [Fact]
+    public void AWalkingPathIsDrawnByMovingTheCharacterAtTimesAndSampledBetweenItsPoints()
+    {
+        PlantEditor();
+        var role = Place("Walker");
+        var target = new GameObject("gizmo").transform;
+        // the first move at 0 starts the path at the character's place, each later move adds a point, a move near a point moves it
+        Player.Seek(0);
+        role.UpdateRoleData(0, role.transform);
+        foreach (var (time, x, z) in new[] { (0f, 0f, 0f), (2f, 4f, 0f), (4f, 4f, 4f), (2.05f, 6f, 0f) })
+        {
+            target.position = new Vector3(x, 0, z);
+            role.UpdateRoleData(time, target);
+        }
+        var path = role.TransCtrl.GetList().Cast<CharacterMotivate>().Single();
+        Assert.Equal(new[] { 0f, 2.05f, 4f }, path.Keys.Select(k => k.time).OrderBy(t => t));
+        Assert.Equal((0f, 4f), (path.start, path.end));
+        // the path's clip on the timeline spans its points
+        var track = role.ReferenceTimeline.pathTimeline;
+        track.UpdateVirtualView();
+        Assert.Equal((0f, 4f), (track.TimelineClips.Single().StartTime, track.TimelineClips.Single().EndTime));
+        // sought between two points, the character is on the line between them; past the last, at it
+        Player.Seek(1.025f);
+        Assert.Equal(3f, role.transform.position.x, 3);
+        Player.Seek(5);
+        Assert.Equal(new Vector3(4, 0, 4), role.transform.position);
+    }
+}

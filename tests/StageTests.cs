@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using PeldaRel;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The stage's jobs, on the program as it starts, with the editor core its editor page makes.</summary>
+public class StageTests : EngineTest, IDisposable
+{
+    readonly List<string> log = new List<string>();
+    readonly string dir = Path.Combine(Path.GetTempPath(), "stage-" + Guid.NewGuid().ToString("N"));
+
+    public StageTests()
+    {
+        Directory.CreateDirectory(dir);
+        Application.logMessageReceived += Listen;
+    }
+
+    void Listen(string text, string stack, LogType type) { lock (log) log.Add(text); }
+
+    public new void Dispose()
+    {
+        Application.logMessageReceived -= Listen;
+        base.Dispose();
+        Directory.Delete(dir, true);
+    }
+
+    /// <summary>A two-part model (a quad and a triangle, each with its material) as OBJ with its MTL.</summary>
+    string WriteObj(string name)
+    {
+        File.WriteAllText(Path.Combine(dir, name + ".mtl"), "newmtl Red\nKd 1 0 0\nmap_Kd red.png\nnewmtl Blue\nKd 0 0 1\n");
+        var obj = Path.Combine(dir, name + ".obj");
+        File.WriteAllText(obj, "mtllib " + name + ".mtl\no Box\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\n" +
+            "vn 0 0 1\nusemtl Red\nf 1/1/1 2/2/1 3/3/1 4/4/1\no Roof\nv 0 1 0\nv 1 1 0\nv 0.5 2 0\nusemtl Blue\nf 5 6 7\n");
+        return obj;
+    }
+
+    /// <summary>The model in another format, written by assimp's own exporter.</summary>
+    string Export(string obj, string file, string format)
+    {
+        var path = Path.Combine(dir, file);
+        using (var p = Process.Start(new ProcessStartInfo("assimp", $"export \"{obj}\" \"{path}\" -f{format}") { UseShellExecute = false, RedirectStandardOutput = true }))
+        {
+            p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+        }
+        Assert.True(File.Exists(path), "assimp did not write " + file);
+        return path;
+    }
+
+    /// <summary>The program started and its editor core made, as the editor page makes it first.</summary>
+    static void StartEditorCore()
+    {
+        AM3D.program = new PeldaRelProgram();
+        AM3D.program.MainWindowHwd = NewWin32Api.GetMainWindowHwd();
+        AM3D.w32 = new NewWin32Api(AM3D.program.MainWindowHwd);
+        AM3D.Config = new PeldaRel.Common.EwbConfig();
+        AM3D.program.Run();
+        Assert.True(PlayerLoop.RunUntil(() => UIMgr.Homepage != null, 60), "the home page did not open");
+        Assert.True(PlayerLoop.RunUntil(() => { try { return PeldaRel.UI.GlobalCanvas.Singleton.ProgressBar != null; } catch (NullReferenceException) { return false; } }, 30));
+        Run(PeldaRelEditor.CheckEditorInstance());
+    }
+
+    /// <summary>The stage's model loader (what EditorSceneModule.GetLoader("fbx") hands out), as the import calls it.</summary>
+    NormalSceneObject3D Load(string file, PeldaRel.AssetLoaders.ModelLoaderBase loader = null)
+    {
+        NormalSceneObject3D loaded = null;
+        var done = false;
+        Run((loader ?? new PeldaRel.AssetLoaders.fbx3dmodelloader()).LoadAsync<NormalSceneObject3D>(file, (ok, com) => { done = true; loaded = com; },
+            Path.GetFileNameWithoutExtension(file), (text, progress) => { }), 30);
+        Assert.True(done);
+        return loaded;
+    }
+
+    [Fact]
+    public void ObjFbxGltfAndZippedModelsLoadWithTheirPartsAndANonModelFails()
+    {
+        StartEditorCore();
+        var obj = WriteObj("house");
+        var zip = Path.Combine(dir, "house-zip.zip");
+        using (var z = new Ionic.Zip.ZipFile()) { z.AddFile(obj, ""); z.AddFile(Path.ChangeExtension(obj, ".mtl"), ""); z.Save(zip); }
+        foreach (var file in new[] { obj, Export(obj, "house-fbx.fbx", "fbxa"), Export(obj, "house-gltf.gltf", "gltf2"), zip })
+        {
+            var model = Load(file, file == zip ? new PeldaRel.AssetLoaders.zip3dmodelloader() : null);
+            Assert.NotNull(model);
+            Assert.Equal(Path.GetFileNameWithoutExtension(file), model.name);
+            var parts = model.GetComponentsInChildren<MeshFilter>();
+            Assert.Equal(new[] { 4, 3 }, parts.Select(p => p.sharedMesh.vertexCount));
+            Assert.Equal(new[] { 6, 3 }, parts.Select(p => p.sharedMesh.triangles.Length));
+            var box = parts[0].GetComponent<MeshRenderer>().sharedMaterial;
+            Assert.Equal("Red", box.name);
+            Assert.Equal(Color.red, box.color);
+            Assert.Equal("red.png", box.mainTexture.name);
+            Assert.Equal(new Vector2(1, 1), parts[0].sharedMesh.uv[2]);
+            Assert.Equal(2f, parts[1].GetComponent<MeshRenderer>().bounds.max.y - model.transform.position.y, 3);
+        }
+        var bad = Path.Combine(dir, "notes.fbx");
+        File.WriteAllText(bad, "these are notes, not a model");
+        Assert.Null(Load(bad));
+        Assert.Contains(log, l => l.Contains("No suitable reader found"));
+    }
+
+    [Fact]
+    public void ThePropertiesPanelShowsTheObjectsTransformAndTypingIntoItMovesTurnsAndScalesIt()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var panel = UIMgr.Load<PeldaRel.UI.Setting.StatsPanel>((RectTransform)canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        panel.DrawPropertys(model);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        void Type(string row, string box, string text)
+        {
+            var input = panel.transform.Find("content/" + row + "/" + box).GetComponentInChildren<UnityEngine.UI.InputField>();
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+            PlayerLoop.RunUntil(() => false, 0.1f);
+        }
+        Assert.Equal("box", panel.transform.Find("content/Property_NameField").GetComponentInChildren<UnityEngine.UI.InputField>().text);
+        Type("Property_Position", "X", "3");
+        Type("Property_Position", "Z", "-2");
+        Assert.Equal(new Vector3(3, 0, -2), model.transform.position);
+        Type("Property_Rotation", "y", "90");
+        Assert.Equal(90f, model.transform.eulerAngles.y, 3);
+        Type("Property_Scale", "x", "2");
+        Assert.Equal(0f, (model.transform.localScale - Vector3.one * 2).magnitude, 3);
+    }
+
+    [Fact]
+    public void ARenameInTheHierarchyIsUndoneAndRedone()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var canvas = new GameObject("canvas", typeof(RectTransform), typeof(Canvas));
+        var row = UnityEngine.Object.Instantiate(ResMgr.HierarchyUI.Load<PeldaRel.Properties.SceneHierarchyViewUILi>("liPrefab"), canvas.transform);
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        row.SetData(HierarchyData.CreateFrom(model));
+        var field = row.GetComponentInChildren<UnityEngine.UI.InputField>();
+        Assert.Equal("box", field.text);
+        field.text = "crate";
+        field.onEndEdit.Invoke("crate");
+        Assert.Equal("crate", model.name);
+        PeldaRelEditor.Editor.SendUndo();
+        Assert.Equal("box", model.name);
+        PeldaRelEditor.Editor.SendRedo();
+        Assert.Equal("crate", model.name);
+    }
+
+    [Fact]
+    public void ALockedObjectOffersOnlyUnlockAndIsNotDeleted()
+    {
+        StartEditorCore();
+        var model = Load(WriteObj("box"));
+        var options = new Object3DManager().ShowQuickOptions(model);
+        string[] Buttons() => options.GetItems().Select(b => b.text).ToArray();
+        Assert.Equal(new[] { "克隆", "放置", "锁定", "删除" }, Buttons());
+        options.GetItems()[2].callback();
+        Assert.True(model.Locked);
+        Assert.Equal(new[] { "解锁" }, Buttons());
+        PeldaRelEditor.Editor.Delete(model);
+        Assert.True(model.gameObject.activeSelf);
+        Assert.False(PeldaRelEditor.Editor.History.CanUndo);
+        options.GetItems()[0].callback();
+        Assert.False(model.Locked);
+        Assert.Equal(4, Buttons().Length);
+    }
+
+    [Fact]
+    public void TheFilterSwitchRunsThePlanCheckWhichOpensTheSignInAndLeavesTheEffectOff()
+    {
+        StartEditorCore();
+        GameObject login() => GameObject.Find("evravel.login.main");
+        Assert.Null(login());
+        var effect = new GameObject("filters", typeof(PostProcessingEditor));
+        var toggle = new GameObject("switch", typeof(RectTransform), typeof(UnityEngine.UI.Toggle), typeof(PostProcessingEditorBuiltInToggle)).GetComponent<UnityEngine.UI.Toggle>();
+        PlayerLoop.RunUntil(() => false, 0.2f);
+        toggle.isOn = true;
+        Assert.True(PlayerLoop.RunUntil(() => login() != null, 10), "the sign-in window did not open");
+        Assert.False(toggle.isOn);
+        Assert.False(effect.activeSelf);
+    }
+
+    [Fact]
+    public void ACopyIsNamedWithTheNextNumberAfterTheLastUnderscore()
+    {
+        Assert.Equal("Chair_4", PeldaRel.EditorSceneModule.Rename("Chair_3"));
+        Assert.Equal("Chair_1", PeldaRel.EditorSceneModule.Rename("Chair"));
+        Assert.Equal("Chair_x_1", PeldaRel.EditorSceneModule.Rename("Chair_x"));
+        Assert.Equal("a_b_2_1", PeldaRel.EditorSceneModule.Rename("a_b_2"));
+    }
+
+    [Fact]
+    public void AModelWithoutAFormatIsTakenForFbxByItsHeaderElseForAZip()
+    {
+        var fbx = Export(WriteObj("crate"), "crate.bin", "fbxa");
+        Assert.Equal("fbx", PeldaRel.AssetLoaders.trilibloader.GetFileFormats(fbx));
+        var zip = Path.Combine(dir, "crate.pack");
+        using (var z = new Ionic.Zip.ZipFile()) { z.AddFile(fbx, ""); z.Save(zip); }
+        Assert.Equal("zip", PeldaRel.AssetLoaders.trilibloader.GetFileFormats(zip));
+        Assert.Equal("zip", PeldaRel.AssetLoaders.trilibloader.GetFileFormats(Path.Combine(dir, "crate.obj")));
+        Assert.Contains("UNKNOW FORMAT", log);
+    }
+}
