@@ -95,23 +95,6 @@ namespace PeldaRel
         public Camera RenderCamera => renderCamera;
 
         /// <summary>
-        /// Creates the root of the cameras and the editor camera, reads the camera keyframes of the
-        /// work cache and puts their timeline first in the timeline system.
-        /// </summary>
-        public CameraModule()
-        {
-            ModuleName = "摄像机模块";
-            traceRoot = new GameObject("[摄像机]");
-            defaultSkybox = RenderSettings.skybox;
-            InitCameraModule();
-            DestnateFile = Editor.cache.GetOrCreate<CameraKeyFrameCollection>();
-            timeline = new TimelineCamera { module = this };
-            Editor.TimelineSystem.Timelines.Add(timeline);
-            frameEditor = new CameraFramesEditor();
-            loadedClipUIs = new List<TimelineCameraClipUI>();
-        }
-
-        /// <summary>
         /// The render camera starts inactive and only renders once OnBeginRenderOutput switches it
         /// on. traceRoot must already exist, because CreateAnCamera parents new cameras to it.
         /// </summary>
