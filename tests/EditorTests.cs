@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+public class EditorTests
+{
+    /// <summary>Runs the player as the README's start command does, with a script, in a fresh working folder and home.</summary>
+    static string RunScript(params string[] script)
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllLines(Path.Combine(dir, "script.txt"), script);
+        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --script script.txt")
+        {
+            WorkingDirectory = dir,
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.EnvironmentVariables["HOME"] = dir;
+        using (var p = Process.Start(info))
+        {
+            var error = p.StandardError.ReadToEndAsync();
+            var output = p.StandardOutput.ReadToEnd();
+            Assert.True(p.WaitForExit(300000), "the player did not stop");
+            Directory.Delete(dir, true);
+            return output + error.Result;
+        }
+    }
+
+    [Fact]
+    public void NewBlankProjectOpensTheEditorOnTheStageAndTheNavigationBarSwitchesItsPages()
+    {
+        var output = RunScript(
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+            "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
+            "wait 60", "click createAnimation", "wait 30", "click setShot", "wait 30", "click exportVideo", "wait 30", "click buildScene", "wait 30", "quit");
+        var editor = output.Substring(output.IndexOf("[script] > click NewProject/button", StringComparison.Ordinal));
+        var steps = new[]
+        {
+            "初始化主页界面 - 初始化编辑器 finished", "初始化主页界面 - 初始化编辑器全局UI finished", "激活:搭建场景",
+            "初始化主页界面 - 初始化完成 finished", "初始化主页界面 - 结束设置 finished",
+            "激活:创建动画", "激活:设置镜头", "激活:输出视频", "激活:搭建场景",
+        };
+        var at = 0;
+        foreach (var step in steps)
+        {
+            at = editor.IndexOf(step, at, StringComparison.Ordinal);
+            Assert.True(at >= 0, step + "\n" + editor);
+        }
+        Assert.DoesNotContain("NullReferenceException", editor);
+        Assert.DoesNotContain("[script] not found", editor);
+    }
+}
