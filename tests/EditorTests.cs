@@ -53,4 +53,20 @@ public class EditorTests
         Assert.DoesNotContain("NullReferenceException", editor);
         Assert.DoesNotContain("[script] not found", editor);
     }
+    [Fact]
+    public void TheEditorGoesBackHomeWithoutSavingAndContinueEditingOpensItAgain()
+    {
+        var output = RunScript(
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+            "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
+            "wait 60", "click Button-主页", "wait 30", "click Button-否", "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000",
+            "wait 100", "click EditProject/button", "wait-for 初始化主页界面 - 初始化完成 finished 5000", "wait 60", "quit");
+        var home = output.Substring(output.IndexOf("[script] > click Button-否", StringComparison.Ordinal));
+        var again = home.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal);
+        Assert.True(home.IndexOf("初始化主页界面 - <---清理UI遮挡板 finished", StringComparison.Ordinal) is int shown && shown >= 0 && shown < again, home);
+        Assert.Contains("初始化主页界面 - 初始化完成 finished", home.Substring(again));
+        Assert.DoesNotContain("[script] timed out", home);
+        Assert.DoesNotContain("NullReferenceException", home);
+        Assert.DoesNotContain("[script] not found", home);
+    }
 }
