@@ -590,7 +590,14 @@ class PeldaRelEditor
     private void LeaveEditor()
     {
         GlobalCanvas.Singleton.ProgressBar.UpdateDetails("请稍后, 准备退出中 ...", "请稍后", 0f);
+        CloseEditor();
+        GlobalCanvas.Singleton.ProgressBar.UpdateDetails("请稍后", "请稍后,准备退出中 ...", 0f);
+        CoroutineProcessor.Begin(loadHomePageAfterAWhile(), "返回主页");
+    }
 
+    /// <summary> Tears the open editor down as leaving it does; SceneMgr calls it when another project replaces it. </summary>
+    internal void CloseEditor()
+    {
         SceneRoot.Stage.gameObject.SetActive(false);
         UI.SetVisible(false);
         GlobalCanvas.Singleton.ClearEditorUI();
@@ -602,10 +609,6 @@ class PeldaRelEditor
         EvravelDebug.LogWarning("如果有必要请清理一下场景,即将返回主页");
         objPools.Clear();
         tryClearEditorInstance();
-
-        GlobalCanvas.Singleton.ProgressBar.UpdateDetails("请稍后", "请稍后,准备退出中 ...", 0f);
-        CoroutineProcessor.Begin(loadHomePageAfterAWhile(), "返回主页");
-
     }
     private void tryClearEditorInstance()
     {

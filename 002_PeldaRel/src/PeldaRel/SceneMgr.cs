@@ -91,6 +91,7 @@ namespace PeldaRel
             }
             if (UIMgr.EditorPage != null)
             {
+                if (PeldaRelEditor.isEditorReady) PeldaRelEditor.Editor.CloseEditor();
                 Unload(UIMgr.EditorPage);
                 UIMgr.EditorPage = null;
             }
