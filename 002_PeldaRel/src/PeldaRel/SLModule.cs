@@ -217,6 +217,7 @@ namespace PeldaRel
             {
                 Name = name,
                 WriteTime = DateTime.Now,
+                Commercial = "N",
                 ThumbnailFilePath = Path.Combine(Storage.Temp, "Thumbnail", Storage.EnsureExtension(name, "jpg")),
                 ProjectFilePath = file
             };
