@@ -206,4 +206,40 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.False(File.Exists(Path.Combine(cache, "index.vproj")));
         Assert.Equal(file, new SLModule().GetSavePath());
     }
+
+    /// <summary>
+    /// The user's round trip from the start, through the player with a script: a new project gets a model (文件 > 导入模型),
+    /// ctrl+S saves it through the in-app browser, going home asks about the changes since (是 saves again), and the project
+    /// opens from the recent projects and from 打开项目 with the model back on the stage.
+    /// </summary>
+    [Fact]
+    public void ANewProjectSavedThroughTheBrowserOpensFromTheRecentProjectsAndFromOpenProjectWithItsModel()
+    {
+        const string home = "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n";
+        const string editor = "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\ndump ProjectName\nscene\n";
+        var script = Path.Combine(dir, "roundtrip.txt");
+        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+            + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
+            + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField box.fbx\nclick StatusBar/open\nwait 300\n"
+            + "key ctrl+S\nwait 60\ntype fileNameInputField p1\nclick StatusBar/save\nwait-for 保存完成\nwait 60\ndump ProjectName\n"
+            + "click Button-主页\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + home
+            + "click HomeNaviToggleBlock#2\nwait 30\ndump Recent Project Scroll View\nclick p1/open\n" + editor
+            + "click Button-主页\nwait 30\nclick Button-是\n" + home
+            + "click OpenProject/button\nwait 60\ndump 文件概览列表\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n" + editor + "quit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/box.fbx",
+            "o Box\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\n"));
+        Assert.True(code == 0, output);
+        string After(string action, int index = 0) => output.Split(new[] { "[script] > " + action + "\n" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+        Assert.DoesNotContain("[script] not found", output);
+        Assert.DoesNotContain("[script] timed out", output);
+        Assert.Contains("projectName input=\"p1\"", After("dump ProjectName"));
+        Assert.Contains("似乎还有内容没有保存", After("dump 信息盒子 - BTNS"));
+        Assert.Contains("projectName text=\"p1\"", After("dump Recent Project Scroll View"));
+        Assert.Contains("nameText text=\"p1.vscene\"", After("dump 文件概览列表"));
+        foreach (var opened in new[] { 1, 2 })
+        {
+            Assert.Contains("projectName input=\"p1\"", After("dump ProjectName", opened));
+            Assert.Contains("      box position=", After("scene", opened - 1).Split(new[] { "[实体场景]" }, StringSplitOptions.None).Last());
+        }
+    }
 }
