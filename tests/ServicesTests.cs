@@ -185,8 +185,8 @@ public class ServicesTests : EngineTest, IDisposable
         tracker.transform.Find("downloadButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal(AnimizAssetState.Downloading, tracker.State);
         Assert.True(PlayerLoop.RunUntil(() => tracker.State == AnimizAssetState.Ready));
-        Assert.Equal(File.ReadAllBytes(Path.Combine(content, "library/package/家具/方桌.obj")), File.ReadAllBytes(tracker.LocalFile));
-        Assert.EndsWith(".obj", tracker.LocalFile);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(content, "library/package/家具/方桌.zip")), File.ReadAllBytes(tracker.LocalFile));
+        Assert.EndsWith(".zip", tracker.LocalFile);
     }
 
     [Fact]
