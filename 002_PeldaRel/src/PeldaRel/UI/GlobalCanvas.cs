@@ -465,6 +465,7 @@ namespace PeldaRel.UI
         private static IEnumerator genOtherGraphicInstance(GameObject go)
         {
             createCursorGraphicInstance();
+            genCircleImage();
 
             yield break;
         }
