@@ -138,3 +138,45 @@ public class SpeechSignInTests : EngineTest, IDisposable
         Assert.Equal("", Evravel.TTS.Data.EvravelUtil.GetToken(AccountCenter.User?.ID.ToString(), _ => { }).data.token);
     }
 }
+
+/// <summary>The sound jobs on the editor, run from the start through the player with a script, as a user runs them.</summary>
+public class AudioScriptTests
+{
+    /// <summary>From the start to the editor of a new blank project, all its modules started.</summary>
+    const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+        + "wait-for 初始化主页界面 - 自动登录 finished 600\nwait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\n"
+        + "wait-for 音频输出功能测试成功 60000\nwait-for The drive name does not exist 60000\nwait 60\nclick Button-是\n"
+        + "wait-for 初始化主页界面 - 结束设置 finished 600\nclick NewProject/button\nwait-for 初始化编辑器全局UI finished 3000\nwait 300\n"
+        + "click Button-是\nwait-for ShortcutKeyModule) 4000\nwait 60\n";
+
+    /// <summary>文件 > 导入音频 - MP3, the file named in the program's file browser (at the desktop).</summary>
+    static string Import(string file) => $"click 文件\nwait 10\nclick 导入音频 - MP3\nwait 30\ntype fileNameInputField {file}\nclick StatusBar/open\nwait 200\n";
+
+    static void Tone(string file, double seconds)
+    {
+        var p = Process.Start(new ProcessStartInfo("/usr/bin/ffmpeg", $"-hide_banner -loglevel error -f lavfi -i sine=frequency=440:duration={seconds} -ac 2 -ar 44100 \"{file}\"") { UseShellExecute = false });
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+    }
+
+    [Fact]
+    public void AWavAndAnMp3BecomeAudioObjectsAndATextFileFailsThroughTheImportErrorAddingNothing()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\nscene\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+        {
+            var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+            Tone(Path.Combine(desk, "tone.wav"), 2);
+            Tone(Path.Combine(desk, "song.mp3"), 3);
+            File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
+        });
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        Assert.Contains("导入音频失败", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
+        var scene = output.Substring(output.IndexOf("[script] > scene", StringComparison.Ordinal));
+        Assert.Contains("tone position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
+        Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
+        Assert.DoesNotContain(" notes position", scene);
+    }
+}
