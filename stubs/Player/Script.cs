@@ -262,7 +262,7 @@ static class Script
         if (!selectable.IsInteractable()) { Console.WriteLine("[script] not interactable: " + path); return true; }
         EventSystem.current?.SetSelectedGameObject(selectable.gameObject);
         if (field != null) { field.ActivateInputField(); field.text = ""; } else { tmp.ActivateInputField(); tmp.text = ""; }
-        foreach (var c in text)
+        foreach (var c in text.Replace("\\n", "\n"))
         {
             if (field != null) field.text += c; else tmp.text += c;
             if (!frame()) return false;
