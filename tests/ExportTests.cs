@@ -58,3 +58,56 @@ public class ExportTests : EngineTest
         Assert.False(File.Exists(capture.LastFilePath));
     }
 }
+
+/// <summary>The export and shortcut jobs, run from the start through the player with a script, as a user runs them.</summary>
+public class ExportPlayerTests
+{
+    const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick \"evravel.login.main/Button (UGUI-FW)\"\n"
+        + "click NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished 6000\n";
+
+    static string Run(string script)
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, script);
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"");
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        return output;
+    }
+
+    static string Dump(string output, int index) =>
+        output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+
+    [Fact]
+    public void TheExportPageWritesTheProjectAtTheChosenRateAndSizeAndRefusesAPlanOptionToAnUnsignedUser()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        var file = Path.Combine(dir, "out.mp4");
+        // 25 FPS is free; 30 FPS needs a plan and opens the sign-in window instead.
+        var output = Run(ToTheEditor + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
+            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump\nquit\n");
+        Assert.Contains("evravel.login.main", Dump(output, 0));
+        Assert.Contains("result text=\"恭喜, 输出完成 !\"", Dump(output, 1));
+        // The new project's length, thirty seconds, at 25 frames a second and the 450P size.
+        Assert.Equal("width=800|height=450|r_frame_rate=25/1|nb_frames=750|duration=30.000000|", Probe(file));
+        Directory.Delete(dir, true);
+    }
+
+    static string Probe(string file)
+    {
+        var info = new ProcessStartInfo("ffprobe", $"-v error -show_entries stream=width,height,r_frame_rate,nb_frames:format=duration -of compact=p=0 \"{file}\"")
+        { UseShellExecute = false, RedirectStandardOutput = true };
+        using (var p = Process.Start(info)) return p.StandardOutput.ReadToEnd().Replace("\n", "|");
+    }
+
+    [Fact]
+    public void ShortcutKeysRunTheirCommands()
+    {
+        var output = Run(ToTheEditor + "wait 30\nclick PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey ctrl+Z\nwait 10\nquit\n");
+        // Space pauses the playing timeline, and plays it again.
+        Assert.DoesNotContain("pauseBtn", Dump(output, 0));
+        Assert.Contains("pauseBtn", Dump(output, 1));
+        Assert.Contains("SendUndo", output);
+    }
+}
