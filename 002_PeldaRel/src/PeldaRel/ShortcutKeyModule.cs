@@ -29,7 +29,7 @@ namespace PeldaRel
                 { "粘贴", Editor.SendPaste },
                 { "保存", Editor.SaveAndLoad.Save },
                 { "打开", () => AM3D.program.App.Invoke("BrowserAndOpenProject") },
-                { "播放/暂停", () => { if (Player.isPlaying) Player.Pause(); else Player.Resume(); } },
+                { "播放", () => { if (Player.isPlaying) Player.Pause(); else Player.Resume(); } },
             };
         }
 
