@@ -69,7 +69,8 @@ public class ExportPlayerTests
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, script);
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"");
+        // A user's home has a desktop, where the save browser opens.
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
         File.Delete(file);
         Assert.True(code == 0, output);
         return output;
@@ -102,12 +103,18 @@ public class ExportPlayerTests
     }
 
     [Fact]
-    public void ShortcutKeysRunTheirCommands()
+    public void ShortcutKeysPlayUndoDeleteAndSave()
     {
-        var output = Run(ToTheEditor + "wait 30\nclick PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey ctrl+Z\nwait 10\nquit\n");
+        var output = Run(ToTheEditor + "wait 30\nclick PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey ctrl+Z\nwait 10\nkey Delete\nwait 10\n"
+            + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait 200\nquit\n");
         // Space pauses the playing timeline, and plays it again.
         Assert.DoesNotContain("pauseBtn", Dump(output, 0));
         Assert.Contains("pauseBtn", Dump(output, 1));
         Assert.Contains("SendUndo", output);
+        // Delete reaches the editor's delete, which finds nothing selected in a new project.
+        Assert.Contains("未找到要删除的对象", output);
+        // ctrl+S opens the save browser for the unsaved project, and its save writes it.
+        Assert.Contains("fileNameInputField input=\"未命名-星图3D工程\"", Dump(output, 2));
+        Assert.Contains("[MessageBox] : 保存完成!", output);
     }
 }
