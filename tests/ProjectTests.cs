@@ -209,11 +209,11 @@ public class ProjectTests : EngineTest, IDisposable
 
     /// <summary>
     /// The user's round trip from the start, through the player with a script: a new project gets a model (文件 > 导入模型),
-    /// ctrl+S saves it through the in-app browser, going home asks about the changes since (是 saves again), and the project
-    /// opens from the recent projects and from 打开项目 with the model back on the stage.
+    /// ctrl+S saves it through the in-app browser, going home asks about the changes since (是 saves again), the project
+    /// opens from the recent projects and from 打开项目 with the model back on the stage, and 另存为 moves it to a new file.
     /// </summary>
     [Fact]
-    public void ANewProjectSavedThroughTheBrowserOpensFromTheRecentProjectsAndFromOpenProjectWithItsModel()
+    public void ANewProjectSavedThroughTheBrowserOpensFromTheRecentProjectsAndFromOpenProjectWithItsModelThenSavesAsANewFile()
     {
         const string home = "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n";
         const string editor = "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\ndump ProjectName\nscene\n";
@@ -225,7 +225,9 @@ public class ProjectTests : EngineTest, IDisposable
             + "click Button-主页\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + home
             + "click HomeNaviToggleBlock#2\nwait 30\ndump Recent Project Scroll View\nclick p1/open\n" + editor
             + "click Button-主页\nwait 30\nclick Button-是\n" + home
-            + "click OpenProject/button\nwait 60\ndump 文件概览列表\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n" + editor + "quit\n");
+            + "click OpenProject/button\nwait 60\ndump 文件概览列表\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n" + editor
+            + "click 编辑器菜单/文件\nwait 30\nclick 另存为...\nwait 60\ntype fileNameInputField p2\nclick StatusBar/save\nwait-for 保存完成\nwait 60\ndump ProjectName\n"
+            + "click Button-主页\nwait 30\nclick Button-是\n" + home + "click HomeNaviToggleBlock#2\nwait 30\ndump Recent Project Scroll View\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/box.fbx",
             "o Box\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\n"));
         Assert.True(code == 0, output);
@@ -241,5 +243,9 @@ public class ProjectTests : EngineTest, IDisposable
             Assert.Contains("projectName input=\"p1\"", After("dump ProjectName", opened));
             Assert.Contains("      box position=", After("scene", opened - 1).Split(new[] { "[实体场景]" }, StringSplitOptions.None).Last());
         }
+        // Save as: the project's file becomes the new one, and both are recent projects.
+        Assert.Contains("projectName input=\"p2\"", After("dump ProjectName", 3));
+        Assert.Contains("projectName text=\"p2\"", After("dump Recent Project Scroll View", 1));
+        Assert.Contains("projectName text=\"p1\"", After("dump Recent Project Scroll View", 1));
     }
 }
