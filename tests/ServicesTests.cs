@@ -84,7 +84,7 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.Equal("Arial", Names(en));
 
         var file = Path.Combine(Storage.Download, "Fonts/Online", "思源黑体.ttf");
-        Storage.EnsureFolderByFile(file);
+        if (Directory.Exists(Path.GetDirectoryName(file))) Directory.Delete(Path.GetDirectoryName(file), true);
         new PeldaRel.Module.FontModuleCenter();
         Assert.True(PlayerLoop.RunUntil(() => File.Exists(file)));
         Assert.Equal(File.ReadAllBytes(Path.Combine(content, "material/2023/5/15/c59bc8c955317c4f9e740e68c285771d.ttf")), File.ReadAllBytes(file));

@@ -66,6 +66,7 @@ namespace PeldaRel.Module
                 {
                     try
                     {
+                        Storage.EnsureFolderByFile(defaultFontPath);
                         File.WriteAllBytes(defaultFontPath, request.downloadHandler.data);
                     }
                     catch (Exception e)
