@@ -118,11 +118,13 @@ namespace UnityEngine
             Collect(this, includeInactive, list);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+        // A prefab asset's tree counts as active by its saved state, as in Unity.
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> list, bool inAsset = false)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            inAsset |= go.m_AssetActive == true;
+            if (!includeInactive && !(inAsset ? go.m_AssetActive ?? go.m_ActiveSelf : go.activeInHierarchy)) return;
             list.AddRange(go.GetComponents<T>());
-            foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, list);
+            foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, list, inAsset);
         }
         public T GetComponentInParent<T>()
         {
