@@ -293,7 +293,8 @@ public class CharacterTests : EngineTest, IDisposable
     }
     /// <summary>
     /// Through the player as a user runs it (started with -debug, which shows the 测试 menu): the editor on a new
-    /// blank project, 测试-导入角色 with the file picked in the program's browser, the screenshot saved, play and pause.
+    /// blank project, 测试-导入角色 with the file picked in the program's browser, its motion picker, the screenshot saved,
+    /// play and pause.
     /// </summary>
     [Fact]
     public void ThePlayersScriptImportsACharacterSavesAScreenshotAndPlaysTheTimeline()
@@ -305,7 +306,7 @@ public class CharacterTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
             "click 测试", "click 测试-导入角色", "wait 30", "double-click Hero.vcab", "wait 120", "scene [角色]",
-            "click Button-是", "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
+            "click Button-是", "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click Cancel", "wait 10", "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
             "click playBtn", "wait 120", "click pauseBtn", "wait 10", "dump EditorFunctions", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
@@ -318,6 +319,9 @@ public class CharacterTests : EngineTest, IDisposable
         string After(string action) => output.Substring(output.IndexOf("[script] > " + action, StringComparison.Ordinal));
         Assert.Contains("导入测试-Hero position=", After("scene"));
         Assert.Contains("[Tips] 替Character-", output);
+        // the motion picker lists the character's motions by their translated names, under its group toggles
+        Assert.Contains("Text text=\"挥手\"", After("dump 角色动画窗口"));
+        Assert.Contains("text=\"全部\" on=True", After("dump 角色动画窗口"));
         Assert.Matches(@"截图已保存至\S*/万彩3D/Temp/Screenshot/[^\n]*\.jpg", After("dump [全局画布"));
         var time = System.Text.RegularExpressions.Regex.Match(After("dump EditorFunctions"), @"时间 text=""00:(\d\d\.\d\d)");
         Assert.True(double.Parse(time.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);

@@ -114,8 +114,9 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var list = new List<T>();
-            Collect(this, includeInactive, list);
+            // The object itself is searched whether it is active or not; its children only when active, unless asked.
+            var list = new List<T>(GetComponents<T>());
+            foreach (Transform child in transform) Collect(child.gameObject, includeInactive, list);
             return list.ToArray();
         }
         static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
