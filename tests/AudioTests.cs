@@ -143,7 +143,7 @@ public class SpeechSignInTests : EngineTest, IDisposable
 public class AudioScriptTests
 {
     /// <summary>From the start to the editor of a new blank project, all its modules started.</summary>
-    const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+    internal const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
         + "wait-for 初始化主页界面 - 自动登录 finished 600\nwait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\n"
         + "wait-for 音频输出功能测试成功 60000\nwait-for The drive name does not exist 60000\nwait 60\nclick Button-是\n"
         + "wait-for 初始化主页界面 - 结束设置 finished 600\nclick NewProject/button\nwait-for 初始化编辑器全局UI finished 3000\nwait 300\n"
@@ -178,5 +178,30 @@ public class AudioScriptTests
         Assert.Contains("tone position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.DoesNotContain(" notes position", scene);
+    }
+}
+
+public class SubtitleScriptTests
+{
+    [Fact]
+    public void ASubtitleIsCreatedTypedDividedAtItsLineBreakAndSavedInTheProject()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
+            + "type txtInputField 你好世界\\n再见\nwait 10\nclick divideParagraph\nwait 30\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump 字幕设置\n"
+            + "click 文件\nwait 10\nclick 保存项目\nwait 60\ntype fileNameInputField 字幕工程\nclick StatusBar/save\nwait 300\nquit\n");
+        string saved = null;
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => saved = Path.Combine(Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName, "字幕工程.vscene"));
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        var list = output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[1];
+        // the text's length shares the clip's 1.5 s: four characters and the break, then two
+        Assert.Contains("durationLabel text=\"00:00.00/00:00.85\"", list);
+        Assert.Contains("txtInputField input=\"你好世界\"", list);
+        Assert.Contains("durationLabel text=\"00:00.85/00:01.28\"", list);
+        Assert.Contains("txtInputField input=\"再见\"", list);
+        Assert.Contains("内容分段完毕", output);
+        Assert.Contains("-subtitle.json", output.Substring(output.IndexOf("保存完成", StringComparison.Ordinal)));
+        Assert.DoesNotContain("SettingSubTab", output);
     }
 }

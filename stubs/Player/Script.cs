@@ -288,7 +288,7 @@ static class Script
         return frame();
     }
 
-    static string Quote(string s) => "\"" + s.Replace("\n", "\\n") + "\"";
+    static string Quote(string s) => "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
 
     static void Dump(Transform t, int depth)
     {
