@@ -125,8 +125,21 @@ namespace UnityEngine
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            var hits = RaycastAll(ray, maxDistance);
+            hitInfo = hits.Length > 0 ? hits[0] : default;
+            return hits.Length > 0;
+        }
+        /// <summary>The hits of the active colliders that answer the ray, nearest first.</summary>
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
+        {
+            var hits = new System.Collections.Generic.List<RaycastHit>();
+            foreach (var c in Object.FindObjectsOfType<Collider>())
+                if (c.gameObject.activeInHierarchy && c.Raycast(ray, out var hit, maxDistance)) hits.Add(hit);
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
     }
 
     public struct LayerMask
