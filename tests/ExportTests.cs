@@ -65,12 +65,12 @@ public class ExportPlayerTests
     const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick \"evravel.login.main/Button (UGUI-FW)\"\n"
         + "click NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished 6000\n";
 
-    static string Run(string script)
+    static string Run(string script, Action<string> desktop = null)
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, script);
         // A user's home has a desktop, where the save browser opens.
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => desktop?.Invoke(Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName));
         File.Delete(file);
         Assert.True(code == 0, output);
         return output;
@@ -85,19 +85,22 @@ public class ExportPlayerTests
         var dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         var file = Path.Combine(dir, "out.mp4");
+        // A three-second tone imported from the desktop through the file menu's audio import and its file browser.
+        const string ImportTheTone = "click Button-是\nclick 编辑器菜单/文件\nwait 20\nclick \"导入音频 - MP3\"\nwait 60\nclick tone.mp3/fileItemButton\nwait 10\nclick StatusBar/open\nwait 200\n";
         // 25 FPS is free; 30 FPS needs a plan and opens the sign-in window instead.
-        var output = Run(ToTheEditor + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
-            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump\nquit\n");
+        var output = Run(ToTheEditor + ImportTheTone + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
+            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump\nquit\n",
+            desktop => Process.Start("ffmpeg", $"-v error -f lavfi -i sine=frequency=440:duration=3 \"{Path.Combine(desktop, "tone.mp3")}\"").WaitForExit());
         Assert.Contains("evravel.login.main", Dump(output, 0));
         Assert.Contains("result text=\"恭喜, 输出完成 !\"", Dump(output, 1));
-        // The new project's length, thirty seconds, at 25 frames a second and the 450P size.
-        Assert.Equal("width=800|height=450|r_frame_rate=25/1|nb_frames=750|duration=30.000000|", Probe(file));
+        // The new project's length, thirty seconds, at 25 frames a second and the 450P size, with the tone as its sound.
+        Assert.Matches(@"^codec_type=video\|width=800\|height=450\|r_frame_rate=25/1\|nb_frames=750\|codec_type=audio\|.*\|duration=30\.000000\|$", Probe(file));
         Directory.Delete(dir, true);
     }
 
     static string Probe(string file)
     {
-        var info = new ProcessStartInfo("ffprobe", $"-v error -show_entries stream=width,height,r_frame_rate,nb_frames:format=duration -of compact=p=0 \"{file}\"")
+        var info = new ProcessStartInfo("ffprobe", $"-v error -show_entries stream=codec_type,width,height,r_frame_rate,nb_frames:format=duration -of compact=p=0 \"{file}\"")
         { UseShellExecute = false, RedirectStandardOutput = true };
         using (var p = Process.Start(info)) return p.StandardOutput.ReadToEnd().Replace("\n", "|");
     }
