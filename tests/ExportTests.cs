@@ -70,7 +70,11 @@ public class ExportPlayerTests
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, script);
         // A user's home has a desktop, where the save browser opens.
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => desktop?.Invoke(Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName));
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+            desktop?.Invoke(folder);
+        });
         File.Delete(file);
         Assert.True(code == 0, output);
         return output;
@@ -109,7 +113,7 @@ public class ExportPlayerTests
     public void ShortcutKeysPlayUndoDeleteAndSave()
     {
         var output = Run(ToTheEditor + "wait 30\nclick PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey ctrl+Z\nwait 10\nkey Delete\nwait 10\n"
-            + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait 200\nquit\n");
+            + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait-for 保存完成! 6000\nclick Button-是\nclick 帮助按钮\nwait 60\ndump 帮助信息面板\nquit\n");
         // Space pauses the playing timeline, and plays it again.
         Assert.DoesNotContain("pauseBtn", Dump(output, 0));
         Assert.Contains("pauseBtn", Dump(output, 1));
@@ -119,5 +123,7 @@ public class ExportPlayerTests
         // ctrl+S opens the save browser for the unsaved project, and its save writes it.
         Assert.Contains("fileNameInputField input=\"未命名-星图3D工程\"", Dump(output, 2));
         Assert.Contains("[MessageBox] : 保存完成!", output);
+        // The help button beside the resources shows the shortcut table.
+        Assert.Contains("keyName text=\"保存\"", Dump(output, 3));
     }
 }

@@ -328,6 +328,6 @@ public class UiTests : EngineTest, IDisposable
         var rows = UnityEngine.Object.FindObjectsOfType<PeldaRel.UI.ShortcutKey.ShortcutKeyCom>().OrderBy(r => r.transform.GetSiblingIndex())
             .Select(r => r.transform.Find("keyName").GetComponent<UnityEngine.UI.Text>().text + ": "
                 + string.Join(" ", r.GetComponentsInChildren<PeldaRel.UI.ShortcutKey.ShortcutKeyCode>().Select(Cap)));
-        Assert.Equal(new[] { "撤销: Ctrl Z", "删除: Del", "播放: 空格", "旋转视角: Alt [mouse]", "正视图: 5" }, rows);
+        Assert.Equal(new[] { "撤销: Ctrl Z", "重做: Ctrl Y", "复制: Ctrl C", "粘贴: Ctrl V", "保存: Ctrl S", "打开: Ctrl O", "删除: Del", "播放: 空格", "旋转视角: Alt [mouse]", "正视图: 5" }, rows);
     }
 }
