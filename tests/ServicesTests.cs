@@ -295,4 +295,65 @@ public class ServicesTests : EngineTest, IDisposable
         }
         finally { instance.SetValue(null, null); }
     }
+
+    /// <summary>
+    /// Runs the player from the start against the server with a script that first opens the editor on a new blank
+    /// project (after the sign-in window is closed), as a user does; returns its output.
+    /// </summary>
+    string RunInTheEditor(params string[] script)
+    {
+        var file = Path.Combine(dir, "script.txt");
+        File.WriteAllLines(file, new[]
+        {
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+            "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
+        }.Concat(script).Concat(new[] { "quit" }));
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", null, server.Address);
+        Assert.True(code == 0, output);
+        Assert.False(output.Contains("[script] not found") || output.Contains("[script] timed out"), output);
+        return output;
+    }
+
+    /// <summary>The lines that the index-th dump or scene action printed.</summary>
+    static string Printed(string output, int index) =>
+        output.Split(new[] { "[script] > dump", "[script] > scene" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+
+    [Fact]
+    public void TheEditorsLibrarySearchListsTheMatchingItemsUnderTheTabsCategories()
+    {
+        var output = RunInTheEditor("click createAnimation", "wait 100", "click ResourcePanel/类型选择器/素材", "wait-for 共计 3 对象 600", "wait 30",
+            "type 通用资源绘制器/搜索框/keywork 桌", "key Return", "wait-for 共计 1 对象 600", "wait 30", "dump ResourcePanel/通用资源绘制器");
+        var panel = Printed(output, 0);
+        // the editor's panels take their page's widths, so the category row shows its tabs
+        Assert.Contains("label text=\"全部\"", panel);
+        Assert.Contains("label text=\"家具\"", panel);
+        Assert.Contains("shortText text=\"方桌\"", panel);
+        Assert.DoesNotContain("沙发", panel);
+        Assert.DoesNotContain("ArgumentOutOfRangeException", output);
+    }
+
+    [Fact]
+    public void TheCanvasLibrarysImageGoesOntoTheCanvasAndItsTextPresetMakesAText()
+    {
+        var output = RunInTheEditor("click Navigation Bar/导航/createAnimation", "wait 100", "click 类型选择器/画布", "wait 60",
+            "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60", "click [DisplayBlock]", "wait 60",
+            "click buttonsViewUI/view/prefab(Clone)", "wait 100",
+            "click 类型选择器/图像", "wait 300", "click right-arrow/Image/Status", "wait 1000",
+            "click right-arrow/Image/Status", "wait-for 注册图像内容 600",
+            "click 类型选择器/文本", "wait 300", "click 白色标题/Image/Status", "wait 1000",
+            "click 白色标题/Image/Status", "wait-for 注册文本内容 600", "wait 30", "dump 新建画布");
+        var canvas = Printed(output, 0).Split('\n').Select(l => l.Trim()).ToList();
+        Assert.Single(canvas.Where(l => l == "right-arrow"));
+        Assert.Single(canvas.Where(l => l == "新建文本（白色标题）"));
+    }
+
+    [Fact]
+    public void TheStagesMapTabListsTheServersMapAndPlacesItsSceneOnTheStage()
+    {
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/地图", "wait 300", "dump ResourcePanel/通用资源绘制器/分类", "scene [场景]",
+            "click 空白街道/Image/Status", "wait 1000", "click 空白街道/Image/Status", "wait-for 执行放置场景一次 600", "wait 30", "scene [场景]");
+        Assert.Contains("label text=\"城市\"", Printed(output, 0));
+        Assert.DoesNotContain("LevelArt", Printed(output, 1));
+        Assert.Contains("LevelArt", Printed(output, 2));
+    }
 }

@@ -200,7 +200,9 @@ namespace AssetServer
                         id = all.IndexOf(item) + 1,
                         name = item.Name,
                         url = Url(host, item.File),
-                        thumbnail = System.IO.File.Exists(thumb) ? Url(host, thumb) : image ? Url(host, item.File) : null,
+                        // an image is its own thumbnail, at an address of its own: the program takes an item whose
+                        // address is being fetched (as its thumbnail) for one being downloaded
+                        thumbnail = System.IO.File.Exists(thumb) ? Url(host, thumb) : image ? Url(host, item.File) + "?thumbnail" : null,
                         md5 = Md5(System.IO.File.ReadAllBytes(item.File)),
                         vip = item.Vip,
                         commercial = item.Commercial ? "Y" : "N",
