@@ -7,7 +7,10 @@ using Xunit;
 public class EditorTests
 {
     /// <summary>Runs the player as the README's start command does, with a script, in a fresh working folder and home.</summary>
-    static string RunScript(params string[] script)
+    static string RunScript(params string[] script) => RunScript(null, script);
+
+    /// <summary>The same, with the given home kept after the run (a fresh one when null).</summary>
+    static string RunScript(string home, params string[] script)
     {
         var dir = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -19,7 +22,7 @@ public class EditorTests
             RedirectStandardOutput = true,
             RedirectStandardError = true,
         };
-        info.EnvironmentVariables["HOME"] = dir;
+        info.EnvironmentVariables["HOME"] = home ?? dir;
         using (var p = Process.Start(info))
         {
             var error = p.StandardError.ReadToEndAsync();
@@ -68,5 +71,31 @@ public class EditorTests
         Assert.DoesNotContain("[script] timed out", home);
         Assert.DoesNotContain("NullReferenceException", home);
         Assert.DoesNotContain("[script] not found", home);
+    }
+    [Fact]
+    public void ContinueEditingAfterTheProgramIsStartedAgainOpensTheProjectLeftInTheWorkCache()
+    {
+        var home = Path.Combine(Path.GetTempPath(), "editor-home-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(home, "Desktop"));
+        try
+        {
+            RunScript(home,
+                "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+                "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60", "quit");
+            var cache = Directory.GetFiles(Path.Combine(home, ".config", "com.obmezo.peldarel", "cache"), "*", SearchOption.AllDirectories);
+            Assert.NotEmpty(cache);
+            var output = RunScript(home,
+                "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+                "wait-for 初始化主页界面 - 自动登录 finished", "click EditProject/button", "wait-for 初始化主页界面 - 结束设置 finished 5000", "wait 60", "quit");
+            var editor = output.Substring(output.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal));
+            Assert.Contains("激活:搭建场景", editor);
+            Assert.DoesNotContain("[script] timed out", editor);
+            Assert.DoesNotContain("NullReferenceException", editor);
+            Assert.All(cache, file => Assert.True(File.Exists(file), file));
+        }
+        finally
+        {
+            Directory.Delete(home, true);
+        }
     }
 }
