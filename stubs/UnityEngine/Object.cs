@@ -114,15 +114,18 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var list = new List<T>();
-            Collect(this, includeInactive, list);
+            // The object itself is searched whether it is active or not; its children only when active, unless asked.
+            var list = new List<T>(GetComponents<T>());
+            foreach (Transform child in transform) Collect(child.gameObject, includeInactive, list);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+        // A prefab asset's tree counts as active by its saved state, as in Unity.
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> list, bool inAsset = false)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            inAsset |= go.m_AssetActive == true;
+            if (!includeInactive && !(inAsset ? go.m_AssetActive ?? go.m_ActiveSelf : go.activeInHierarchy)) return;
             list.AddRange(go.GetComponents<T>());
-            foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, list);
+            foreach (Transform child in go.transform) Collect(child.gameObject, includeInactive, list, inAsset);
         }
         public T GetComponentInParent<T>()
         {
