@@ -294,7 +294,7 @@ public class CharacterTests : EngineTest, IDisposable
     /// <summary>
     /// Through the player as a user runs it (started with -debug, which shows the 测试 menu): the editor on a new
     /// blank project, 测试-导入角色 with the file picked in the program's browser, its motion picker, the screenshot saved,
-    /// play and pause.
+    /// play and pause, the timeline panel of the 创建动画 page.
     /// </summary>
     [Fact]
     public void ThePlayersScriptImportsACharacterSavesAScreenshotAndPlaysTheTimeline()
@@ -307,7 +307,7 @@ public class CharacterTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
             "click 测试", "click 测试-导入角色", "wait 30", "double-click Hero.vcab", "wait 120", "scene [角色]",
             "click Button-是", "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click Cancel", "wait 10", "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
-            "click playBtn", "wait 120", "click pauseBtn", "wait 10", "dump EditorFunctions", "quit",
+            "click playBtn", "wait 120", "click pauseBtn", "wait 10", "dump EditorFunctions", "click createAnimation", "wait 60", "dump TimelinePanel", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
         {
@@ -326,6 +326,8 @@ public class CharacterTests : EngineTest, IDisposable
         var time = System.Text.RegularExpressions.Regex.Match(After("dump EditorFunctions"), @"时间 text=""00:(\d\d\.\d\d)");
         Assert.True(double.Parse(time.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);
         Assert.Contains("playBtn", After("dump EditorFunctions"));
+        // the 创建动画 page's layout shows the timeline panel, with the character's tracks
+        Assert.Contains("TimelineCharacterUI(Clone)", After("dump TimelinePanel"));
         Assert.DoesNotContain("[script] not found", output);
     }
 }

@@ -213,8 +213,8 @@ namespace UnityGUIFramework.Core
         }
 
         /// <summary>
-        /// A solo option keeps its driver only when it already owns it; any other option attached
-        /// to the same element replaces the driver's data.
+        /// An element has one driver: the option attached last replaces the driver's data (the editor's
+        /// layout attaches new options to its panels at each change).
         /// </summary>
         static internal void AttachDriver(UGUILayoutOptionBase dat, RectTransform rect)
         {
@@ -229,10 +229,6 @@ namespace UnityGUIFramework.Core
                         driver_elem.UpdateView();
                         return;
                     }
-                    // Another option already drives this element, so this solo request is dropped
-                    // and the current layout is left as it is.
-                    UguiManager.LogWarning(rect.name + " 已经使用布局驱动，无法");
-                    return;
                 }
             }
             else driver_elem = rect.gameObject.AddComponent<RectTransformDriver>();
