@@ -7,10 +7,10 @@ using Xunit;
 public class EditorTests
 {
     /// <summary>Runs the player as the README's start command does, with a script, in a fresh working folder and home.</summary>
-    static string RunScript(params string[] script) => RunScript(null, script);
+    static string RunScript(params string[] script) => RunScriptAt(null, script);
 
     /// <summary>The same, with the given home kept after the run (a fresh one when null).</summary>
-    static string RunScript(string home, params string[] script)
+    static string RunScriptAt(string home, params string[] script)
     {
         var dir = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -79,12 +79,12 @@ public class EditorTests
         Directory.CreateDirectory(Path.Combine(home, "Desktop"));
         try
         {
-            RunScript(home,
+            RunScriptAt(home,
                 "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
                 "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60", "quit");
             var cache = Directory.GetFiles(Path.Combine(home, ".config", "com.obmezo.peldarel", "cache"), "*", SearchOption.AllDirectories);
             Assert.NotEmpty(cache);
-            var output = RunScript(home,
+            var output = RunScriptAt(home,
                 "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
                 "wait-for 初始化主页界面 - 自动登录 finished", "click EditProject/button", "wait-for 初始化主页界面 - 结束设置 finished 5000", "wait 60", "quit");
             var editor = output.Substring(output.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal));
