@@ -165,6 +165,13 @@ namespace PeldaRel
         public bool Role_AddMotionWhileCreatePath_DialogIgnore;
         public bool UsingSystemFontOs { get; internal set; }
 
+        /// <summary>
+        /// The resolution drop-down's choice: the window's full size (0 until one is chosen) and the UI
+        /// scale, applied again when the home page first starts.
+        /// </summary>
+        public int ResolutionWidth, ResolutionHeight;
+        public float UIScale = 1;
+
         internal static EditorSetting CreateDetault()
         {
             var tar = new EditorSetting();

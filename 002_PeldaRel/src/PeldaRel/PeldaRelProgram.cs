@@ -400,7 +400,7 @@ namespace PeldaRel
         /// tryTime is the number of retries left: the default 1 gives one more attempt, 1 s after a
         /// failure, so two attempts in all.
         /// </summary>
-        void WriteSettingToFile(int tryTime = 1)
+        internal void WriteSettingToFile(int tryTime = 1)
         {
             try
             {

@@ -215,6 +215,10 @@ namespace PeldaRel.UI
                     Global.Program.UIScale = 1.5f;
                     Global.Program.AdaptResolutionScale();
                 }
+                // The resolution and UI scale last chosen in the resolution drop-down come back.
+                var setting = AM3D.program.Setting;
+                if (setting.ResolutionWidth > 0)
+                    Global.Program.UpdateResolution(setting.UIScale, new Vector2Int(setting.ResolutionWidth, setting.ResolutionHeight));
             }
         }
 

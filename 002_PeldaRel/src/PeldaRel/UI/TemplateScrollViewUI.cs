@@ -26,7 +26,7 @@ namespace PeldaRel.UI
 		AssetRequestOperation<CategoryResponse> categoryRequest;
 		AssetRequestOperation<AnimizQueryResponse> templateRequest;
 
-		AnimizAssetInfo[] assetInfos;
+		AnimizAssetInfo[] assetInfos = new AnimizAssetInfo[0];
 		Dictionary<AnimizAssetInfo, ResourcePanelVirtualClip<AnimizAssetInfo>> infoToVirtualClips;
 		/// <summary>
 		/// Maps a template id to download progress; it is filled only from the template download
