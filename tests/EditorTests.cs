@@ -98,4 +98,40 @@ public class EditorTests
             Directory.Delete(home, true);
         }
     }
+    [Fact]
+    public void TheEditorsHelpMenuOpensTheAboutWindowWithTheProductAndItsVersion()
+    {
+        var output = RunScript(
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+            "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
+            "wait 60", "click 帮助", "click 关于万彩3D", "wait 30", "dump AboutWindow", "click AboutWindow/close", "quit");
+        var about = output.Substring(output.IndexOf("[script] > click 关于万彩3D", StringComparison.Ordinal));
+        Assert.Matches(@"version text=""万彩3D \d", about);
+        Assert.DoesNotContain("NullReferenceException", about);
+        Assert.DoesNotContain("[script] not found", about);
+    }
+    [Fact]
+    public void AResolutionAndUIScaleChosenInTheTitleBarsDropDownAreKeptAndAppliedAtTheNextStart()
+    {
+        var home = Path.Combine(Path.GetTempPath(), "editor-home-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(home, "Desktop"));
+        try
+        {
+            var login = new[] { "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)", "wait-for 初始化主页界面 - 自动登录 finished" };
+            RunScriptAt(home, login.Concat(new[]
+            {
+                "click 分辨率下拉按钮/resolutionDropdownButton", "wait 10", "click 1366x768", "wait 10",
+                "click 分辨率下拉按钮/resolutionDropdownButton", "wait 10", "click 150%", "wait 10", "quit",
+            }).ToArray());
+            var setting = File.ReadAllText(Path.Combine(home, "万彩3D", "EditorSetting.json"));
+            Assert.Contains("\"ResolutionHeight\":768", setting);
+            Assert.Contains("\"UIScale\":1.5", setting);
+            var output = RunScriptAt(home, login.Concat(new[] { "wait 30", "dump 分辨率下拉按钮", "quit" }).ToArray());
+            Assert.Contains("X 768 / 1.5X", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
+        }
+        finally
+        {
+            Directory.Delete(home, true);
+        }
+    }
 }
