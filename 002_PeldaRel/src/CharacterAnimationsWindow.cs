@@ -202,13 +202,13 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
             }
 
         }
-        gameObject.SetActive(false);
         if (previewRoot)
         {
             previewRoot = null;
             // Destroys the cloned preview character held by the shared preview renderer.
             FindObjectOfType<VisionRuntimePreview>().clear();
         }
+        gameObject.SetActive(false);
         isOnToggle = null;
         // Removes the highlight so a reopened list starts with nothing selected.
         isSelectedAnimateLi?.backgroundBox.gameObject.SetActive(false);
