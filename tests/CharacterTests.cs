@@ -293,11 +293,13 @@ public class CharacterTests : EngineTest, IDisposable
     }
     /// <summary>
     /// Through the player as a user runs it (started with -debug, which shows the 测试 menu): the editor on a new
-    /// blank project, 测试-导入角色 with the file picked in the program's browser, its motion picker, the screenshot saved,
-    /// play and pause, the timeline panel of the 创建动画 page.
+    /// blank project, 测试-导入角色 with the file picked in the program's browser, moved through its properties, a motion
+    /// from its motion picker, an emotion from its track's menu, a dialog with its text typed in the dialog's panel,
+    /// a walking path drawn on the stage, two camera keys (编辑 > 创建镜头, the second after a click on the time
+    /// ruler), the screenshot saved, play and pause, and a seek by the ruler.
     /// </summary>
     [Fact]
-    public void ThePlayersScriptImportsACharacterSavesAScreenshotAndPlaysTheTimeline()
+    public void ThePlayersScriptImportsACharacterGivesItItsTracksAndPlaysTheTimeline()
     {
         var blank = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "AssetServer", "content", "library", "role", "角色", "空白角色.vcab");
         var script = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
@@ -306,8 +308,17 @@ public class CharacterTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
             "click 测试", "click 测试-导入角色", "wait 30", "double-click Hero.vcab", "wait 120", "scene [角色]",
-            "click Button-是", "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click Cancel", "wait 10", "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
-            "click playBtn", "wait 120", "click pauseBtn", "wait 10", "dump EditorFunctions", "click createAnimation", "wait 60", "dump TimelinePanel", "quit",
+            "click Button-是", "type Property_Position/X/input 2", "wait 30",
+            "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click 角色动画窗口/List/Wave", "click 角色动画窗口/Ok", "wait 30",
+            "click createAnimation", "wait 60",
+            "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 200", "click 弹出菜单/开心",
+            "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait 400", "type TextInfoProperty/area/input 你好",
+            "click createAnimation", "wait 30",
+            "click \"[子模块 - 角色线路]/TimelineUI/timeline_add_clip_button\"", "wait 30", "click [DisplayBlock]", "wait 30", "right-click [DisplayBlock]", "wait 60",
+            "click 编辑", "click 创建镜头", "click 时间轴标尺", "click 编辑", "click 创建镜头", "wait 60",
+            "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
+            "click playBtn", "wait 120", "click pauseBtn", "click 时间轴标尺", "wait 30",
+            "dump EditorFunctions", "dump TimelinePanel", "scene [角色]", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
         {
@@ -326,8 +337,15 @@ public class CharacterTests : EngineTest, IDisposable
         var time = System.Text.RegularExpressions.Regex.Match(After("dump EditorFunctions"), @"时间 text=""00:(\d\d\.\d\d)");
         Assert.True(double.Parse(time.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);
         Assert.Contains("playBtn", After("dump EditorFunctions"));
-        // the 创建动画 page's layout shows the timeline panel, with the character's tracks
-        Assert.Contains("TimelineCharacterUI(Clone)", After("dump TimelinePanel"));
+        // the 创建动画 page's layout shows the timeline panel with the character's tracks: the motion, the emotion, the
+        // dialog with its text, the walking path; the camera's two keys; at the ruler's time the character has walked
+        // from x=2 to the stage's point, turned towards it
+        var timeline = After("dump TimelinePanel");
+        Assert.Contains("TimelineCharacterUI ] - (角色-", timeline);
+        foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "角色线路片段UI", "index text=\"2\"" })
+            Assert.Contains(clip, timeline);
+        var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
+        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
     }
 }

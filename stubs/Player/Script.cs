@@ -140,11 +140,24 @@ static class Script
     static GameObject Find(string path, bool hidden = false)
     {
         var names = path.Split('/');
-        foreach (var start in Named(Active(hidden).OrderBy(t => t.parent == null ? 0 : 1), names[0]))
+        for (var j = 1; j <= names.Length; j++)
+            foreach (var start in Named(Active(hidden).OrderBy(t => t.parent == null ? 0 : 1), string.Join("/", names, 0, j)))
+            {
+                var t = Down(start, names, j, hidden);
+                if (t != null) return t.gameObject;
+            }
+        return null;
+    }
+
+    /// <summary>The object below t down the names from i on; a name may hold a '/' (a view named after its resource path).</summary>
+    static Transform Down(Transform t, string[] names, int i, bool hidden)
+    {
+        if (i == names.Length) return t;
+        for (var j = i + 1; j <= names.Length; j++)
         {
-            var t = start;
-            for (var i = 1; t != null && i < names.Length; i++) t = Named(Children(t, hidden), names[i]).FirstOrDefault();
-            if (t != null) return t.gameObject;
+            var child = Named(Children(t, hidden), string.Join("/", names, i, j - i)).FirstOrDefault();
+            var found = child == null ? null : Down(child, names, j, hidden);
+            if (found != null) return found;
         }
         return null;
     }
