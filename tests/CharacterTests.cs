@@ -294,7 +294,7 @@ public class CharacterTests : EngineTest, IDisposable
     /// <summary>
     /// Through the player as a user runs it (started with -debug, which shows the 测试 menu): the editor on a new
     /// blank project, 测试-导入角色 with the file picked in the program's browser, moved through its properties, a motion
-    /// from its motion picker, an emotion from its track's menu, a dialog with its text typed in the dialog's panel,
+    /// from its motion picker, an emotion from its track's add button and a blink from its right-click menu, a dialog with its text typed in the dialog's panel,
     /// a walking path drawn on the stage, two camera keys (编辑 > 创建镜头, the second after a click on the time
     /// ruler), the screenshot saved, play and pause, and a seek by the ruler.
     /// </summary>
@@ -313,6 +313,7 @@ public class CharacterTests : EngineTest, IDisposable
             "click createAnimation", "wait 60",
             "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 200", "click 弹出菜单/开心",
             "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait 400", "type TextInfoProperty/area/input 你好",
+            "right-click \"[子模块 - 表情模块]\"", "wait 30", "click 弹出菜单/眨眼",
             "click createAnimation", "wait 30",
             "click \"[子模块 - 角色线路]/TimelineUI/timeline_add_clip_button\"", "wait 30", "click [DisplayBlock]", "wait 30", "right-click [DisplayBlock]", "wait 60",
             "click 编辑", "click 创建镜头", "click 时间轴标尺", "click 编辑", "click 创建镜头", "wait 60",
@@ -342,7 +343,7 @@ public class CharacterTests : EngineTest, IDisposable
         // from x=2 to the stage's point, turned towards it
         var timeline = After("dump TimelinePanel");
         Assert.Contains("TimelineCharacterUI ] - (角色-", timeline);
-        foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "角色线路片段UI", "index text=\"2\"" })
+        foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "(sub-眨眼)", "角色线路片段UI", "index text=\"2\"" })
             Assert.Contains(clip, timeline);
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);

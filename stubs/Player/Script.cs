@@ -229,6 +229,8 @@ static class Script
         for (var n = 1; n <= clicks; n++)
         {
             data.clickCount = n;
+            // the right (or middle) button is down a frame before its press is handled, as code reads it through Input there
+            if (button != PointerEventData.InputButton.Left) { Input.SetMouseButton((int)button, true); if (!frame()) return false; }
             Press(go, data);
             if (!frame()) return false;
             Release(go, data, true);
