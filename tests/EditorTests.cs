@@ -99,6 +99,18 @@ public class EditorTests
         }
     }
     [Fact]
+    public void TheEditorMenusQuitAsksAboutTheUnsavedProjectAndEndsTheProgram()
+    {
+        var output = RunScript(
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+            "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
+            "wait 60", "click 文件", "click 退出程序", "wait 30", "dump 信息盒子 - BTNS", "click Button-是", "wait 100", "quit");
+        var quit = output.Substring(output.IndexOf("[script] > click 退出程序", StringComparison.Ordinal));
+        Assert.Contains("还有内容没有保存", quit);
+        Assert.DoesNotContain("[script] > wait 100", quit);
+        Assert.DoesNotContain("[player] stopped", quit);
+    }
+    [Fact]
     public void TheEditorsHelpMenuOpensTheAboutWindowWithTheProductAndItsVersion()
     {
         var output = RunScript(
