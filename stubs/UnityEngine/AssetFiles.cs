@@ -6,6 +6,7 @@
 //   .wav                         an AudioClip
 //   .ttf .otf                    a blank Font named after the file (a TMP font asset made from it when one is asked for)
 //   .mat                         a Material over the shader its first line names, then its properties as key=value lines
+//   .shader                      the Shader of the name it declares (Shader "Name" { ... }), as Shader.Find gives it
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
 //     RectTransform anchorMin=(0,0) anchorMax=(1,1) sizeDelta=(0,0)
@@ -53,6 +54,8 @@ namespace UnityEngine
             else if (extension == ".wav") asset = AudioClip.FromWav(data);
             else if (extension == ".ttf" || extension == ".otf") asset = new Font(name);
             else if (extension == ".mat") asset = ReadMaterial(Encoding.UTF8.GetString(data));
+            else if (extension == ".shader")
+                return Convert(Shader.Find(System.Text.RegularExpressions.Regex.Match(Encoding.UTF8.GetString(data), "Shader\\s+\"([^\"]*)\"").Groups[1].Value), wanted);
             else asset = null;
             if (asset == null) return null;
             asset.name = name;
