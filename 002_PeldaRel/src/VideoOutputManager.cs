@@ -101,7 +101,8 @@ public class VideoOutputManager
             isAddingAudio = false;
         }
 
-        // The file keeps the project's length, whether its sound ends sooner or later.
+        // The file keeps the project's length, whether its sound ends sooner or later; a file that
+        // can't be finished (a full disk) fails the muxer (-xerror).
         VideoOutputUtil.UpdateProgress(0.9f, false);
         VideoOutputUtil.UpdateText("正在合成视频文件...");
         string audioArgs = audio == null
@@ -109,7 +110,7 @@ public class VideoOutputManager
             : $"-i \"{Path.GetFullPath(audio)}\" -c:v copy -c:a {(config.audioType == audioType.mp3 ? "libmp3lame" : "aac")} -t {Player.CaptureMaxLength}";
         var muxer = Process.Start(new ProcessStartInfo(new FileInfo(FFMPEG).FullName)
         {
-            Arguments = $"-y -i \"{video}\" {audioArgs} \"{Path.GetFullPath(output)}\"",
+            Arguments = $"-y -xerror -i \"{video}\" {audioArgs} \"{Path.GetFullPath(output)}\"",
             UseShellExecute = false,
             CreateNoWindow = true
         });
