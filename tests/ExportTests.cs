@@ -84,21 +84,37 @@ public class ExportPlayerTests
         output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
 
     [Fact]
-    public void TheExportPageWritesTheProjectAtTheChosenRateAndSizeAndRefusesAPlanOptionToAnUnsignedUser()
+    public void TheExportPageWritesTheProjectAtTheChosenRateAndSizeAndRefusesPlanOptionsToAnUnsignedUser()
     {
         var dir = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         var file = Path.Combine(dir, "out.mp4");
-        // A three-second tone imported from the desktop through the file menu's audio import and its file browser.
-        const string ImportTheTone = "click Button-是\nclick 编辑器菜单/文件\nwait 20\nclick \"导入音频 - MP3\"\nwait 60\nclick tone.mp3/fileItemButton\nwait 10\nclick StatusBar/open\nwait 200\n";
-        // 25 FPS is free; 30 FPS needs a plan and opens the sign-in window instead.
-        var output = Run(ToTheEditor + ImportTheTone + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
-            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump\nquit\n",
-            desktop => Process.Start("ffmpeg", $"-v error -f lavfi -i sine=frequency=440:duration=3 \"{Path.Combine(desktop, "tone.mp3")}\"").WaitForExit());
+        // The project of the editor's jobs: a model imported from the desktop, a canvas with a text, and a
+        // three-second tone imported through the file menu's audio import.
+        const string MakeTheProject = "click Button-是\nclick 文件\nclick \"导入模型 - FBX\"\nclick fileTypeDropdown\nclick \"Item 1: 所有文件(*.*)\"\n"
+            + "double-click house.obj\nwait-for 3D对象加载完毕\nclick Navigation Bar/导航/createAnimation\nwait 100\nclick 类型选择器/画布\nwait 60\n"
+            + "click 画布资源绘制器/Button-6px-2(Clone)\nwait 60\nclick [DisplayBlock]\nwait 60\nclick [DisplayBlock]\nwait 60\nclick buttonsViewUI/view/prefab(Clone)\n"
+            + "wait-for 激活文本样式资源列表 2000\nwait 30\nclick AddTextButton(Clone)\nwait 60\nclick CanvasEditorTip/exit\nwait 60\n"
+            + "click 编辑器菜单/文件\nwait 20\nclick \"导入音频 - MP3\"\nwait 60\nclick tone.mp3/fileItemButton\nwait 10\nclick StatusBar/open\nwait 200\nscene [3DRoot]\n";
+        // 25 FPS and 720P are free; 30 FPS (particularly) and 1080 (vip) open the sign-in window instead.
+        var output = Run(ToTheEditor + MakeTheProject + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
+            + "click \"evravel.login.main/Button (UGUI-FW)\"\nclick ExportCheckToggleBlock#12\nclick ExportCheckToggleBlock#13\nwait 30\ndump\n"
+            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump 视频输出进度盒子\nclick 视频输出进度盒子/opt1\nquit\n",
+            desktop =>
+            {
+                Process.Start("ffmpeg", $"-v error -f lavfi -i sine=frequency=440:duration=3 \"{Path.Combine(desktop, "tone.mp3")}\"").WaitForExit();
+                File.WriteAllText(Path.Combine(desktop, "house.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            });
+        Assert.Matches(@"house .*\n.*\n\s+新建画布 ", output);
+        Assert.Contains("注册文本内容", output);
+        Assert.Contains("tone position", output);
         Assert.Contains("evravel.login.main", Dump(output, 0));
-        Assert.Contains("result text=\"恭喜, 输出完成 !\"", Dump(output, 1));
-        // The new project's length, thirty seconds, at 25 frames a second and the 450P size, with the tone as its sound.
-        Assert.Matches(@"^codec_type=video\|width=800\|height=450\|r_frame_rate=25/1\|nb_frames=750\|codec_type=audio\|.*\|duration=30\.000000\|$", Probe(file));
+        Assert.Contains("evravel.login.main", Dump(output, 1));
+        Assert.Contains("result text=\"恭喜, 输出完成 !\"", Dump(output, 2));
+        // The project's length, thirty seconds, at 25 frames a second and the 720P size, with the tone as its sound.
+        Assert.Matches(@"^codec_type=video\|width=1280\|height=720\|r_frame_rate=25/1\|nb_frames=750\|codec_type=audio\|.*\|duration=30\.000000\|$", Probe(file));
+        // Opening the folder runs the system's file explorer, which is not here: the program's message names the file.
+        Assert.Contains("无法打开桌面. \n输出完成, 视频在\n " + file, output);
         Directory.Delete(dir, true);
     }
 
