@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using RenderHeads.Media.AVProMovieCapture;
 using UnityEngine;
 using Xunit;
@@ -80,8 +81,8 @@ public class ExportPlayerTests
         return output;
     }
 
-    static string Dump(string output, int index) =>
-        output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+    static string Dump(string output, int index, string action = "dump") =>
+        output.Split(new[] { "[script] > " + action }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
 
     [Fact]
     public void TheExportPageWritesTheProjectAtTheChosenRateAndSizeAndRefusesPlanOptionsToAnUnsignedUser()
@@ -146,20 +147,32 @@ public class ExportPlayerTests
     }
 
     [Fact]
-    public void ShortcutKeysPlayUndoDeleteAndSave()
+    public void ShortcutKeysOfTheTableActButNotWhileATextFieldHasTheFocus()
     {
-        var output = Run(ToTheEditor + "wait 30\nclick PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey ctrl+Z\nwait 10\nkey Delete\nwait 10\n"
-            + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait-for 保存完成! 6000\nclick Button-是\nclick 帮助按钮\nwait 60\ndump 帮助信息面板\nquit\n");
-        // Space pauses the playing timeline, and plays it again.
+        const string ImportTheModel = "click Button-是\nclick 文件\nclick \"导入模型 - FBX\"\nclick fileTypeDropdown\nclick \"Item 1: 所有文件(*.*)\"\n"
+            + "double-click house.obj\nwait-for 3D对象加载完毕\nwait 30\n";
+        // Typing in the selected model's X field: copy, paste and play go to the text.
+        const string TypeWithShortcuts = "click Property_Position/X/input\nkey ctrl+C\nkey ctrl+V\nkey Space\nwait 30\ndump PlayerButtonBlock\ntype Property_Position/X/input 0\n";
+        var output = Run(ToTheEditor + ImportTheModel + TypeWithShortcuts
+            + "key ctrl+C\nkey ctrl+V\nwait-for 准备重新放置位置\nclick [DisplayBlock]\nwait 10\nkey ctrl+Z\nwait 10\nscene [3D对象]\nkey ctrl+Y\nwait 10\nscene [3D对象]\n"
+            + "click PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Delete\nwait 10\n"
+            + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait 60\nkey ctrl+O\nwait 60\ndump StatusBar\nclick 帮助按钮\nwait 60\ndump 帮助信息面板\nquit\n",
+            desktop => File.WriteAllText(Path.Combine(desktop, "house.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n"));
         Assert.DoesNotContain("pauseBtn", Dump(output, 0));
-        Assert.Contains("pauseBtn", Dump(output, 1));
-        Assert.Contains("SendUndo", output);
-        // Delete reaches the editor's delete, which finds nothing selected in a new project.
+        Assert.Single(output.Split(new[] { "内容加载完成, 准备重新放置位置" }, StringSplitOptions.None).Skip(1));
+        // Once the edit ends, ctrl+C and ctrl+V copy the model and place its copy; ctrl+Z takes it away and ctrl+Y puts it back.
+        Assert.DoesNotContain("house_1", Dump(output, 0, "scene"));
+        Assert.Contains("house_1", Dump(output, 1, "scene"));
+        // Space pauses the playing timeline, and plays it again.
+        Assert.DoesNotContain("pauseBtn", Dump(output, 1));
+        Assert.Contains("pauseBtn", Dump(output, 2));
+        // Delete reaches the editor's delete, which finds nothing selected after the copy was placed.
         Assert.Contains("未找到要删除的对象", output);
-        // ctrl+S opens the save browser for the unsaved project, and its save writes it.
-        Assert.Contains("fileNameInputField input=\"未命名-星图3D工程\"", Dump(output, 2));
+        // ctrl+S opens the save browser for the unsaved project, and its save writes it; ctrl+O opens the open browser.
+        Assert.Contains("fileNameInputField input=\"未命名-星图3D工程\"", Dump(output, 3));
         Assert.Contains("[MessageBox] : 保存完成!", output);
+        Assert.Contains("open interactable=True", Dump(output, 4));
         // The help button beside the resources shows the shortcut table.
-        Assert.Contains("keyName text=\"保存\"", Dump(output, 3));
+        Assert.Contains("keyName text=\"保存\"", Dump(output, 5));
     }
 }
