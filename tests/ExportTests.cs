@@ -149,20 +149,24 @@ public class ExportPlayerTests
     [Fact]
     public void ShortcutKeysOfTheTableActButNotWhileATextFieldHasTheFocus()
     {
-        const string ImportTheModel = "click Button-是\nclick 文件\nclick \"导入模型 - FBX\"\nclick fileTypeDropdown\nclick \"Item 1: 所有文件(*.*)\"\n"
+        const string ImportTheModel = "click 文件\nclick \"导入模型 - FBX\"\nclick fileTypeDropdown\nclick \"Item 1: 所有文件(*.*)\"\n"
             + "double-click house.obj\nwait-for 3D对象加载完毕\nwait 30\n";
         // Typing in the selected model's X field: copy, paste and play go to the text.
         const string TypeWithShortcuts = "click Property_Position/X/input\nkey ctrl+C\nkey ctrl+V\nkey Space\nwait 30\ndump PlayerButtonBlock\ntype Property_Position/X/input 0\n";
-        var output = Run(ToTheEditor + ImportTheModel + TypeWithShortcuts
+        // 旋转视角: a drag with the right button turns the stage's camera.
+        const string TurnTheView = "click Button-是\nwait 30\nscene [摄像机]\nright-drag [DisplayBlock] 100 0\nwait 10\nscene [摄像机]\n";
+        var output = Run(ToTheEditor + TurnTheView + ImportTheModel + TypeWithShortcuts
             + "key ctrl+C\nkey ctrl+V\nwait-for 准备重新放置位置\nclick [DisplayBlock]\nwait 10\nkey ctrl+Z\nwait 10\nscene [3D对象]\nkey ctrl+Y\nwait 10\nscene [3D对象]\n"
             + "click PlayerButtonBlock/playBtn\nwait 30\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Space\nwait 10\ndump PlayerButtonBlock\nkey Delete\nwait 10\n"
             + "key ctrl+S\nwait 60\ndump StatusBar\nclick StatusBar/save\nwait 60\nkey ctrl+O\nwait 60\ndump StatusBar\nclick 帮助按钮\nwait 60\ndump 帮助信息面板\nquit\n",
             desktop => File.WriteAllText(Path.Combine(desktop, "house.obj"), "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n"));
+        Assert.Matches(@"rotation=\([\d.]+, 0, 0\)", Dump(output, 0, "scene"));
+        Assert.Matches(@"rotation=\([\d.]+, [1-9][\d.]*, ", Dump(output, 1, "scene"));
         Assert.DoesNotContain("pauseBtn", Dump(output, 0));
         Assert.Single(output.Split(new[] { "内容加载完成, 准备重新放置位置" }, StringSplitOptions.None).Skip(1));
         // Once the edit ends, ctrl+C and ctrl+V copy the model and place its copy; ctrl+Z takes it away and ctrl+Y puts it back.
-        Assert.DoesNotContain("house_1", Dump(output, 0, "scene"));
-        Assert.Contains("house_1", Dump(output, 1, "scene"));
+        Assert.DoesNotContain("house_1", Dump(output, 2, "scene"));
+        Assert.Contains("house_1", Dump(output, 3, "scene"));
         // Space pauses the playing timeline, and plays it again.
         Assert.DoesNotContain("pauseBtn", Dump(output, 1));
         Assert.Contains("pauseBtn", Dump(output, 2));

@@ -67,8 +67,10 @@ static class Script
             case "double-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Left, 2, frame));
             case "right-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Right, 1, frame));
             case "drag":
+            case "right-drag":
                 if (words.Count < 3) { Console.WriteLine("[script] drag takes PATH DX DY"); return true; }
-                return With(words[0], frame, go => Drag(go, float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), frame));
+                return With(words[0], frame, go => Drag(go, float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), frame,
+                    action == "drag" ? PointerEventData.InputButton.Left : PointerEventData.InputButton.Right));
             case "type":
                 {
                     var text = rest.Substring(Math.Min(rest.Length, rest.StartsWith("\"") ? rest.IndexOf('"', 1) + 1 : rest.IndexOf(' ') < 0 ? rest.Length : rest.IndexOf(' '))).TrimStart();
@@ -227,9 +229,9 @@ static class Script
 
     const int DragSteps = 10;
 
-    static bool Drag(GameObject go, float dx, float dy, Func<bool> frame)
+    static bool Drag(GameObject go, float dx, float dy, Func<bool> frame, PointerEventData.InputButton button)
     {
-        var data = Pointer(go, PointerEventData.InputButton.Left);
+        var data = Pointer(go, button);
         data.clickCount = 1;
         Press(go, data);
         if (!frame()) return false;
