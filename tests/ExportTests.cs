@@ -128,11 +128,11 @@ public class ExportPlayerTests
         File.WriteAllText(Path.Combine(dir, "blocker"), "");
         var output = Run(ToTheEditor + "click Button-是\nclick exportVideo\nwait 30\n"
             + $"type ExportPreviewBar/path {Path.Combine(dir, "blocker", "out.mp4")}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump 视频输出进度盒子\n"
-            + "click 视频输出进度盒子/opt2\nwait-for audioType 2000\nwait 100\ndump 视频输出进度盒子\nclick 视频输出进度盒子/cancel\nwait 30\ndump\nquit\n",
+            + "click 视频输出进度盒子/opt2\nwait-for audioType 2000\nwait 100\ndump 视频输出进度盒子\nclick 视频输出进度盒子/Close\nwait 10\nclick Button-是\nwait 30\ndump\nquit\n",
             // The capture's own file goes to the user's video folder, here one the test can look into.
             desktop => File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(desktop, "..", ".config")).FullName, "user-dirs.dirs"), $"XDG_VIDEOS_DIR=\"{videos}\"\n"));
         Assert.Contains("result text=\"视频文件无法写入:\\n" + Path.Combine(dir, "blocker", "out.mp4"), Dump(output, 0));
-        // 重新输出 starts the export again, and its cancel stops it and closes the box.
+        // 重新输出 starts the export again; closing the box, confirmed, cancels it.
         Assert.Contains("message text=\"视频渲染中", Dump(output, 1));
         Assert.DoesNotContain("视频输出进度盒子", Dump(output, 2));
         Assert.Empty(Directory.GetFiles(videos));
