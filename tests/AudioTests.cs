@@ -179,6 +179,33 @@ public class AudioScriptTests
         Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.DoesNotContain(" notes position", scene);
     }
+
+    [Fact]
+    public void AClipMovedOnTheTimelinePlaysAtItsNewStartIsMixedDownThereAndIsDeleted()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        string desk = null;
+        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + "click createAnimation\nwait 300\nclick 音频-tone\nwait 30\n"
+            + "drag TimelineEditableCaret/mainCap 100 0\nwait 30\nclick playBtn\nwait-for \"Play tone\" 600\nclick pauseBtn\ndump EditorFunctions\n"
+            + "click 测试\nwait 10\nclick 测试-输出音频\nwait-for 输出音频至\nwait 100\ntype fileNameInputField mixed\nclick StatusBar/save\nwait 60\n"
+            + "click 音频-tone\nwait 30\nclick 删除当前片段/btn\nwait 30\nscene [音频]\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{file}\"", home =>
+        {
+            desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+            Tone(Path.Combine(desk, "tone.wav"), 2);
+            Tone(Path.Combine(desk, "song.mp3"), 1);
+        }, keep: home =>
+        {
+            // the tone moved 100 pixels on (0.35 s at the timeline's scale) starts there, and the mix ends with it
+            // the save browser names it .mp3; what is written is the mix's WAV
+            using (var mixed = new WaveFileReader(Path.Combine(home, "Desktop", "mixed.mp3")))
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 2.3, 2.4);
+        });
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        Assert.Matches("时间 text=\"00:00\\.3[3-7]", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
+        Assert.DoesNotContain("tone position", output.Substring(output.IndexOf("[script] > scene", StringComparison.Ordinal)));
+    }
 }
 
 public class SubtitleScriptTests

@@ -11,7 +11,7 @@ public class StartTests
     /// install folder's data (Data_RT, Managed), with a fresh home folder (the program's settings);
     /// prepare may write into the home folder first; assetHost points the program at a service.
     /// </summary>
-    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null)
+    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null, Action<string> keep = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
         var home = Path.Combine(dir, "home");
@@ -43,7 +43,8 @@ public class StartTests
             var stopped = p.WaitForExit(240000);
             if (!stopped) p.Kill();
             Assert.True(stopped, "the player did not stop: " + output.Result);
-            Directory.Delete(dir, true);
+            try { keep?.Invoke(home); }
+            finally { Directory.Delete(dir, true); }
             return (p.ExitCode, output.Result + error.Result);
         }
     }
