@@ -181,12 +181,12 @@ public class AudioScriptTests
     }
 
     [Fact]
-    public void AClipMovedOnTheTimelinePlaysAtItsNewStartIsMixedDownThereAndIsDeleted()
+    public void AClipMovedAndTrimmedOnTheTimelinePlaysAtItsNewStartIsMixedDownSoAndIsDeleted()
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         string desk = null;
         File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + "click createAnimation\nwait 300\nclick 音频-tone\nwait 30\n"
-            + "drag TimelineEditableCaret/mainCap 100 0\nwait 30\nclick playBtn\nwait-for \"Play tone\" 600\nclick pauseBtn\ndump EditorFunctions\n"
+            + "drag TimelineEditableCaret/mainCap 100 0\nwait 30\ndrag TimelineEditableCaret/rightCap -100 0\nwait 30\nclick playBtn\nwait-for \"Play tone\" 600\nclick pauseBtn\ndump EditorFunctions\n"
             + "click 测试\nwait 10\nclick 测试-输出音频\nwait-for 输出音频至\nwait 100\ntype fileNameInputField mixed\nclick StatusBar/save\nwait 60\n"
             + "click 音频-tone\nwait 30\nclick 删除当前片段/btn\nwait 30\nscene [音频]\nquit\n");
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{file}\"", home =>
@@ -196,10 +196,10 @@ public class AudioScriptTests
             Tone(Path.Combine(desk, "song.mp3"), 1);
         }, keep: home =>
         {
-            // the tone moved 100 pixels on (0.35 s at the timeline's scale) starts there, and the mix ends with it
-            // the save browser names it .mp3; what is written is the mix's WAV
+            // the tone moved 100 pixels on (0.35 s at the timeline's scale), then its end 100 pixels back: the mix ends
+            // with it at 2 s (the save browser names the mix's WAV .mp3)
             using (var mixed = new WaveFileReader(Path.Combine(home, "Desktop", "mixed.mp3")))
-                Assert.InRange(mixed.TotalTime.TotalSeconds, 2.3, 2.4);
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 1.95, 2.05);
         });
         File.Delete(file);
         Assert.True(code == 0, output);
