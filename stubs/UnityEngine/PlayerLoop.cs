@@ -128,11 +128,9 @@ namespace UnityEngine
             switch (obj)
             {
                 case GameObject go:
-                    foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                    var active = go.activeInHierarchy;
-                    foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, active);
-                    go.transform.m_Parent?.m_Children.Remove(go.transform);
-                    go.OnDestroyed();
+                    // as Unity does, the whole tree is disabled before any of it is destroyed
+                    if (go.activeInHierarchy) OnActiveChanged(go, false);
+                    DestroyTree(go);
                     break;
                 case Transform _:
                     break;
@@ -145,6 +143,15 @@ namespace UnityEngine
                     obj.OnDestroyed();
                     break;
             }
+        }
+
+        static void DestroyTree(GameObject go)
+        {
+            if (go.m_Destroyed) return;
+            foreach (Transform child in go.transform) DestroyTree(child.gameObject);
+            foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, false);
+            go.transform.m_Parent?.m_Children.Remove(go.transform);
+            go.OnDestroyed();
         }
 
         static void DestroyComponent(Component c, bool active)

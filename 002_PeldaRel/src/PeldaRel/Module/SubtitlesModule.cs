@@ -774,8 +774,8 @@ namespace PeldaRel.Module
 
             float expectStart = a.Max - lengthB;
             // Taking the minimum keeps the clip start no later than requested, and only shifts it
-            // earlier when the end would go past a.Max.
-            expectStart = Mathf.Min(b.Min, expectStart);
+            // earlier when the end would go past a.Max; it never starts before the gap.
+            expectStart = Mathf.Max(a.Min, Mathf.Min(b.Min, expectStart));
 
             return new RangeF() { Min = expectStart, Max = expectStart + lengthB };
         }
