@@ -235,7 +235,7 @@ public class SubtitleScriptTests
     /// <summary>
     /// A subtitle typed, one inserted after it and one after that, the first deleted and one inserted before the second
     /// (into the gap from 0), its size and height set on 字幕外观; saved, and read back when the project is opened again.
-    /// The row's dubbing button stops at the sign-in check.
+    /// Played, the subtitle player shows the line at its time; the row's dubbing button stops at the sign-in check.
     /// </summary>
     [Fact]
     public void SubtitlesInsertedDeletedAndStyledAreReadBackWhenTheProjectOpensAgainAndTheirDubbingMeetsTheSignIn()
@@ -244,7 +244,7 @@ public class SubtitleScriptTests
         File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
             + "type txtInputField 第一\nwait 10\nclick InsertAfter\nwait 30\nclick InsertAfter#2\nwait 30\ntype txtInputField#3 第三\nclick delete\nwait 30\n"
             + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\ntype SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\n"
-            + "type SubtitlesSettingPanel/position/upDown/inputBox/input 90\nwait 10\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
+            + "type SubtitlesSettingPanel/position/upDown/inputBox/input 90\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
             + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\nclick OpenProject/button\nwait 60\n"
             + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\n"
             + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nquit\n");
@@ -261,6 +261,8 @@ public class SubtitleScriptTests
             Assert.Contains("txtInputField input=\"第三\"", list);
             Assert.DoesNotContain("第一", list);
         }
+        // played to 3.5 s, the subtitle player shows the third line
+        Assert.Contains("[SRT_TMPRo_TEXTCOMPONENT] text=\"第三\"", output.Substring(output.IndexOf("[script] > dump \"[SRT PLAYER]\"", StringComparison.Ordinal)));
         // the row's dubbing button, for a user who has not signed in, opens the sign-in window
         Assert.Contains("BrowserView", output.Substring(output.IndexOf("[script] > dump evravel.login.main", StringComparison.Ordinal)));
         var style = output.Substring(output.IndexOf("[script] > dump SubtitlesSettingPanel", StringComparison.Ordinal));
