@@ -248,13 +248,13 @@ namespace PeldaRel.UI.EditorUI
             var r = (spacing);
             // Bottom padding leaves room for the bottom panel plus two gaps when it is shown,
             // otherwise only one gap.
-            leftPanel_opt = Padding(r, updatedWidth - Left - r, 0, showLow ? Low + 2 * r : r, false);
-            rightPanel_opt = Padding(updatedWidth - Right - r, r, 0, showLow ? Low + 2 * r : r, false);
-            bottomPanel_opt = Height(Low, UGUILayoutOption.Align.bottom, r, r, -r, false);
+            leftPanel_opt = Padding(r, updatedWidth - Left - r, 0, showLow ? Low + 2 * r : r);
+            rightPanel_opt = Padding(updatedWidth - Right - r, r, 0, showLow ? Low + 2 * r : r);
+            bottomPanel_opt = Height(Low, UGUILayoutOption.Align.bottom, r, r, -r);
             // Main panel insets by each side panel's width plus one gap, or two when that panel is
             // shown; defaults give 425+10 left, 300+10 right, 0+5 bottom.
             mainPanel_opt = Padding(Left + (showLeft ? 2 : 1) * r, Right + (showRight ? 2 : 1) * r, 0,
-                Low + (showLow ? 2 : 1) * r, false);
+                Low + (showLow ? 2 : 1) * r);
         }
 
         private layoutArg GetArgs()
