@@ -179,6 +179,33 @@ public class AudioScriptTests
         Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.DoesNotContain(" notes position", scene);
     }
+
+    [Fact]
+    public void AClipMovedAndTrimmedOnTheTimelinePlaysAtItsNewStartIsMixedDownSoAndIsDeleted()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        string desk = null;
+        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + "click createAnimation\nwait 300\nclick 音频-tone\nwait 30\n"
+            + "drag TimelineEditableCaret/mainCap 100 0\nwait 30\ndrag TimelineEditableCaret/rightCap -100 0\nwait 30\nclick playBtn\nwait-for \"Play tone\" 600\nclick pauseBtn\ndump EditorFunctions\n"
+            + "click 测试\nwait 10\nclick 测试-输出音频\nwait-for 输出音频至\nwait 100\ntype fileNameInputField mixed\nclick StatusBar/save\nwait 60\n"
+            + "click 音频-tone\nwait 30\nclick 删除当前片段/btn\nwait 30\nscene [音频]\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{file}\"", home =>
+        {
+            desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+            Tone(Path.Combine(desk, "tone.wav"), 2);
+            Tone(Path.Combine(desk, "song.mp3"), 1);
+        }, keep: home =>
+        {
+            // the tone moved 100 pixels on (0.35 s at the timeline's scale), then its end 100 pixels back: the mix ends
+            // with it at 2 s (the save browser names the mix's WAV .mp3)
+            using (var mixed = new WaveFileReader(Path.Combine(home, "Desktop", "mixed.mp3")))
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 1.95, 2.05);
+        });
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        Assert.Matches("时间 text=\"00:00\\.3[3-7]", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
+        Assert.DoesNotContain("tone position", output.Substring(output.IndexOf("[script] > scene", StringComparison.Ordinal)));
+    }
 }
 
 public class SubtitleScriptTests
@@ -203,5 +230,43 @@ public class SubtitleScriptTests
         Assert.Contains("内容分段完毕", output);
         Assert.Contains("-subtitle.json", output.Substring(output.IndexOf("保存完成", StringComparison.Ordinal)));
         Assert.DoesNotContain("SettingSubTab", output);
+    }
+
+    /// <summary>
+    /// A subtitle typed, one inserted after it and one after that, the first deleted and one inserted before the second
+    /// (into the gap from 0), its size and height set on 字幕外观; saved, and read back when the project is opened again.
+    /// Played, the subtitle player shows the line at its time; the row's dubbing button stops at the sign-in check.
+    /// </summary>
+    [Fact]
+    public void SubtitlesInsertedDeletedAndStyledAreReadBackWhenTheProjectOpensAgainAndTheirDubbingMeetsTheSignIn()
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
+            + "type txtInputField 第一\nwait 10\nclick InsertAfter\nwait 30\nclick InsertAfter#2\nwait 30\ntype txtInputField#3 第三\nclick delete\nwait 30\n"
+            + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\ntype SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\n"
+            + "type SubtitlesSettingPanel/position/upDown/inputBox/input 90\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
+            + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\nclick OpenProject/button\nwait 60\n"
+            + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\n"
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
+        File.Delete(file);
+        Assert.True(code == 0, output);
+        Assert.DoesNotContain("Exception: ", output.Substring(output.IndexOf("click createFirstSubtitle", StringComparison.Ordinal)));
+        var dumps = output.Split(new[] { "[script] > dump SubtitleListPanelUI" }, StringSplitOptions.None);
+        foreach (var list in new[] { dumps[1], dumps[2] })
+        {
+            Assert.Contains("durationLabel text=\"00:00.00/00:01.50\"", list);
+            Assert.Contains("durationLabel text=\"00:01.51/00:03.01\"", list);
+            Assert.Contains("durationLabel text=\"00:03.02/00:04.52\"", list);
+            Assert.Contains("txtInputField input=\"第三\"", list);
+            Assert.DoesNotContain("第一", list);
+        }
+        // played to 3.5 s, the subtitle player shows the third line
+        Assert.Contains("[SRT_TMPRo_TEXTCOMPONENT] text=\"第三\"", output.Substring(output.IndexOf("[script] > dump \"[SRT PLAYER]\"", StringComparison.Ordinal)));
+        // the row's dubbing button, for a user who has not signed in, opens the sign-in window
+        Assert.Contains("BrowserView", output.Substring(output.IndexOf("[script] > dump evravel.login.main", StringComparison.Ordinal)));
+        var style = output.Substring(output.IndexOf("[script] > dump SubtitlesSettingPanel", StringComparison.Ordinal));
+        Assert.Contains("input input=\"40\"", style);
+        Assert.Contains("input input=\"90%\"", style);
     }
 }
