@@ -141,7 +141,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                         // file path.
                         tryGetTempFileFromMD5(o.md5, zip, out tempFileExtract);
 
-                        tasks.Add(new LoadingTsk() { source = o, stage = stage, zip_extrad_temp = tempFileExtract });
+                        tasks.Add(new LoadingTsk() { source = o, stage = s, zip_extrad_temp = tempFileExtract });
                     }
                     break;
                 case VisionStaticObjectType.Stage:
