@@ -122,15 +122,18 @@ namespace UnityEngine
             lock (s_Lock) s_PendingDestroy.Add((obj, Time.realtimeSinceStartup + t));
         }
 
-        internal static void DestroyNow(Object obj)
+        /// <summary>As in Unity, all of a tree is disabled (children first) before any of it is destroyed (disabled: done above).</summary>
+        internal static void DestroyNow(Object obj, bool disabled = false)
         {
             if (obj.m_Destroyed) return;
             switch (obj)
             {
                 case GameObject go:
-                    foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                    var active = go.activeInHierarchy;
-                    foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, active);
+                    if (!disabled && go.activeInHierarchy)
+                        foreach (var c in Hierarchy(go).Reverse().ToArray())
+                            if (!c.m_Destroyed && c.gameObject.activeInHierarchy && c is Behaviour b && b.m_Enabled && s_Awoken.Contains(c)) Invoke(c, "OnDisable", null);
+                    foreach (Transform child in go.transform) DestroyNow(child.gameObject, true);
+                    foreach (var c in go.m_Components.ToArray()) DestroyComponent(c, false);
                     go.transform.m_Parent?.m_Children.Remove(go.transform);
                     go.OnDestroyed();
                     break;
