@@ -114,6 +114,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
         float progress = 0;
 
         trilib_TotalLoadings = -1;
+        trilib_loaded = 0;
         trilib_onProgress = (s, f) =>
         {
             Editor.Utility.DisplayProgressBar(
