@@ -248,4 +248,82 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.Contains("projectName text=\"p2\"", After("dump Recent Project Scroll View", 1));
         Assert.Contains("projectName text=\"p1\"", After("dump Recent Project Scroll View", 1));
     }
+    const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+        + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n";
+    const string SaveP1 = "key ctrl+S\nwait 60\ntype fileNameInputField p1\nclick StatusBar/save\nwait-for 保存完成\nwait 60\n";
+
+    /// <summary>
+    /// The project's parts come back when it is opened from the editor's menu (文件 > 打开项目): an audio clip, a subtitle, a
+    /// canvas layer with its text and a camera key at the playhead (编辑 > 创建镜头), saved with ctrl+S through the browser.
+    /// </summary>
+    [Fact]
+    public void AudioASubtitleACanvasLayerWithItsTextAndACameraKeyComeBackWhenTheProjectIsOpenedFromTheEditorsMenu()
+    {
+        var script = Path.Combine(dir, "parts.txt");
+        File.WriteAllText(script, ToTheEditor + "click 文件\nwait 10\nclick 导入音频 - MP3\nwait 30\ntype fileNameInputField tone.wav\nclick StatusBar/open\nwait 200\n"
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\ntype txtInputField 你好世界\nwait 30\n"
+            + "click Navigation Bar/导航/createAnimation\nwait 100\nclick 类型选择器/画布\nwait 60\nclick 画布资源绘制器/Button-6px-2(Clone)\nwait 60\n"
+            + "click [DisplayBlock]\nwait 60\nclick [DisplayBlock]\nwait 60\nclick buttonsViewUI/view/prefab(Clone)\nwait 260\nclick AddTextButton(Clone)\nwait 100\n"
+            + "click CanvasEditorTip/exit\nwait 100\nclick 编辑\nwait 10\nclick 创建镜头\nwait 60\nscene [实体场景]\n" + SaveP1
+            + "click 编辑器菜单/文件\nwait 30\nclick 打开项目\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n"
+            + "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 300\nclick Button-是\nscene [实体场景]\ndump 新建画布\n"
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
+        {
+            var tone = Path.Combine(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName, "tone.wav");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", $"-loglevel error -f lavfi -i sine=duration=2 \"{tone}\"") { UseShellExecute = false }).WaitForExit();
+        });
+        Assert.True(code == 0, output);
+        var parts = output.Split(new[] { "[script] > scene [实体场景]\n" }, StringSplitOptions.None);
+        Assert.Equal(3, parts.Length);
+        var layer = System.Text.RegularExpressions.Regex.Match(parts[1], @"      新建画布 position=\S+ \S+ \S+ rotation=\S+ \S+ \S+").Value;
+        Assert.NotEmpty(layer);
+        Assert.Contains(layer, parts[2]);
+        Assert.Contains("      tone position=", parts[2]);
+        Assert.Contains("text text=\"新建文本\"", parts[2].Split(new[] { "[script] > dump 新建画布" }, StringSplitOptions.None)[1]);
+        Assert.Contains("txtInputField input=\"你好世界\"", parts[2].Split(new[] { "[script] > dump SubtitleListPanelUI" }, StringSplitOptions.None)[1]);
+        // the camera key's clip is made again on the timeline as the project loads
+        Assert.Contains("(CameraKeyFrame)TimelineClipCamera", parts[1].Split(new[] { "[script] > click 打开项目" }, StringSplitOptions.None)[1]);
+        Assert.DoesNotContain("NullReferenceException", output);
+    }
+
+    /// <summary>
+    /// Scene files: 文件 > 导入VMap场景 puts a VMap's stage and model on the stage, 导出Vmap场景 writes it out again, the project saves it
+    /// as its staticscene.vmap, and ctrl+O in the editor opens the project with the stage back; an empty file renamed .vscene
+    /// fails back to the home page, whose recent projects then open the project.
+    /// </summary>
+    [Fact]
+    public void AVMapImportedExportedAndSavedWithTheProjectComesBackOnOpenAndAnEmptyProjectFileFailsToTheHomePage()
+    {
+        var script = Path.Combine(dir, "vmap.txt");
+        const string stage = "wait-for load vmap by trilib\nwait 30\nclick Button-是\nscene \"[Static Scene]\"\n";
+        File.WriteAllText(script, ToTheEditor + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField city.vmap\nclick StatusBar/open\n" + stage
+            + "click 编辑器菜单/文件\nwait 30\nclick 导出Vmap场景\nwait 60\ntype fileNameInputField out\nclick StatusBar/save\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + SaveP1
+            + "key ctrl+O\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage
+            + "key ctrl+O\nwait 60\ntype fileNameInputField empty.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n"
+            + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage + "quit\n");
+        string desk = null;
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
+        {
+            desk = Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName;
+            File.WriteAllBytes(Path.Combine(desk, "empty.vscene"), new byte[0]);
+            var model = new MemoryStream();
+            using (var inner = new Ionic.Zip.ZipFile()) { inner.AddEntry("house.obj", "o House\nv 0 0 0\nv 1 0 0\nv 1 1 0\nvn 0 0 1\nf 1//1 2//1 3//1\n"); inner.Save(model); }
+            using (var vmap = new Ionic.Zip.ZipFile())
+            {
+                vmap.AddEntry("StaticScene.json", System.Text.Encoding.UTF8.GetBytes("[{\"Name\":\"town\",\"md5\":\"\",\"Type\":2,\"children\":[{\"Name\":\"house\",\"md5\":\"abc\",\"Type\":1,\"children\":[],"
+                    + "\"transform\":{\"Position\":{\"x\":2,\"y\":0,\"z\":1},\"EulerAngles\":{\"x\":0,\"y\":90,\"z\":0},\"Scale\":{\"x\":1,\"y\":1,\"z\":1}}}]}]"));
+                vmap.AddEntry("dependence/abc", model.ToArray());
+                vmap.Save(Path.Combine(desk, "city.vmap"));
+            }
+        });
+        Assert.True(code == 0, output);
+        Assert.DoesNotContain("[script] timed out", output);
+        var scenes = output.Split(new[] { "[script] > scene \"[Static Scene]\"\n" }, StringSplitOptions.None).Skip(1).ToArray();
+        Assert.Equal(3, scenes.Length);
+        // the house stays in its own stage, not in the one named after the file
+        Assert.All(scenes, s => Assert.Matches(@"\n  town position=[^\n]*\n    house position=\(2, 0, 1\) rotation=\(0, 90, 0\)", "\n" + s));
+        Assert.Contains("text=\"导出成功\"", scenes[0]);
+        Assert.Contains("您正在尝试打开不支持的文件", scenes[1]);
+    }
 }
