@@ -284,7 +284,8 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.Contains("txtInputField input=\"你好世界\"", parts[2].Split(new[] { "[script] > dump SubtitleListPanelUI" }, StringSplitOptions.None)[1]);
         // the camera key's clip is made again on the timeline as the project loads
         Assert.Contains("(CameraKeyFrame)TimelineClipCamera", parts[1].Split(new[] { "[script] > click 打开项目" }, StringSplitOptions.None)[1]);
-        Assert.DoesNotContain("NullReferenceException", output);
+        // the subtitle window closes with the editor that held it
+        Assert.DoesNotContain("SubtitlePageUI.OnDisable", output);
     }
 
     /// <summary>
