@@ -254,7 +254,8 @@ public class ProjectTests : EngineTest, IDisposable
 
     /// <summary>
     /// The project's parts come back when it is opened from the editor's menu (文件 > 打开项目): an audio clip, a subtitle, a
-    /// canvas layer with its text and a camera key at the playhead (编辑 > 创建镜头), saved with ctrl+S through the browser.
+    /// canvas layer with its text and a camera key at the playhead (编辑 > 创建镜头), saved with ctrl+S through the browser, and the
+    /// timeline shows the key, the subtitle and the audio clip.
     /// </summary>
     [Fact]
     public void AudioASubtitleACanvasLayerWithItsTextAndACameraKeyComeBackWhenTheProjectIsOpenedFromTheEditorsMenu()
@@ -267,7 +268,7 @@ public class ProjectTests : EngineTest, IDisposable
             + "click CanvasEditorTip/exit\nwait 100\nclick 编辑\nwait 10\nclick 创建镜头\nwait 60\nscene [实体场景]\n" + SaveP1
             + "click 编辑器菜单/文件\nwait 30\nclick 打开项目\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n"
             + "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 300\nclick Button-是\nscene [实体场景]\ndump 新建画布\n"
-            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nquit\n");
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick createAnimation\nwait 60\ndump 时间轴UI容器\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
         {
             var tone = Path.Combine(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName, "tone.wav");
@@ -282,8 +283,11 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.Contains("      tone position=", parts[2]);
         Assert.Contains("text text=\"新建文本\"", parts[2].Split(new[] { "[script] > dump 新建画布" }, StringSplitOptions.None)[1]);
         Assert.Contains("txtInputField input=\"你好世界\"", parts[2].Split(new[] { "[script] > dump SubtitleListPanelUI" }, StringSplitOptions.None)[1]);
-        // the camera key's clip is made again on the timeline as the project loads
-        Assert.Contains("(CameraKeyFrame)TimelineClipCamera", parts[1].Split(new[] { "[script] > click 打开项目" }, StringSplitOptions.None)[1]);
+        // the timeline: the camera key is the camera track's first clip again, beside the subtitle's and the audio's clips
+        var timeline = parts[2].Split(new[] { "[script] > dump 时间轴UI容器" }, StringSplitOptions.None)[1];
+        Assert.Matches(@"\(镜头\)\n(.*\n)*? +Clips Container\n +1\n +img\n +index text=""1""\n +flag choice=""闪现""", timeline);
+        Assert.Contains("Text text=\"你好世界\"", timeline);
+        Assert.Contains("Text text=\"音频-tone\"", timeline);
         // the subtitle window closes with the editor that held it
         Assert.DoesNotContain("SubtitlePageUI.OnDisable", output);
     }
