@@ -294,8 +294,8 @@ public class ProjectTests : EngineTest, IDisposable
 
     /// <summary>
     /// Scene files: 文件 > 导入VMap场景 puts a VMap's stage and model on the stage, 导出Vmap场景 writes it out again, the project saves it
-    /// as its staticscene.vmap, and ctrl+O in the editor opens the project with the stage back; an empty file renamed .vscene
-    /// fails back to the home page, whose recent projects then open the project.
+    /// as its staticscene.vmap, ctrl+O in the editor opens the project with the stage back, where the exported file imports
+    /// the house again; an empty file renamed .vscene fails back to the home page, whose recent projects then open the project.
     /// </summary>
     [Fact]
     public void AVMapImportedExportedAndSavedWithTheProjectComesBackOnOpenAndAnEmptyProjectFileFailsToTheHomePage()
@@ -305,6 +305,7 @@ public class ProjectTests : EngineTest, IDisposable
         File.WriteAllText(script, ToTheEditor + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField city.vmap\nclick StatusBar/open\n" + stage
             + "click 编辑器菜单/文件\nwait 30\nclick 导出Vmap场景\nwait 60\ntype fileNameInputField out\nclick StatusBar/save\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + SaveP1
             + "key ctrl+O\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage
+            + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField out.vmap\nclick StatusBar/open\n" + stage
             + "key ctrl+O\nwait 60\ntype fileNameInputField empty.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n"
             + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage + "quit\n");
         string desk = null;
@@ -325,10 +326,13 @@ public class ProjectTests : EngineTest, IDisposable
         Assert.True(code == 0, output);
         Assert.DoesNotContain("[script] timed out", output);
         var scenes = output.Split(new[] { "[script] > scene \"[Static Scene]\"\n" }, StringSplitOptions.None).Skip(1).ToArray();
-        Assert.Equal(3, scenes.Length);
+        Assert.Equal(4, scenes.Length);
         // the house stays in its own stage, not in the one named after the file
         Assert.All(scenes, s => Assert.Matches(@"\n  town position=[^\n]*\n    house position=\(2, 0, 1\) rotation=\(0, 90, 0\)", "\n" + s));
         Assert.Contains("text=\"导出成功\"", scenes[0]);
-        Assert.Contains("您正在尝试打开不支持的文件", scenes[1]);
+        // the exported file brings the house in again; the project file, not saved since, still has one
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(scenes[2], "house position=").Count);
+        Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(scenes[3], "house position=").Count);
+        Assert.Contains("您正在尝试打开不支持的文件", scenes[2]);
     }
 }
