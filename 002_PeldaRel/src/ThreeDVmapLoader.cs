@@ -114,6 +114,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
         float progress = 0;
 
         trilib_TotalLoadings = -1;
+        trilib_loaded = 0;
         trilib_onProgress = (s, f) =>
         {
             Editor.Utility.DisplayProgressBar(
@@ -141,7 +142,7 @@ public class ThreeDVmapLoader : ThreeDSceneLoader
                         // file path.
                         tryGetTempFileFromMD5(o.md5, zip, out tempFileExtract);
 
-                        tasks.Add(new LoadingTsk() { source = o, stage = stage, zip_extrad_temp = tempFileExtract });
+                        tasks.Add(new LoadingTsk() { source = o, stage = s, zip_extrad_temp = tempFileExtract });
                     }
                     break;
                 case VisionStaticObjectType.Stage:
