@@ -29,8 +29,10 @@ namespace UnityGUIFramework.Essential
         Enter = PointerStay, MouseHover = PointerStay, IsMouseIn = PointerStay,
         onPointerHovering = PointerStay, OnOver = PointerStay, Highlighted = PointerStay,
         Active = PointerStay, InputReceived = PointerStay,
-        Press = PointerHold, press = PointerHold, Pressed = PointerHold, OnDown = PointerHold,
+        Press = PointerHold, Pressed = PointerHold, OnDown = PointerHold,
         HoverPressed = PointerStayAndHold, Highlighted2Pressed = PointerStayAndHold,
+        // The setting panels' none/hover/press: a press comes while the pointer is over the control.
+        press = PointerStayAndHold,
         Select = SelectedOn, selected = SelectedOn,
 
         /// <summary>
