@@ -597,6 +597,8 @@ public class CanvasTests : EngineTest, IDisposable
             var size = row.transform.Find("font/sizeCon").GetComponentInChildren<InputField>();
             size.onEndEdit.Invoke("60");
             Assert.Equal(60, tmp.fontSize);
+            // a click: the pointer is over the button as it goes down
+            row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>().OnPointerEnter(null);
             Press(row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>());
             Assert.Equal(TMPro.FontStyles.Bold, tmp.fontStyle);
             Assert.Equal((int)TMPro.FontStyles.Bold, text.TextData.FontStyle);
