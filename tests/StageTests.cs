@@ -206,17 +206,19 @@ public class StageTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// From the start through the player with a script: a model imported through 文件 > 导入模型 is picked by a click on
-    /// the stage of the 创建动画 page, its floating tool bar's 删除 takes it off the stage, 编辑 > 撤销 brings it back (listed
-    /// in the properties panel's 对象 tab) and ctrl+Y takes it off again.
+    /// From the start through the player with a script: the stage's light rows (shown while nothing is selected) turn the
+    /// sun; a model imported through 文件 > 导入模型 is picked by a click on the stage of the 创建动画 page, its floating tool
+    /// bar's 删除 takes it off the stage, 编辑 > 撤销 brings it back (listed in the properties panel's 对象 tab) and ctrl+Y
+    /// takes it off again.
     /// </summary>
     [Fact]
-    public void AModelPickedOnTheStageIsDeletedFromItsFloatingToolBarAndTheEditMenuUndoesAndCtrlYRedoesIt()
+    public void TheLightRowTurnsTheSunAndAModelPickedOnTheStageIsDeletedFromItsFloatingToolBarUndoneAndRedone()
     {
         var script = Path.Combine(dir, "stage.txt");
         File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
-            + "click Button-是\nclick 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
+            + "click Button-是\ntype GlobalLightingProperty/angle/input 20\nscene [光照]\n"
+            + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
             + "click StatusBar/open\nwait-for 3D对象加载完毕\nclick createAnimation\nwait 100\nclick [DisplayBlock]\nwait 30\n"
             + "dump FloatingToolBar\nclick FloatingToolBar/buttonsViewUI/view/prefab(Clone)\nwait 30\nscene [3D对象]\n"
             + "click 编辑\nclick 撤销\nwait 30\nscene [3D对象]\nclick SettingChange/rect/对象\nwait 30\ndump 对象列表\n"
@@ -227,6 +229,7 @@ public class StageTests : EngineTest, IDisposable
         Assert.DoesNotContain("[script] not found", output);
         Assert.DoesNotContain("[script] timed out", output);
         string After(string action, int index = 0) => output.Split(new[] { "[script] > " + action + "\n" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+        Assert.Contains("Sun position=(0, 0, 0) rotation=(20, 330, 0)", After("scene [光照]"));
         Assert.Contains("text text=\"删除\"", After("dump FloatingToolBar").Split(new[] { "prefab(Clone)" }, StringSplitOptions.None)[1]);
         Assert.DoesNotContain("floor position=", After("scene [3D对象]"));
         Assert.Contains("  floor position=", After("scene [3D对象]", 1));
