@@ -128,6 +128,20 @@ public class StageTests : EngineTest, IDisposable
         Assert.Equal(90f, model.transform.eulerAngles.y, 3);
         Type("Property_Scale", "x", "2");
         Assert.Equal(0f, (model.transform.localScale - Vector3.one * 2).magnitude, 3);
+        // a click (the pointer over the button as it goes down) on the link unlinks the axes; reset gives back 1
+        void Click(string button)
+        {
+            var target = panel.transform.Find("content/Property_Scale/title/" + button).GetComponent<UnityGUIFramework.Essential.Interactable>();
+            target.OnPointerEnter(null);
+            target.OnPointerDown(null);
+            target.OnPointerUp(null);
+            PlayerLoop.RunUntil(() => false, 0.1f);
+        }
+        Click("link");
+        Type("Property_Scale", "x", "3");
+        Assert.Equal(0f, (model.transform.localScale - new Vector3(3, 2, 2)).magnitude, 3);
+        Click("reset");
+        Assert.Equal(Vector3.one, model.transform.localScale);
     }
 
     [Fact]

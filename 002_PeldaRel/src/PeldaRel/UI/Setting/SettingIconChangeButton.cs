@@ -19,7 +19,7 @@ namespace PeldaRel.UI.Setting {
                     Backgroud.color = BgHoverColor;
                     Icon.color = IconHoverColor;
                     break;
-				case (GraphicState.Press):
+				case (GraphicState.press):
                     // The selection toggles only when isSelect is set, and exactly one of unIcon
                     // and Icon stays visible. OnClick fires on any clickable press.
                     if (clickable) {
