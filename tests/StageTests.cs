@@ -128,6 +128,20 @@ public class StageTests : EngineTest, IDisposable
         Assert.Equal(90f, model.transform.eulerAngles.y, 3);
         Type("Property_Scale", "x", "2");
         Assert.Equal(0f, (model.transform.localScale - Vector3.one * 2).magnitude, 3);
+        // a click (the pointer over the button as it goes down) on the link unlinks the axes; reset gives back 1
+        void Click(string button)
+        {
+            var target = panel.transform.Find("content/Property_Scale/title/" + button).GetComponent<UnityGUIFramework.Essential.Interactable>();
+            target.OnPointerEnter(null);
+            target.OnPointerDown(null);
+            target.OnPointerUp(null);
+            PlayerLoop.RunUntil(() => false, 0.1f);
+        }
+        Click("link");
+        Type("Property_Scale", "x", "3");
+        Assert.Equal(0f, (model.transform.localScale - new Vector3(3, 2, 2)).magnitude, 3);
+        Click("reset");
+        Assert.Equal(Vector3.one, model.transform.localScale);
     }
 
     [Fact]
@@ -203,5 +217,37 @@ public class StageTests : EngineTest, IDisposable
         Assert.Equal("zip", PeldaRel.AssetLoaders.trilibloader.GetFileFormats(zip));
         Assert.Equal("zip", PeldaRel.AssetLoaders.trilibloader.GetFileFormats(Path.Combine(dir, "crate.obj")));
         Assert.Contains("UNKNOW FORMAT", log);
+    }
+
+    /// <summary>
+    /// From the start through the player with a script: the stage's light rows (shown while nothing is selected) turn the
+    /// sun; a model imported through 文件 > 导入模型 is picked by a click on the stage of the 创建动画 page, its floating tool
+    /// bar's 删除 takes it off the stage, 编辑 > 撤销 brings it back (listed in the properties panel's 对象 tab) and ctrl+Y
+    /// takes it off again.
+    /// </summary>
+    [Fact]
+    public void TheLightRowTurnsTheSunAndAModelPickedOnTheStageIsDeletedFromItsFloatingToolBarUndoneAndRedone()
+    {
+        var script = Path.Combine(dir, "stage.txt");
+        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+            + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
+            + "click Button-是\ntype GlobalLightingProperty/angle/input 20\nscene [光照]\n"
+            + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
+            + "click StatusBar/open\nwait-for 3D对象加载完毕\nclick createAnimation\nwait 100\nclick [DisplayBlock]\nwait 30\n"
+            + "dump FloatingToolBar\nclick FloatingToolBar/buttonsViewUI/view/prefab(Clone)\nwait 30\nscene [3D对象]\n"
+            + "click 编辑\nclick 撤销\nwait 30\nscene [3D对象]\nclick SettingChange/rect/对象\nwait 30\ndump 对象列表\n"
+            + "key ctrl+Y\nwait 30\nscene [3D对象]\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(
+            Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/floor.fbx", "o Floor\nv -1 0 -1\nv 1 0 -1\nv 1 0 1\nv -1 0 1\nf 1 2 3 4\n"));
+        Assert.True(code == 0, output);
+        Assert.DoesNotContain("[script] not found", output);
+        Assert.DoesNotContain("[script] timed out", output);
+        string After(string action, int index = 0) => output.Split(new[] { "[script] > " + action + "\n" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
+        Assert.Contains("Sun position=(0, 0, 0) rotation=(20, 330, 0)", After("scene [光照]"));
+        Assert.Contains("text text=\"删除\"", After("dump FloatingToolBar").Split(new[] { "prefab(Clone)" }, StringSplitOptions.None)[1]);
+        Assert.DoesNotContain("floor position=", After("scene [3D对象]"));
+        Assert.Contains("  floor position=", After("scene [3D对象]", 1));
+        Assert.Contains("inputField input=\"floor\"", After("dump 对象列表"));
+        Assert.DoesNotContain("floor position=", After("scene [3D对象]", 2));
     }
 }
