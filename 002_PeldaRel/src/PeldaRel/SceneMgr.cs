@@ -1,6 +1,7 @@
 using PeldaRel.Decomposing;
 using PeldaRel.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityGUIFramework;
 
 namespace PeldaRel
@@ -95,6 +96,8 @@ namespace PeldaRel
                 Unload(UIMgr.EditorPage);
                 UIMgr.EditorPage = null;
             }
+            // as a Unity scene load: what is not kept with DontDestroyOnLoad goes with the page
+            foreach (var root in SceneManager.GetActiveScene().GetRootGameObjects()) Object.Destroy(root);
         }
 
         static void Unload(UIPage page)
