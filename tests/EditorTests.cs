@@ -63,7 +63,7 @@ public class EditorTests
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
             "wait 60", "click Button-主页", "wait 30", "click Button-否", "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000",
-            "wait 100", "click EditProject/button", "wait-for 初始化主页界面 - 初始化完成 finished 5000", "wait 60", "quit");
+            "wait 100", "click EditProject/button", "wait-for 初始化主页界面 - 初始化完成 finished 5000", "wait 60", "scene", "quit");
         var home = output.Substring(output.IndexOf("[script] > click Button-否", StringComparison.Ordinal));
         var again = home.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal);
         Assert.True(home.IndexOf("初始化主页界面 - <---清理UI遮挡板 finished", StringComparison.Ordinal) is int shown && shown >= 0 && shown < again, home);
@@ -71,6 +71,10 @@ public class EditorTests
         Assert.DoesNotContain("[script] timed out", home);
         Assert.DoesNotContain("NullReferenceException", home);
         Assert.DoesNotContain("[script] not found", home);
+        // the first editor's scene went with it: its root objects are there once
+        var roots = home.Substring(home.IndexOf("[script] > scene", StringComparison.Ordinal)).Split('\n').Where(l => l.Contains(" position=") && !l.StartsWith(" ")).ToList();
+        foreach (var root in new[] { "Editor", "[摄像机]", "[SceneView]", "[实体场景]", "Pointer(Clone)", "[相机模式专用编辑器]" })
+            Assert.Single(roots, l => l.StartsWith(root + " position="));
     }
     [Fact]
     public void ContinueEditingAfterTheProgramIsStartedAgainOpensTheProjectLeftInTheWorkCache()
