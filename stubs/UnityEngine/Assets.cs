@@ -116,7 +116,8 @@ namespace UnityEngine
 
     /// <summary>
     /// A bundle in the stand-in's form is a zip archive of asset files (as Resources reads them), each
-    /// named by its path without extension; Unity's own bundle format is not read (such a file gives null).
+    /// named by its path without extension, one at least a prefab, material, shader or .asset; Unity's own
+    /// bundle format and other zips are not read (such a file gives null).
     /// </summary>
     public class AssetBundle : Object
     {
@@ -136,6 +137,8 @@ namespace UnityEngine
                         using (var es = entry.Open()) es.CopyTo(ms);
                         files[Path.GetFileNameWithoutExtension(entry.Name)] = (Path.GetExtension(entry.Name), ms.ToArray());
                     }
+                // every bundle holds a Unity asset of the stand-in's form; another zip (a scene file, a project) is none
+                if (!files.Values.Any(f => new[] { ".prefab", ".asset", ".mat", ".shader" }.Contains(f.extension.ToLowerInvariant()))) return null;
                 // an asset's res: reference to another of the bundle's assets gets that one, read once
                 Object Get(string assetName, Type type)
                 {
