@@ -356,4 +356,18 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.DoesNotContain("LevelArt", Printed(output, 1));
         Assert.Contains("LevelArt", Printed(output, 2));
     }
+
+    [Fact]
+    public void TheStagesSceneTabLoadsTheServersVmapAndTheMapTabTakesItForNoBundle()
+    {
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait 300", "click 空白场景/Image/Status", "wait 1000",
+            "click 空白场景/Image/Status", "wait-for load vmap by trilib 600", "wait 30", "scene \"[Static Scene]\"",
+            "click ResourcePanel/类型选择器/地图", "wait 300", "click 空白场景/Image/Status", "wait-for AB也许不是此版本的内容 600", "wait 30",
+            "dump 信息盒子 - BTNS", "scene [场景]");
+        Assert.Contains("  空白场景 position=", Printed(output, 0));
+        Assert.Contains("text=\"场景已经加载完成, 但是里面的数据不可读, 场景加载错误\"", Printed(output, 1));
+        // nothing was added: the stage is its root over the static scene as it was
+        int Objects(string printed) => printed.Split('\n').Count(l => l.Contains(" position="));
+        Assert.Equal(Objects(Printed(output, 0)) + 1, Objects(Printed(output, 2)));
+    }
 }
