@@ -29,7 +29,9 @@ namespace UnityGUIFramework.Essential
         Enter = PointerStay, MouseHover = PointerStay, IsMouseIn = PointerStay,
         onPointerHovering = PointerStay, OnOver = PointerStay, Highlighted = PointerStay,
         Active = PointerStay, InputReceived = PointerStay,
-        Press = PointerHold, press = PointerHold, Pressed = PointerHold, OnDown = PointerHold,
+        Press = PointerHold, Pressed = PointerHold, OnDown = PointerHold,
+        // the settings widgets' press (none, hover, press): a pointer pressed over them, as a mouse press is
+        press = PointerStayAndHold,
         HoverPressed = PointerStayAndHold, Highlighted2Pressed = PointerStayAndHold,
         Select = SelectedOn, selected = SelectedOn,
 
