@@ -263,8 +263,10 @@ static class Script
         Release(go, data, false);
         ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
         data.dragging = false;
+        // the pointer leaves a frame after the release, as Input shows the button up from the next frame
+        if (!frame()) return false;
         Exit(go, data);
-        return frame();
+        return true;
     }
 
     /// <summary>The field's text is replaced by the text typed one character a frame, then its edit ends.</summary>
