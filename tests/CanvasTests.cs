@@ -597,7 +597,9 @@ public class CanvasTests : EngineTest, IDisposable
             var size = row.transform.Find("font/sizeCon").GetComponentInChildren<InputField>();
             size.onEndEdit.Invoke("60");
             Assert.Equal(60, tmp.fontSize);
-            Press(row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>());
+            var bold = row.transform.Find("font/styleCon/Bold").GetComponent<Interactable>();
+            bold.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+            Press(bold);
             Assert.Equal(TMPro.FontStyles.Bold, tmp.fontStyle);
             Assert.Equal((int)TMPro.FontStyles.Bold, text.TextData.FontStyle);
 
@@ -806,7 +808,7 @@ public class CanvasTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void ThroughThePlayerALayerGetsATextAndAPngAndAJpgAtTheirSizesAndIsSavedWithTheProject()
+    public void ThroughThePlayerALayerGetsAStyledTextMovedAndResizedByItsBoxAndAPngAndAJpgAtTheirSizesIsNamedAndIsSavedWithTheProject()
     {
         LitJson.JsonData layer = null;
         var output = RunPlayer(ToTheEditor.Concat(new[]
@@ -815,8 +817,13 @@ public class CanvasTests : EngineTest, IDisposable
             "click [DisplayBlock]", "wait 60", "click buttonsViewUI/view/prefab(Clone)", "wait 100", "click AddTextButton(Clone)", "wait 60",
             "click 类型选择器/图像", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField red.png",
             "click StatusBar/open", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField blue.jpg",
-            "click StatusBar/open", "wait 60", "click [DisplayBlock]", "wait 30", "dump \"[Editor View UI]\"", "click CanvasEditorTip/exit",
-            "wait 100", "key ctrl+S", "wait 60", "type fileNameInputField c1", "click StatusBar/save", "wait-for 保存完成", "quit",
+            "click StatusBar/open", "wait 60", "click [DisplayBlock]", "wait 30", "dump \"[Editor View UI]\"",
+            // the text is resized by its box's corner, moved by its box, typed, sized and made bold in its properties
+            "drag \"SelectedBox(Clone)/Right Lower Corner\" 40 -20", "wait 30", "drag SelectedBox(Clone) 100 50", "wait 30",
+            "type TextInfoProperty/area/input 你好世界", "type TextInfoProperty/font/sizeCon/input 60",
+            "click TextInfoProperty/font/styleCon/Bold", "wait 30", "dump 时间轴UI容器", "click CanvasEditorTip/exit",
+            // out of the canvas editor, a click on the stage selects the layer, named in its properties
+            "wait 100", "click [DisplayBlock]", "wait 60", "type Property_NameField/name 封面", "wait 30", "key ctrl+S", "wait 60", "type fileNameInputField c1", "click StatusBar/save", "wait-for 保存完成", "quit",
         }), home =>
         {
             Assert.True(File.Exists(Path.Combine(home, "Desktop", "c1.vscene")));
@@ -826,11 +833,21 @@ public class CanvasTests : EngineTest, IDisposable
         // a click on the text selects it: its selection box is drawn
         Assert.Contains("SelectedBox(Clone)", After(output, "dump \"[Editor View UI]\""));
         Assert.Contains("[MessageBox] : 保存完成!", output);
-        // the saved layer holds both images at their real sizes and the added text
+        // the saved layer holds its name, both images at their real sizes and the added text
+        Assert.Equal("封面", (string)layer["ComponentName"]);
         var images = layer["images"];
         Assert.Equal(new[] { "red 64x48", "blue 80x60" }, Enumerable.Range(0, images.Count).Select(i =>
             $"{images[i]["data"]["Name"]} {images[i]["ExtraData"]["OriginSize"]["x"]}x{images[i]["ExtraData"]["OriginSize"]["y"]}"));
-        Assert.Equal("新建文本", (string)layer["texts"][0]["ExtraData"]["Text"]);
+        var text = layer["texts"][0];
+        Assert.Equal(("你好世界", 60, 1), ((string)text["ExtraData"]["Text"], (int)text["ExtraData"]["FontSize"], (int)text["ExtraData"]["FontStyle"]));
+        // 40 by 20 pixels of the corner and 100 by 50 of the box, in the canvas's units
+        Assert.Equal("264x102 at 253,84", $"{(int)(double)text["data"]["Size"]["x"]}x{(int)(double)text["data"]["Size"]["y"]}"
+            + $" at {(int)(double)text["data"]["Position"]["x"]},{(int)(double)text["data"]["Position"]["y"]}");
+        // each item has its track on the canvas editor's timeline
+        var tracks = After(output, "dump 时间轴UI容器");
+        foreach (var track in new[] { "TimelineCanvasLayer ] - (新建画布)", "TimelineCanvasGraphic ] - (文本-新建文本)",
+            "TimelineCanvasGraphic ] - (图片-red)", "TimelineCanvasGraphic ] - (图片-blue)" })
+            Assert.Contains("[ 时间轴 - " + track, tracks);
     }
 
     [Fact]
