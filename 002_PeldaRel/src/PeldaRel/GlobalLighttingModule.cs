@@ -25,8 +25,8 @@ namespace PeldaRel
             neo_data.light.ReadFromLight(light);
             old_data.light.ReadFromLight(MainLight);
 
-            neo_data.transform.ReadFromTransform(light.transform);
-            old_data.transform.ReadFromTransform(MainLight.transform);
+            neo_data.transform = TransformData.FromTransform(light.transform);
+            old_data.transform = TransformData.FromTransform(MainLight.transform);
 
             // Records the old and new light state and runs Redo once, so the change is applied now
             // and can be undone.
