@@ -296,7 +296,7 @@ public class CharacterTests : EngineTest, IDisposable
     /// blank project, 测试-导入角色 with the file picked in the program's browser, moved through its properties, a motion
     /// from its motion picker, an emotion from its track's add button and a blink from its right-click menu, a dialog with its text typed in the dialog's panel,
     /// a walking path drawn on the stage, two camera keys (编辑 > 创建镜头, the second after a click on the time
-    /// ruler), the screenshot saved, play and pause, and a seek by the ruler.
+    /// ruler, made a roaming key through its menu and dragged on), the screenshot saved, play and pause, and a seek by the ruler.
     /// </summary>
     [Fact]
     public void ThePlayersScriptImportsACharacterGivesItItsTracksAndPlaysTheTimeline()
@@ -317,6 +317,8 @@ public class CharacterTests : EngineTest, IDisposable
             "click createAnimation", "wait 30",
             "click \"[子模块 - 角色线路]/TimelineUI/timeline_add_clip_button\"", "wait 30", "click [DisplayBlock]", "wait 30", "right-click [DisplayBlock]", "wait 60",
             "click 编辑", "click 创建镜头", "click 时间轴标尺", "click 编辑", "click 创建镜头", "wait 60",
+            "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/转换为 (漫游镜头)", "wait 30",
+            "drag \"Clips Container/2\" 150 0", "wait 30", "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/使用当前相机位置",
             "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
             "click playBtn", "wait 120", "click pauseBtn", "click 时间轴标尺", "wait 30",
             "dump EditorFunctions", "dump TimelinePanel", "scene [角色]", "quit",
@@ -345,6 +347,12 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Contains("TimelineCharacterUI ] - (角色-", timeline);
         foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "(sub-眨眼)", "角色线路片段UI", "index text=\"2\"" })
             Assert.Contains(clip, timeline);
+        // the second key, made a roaming key through its menu, is dragged 150 pixels on, half a second at the ruler's scale
+        double KeyTime(string menu) => double.Parse(System.Text.RegularExpressions.Regex.Match(menu, @"时间：(\d+\.\d+) 秒").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        var menus = output.Split(new[] { "[script] > dump 弹出菜单" }, StringSplitOptions.None);
+        Assert.Equal(KeyTime(menus[1]) + 0.5, KeyTime(menus[2]), 2);
+        Assert.Contains("转换为 (闪现镜头)", menus[2]);
+        Assert.Contains("flag choice=\"漫游\"", timeline);
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
