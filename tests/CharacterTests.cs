@@ -226,6 +226,44 @@ public class CharacterTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AClipDraggedOnItsTrackStopsAtItsNeighboursAndKeepsATenthOfASecond()
+    {
+        PlantEditor();
+        var role = Place("Dancer");
+        role.AnimCtrl.AddMotion("Wave");
+        Player.Seek(3);
+        role.AnimCtrl.AddMotion("Wave");
+        var track = role.ReferenceTimeline.animTimeline;
+        track.UpdateVirtualView();
+        var clip = track.TimelineClips.OrderBy(c => c.StartTime).Last();
+        // the selected clip's handles, as the timeline's editor shows them over it
+        var block = UIMgr.Load<PeldaRel.EditorUI.TimelineSelectedBlockUI>(new GameObject("panel", typeof(RectTransform)).transform as RectTransform);
+        var view = new GameObject("clip", typeof(RectTransform)).AddComponent<PeldaRel.EditorUI.TimelineClipUI>();
+        view.clip = clip;
+        PlayerLoop.RunFrames(1);
+        block.trace(view);
+        float Drag(PeldaRel.EditorUI.TrapPosition handle, float pixels)
+        {
+            var data = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = Vector2.zero, position = new Vector2(pixels, 0) };
+            block.FromChildBegin(data, handle);
+            block.OnDrag(data);
+            return clip.StartTime;
+        }
+        // moved left by 3 s (900 px), it stops at the first clip's end; its left edge dragged back stops there too
+        Assert.Equal(1.5f, Drag(PeldaRel.EditorUI.TrapPosition.center, -900));
+        Assert.Equal(3f, clip.EndTime);
+        Drag(PeldaRel.EditorUI.TrapPosition.center, 300);
+        Assert.Equal((2.5f, 4f), (clip.StartTime, clip.EndTime));
+        Drag(PeldaRel.EditorUI.TrapPosition.left, -600);
+        Assert.Equal((1.5f, 4f), (clip.StartTime, clip.EndTime));
+        // its right edge dragged past its start keeps a tenth of a second; the motion follows its clip
+        Drag(PeldaRel.EditorUI.TrapPosition.right, -3000);
+        Assert.Equal(1.5f, clip.StartTime);
+        Assert.Equal(1.6f, clip.EndTime, 4);
+        Assert.Contains(role.ReferenceFile.GetContents<CharacterMotion>().Cast<CharacterMotion>(), m => m.start == 1.5f);
+    }
+
+    [Fact]
     public void TimeAndRulerPositionFollowTheZoom()
     {
         var system = new PeldaRel.Timelines.TimelineSystem();
