@@ -6,6 +6,7 @@
 //   .wav                         an AudioClip
 //   .ttf .otf                    a blank Font named after the file (a TMP font asset made from it when one is asked for)
 //   .mat                         a Material over the shader its first line names, then its properties as key=value lines
+//   .shader                      a Shader of the name its source declares (Shader "Name" {...}); nothing is compiled
 // A prefab file has one object per line, nested by indentation:
 //   GameObject "Name" active=false layer=5 tag="Player"
 //     RectTransform anchorMin=(0,0) anchorMax=(1,1) sizeDelta=(0,0)
@@ -42,6 +43,7 @@ namespace UnityEngine
         {
             extension = extension.ToLowerInvariant();
             Object asset;
+            if (extension == ".shader") return Convert(Shader.Find(Encoding.UTF8.GetString(data).Split('"')[1]), wanted);
             if (extension == ".prefab") asset = ReadPrefab(name, Encoding.UTF8.GetString(data));
             else if (extension == ".asset") asset = ReadScriptable(Encoding.UTF8.GetString(data));
             else if (s_TextExtensions.Contains(extension)) asset = new TextAsset(Encoding.UTF8.GetString(data));
