@@ -334,7 +334,7 @@ public class CharacterTests : EngineTest, IDisposable
     /// blank project, 测试-导入角色 with the file picked in the program's browser, moved through its properties, a motion
     /// from its motion picker, an emotion from its track's add button and a blink from its right-click menu, a dialog with its text typed in the dialog's panel,
     /// a walking path drawn on the stage, two camera keys (编辑 > 创建镜头, the second after a click on the time
-    /// ruler, made a roaming key through its menu and dragged on), the screenshot saved, play and pause, and a seek by the ruler.
+    /// ruler, made a roaming key through its menu and dragged on), the screenshot saved, play and pause, a seek by the ruler, a longer project and the ruler zoomed out.
     /// </summary>
     [Fact]
     public void ThePlayersScriptImportsACharacterGivesItItsTracksAndPlaysTheTimeline()
@@ -359,7 +359,8 @@ public class CharacterTests : EngineTest, IDisposable
             "drag \"Clips Container/2\" 150 0", "wait 30", "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/使用当前相机位置",
             "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
             "click playBtn", "wait 120", "click pauseBtn", "click 时间轴标尺", "wait 30",
-            "dump EditorFunctions", "dump TimelinePanel", "scene [角色]", "quit",
+            "dump EditorFunctions", "dump TimelinePanel", "scene [角色]",
+            "click 项目时长控制/add", "click minimal", "wait 30", "dump 项目时长控制", "dump 时间轴标尺", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
         {
@@ -391,6 +392,9 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Equal(KeyTime(menus[1]) + 0.5, KeyTime(menus[2]), 2);
         Assert.Contains("转换为 (闪现镜头)", menus[2]);
         Assert.Contains("flag choice=\"漫游\"", timeline);
+        // a second more of project length, and the zoomed-out ruler shows all of it
+        Assert.Contains("TimeTextInput input=\"00:00:31\"", After("dump 项目时长控制"));
+        Assert.Contains("[Time - 30] text=\"00:30\"", After("dump 时间轴标尺"));
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
