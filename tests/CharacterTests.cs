@@ -346,7 +346,7 @@ public class CharacterTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
             "click 测试", "click 测试-导入角色", "wait 30", "double-click Hero.vcab", "wait 120", "scene [角色]",
-            "click Button-是", "type Property_Position/X/input 2", "wait 30",
+            "click Button-是", "click createAnimation", "wait 60", "click [DisplayBlock]", "wait 30", "dump FloatingToolBar", "type Property_Position/X/input 2", "wait 30",
             "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click 角色动画窗口/List/Wave", "click 角色动画窗口/Ok", "wait 30",
             "click createAnimation", "wait 60",
             "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 200", "click 弹出菜单/开心",
@@ -372,6 +372,8 @@ public class CharacterTests : EngineTest, IDisposable
         string After(string action) => output.Substring(output.IndexOf("[script] > " + action, StringComparison.Ordinal));
         Assert.Contains("导入测试-Hero position=", After("scene"));
         Assert.Contains("[Tips] 替Character-", output);
+        // a click on the character on the stage selects it again and shows its floating tool bar
+        Assert.Contains("text text=\"旋转\"", After("dump FloatingToolBar"));
         // the motion picker lists the character's motions by their translated names, under its group toggles
         Assert.Contains("Text text=\"挥手\"", After("dump 角色动画窗口"));
         Assert.Contains("text=\"全部\" on=True", After("dump 角色动画窗口"));
