@@ -349,8 +349,8 @@ public class CharacterTests : EngineTest, IDisposable
             "click Button-是", "click createAnimation", "wait 60", "click [DisplayBlock]", "wait 30", "dump FloatingToolBar", "type Property_Position/X/input 2", "wait 30",
             "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click 角色动画窗口/List/Wave", "click 角色动画窗口/Ok", "wait 30",
             "click createAnimation", "wait 60",
-            "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 200", "click 弹出菜单/开心",
-            "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait 400", "type TextInfoProperty/area/input 你好",
+            "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 300", "click 弹出菜单/开心",
+            "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait-for 激活:对话属性面板", "wait 30", "type TextInfoProperty/area/input 你好",
             "right-click \"[子模块 - 表情模块]\"", "wait 30", "click 弹出菜单/眨眼",
             "click createAnimation", "wait 30",
             "click \"[子模块 - 角色线路]/TimelineUI/timeline_add_clip_button\"", "wait 30", "click [DisplayBlock]", "wait 30", "right-click [DisplayBlock]", "wait 60",
@@ -359,8 +359,8 @@ public class CharacterTests : EngineTest, IDisposable
             "drag \"Clips Container/2\" 150 0", "wait 30", "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/使用当前相机位置",
             "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
             "click playBtn", "wait 120", "click pauseBtn", "click 时间轴标尺", "wait 30",
-            "dump EditorFunctions", "dump TimelinePanel", "scene [角色]",
-            "click 项目时长控制/add", "click minimal", "wait 30", "dump 项目时长控制", "dump 时间轴标尺", "quit",
+            "dump EditorFunctions", "dump TimelinePanel",
+            "click 项目时长控制/add", "click minimal", "wait 30", "dump 项目时长控制", "dump 时间轴标尺", "click 时间轴标尺", "wait 30", "scene [角色]", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
         {
@@ -382,8 +382,7 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.True(double.Parse(time.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);
         Assert.Contains("playBtn", After("dump EditorFunctions"));
         // the 创建动画 page's layout shows the timeline panel with the character's tracks: the motion, the emotion, the
-        // dialog with its text, the walking path; the camera's two keys; at the ruler's time the character has walked
-        // from x=2 to the stage's point, turned towards it
+        // dialog with its text, the walking path; the camera's two keys
         var timeline = After("dump TimelinePanel");
         Assert.Contains("TimelineCharacterUI ] - (角色-", timeline);
         foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "(sub-眨眼)", "角色线路片段UI", "index text=\"2\"" })
@@ -397,6 +396,7 @@ public class CharacterTests : EngineTest, IDisposable
         // a second more of project length, and the zoomed-out ruler shows all of it
         Assert.Contains("TimeTextInput input=\"00:00:31\"", After("dump 项目时长控制"));
         Assert.Contains("[Time - 30] text=\"00:30\"", After("dump 时间轴标尺"));
+        // sought by the zoomed-out ruler past the path's end, the character has walked from x=2 to the stage's point, turned towards it
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
