@@ -1,1 +1,0 @@
-Shader "Custom/TimelineMarker" {}
