@@ -226,6 +226,44 @@ public class CharacterTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AClipDraggedOnItsTrackStopsAtItsNeighboursAndKeepsATenthOfASecond()
+    {
+        PlantEditor();
+        var role = Place("Dancer");
+        role.AnimCtrl.AddMotion("Wave");
+        Player.Seek(3);
+        role.AnimCtrl.AddMotion("Wave");
+        var track = role.ReferenceTimeline.animTimeline;
+        track.UpdateVirtualView();
+        var clip = track.TimelineClips.OrderBy(c => c.StartTime).Last();
+        // the selected clip's handles, as the timeline's editor shows them over it
+        var block = UIMgr.Load<PeldaRel.EditorUI.TimelineSelectedBlockUI>(new GameObject("panel", typeof(RectTransform)).transform as RectTransform);
+        var view = new GameObject("clip", typeof(RectTransform)).AddComponent<PeldaRel.EditorUI.TimelineClipUI>();
+        view.clip = clip;
+        PlayerLoop.RunFrames(1);
+        block.trace(view);
+        float Drag(PeldaRel.EditorUI.TrapPosition handle, float pixels)
+        {
+            var data = new UnityEngine.EventSystems.PointerEventData(null) { pressPosition = Vector2.zero, position = new Vector2(pixels, 0) };
+            block.FromChildBegin(data, handle);
+            block.OnDrag(data);
+            return clip.StartTime;
+        }
+        // moved left by 3 s (900 px), it stops at the first clip's end; its left edge dragged back stops there too
+        Assert.Equal(1.5f, Drag(PeldaRel.EditorUI.TrapPosition.center, -900));
+        Assert.Equal(3f, clip.EndTime);
+        Drag(PeldaRel.EditorUI.TrapPosition.center, 300);
+        Assert.Equal((2.5f, 4f), (clip.StartTime, clip.EndTime));
+        Drag(PeldaRel.EditorUI.TrapPosition.left, -600);
+        Assert.Equal((1.5f, 4f), (clip.StartTime, clip.EndTime));
+        // its right edge dragged past its start keeps a tenth of a second; the motion follows its clip
+        Drag(PeldaRel.EditorUI.TrapPosition.right, -3000);
+        Assert.Equal(1.5f, clip.StartTime);
+        Assert.Equal(1.6f, clip.EndTime, 4);
+        Assert.Contains(role.ReferenceFile.GetContents<CharacterMotion>().Cast<CharacterMotion>(), m => m.start == 1.5f);
+    }
+
+    [Fact]
     public void TimeAndRulerPositionFollowTheZoom()
     {
         var system = new PeldaRel.Timelines.TimelineSystem();
@@ -296,7 +334,7 @@ public class CharacterTests : EngineTest, IDisposable
     /// blank project, 测试-导入角色 with the file picked in the program's browser, moved through its properties, a motion
     /// from its motion picker, an emotion from its track's add button and a blink from its right-click menu, a dialog with its text typed in the dialog's panel,
     /// a walking path drawn on the stage, two camera keys (编辑 > 创建镜头, the second after a click on the time
-    /// ruler), the screenshot saved, play and pause, and a seek by the ruler.
+    /// ruler, made a roaming key through its menu and dragged on), the screenshot saved, play and pause, a seek by the ruler, a longer project and the ruler zoomed out.
     /// </summary>
     [Fact]
     public void ThePlayersScriptImportsACharacterGivesItItsTracksAndPlaysTheTimeline()
@@ -308,18 +346,21 @@ public class CharacterTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
             "click 测试", "click 测试-导入角色", "wait 30", "double-click Hero.vcab", "wait 120", "scene [角色]",
-            "click Button-是", "type Property_Position/X/input 2", "wait 30",
+            "click Button-是", "click createAnimation", "wait 60", "click [DisplayBlock]", "wait 30", "dump FloatingToolBar", "type Property_Position/X/input 2", "wait 30",
             "click 当前时间插入新动画/btn", "wait 30", "dump 角色动画窗口", "click 角色动画窗口/List/Wave", "click 角色动画窗口/Ok", "wait 30",
             "click createAnimation", "wait 60",
-            "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 200", "click 弹出菜单/开心",
-            "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait 400", "type TextInfoProperty/area/input 你好",
+            "click \"[子模块 - 表情模块]/TimelineUI/timeline_add_clip_button\"", "wait 300", "click 弹出菜单/开心",
+            "click \"[子模块 - 对话模块]/TimelineUI/timeline_add_clip_button\"", "wait-for 激活:对话属性面板", "wait 30", "type TextInfoProperty/area/input 你好",
             "right-click \"[子模块 - 表情模块]\"", "wait 30", "click 弹出菜单/眨眼",
             "click createAnimation", "wait 30",
             "click \"[子模块 - 角色线路]/TimelineUI/timeline_add_clip_button\"", "wait 30", "click [DisplayBlock]", "wait 30", "right-click [DisplayBlock]", "wait 60",
             "click 编辑", "click 创建镜头", "click 时间轴标尺", "click 编辑", "click 创建镜头", "wait 60",
+            "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/转换为 (漫游镜头)", "wait 30",
+            "drag \"Clips Container/2\" 150 0", "wait 30", "right-click \"Clips Container/2\"", "wait 30", "dump 弹出菜单", "click 弹出菜单/使用当前相机位置",
             "click 截图", "wait 60", "click leftButton", "wait 60", "dump [全局画布 - 系统]",
             "click playBtn", "wait 120", "click pauseBtn", "click 时间轴标尺", "wait 30",
-            "dump EditorFunctions", "dump TimelinePanel", "scene [角色]", "quit",
+            "dump EditorFunctions", "dump TimelinePanel",
+            "click 项目时长控制/add", "click minimal", "wait 30", "dump 项目时长控制", "dump 时间轴标尺", "click 时间轴标尺", "wait 30", "scene [角色]", "quit",
         });
         var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
         {
@@ -331,6 +372,8 @@ public class CharacterTests : EngineTest, IDisposable
         string After(string action) => output.Substring(output.IndexOf("[script] > " + action, StringComparison.Ordinal));
         Assert.Contains("导入测试-Hero position=", After("scene"));
         Assert.Contains("[Tips] 替Character-", output);
+        // a click on the character on the stage selects it again and shows its floating tool bar
+        Assert.Contains("text text=\"旋转\"", After("dump FloatingToolBar"));
         // the motion picker lists the character's motions by their translated names, under its group toggles
         Assert.Contains("Text text=\"挥手\"", After("dump 角色动画窗口"));
         Assert.Contains("text=\"全部\" on=True", After("dump 角色动画窗口"));
@@ -339,12 +382,21 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.True(double.Parse(time.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);
         Assert.Contains("playBtn", After("dump EditorFunctions"));
         // the 创建动画 page's layout shows the timeline panel with the character's tracks: the motion, the emotion, the
-        // dialog with its text, the walking path; the camera's two keys; at the ruler's time the character has walked
-        // from x=2 to the stage's point, turned towards it
+        // dialog with its text, the walking path; the camera's two keys
         var timeline = After("dump TimelinePanel");
         Assert.Contains("TimelineCharacterUI ] - (角色-", timeline);
         foreach (var clip in new[] { "Text text=\"挥手\"", "Text text=\"表情-happy\"", "Text text=\"对话-你好\"", "(sub-眨眼)", "角色线路片段UI", "index text=\"2\"" })
             Assert.Contains(clip, timeline);
+        // the second key, made a roaming key through its menu, is dragged 150 pixels on, half a second at the ruler's scale
+        double KeyTime(string menu) => double.Parse(System.Text.RegularExpressions.Regex.Match(menu, @"时间：(\d+\.\d+) 秒").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        var menus = output.Split(new[] { "[script] > dump 弹出菜单" }, StringSplitOptions.None);
+        Assert.Equal(KeyTime(menus[1]) + 0.5, KeyTime(menus[2]), 2);
+        Assert.Contains("转换为 (闪现镜头)", menus[2]);
+        Assert.Contains("flag choice=\"漫游\"", timeline);
+        // a second more of project length, and the zoomed-out ruler shows all of it
+        Assert.Contains("TimeTextInput input=\"00:00:31\"", After("dump 项目时长控制"));
+        Assert.Contains("[Time - 30] text=\"00:30\"", After("dump 时间轴标尺"));
+        // sought by the zoomed-out ruler past the path's end, the character has walked from x=2 to the stage's point, turned towards it
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
