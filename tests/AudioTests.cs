@@ -234,7 +234,7 @@ public class SubtitleScriptTests
 
     /// <summary>
     /// A subtitle typed, one inserted after it and one after that, the first deleted and one inserted before the second
-    /// (into the gap from 0), its size and height set on 字幕外观; saved, and read back when the project is opened again.
+    /// (into the gap from 0), its colour (picker), bold, size and height (position button) set on 字幕外观; saved, and read back when the project is opened again.
     /// Played, the subtitle player shows the line at its time; the row's dubbing button stops at the sign-in check.
     /// </summary>
     [Fact]
@@ -243,11 +243,12 @@ public class SubtitleScriptTests
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
             + "type txtInputField 第一\nwait 10\nclick InsertAfter\nwait 30\nclick InsertAfter#2\nwait 30\ntype txtInputField#3 第三\nclick delete\nwait 30\n"
-            + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\ntype SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\n"
-            + "type SubtitlesSettingPanel/position/upDown/inputBox/input 90\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
+            + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\n"
+            + "type ARGBColorPnl/hex/input FF0000\nwait 30\nclick SubtitlesSettingPanel/font/font/styleCon/Bold\nwait 10\nclick SubtitlesSettingPanel/position/position/btn/up\nwait 10\n"
+            + "type SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
             + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\nclick OpenProject/button\nwait 60\n"
             + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\n"
-            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nquit\n");
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\ndump ARGBColorPnl/hex\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
         File.Delete(file);
         Assert.True(code == 0, output);
@@ -268,5 +269,8 @@ public class SubtitleScriptTests
         var style = output.Substring(output.IndexOf("[script] > dump SubtitlesSettingPanel", StringComparison.Ordinal));
         Assert.Contains("input input=\"40\"", style);
         Assert.Contains("input input=\"90%\"", style);
+        // the colour drawn in the picker and the bold button restyle the subtitle (its font drawn again), and the colour is read back
+        Assert.Contains("未指定字体", output.Substring(output.IndexOf("styleCon/Bold", StringComparison.Ordinal)).Split(new[] { "[script] > wait 10" }, StringSplitOptions.None)[0]);
+        Assert.Contains("input input=\"FF0000\"", style.Substring(style.IndexOf("[script] > dump ARGBColorPnl/hex", StringComparison.Ordinal)));
     }
 }
