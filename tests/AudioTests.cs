@@ -159,18 +159,32 @@ public class AudioScriptTests
         Assert.Equal(0, p.ExitCode);
     }
 
+    /// <summary>
+    /// With the services' replacement running (its notice closed at the start), 编辑 > 编辑背景音乐 shows the library's
+    /// 音频 tab, whose music, downloaded and added, becomes an audio object too.
+    /// </summary>
     [Fact]
-    public void AWavAndAnMp3BecomeAudioObjectsAndATextFileFailsThroughTheImportErrorAddingNothing()
+    public void AWavAndAnMp3BecomeAudioObjectsATextFileFailsThroughTheImportErrorAddingNothingAndTheLibrarysMusicIsSet()
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\nscene\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
-        {
-            var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
-            Tone(Path.Combine(desk, "tone.wav"), 2);
-            Tone(Path.Combine(desk, "song.mp3"), 3);
-            File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
-        });
+        File.WriteAllText(file, ToTheEditor.Replace("wait-for 初始化主页界面 - 检查公告 finished\n", "wait-for 显示公告\nwait 100\nclick Notification Window/Button (UGUI-FW)\nwait-for 初始化主页界面 - 检查公告 finished\n")
+            + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\n"
+            + "click 编辑\nwait 10\nclick 编辑背景音乐\nwait-for 可以加载 600\nwait 60\nclick 晨光/AudioStateTracker(Clone)/downloadButton\nwait-for 完成音频的meta生成\n"
+            + "click 晨光/AudioStateTracker(Clone)/addButton\nwait 300\nscene\nquit\n");
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        int code;
+        string output;
+        using (var server = new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content")))
+            (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+            {
+                var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+                Tone(Path.Combine(desk, "tone.wav"), 2);
+                Tone(Path.Combine(desk, "song.mp3"), 3);
+                File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
+            }, server.Address);
         File.Delete(file);
         Assert.True(code == 0, output);
         Assert.Contains("导入音频失败", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
@@ -178,6 +192,7 @@ public class AudioScriptTests
         Assert.Contains("tone position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.DoesNotContain(" notes position", scene);
+        Assert.Contains("晨光 position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
     }
 
     [Fact]
