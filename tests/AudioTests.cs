@@ -159,18 +159,32 @@ public class AudioScriptTests
         Assert.Equal(0, p.ExitCode);
     }
 
+    /// <summary>
+    /// With the services' replacement running (its notice closed at the start), 编辑 > 编辑背景音乐 shows the library's
+    /// 音频 tab, whose music, downloaded and added, becomes an audio object too.
+    /// </summary>
     [Fact]
-    public void AWavAndAnMp3BecomeAudioObjectsAndATextFileFailsThroughTheImportErrorAddingNothing()
+    public void AWavAndAnMp3BecomeAudioObjectsATextFileFailsThroughTheImportErrorAddingNothingAndTheLibrarysMusicIsSet()
     {
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\nscene\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
-        {
-            var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
-            Tone(Path.Combine(desk, "tone.wav"), 2);
-            Tone(Path.Combine(desk, "song.mp3"), 3);
-            File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
-        });
+        File.WriteAllText(file, ToTheEditor.Replace("wait-for 初始化主页界面 - 检查公告 finished\n", "wait-for 显示公告\nwait 100\nclick Notification Window/Button (UGUI-FW)\nwait-for 初始化主页界面 - 检查公告 finished\n")
+            + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\n"
+            + "click 编辑\nwait 10\nclick 编辑背景音乐\nwait-for 可以加载 600\nwait 60\nclick 晨光/AudioStateTracker(Clone)/downloadButton\nwait-for 完成音频的meta生成\n"
+            + "click 晨光/AudioStateTracker(Clone)/addButton\nwait 300\nscene\nquit\n");
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        int code;
+        string output;
+        using (var server = new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content")))
+            (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+            {
+                var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+                Tone(Path.Combine(desk, "tone.wav"), 2);
+                Tone(Path.Combine(desk, "song.mp3"), 3);
+                File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
+            }, server.Address);
         File.Delete(file);
         Assert.True(code == 0, output);
         Assert.Contains("导入音频失败", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
@@ -178,6 +192,7 @@ public class AudioScriptTests
         Assert.Contains("tone position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.Contains("song position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
         Assert.DoesNotContain(" notes position", scene);
+        Assert.Contains("晨光 position=(0, 0, 0) rotation=(0, 0, 0) scale=(1, 1, 1) [AudioBehaviourLocalAudio, AudioSource]", scene);
     }
 
     [Fact]
@@ -234,7 +249,7 @@ public class SubtitleScriptTests
 
     /// <summary>
     /// A subtitle typed, one inserted after it and one after that, the first deleted and one inserted before the second
-    /// (into the gap from 0), its size and height set on 字幕外观; saved, and read back when the project is opened again.
+    /// (into the gap from 0), its colour (picker), bold, size and height (position button) set on 字幕外观; saved, and read back when the project is opened again.
     /// Played, the subtitle player shows the line at its time; the row's dubbing button stops at the sign-in check.
     /// </summary>
     [Fact]
@@ -243,11 +258,12 @@ public class SubtitleScriptTests
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
             + "type txtInputField 第一\nwait 10\nclick InsertAfter\nwait 30\nclick InsertAfter#2\nwait 30\ntype txtInputField#3 第三\nclick delete\nwait 30\n"
-            + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\ntype SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\n"
-            + "type SubtitlesSettingPanel/position/upDown/inputBox/input 90\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
+            + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\n"
+            + "type ARGBColorPnl/hex/input FF0000\nwait 30\nclick SubtitlesSettingPanel/font/font/styleCon/Bold\nwait 10\nclick SubtitlesSettingPanel/position/position/btn/up\nwait 10\n"
+            + "type SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
             + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\nclick OpenProject/button\nwait 60\n"
             + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\n"
-            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nquit\n");
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\ndump ARGBColorPnl/hex\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
         File.Delete(file);
         Assert.True(code == 0, output);
@@ -268,5 +284,8 @@ public class SubtitleScriptTests
         var style = output.Substring(output.IndexOf("[script] > dump SubtitlesSettingPanel", StringComparison.Ordinal));
         Assert.Contains("input input=\"40\"", style);
         Assert.Contains("input input=\"90%\"", style);
+        // the colour drawn in the picker and the bold button restyle the subtitle (its font drawn again), and the colour is read back
+        Assert.Contains("未指定字体", output.Substring(output.IndexOf("styleCon/Bold", StringComparison.Ordinal)).Split(new[] { "[script] > wait 10" }, StringSplitOptions.None)[0]);
+        Assert.Contains("input input=\"FF0000\"", style.Substring(style.IndexOf("[script] > dump ARGBColorPnl/hex", StringComparison.Ordinal)));
     }
 }
