@@ -26,6 +26,7 @@ public class StartTests
                 File.Copy(file, to);
             }
         }
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WinPxFormDetailProvider.exe"), Path.Combine(dir, "WinPxFormDetailProvider.exe"));
         prepare?.Invoke(home);
         var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow {arguments}")
         {

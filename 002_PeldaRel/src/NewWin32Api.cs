@@ -243,6 +243,7 @@ public class NewWin32Api : IWindowManager
                         if (!string.IsNullOrEmpty(str))
                         {
                             p.Kill();
+                            break;
                         }
                     }
                     catch
