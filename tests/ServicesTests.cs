@@ -347,6 +347,19 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.Single(canvas.Where(l => l == "新建文本（白色标题）"));
     }
 
+    /// <summary>A canvas text's style: its font drop-down opens the font list (which stays open through the press that
+    /// opened it); a font from the server is downloaded by a click on it, and the next click sets it on the text.</summary>
+    [Fact]
+    public void AFontChosenFromACanvasTextsStyleDropDownIsDownloadedAndShown()
+    {
+        var output = RunInTheEditor("click Navigation Bar/导航/createAnimation", "wait 100", "click 类型选择器/画布", "wait 60",
+            "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60", "click [DisplayBlock]", "wait 60",
+            "click buttonsViewUI/view/prefab(Clone)", "wait-for 激活文本样式资源列表 2000", "wait 30", "click AddTextButton(Clone)", "wait 60",
+            "click [DisplayBlock]", "wait 30", "click TextInfoProperty/font/fontCon", "wait 30", "click 字体选择器/站酷黑", "wait 300",
+            "click 字体选择器/站酷黑", "wait 60", "dump TextInfoProperty/font/fontCon");
+        Assert.Contains("short text=\"站酷黑\"", Printed(output, 0));
+    }
+
     [Fact]
     public void TheStagesMapTabListsTheServersMapAndPlacesItsSceneOnTheStage()
     {

@@ -201,14 +201,17 @@ static class Script
         return data;
     }
 
-    /// <summary>Down: what is selected changes as the input module changes it, and the pressed object is the down or click handler.</summary>
+    /// <summary>Down, sent in the next frame (its Input shows the press): what is selected changes as the input module changes it, and the pressed object is the down or click handler.</summary>
     static void Press(GameObject go, PointerEventData data)
     {
-        var system = EventSystem.current;
-        if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(go) != system.currentSelectedGameObject) system.SetSelectedGameObject(null);
         Input.SetMouseButton((int)data.button, true);
-        data.pressPosition = data.position;
-        data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+        PlayerLoop.PostEvent(() =>
+        {
+            var system = EventSystem.current;
+            if (system != null && ExecuteEvents.GetEventHandler<ISelectHandler>(go) != system.currentSelectedGameObject) system.SetSelectedGameObject(null);
+            data.pressPosition = data.position;
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+        });
     }
 
     static void Release(GameObject go, PointerEventData data, bool click)

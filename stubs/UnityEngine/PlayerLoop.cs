@@ -38,6 +38,11 @@ namespace UnityEngine
         /// <summary>Runs the action on the main thread at the start of the next frame.</summary>
         internal static void Post(Action action) => s_MainThread.Enqueue(action);
 
+        static readonly Queue<Action> s_Events = new Queue<Action>();
+        /// <summary>Runs the action in the next frame after the Update messages: the event system sends the pointer
+        /// events of the frame's input there, so what they enable gets its first Update in the frame after.</summary>
+        public static void PostEvent(Action action) => s_Events.Enqueue(action);
+
         /// <summary>Set by Application.Quit; the player stops after the current frame.</summary>
         public static bool QuitRequested { get; internal set; }
 
@@ -244,7 +249,7 @@ namespace UnityEngine
             foreach (var b in LiveBehaviours()) if (s_Awoken.Contains(b)) Invoke(b, message, null);
         }
 
-        /// <summary>One frame: Start, FixedUpdate (once), Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>One frame: Start, FixedUpdate (once), Update, pointer events, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void RunFrame()
         {
             Time.BeginFrame();
@@ -258,6 +263,7 @@ namespace UnityEngine
                 if (s_Awoken.Contains(b) && b.isActiveAndEnabled && s_Started.Add(b)) Invoke(b, "Start", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "FixedUpdate", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "Update", null);
+            while (s_Events.Count > 0) s_Events.Dequeue()();
             ResumeCoroutines(false);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "LateUpdate", null);
             ResumeCoroutines(true);
