@@ -250,4 +250,35 @@ public class StageTests : EngineTest, IDisposable
         Assert.Contains("inputField input=\"floor\"", After("dump 对象列表"));
         Assert.DoesNotContain("floor position=", After("scene [3D对象]", 2));
     }
+    /// <summary>
+    /// From the start through the player: the floating tool bar's 放置 makes the model picked on the stage follow the pointer
+    /// until the next click on the stage, and its 克隆 makes a copy that the next click places (the buttons act on their
+    /// click, so the tool they start does not end on their own press).
+    /// </summary>
+    [Fact]
+    public void TheFloatingToolBarsPlaceAndCloneFollowThePointerUntilTheNextClickOnTheStage()
+    {
+        var script = Path.Combine(dir, "stage.txt");
+        const string Button = "click FloatingToolBar/buttonsViewUI/view/prefab(Clone)#";
+        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+            + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
+            + "click Button-是\nclick 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
+            + "click StatusBar/open\nwait-for 3D对象加载完毕\nclick createAnimation\nwait 100\nclick [DisplayBlock]\nwait 30\n"
+            + Button + "3\nwait 30\nclick [DisplayBlock]\nwait 30\nclick [DisplayBlock]\nwait 30\n"
+            + Button + "4\nwait 60\nclick [DisplayBlock]\nwait 30\nscene [3D对象]\nquit\n");
+        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(
+            Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/floor.fbx", "o Floor\nv -1 0 -1\nv 1 0 -1\nv 1 0 1\nv -1 0 1\nf 1 2 3 4\n"));
+        Assert.True(code == 0, output);
+        Assert.DoesNotContain("[script] not found", output);
+        string Between(string from, string to)
+        {
+            var at = output.IndexOf("[script] > " + from, StringComparison.Ordinal);
+            return output.Substring(at, output.IndexOf("[script] > " + to, at + 1, StringComparison.Ordinal) - at);
+        }
+        Assert.DoesNotContain("Drag move finishged", Between(Button + "3", "click [DisplayBlock]"));
+        Assert.Contains("Drag move finishged", Between(Button + "3", Button + "4"));
+        Assert.DoesNotContain("放置内容完成", Between(Button + "4", "click [DisplayBlock]"));
+        Assert.Contains("放置内容完成", Between(Button + "4", "scene"));
+        Assert.Contains("  floor_1 position=", Between("scene", "quit"));
+    }
 }

@@ -201,7 +201,7 @@ static class Script
         return data;
     }
 
-    /// <summary>Down, sent in the next frame (its Input shows the press): what is selected changes as the input module changes it, and the pressed object is the down or click handler.</summary>
+    /// <summary>Down, sent in the next frame, whose Input shows the press: what is selected changes as the input module changes it, and the pressed object is the down or click handler.</summary>
     static void Press(GameObject go, PointerEventData data)
     {
         Input.SetMouseButton((int)data.button, true);

@@ -39,8 +39,8 @@ namespace UnityEngine
         internal static void Post(Action action) => s_MainThread.Enqueue(action);
 
         static readonly Queue<Action> s_Events = new Queue<Action>();
-        /// <summary>Runs the action in the next frame after the Update messages: the event system sends the pointer
-        /// events of the frame's input there, so what they enable gets its first Update in the frame after.</summary>
+        /// <summary>Runs the action in the next frame, as the event system's Update sends the pointer events of the
+        /// frame's input: before the other Updates, and what they create or enable gets its Start and Update in the frame after.</summary>
         public static void PostEvent(Action action) => s_Events.Enqueue(action);
 
         /// <summary>Set by Application.Quit; the player stops after the current frame.</summary>
@@ -249,7 +249,7 @@ namespace UnityEngine
             foreach (var b in LiveBehaviours()) if (s_Awoken.Contains(b)) Invoke(b, message, null);
         }
 
-        /// <summary>One frame: Start, FixedUpdate (once), Update, pointer events, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>One frame: pointer events, Start, FixedUpdate (once), Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void RunFrame()
         {
             Time.BeginFrame();
@@ -258,12 +258,18 @@ namespace UnityEngine
             {
                 try { action(); } catch (Exception ex) { Debug.LogException(ex); }
             }
+            var late = new HashSet<Behaviour>();
+            if (s_Events.Count > 0)
+            {
+                var live = LiveBehaviours();
+                while (s_Events.Count > 0) s_Events.Dequeue()();
+                late.UnionWith(LiveBehaviours().Except(live));
+            }
             // Start waits until the behaviour is first active and enabled, as in Unity.
             foreach (var b in LiveBehaviours())
-                if (s_Awoken.Contains(b) && b.isActiveAndEnabled && s_Started.Add(b)) Invoke(b, "Start", null);
+                if (!late.Contains(b) && s_Awoken.Contains(b) && b.isActiveAndEnabled && s_Started.Add(b)) Invoke(b, "Start", null);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "FixedUpdate", null);
-            foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "Update", null);
-            while (s_Events.Count > 0) s_Events.Dequeue()();
+            foreach (var b in LiveBehaviours()) if (!late.Contains(b) && s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "Update", null);
             ResumeCoroutines(false);
             foreach (var b in LiveBehaviours()) if (s_Started.Contains(b) && b.isActiveAndEnabled) Invoke(b, "LateUpdate", null);
             ResumeCoroutines(true);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGUIFramework.Essential;
 using Image = UnityEngine.UI.Image;
@@ -6,10 +7,11 @@ using Image = UnityEngine.UI.Image;
 namespace PeldaRel.UI.EditorUI
 {
     /// <summary>
-    /// A pooled button of the floating tool bar: the icon and text of a FloatingButtonData; pressing
-    /// it runs the data's callback when the data is available.
+    /// A pooled button of the floating tool bar: the icon and text of a FloatingButtonData; a click
+    /// on it runs the data's callback when the data is available, so a tool it starts does not take
+    /// the button's own press.
     /// </summary>
-    internal class FloatingButtonUI : Interactable, IObjectPoolObject
+    internal class FloatingButtonUI : Interactable, IObjectPoolObject, IPointerClickHandler
     {
         /// <summary>
         /// The view that lays out the buttons and the bar that holds it; set by them when they
@@ -46,9 +48,8 @@ namespace PeldaRel.UI.EditorUI
             icon.sprite = ResMgr.Load<Sprite>(data.icon);
         }
 
-        protected override void onPointerDown()
+        public void OnPointerClick(PointerEventData eventData)
         {
-            base.onPointerDown();
             if (data != null && data.isAvailable)
             {
                 data.callback?.Invoke();
