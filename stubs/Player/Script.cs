@@ -317,7 +317,10 @@ static class Script
             switch (c)
             {
                 case Text x: line.Append(" text=").Append(Quote(x.text)); break;
-                case TMPro.TMP_Text x: line.Append(" text=").Append(Quote(x.text)); break;
+                case TMPro.TMP_Text x:
+                    line.Append(" text=").Append(Quote(x.text));
+                    if (x.color != Color.white) line.Append(" color=").Append(ColorUtility.ToHtmlStringRGB(x.color));
+                    break;
                 case InputField x: line.Append(" input=").Append(Quote(x.text)); break;
                 case TMPro.TMP_InputField x: line.Append(" input=").Append(Quote(x.text)); break;
                 case Toggle x: line.Append(" on=").Append(x.isOn); break;

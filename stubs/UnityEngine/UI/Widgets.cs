@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
@@ -38,6 +38,18 @@ namespace UnityEngine.UI
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
+        }
+
+        /// <summary>A press or a drag takes the value under the pointer along the slider's rect, as uGUI does.</summary>
+        public override void OnPointerDown(PointerEventData eventData) { base.OnPointerDown(eventData); OnDrag(eventData); }
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || !(transform is RectTransform rt)
+                || !RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, eventData.position, null, out var p)) return;
+            var vertical = direction == Direction.BottomToTop || direction == Direction.TopToBottom;
+            var t = vertical ? Mathf.InverseLerp(rt.rect.yMin, rt.rect.yMax, p.y) : Mathf.InverseLerp(rt.rect.xMin, rt.rect.xMax, p.x);
+            if (direction == Direction.RightToLeft || direction == Direction.TopToBottom) t = 1 - t;
+            value = Mathf.Lerp(minValue, maxValue, t);
         }
     }
 
