@@ -736,4 +736,174 @@ public class CanvasTests : EngineTest, IDisposable
         }
         finally { ClearEditor(); }
     }
+
+    /// <summary>
+    /// Runs the player as the README's start command does, with a script, in a fresh working folder that holds the install
+    /// folder's data and a fresh home whose desktop has a PNG, a JPG, a short video and a deck made for the run; inspect
+    /// reads the home folder before both go.
+    /// </summary>
+    static string RunPlayer(IEnumerable<string> script, Action<string> inspect = null, string assetHost = null)
+    {
+        var run = Path.Combine(Path.GetTempPath(), "canvas-player-" + Guid.NewGuid().ToString("N"));
+        var home = Path.Combine(run, "home");
+        var desktop = Path.Combine(home, "Desktop");
+        Directory.CreateDirectory(desktop);
+        foreach (var folder in new[] { "Data_RT", "Managed" })
+        {
+            var from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(run, folder, file.Substring(from.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+        }
+        Ffmpeg($"-f lavfi -i color=c=red:s=64x48 -frames:v 1 \"{Path.Combine(desktop, "red.png")}\"");
+        Ffmpeg($"-f lavfi -i color=c=blue:s=80x60 -frames:v 1 \"{Path.Combine(desktop, "blue.jpg")}\"");
+        Ffmpeg($"-f lavfi -i testsrc=s=160x120:d=2 -pix_fmt yuv420p \"{Path.Combine(desktop, "clip.mp4")}\"");
+        File.WriteAllText(Path.Combine(desktop, "deck.pptx"), "a deck");
+        File.WriteAllLines(Path.Combine(run, "script.txt"), script);
+        var info = new System.Diagnostics.ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --script script.txt")
+        {
+            WorkingDirectory = run,
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        info.EnvironmentVariables["HOME"] = home;
+        if (assetHost != null) info.EnvironmentVariables["PELDAREL_ASSET_HOST"] = assetHost;
+        try
+        {
+            using (var p = System.Diagnostics.Process.Start(info))
+            {
+                var error = p.StandardError.ReadToEndAsync();
+                var output = p.StandardOutput.ReadToEndAsync();
+                Assert.True(p.WaitForExit(240000), "the player did not stop");
+                inspect?.Invoke(home);
+                return output.Result + error.Result;
+            }
+        }
+        finally { Directory.Delete(run, true); }
+    }
+
+    /// <summary>The README's way into the editor's 创建动画 page on a new blank project.</summary>
+    static readonly string[] ToTheEditor =
+    {
+        "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
+        "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 场景加载完成", "wait 60",
+        "click Button-是", "wait 100", "click Navigation Bar/导航/createAnimation", "wait 100",
+    };
+
+    /// <summary>The output from the script's first line that starts with from.</summary>
+    static string After(string output, string from) => output.Substring(output.IndexOf("[script] > " + from, StringComparison.Ordinal));
+
+    /// <summary>The services' replacement on a free port, serving its content folder (the library's tabs).</summary>
+    static AssetServer.Server StartServer()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content"));
+    }
+
+    [Fact]
+    public void ThroughThePlayerALayerGetsAStyledTextMovedAndResizedByItsBoxAndAPngAndAJpgAtTheirSizesIsNamedAndIsSavedWithTheProject()
+    {
+        LitJson.JsonData layer = null;
+        var output = RunPlayer(ToTheEditor.Concat(new[]
+        {
+            "click 类型选择器/画布", "wait 60", "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60",
+            "click [DisplayBlock]", "wait 60", "click buttonsViewUI/view/prefab(Clone)", "wait 100", "click AddTextButton(Clone)", "wait 60",
+            "click 类型选择器/图像", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField red.png",
+            "click StatusBar/open", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField blue.jpg",
+            "click StatusBar/open", "wait 60", "click [DisplayBlock]", "wait 30", "dump \"[Editor View UI]\"",
+            // the text is resized by its box's corner, moved by its box, typed, sized and made bold in its properties
+            "drag \"SelectedBox(Clone)/Right Lower Corner\" 40 -20", "wait 30", "drag SelectedBox(Clone) 100 50", "wait 30",
+            "type TextInfoProperty/area/input 你好世界", "type TextInfoProperty/font/sizeCon/input 60",
+            "click TextInfoProperty/font/styleCon/Bold", "wait 30",
+            // its colour button's RGBA picker recolours it by a typed hex, then by a drag on the hue slider
+            "click TextInfoProperty/font/colorCon/icon", "wait 60", "type ARGBColorPnl/hex/input 00FF80", "wait 30", "dump 新建画布",
+            "drag ARGBColorPnl/hue/slider 40 0", "wait 30", "dump 新建画布", "dump 时间轴UI容器", "click CanvasEditorTip/exit", "wait 100",
+            // the ambient light's sky row opens the HSV picker with intensity: a drag on its R slider, then a hex typed in the row
+            "click AmbientLightingProperty/sky/box/icon", "wait 60", "drag HVSColorPnl/R/slider -40 0", "wait 30", "dump AmbientLightingProperty",
+            "type AmbientLightingProperty/sky/box/input 3366FF", "wait 30", "dump AmbientLightingProperty",
+            // out of the canvas editor, a click on the stage selects the layer, named in its properties
+            "click [DisplayBlock]", "wait 60", "type Property_NameField/name 封面", "wait 30", "key ctrl+S", "wait 60", "type fileNameInputField c1", "click StatusBar/save", "wait-for 保存完成", "quit",
+        }), home =>
+        {
+            Assert.True(File.Exists(Path.Combine(home, "Desktop", "c1.vscene")));
+            var file = Directory.GetFiles(home, "canvaslayer_*.json", SearchOption.AllDirectories).Single();
+            layer = LitJson.JsonMapper.ToObject(File.ReadAllText(file));
+        });
+        // a click on the text selects it: its selection box is drawn
+        Assert.Contains("SelectedBox(Clone)", After(output, "dump \"[Editor View UI]\""));
+        Assert.Contains("[MessageBox] : 保存完成!", output);
+        // the saved layer holds its name, both images at their real sizes and the added text
+        Assert.Equal("封面", (string)layer["ComponentName"]);
+        var images = layer["images"];
+        Assert.Equal(new[] { "red 64x48", "blue 80x60" }, Enumerable.Range(0, images.Count).Select(i =>
+            $"{images[i]["data"]["Name"]} {images[i]["ExtraData"]["OriginSize"]["x"]}x{images[i]["ExtraData"]["OriginSize"]["y"]}"));
+        var text = layer["texts"][0];
+        Assert.Equal(("你好世界", 60, 1), ((string)text["ExtraData"]["Text"], (int)text["ExtraData"]["FontSize"], (int)text["ExtraData"]["FontStyle"]));
+        // 40 by 20 pixels of the corner and 100 by 50 of the box, in the canvas's units
+        Assert.Equal("264x102 at 253,84", $"{(int)(double)text["data"]["Size"]["x"]}x{(int)(double)text["data"]["Size"]["y"]}"
+            + $" at {(int)(double)text["data"]["Position"]["x"]},{(int)(double)text["data"]["Position"]["y"]}");
+        // the text's colour: the typed hex, then the hue taken from the slider (the text's saved data has no field for it)
+        var canvases = output.Split(new[] { "[script] > dump 新建画布\n" }, StringSplitOptions.None);
+        Assert.Contains("color=00FF80", canvases[1]);
+        Assert.Contains("color=3300FF", canvases[2].Split(new[] { "[script] >" }, StringSplitOptions.None)[0]);
+        var sky = output.Split(new[] { "[script] > dump AmbientLightingProperty\n" }, StringSplitOptions.None);
+        Assert.Contains("input input=\"2AE2FF\"", sky[1].Split(new[] { "equator" }, StringSplitOptions.None)[0]);
+        Assert.Contains("input input=\"3366FF\"", sky[2].Split(new[] { "equator" }, StringSplitOptions.None)[0]);
+        // each item has its track on the canvas editor's timeline
+        var tracks = After(output, "dump 时间轴UI容器");
+        foreach (var track in new[] { "TimelineCanvasLayer ] - (新建画布)", "TimelineCanvasGraphic ] - (文本-新建文本)",
+            "TimelineCanvasGraphic ] - (图片-red)", "TimelineCanvasGraphic ] - (图片-blue)" })
+            Assert.Contains("[ 时间轴 - " + track, tracks);
+    }
+
+    [Fact]
+    public void ThroughThePlayerTheLightsColourDropsNonHexDigitsTypedInItsBoxAndPickerAndTakesARecommendedColour()
+    {
+        var output = RunPlayer(ToTheEditor.Concat(new[]
+        {
+            "type GlobalLightingProperty/color/box/input ZZTOP1", "wait 30", "dump GlobalLightingProperty/color/box",
+            "click GlobalLightingProperty/color/box/icon", "wait 60", "type ARGBColorPnl/hex/input 12GG34", "wait 30",
+            "dump GlobalLightingProperty/color/box", "click ARGBColorPnl/recommend/items/ColorButton#3", "wait 30",
+            "dump GlobalLightingProperty/color/box", "dump ARGBColorPnl/recent/items", "quit",
+        }));
+        string Box(int n) => output.Split(new[] { "[script] > dump GlobalLightingProperty/color/box" }, StringSplitOptions.None)[n];
+        Assert.Contains("input input=\"100000\"", Box(1));
+        Assert.Contains("input input=\"123400\"", Box(2));
+        Assert.Contains("input input=\"9C27B0\"", Box(3));
+        // the typed colour is the picker's recent one
+        Assert.Contains("ColorButton", After(output, "dump ARGBColorPnl/recent/items"));
+    }
+
+    [Fact]
+    public void ThroughThePlayerABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndItsPptImportStopsAtTheSignInCheck()
+    {
+        string[] thumbnails = null;
+        using (var server = StartServer())
+        {
+            var output = RunPlayer(ToTheEditor.Concat(new[]
+            {
+                "click 类型选择器/白板", "wait 200", "click 教室白板/Image/Status", "wait 300", "click 教室白板/Image/Status", "wait 300",
+                "click [DisplayBlock]", "wait 60", "click buttonsViewUI/view/prefab(Clone)", "wait 60",
+                "click AddStageButton(Clone)", "wait 60", "type fileNameInputField red.png", "click StatusBar/open", "wait 60",
+                "click AddStageButton(Clone)", "wait 60", "type fileNameInputField clip.mp4", "click StatusBar/open", "wait 400",
+                "dump 白板资源编辑栏", "click 类型选择器/幻灯片", "wait 60", "click PPTDrawer/import", "wait 60",
+                "type fileNameInputField deck.pptx", "click StatusBar/open", "wait 200", "dump 信息盒子 - BTNS", "quit",
+            }), home => thumbnails = Directory.GetFiles(Path.Combine(home, "万彩3D", "thumbnails")), server.Address);
+            var tiles = After(output, "dump 白板资源编辑栏");
+            Assert.Matches(@"\n    red\n      indexLabel text=""1""[^\n]*\n      timeLabel text=""2秒""", tiles);
+            Assert.Matches(@"\n    clip\n      indexLabel text=""2""", tiles);
+            // the board editor's slides tab: choosing a deck as an unsigned user stops at the sign-in check's message
+            var box = After(output, "dump 信息盒子 - BTNS");
+            Assert.Contains("Title text=\"PPT导入错误\"", box);
+            Assert.Contains("text=\"用户未登录，请先登录后再重新导入PPT。\"", box);
+        }
+        Assert.Matches(@"video_thumbnail_\w+\.jpg$", Assert.Single(thumbnails));
+    }
 }
