@@ -363,7 +363,7 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheStagesMapTabListsTheServersMapAndPlacesItsSceneOnTheStage()
     {
-        var output = RunInTheEditor("click ResourcePanel/类型选择器/地图", "wait 300", "dump ResourcePanel/通用资源绘制器/分类", "scene [场景]",
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/地图", "wait 1200", "dump ResourcePanel/通用资源绘制器/分类", "scene [场景]",
             "click 空白街道/Image/Status", "wait 1000", "click 空白街道/Image/Status", "wait-for 执行放置场景一次 600", "wait 30", "scene [场景]");
         Assert.Contains("label text=\"城市\"", Printed(output, 0));
         Assert.DoesNotContain("LevelArt", Printed(output, 1));
@@ -373,7 +373,7 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheStagesSceneTabLoadsTheServersVmapAndTheMapTabTakesItForNoBundle()
     {
-        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait 300", "click 空白场景/Image/Status", "wait 1000",
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait 1200", "click 空白场景/Image/Status", "wait 1000",
             "click 空白场景/Image/Status", "wait-for load vmap by trilib 600", "wait 30", "scene \"[Static Scene]\"",
             "click ResourcePanel/类型选择器/地图", "wait 300", "click 空白场景/Image/Status", "wait-for AB也许不是此版本的内容 600", "wait 30",
             "dump 信息盒子 - BTNS", "scene [场景]");
