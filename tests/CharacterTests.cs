@@ -398,7 +398,7 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Contains("[Time - 30] text=\"00:30\"", After("dump 时间轴标尺"));
         // sought by the zoomed-out ruler past the path's end, the character has walked from x=2 to the stage's point, turned towards it
         var scene = output.Substring(output.LastIndexOf("[script] > scene", StringComparison.Ordinal));
-        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)\.\d+, 0\)"), scene);
+        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(scene, @"导入测试-Hero position=\(0, 0, 0\.\d+\) rotation=\(0, 2(69|70)(\.\d+)?, 0\)"), scene);
         Assert.DoesNotContain("[script] not found", output);
     }
 }
