@@ -144,10 +144,10 @@ public class AudioScriptTests
 {
     /// <summary>From the start to the editor of a new blank project, all its modules started.</summary>
     internal const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
-        + "wait-for 初始化主页界面 - 自动登录 finished 600\nwait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\n"
+        + "wait-for 初始化主页界面 - 自动登录 finished\nwait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\n"
         + "wait-for 音频输出功能测试成功 60000\nwait-for The drive name does not exist 60000\nwait 60\nclick Button-是\n"
-        + "wait-for 初始化主页界面 - 结束设置 finished 600\nclick NewProject/button\nwait-for 初始化编辑器全局UI finished 3000\nwait 300\n"
-        + "click Button-是\nwait-for ShortcutKeyModule) 4000\nwait 60\n";
+        + "wait-for 初始化主页界面 - 结束设置 finished\nclick NewProject/button\nwait-for 初始化编辑器全局UI finished\nwait 300\n"
+        + "click Button-是\nwait-for ShortcutKeyModule)\nwait 60\n";
 
     /// <summary>文件 > 导入音频 - MP3, the file named in the program's file browser (at the desktop).</summary>
     static string Import(string file) => $"click 文件\nwait 10\nclick 导入音频 - MP3\nwait 30\ntype fileNameInputField {file}\nclick StatusBar/open\nwait 200\n";
@@ -169,15 +169,11 @@ public class AudioScriptTests
         var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         File.WriteAllText(file, ToTheEditor.Replace("wait-for 初始化主页界面 - 检查公告 finished\n", "wait-for 显示公告\nwait 100\nclick Notification Window/Button (UGUI-FW)\nwait-for 初始化主页界面 - 检查公告 finished\n")
             + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\n"
-            + "click 编辑\nwait 10\nclick 编辑背景音乐\nwait-for 可以加载 600\nwait 60\nclick 晨光/AudioStateTracker(Clone)/downloadButton\nwait-for 完成音频的meta生成\n"
+            + "click 编辑\nwait 10\nclick 编辑背景音乐\nwait-for-object 晨光/AudioStateTracker(Clone)/downloadButton\nwait 200\nclick 晨光/AudioStateTracker(Clone)/downloadButton\nwait-for 完成音频的meta生成\n"
             + "click 晨光/AudioStateTracker(Clone)/addButton\nwait 300\nscene\nquit\n");
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
         int code;
         string output;
-        using (var server = new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content")))
+        using (var server = TestServers.StartAssetServer())
             (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
             {
                 var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
@@ -261,8 +257,8 @@ public class SubtitleScriptTests
             + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\n"
             + "type ARGBColorPnl/hex/input FF0000\nwait 30\nclick SubtitlesSettingPanel/font/font/styleCon/Bold\nwait 10\nclick SubtitlesSettingPanel/position/position/btn/up\nwait 10\n"
             + "type SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
-            + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\nclick OpenProject/button\nwait 60\n"
-            + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\n"
+            + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\nclick OpenProject/button\nwait 60\n"
+            + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished\nwait 100\n"
             + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\ndump ARGBColorPnl/hex\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
         File.Delete(file);

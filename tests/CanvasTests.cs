@@ -744,46 +744,20 @@ public class CanvasTests : EngineTest, IDisposable
     /// </summary>
     static string RunPlayer(IEnumerable<string> script, Action<string> inspect = null, string assetHost = null)
     {
-        var run = Path.Combine(Path.GetTempPath(), "canvas-player-" + Guid.NewGuid().ToString("N"));
-        var home = Path.Combine(run, "home");
-        var desktop = Path.Combine(home, "Desktop");
-        Directory.CreateDirectory(desktop);
-        foreach (var folder in new[] { "Data_RT", "Managed" })
-        {
-            var from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var to = Path.Combine(run, folder, file.Substring(from.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
-        }
-        Ffmpeg($"-f lavfi -i color=c=red:s=64x48 -frames:v 1 \"{Path.Combine(desktop, "red.png")}\"");
-        Ffmpeg($"-f lavfi -i color=c=blue:s=80x60 -frames:v 1 \"{Path.Combine(desktop, "blue.jpg")}\"");
-        Ffmpeg($"-f lavfi -i testsrc=s=160x120:d=2 -pix_fmt yuv420p \"{Path.Combine(desktop, "clip.mp4")}\"");
-        File.WriteAllText(Path.Combine(desktop, "deck.pptx"), "a deck");
-        File.WriteAllLines(Path.Combine(run, "script.txt"), script);
-        var info = new System.Diagnostics.ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --script script.txt")
-        {
-            WorkingDirectory = run,
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-        };
-        info.EnvironmentVariables["HOME"] = home;
-        if (assetHost != null) info.EnvironmentVariables["PELDAREL_ASSET_HOST"] = assetHost;
+        var file = Path.Combine(Path.GetTempPath(), "canvas-script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllLines(file, script);
         try
         {
-            using (var p = System.Diagnostics.Process.Start(info))
+            return StartTests.StartPlayer($"--script \"{file}\"", home =>
             {
-                var error = p.StandardError.ReadToEndAsync();
-                var output = p.StandardOutput.ReadToEndAsync();
-                Assert.True(p.WaitForExit(240000), "the player did not stop");
-                inspect?.Invoke(home);
-                return output.Result + error.Result;
-            }
+                var desktop = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+                Ffmpeg($"-f lavfi -i color=c=red:s=64x48 -frames:v 1 \"{Path.Combine(desktop, "red.png")}\"");
+                Ffmpeg($"-f lavfi -i color=c=blue:s=80x60 -frames:v 1 \"{Path.Combine(desktop, "blue.jpg")}\"");
+                Ffmpeg($"-f lavfi -i testsrc=s=160x120:d=2 -pix_fmt yuv420p \"{Path.Combine(desktop, "clip.mp4")}\"");
+                File.WriteAllText(Path.Combine(desktop, "deck.pptx"), "a deck");
+            }, assetHost, inspect).output;
         }
-        finally { Directory.Delete(run, true); }
+        finally { File.Delete(file); }
     }
 
     /// <summary>The README's way into the editor's 创建动画 page on a new blank project.</summary>
@@ -796,16 +770,6 @@ public class CanvasTests : EngineTest, IDisposable
 
     /// <summary>The output from the script's first line that starts with from.</summary>
     static string After(string output, string from) => output.Substring(output.IndexOf("[script] > " + from, StringComparison.Ordinal));
-
-    /// <summary>The services' replacement on a free port, serving its content folder (the library's tabs).</summary>
-    static AssetServer.Server StartServer()
-    {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content"));
-    }
 
     [Fact]
     public void ThroughThePlayerALayerGetsAStyledTextMovedAndResizedByItsBoxAndAPngAndAJpgAtTheirSizesIsNamedAndIsSavedWithTheProject()
@@ -885,11 +849,12 @@ public class CanvasTests : EngineTest, IDisposable
     public void ThroughThePlayerABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndItsPptImportStopsAtTheSignInCheck()
     {
         string[] thumbnails = null;
-        using (var server = StartServer())
+        using (var server = TestServers.StartAssetServer())
         {
             var output = RunPlayer(ToTheEditor.Concat(new[]
             {
-                "click 类型选择器/白板", "wait 200", "click 教室白板/Image/Status", "wait 300", "click 教室白板/Image/Status", "wait 300",
+                "click 类型选择器/白板", "wait-for-object 教室白板/Image/Status", "wait 200", "click 教室白板/Image/Status",
+                "wait-for-no-object 教室白板/Image/Status/downloadButton", "click 教室白板/Image/Status", "wait 300",
                 "click [DisplayBlock]", "wait 60", "click buttonsViewUI/view/prefab(Clone)", "wait 60",
                 "click AddStageButton(Clone)", "wait 60", "type fileNameInputField red.png", "click StatusBar/open", "wait 60",
                 "click AddStageButton(Clone)", "wait 60", "type fileNameInputField clip.mp4", "click StatusBar/open", "wait 400",

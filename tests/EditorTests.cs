@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -12,25 +11,10 @@ public class EditorTests
     /// <summary>The same, with the given home kept after the run (a fresh one when null).</summary>
     static string RunScriptAt(string home, params string[] script)
     {
-        var dir = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllLines(Path.Combine(dir, "script.txt"), script);
-        var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow --script script.txt")
-        {
-            WorkingDirectory = dir,
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-        };
-        info.EnvironmentVariables["HOME"] = home ?? dir;
-        using (var p = Process.Start(info))
-        {
-            var error = p.StandardError.ReadToEndAsync();
-            var output = p.StandardOutput.ReadToEnd();
-            Assert.True(p.WaitForExit(300000), "the player did not stop");
-            Directory.Delete(dir, true);
-            return output + error.Result;
-        }
+        var file = Path.Combine(Path.GetTempPath(), "editor-script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllLines(file, script);
+        try { return StartTests.StartPlayer($"--script \"{file}\"", home: home).output; }
+        finally { File.Delete(file); }
     }
 
     [Fact]
@@ -62,8 +46,8 @@ public class EditorTests
         var output = RunScript(
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
-            "wait 60", "click Button-主页", "wait 30", "click Button-否", "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000",
-            "wait 100", "click EditProject/button", "wait-for 初始化主页界面 - 初始化完成 finished 5000", "wait 60", "scene", "quit");
+            "wait 60", "click Button-主页", "wait 30", "click Button-否", "wait-for 初始化主页界面 - <---清理UI遮挡板 finished",
+            "wait 100", "click EditProject/button", "wait-for 初始化主页界面 - 初始化完成 finished", "wait 60", "scene", "quit");
         var home = output.Substring(output.IndexOf("[script] > click Button-否", StringComparison.Ordinal));
         var again = home.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal);
         Assert.True(home.IndexOf("初始化主页界面 - <---清理UI遮挡板 finished", StringComparison.Ordinal) is int shown && shown >= 0 && shown < again, home);
@@ -90,7 +74,7 @@ public class EditorTests
             Assert.NotEmpty(cache);
             var output = RunScriptAt(home,
                 "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
-                "wait-for 初始化主页界面 - 自动登录 finished", "click EditProject/button", "wait-for 初始化主页界面 - 结束设置 finished 5000", "wait 60", "quit");
+                "wait-for 初始化主页界面 - 自动登录 finished", "click EditProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60", "quit");
             var editor = output.Substring(output.IndexOf("[script] > click EditProject/button", StringComparison.Ordinal));
             Assert.Contains("激活:搭建场景", editor);
             Assert.DoesNotContain("[script] timed out", editor);

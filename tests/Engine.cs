@@ -21,6 +21,24 @@ public abstract class EngineTest : IDisposable
     }
 }
 
+/// <summary>The local servers the tests start.</summary>
+static class TestServers
+{
+    /// <summary>A port that nothing listens on now.</summary>
+    internal static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    /// <summary>The services' replacement on a free port, serving content (its own content folder when null).</summary>
+    internal static AssetServer.Server StartAssetServer(string content = null) =>
+        new AssetServer.Server(FreePort(), content ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content"));
+}
+
 /// <summary>The tests run the program in a temporary working folder, so that no run writes its logs into the checkout.</summary>
 static class TestWorkingFolder
 {

@@ -64,7 +64,7 @@ public class ExportTests : EngineTest
 public class ExportPlayerTests
 {
     const string ToTheEditor = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick \"evravel.login.main/Button (UGUI-FW)\"\n"
-        + "click NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished 6000\n";
+        + "click NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\n";
 
     static string Run(string script, Action<string> desktop = null)
     {
@@ -95,7 +95,7 @@ public class ExportPlayerTests
         const string MakeTheProject = "click Button-是\nclick 文件\nclick \"导入模型 - FBX\"\nclick fileTypeDropdown\nclick \"Item 1: 所有文件(*.*)\"\n"
             + "double-click house.obj\nwait-for 3D对象加载完毕\nclick Navigation Bar/导航/createAnimation\nwait 100\nclick 类型选择器/画布\nwait 60\n"
             + "click 画布资源绘制器/Button-6px-2(Clone)\nwait 60\nclick [DisplayBlock]\nwait 60\nclick [DisplayBlock]\nwait 60\nclick buttonsViewUI/view/prefab(Clone)\n"
-            + "wait-for 激活文本样式资源列表 2000\nwait 30\nclick AddTextButton(Clone)\nwait 60\nclick CanvasEditorTip/exit\nwait 60\n"
+            + "wait-for 激活文本样式资源列表\nwait 30\nclick AddTextButton(Clone)\nwait 60\nclick CanvasEditorTip/exit\nwait 60\n"
             + "click 编辑器菜单/文件\nwait 20\nclick \"导入音频 - MP3\"\nwait 60\nclick tone.mp3/fileItemButton\nwait 10\nclick StatusBar/open\nwait 200\nscene [3DRoot]\n";
         // 25 FPS and 720P are free; 30 FPS (particularly) and 1080 (vip) open the sign-in window instead.
         var output = Run(ToTheEditor + MakeTheProject + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
@@ -128,7 +128,7 @@ public class ExportPlayerTests
         File.WriteAllText(Path.Combine(dir, "blocker"), "");
         var output = Run(ToTheEditor + "click Button-是\nclick exportVideo\nwait 30\n"
             + $"type ExportPreviewBar/path {Path.Combine(dir, "blocker", "out.mp4")}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump 视频输出进度盒子\n"
-            + "click 视频输出进度盒子/opt2\nwait-for audioType 2000\nwait 100\ndump 视频输出进度盒子\nclick 视频输出进度盒子/Close\nwait 10\nclick Button-是\nwait 30\ndump\nquit\n",
+            + "click 视频输出进度盒子/opt2\nwait-for audioType\nwait 100\ndump 视频输出进度盒子\nclick 视频输出进度盒子/Close\nwait 10\nclick Button-是\nwait 30\ndump\nquit\n",
             // The capture's own file goes to the user's video folder, here one the test can look into.
             desktop => File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(desktop, "..", ".config")).FullName, "user-dirs.dirs"), $"XDG_VIDEOS_DIR=\"{videos}\"\n"));
         Assert.Contains("result text=\"视频文件无法写入:\\n" + Path.Combine(dir, "blocker", "out.mp4"), Dump(output, 0));

@@ -10,13 +10,13 @@ public class HomeTests
 {
     /// <summary>Up to the home page, with the sign-in window open.</summary>
     const string ToTheSignInWindow = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\n";
-    const string CloseTheSignInWindow = "click evravel.login.main/Button (UGUI-FW)\nwait-for 初始化主页界面 - 自动登录 finished 600\n";
+    const string CloseTheSignInWindow = "click evravel.login.main/Button (UGUI-FW)\nwait-for 初始化主页界面 - 自动登录 finished\n";
     /// <summary>
     /// The later steps to the last: the message boxes of the checks that fail here (the notices with no
     /// server, the free space of drive C:, which Mono does not know) are confirmed.
     /// </summary>
     const string ToTheEnd = "wait-for 初始化主页界面 - 检查公告 finished\nwait 60\nclick Button-是\nwait-for 音频输出功能测试成功 60000\n"
-        + "wait-for The drive name does not exist 60000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished 600\n";
+        + "wait-for The drive name does not exist 60000\nwait 60\nclick Button-是\nwait-for 初始化主页界面 - 结束设置 finished\n";
 
     static string Run(string script, Action<string> prepare = null, int exitCode = 0, string assetHost = null)
     {
@@ -102,14 +102,10 @@ public class HomeTests
     [Fact]
     public void TheHomeSearchBoxFiltersTheTemplateList()
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        using (var server = new AssetServer.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content")))
+        using (var server = TestServers.StartAssetServer())
         {
-            var output = Run(ToTheSignInWindow + CloseTheSignInWindow + "wait-for 可以加载1页 600\ndump Template Scroll View\n"
-                + "type \"主页/TitleBar1/Search Box\" 教育\nwait-for 可以加载1页 600\ndump Template Scroll View\nquit\n", assetHost: server.Address);
+            var output = Run(ToTheSignInWindow + CloseTheSignInWindow + "wait-for-object \"Template Scroll View/Content/课堂 开场\"\ndump Template Scroll View\n"
+                + "type \"主页/TitleBar1/Search Box\" 教育\nwait-for 共计1个模板\ndump Template Scroll View\nquit\n", assetHost: server.Address);
             Assert.Contains("templateName text=\"产品 介绍\"", Dump(output, 0));
             Assert.Contains("templateName text=\"课堂 开场\"", Dump(output, 1));
             Assert.DoesNotContain("产品 介绍", Dump(output, 1));

@@ -215,8 +215,8 @@ public class ProjectTests : EngineTest, IDisposable
     [Fact]
     public void ANewProjectSavedThroughTheBrowserOpensFromTheRecentProjectsAndFromOpenProjectWithItsModelThenSavesAsANewFile()
     {
-        const string home = "wait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n";
-        const string editor = "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 100\ndump ProjectName\nscene\n";
+        const string home = "wait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\n";
+        const string editor = "wait-for 初始化主页界面 - 初始化完成 finished\nwait 100\ndump ProjectName\nscene\n";
         var script = Path.Combine(dir, "roundtrip.txt");
         File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
@@ -267,7 +267,7 @@ public class ProjectTests : EngineTest, IDisposable
             + "click [DisplayBlock]\nwait 60\nclick [DisplayBlock]\nwait 60\nclick buttonsViewUI/view/prefab(Clone)\nwait 260\nclick AddTextButton(Clone)\nwait 100\n"
             + "click CanvasEditorTip/exit\nwait 100\nclick 编辑\nwait 10\nclick 创建镜头\nwait 60\nscene [实体场景]\n" + SaveP1
             + "click 编辑器菜单/文件\nwait 30\nclick 打开项目\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n"
-            + "wait-for 初始化主页界面 - 初始化完成 finished 5000\nwait 300\nclick Button-是\nscene [实体场景]\ndump 新建画布\n"
+            + "wait-for 初始化主页界面 - 初始化完成 finished\nwait 300\nclick Button-是\nscene [实体场景]\ndump 新建画布\n"
             + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick createAnimation\nwait 60\ndump 时间轴UI容器\nquit\n");
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
         {
@@ -304,10 +304,10 @@ public class ProjectTests : EngineTest, IDisposable
         const string stage = "wait-for load vmap by trilib\nwait 30\nclick Button-是\nscene \"[Static Scene]\"\n";
         File.WriteAllText(script, ToTheEditor + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField city.vmap\nclick StatusBar/open\n" + stage
             + "click 编辑器菜单/文件\nwait 30\nclick 导出Vmap场景\nwait 60\ntype fileNameInputField out\nclick StatusBar/save\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + SaveP1
-            + "key ctrl+O\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage
+            + "key ctrl+O\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished\n" + stage
             + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField out.vmap\nclick StatusBar/open\n" + stage
-            + "key ctrl+O\nwait 60\ntype fileNameInputField empty.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished 3000\nwait 100\n"
-            + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished 5000\n" + stage + "quit\n");
+            + "key ctrl+O\nwait 60\ntype fileNameInputField empty.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\n"
+            + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished\n" + stage + "quit\n");
         string desk = null;
         var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
         {

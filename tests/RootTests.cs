@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Evravel.AnimizRest;
@@ -30,11 +29,7 @@ public class DownloadCacheTests : EngineTest
     static HttpListener Serve(out string host, byte[] body)
     {
         gets = 0;
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        host = $"http://127.0.0.1:{port}/";
+        host = $"http://127.0.0.1:{TestServers.FreePort()}/";
         var server = new HttpListener();
         server.Prefixes.Add(host);
         server.Start();

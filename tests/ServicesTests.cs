@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Evravel.AnimizRest;
 using PeldaRel;
 using PeldaRel.UI;
@@ -30,11 +28,7 @@ public class ServicesTests : EngineTest, IDisposable
     {
         content = Path.Combine(dir, "content");
         Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content"), content);
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        server = new AssetServer.Server(port, content);
+        server = TestServers.StartAssetServer(content);
         AnimizAsset.Host = NetworkMgr.Host = server.Address;
         var handler = CoroutineProcessor.exceptionHandler;
         AM3D.program = new PeldaRelProgram();
@@ -321,8 +315,8 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheEditorsLibrarySearchListsTheMatchingItemsUnderTheTabsCategories()
     {
-        var output = RunInTheEditor("click createAnimation", "wait 100", "click ResourcePanel/类型选择器/素材", "wait-for 共计 3 对象 600", "wait 30",
-            "type 通用资源绘制器/搜索框/keywork 桌", "key Return", "wait-for 共计 1 对象 600", "wait 30", "dump ResourcePanel/通用资源绘制器");
+        var output = RunInTheEditor("click createAnimation", "wait 100", "click ResourcePanel/类型选择器/素材", "wait-for 共计 3 对象", "wait 30",
+            "type 通用资源绘制器/搜索框/keywork 桌", "key Return", "wait-for 共计 1 对象", "wait 30", "dump ResourcePanel/通用资源绘制器");
         var panel = Printed(output, 0);
         // the editor's panels take their page's widths, so the category row shows its tabs
         Assert.Contains("label text=\"全部\"", panel);
@@ -338,10 +332,10 @@ public class ServicesTests : EngineTest, IDisposable
         var output = RunInTheEditor("click Navigation Bar/导航/createAnimation", "wait 100", "click 类型选择器/画布", "wait 60",
             "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60", "click [DisplayBlock]", "wait 60",
             "click buttonsViewUI/view/prefab(Clone)", "wait 100",
-            "click 类型选择器/图像", "wait 300", "click right-arrow/Image/Status", "wait 1000",
-            "click right-arrow/Image/Status", "wait-for 注册图像内容 600",
-            "click 类型选择器/文本", "wait 300", "click 白色标题/Image/Status", "wait 1000",
-            "click 白色标题/Image/Status", "wait-for 注册文本内容 600", "wait 30", "dump 新建画布");
+            "click 类型选择器/图像", "wait 30", "wait-for-object right-arrow/Image/Status", "wait 200", "click right-arrow/Image/Status", "wait-for-no-object right-arrow/Image/Status/downloadButton",
+            "click right-arrow/Image/Status", "wait-for 注册图像内容",
+            "click 类型选择器/文本", "wait 30", "wait-for-object 白色标题/Image/Status", "wait 200", "click 白色标题/Image/Status", "wait-for-no-object 白色标题/Image/Status/downloadButton",
+            "click 白色标题/Image/Status", "wait-for 注册文本内容", "wait 30", "dump 新建画布");
         var canvas = Printed(output, 0).Split('\n').Select(l => l.Trim()).ToList();
         Assert.Single(canvas.Where(l => l == "right-arrow"));
         Assert.Single(canvas.Where(l => l == "新建文本（白色标题）"));
@@ -354,7 +348,7 @@ public class ServicesTests : EngineTest, IDisposable
     {
         var output = RunInTheEditor("click Navigation Bar/导航/createAnimation", "wait 100", "click 类型选择器/画布", "wait 60",
             "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60", "click [DisplayBlock]", "wait 60",
-            "click buttonsViewUI/view/prefab(Clone)", "wait-for 激活文本样式资源列表 2000", "wait 30", "click AddTextButton(Clone)", "wait 60",
+            "click buttonsViewUI/view/prefab(Clone)", "wait-for 激活文本样式资源列表", "wait 30", "click AddTextButton(Clone)", "wait 60",
             "click [DisplayBlock]", "wait 30", "click TextInfoProperty/font/fontCon", "wait 30", "click 字体选择器/站酷黑", "wait 300",
             "click 字体选择器/站酷黑", "wait 60", "dump TextInfoProperty/font/fontCon");
         Assert.Contains("short text=\"站酷黑\"", Printed(output, 0));
@@ -363,8 +357,10 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheStagesMapTabListsTheServersMapAndPlacesItsSceneOnTheStage()
     {
-        var output = RunInTheEditor("click ResourcePanel/类型选择器/地图", "wait 1200", "dump ResourcePanel/通用资源绘制器/分类", "scene [场景]",
-            "click 空白街道/Image/Status", "wait 1000", "click 空白街道/Image/Status", "wait-for 执行放置场景一次 600", "wait 30", "scene [场景]");
+        // the map tab is the stage's first: its categories are laid out again once the editor's panels have their widths
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait 30", "wait-for-object 空白场景/Image/Status",
+            "click ResourcePanel/类型选择器/地图", "wait-for-object ResourcePanel/通用资源绘制器/分类/城市", "dump ResourcePanel/通用资源绘制器/分类", "scene [场景]",
+            "wait-for-object 空白街道/Image/Status", "wait 200", "click 空白街道/Image/Status", "wait-for-no-object 空白街道/Image/Status/downloadButton", "click 空白街道/Image/Status", "wait-for 执行放置场景一次", "wait 30", "scene [场景]");
         Assert.Contains("label text=\"城市\"", Printed(output, 0));
         Assert.DoesNotContain("LevelArt", Printed(output, 1));
         Assert.Contains("LevelArt", Printed(output, 2));
@@ -373,9 +369,9 @@ public class ServicesTests : EngineTest, IDisposable
     [Fact]
     public void TheStagesSceneTabLoadsTheServersVmapAndTheMapTabTakesItForNoBundle()
     {
-        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait 1200", "click 空白场景/Image/Status", "wait 1000",
-            "click 空白场景/Image/Status", "wait-for load vmap by trilib 600", "wait 30", "scene \"[Static Scene]\"",
-            "click ResourcePanel/类型选择器/地图", "wait 300", "click 空白场景/Image/Status", "wait-for AB也许不是此版本的内容 600", "wait 30",
+        var output = RunInTheEditor("click ResourcePanel/类型选择器/场景", "wait-for-object 空白场景/Image/Status", "wait 200", "click 空白场景/Image/Status", "wait-for-no-object 空白场景/Image/Status/downloadButton",
+            "click 空白场景/Image/Status", "wait-for load vmap by trilib", "wait 30", "scene \"[Static Scene]\"",
+            "click ResourcePanel/类型选择器/地图", "wait 30", "wait-for-object 空白街道/Image/Status", "wait 200", "click 空白场景/Image/Status", "wait-for AB也许不是此版本的内容", "wait 30",
             "dump 信息盒子 - BTNS", "scene [场景]");
         Assert.Contains("  空白场景 position=", Printed(output, 0));
         Assert.Contains("text=\"场景已经加载完成, 但是里面的数据不可读, 场景加载错误\"", Printed(output, 1));

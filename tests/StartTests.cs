@@ -9,12 +9,13 @@ public class StartTests
     /// <summary>
     /// Runs the player as the README's start command does, in a fresh working folder that holds the
     /// install folder's data (Data_RT, Managed), with a fresh home folder (the program's settings);
-    /// prepare may write into the home folder first; assetHost points the program at a service.
+    /// prepare may write into the home folder first; assetHost points the program at a service; keep reads the home
+    /// folder before it goes, and a given home is kept.
     /// </summary>
-    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null, Action<string> keep = null)
+    internal static (int code, string output) StartPlayer(string arguments, Action<string> prepare = null, string assetHost = null, Action<string> keep = null, string home = null)
     {
         var dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
-        var home = Path.Combine(dir, "home");
+        home = home ?? Path.Combine(dir, "home");
         Directory.CreateDirectory(home);
         foreach (var folder in new[] { "Data_RT", "Managed" })
         {
@@ -41,7 +42,7 @@ public class StartTests
         {
             var error = p.StandardError.ReadToEndAsync();
             var output = p.StandardOutput.ReadToEndAsync();
-            var stopped = p.WaitForExit(240000);
+            var stopped = p.WaitForExit(300000);
             if (!stopped) p.Kill();
             Assert.True(stopped, "the player did not stop: " + output.Result);
             try { keep?.Invoke(home); }

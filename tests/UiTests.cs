@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Evravel.AnimizRest;
 using Evravel.TTS.Data;
@@ -213,11 +212,7 @@ public class UiTests : EngineTest, IDisposable
 
         public AssetService(Dictionary<string, string> answers)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            AnimizAsset.Host = $"http://127.0.0.1:{port}";
+            AnimizAsset.Host = $"http://127.0.0.1:{TestServers.FreePort()}";
             listener.Prefixes.Add(AnimizAsset.Host + "/");
             listener.Start();
             listener.BeginGetContext(Serve, answers);

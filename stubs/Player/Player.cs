@@ -50,6 +50,8 @@ static class Player
         if (script == null || Script.Run(script, Frame))
             while (Frame()) { }
         Console.WriteLine($"[player] stopped after {Time.frameCount} frames, {Time.realtimeSinceStartup:F1} s");
+        // The player's process ends here, as Unity's does, without waiting for the program's own threads.
+        Environment.Exit(0);
         return 0;
     }
 }

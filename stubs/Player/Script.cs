@@ -63,6 +63,19 @@ static class Script
                         if (!frame()) return false;
                     }
                 }
+            case "wait-for-object":
+            case "wait-for-no-object":
+                {
+                    var limit = 20000;
+                    if (words.Count > 1 && int.TryParse(words[words.Count - 1], out var n)) limit = n;
+                    var path = words.FirstOrDefault() ?? "";
+                    for (var i = 0; (Find(path) != null) != (action == "wait-for-object"); i++)
+                    {
+                        if (i >= limit) { Console.WriteLine("[script] timed out: " + path); return true; }
+                        if (!frame()) return false;
+                    }
+                    return true;
+                }
             case "click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Left, 1, frame));
             case "double-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Left, 2, frame));
             case "right-click": return With(Unquote(rest), frame, go => Click(go, PointerEventData.InputButton.Right, 1, frame));
