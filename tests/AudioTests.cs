@@ -166,22 +166,20 @@ public class AudioScriptTests
     [Fact]
     public void AWavAndAnMp3BecomeAudioObjectsATextFileFailsThroughTheImportErrorAddingNothingAndTheLibrarysMusicIsSet()
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, ToTheEditor.Replace("wait-for 初始化主页界面 - 检查公告 finished\n", "wait-for 显示公告\nwait 100\nclick Notification Window/Button (UGUI-FW)\nwait-for 初始化主页界面 - 检查公告 finished\n")
+        var script = ToTheEditor.Replace("wait-for 初始化主页界面 - 检查公告 finished\n", "wait-for 显示公告\nwait 100\nclick Notification Window/Button (UGUI-FW)\nwait-for 初始化主页界面 - 检查公告 finished\n")
             + Import("tone.wav") + Import("song.mp3") + Import("notes.txt") + "dump 信息盒子 - BTNS\nclick Button-是\nwait 30\n"
             + "click 编辑\nwait 10\nclick 编辑背景音乐\nwait-for-object 晨光/AudioStateTracker(Clone)/downloadButton\nwait 200\nclick 晨光/AudioStateTracker(Clone)/downloadButton\nwait-for 完成音频的meta生成\n"
-            + "click 晨光/AudioStateTracker(Clone)/addButton\nwait 300\nscene\nquit\n");
+            + "click 晨光/AudioStateTracker(Clone)/addButton\nwait 300\nscene\nquit\n";
         int code;
         string output;
         using (var server = TestServers.StartAssetServer())
-            (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+            (code, output) = StartTests.RunScript(script, home =>
             {
                 var desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
                 Tone(Path.Combine(desk, "tone.wav"), 2);
                 Tone(Path.Combine(desk, "song.mp3"), 3);
                 File.WriteAllText(Path.Combine(desk, "notes.txt"), "not audio");
             }, server.Address);
-        File.Delete(file);
         Assert.True(code == 0, output);
         Assert.Contains("导入音频失败", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
         var scene = output.Substring(output.IndexOf("[script] > scene", StringComparison.Ordinal));
@@ -194,13 +192,12 @@ public class AudioScriptTests
     [Fact]
     public void AClipMovedAndTrimmedOnTheTimelinePlaysAtItsNewStartIsMixedDownSoAndIsDeleted()
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
         string desk = null;
-        File.WriteAllText(file, ToTheEditor + Import("tone.wav") + Import("song.mp3") + "click createAnimation\nwait 300\nclick 音频-tone\nwait 30\n"
+        var script = ToTheEditor + Import("tone.wav") + Import("song.mp3") + "click createAnimation\nwait 300\nclick 音频-tone\nwait 30\n"
             + "drag TimelineEditableCaret/mainCap 100 0\nwait 30\ndrag TimelineEditableCaret/rightCap -100 0\nwait 30\nclick playBtn\nwait-for \"Play tone\" 600\nclick pauseBtn\ndump EditorFunctions\n"
             + "click 测试\nwait 10\nclick 测试-输出音频\nwait-for 输出音频至\nwait 100\ntype fileNameInputField mixed\nclick StatusBar/save\nwait 60\n"
-            + "click 音频-tone\nwait 30\nclick 删除当前片段/btn\nwait 30\nscene [音频]\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{file}\"", home =>
+            + "click 音频-tone\nwait 30\nclick 删除当前片段/btn\nwait 30\nscene [音频]\nquit\n";
+        var (code, output) = StartTests.RunScript(script, home =>
         {
             desk = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
             Tone(Path.Combine(desk, "tone.wav"), 2);
@@ -211,8 +208,7 @@ public class AudioScriptTests
             // with it at 2 s (the save browser names the mix's WAV .mp3)
             using (var mixed = new WaveFileReader(Path.Combine(home, "Desktop", "mixed.mp3")))
                 Assert.InRange(mixed.TotalTime.TotalSeconds, 1.95, 2.05);
-        });
-        File.Delete(file);
+        }, options: "-debug");
         Assert.True(code == 0, output);
         Assert.Matches("时间 text=\"00:00\\.3[3-7]", output.Substring(output.IndexOf("[script] > dump", StringComparison.Ordinal)));
         Assert.DoesNotContain("tone position", output.Substring(output.IndexOf("[script] > scene", StringComparison.Ordinal)));
@@ -224,13 +220,11 @@ public class SubtitleScriptTests
     [Fact]
     public void ASubtitleIsCreatedTypedDividedAtItsLineBreakAndSavedInTheProject()
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
+        var script = AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
             + "type txtInputField 你好世界\\n再见\nwait 10\nclick divideParagraph\nwait 30\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump 字幕设置\n"
-            + "click 文件\nwait 10\nclick 保存项目\nwait 60\ntype fileNameInputField 字幕工程\nclick StatusBar/save\nwait 300\nquit\n");
+            + "click 文件\nwait 10\nclick 保存项目\nwait 60\ntype fileNameInputField 字幕工程\nclick StatusBar/save\nwait 300\nquit\n";
         string saved = null;
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => saved = Path.Combine(Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName, "字幕工程.vscene"));
-        File.Delete(file);
+        var (code, output) = StartTests.RunScript(script, home => saved = Path.Combine(Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName, "字幕工程.vscene"));
         Assert.True(code == 0, output);
         var list = output.Split(new[] { "[script] > dump" }, StringSplitOptions.None)[1];
         // the text's length shares the clip's 1.5 s: four characters and the break, then two
@@ -251,17 +245,15 @@ public class SubtitleScriptTests
     [Fact]
     public void SubtitlesInsertedDeletedAndStyledAreReadBackWhenTheProjectOpensAgainAndTheirDubbingMeetsTheSignIn()
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
+        var script = AudioScriptTests.ToTheEditor + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\n"
             + "type txtInputField 第一\nwait 10\nclick InsertAfter\nwait 30\nclick InsertAfter#2\nwait 30\ntype txtInputField#3 第三\nclick delete\nwait 30\n"
             + "click add#2\nwait 30\ndump SubtitleListPanelUI\nclick tts\nwait 30\ndump evravel.login.main\nclick evravel.login.main/Button (UGUI-FW)\nclick 字幕外观\nwait 30\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\n"
             + "type ARGBColorPnl/hex/input FF0000\nwait 30\nclick SubtitlesSettingPanel/font/font/styleCon/Bold\nwait 10\nclick SubtitlesSettingPanel/position/position/btn/up\nwait 10\n"
             + "type SubtitlesSettingPanel/font/font/sizeCon/input 40\nwait 10\nclick playBtn\nwait 210\nclick pauseBtn\ndump \"[SRT PLAYER]\"\nkey ctrl+S\nwait 60\ntype fileNameInputField 字幕\nclick StatusBar/save\n"
             + "wait-for 保存完成\nwait 60\nclick Button-主页\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\nclick OpenProject/button\nwait 60\n"
             + "type fileNameInputField 字幕.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished\nwait 100\n"
-            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\ndump ARGBColorPnl/hex\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
-        File.Delete(file);
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick 字幕外观\nwait 30\ndump SubtitlesSettingPanel\nclick SubtitlesSettingPanel/font/font/colorCon/icon\nwait 30\ndump ARGBColorPnl/hex\nquit\n";
+        var (code, output) = StartTests.RunScript(script, home => Directory.CreateDirectory(Path.Combine(home, "Desktop")));
         Assert.True(code == 0, output);
         Assert.DoesNotContain("Exception: ", output.Substring(output.IndexOf("click createFirstSubtitle", StringComparison.Ordinal)));
         var dumps = output.Split(new[] { "[script] > dump SubtitleListPanelUI" }, StringSplitOptions.None);

@@ -742,23 +742,15 @@ public class CanvasTests : EngineTest, IDisposable
     /// folder's data and a fresh home whose desktop has a PNG, a JPG, a short video and a deck made for the run; inspect
     /// reads the home folder before both go.
     /// </summary>
-    static string RunPlayer(IEnumerable<string> script, Action<string> inspect = null, string assetHost = null)
-    {
-        var file = Path.Combine(Path.GetTempPath(), "canvas-script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllLines(file, script);
-        try
+    static string RunPlayer(IEnumerable<string> script, Action<string> inspect = null, string assetHost = null) =>
+        StartTests.RunScript(string.Join("\n", script), home =>
         {
-            return StartTests.StartPlayer($"--script \"{file}\"", home =>
-            {
-                var desktop = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
-                Ffmpeg($"-f lavfi -i color=c=red:s=64x48 -frames:v 1 \"{Path.Combine(desktop, "red.png")}\"");
-                Ffmpeg($"-f lavfi -i color=c=blue:s=80x60 -frames:v 1 \"{Path.Combine(desktop, "blue.jpg")}\"");
-                Ffmpeg($"-f lavfi -i testsrc=s=160x120:d=2 -pix_fmt yuv420p \"{Path.Combine(desktop, "clip.mp4")}\"");
-                File.WriteAllText(Path.Combine(desktop, "deck.pptx"), "a deck");
-            }, assetHost, inspect).output;
-        }
-        finally { File.Delete(file); }
-    }
+            var desktop = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
+            Ffmpeg($"-f lavfi -i color=c=red:s=64x48 -frames:v 1 \"{Path.Combine(desktop, "red.png")}\"");
+            Ffmpeg($"-f lavfi -i color=c=blue:s=80x60 -frames:v 1 \"{Path.Combine(desktop, "blue.jpg")}\"");
+            Ffmpeg($"-f lavfi -i testsrc=s=160x120:d=2 -pix_fmt yuv420p \"{Path.Combine(desktop, "clip.mp4")}\"");
+            File.WriteAllText(Path.Combine(desktop, "deck.pptx"), "a deck");
+        }, assetHost, inspect).output;
 
     /// <summary>The README's way into the editor's 创建动画 page on a new blank project.</summary>
     static readonly string[] ToTheEditor =

@@ -340,8 +340,7 @@ public class CharacterTests : EngineTest, IDisposable
     public void ThePlayersScriptImportsACharacterGivesItItsTracksAndPlaysTheTimeline()
     {
         var blank = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "AssetServer", "content", "library", "role", "角色", "空白角色.vcab");
-        var script = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllLines(script, new[]
+        var script = string.Join("\n", new[]
         {
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
@@ -362,12 +361,11 @@ public class CharacterTests : EngineTest, IDisposable
             "dump EditorFunctions", "dump TimelinePanel",
             "click 项目时长控制/add", "click minimal", "wait 30", "dump 项目时长控制", "dump 时间轴标尺", "click 时间轴标尺", "wait 30", "scene [角色]", "quit",
         });
-        var (code, output) = StartTests.StartPlayer($"-debug --frames 1000000 --script \"{script}\"", home =>
+        var (code, output) = StartTests.RunScript(script, home =>
         {
             Directory.CreateDirectory(Path.Combine(home, "Desktop"));
             File.Copy(blank, Path.Combine(home, "Desktop", "Hero.vcab"));
-        });
-        File.Delete(script);
+        }, options: "-debug");
         Assert.True(code == 0, output);
         string After(string action) => output.Substring(output.IndexOf("[script] > " + action, StringComparison.Ordinal));
         Assert.Contains("导入测试-Hero position=", After("scene"));

@@ -9,13 +9,7 @@ public class EditorTests
     static string RunScript(params string[] script) => RunScriptAt(null, script);
 
     /// <summary>The same, with the given home kept after the run (a fresh one when null).</summary>
-    static string RunScriptAt(string home, params string[] script)
-    {
-        var file = Path.Combine(Path.GetTempPath(), "editor-script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllLines(file, script);
-        try { return StartTests.StartPlayer($"--script \"{file}\"", home: home).output; }
-        finally { File.Delete(file); }
-    }
+    static string RunScriptAt(string home, params string[] script) => StartTests.RunScript(string.Join("\n", script), home: home).output;
 
     [Fact]
     public void NewBlankProjectOpensTheEditorOnTheStageAndTheNavigationBarSwitchesItsPages()

@@ -68,15 +68,12 @@ public class ExportPlayerTests
 
     static string Run(string script, Action<string> desktop = null)
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, script);
         // A user's home has a desktop, where the save browser opens.
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", home =>
+        var (code, output) = StartTests.RunScript(script, home =>
         {
             var folder = Directory.CreateDirectory(Path.Combine(home, "Desktop")).FullName;
             desktop?.Invoke(folder);
         });
-        File.Delete(file);
         Assert.True(code == 0, output);
         return output;
     }

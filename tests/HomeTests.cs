@@ -20,10 +20,7 @@ public class HomeTests
 
     static string Run(string script, Action<string> prepare = null, int exitCode = 0, string assetHost = null)
     {
-        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
-        File.WriteAllText(file, script);
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", prepare, assetHost);
-        File.Delete(file);
+        var (code, output) = StartTests.RunScript(script, prepare, assetHost);
         Assert.True(exitCode == code, output);
         return output;
     }

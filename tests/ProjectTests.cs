@@ -217,8 +217,7 @@ public class ProjectTests : EngineTest, IDisposable
     {
         const string home = "wait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\n";
         const string editor = "wait-for 初始化主页界面 - 初始化完成 finished\nwait 100\ndump ProjectName\nscene\n";
-        var script = Path.Combine(dir, "roundtrip.txt");
-        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+        var script = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
             + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField box.fbx\nclick StatusBar/open\nwait 300\n"
             + "key ctrl+S\nwait 60\ntype fileNameInputField p1\nclick StatusBar/save\nwait-for 保存完成\nwait 60\ndump ProjectName\n"
@@ -227,8 +226,8 @@ public class ProjectTests : EngineTest, IDisposable
             + "click Button-主页\nwait 30\nclick Button-是\n" + home
             + "click OpenProject/button\nwait 60\ndump 文件概览列表\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n" + editor
             + "click 编辑器菜单/文件\nwait 30\nclick 另存为...\nwait 60\ntype fileNameInputField p2\nclick StatusBar/save\nwait-for 保存完成\nwait 60\ndump ProjectName\n"
-            + "click Button-主页\nwait 30\nclick Button-是\n" + home + "click HomeNaviToggleBlock#2\nwait 30\ndump Recent Project Scroll View\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/box.fbx",
+            + "click Button-主页\nwait 30\nclick Button-是\n" + home + "click HomeNaviToggleBlock#2\nwait 30\ndump Recent Project Scroll View\nquit\n";
+        var (code, output) = StartTests.RunScript(script, h => File.WriteAllText(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/box.fbx",
             "o Box\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\n"));
         Assert.True(code == 0, output);
         string After(string action, int index = 0) => output.Split(new[] { "[script] > " + action + "\n" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
@@ -260,16 +259,15 @@ public class ProjectTests : EngineTest, IDisposable
     [Fact]
     public void AudioASubtitleACanvasLayerWithItsTextAndACameraKeyComeBackWhenTheProjectIsOpenedFromTheEditorsMenu()
     {
-        var script = Path.Combine(dir, "parts.txt");
-        File.WriteAllText(script, ToTheEditor + "click 文件\nwait 10\nclick 导入音频 - MP3\nwait 30\ntype fileNameInputField tone.wav\nclick StatusBar/open\nwait 200\n"
+        var script = ToTheEditor + "click 文件\nwait 10\nclick 导入音频 - MP3\nwait 30\ntype fileNameInputField tone.wav\nclick StatusBar/open\nwait 200\n"
             + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\nclick createFirstSubtitle\nwait 30\ntype txtInputField 你好世界\nwait 30\n"
             + "click Navigation Bar/导航/createAnimation\nwait 100\nclick 类型选择器/画布\nwait 60\nclick 画布资源绘制器/Button-6px-2(Clone)\nwait 60\n"
             + "click [DisplayBlock]\nwait 60\nclick [DisplayBlock]\nwait 60\nclick buttonsViewUI/view/prefab(Clone)\nwait 260\nclick AddTextButton(Clone)\nwait 100\n"
             + "click CanvasEditorTip/exit\nwait 100\nclick 编辑\nwait 10\nclick 创建镜头\nwait 60\nscene [实体场景]\n" + SaveP1
             + "click 编辑器菜单/文件\nwait 30\nclick 打开项目\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\n"
             + "wait-for 初始化主页界面 - 初始化完成 finished\nwait 300\nclick Button-是\nscene [实体场景]\ndump 新建画布\n"
-            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick createAnimation\nwait 60\ndump 时间轴UI容器\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
+            + "click 编辑\nwait 10\nclick 编辑字幕\nwait 60\ndump SubtitleListPanelUI\nclick createAnimation\nwait 60\ndump 时间轴UI容器\nquit\n";
+        var (code, output) = StartTests.RunScript(script, h =>
         {
             var tone = Path.Combine(Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName, "tone.wav");
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ffmpeg", $"-loglevel error -f lavfi -i sine=duration=2 \"{tone}\"") { UseShellExecute = false }).WaitForExit();
@@ -300,16 +298,15 @@ public class ProjectTests : EngineTest, IDisposable
     [Fact]
     public void AVMapImportedExportedAndSavedWithTheProjectComesBackOnOpenAndAnEmptyProjectFileFailsToTheHomePage()
     {
-        var script = Path.Combine(dir, "vmap.txt");
         const string stage = "wait-for load vmap by trilib\nwait 30\nclick Button-是\nscene \"[Static Scene]\"\n";
-        File.WriteAllText(script, ToTheEditor + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField city.vmap\nclick StatusBar/open\n" + stage
+        var script = ToTheEditor + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField city.vmap\nclick StatusBar/open\n" + stage
             + "click 编辑器菜单/文件\nwait 30\nclick 导出Vmap场景\nwait 60\ntype fileNameInputField out\nclick StatusBar/save\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + SaveP1
             + "key ctrl+O\nwait 60\ntype fileNameInputField p1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished\n" + stage
             + "click 编辑器菜单/文件\nwait 30\nclick 导入VMap场景\nwait 60\ntype fileNameInputField out.vmap\nclick StatusBar/open\n" + stage
             + "key ctrl+O\nwait 60\ntype fileNameInputField empty.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - <---清理UI遮挡板 finished\nwait 100\n"
-            + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished\n" + stage + "quit\n");
+            + "click HomeNaviToggleBlock#2\nwait 30\nclick p1/open\nwait-for 初始化主页界面 - 初始化完成 finished\n" + stage + "quit\n";
         string desk = null;
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h =>
+        var (code, output) = StartTests.RunScript(script, h =>
         {
             desk = Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName;
             File.WriteAllBytes(Path.Combine(desk, "empty.vscene"), new byte[0]);

@@ -296,13 +296,12 @@ public class ServicesTests : EngineTest, IDisposable
     /// </summary>
     string RunInTheEditor(params string[] script)
     {
-        var file = Path.Combine(dir, "script.txt");
-        File.WriteAllLines(file, new[]
+        var lines = string.Join("\n", new[]
         {
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
         }.Concat(script).Concat(new[] { "quit" }));
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{file}\"", null, server.Address);
+        var (code, output) = StartTests.RunScript(lines, null, server.Address);
         Assert.True(code == 0, output);
         Assert.False(output.Contains("[script] not found") || output.Contains("[script] timed out"), output);
         return output;

@@ -228,16 +228,15 @@ public class StageTests : EngineTest, IDisposable
     [Fact]
     public void TheLightRowTurnsTheSunAndAModelPickedOnTheStageIsDeletedFromItsFloatingToolBarUndoneAndRedone()
     {
-        var script = Path.Combine(dir, "stage.txt");
-        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+        var script = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
             + "click Button-是\ntype GlobalLightingProperty/angle/input 20\nscene [光照]\n"
             + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
             + "click StatusBar/open\nwait-for 3D对象加载完毕\nclick createAnimation\nwait 100\nclick [DisplayBlock]\nwait 30\n"
             + "dump FloatingToolBar\nclick FloatingToolBar/buttonsViewUI/view/prefab(Clone)\nwait 30\nscene [3D对象]\n"
             + "click 编辑\nclick 撤销\nwait 30\nscene [3D对象]\nclick SettingChange/rect/对象\nwait 30\ndump 对象列表\n"
-            + "key ctrl+Y\nwait 30\nscene [3D对象]\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(
+            + "key ctrl+Y\nwait 30\nscene [3D对象]\nquit\n";
+        var (code, output) = StartTests.RunScript(script, h => File.WriteAllText(
             Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/floor.fbx", "o Floor\nv -1 0 -1\nv 1 0 -1\nv 1 0 1\nv -1 0 1\nf 1 2 3 4\n"));
         Assert.True(code == 0, output);
         Assert.DoesNotContain("[script] not found", output);
@@ -258,15 +257,14 @@ public class StageTests : EngineTest, IDisposable
     [Fact]
     public void TheFloatingToolBarsPlaceAndCloneFollowThePointerUntilTheNextClickOnTheStage()
     {
-        var script = Path.Combine(dir, "stage.txt");
         const string Button = "click FloatingToolBar/buttonsViewUI/view/prefab(Clone)#";
-        File.WriteAllText(script, "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
+        var script = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
             + "click Button-是\nclick 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField floor.fbx\n"
             + "click StatusBar/open\nwait-for 3D对象加载完毕\nclick createAnimation\nwait 100\nclick [DisplayBlock]\nwait 30\n"
             + Button + "3\nwait 30\nclick [DisplayBlock]\nwait 30\nclick [DisplayBlock]\nwait 30\n"
-            + Button + "4\nwait 60\nclick [DisplayBlock]\nwait 30\nscene [3D对象]\nquit\n");
-        var (code, output) = StartTests.StartPlayer($"--frames 1000000 --script \"{script}\"", h => File.WriteAllText(
+            + Button + "4\nwait 60\nclick [DisplayBlock]\nwait 30\nscene [3D对象]\nquit\n";
+        var (code, output) = StartTests.RunScript(script, h => File.WriteAllText(
             Directory.CreateDirectory(Path.Combine(h, "Desktop")).FullName + "/floor.fbx", "o Floor\nv -1 0 -1\nv 1 0 -1\nv 1 0 1\nv -1 0 1\nf 1 2 3 4\n"));
         Assert.True(code == 0, output);
         Assert.DoesNotContain("[script] not found", output);

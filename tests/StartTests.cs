@@ -51,6 +51,16 @@ public class StartTests
         }
     }
 
+    /// <summary>StartPlayer with the script in a temp file, for at most a million frames; options go first (e.g. -debug).</summary>
+    internal static (int code, string output) RunScript(string script, Action<string> prepare = null, string assetHost = null, Action<string> keep = null,
+        string home = null, string options = "")
+    {
+        var file = Path.Combine(Path.GetTempPath(), "script-" + Guid.NewGuid().ToString("N") + ".txt");
+        File.WriteAllText(file, script);
+        try { return StartPlayer($"{options} --frames 1000000 --script \"{file}\"", prepare, assetHost, keep, home); }
+        finally { File.Delete(file); }
+    }
+
     [Fact]
     public void TheProgramStartsItsJobsInOrderAndShowsTheHomePage()
     {
