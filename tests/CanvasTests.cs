@@ -838,9 +838,10 @@ public class CanvasTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void ThroughThePlayerABoardGetsAnImageAndAVideoStageWhoseThumbnailFFmpegCutsAndItsPptImportStopsAtTheSignInCheck()
+    public void ThroughThePlayerABoardGetsAnImageAndAVideoStageWithItsThumbnailScaledCopyAndTimelineRowKeptInTheProjectAndItsPptImportStopsAtTheSignInCheck()
     {
         string[] thumbnails = null;
+        string scaled = null;
         using (var server = TestServers.StartAssetServer())
         {
             var output = RunPlayer(ToTheEditor.Concat(new[]
@@ -851,8 +852,19 @@ public class CanvasTests : EngineTest, IDisposable
                 "click AddStageButton(Clone)", "wait 60", "type fileNameInputField red.png", "click StatusBar/open", "wait 60",
                 "click AddStageButton(Clone)", "wait 60", "type fileNameInputField clip.mp4", "click StatusBar/open", "wait 400",
                 "dump 白板资源编辑栏", "click 类型选择器/幻灯片", "wait 60", "click PPTDrawer/import", "wait 60",
-                "type fileNameInputField deck.pptx", "click StatusBar/open", "wait 200", "dump 信息盒子 - BTNS", "quit",
-            }), home => thumbnails = Directory.GetFiles(Path.Combine(home, "万彩3D", "thumbnails")), server.Address);
+                "type fileNameInputField deck.pptx", "click StatusBar/open", "wait 200", "dump 信息盒子 - BTNS", "click Button-是", "wait 30",
+                // out of the board's editor, its timeline row has a block a stage; the project saved and opened again has them too
+                "click EditorTip/finish", "wait 100", "dump 时间轴UI容器", "key ctrl+S", "wait 60", "type fileNameInputField b1",
+                "click StatusBar/save", "wait-for 保存完成", "key ctrl+O", "wait 60", "type fileNameInputField b1.vscene", "click StatusBar/open",
+                "wait-for 初始化主页界面 - 初始化完成 finished", "wait 300", "click Navigation Bar/导航/createAnimation", "wait 100",
+                "dump 时间轴UI容器", "quit",
+            }), home =>
+            {
+                thumbnails = Directory.GetFiles(Path.Combine(home, "万彩3D", "thumbnails"));
+                var probe = new System.Diagnostics.ProcessStartInfo("ffprobe", "-v error -show_entries stream=width,height -of csv=p=0 \""
+                    + Assert.Single(Directory.GetFiles(Path.Combine(home, "万彩3D", "videoCache"))) + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (var p = System.Diagnostics.Process.Start(probe)) scaled = p.StandardOutput.ReadToEnd().Trim();
+            }, server.Address);
             var tiles = After(output, "dump 白板资源编辑栏");
             Assert.Matches(@"\n    red\n      indexLabel text=""1""[^\n]*\n      timeLabel text=""2秒""", tiles);
             Assert.Matches(@"\n    clip\n      indexLabel text=""2""", tiles);
@@ -860,7 +872,14 @@ public class CanvasTests : EngineTest, IDisposable
             var box = After(output, "dump 信息盒子 - BTNS");
             Assert.Contains("Title text=\"PPT导入错误\"", box);
             Assert.Contains("text=\"用户未登录，请先登录后再重新导入PPT。\"", box);
+            var rows = output.Split(new[] { "[script] > dump 时间轴UI容器\n" }, StringSplitOptions.None);
+            Assert.Equal(3, rows.Length);
+            foreach (var row in rows.Skip(1))
+                Assert.Matches(@"\[ 时间轴 - ZalnefenBuildBoard \][^\[]*\n      白板场景：\n(.*\n)*?        red\n(.*\n)*?            shortText text=""No.0 - \[图片\] red""\n(.*\n)*?        clip\n(.*\n)*?            shortText text=""No.1 - \[视频\] clip""", row);
+            Assert.DoesNotMatch(@"\[Exception\] (?!System.IO.IOException: Sharing violation)", output);
         }
         Assert.Matches(@"video_thumbnail_\w+\.jpg$", Assert.Single(thumbnails));
+        // the video stage's copy at its display size, written by ffmpeg's software path
+        Assert.Equal("160,120", scaled);
     }
 }
