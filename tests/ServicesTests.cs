@@ -301,7 +301,7 @@ public class ServicesTests : EngineTest, IDisposable
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished", "wait 60",
         }.Concat(script).Concat(new[] { "quit" }));
-        var (code, output) = StartTests.RunScript(lines, null, server.Address);
+        var (code, output) = StartTests.RunScript(lines, h => Directory.CreateDirectory(Path.Combine(h, "Desktop")), server.Address);
         Assert.True(code == 0, output);
         Assert.False(output.Contains("[script] not found") || output.Contains("[script] timed out"), output);
         return output;
@@ -377,5 +377,27 @@ public class ServicesTests : EngineTest, IDisposable
         // nothing was added: the stage is its root over the static scene as it was
         int Objects(string printed) => printed.Split('\n').Count(l => l.Contains(" position="));
         Assert.Equal(Objects(Printed(output, 0)) + 1, Objects(Printed(output, 2)));
+    }
+
+    /// <summary>
+    /// The 滤镜 tab's filter (a bundle holding a PostProcessProfile): the first press downloads it, the next turns the scene's volume
+    /// on with it; 权重 is set, the project saved with it opens with it applied again, 删除渲染滤镜 clears it, and a bundle with no
+    /// profile ends in the loader's message.
+    /// </summary>
+    [Fact]
+    public void ALibraryFilterIsAppliedSavedWithTheProjectAppliedAgainOnOpenAndDeletedAndABundleWithNoProfileFails()
+    {
+        using (var zip = new Ionic.Zip.ZipFile()) { zip.AddEntry("Vignette.asset", System.Text.Encoding.ASCII.GetBytes("UnityEngine.Rendering.PostProcessing.Vignette")); zip.Save(Path.Combine(content, "library", "gzpuqzwhhq", "色调", "空滤镜.ab")); }
+        string Tab(string item) => "click createAnimation\nwait 100\nclick ResourcePanel/类型选择器/滤镜\nwait-for-object " + item + "/Image/Status\nwait 200\nclick " + item
+            + "/Image/Status\nwait-for-no-object " + item + "/Image/Status/downloadButton\nclick " + item + "/Image/Status";
+        var output = RunInTheEditor(Tab("暖阳"), "wait-for-object 后期效果-PostProcessing", "type Property_FloatRange/x/inputBox/input 0.5", "wait 60", "dump Property_FloatRange",
+            "key ctrl+S\nwait 60\ntype fileNameInputField f1\nclick StatusBar/save\nwait-for 保存完成\nwait 60",
+            "key ctrl+O\nwait 60\ntype fileNameInputField f1.vscene\nclick StatusBar/open\nwait-for 初始化主页界面 - 初始化完成 finished\nwait-for-object 后期效果-PostProcessing",
+            "dump 删除渲染滤镜", "click 删除渲染滤镜/btn", "wait 60", "scene [实体场景]", Tab("空滤镜"), "wait 60", "dump 信息盒子 - BTNS");
+        Assert.Contains("slider value=0.5", Printed(output, 0));
+        Assert.Contains("label text=\"删除渲染滤镜\"", Printed(output, 1));
+        Assert.DoesNotContain("后期效果-PostProcessing", Printed(output, 2));
+        Assert.Contains("ab_loaded_no_ppv_volume", Printed(output, 3));
+        Assert.DoesNotContain("Exception", output);
     }
 }
