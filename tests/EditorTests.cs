@@ -14,10 +14,16 @@ public class EditorTests
     [Fact]
     public void NewBlankProjectOpensTheEditorOnTheStageAndTheNavigationBarSwitchesItsPages()
     {
-        var output = RunScript(
+        // A speech history entry, as a saved synthesis leaves it: the editor's speech panel builds its row as it opens.
+        var icon = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Profile", "GeneralIcon", "TTS_History.png");
+        var output = StartTests.RunScript(string.Join("\n",
             "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)",
             "wait-for 初始化主页界面 - 自动登录 finished", "click NewProject/button", "wait-for 初始化主页界面 - 结束设置 finished",
-            "wait 60", "click createAnimation", "wait 30", "click setShot", "wait 30", "click exportVideo", "wait 30", "click buildScene", "wait 30", "quit");
+            "wait 60", "click createAnimation", "wait 30", "click setShot", "wait 30", "click exportVideo", "wait 30", "click buildScene", "wait 30", "quit"), home =>
+            {
+                var entry = Path.Combine(Directory.CreateDirectory(Path.Combine(home, "万彩3D", "TTS", "History")).FullName, "638700000000000000.json");
+                File.WriteAllText(entry, $"{{\"role\":{{\"RoleName\":\"小美\",\"RoleIconUrl\":\"{icon}\"}},\"setting\":{{\"text\":\"你好\"}},\"task\":{{}},\"historyUrl\":\"{entry}\"}}");
+            }).output;
         var editor = output.Substring(output.IndexOf("[script] > click NewProject/button", StringComparison.Ordinal));
         var steps = new[]
         {
@@ -32,6 +38,7 @@ public class EditorTests
             Assert.True(at >= 0, step + "\n" + editor);
         }
         Assert.DoesNotContain("NullReferenceException", editor);
+        Assert.DoesNotContain("no UI prefab", editor);
         Assert.DoesNotContain("[script] not found", editor);
     }
     [Fact]

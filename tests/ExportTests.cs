@@ -97,7 +97,7 @@ public class ExportPlayerTests
         // 25 FPS and 720P are free; 30 FPS (particularly) and 1080 (vip) open the sign-in window instead.
         var output = Run(ToTheEditor + MakeTheProject + "click exportVideo\nwait 30\nclick ExportCheckToggleBlock#6\nclick ExportCheckToggleBlock#7\nwait 30\ndump\n"
             + "click \"evravel.login.main/Button (UGUI-FW)\"\nclick ExportCheckToggleBlock#12\nclick ExportCheckToggleBlock#13\nwait 30\ndump\n"
-            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump 视频输出进度盒子\nclick 视频输出进度盒子/opt1\nquit\n",
+            + $"type ExportPreviewBar/path {file}\nclick ExportButtonBlock\nwait-for \"Stop player\" 20000\nwait 300\ndump 视频输出进度盒子\nclick 视频输出进度盒子/opt1\nclick 视频输出进度盒子/opt2\nwait 30\nquit\n",
             desktop =>
             {
                 Process.Start("ffmpeg", $"-v error -f lavfi -i sine=frequency=440:duration=3 \"{Path.Combine(desktop, "tone.mp3")}\"").WaitForExit();
@@ -111,8 +111,11 @@ public class ExportPlayerTests
         Assert.Contains("result text=\"恭喜, 输出完成 !\"", Dump(output, 2));
         // The project's length, thirty seconds, at 25 frames a second and the 720P size, with the tone as its sound.
         Assert.Matches(@"^codec_type=video\|width=1280\|height=720\|r_frame_rate=25/1\|nb_frames=750\|codec_type=audio\|.*\|duration=30\.000000\|$", Probe(file));
-        // Opening the folder runs the system's file explorer, which is not here: the program's message names the file.
-        Assert.Contains("无法打开桌面. \n输出完成, 视频在\n " + file, output);
+        // 打开位置 and 查看视频 run the system's file explorer (the stand-in prints what it is asked), the first selecting the file, the second opening it.
+        var shown = output.Substring(output.IndexOf("[script] > click 视频输出进度盒子/opt1", StringComparison.Ordinal));
+        Assert.Contains($"[explorer] select {file} in {dir}", shown);
+        Assert.Contains("[explorer] open " + file, shown);
+        Assert.DoesNotContain("Exception", shown);
         Directory.Delete(dir, true);
     }
 

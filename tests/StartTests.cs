@@ -27,7 +27,8 @@ public class StartTests
                 File.Copy(file, to);
             }
         }
-        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WinPxFormDetailProvider.exe"), Path.Combine(dir, "WinPxFormDetailProvider.exe"));
+        foreach (var helper in new[] { "WinPxFormDetailProvider.exe", "explorer.exe" })
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, helper), Path.Combine(dir, helper));
         prepare?.Invoke(home);
         var info = new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Player.exe")}\" -popupwindow {arguments}")
         {
