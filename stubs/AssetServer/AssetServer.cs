@@ -144,7 +144,7 @@ namespace AssetServer
             Directory.GetDirectories(Kind(code)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToList();
 
         /// <summary>
-        /// An item is a file of a category folder, but a thumbnail (name.thumb.png). Its name is the file's name without
+        /// An item is a file of a category folder, but a thumbnail (name.thumb.png) or a preview (name.preview.mp4). Its name is the file's name without
         /// the extension and the tags "[vipN]" (its vip level) and "[commercial]".
         /// </summary>
         sealed class Item
@@ -160,7 +160,7 @@ namespace AssetServer
             foreach (var category in Categories(code))
                 foreach (var file in Directory.GetFiles(Path.Combine(Kind(code), category)).OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    if (file.EndsWith(".thumb.png")) continue;
+                    if (file.EndsWith(".thumb.png") || file.EndsWith(".preview.mp4")) continue;
                     var name = Path.GetFileNameWithoutExtension(file);
                     var vip = Regex.Match(name, @"\[vip(\d+)\]");
                     items.Add(new Item
@@ -194,6 +194,7 @@ namespace AssetServer
                 list = matches.Skip((page - 1) * pagesize).Take(pagesize).Select(item =>
                 {
                     var thumb = Path.ChangeExtension(item.File, ".thumb.png");
+                    var preview = Path.ChangeExtension(item.File, ".preview.mp4");
                     var image = new[] { ".png", ".jpg" }.Contains(Path.GetExtension(item.File).ToLowerInvariant());
                     return new
                     {
@@ -206,7 +207,7 @@ namespace AssetServer
                         md5 = Md5(System.IO.File.ReadAllBytes(item.File)),
                         vip = item.Vip,
                         commercial = item.Commercial ? "Y" : "N",
-                        profile = new { format = Path.GetExtension(item.File).TrimStart('.').ToLowerInvariant(), preview = (string)null },
+                        profile = new { format = Path.GetExtension(item.File).TrimStart('.').ToLowerInvariant(), preview = System.IO.File.Exists(preview) ? Url(host, preview) : null },
                     };
                 }).ToList(),
             };

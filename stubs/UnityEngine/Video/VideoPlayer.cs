@@ -1,6 +1,7 @@
 // Stand-in for Unity's video player (UnityEngine.VideoModule): it holds its source (url or clip),
 // target and settings; Prepare completes at the next frame, and while playing its time runs with
-// the wall clock to the clip's end (or loops). No frame is decoded.
+// the wall clock to the clip's end (or loops). No frame is decoded; a local MP4 url's length is read
+// from its movie header (mvhd) when prepared.
 using System;
 
 namespace UnityEngine.Video
@@ -34,12 +35,14 @@ namespace UnityEngine.Video
         public event EventHandler frameDropped;
         public event TimeEventHandler clockResyncOccurred;
 
-        double m_Time;
+        double m_Time, m_UrlLength;
         float m_StartedAt;
         bool m_Playing;
 
         public VideoSource source { get; set; }
-        public string url { get; set; }
+        string m_Url;
+        /// <summary>A new url stops the player, to be prepared again.</summary>
+        public string url { get => m_Url; set { if (m_Url != value) { m_Url = value; Stop(); } } }
         public VideoClip clip { get; set; }
         public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }
@@ -52,8 +55,8 @@ namespace UnityEngine.Video
         public bool isPlaying => m_Playing;
         public Texture texture => targetTexture;
 
-        /// <summary>The length is the clip's; a url video's length is not known without decoding (0).</summary>
-        public double length => source == VideoSource.VideoClip && clip != null ? clip.length : 0;
+        /// <summary>The length is the clip's, or a prepared local MP4 url's (else 0).</summary>
+        public double length => source == VideoSource.VideoClip ? (clip != null ? clip.length : 0) : m_UrlLength;
         public uint width => clip != null ? clip.width : 0;
         public uint height => clip != null ? clip.height : 0;
 
@@ -69,7 +72,25 @@ namespace UnityEngine.Video
         public void Prepare()
         {
             if (isPrepared) return;
-            PlayerLoop.Post(() => { isPrepared = true; prepareCompleted?.Invoke(this); });
+            PlayerLoop.Post(() => { m_UrlLength = Mp4Length(url); isPrepared = true; prepareCompleted?.Invoke(this); });
+        }
+
+        /// <summary>The duration in the movie header of an MP4 file's moov box, in seconds; 0 for no such file.</summary>
+        static double Mp4Length(string file)
+        {
+            if (!System.IO.File.Exists(file)) return 0;
+            var b = System.IO.File.ReadAllBytes(file);
+            long U(int at, int n) { long v = 0; for (var k = 0; k < n; k++) v = v << 8 | b[at + k]; return v; }
+            for (var i = 0; i + 32 <= b.Length;)
+            {
+                var type = System.Text.Encoding.ASCII.GetString(b, i + 4, 4);
+                if (type == "moov") { i += 8; continue; }
+                if (type == "mvhd")
+                    return b[i + 8] == 1 ? (double)U(i + 32, 8) / U(i + 28, 4) : (double)U(i + 24, 4) / U(i + 20, 4);
+                if (U(i, 4) < 8) return 0;
+                i += (int)U(i, 4);
+            }
+            return 0;
         }
         public void Play()
         {
