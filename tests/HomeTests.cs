@@ -97,15 +97,24 @@ public class HomeTests
     }
 
     [Fact]
-    public void TheHomeSearchBoxFiltersTheTemplateList()
+    public void TheHomeSearchBoxFiltersTheTemplateListAndATemplatesPreviewPlaysPausesAndCloses()
     {
         using (var server = TestServers.StartAssetServer())
         {
             var output = Run(ToTheSignInWindow + CloseTheSignInWindow + "wait-for-object \"Template Scroll View/Content/课堂 开场\"\ndump Template Scroll View\n"
-                + "type \"主页/TitleBar1/Search Box\" 教育\nwait-for 共计1个模板\ndump Template Scroll View\nquit\n", assetHost: server.Address);
+                + "type \"主页/TitleBar1/Search Box\" 教育\nwait-for 共计1个模板\ndump Template Scroll View\n"
+                // the tile's preview button (shown on hover): the window plays the server's preview video
+                + "click 课堂 开场/previewButton\nwait-for-object PreviewWindow/pauseButton\nclick PreviewWindow/pauseButton\ndump PreviewWindow\n"
+                + "click PreviewWindow/playButton\ndump PreviewWindow\nclick PreviewWindow/closeButton\nwait-for-no-object PreviewWindow 60\nquit\n", assetHost: server.Address);
             Assert.Contains("templateName text=\"产品 介绍\"", Dump(output, 0));
             Assert.Contains("templateName text=\"课堂 开场\"", Dump(output, 1));
             Assert.DoesNotContain("产品 介绍", Dump(output, 1));
+            Assert.Contains("title text=\"课堂 开场 - 预览\"", Dump(output, 2));
+            Assert.Contains("playButton interactable=True", Dump(output, 2));
+            Assert.Contains(" / 00:01\"", Dump(output, 2));
+            Assert.Contains("applyButtonText text=\"立即下载\"", Dump(output, 2));
+            Assert.Contains("pauseButton interactable=True", Dump(output, 3));
+            Assert.DoesNotContain("[script] timed out", output);
         }
     }
 }

@@ -215,14 +215,32 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.Equal(1, Asked(url));
     }
 
+    /// <summary>
+    /// A newer version on the server: the start's update check opens the update window, 稍后更新 closes it; 帮助 > 检查更新
+    /// opens it again, 立即更新 downloads the installer and asks to quit and install (否 closes it), and 取消更新 removes it.
+    /// </summary>
     [Fact]
-    public void TheStartsUpdateCheckOpensTheUpdateWindowForANewerVersion()
+    public void TheUpdateWindowForANewerVersionClosesLaterDownloadsTheInstallerNowAndCancels()
     {
-        Application.version = "1.0.0.0 Release";
         File.WriteAllText(Path.Combine(content, "update/version.txt"), "1.2.0.0\n");
-        Overlay();
-        CoroutineProcessor.Begin(GlobalCanvas.CheckUpdatesAsync(), "检查软件更新");
-        Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.UpdateWindow.Element?.gameObject.activeInHierarchy == true));
+        var script = string.Join("\n", "wait-for-object \"Update Window/Edit Bar/Update Later Button\"", "dump \"Update Window/Edit Bar\"", "click \"Update Later Button\"",
+            "wait-for 初始化主页界面 - 检查软件更新 finished", "wait 60", "click evravel.login.main/Button (UGUI-FW)", "wait-for 显示公告", "wait 100",
+            "click Notification Window/Button (UGUI-FW)", "wait-for 音频输出功能测试成功 60000", "wait-for The drive name does not exist 60000", "wait 60",
+            "click Button-是", "wait-for 初始化主页界面 - 结束设置 finished", "click 帮助", "click 检查更新", "wait-for-object \"Update Window/Edit Bar/Update Now Button\"",
+            "click \"Update Now Button\"", "wait-for-object \"信息盒子 - BTNS\"", "dump \"Update Window/Edit Bar\"", "dump \"信息盒子 - BTNS\"", "click Button-否",
+            "wait-for-no-object \"Update Window\"", "click 帮助", "click 检查更新", "wait-for-object \"Update Window/Edit Bar/Cancel Update Button\"",
+            "click \"Cancel Update Button\"", "wait-for-object \"信息盒子 - BTNS\"", "dump \"信息盒子 - BTNS\"", "quit");
+        string[] downloaded = null;
+        var (code, output) = StartTests.RunScript(script, null, server.Address, home => downloaded = Directory.GetFiles(Path.Combine(home, "万彩3D", "Download")));
+        Assert.True(code == 0, output);
+        Assert.False(output.Contains("[script] not found") || output.Contains("[script] timed out"), output);
+        Assert.Contains("Update Later Button interactable=True\n    rectBox\n    text text=\"稍后更新\"", Printed(output, 0));
+        Assert.Contains("Update Now Button interactable=False\n    text text=\"正在更新100%\"", Printed(output, 1));
+        Assert.Contains("text=\"取消更新\"", Printed(output, 1));
+        Assert.Contains("text=\"即将退出软件，进行安装\"", Printed(output, 2));
+        Assert.Contains("text=\"已取消更新软件\"", Printed(output, 3));
+        Assert.Equal(1, Asked("/update/setup.exe"));
+        Assert.DoesNotContain(downloaded, f => f.EndsWith("setup.exe"));
     }
 
     [Fact]
@@ -312,11 +330,18 @@ public class ServicesTests : EngineTest, IDisposable
         output.Split(new[] { "[script] > dump", "[script] > scene" }, StringSplitOptions.None)[index + 1].Split(new[] { "[script] >" }, StringSplitOptions.None)[0];
 
     [Fact]
-    public void TheEditorsLibrarySearchListsTheMatchingItemsUnderTheTabsCategories()
+    public void TheEditorsLibrarySearchListsTheMatchingItemsUnderTheTabsCategoriesAndAnItemsPreviewPlaysPausesAndCloses()
     {
         var output = RunInTheEditor("click createAnimation", "wait 100", "click ResourcePanel/类型选择器/素材", "wait-for 共计 3 对象", "wait 30",
+            // an item with a preview video shows its preview button, which opens the preview window playing it
+            "wait-for-object 盆栽/Image/Status/previewButton", "click 盆栽/Image/Status/previewButton", "wait-for-object PreviewWindow/pauseButton",
+            "click PreviewWindow/pauseButton", "dump PreviewWindow", "click PreviewWindow/playButton", "click PreviewWindow/closeButton", "wait-for-no-object PreviewWindow 60",
             "type 通用资源绘制器/搜索框/keywork 桌", "key Return", "wait-for 共计 1 对象", "wait 30", "dump ResourcePanel/通用资源绘制器");
-        var panel = Printed(output, 0);
+        var preview = Printed(output, 0);
+        Assert.Contains("title text=\"盆栽 - 预览\"", preview);
+        Assert.Contains("playButton interactable=True", preview);
+        Assert.Contains(" / 00:01\"", preview);
+        var panel = Printed(output, 1);
         // the editor's panels take their page's widths, so the category row shows its tabs
         Assert.Contains("label text=\"全部\"", panel);
         Assert.Contains("label text=\"家具\"", panel);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityWebRequest (UnityEngine.UnityWebRequestModule and its Audio, Texture and
 // AssetBundle parts): the request runs on HttpClient in the background (a file:// address or a plain
-// path is read from disk), and its operation completes on the main thread at the next frame. The
+// path is read from disk; a body's progress shows as it comes), and its operation completes on the main thread at the next frame. The
 // download handler then makes its content: bytes, a file, a texture, an audio clip (a WAV or MPEG body
 // is decoded, other audio formats give a clip without samples) or an asset bundle.
 using System;
@@ -143,12 +143,22 @@ namespace UnityEngine.Networking
                     else
                     {
                         if (timeout > 0) m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
-                        using (var response = await s_Client.SendAsync(new HttpRequestMessage(new HttpMethod(method), url), token))
+                        using (var response = await s_Client.SendAsync(new HttpRequestMessage(new HttpMethod(method), url), HttpCompletionOption.ResponseHeadersRead, token))
+                        using (var stream = await response.Content.ReadAsStreamAsync())
+                        using (var memory = new MemoryStream())
                         {
                             responseCode = (long)response.StatusCode;
                             foreach (var h in response.Headers) m_ResponseHeaders[h.Key] = string.Join(", ", h.Value);
                             foreach (var h in response.Content.Headers) m_ResponseHeaders[h.Key] = string.Join(", ", h.Value);
-                            body = await response.Content.ReadAsByteArrayAsync();
+                            // the body in chunks, its progress shown as it comes
+                            var buffer = new byte[81920];
+                            for (int n; (n = await stream.ReadAsync(buffer, 0, buffer.Length, token)) > 0;)
+                            {
+                                memory.Write(buffer, 0, n);
+                                downloadedBytes = (ulong)memory.Length;
+                                if (response.Content.Headers.ContentLength > 0) op.progress = downloadProgress = (float)memory.Length / response.Content.Headers.ContentLength.Value;
+                            }
+                            body = memory.ToArray();
                             if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
                         }
                     }
