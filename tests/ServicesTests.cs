@@ -341,6 +341,7 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.Contains("title text=\"盆栽 - 预览\"", preview);
         Assert.Contains("playButton interactable=True", preview);
         Assert.Contains(" / 00:01\"", preview);
+        Assert.Contains("applyButtonText text=\"立即应用\"", preview);
         var panel = Printed(output, 1);
         // the editor's panels take their page's widths, so the category row shows its tabs
         Assert.Contains("label text=\"全部\"", panel);

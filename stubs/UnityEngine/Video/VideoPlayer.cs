@@ -42,7 +42,7 @@ namespace UnityEngine.Video
         public VideoSource source { get; set; }
         string m_Url;
         /// <summary>A new url stops the player, to be prepared again.</summary>
-        public string url { get => m_Url; set { if (m_Url != value) { m_Url = value; Stop(); } } }
+        public string url { get => m_Url; set { if (m_Url != value) { m_Url = value; m_UrlLength = 0; Stop(); } } }
         public VideoClip clip { get; set; }
         public VideoRenderMode renderMode { get; set; }
         public RenderTexture targetTexture { get; set; }

@@ -121,6 +121,7 @@ namespace PeldaRel.UI.ServiceUI
         internal void Initialize(AnimizAssetInfo animizAssetInfo, Action applyNow)
         {
             this.animizAssetInfo = animizAssetInfo;
+            templateStatus = Home.TemplateStatus.Unknown;
             onApply = applyNow;
 
             InitCommonUI();
