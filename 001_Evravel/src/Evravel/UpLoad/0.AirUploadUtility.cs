@@ -75,7 +75,7 @@ namespace Evravel.UpLoad
             upload.UploadAlloc();
 
             //通过文件输入
-            var fileInput = new { filePath = "your_file_path" };
+            var fileInput = new { filePath = pptfile };
             upload.SetUrls(new Dictionary<string, string>{
                 {"domain_url",data.host}
             });
