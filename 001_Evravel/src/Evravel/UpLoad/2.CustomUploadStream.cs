@@ -31,7 +31,7 @@ namespace Evravel.UpLoad
         }
 
         /// <summary>
-        /// No blank line is written between the part headers and the file bytes, and no line break
+        /// A blank line is written between the part headers and the file bytes, and a line break
         /// is written after the data.
         /// </summary>
         public void AppendFile(string key, string filename)
@@ -40,6 +40,7 @@ namespace Evravel.UpLoad
             sb.AppendLine("--" + boundary);
             sb.AppendLine("Content-Disposition: form-data; name=\"" + key + "\"; filename=\"" + System.IO.Path.GetFileName(filename) + "\"");
             sb.AppendLine("Content-Type: application/octet-stream");       
+            sb.AppendLine();
             string value = sb.ToString();
             var header = System.Text.Encoding.UTF8.GetBytes(value);
             // Reads the whole file into memory.
@@ -49,6 +50,7 @@ namespace Evravel.UpLoad
             Append(header);
             Console.Write(System.Text.Encoding.UTF8.GetString(header));
             Append(data);
+            Append(System.Text.Encoding.UTF8.GetBytes("\r\n"));
             Console.WriteLine("Ellipses..." + data.Length);
         }
 
