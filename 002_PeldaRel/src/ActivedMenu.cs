@@ -117,7 +117,7 @@ public class ActivedMenuChildGUI : RectMonoBehaviour, IPointerEnterHandler, IPoi
     {
         if (eventData.dragging)
             return;
-        if (Time.time <= pointerClickUpTimer)
+        if (Time.time >= pointerClickUpTimer)
         {
             switch (eventData.button)
             {
