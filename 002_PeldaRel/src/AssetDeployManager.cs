@@ -104,7 +104,6 @@ internal static class AssetDeployer
             }
             else
             {
-                UnityEngine.Object.Instantiate(item);
                 UnityEngine.Debug.LogWarning("can not seek " + path);
                 return;
             }
