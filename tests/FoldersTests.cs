@@ -56,6 +56,20 @@ public class FFmpegLogTests
     }
 
     [Fact]
+    public void UnderACommaDecimalLocaleTheLogAndTheMixersOptionsStillUseADot()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.True(FFmpegLogAnalyzer.tryReadDuration("  Duration: 00:01:30.50, start: 0.000000, bitrate: 1661 kb/s", out var sec));
+            Assert.Equal(90.5f, sec, 3);
+            Assert.Contains("|fade_in=0.2|", new AudioMixOption("a.wav", 0) { fadein = 0.2f }.ToString());
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void ParamsAreTheCommaPartsSplitAtTheFirstColon()
     {
         var ps = FFmpegLogParam.ConvertToParams("Stream #0:0: Video: h264,size=384kB");

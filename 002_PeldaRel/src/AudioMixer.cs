@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 
@@ -39,14 +40,14 @@ public class AudioMixOption
         // Each option becomes one ";"-terminated entry; file names are given under the
         // app-storage: prefix, and loop is written as -1 for looping and 0 otherwise.
         return $"url=app-storage:/{filename}" +
-               $"|start_time={start}" +
-               $"|end_time={end}" +
-               $"|offset={offset}" +
-               $"|duration={duration}" +
-               $"|fade_in={fadein}" +
-               $"|fade_out={fadeout}" +
-               $"|volume={volume}" +
-               $"|speed={speed}" +
+               $"|start_time={start.ToString(CultureInfo.InvariantCulture)}" +
+               $"|end_time={end.ToString(CultureInfo.InvariantCulture)}" +
+               $"|offset={offset.ToString(CultureInfo.InvariantCulture)}" +
+               $"|duration={duration.ToString(CultureInfo.InvariantCulture)}" +
+               $"|fade_in={fadein.ToString(CultureInfo.InvariantCulture)}" +
+               $"|fade_out={fadeout.ToString(CultureInfo.InvariantCulture)}" +
+               $"|volume={volume.ToString(CultureInfo.InvariantCulture)}" +
+               $"|speed={speed.ToString(CultureInfo.InvariantCulture)}" +
                $"|loop={(loop ? -1 : 0)}" +
                $";";
     }
