@@ -101,7 +101,7 @@ public class CanvasLayerAnimateInfoClip : RectMonoBehaviour, IPointerEnterHandle
 
         Rect.anchoredPosition = new Vector2(posX, 0);
         // Insets the body by the enter and exit block widths so it covers only the middle part.
-        body.offsetMax = new Vector2(right.GetLength(),0);
+        body.offsetMax = new Vector2(-right.GetLength(),0);
         body.offsetMin = new Vector2(left.GetLength(),0);
     }
 
