@@ -51,7 +51,7 @@ public class CanvasLayerRectangle : RectMonoBehaviour
 
                 //定位
                 Rect.sizeDelta = target.sizeDelta * editorDisplaySize;
-                Rect.anchoredPosition = target.localEulerAngles.z * Vector3.forward;
+                Rect.localEulerAngles = target.localEulerAngles.z * Vector3.forward;
                 Rect.anchoredPosition = target.anchoredPosition * editorDisplaySize;
             }
         }
