@@ -771,16 +771,19 @@ public class CanvasTests : EngineTest, IDisposable
         {
             "click 类型选择器/画布", "wait 60", "click 画布资源绘制器/Button-6px-2(Clone)", "wait 60", "click [DisplayBlock]", "wait 60",
             "click [DisplayBlock]", "wait 60", "click buttonsViewUI/view/prefab(Clone)", "wait 100", "click AddTextButton(Clone)", "wait 60",
-            "click 类型选择器/图像", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField red.png",
-            "click StatusBar/open", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField blue.jpg",
-            "click StatusBar/open", "wait 60", "click [DisplayBlock]", "wait 30", "dump \"[Editor View UI]\"",
+            "click [DisplayBlock]", "wait 30", "dump \"[Editor View UI]\"",
             // the text is resized by its box's corner, moved by its box, typed, sized and made bold in its properties
             "drag \"SelectedBox(Clone)/Right Lower Corner\" 40 -20", "wait 30", "drag SelectedBox(Clone) 100 50", "wait 30",
             "type TextInfoProperty/area/input 你好世界", "type TextInfoProperty/font/sizeCon/input 60",
             "click TextInfoProperty/font/styleCon/Bold", "wait 30",
             // its colour button's RGBA picker recolours it by a typed hex, then by a drag on the hue slider
             "click TextInfoProperty/font/colorCon/icon", "wait 60", "type ARGBColorPnl/hex/input 00FF80", "wait 30", "dump 新建画布",
-            "drag ARGBColorPnl/hue/slider 40 0", "wait 30", "dump 新建画布", "dump 时间轴UI容器", "click CanvasEditorTip/exit", "wait 100",
+            "drag ARGBColorPnl/hue/slider 40 0", "wait 30", "dump 新建画布",
+            // two images on the text: a click where all three are selects the top one, the blue image
+            "click 类型选择器/图像", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField red.png",
+            "click StatusBar/open", "wait 60", "click 通用资源绘制器/搜索框/Button-导入", "wait 60", "type fileNameInputField blue.jpg",
+            "click StatusBar/open", "wait 60", "click [DisplayBlock]", "wait 30", "dump Property_NameField",
+            "dump 时间轴UI容器", "click CanvasEditorTip/exit", "wait 100",
             // the ambient light's sky row opens the HSV picker with intensity: a drag on its R slider, then a hex typed in the row
             "click AmbientLightingProperty/sky/box/icon", "wait 60", "drag HVSColorPnl/R/slider -40 0", "wait 30", "dump AmbientLightingProperty",
             "type AmbientLightingProperty/sky/box/input 3366FF", "wait 30", "dump AmbientLightingProperty",
@@ -794,6 +797,7 @@ public class CanvasTests : EngineTest, IDisposable
         });
         // a click on the text selects it: its selection box is drawn
         Assert.Contains("SelectedBox(Clone)", After(output, "dump \"[Editor View UI]\""));
+        Assert.Contains("name input=\"blue\"", After(output, "dump Property_NameField").Split(new[] { "[script] > dump 时间轴UI容器" }, StringSplitOptions.None)[0]);
         Assert.Contains("[MessageBox] : 保存完成!", output);
         // the saved layer holds its name, both images at their real sizes and the added text
         Assert.Equal("封面", (string)layer["ComponentName"]);

@@ -90,12 +90,12 @@ public class CanvasLayerSelector : editorbase
             CanvasLayerEditor.SetHightlightedBox(com);
     }
     /// <summary>
-    /// Ascending sibling index: the earliest sibling comes first, and only that first hit is acted
+    /// Descending sibling index: the latest sibling comes first, and only that first hit is acted
     /// on by SelectObjects.
     /// </summary>
     int SortItByHierarchyIndex(VisionGraphicBehaviour x, VisionGraphicBehaviour y)
     {
-        return x.transform.GetSiblingIndex().CompareTo(y.transform.GetSiblingIndex());
+        return y.transform.GetSiblingIndex().CompareTo(x.transform.GetSiblingIndex());
     }
     /// <summary>
     /// With Shift, only the first hit is toggled in selection.objects and activeObject is left

@@ -310,8 +310,8 @@ namespace PeldaRel
             VisionGraphicBehaviour[] behaviours = (ActiveCanvas as Component).GetComponentsInChildren<VisionGraphicBehaviour>();
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
-            // Only items under the pointer are kept, in sibling order, so highlighting follows the
-            // hierarchy.
+            // Only items under the pointer are kept, in sibling order (top-most first), so
+            // highlighting follows the hierarchy.
             result.RemoveAll(item => !item.Raycast(loaction, camera));
             result.Sort(SortItByHierarchyIndex);
             HightlightedObjects(result.ToArray());
@@ -328,8 +328,8 @@ namespace PeldaRel
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
             result.RemoveAll(g => !g.Raycast(loaction, camera));
-            // Holds the chosen item, not a length: the lowest sibling index among the hits, or
-            // null to clear the selection when nothing is hit.
+            // Holds the chosen item, not a length: the highest sibling index among the hits (the
+            // item drawn on top), or null to clear the selection when nothing is hit.
             VisionGraphicBehaviour length = null;
             if(result != null && result.Count > 0)
             {
@@ -389,7 +389,7 @@ namespace PeldaRel
         }
         private int SortItByHierarchyIndex(VisionGraphicBehaviour x, VisionGraphicBehaviour y)
         {
-            return x.transform.GetSiblingIndex().CompareTo(y.transform.GetSiblingIndex());
+            return y.transform.GetSiblingIndex().CompareTo(x.transform.GetSiblingIndex());
         }
 
         /// <summary>
