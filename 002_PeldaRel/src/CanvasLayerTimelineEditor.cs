@@ -135,6 +135,7 @@ public sealed class CanvasLayerTimelineEditor : RectMonoBehaviour, IPlayableObje
         {
             // Moving the start edge keeps the end of the enter part and the end of the clip fixed.
             case TimelineGraphicTag.AAA:
+                delta = Mathf.Max(delta, -_beginTime);
                 _beginTime += delta;
                 _l1 -= delta;
                 _duration -= delta;
@@ -152,6 +153,7 @@ public sealed class CanvasLayerTimelineEditor : RectMonoBehaviour, IPlayableObje
                 _duration += delta;
                 break;
             case TimelineGraphicTag.aaa:
+                delta = Mathf.Max(delta, -_beginTime);
                 _beginTime += delta;
                 _duration -= delta;
                 break;
@@ -180,7 +182,8 @@ public sealed class CanvasLayerTimelineEditor : RectMonoBehaviour, IPlayableObje
     {
         var hoverItem = activeHoverClip;
 
-        // A start before time 0 is clamped to 0, but the duration is not changed to match.
+        // Edge drags are already held at time 0 in OnPointerDrag; a whole-clip move that ends
+        // before 0 is shifted to 0 with its lengths kept.
         if (last_beginTime < 0)
         {
             last_beginTime = 0;
