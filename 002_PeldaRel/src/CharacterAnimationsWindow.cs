@@ -422,8 +422,8 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         if (translated.Contains("表"))
         {
             var index = translated.IndexOf("表");
-            // This removes "表" together with the character after it.
-            translated = translated.Remove(index, 2);
+            // This removes "表" together with the character after it, if there is one.
+            translated = translated.Remove(index, Math.Min(2, translated.Length - index));
         }
         return translated.Trim();
     }
@@ -540,7 +540,12 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
             isOnToggle.GetComponentInChildren<Text>().color = new Color(1, 1, 1, 1);
 
             // This may return null when no toggle is on.
-            isOnToggle = UpdateIsOnToggle();
+            var nextOnToggle = UpdateIsOnToggle();
+            if (nextOnToggle == null)
+            {
+                return;
+            }
+            isOnToggle = nextOnToggle;
 
             ColorBlock higy = new ColorBlock()
             {
