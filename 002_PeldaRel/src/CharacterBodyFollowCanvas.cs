@@ -37,6 +37,7 @@ public class CharacterBodyFollowCanvas : MonoBehaviour
         GameObject canvasObj = new GameObject("[body canvas]");
         canvasObj.transform.SetParent(transform);
         canvas = canvasObj.AddComponent<Canvas>();
+        canvas.renderMode = RenderMode.WorldSpace;
 
         canvas.worldCamera = Editor.CameraModule.EditorCamera;
         caster = canvas.gameObject.AddComponent<GraphicRaycaster>();
