@@ -65,6 +65,7 @@ public class CharacterEmotionBehaviour : CharacterBehaviourComponent<CharacterBl
     public override void QuitPlay()
     {
         animator.Rebind();
+        updatedMotion = null;
         Player.Seek(Player.Time.time);
     }
 
