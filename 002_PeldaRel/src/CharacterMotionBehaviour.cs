@@ -64,7 +64,7 @@ public class UnityAnimatorUpdator
                 {
                     progress = Mathf.Clamp01(seek / updatedStateInfo.destinationState.length);
                 }
-                anim.CrossFade(updatedStateInfo.stateName, 0.25f);
+                anim.CrossFade(updatedStateInfo.stateName, 0.25f, -1, progress);
                 EvravelDebug.Tips($"闪动到{updatedStateInfo.stateName} - {progress}", "#193");
             }
             else
@@ -78,7 +78,7 @@ public class UnityAnimatorUpdator
     public void Flash(CharacterMotion motion, float t)
     {
         // The return value is ignored, so the pose is re-applied on every call. For an unchanged
-        // state, has is true and the previous lookup is reused.
+        // state the previous lookup is reused, and has tells whether it found the state.
         setNewState(motion.motion, out var has);
         anim.speed = 0;
         var loop = motion.loopAnimate;
@@ -117,7 +117,7 @@ public class UnityAnimatorUpdator
         if (isPlaying)
         {
             anim.speed = 1;
-            if (ready)
+            if (ready && hasAnimation)
             {
                 anim.CrossFade(updatedStateInfo.stateName, 0.1f);
             }
@@ -127,7 +127,7 @@ public class UnityAnimatorUpdator
             anim.speed = 0;
             if (defaultMotionInfo != null)
             {
-                if (ready)
+                if (hasAnimation)
                 {
                     var length = defaultMotionInfo.destinationState.length;
                     float progress = 0;
@@ -145,7 +145,7 @@ public class UnityAnimatorUpdator
     /// </summary>
     private bool setNewState(string stateName, out bool hasAnimationInfo)
     {
-        hasAnimationInfo = true;
+        hasAnimationInfo = updatedStateInfo != null;
         if (string.Equals(updatedState, stateName))
         {
             return false;

@@ -161,6 +161,7 @@ namespace UnityEngine
         public void Play(string stateName) => currentState = stateName;
         public void Play(string stateName, int layer, float normalizedTime) => currentState = stateName;
         public void CrossFade(string stateName, float normalizedTransitionDuration) => currentState = stateName;
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => currentState = stateName;
         public void Rebind() { m_Values.Clear(); currentState = null; }
         public void Update(float deltaTime) { }
     }
