@@ -154,13 +154,15 @@ internal static class CharacterMotivateHelper
             role.version++;
         };
 
+        // Read before any key is appended, since end comes from the last key.
+        var roleEnd = role.end;
         //检查左边界
         if (role.start < begin)
         {
             add(begin);
         }
         //检查右边界
-        if (role.end > end)
+        if (roleEnd > end)
         {
             add(end);
         }
