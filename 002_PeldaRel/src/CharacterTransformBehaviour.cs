@@ -106,8 +106,8 @@ public class CharacterTransformBehaviour : CharacterBehaviourComponent<Character
                 if (end > start)
                 {
                     //从新设置方向
-                    end = turnAraounds[1].end;
-                    start = turnAraounds[0].start;
+                    end = turnAraounds[0].start;
+                    start = turnAraounds[1].end;
                 }
                 // This method takes (start, end), so the gap from the first path's end to the
                 // second path's start becomes a new turn.
