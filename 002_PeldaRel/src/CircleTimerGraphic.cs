@@ -65,6 +65,8 @@ public class CircleTimerGraphic : MonoBehaviour
             Duration = duration;
         }
         onFinished = callback;
+        // Restarts the timer also when it is already shown, where OnEnable does not run.
+        starttime = Time.time;
         gameObject.SetActive(true);
     }
 
