@@ -79,7 +79,6 @@ public class ColorPickerHDRHueProvider : MonoBehaviour, IDragHandler, IPointerDo
                 SetHUE(Vector2Hue(localMousePosition));
                 break;
             case RenderMode.ScreenSpaceCamera:
-            case RenderMode.WorldSpace:
                 // Rebuilds the ring centre in screen pixels from its offset to the canvas centre,
                 // the same way the panel is placed.
                 var p = (transform.position - canvas.transform.position) / transform.lossyScale.x + new Vector3(Screen.width, Screen.height) * 0.5f;
@@ -87,6 +86,10 @@ public class ColorPickerHDRHueProvider : MonoBehaviour, IDragHandler, IPointerDo
 
                 SetHUE(Vector2Hue(localMousePosition));
 
+                break;
+            case RenderMode.WorldSpace:
+                RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, eventData.position, eventData.pressEventCamera, out localMousePosition);
+                SetHUE(Vector2Hue(localMousePosition));
                 break;
         }
     }

@@ -110,6 +110,7 @@ namespace UnityEngine.EventSystems
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public Vector2 pressPosition { get; set; }
+        public Camera pressEventCamera { get; set; }
         public Vector2 scrollDelta { get; set; }
         public bool dragging { get; set; }
         public bool useDragThreshold { get; set; } = true;
