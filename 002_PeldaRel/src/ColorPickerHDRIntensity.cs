@@ -68,8 +68,8 @@ public class ColorPickerHDRIntensity : MonoBehaviour
     {
         if (float.TryParse(arg0, out var p))
         {
-            // Writing the text back from setValueInside raises this handler again; the equality
-            // check stops the loop.
+            // setValueInside writes the text back without notify, so this runs only for typed
+            // text; an unchanged value is skipped.
             if (slider.value != p)
             {
                 setValueInside(p);
@@ -100,9 +100,9 @@ public class ColorPickerHDRIntensity : MonoBehaviour
     private float setIntensityValueGUIInside(float value)
     {
         value = Mathf.Clamp(value, -10, 10f);
-        slider.value = value;
+        slider.SetValueWithoutNotify(value);
         // The "F" format gives two decimals, e.g. 1.5 becomes "1.50".
-        valueField.text = value.ToString("F");
+        valueField.SetTextWithoutNotify(value.ToString("F"));
         return value;
     }
 

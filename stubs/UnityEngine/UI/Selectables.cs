@@ -162,19 +162,17 @@ namespace UnityEngine.UI
         public void MoveTextEnd(bool shift) { m_Caret = m_Text.Length; if (!shift) m_Anchor = m_Caret; }
 
         /// <summary>Setting the text raises onValueChanged and updates the text graphic, as typing does.</summary>
-        public string text
+        public string text { get => m_Text; set => SetText(value, true); }
+        public void SetTextWithoutNotify(string input) => SetText(input, false);
+        void SetText(string value, bool sendCallback)
         {
-            get => m_Text;
-            set
-            {
-                value = value ?? "";
-                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
-                if (m_Text == value) return;
-                m_Text = value;
-                if (textComponent != null) textComponent.text = value;
-                if (placeholder != null) placeholder.enabled = value.Length == 0;
-                onValueChanged.Invoke(value);
-            }
+            value = value ?? "";
+            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
+            if (m_Text == value) return;
+            m_Text = value;
+            if (textComponent != null) textComponent.text = value;
+            if (placeholder != null) placeholder.enabled = value.Length == 0;
+            if (sendCallback) onValueChanged.Invoke(value);
         }
     }
 }

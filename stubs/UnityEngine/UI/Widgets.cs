@@ -32,6 +32,7 @@ namespace UnityEngine.UI
         public float minValue { get => m_Min; set { m_Min = value; Set(m_Value, true); } }
         public float maxValue { get => m_Max; set { m_Max = value; Set(m_Value, true); } }
         public virtual float value { get => m_Value; set => Set(value, true); }
+        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         protected virtual void Set(float input, bool sendCallback)
         {
             var v = Mathf.Clamp(input, Math.Min(m_Min, m_Max), Math.Max(m_Min, m_Max));
