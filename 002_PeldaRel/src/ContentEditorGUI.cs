@@ -98,6 +98,11 @@ public class ContentEditorGUI : MonoBehaviour, IPointerDownHandler, IDragHandler
        {
            sizeDelta.x = position - Rect.anchoredPosition.x;
        }
+       var Min = 5;
+       if (sizeDelta.x < Min)
+       {
+           sizeDelta.x = Min;
+       }
        Rect.sizeDelta = sizeDelta;
        OnSizeChanged?.Invoke(Rect.sizeDelta);
     }
@@ -204,6 +209,7 @@ public class ContentEditorGUI : MonoBehaviour, IPointerDownHandler, IDragHandler
         else
         {
             // singleClickCheck runs for up to 0.1 s and ends once doubleClickCheckTime is zero.
+            doubleClickCheckTime = Time.time + 0.1f;
             CoroutineProcessor.Begin(singleClickCheck(), "");
         }
     }
@@ -286,7 +292,7 @@ public class ContentEditorGUI : MonoBehaviour, IPointerDownHandler, IDragHandler
         downButton = eventData.button;
         downAnchor = Rect.anchoredPosition;
         downSize = Rect.sizeDelta;
-        pointerDownCheck = Time.time;
+        pointerDownCheck = Time.time + UserInputUtility.ClickTimeSpan;
     }
     /// <summary>
     /// SETCLICK RESULT
