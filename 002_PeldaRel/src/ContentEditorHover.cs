@@ -41,7 +41,8 @@ public class ContentEditorHover:MonoBehaviour {
 	/// </summary>
 	internal void UpdateState(Timeline_Clip clip,bool hovered, TimelineGraphicState state){
 		if(lastActived && lastActived.State.isDraging){
-			latestMarkAsActived=clip;
+			if(hovered) latestMarkAsActived=clip;
+			else if(latestMarkAsActived==clip) latestMarkAsActived=null;
 			return;
 		}
 		TryUpdateGraphicState(hovered,clip.transform);
