@@ -744,9 +744,9 @@ public class DownloadMgr
                             };
                             if (que.localCache && que.url.StartsWith("http"))
                             {
-                                // When this path fails partway, it can have already called
-                                // OnFinished with the cached texture, and the retry may call it
-                                // again.
+                                // When this path fails partway after it has already called
+                                // OnFinished with the cached texture, it reports success so no
+                                // retry runs.
                                 yield return AsyncDownloadT2dFromLocalUrl(que, surev);// sucess 会变化
                             }
                             else
@@ -804,6 +804,7 @@ public class DownloadMgr
 
             // If a cached file exists, the caller is given it first, and the url is still
             // downloaded again to refresh the file.
+            var delivered = false;
             if (System.IO.File.Exists(file))
             {
                 var req = UnityWebRequestTexture.GetTexture(file);
@@ -811,17 +812,22 @@ public class DownloadMgr
                 if (string.IsNullOrEmpty(req.error))
                 {
                     Program.SafeRun(que.OnFinished, DownloadHandlerTexture.GetContent(req), "安全运行的时候发生了错误");
+                    delivered = true;
                 }
             }
 
+            var tmpfile = file + ".part";
             var request = new UnityWebRequest(que.url);
-            // The download overwrites the cached file in place, but no meta is written here, so
-            // TestCacheFile only reports the file once some other path has written a meta for it.
-            request.downloadHandler = new DownloadHandlerFile(file);
+            // The download replaces the cached file only once it completes, but no meta is written
+            // here, so TestCacheFile only reports the file once some other path has written a meta for it.
+            request.downloadHandler = new DownloadHandlerFile(tmpfile);
             yield return request.SendWebRequest();
 
             if (string.IsNullOrWhiteSpace(request.error))
             {
+                request.Dispose();
+                System.IO.File.Delete(file);
+                System.IO.File.Move(tmpfile, file);
                 var req = UnityWebRequestTexture.GetTexture(file);
                 yield return req.SendWebRequest();
                 if (string.IsNullOrEmpty(req.error))
@@ -836,7 +842,11 @@ public class DownloadMgr
                     yield break;
                 }
             }
-            surev(false);
+            if (delivered)
+            {
+                testRemoveDownloading(que.url);
+            }
+            surev(delivered);
         }
 
         /// <summary>
@@ -894,14 +904,20 @@ public class DownloadMgr
                             // web.error 为空 但是
                             // error : unable to read next DEFLATE block
                             // 7 的内容都是 web.isNetworkError 空.
-                            if (webrequest.isHttpError || webrequest.isNetworkError)
+                            if (webrequest.isHttpError)
+                            {
+                                testRemoveDownloading(que.url);
+                                OnErrorDownloadBundle(que);
+                                break;
+                            }
+                            if (webrequest.isNetworkError)
                             {
                                 EvravelDebug.Tips("目前内容可以重试, 且频率不高,暂时不对外输出日志");
                                 yield return new WaitForSeconds(5);
                                 continue;
                             }
-                            // The url stays in the downloading list for every retry and is removed
-                            // only once a usable response arrives.
+                            // The url stays in the downloading list for every network-error retry;
+                            // an HTTP error ends the request above with OnFinished(null).
                             testRemoveDownloading(que.url);
                             Program.SafeRun(que.OnFinished, webrequest.downloadHandler.data, "安全运行的时候发生了错误");
                             break;
