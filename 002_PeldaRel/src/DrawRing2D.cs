@@ -18,16 +18,16 @@ public class DrawRing2D : MonoBehaviour {
 		float angle = 0f;
 		float angleStep = 2 * Mathf.PI / segments;
 
-		// 按内半径设置圆环顶点
+		// 按内外半径的中间值设置圆环顶点
 		for (int i = 0; i <= segments; i++) {
 			// With Sin for x and Cos for y, the ring starts at the top and runs clockwise.
-			float x = Mathf.Sin(angle) * innerRadius;
-			float y = Mathf.Cos(angle) * innerRadius;
+			float x = Mathf.Sin(angle) * (innerRadius + outerRadius) / 2;
+			float y = Mathf.Cos(angle) * (innerRadius + outerRadius) / 2;
 			lineRenderer.SetPosition(i, new Vector3(x, y, 0));
 			angle += angleStep;
 		}
 
-		// The width is half of the radial gap; radii 2 and 3 give 0.5.
-		lineRenderer.widthMultiplier = (outerRadius - innerRadius)/2;
+		// The width is the radial gap; radii 2 and 3 give 1.
+		lineRenderer.widthMultiplier = (outerRadius - innerRadius);
 	}
 }
