@@ -185,7 +185,7 @@ public class Editor3D_3DSceneEditor : editorbase
         // With no root, InitEditorDetails would dereference a null root.
         if (!root)
         {
-            InitEditorDetails();
+            return Enumerable.Empty<IVisionRaycastObject>();
         }
 
 
