@@ -57,9 +57,17 @@ public class EditorView_Normal : editorbase
         vctmb.transform.position = getTargetTransform().position;
         vctmb.transform.rotation = getTargetTransform().rotation;
         Ray ray = new Ray(vctmb.position, vctmb.forward);
-        // The ray is walked a distance equal to the height, which lands on the y=0 plane only when
-        // looking straight down.
-        viewCenter = ray.GetPoint(vctmb.transform.position.y);
+        // The ray is intersected with the y=0 plane; if it does not meet the plane, the ray is walked
+        // a distance equal to the height.
+        Plane groundPlane = new Plane(Vector3.up, Vector3.zero);
+        if (groundPlane.Raycast(ray, out float enter))
+        {
+            viewCenter = ray.GetPoint(enter);
+        }
+        else
+        {
+            viewCenter = ray.GetPoint(vctmb.transform.position.y);
+        }
     }
 
     public void UpdateDestinate()
