@@ -172,7 +172,10 @@ namespace Evravel
             var _hue = col.GetHue() / 360f;
             var _saturation = col.GetSaturation();
             var _brightness= col.GetBrightness();
-            m_Color = Color.HSVToRGB(_hue, _saturation, _brightness);
+            // GetSaturation and GetBrightness are HSL values; convert them to HSV for Unity.
+            var _value = _brightness + _saturation * Mathf.Min(_brightness, 1f - _brightness);
+            var _hsvSaturation = _value <= 0f ? 0f : 2f * (1f - _brightness / _value);
+            m_Color = Color.HSVToRGB(_hue, _hsvSaturation, _value);
             m_isColorDataDirty = true;
         }
 
