@@ -46,5 +46,5 @@ public class Evravel3DObjectResourceUnit : EvravelAssetPanelClip
     /// <summary>
     /// A horizontal plane through the world origin with an upward normal.
     /// </summary>
-    internal static UnityEngine.Plane ground = new UnityEngine.Plane(UnityEngine.Vector3.zero, UnityEngine.Vector3.up);
+    internal static UnityEngine.Plane ground = new UnityEngine.Plane(UnityEngine.Vector3.up, UnityEngine.Vector3.zero);
 }
