@@ -119,9 +119,8 @@ namespace ExAsset
         }
 
         /// <summary>
-        /// Size is read from rect.size, the drawn size, but written back as sizeDelta. The two only
-        /// match when the anchors meet at a point, so under stretched anchors a single edit can
-        /// resize the object.
+        /// Size is read as sizeDelta and written back as sizeDelta, so editing one field leaves the
+        /// object's size as it was, under any anchors.
         /// </summary>
         void UpdateValueByReference()
         {
@@ -213,7 +212,7 @@ namespace ExAsset
 
         public Vector2 getSizeDelta()
         {
-            return this.rect.rect.size;
+            return this.rect.sizeDelta;
         }
 
         internal void SetAnchorPosition(Vector2 value)
