@@ -109,6 +109,7 @@ namespace ExAsset
         private void pickPointPositionChanged(Vector3 p)
         {
             this.reference.Value = p;
+            UpdateFields();
         }
 
         private void ValueChanged(float arg0)
