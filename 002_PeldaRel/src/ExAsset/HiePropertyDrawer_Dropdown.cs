@@ -36,7 +36,12 @@ namespace ExAsset
             // Options may be null. The list then stays empty and the caption falls back to the
             // default text.
             if (reference.Options != null)
+            {
                 dropdown.AddOptions(new List<string>(reference.Options));
+                int storedIndex = System.Array.IndexOf(reference.Options, reference.Value);
+                if (storedIndex >= 0)
+                    dropdown.SetValueWithoutNotify(storedIndex);
+            }
             TryUpdateCaptionsString();
         }
 

@@ -118,17 +118,15 @@ namespace UnityEngine.UI
         public Text captionText { get; set; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 
-        public int value
+        public int value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+        void Set(int value, bool sendCallback)
         {
-            get => m_Value;
-            set
-            {
-                var v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
-                if (m_Value == v) return;
-                m_Value = v;
-                RefreshShownValue();
-                onValueChanged.Invoke(v);
-            }
+            var v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
+            if (m_Value == v) return;
+            m_Value = v;
+            RefreshShownValue();
+            if (sendCallback) onValueChanged.Invoke(v);
         }
 
         /// <summary>Shows the chosen option's text in the caption.</summary>
