@@ -29,12 +29,14 @@ namespace ExAsset
         {
             // Range is set before the value so a value up to 360 is not clamped to the default
             // slider maximum.
+            slider.onValueChanged.RemoveListener(SliderValueChanged);
+            field.OnValueChanged.RemoveListener(FieldValueChanged);
             slider.minValue = 0;
             slider.maxValue = 360;
             slider.value = property.Value;
             field.Value = property.Value;
-            // Listeners are added after the initial values, so those writes do not reach the
-            // property, which is still unset.
+            // Listeners are added after the initial values, so those writes do not reach any
+            // property.
             slider.onValueChanged.AddListener(SliderValueChanged);
             field.OnValueChanged.AddListener(FieldValueChanged);
             reference = property;
