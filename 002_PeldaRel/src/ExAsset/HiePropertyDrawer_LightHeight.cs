@@ -45,6 +45,8 @@ namespace ExAsset
         
         public override void SetProperty(HieProperty_LightHeight property)
         {
+            slider.onValueChanged.RemoveListener(SliderValueChanged);
+            field.OnValueChanged.RemoveListener(FieldValueChanged);
             // Range is set before the value so values up to 180 are not clamped.
             slider.minValue = 0;
             slider.maxValue = 180;
