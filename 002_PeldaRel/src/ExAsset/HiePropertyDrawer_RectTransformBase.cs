@@ -43,6 +43,7 @@ namespace ExAsset
             if (graphicComponent)
                 graphicComponent.SetNativeSize();
 
+            sizeDeltaField.Value = reference.Value.sizeDelta;
             sizeDeltaField.SetDirty();
             OnValueChange();
         }
