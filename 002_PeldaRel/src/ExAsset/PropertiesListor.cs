@@ -35,14 +35,10 @@ namespace ExAsset
                     break;
 
                 case "Int32":
-                    // Get and Set are assigned before Value in this initializer. Setting Value
-                    // therefore runs the setter immediately and writes DefaultValue into the
-                    // target, which must be a boxed int.
                     property = new HieProperty_int
                     {
                         Get = () => { return (int)getter?.Invoke(); },
-                        Set = (val) => setter(val),
-                        Value = (int)dat.DefaultValue
+                        Set = (val) => setter(val)
                     };
                     break;
                 case nameof(Vector3):
