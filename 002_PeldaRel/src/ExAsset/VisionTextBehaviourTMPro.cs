@@ -144,7 +144,11 @@ namespace ExAsset
 
             TextData.Text = txtComponent.text;
             TextData.FontSize = txtComponent.fontSize;
-            VisionFontCenter.GetFontRefer(txtComponent.font.sourceFontFile);
+            // A font not built from a file (the default font shown when the referred file is
+            // missing) has no reference; the stored one is kept then.
+            var fontRefer = VisionFontCenter.GetFontRefer(txtComponent.font.sourceFontFile);
+            if (!string.IsNullOrEmpty(fontRefer))
+                TextData.FontRefer = fontRefer;
             TextData.FontName = txtComponent.font.name;
             TextData.FontStyle = (int)txtComponent.fontStyle;
             TextData.Alignment = (int)txtComponent.alignment;
