@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using FFMPEG.Helper;
 
@@ -68,11 +69,11 @@ public static class FFmpegLogAnalyzer
         {
             var strs = content.Split(new char[] { ':' });
 
-            // float.Parse uses the current culture, so the decimal separator depends on the
-            // locale.
-            float h = float.Parse(strs[0]);
-            float m = float.Parse(strs[1]);
-            float s = float.Parse(strs[2]);
+            // float.Parse uses the invariant culture, so the decimal separator is always a dot
+            // whatever the locale.
+            float h = float.Parse(strs[0], CultureInfo.InvariantCulture);
+            float m = float.Parse(strs[1], CultureInfo.InvariantCulture);
+            float s = float.Parse(strs[2], CultureInfo.InvariantCulture);
 
             float res = h * 3600 + m * 60 + s;
             return res;
