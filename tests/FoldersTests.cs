@@ -183,6 +183,13 @@ public class FFmpegRunTests : IClassFixture<FFmpegRunFixture>, IDisposable
         // the accelerators are listed without ffmpeg's heading
         var accels = FFMPEG_Util.TryReadFFmpegHardwareFeatures();
         Assert.DoesNotContain(accels, a => a.StartsWith("Hardware") || a != a.Trim());
+        // a report longer than the pipe holds (400 tags) is read while ffmpeg writes it
+        var tags = Path.Combine(fx.Dir, "tags.txt");
+        File.WriteAllLines(tags, new[] { ";FFMETADATA1" }.Concat(Enumerable.Range(0, 400).Select(i => $"k{i}=" + new string('a', 250))));
+        var tagged = Path.Combine(fx.Dir, "tagged.mkv");
+        Process.Start(new ProcessStartInfo("/usr/bin/ffmpeg", $"-loglevel error -i \"{fx.Video}\" -i \"{tags}\" -map_metadata 1 -c copy \"{tagged}\"") { UseShellExecute = false }).WaitForExit();
+        var read = System.Threading.Tasks.Task.Run(() => FFMPEG_Util.TryParseVideoMeta(tagged, out _));
+        Assert.True(read.Wait(TimeSpan.FromSeconds(60)) && read.Result);
     }
 
     [Fact]

@@ -205,6 +205,7 @@ namespace FFmpegWrapper
 
             Action af_processing = () =>
             {
+                logProcess ??= (string cmd_log) => { };
                 if (logProcess != null)
                 {
                     // stderr and stdout are drained on separate tasks so that neither pipe fills
@@ -307,11 +308,12 @@ namespace FFmpegWrapper
             {
                 var process = create_ffmpeg_example_process(cmd);
                 process.Start();
-                process.WaitForExit();
+                var errorTask = process.StandardError.ReadToEndAsync();
 
-                // Output is read only after exit, so log and error hold the complete text.
+                // Both streams are read to their end, so log and error hold the complete text.
                 log = process.StandardOutput.ReadToEnd();
-                error = process.StandardError.ReadToEnd();
+                error = errorTask.Result;
+                process.WaitForExit();
 
             }
             catch (Exception ex)
