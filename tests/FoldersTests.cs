@@ -102,7 +102,7 @@ public class FFmpegCommandTests
     public void DownResolutionChainsItsFiltersAndPutsTheHardwareDecoderBeforeTheInput()
     {
         var one = new Args { InputFilePath = "in.mp4", OutputFilePath = "out.mp4", Width = 640, Height = 360 };
-        Assert.Equal("-hide_banner -i \"in.mp4\" -vf \"[0:v]scale=640:360[scaled]\" -y \"out.mp4\"", one.CompleteFFmpegCMD());
+        Assert.Equal("-hide_banner -i \"in.mp4\" -vf \"[0:v]scale=640:360[scaled]\" -b:v 1000k -b:a 128k -ar 44100 -y \"out.mp4\"", one.CompleteFFmpegCMD());
 
         var mark = Path.GetTempFileName();
         try
@@ -116,7 +116,7 @@ public class FFmpegCommandTests
             };
             Assert.Equal("-hwaccel cuda -c:v h264_cuvid -hide_banner -i \"in.mp4\" -i \"" + mark + "\""
                 + " -filter_complex \"[0:v]scale=640:360[scaled];[scaled]crop=320:200:4:8[cropped];[cropped][1:v]overlay=10:main_h-overlay_h-10[watermark]\""
-                + " -map \"[watermark]\" -c:v h264_nvenc -y \"out.mp4\"", chain.CompleteFFmpegCMD());
+                + " -map \"[watermark]\" -map 0:a? -c:v h264_nvenc -b:v 1000k -b:a 128k -ar 44100 -y \"out.mp4\"", chain.CompleteFFmpegCMD());
             // a watermark file that is missing is left out
             chain.Watermark.FileName = mark + ".missing";
             Assert.DoesNotContain("overlay", chain.CompleteFFmpegCMD());

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace FFmpegWrapper
@@ -146,9 +147,9 @@ namespace FFmpegWrapper
             // 添加缩放滤镜
             if (Width != null)
             {
-                // Height may still be null here, which gives "scale=640:" with nothing after the
-                // colon; only Width switches the filter on.
-                vfCmd.Add($"{currentStreamLabel}scale={Width}:{Height}[scaled]");
+                // A null Height is written as -2 so FFmpeg keeps the aspect ratio (rounded to the
+                // even height that the h264 encoders need); only Width switches the filter on.
+                vfCmd.Add($"{currentStreamLabel}scale={Width}:{Height ?? -2}[scaled]");
                 currentStreamLabel = "[scaled]";
             }
 
@@ -177,27 +178,51 @@ namespace FFmpegWrapper
             }
 
 
-            // A single filter still carries its "[0:v]" and output labels. Two or more are joined
-            // with ';' and the output must be mapped by its last label, otherwise FFmpeg picks its
-            // own stream.
-            if (vfCmd.Count == 1)
+            // A single one-input filter still carries its "[0:v]" and output labels. Two or more,
+            // or the two-input watermark overlay, are joined with ';' into -filter_complex and the
+            // output must be mapped by its last label, otherwise FFmpeg picks its own stream.
+            if (vfCmd.Count == 1 && currentStreamLabel != "[watermark]")
             {
                 // 添加-vf参数
                 commandBuilder.Add($"-vf \"{vfCmd[0]}\"");
             }
-            else if (vfCmd.Count > 1)
+            else if (vfCmd.Count >= 1)
             {
                 // 添加-filter_complex参数和-map参数
                 commandBuilder.Add($"-filter_complex \"{string.Join(";", vfCmd)}\"");
-                // This maps only the filtered video, so audio is not selected through this map.
+                // The filtered video is mapped by its label, and any audio of the first input with it.
                 commandBuilder.Add($"-map \"{currentStreamLabel}\"");
+                commandBuilder.Add("-map 0:a?");
             }
 
             // add video encorder
             if (will_use_hwaccels && TryGetHwaccelsEncoder(out string encoder))
             {
-                // Fps, bitrates, sample rate and HasAudio are not emitted by this builder.
                 commandBuilder.Add($"-c:v {encoder}");
+            }
+
+            if (Fps != null)
+            {
+                commandBuilder.Add($"-r {Fps.Value.ToString(CultureInfo.InvariantCulture)}");
+            }
+            if (VideoBitrate > 0)
+            {
+                commandBuilder.Add($"-b:v {VideoBitrate}k");
+            }
+            if (HasAudio)
+            {
+                if (AudioBitrate > 0)
+                {
+                    commandBuilder.Add($"-b:a {AudioBitrate}k");
+                }
+                if (SampleRate > 0)
+                {
+                    commandBuilder.Add($"-ar {SampleRate}");
+                }
+            }
+            else
+            {
+                commandBuilder.Add("-an");
             }
 
             // "-y" overwrites an existing output without asking.
@@ -229,7 +254,7 @@ namespace FFmpegWrapper
             }
             if (Fps != null)
             {
-                commandBuilder.Add($"-r {Fps}");
+                commandBuilder.Add($"-r {Fps.Value.ToString(CultureInfo.InvariantCulture)}");
             }
 
             if (VideoBitrate > 0)
@@ -404,7 +429,8 @@ namespace FFmpegWrapper
             string pos_str = FFmpegFilterGenerator.GetAlignmentString(Alignment, XOffset, YOffset);
             // Uses the "[in]"/"[out]" labels of a simple -vf chain, which do not fit the labelled
             // chain built by Complete.
-            return $"movie='{safe_filename}',scale=iw*{Scale}:ih*{Scale}[watermark]; [in][watermark] overlay={pos_str} [out]";
+            string scaleText = Scale.ToString(CultureInfo.InvariantCulture);
+            return $"movie='{safe_filename}',scale=iw*{scaleText}:ih*{scaleText}[watermark]; [in][watermark] overlay={pos_str} [out]";
         }
 
         public override string Complete(out string filter_str, string entry)
@@ -416,9 +442,10 @@ namespace FFmpegWrapper
                 // A null Input gives an empty label, so scale reads from whatever input FFmpeg
                 // links by default.
                 filter_str = $"{Input??""}";
-                // Scale is written with the current culture's decimal separator, so 0.5 can become
-                // "0,5" under some locales.
-                filter_str+= $"scale=iw*{Scale}:ih*{Scale}[scaled_watermark];";
+                // Scale is written with the invariant culture's decimal separator, so 0.5 stays
+                // "0.5" under every locale.
+                string scaleText = Scale.ToString(CultureInfo.InvariantCulture);
+                filter_str+= $"scale=iw*{scaleText}:ih*{scaleText}[scaled_watermark];";
                 filter_str+= $"{entry}";
                 filter_str+= $"[scaled_watermark]overlay={positionFFmpegString}{outputStreamLabel}";
 
@@ -444,7 +471,7 @@ namespace FFmpegWrapper
             string safeWatermarkFileName = watermarkArgs.GetSafeWatermarkFileName();
 
             // Calculate the scaled and position values from watermarkargs
-            float scale = watermarkArgs.Scale;
+            string scale = watermarkArgs.Scale.ToString(CultureInfo.InvariantCulture);
             int x_offset = watermarkArgs.XOffset;
             int y_offset = watermarkArgs.YOffset;
             string pos_str = GetAlignmentString(watermarkArgs.Alignment, x_offset, y_offset);
