@@ -357,10 +357,9 @@ internal class FileBrowserUtilPrivate
     {
         var appName = "万彩3D";
         var defaultName = "新建" + appName + "项目";
-        // The result is read without a null check, unlike SelectOutputFile, which returns an empty
-        // string when the panel gives back null.
+        // Like SelectOutputFile, an empty string is returned when the panel gives back null.
         var paths = StandaloneFileBrowser.SaveFilePanel("保存" + appName + "项目", "",defaultName, new ExtensionFilter[] { visionSceneFile });
-        return paths.Name;
+        return paths?.Name ?? string.Empty;
     }
 
     public static string SaveNewStaticSceneVMap()
@@ -373,7 +372,7 @@ internal class FileBrowserUtilPrivate
         var filter = new ExtensionFilter(ext, "vmap");
 
         var paths = StandaloneFileBrowser.SaveFilePanel(title, "", defaultName, new ExtensionFilter[] { filter });
-        return paths.Name;
+        return paths?.Name ?? string.Empty;
     }
 
     public static string SaveNewStaticScene()
@@ -386,7 +385,7 @@ internal class FileBrowserUtilPrivate
         var filter = new ExtensionFilter(defaultName, "json");
 
         var paths = StandaloneFileBrowser.SaveFilePanel(title, "", defaultName, new ExtensionFilter[] { filter });
-        return paths.Name;
+        return paths?.Name ?? string.Empty;
     }
 
     public static string SelectOutputFile(string type = "mp4")
