@@ -105,8 +105,8 @@ public class HiePropertties_SubtitleDrawerClip : GridLayoutChildCustom, IRecycla
         Player.Seek(reference.start);
         var stopTime = reference.end;
         EvravelDebug.LogWarning(string.Format("Preview start while {0} - {1}",reference.start,reference.end));
-        // Preview ends only when this callback runs and the player time has passed the end; the
-        // stop button runs the same check, so it does nothing before that time.
+        // Preview ends when this callback runs and the player time has passed the end; the
+        // stop button ends it at once.
         stopPreviewCallback = () =>
         {
             var res = Player.Time.time >= stopTime;
@@ -124,7 +124,8 @@ public class HiePropertties_SubtitleDrawerClip : GridLayoutChildCustom, IRecycla
 
     private void stopPlaySourceIfItExist()
     {
-        stopPreviewCallback?.Invoke();
+        stopPreviewCallback = null;
+        ResetPreviewClipStatus(false);
     }
 
     private void toSplitTTSByContentParagraph()
