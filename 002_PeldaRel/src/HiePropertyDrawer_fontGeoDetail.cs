@@ -169,12 +169,12 @@ public class HiePropertyDrawer_fontGeoDetail : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the font style flag is checked each frame; TextSpacingDirtyCheck is not called here, so
-    /// spacing toggles set a flag that nothing reads in this class.
+    /// Checks the font style flag and the spacing panel flag each frame.
     /// </summary>
     void Update()
     {
         FontStyleDirtyCheck();
+        TextSpacingDirtyCheck();
     }
 
     /// <summary>
