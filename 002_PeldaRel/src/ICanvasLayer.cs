@@ -143,7 +143,7 @@ public abstract class ICanvasLayer : MonoBehaviour, IPropertiesProvider
         }
         // Registration with Player and the editor comes after all items are in place.
         Player.RegisterObject(this.animator);
-        CanvasLayerEditor.Register(this);
+        CanvasLayerEditor?.Register(this);
     }
     protected virtual VisionTextBehaviour[] GetPrebuildingTexts()
     {
@@ -197,6 +197,8 @@ public abstract class ICanvasLayer : MonoBehaviour, IPropertiesProvider
     private void OnDestroy()
     {
         CanvasLayerEditor?.unRegister(this);
+        if (this.animator != null)
+            Player.UnRegisterObject(this.animator);
     }
     /// <summary>
     /// 用在激活时获取属性对象
@@ -280,14 +282,19 @@ public abstract class ICanvasLayer : MonoBehaviour, IPropertiesProvider
         {
             // Destroy takes effect at the end of the frame, so these objects remain in the
             // hierarchy until then.
+            this.Timeline.RemoveTimeline(img.timeline);
+            this.animator.RemoveAnimations(img.GetAnimatesFullList());
             Destroy(img.gameObject);
         }
         foreach (var txt in texts)
         {
+            this.Timeline.RemoveTimeline(txt.timeline);
+            this.animator.RemoveAnimations(txt.GetAnimatesFullList());
             Destroy(txt.gameObject);
         }
         images.Clear();
         texts.Clear();
+        SetTimelineDirty();
     }
 
     protected abstract void OnRestoreConfig();
