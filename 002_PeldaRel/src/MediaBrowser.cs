@@ -39,11 +39,11 @@ public class MediaBrowser : UIElement
 		var itemsize = prefab.Rect.rect.size;
 		// Columns fit whole items only; e.g. a 500-wide parent with 120-wide items gives 4 columns
 		// and 20 leftover.
-		var colums = (int)(windowsize / itemsize.x);
+		var colums = Mathf.Max(1, (int)(windowsize / itemsize.x));
 		var surplus = windowsize - colums * itemsize.x;
 		// Leftover width is shared between the gaps, e.g. 20 / 3 per gap; with a single column
-		// this divides by zero and the gap becomes infinite or NaN.
-		surplus /= colums - 1;
+		// there is no gap to share it.
+		surplus = colums > 1 ? surplus / (colums - 1) : 0;
 		var caret = Vector2.zero;
 
 		for (int i = 0; i < count; i++)
