@@ -152,15 +152,21 @@ public class NormalTransformAnimate : IPlayableObject
 		if (delta + ROTATE_DURATION < interval)
 		{
 			face_to.Normalize();
-			target.rotation = quaternion.LookRotation(face_to, Vector3.up);
+			if (face_to != Vector3.zero)
+				target.rotation = quaternion.LookRotation(face_to, Vector3.up);
 		}
 		else
 		{
 			var waiting = interval - delta;
 			waiting /= ROTATE_DURATION;
 			waiting = 1 - Mathf.Clamp01(waiting);
-			quaternion quater_old_face = quaternion.LookRotation(face_to, Vector3.up);
-			quaternion quater_will_face = quaternion.LookRotation(destinate_face_to.normalized, Vector3.up);
+			// A zero direction has no heading, so the current facing is kept for it.
+			quaternion quater_old_face = face_to != Vector3.zero
+				? quaternion.LookRotation(face_to.normalized, Vector3.up)
+				: (quaternion)target.rotation;
+			quaternion quater_will_face = destinate_face_to != Vector3.zero
+				? quaternion.LookRotation(destinate_face_to.normalized, Vector3.up)
+				: quater_old_face;
 			target.rotation = Quaternion.Lerp(quater_old_face, quater_will_face, waiting);
 		}
 	}
