@@ -53,8 +53,8 @@ namespace Obsolute
         public static bool Optimize = false;
 
         /// <summary>
-        /// Used as the vertex-count limit per mesh. The same value also bounds the random suffix
-        /// used in unnamed mesh names.
+        /// Meshes with this many vertices or more take 32-bit indices. The same value also bounds
+        /// the random suffix used in unnamed mesh names.
         /// </summary>
         public const int MeshVertCountEdge = 65535;
 
@@ -91,7 +91,7 @@ namespace Obsolute
 
             Mesh mesh = new Mesh();
             // Meshes below the limit are filled in directly, for example 1,200 vertices. At 65,535
-            // or more, control goes to the split branch.
+            // or more, the mesh switches to 32-bit indices so that it can hold them all.
             if (MeshVertCountEdge > collected.vertices.Length)
             {
                 mesh.Clear();
@@ -100,26 +100,10 @@ namespace Obsolute
             }
             else
             {
-                // Rounds the part count up. For 70,000 vertices, 70000 / 65535 = 1 with a
-                // remainder, so there are 2 parts.
-                int meshCount = collected.vertices.Length / MeshVertCountEdge;
-
-                if (collected.vertices.Length % MeshVertCountEdge != 0)
-                {
-                    meshCount += 1;
-                }
-                var meshes = new Mesh[meshCount];
-                var combineInstance = new CombineInstance[meshCount];
-
-                for (int i = 0; i < meshCount; i++)
-                {
-                    Mesh _mesh = new Mesh();
-                    int copyStart = i * MeshVertCountEdge;
-                    Vector3[] vertexs = new Vector3[MeshVertCountEdge];
-                    collected.vertices.CopyTo(vertexs, copyStart);
-                    _mesh.vertices = vertexs;
-                    _mesh.SetTriangles(collected.triangles, 0, true);
-                }
+                mesh.Clear();
+                mesh.indexFormat = IndexFormat.UInt32;
+                mesh.vertices = collected.vertices;
+                mesh.SetTriangles(collected.triangles, 0, true);
             }
 
             // Normals and UVs are applied to the outer mesh in both branches.
