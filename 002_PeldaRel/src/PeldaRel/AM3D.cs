@@ -113,7 +113,7 @@ namespace PeldaRel
 
             // The original arguments, minus the executable path, are kept. The new ones are
             // appended after them.
-            var command = string.Join(" ", Environment.GetCommandLineArgs().Skip(1));
+            var command = string.Join(" ", Environment.GetCommandLineArgs().Skip(1).Select(QuoteForCmd));
 
             var prefixArg = $"{command} {string.Join(" ", newArgs)}".Trim();
 
@@ -135,6 +135,13 @@ namespace PeldaRel
             // The process is killed right after the relaunch is scheduled. Nothing after this call
             // in the caller runs.
             System.Diagnostics.Process.GetCurrentProcess().Kill();
+        }
+
+        private static string QuoteForCmd(string arg)
+        {
+            var quoted = "\"" + System.Text.RegularExpressions.Regex.Replace(arg, @"(\\*)(""|$)",
+                m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Value == "\"" ? "\\\"" : "")) + "\"";
+            return System.Text.RegularExpressions.Regex.Replace(quoted, @"[()%!^""<>&|]", "^$0");
         }
 
         bool testPassed(string[] args)
