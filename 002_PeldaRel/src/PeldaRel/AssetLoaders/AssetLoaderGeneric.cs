@@ -499,7 +499,8 @@ namespace PeldaRel.AssetLoaders
                 name = prefferName,
                 onError = onerror,
                 onException = onexcept,
-                onFinished = onFinished
+                onFinished = onFinished,
+                onProgressed = onProgress
             };
         }
 
