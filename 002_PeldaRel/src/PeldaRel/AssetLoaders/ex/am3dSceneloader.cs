@@ -63,8 +63,8 @@ namespace PeldaRel.AssetLoaders.ex
 
         internal void Deploy(SceneConfiguration conf)
         {
-            Reference = conf;
             UnloadSceneIfLoaded();
+            Reference = conf;
             var gado =  conf.GetPrefab();
             if (!gado)
             {
@@ -315,7 +315,7 @@ namespace PeldaRel.AssetLoaders.ex
                 MeshFilter filter = renderers[i].GetComponent<MeshFilter>();
                 // Unreadable meshes are skipped because a mesh collider cannot be built from them
                 // at runtime.
-                if (filter && filter.sharedMesh.isReadable)
+                if (filter && filter.sharedMesh && filter.sharedMesh.isReadable)
                 {
                     try
                     {
