@@ -379,6 +379,8 @@ namespace PeldaRel.Audio
                 Process process = new Process();
                 process.StartInfo = proc;
                 process.Start();
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 while (!process.HasExited)
                 {
                     System.Threading.Thread.Sleep(10);
@@ -477,12 +479,14 @@ namespace PeldaRel.Audio
                         else
                         {
                             Debug.Log("Unkow exception." + process.ExitCode);
+                            CoroutineProcessor.Begin(() => callBack?.Invoke(null), 0);
                         }
                     }
                     catch (Exception e)
                     {
                         Debug.LogError("意料之外的错误");
                         Debug.LogError(e.ToString());
+                        CoroutineProcessor.Begin(() => callBack?.Invoke(null), 0);
                     }
                 });
             }
@@ -497,8 +501,8 @@ namespace PeldaRel.Audio
         static string GetRandonString(int v,bool upper = false)
         {
             string st = "abcdef0123456789";
-            // Seeded from the clock, so two calls within the same tick produce the same string.
-            System.Random a = new System.Random((int)(DateTime.Now.Ticks % int.MaxValue));
+            // Seeded from a new Guid, so calls within the same tick still get different strings.
+            System.Random a = new System.Random(Guid.NewGuid().GetHashCode());
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < v; i++)
             {
