@@ -124,11 +124,10 @@ namespace PeldaRel.Audio
         internal IEnumerator ImportSavedAudio(SoundClip clip)
         {
             string filePath;
-            // The md5 lookup takes priority over the stored path. If the lookup fails, filePath
-            // keeps whatever value the call leaves in it.
-            if (!string.IsNullOrWhiteSpace(clip.md5))
-                AssetDatabase.CurrentScene.tryGetResource(clip.md5, out _, out filePath);
-            else
+            // The md5 lookup takes priority over the stored path. If the lookup fails, the
+            // stored path is used.
+            if (string.IsNullOrWhiteSpace(clip.md5) ||
+                !AssetDatabase.CurrentScene.tryGetResource(clip.md5, out _, out filePath))
                 filePath = clip.ReferenceSoundFile;
             if (clip.type == AudioType.UNKNOWN)
                 clip.type = AudioType.MPEG;
