@@ -16,71 +16,84 @@ namespace PeldaRel.Audio.NAudioExtens
         {
             // 创建 MixingSampleProvider
             var mixingSampleProvider = new MixingSampleProvider(WaveFormat.CreateIeeeFloatWaveFormat(44100, 2));
-
-            // 遍历每个音频选项
-            foreach (var audioOptions in audioOptionsList)
+            var readers = new List<AudioFileReader>();
+            try
             {
-                // 读取音频文件
-                var audioFile = new AudioFileReader(audioOptions.filename);
-                var audioSampleProvider = audioFile.ToSampleProvider();
-
-                // Only a positive offset adds leading silence. Zero or a negative value leaves the
-                // clip starting at time zero.
-                if (audioOptions.offset > 0)
+                // 遍历每个音频选项
+                foreach (var audioOptions in audioOptionsList)
                 {
-                    audioSampleProvider = new OffsetSampleProvider(audioSampleProvider)
+                    // 读取音频文件
+                    var audioFile = new AudioFileReader(audioOptions.filename);
+                    readers.Add(audioFile);
+                    var audioSampleProvider = audioFile.ToSampleProvider();
+
+                    // 如果设置了淡入，才创建淡入效果
+                    if (audioOptions.fadein > 0)
                     {
-                        DelayBy = TimeSpan.FromSeconds(audioOptions.offset)
-                    };
-                }
-                // This wraps the delayed provider, so the Take length also counts the delay. For
-                // example, a 2 s offset with a 5 s duration gives 2 s of silence and then 3 s of
-                // audio.
-                if (audioOptions.duration > 0)
-                {
-                    audioSampleProvider = new OffsetSampleProvider(audioSampleProvider)
+                        // The fade-in wraps the clip itself, before any leading silence, so it starts
+                        // with the sound and lasts the fadein seconds.
+                        var fadeInProvider = new FadeInOutSampleProvider(audioSampleProvider);
+                        fadeInProvider.BeginFadeIn(audioOptions.fadein * 1000);
+                        audioSampleProvider = fadeInProvider;
+                    }
+
+                    // Only a positive offset adds leading silence. Zero or a negative value leaves the
+                    // clip starting at time zero.
+                    if (audioOptions.offset > 0)
                     {
-                        Take = TimeSpan.FromSeconds(audioOptions.duration)
-                    };
-                }
-                // 如果设置了淡入，才创建淡入效果
-                if (audioOptions.fadein > 0)
-                {
-                    // The fade provider is created without starting a fade, so the fadein seconds
-                    // are not applied here.
-                    audioSampleProvider = new FadeInOutSampleProvider(audioSampleProvider);
+                        audioSampleProvider = new OffsetSampleProvider(audioSampleProvider)
+                        {
+                            DelayBy = TimeSpan.FromSeconds(audioOptions.offset)
+                        };
+                    }
+                    // This wraps the delayed provider, so the Take length also counts the delay. For
+                    // example, a 2 s offset with a 5 s duration gives 2 s of silence and then 3 s of
+                    // audio.
+                    if (audioOptions.duration > 0)
+                    {
+                        audioSampleProvider = new OffsetSampleProvider(audioSampleProvider)
+                        {
+                            Take = TimeSpan.FromSeconds(audioOptions.duration)
+                        };
+                    }
+                    // 如果设置了淡出，才创建淡出效果
+                    if (audioOptions.fadeout > 0)
+                    {
+                        audioSampleProvider = new FadeInOutSampleProvider(audioSampleProvider);
+                    }
+
+                    // A volume of 1 skips the wrapper because the gain would leave the samples
+                    // unchanged.
+                    if (audioOptions.volume != 1)
+                    {
+                        var volumeSampleProvider = new VolumeSampleProvider(audioSampleProvider) { Volume = audioOptions.volume};
+                        audioSampleProvider = volumeSampleProvider;
+                    }
+
+                    // Speed is applied as a pitch factor, so the clip's length stays the same and only
+                    // its pitch changes.
+                    if (audioOptions.speed != 1)
+                    {
+                        var shiftedProvider = new SmbPitchShiftingSampleProvider(audioSampleProvider)
+                        { PitchFactor = audioOptions.speed};
+                        audioSampleProvider = shiftedProvider;
+                    }
+
+                    // 添加处理后的音频到 MixingSampleProvider
+                    mixingSampleProvider.AddMixerInput(audioSampleProvider);
                 }
 
-                // 如果设置了淡出，才创建淡出效果
-                if (audioOptions.fadeout > 0)
-                {
-                    audioSampleProvider = new FadeInOutSampleProvider(audioSampleProvider);
-                }
-
-                // A volume of 1 skips the wrapper because the gain would leave the samples
-                // unchanged.
-                if (audioOptions.volume != 1)
-                {
-                    var volumeSampleProvider = new VolumeSampleProvider(audioSampleProvider) { Volume = audioOptions.volume};
-                    audioSampleProvider = volumeSampleProvider;
-                }
-
-                // Speed is applied as a pitch factor, so the clip's length stays the same and only
-                // its pitch changes.
-                if (audioOptions.speed != 1)
-                {
-                    var shiftedProvider = new SmbPitchShiftingSampleProvider(audioSampleProvider)
-                    { PitchFactor = audioOptions.speed};
-                    audioSampleProvider = shiftedProvider;
-                }
-
-                // 添加处理后的音频到 MixingSampleProvider
-                mixingSampleProvider.AddMixerInput(audioSampleProvider);
+                // 将 MixingSampleProvider 写入输出文件
+                WaveFileWriter.CreateWaveFile(outputFilePath,
+                    mixingSampleProvider.ToWaveProvider());
             }
-
-            // 将 MixingSampleProvider 写入输出文件
-            WaveFileWriter.CreateWaveFile(outputFilePath,
-                mixingSampleProvider.ToWaveProvider());
+            finally
+            {
+                foreach (var reader in readers)
+                {
+                    reader.Dispose();
+                }
+            }
         }
     }
 }
