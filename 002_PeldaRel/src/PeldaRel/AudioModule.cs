@@ -292,13 +292,14 @@ namespace PeldaRel
             {
                 audioType = AudioClipUtil.ExtensionToAudioType(extension);
             }
+            var loadPath = filename;
             if (filename.Contains("+"))
             {
                 var tempPath = Path.GetTempFileName();
                 Storage.Copy(filename, tempPath, true);
-                filename = tempPath;
+                loadPath = tempPath;
             }
-            var req = UnityWebRequestMultimedia.GetAudioClip(filename, audioType);
+            var req = UnityWebRequestMultimedia.GetAudioClip(loadPath, audioType);
             var ao = req.SendWebRequest();
             // The progress bar is updated once per frame until the request finishes.
             while (!req.isDone)
@@ -313,7 +314,7 @@ namespace PeldaRel
             else
             {
                 AudioClip target = DownloadHandlerAudioClip.GetContent(req);
-                // The name passed in comes from filename after any temporary copy has replaced it.
+                // The name passed in comes from the original filename, not from any temporary copy.
                 AddAudioFile(filename, target, audioType, Path.GetFileNameWithoutExtension(filename));
             }
             Editor.Utility.ClearProgressBar();
