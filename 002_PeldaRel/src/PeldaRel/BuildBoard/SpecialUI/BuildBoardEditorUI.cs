@@ -287,7 +287,7 @@ namespace PeldaRel.BuildBoard.SpecialUI
                 // (pitch 218), a cursor at 150 gives (150+100+18)/218 = 1, so the insert goes
                 // before the second stage. Clamped so the index is at most Count, which means
                 // append.
-                float offsetpos = VisionRectTransformTool.GetCursorOffset(Rect).x;
+                float offsetpos = VisionRectTransformTool.GetCursorOffset(listPanel).x - offsetx;
 
                 //计算插入索引
                 float lengthtotal = itemWidth + itemSpacing;
