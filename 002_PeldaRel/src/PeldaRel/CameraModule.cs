@@ -208,8 +208,8 @@ namespace PeldaRel
             img.ReadPixels(new Rect(0, 0, snap.width, snap.height), 0, 0);
             img.Apply();
 
-            // Release frees the GPU memory of the temporary texture.
-            snap.Release();
+            // ReleaseTemporary hands the temporary texture back to the pool.
+            RenderTexture.ReleaseTemporary(snap);
             return img;
         }
 

@@ -718,7 +718,9 @@ namespace PeldaRel.SaveAndLoad
             cam.targetTexture = renderTex;
             cam.Render();
             cam.targetTexture = preserveTex;
-            return VisionHelper.toTexture2D(renderTex).EncodeToPNG();
+            var png = VisionHelper.toTexture2D(renderTex).EncodeToPNG();
+            RenderTexture.ReleaseTemporary(renderTex);
+            return png;
         }
 
         private bool checkSceneFileElieagel(string ProjectSceneSaveFileName)
