@@ -463,12 +463,13 @@ namespace PeldaRel
 
 
             Vector2 relap = relaps * 2;
-            Vector2 mask = dragMask;
+            Vector2 mask = new Vector2(Mathf.Abs(relaps.x), Mathf.Abs(relaps.y));
 
             // Half the drag moves the centre while the full drag grows the size, so the opposite
             // edge stays in place. Example: a 40 px drag along X adds 40 to the width and moves
             // the centre by 20.
-            Vector2 move = currentTrail * mask;
+            Vector2 localMove = currentTrail * mask;
+            Vector2 move = vector * localMove.x + vVector * localMove.y;
             Vector2 scale = currentTrail * relap;
             this.MakeMove(move);
 
