@@ -238,6 +238,7 @@ namespace PeldaRel
         public void OnEndDrag(PointerEventData eventData) {
             Editor.CanvasEditor.EndEdit();
             locked = null;
+            lastExit = null;
         }
 
         Edge locked;
