@@ -178,8 +178,12 @@ namespace PeldaRel.Common
         {
             // Five to two points use closed-form Bernstein weights; longer arrays first shrink by
             // one point per call (de Casteljau step) until five remain, so each branch below sees
-            // exactly its own count.
-            if (points.Length == 5)
+            // exactly its own count. Quaternions have no float * or + operator, so with more than
+            // two points they always take the de Casteljau steps down to two.
+            if (typeof(T) == typeof(Quaternion) && points.Length > 2)
+            {
+            }
+            else if (points.Length == 5)
             {
                 return Bezier_level4(t, points[0], points[1], points[2], points[3], points[4]);
             }
