@@ -152,9 +152,10 @@ namespace PeldaRel.EditorScene
                 EvravelDebug.LogWarning("拖动助手关闭了, 因为没有指定的目标");
                 return;
             }
-            // Mode changes only while the button is held; releasing it resets Mode to None.
+            // The operation runs while the button is held and once more on the release frame, so
+            // the release commits it; on later frames Mode is reset to None.
             testLongPressItem();
-            if (UserInputUtility.Get(0))
+            if (UserInputUtility.Get(0) || UserInputUtility.GetUp(0))
             {
                 //根据当前状态,执行对应指令
                 runSpecEditor();
