@@ -125,10 +125,11 @@ namespace PeldaRel
             TwoD.UpdateModule();
             // The outline volume follows the editor camera's active state. It is written only when
             // the two differ, so it is not assigned every frame.
-            if (PeldaRelEditor.Editor.CameraModule.EditorCamera?.gameObject.activeInHierarchy !=
+            var editorCam = PeldaRelEditor.Editor.CameraModule.EditorCamera;
+            if (editorCam != null && editorCam.gameObject.activeInHierarchy !=
                 EditorOutlinePPV.enabled)
             {
-                EditorOutlinePPV.enabled = PeldaRelEditor.Editor.CameraModule.EditorCamera.gameObject.activeInHierarchy;
+                EditorOutlinePPV.enabled = editorCam.gameObject.activeInHierarchy;
             }
             if (sub3DEditor != null)
             {
@@ -648,6 +649,11 @@ namespace PeldaRel
                 // tool, and only then parented, recorded in history and selected.
                 CoroutineProcessor.Begin(loader.LoadAsync(modelFile, (bool su, NormalSceneObject3D com) =>
                 {
+                    if (!su || com == null)
+                    {
+                        EvravelDebug.LogError("复制模型加载失败: " + modelFile);
+                        return;
+                    }
                     com.SetSourceInfo(modelFile, ext);
                     EvravelDebug.Tips("内容加载完成, 准备重新放置位置");
                     ThreeDEditor.ActivePointerSelectLocation(com.transform, () =>
@@ -751,7 +757,7 @@ namespace PeldaRel
             //模拟平面
             Plane plane = new Plane(Vector3.up, Vector3.zero);
             float distance = 5f;
-            plane.Raycast(ray, out distance);
+            if (!plane.Raycast(ray, out distance)) { distance = 5f; }
 
             return new RaycastHit() { point = ray.GetPoint(distance), distance = distance, normal = Vector3.up
             };
