@@ -143,6 +143,7 @@ namespace PeldaRel.EditorUI
                 activedColor = ResMgr.TimelineColors["激活的功能"];
                 deactivedColor = ResMgr.TimelineColors["未激活的功能"];
                 Feature = feature;
+                Toggle.SetIsOnWithoutNotify(feature.Enabled);
                 string icon_name = feature.icon;
                 // The deactivated icon is used only when the feature is off and such an icon is
                 // set; otherwise the main icon is used in both states.
