@@ -276,7 +276,7 @@ namespace PeldaRel.EditorUI
         internal void HorizontalScroll(float time)
         {
             ClampX = time;
-            ScrollX.value = time / (m_ScrollRangeSecX);
+            ScrollX.value = m_ScrollRangeSecX > 0 ? time / (m_ScrollRangeSecX) : 0;
             isDirty = true;
         }
         /// <summary>
