@@ -135,6 +135,7 @@ namespace PeldaRel.EditorUI
                     else
                     {
                         Debug.LogErrorFormat("Unable parse {0} , {1} ", split[0], split[1]);
+                        return;
                     }
                 }
                 else if (arg0.Length >= 3)
@@ -148,6 +149,7 @@ namespace PeldaRel.EditorUI
                     else
                     {
                         Debug.LogErrorFormat("Unable parse {0} , {1} , {2} ", split[0], split[1], split[2]);
+                        return;
                     }
                 }
                 else
