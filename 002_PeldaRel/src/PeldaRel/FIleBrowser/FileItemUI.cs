@@ -109,9 +109,8 @@ namespace PeldaRel.FIleBrowser
             if (eventData.button == PointerEventData.InputButton.Left)
             {
                 base.OnPointerDown(eventData);
-                // Selection is keyed by the path captured at Initialize. After a rename, FullName
-                // changes but this path does not, until the list is redrawn.
-                parent.OnPointerDown(fileSystemInfo.FullName);
+                // Selection is keyed by FullName, which follows renames before the list is redrawn.
+                parent.OnPointerDown(FullName);
             }
         }
 
