@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 using UnityGUIFramework.Core;
 
 namespace PeldaRel.FIleBrowser
@@ -92,17 +93,19 @@ namespace PeldaRel.FIleBrowser
 			}
 			
 			showPath.Reverse();
+			int nodeIndex = length - showPath.Count;
 			foreach (var pathNode in showPath)
 			{
 				// Empty nodes from a trailing or doubled backslash are skipped here, but their
 				// width was already counted above.
 				if (!string.IsNullOrWhiteSpace(pathNode))
 				{
-					var fullName = GetFullName(pathNode, pathNodes);
+					var fullName = GetFullName(pathNode, pathNodes.Take(nodeIndex + 1).ToArray());
 					var pathItem = pool.Pop();
 					pathItem.Initialize(fullName, pathNode);
 					alreadyDisplayed.Add(pathItem);
 				}
+				nodeIndex++;
 			}
             Rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 		}
@@ -122,9 +125,9 @@ namespace PeldaRel.FIleBrowser
                 {
                 	fullName = Path.Combine(fullName, pathNodes[i]);
 				}
-                // Stops at the first node equal to name, so a folder name that repeats earlier in
-                // the path resolves to the earlier one.
-                if (pathNodes[i] == name)
+                // Stops at the last given node when it equals name, so a folder name that repeats
+                // earlier in the path still resolves to this node.
+                if (i == length - 1 && pathNodes[i] == name)
                 {
                     break;
                 }
