@@ -127,9 +127,9 @@ namespace PeldaRel.FIleBrowser
                 for (int i = 0; i < fileCount; i++)
                 {
                     // Path.GetExtension includes the dot, so filter entries must include it too,
-                    // e.g. ".fbx". Only the filter side is lowercased, so a file named "A.FBX"
-                    // does not match ".fbx".
-                    string ext = Path.GetExtension(fileInfoTmp[i].Name);
+                    // e.g. ".fbx". Both sides are lowercased, so a file named "A.FBX"
+                    // matches ".fbx".
+                    string ext = Path.GetExtension(fileInfoTmp[i].Name).ToLower();
                     int extCount = extensions.Count;
                     for (int j = 0; j < extCount; j++)
                     {
