@@ -255,6 +255,7 @@ namespace PeldaRel.FIleBrowser
 
             // Options are replaced without calling RefreshShownValue, so the caption is set by
             // hand to the first filter.
+            fileTypeDropdown.SetValueWithoutNotify(0);
             fileTypeDropdown.captionText.text = fileTypeDropdown.options[0].text;
         }
 
