@@ -347,7 +347,7 @@ namespace PeldaRel
                             break;
 
                         case ShaderPropertyType.Float:
-                            shaderProperty.Value = (ShaderProperty.ShaderValue)target.GetColor(shaderProperty.FieldName);
+                            shaderProperty.SetAs(new ShaderProperty(shaderProperty.FieldName, target.GetFloat(shaderProperty.FieldName)));
                             break;
 
                         default:
