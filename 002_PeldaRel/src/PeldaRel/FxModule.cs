@@ -125,7 +125,7 @@ namespace PeldaRel
 
         /// <summary>
         /// Finds the source file from ObjectPath, or from the scene link for LinkedMD5 when that
-        /// path is empty or missing. If both fail, it only logs an error and then continues anyway.
+        /// path is empty or missing. If both fail, it logs an error and skips the clip.
         /// </summary>
         private IEnumerator RestoreASingleParticleClip(ParticleClip item, ParticleConfigFile file = null)
         {
@@ -135,7 +135,7 @@ namespace PeldaRel
             {
                 fp = Common.AssetDatabase.CurrentScene.GetLink(item.LinkedMD5)?.originFileName;
             }
-            if (string.IsNullOrEmpty(fp) || !System.IO.File.Exists(fp)) { EvravelDebug.LogError("Unable to create load or instance an particle obj , source not exist :" + item?.ToJson()); }
+            if (string.IsNullOrEmpty(fp) || !System.IO.File.Exists(fp)) { EvravelDebug.LogError("Unable to create load or instance an particle obj , source not exist :" + item?.ToJson()); yield break; }
             Common.AssetDatabase.CurrentScene.tryGetResource(fp, out var mod, out var path);
 
             var content = new ResourceContentParticleLocalBundle(path, item.particleName);
