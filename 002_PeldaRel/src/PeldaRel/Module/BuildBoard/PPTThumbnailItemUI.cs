@@ -35,6 +35,8 @@ namespace PeldaRel.Module.BuildBoard
         /// </summary>
         internal SlideInfo slideInfo;
 
+        private string thumbnailPath;
+
         protected override void Start()
         {
             change.onClick.AddListener(OnChangeStatus);
@@ -69,8 +71,10 @@ namespace PeldaRel.Module.BuildBoard
             name = index.text = data.name.Substring(2);
             string thumbPath = data.data.thumbPath;
             // The load finishes later; if the item has been reused for another slide by then, the
-            // texture it sets may belong to the earlier slide.
-            DownloadMgr.DownloadThumbnailAsync(Path.Combine(panel.CurPPTFolderPath, thumbPath), t2d => thumbnail.texture = t2d);
+            // texture is only applied when it still matches the item's current thumbnail path.
+            string fullPath = Path.Combine(panel.CurPPTFolderPath, thumbPath);
+            thumbnailPath = fullPath;
+            DownloadMgr.DownloadThumbnailAsync(fullPath, t2d => { if (thumbnailPath == fullPath) thumbnail.texture = t2d; });
         }
 
         private void OnChangeStatus()
