@@ -260,6 +260,7 @@ namespace PeldaRel.Module
             for (int i = 0; i < controllerConut; i++)
             {
                 var controller = controllers[i];
+                if (controller.MarkAsDestroyed) continue;
                 var board = controller.Board;
                 int total = board.Stages.Count;
                 float now = board.StartTime;
