@@ -182,10 +182,26 @@ namespace PeldaRel.Module
                     };
                     downloadingTsk.Add(uid, tsk);
                     var req = request.SendWebRequest();
-                    // completed also fires on network or HTTP errors, so the item is told the
-                    // download finished even when it failed.
+                    // completed also fires on network or HTTP errors. A failed download has its
+                    // partial file removed before the item is told the download ended.
                     req.completed += (ope) =>
                      {
+                         if (request.isHttpError || request.isNetworkError)
+                         {
+                             EvravelDebug.LogError("下载字体失败，错误信息如下：\n" + request.error);
+                             try
+                             {
+                                 request.downloadHandler.Dispose();
+                                 if (File.Exists(fullname))
+                                 {
+                                     File.Delete(fullname);
+                                 }
+                             }
+                             catch (Exception e)
+                             {
+                                 EvravelDebug.LogError("删除字体数据异常，异常信息如下：\n" + e.Message);
+                             }
+                         }
                          CompleteTask(tsk);
                      };
                 }

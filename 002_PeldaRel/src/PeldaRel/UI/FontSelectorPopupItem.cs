@@ -57,7 +57,7 @@ namespace PeldaRel.UI
         private void Update()
         {
             // Progress is polled every frame, and only while downloading. OnDownloadFinished is
-            // what moves the row to Ready.
+            // what moves the row out of Downloading.
             if (currentState == AnimizAssetState.Downloading)
             {
                 downloadProgressImg.fillAmount = PeldaRelEditor.Editor.FontCenter.QueryDownloadProgress(data);
@@ -141,10 +141,11 @@ namespace PeldaRel.UI
         internal void OnDownloadFinished(AnimizAssetInfo data)
         {
             // FontCenter may report completion for any asset, so only the row currently showing
-            // that asset switches to Ready.
+            // that asset is re-tested: Ready when the file is there, Notdownload when a failed
+            // download left none.
             if (Data == data)
             {
-                currentState = AnimizAssetState.Ready;
+                ReTestState();
             }
         }
 
