@@ -345,9 +345,9 @@ namespace PeldaRel.PathEditor
                         RoleNaviPathKey end = path.Keys[path.Keys.Count - 1];
                         Vector3 dir = (addPoint.position - end.position).normalized;
 
-                        // A purely horizontal step, with dir.y exactly zero, keeps the identity
-                        // rotation; otherwise only the yaw from LookRotation is kept.
-                        if (dir.y != 0)
+                        // A step with no horizontal component keeps the identity rotation;
+                        // otherwise only the yaw from LookRotation is kept.
+                        if (dir.x != 0 || dir.z != 0)
                         {
                             addPoint.rotation = Quaternion.LookRotation(dir);
                             Vector3 euler = addPoint.rotation.eulerAngles; ;
