@@ -73,9 +73,8 @@ namespace PeldaRel.Properties
         bool SetNewFont(Property_FontStyle property, FontInfo fontInfo)
         {
             value.Font = fontInfo;
-            // fontInfo.uid is read without a null check, so a null font throws after the name is
-            // logged.
-            EvravelDebug.LogError($"更新字体为:{fontInfo?.FontName} - {fontInfo.uid}");
+            // A null font logs empty name and uid.
+            EvravelDebug.LogError($"更新字体为:{fontInfo?.FontName} - {fontInfo?.uid}");
 
             return true;
         }
