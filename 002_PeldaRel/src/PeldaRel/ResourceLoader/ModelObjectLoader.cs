@@ -47,8 +47,8 @@ namespace PeldaRel.ResourceLoader
             catch (Exception) { }
 
             EvravelDebug.LogError("预计加载文件为:" + ext);
-            // The detected format chooses the scene loader, and PreservedFile is the file that
-            // gets loaded.
+            // The detected format chooses the scene loader, and PreservedFile, or the cached
+            // download when it is missing, is the file that gets loaded.
             CoroutineProcessor.Begin(loadObjectAsync(ext, asset, hitinfo), "加载3D对象_" + asset.name);
         }
 
@@ -62,6 +62,14 @@ namespace PeldaRel.ResourceLoader
 
                 var assetName = asset.name;
                 var modelFile = PreservedFile;
+                if (string.IsNullOrEmpty(modelFile) || !File.Exists(modelFile))
+                {
+                    if (!DownloadMgr.tryAssetToLocalFile(asset, out modelFile))
+                    {
+                        NotFileFoundError(asset, "3D模型");
+                        yield break;
+                    }
+                }
                 var extension = fileExt;
                 // The file path and extension are captured now so the object records its source
                 // when the async load finishes.
@@ -92,7 +100,7 @@ namespace PeldaRel.ResourceLoader
 
                 // Progress callbacks update the progress bar. The completion callback always
                 // clears it.
-                yield return loader.LoadAsync(PreservedFile, callback, assetName, onProgress);
+                yield return loader.LoadAsync(modelFile, callback, assetName, onProgress);
             }
             else
             {
