@@ -208,7 +208,8 @@ public class ProjectTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// The user's round trip from the start, through the player with a script: a new project gets a model (文件 > 导入模型),
+    /// The user's round trip from the start, through the player with a script: going home from a new project with saving, the
+    /// browser cancelled, keeps the editor; a new project gets a model (文件 > 导入模型),
     /// ctrl+S saves it through the in-app browser, going home asks about the changes since (是 saves again), the project
     /// opens from the recent projects and from 打开项目 with the model back on the stage, and 另存为 moves it to a new file.
     /// </summary>
@@ -219,6 +220,8 @@ public class ProjectTests : EngineTest, IDisposable
         const string editor = "wait-for 初始化主页界面 - 初始化完成 finished\nwait 100\ndump ProjectName\nscene\n";
         var script = "wait-for 初始化主页界面 - 检查软件更新 finished\nwait 60\nclick evravel.login.main/Button (UGUI-FW)\n"
             + "wait-for 初始化主页界面 - 自动登录 finished\nclick NewProject/button\nwait-for 初始化主页界面 - 结束设置 finished\nwait 60\n"
+            // going home with saving (是), its browser cancelled: the editor stays, and a later save does not leave it
+            + "click Button-主页\nwait 30\nclick Button-是\nwait 60\nclick StatusBar/cancel\nwait 30\n"
             + "click 编辑器菜单/文件\nwait 30\nclick \"导入模型 - FBX\"\nwait 60\ntype fileNameInputField box.fbx\nclick StatusBar/open\nwait 300\n"
             + "key ctrl+S\nwait 60\ntype fileNameInputField p1\nclick StatusBar/save\nwait-for 保存完成\nwait 60\ndump ProjectName\n"
             + "click Button-主页\nwait 30\ndump 信息盒子 - BTNS\nclick Button-是\n" + home

@@ -146,6 +146,8 @@ namespace PeldaRel
         /// </summary>
         internal void SaveAsNew()
         {
+            // As in Save: a cancelled save-then's one-shot callback is not this save's.
+            projectSaver.nextSaveDoneCallback = null;
             FileBrowserUtil.SaveNewTemplate((string newName) =>
             {
                 //如果文件名非空,则保存文件
@@ -173,6 +175,9 @@ namespace PeldaRel
         /// </summary>
         internal void Save()
         {
+            // The in-app browser's cancel gives no answer, so a save-then whose browser was
+            // cancelled still holds the one-shot callback; this save is not its save.
+            projectSaver.nextSaveDoneCallback = null;
             //如果保存的文件还不存在 , 弹出保存文件窗口等待用户选择保存到哪个文件
             if (!File.Exists(lastSaveName))
             {
@@ -299,6 +304,7 @@ namespace PeldaRel
             else
             {
                 GlobalCanvas.Message("用户取消了保存操作", MessageType.Log);
+                projectSaver.nextSaveDoneCallback?.Invoke(false);
             }
         }
 
