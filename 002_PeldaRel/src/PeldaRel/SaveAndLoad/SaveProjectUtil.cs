@@ -61,6 +61,7 @@ namespace PeldaRel.SaveAndLoad
         /// started mid-write would replace the data it is using.
         /// </summary>
         SaveFileArgs currentSaveArgs;
+        bool pendingCreateSnap;
         #endregion
         /// <summary>
         /// 保存项目到文件
@@ -221,7 +222,8 @@ namespace PeldaRel.SaveAndLoad
             if (string.IsNullOrEmpty(ProjectSceneSaveFileName))
             {
                 // With no name, the save is handed to the file browser and this call ends; the
-                // callback only records the chosen name and does not start the save.
+                // callback records the chosen name and then starts the save.
+                pendingCreateSnap = createSnap;
                 FileBrowserUtil.SaveNewTemplate(OnBrowsingSavePath);
                 return;
             }
@@ -258,6 +260,7 @@ namespace PeldaRel.SaveAndLoad
                 currentSaveArgs.saveName = newName;
                 SetSaveFileName(newName);
                 currentSaveArgs.isNewTemplate = true;
+                SaveProject(pendingCreateSnap);
             }), 0f, "在浏览获取文件保存路径后", false);
         }
 
@@ -456,8 +459,8 @@ namespace PeldaRel.SaveAndLoad
             if (PeldaRel.Common.AssetDatabase.CurrentScene.tryGetResource(item, out fileOrigin, out fileHash))
             {
                 EvravelDebug.Log($"{fileOrigin} added", "#299");
-                // Arguments are passed as (origin, hash) into parameters named (hash, file), and
-                // the entry is named from the first one.
+                // tryGetResource gives the md5 first and the file path second, so fileOrigin holds
+                // the hash and fileHash the path, the order AppendDependence(hash, file) takes.
                 AppendDependence(zip, fileOrigin, fileHash);
             }
             else
