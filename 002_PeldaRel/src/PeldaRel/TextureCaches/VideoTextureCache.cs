@@ -95,7 +95,8 @@ namespace PeldaRel.TextureCaches
         {
 
             caches = new VideoTexturePool();
-            CacheLocation = "C:\\Users\\user\\AppData\\Roaming\\com.example.peldarel\\cache\\frames";
+            CacheLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "com.example.peldarel", "cache", "frames");
+            Directory.CreateDirectory(CacheLocation);
 
             tasks = new Dictionary<int, ExtraTask>();
             // Playable length is capped at 10 seconds here, so Length never exceeds 10 for this
@@ -181,6 +182,9 @@ namespace PeldaRel.TextureCaches
                   // only logs an error if a frame file is missing.
                   task.state = ExtraState.finished;
               };
+            // Set before the extraction call starts, so the exit callback's finished is never
+            // overwritten.
+            task.state = ExtraState.running;
             ExtraOneSecondVideoFrames(
               videofile: m_File,
               sec: sec,
@@ -192,9 +196,6 @@ namespace PeldaRel.TextureCaches
               prefix: string.Format("{0}_{1}_", frame_prefix, sec),
               fps: fps
             );
-            // Set after the extraction call returns; if the exit callback fires before that, this
-            // overwrites finished.
-            task.state = ExtraState.running;
         }
 
         void ExtraFramesLogProcess(string log)
