@@ -167,7 +167,7 @@ namespace PeldaRel
         private void seekToCurrentItemForme()
         {
             float locationX = VisionRectTransformTool.GetCursorOffset(Rect).x;
-            var target = HittestByCursor(locationX);
+            var target = HittestByCursor(times.FindNearestValue(locationX));
             TrySeekWithTarget(target);
         }
 
