@@ -291,8 +291,8 @@ namespace PeldaRel
                     onTimelineSetInteractable();
                     break;
                 case "visible":
-                    // This always sets visible to true; repeated presses never hide the track.
-                    objVisible = true;
+                    // Each press toggles the track between visible and hidden.
+                    objVisible = !objVisible;
                     break;
                 case "synccam":
                     var camMd = Editor.CameraModule;
