@@ -97,9 +97,9 @@ namespace PeldaRel
             tempwidth = Mathf.Min(tempwidth, maxWidth);
             TipsRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, tempwidth + 12);
 
-            // Overflow is set before the height is read, so the height is measured against the
+            // Wrap is set before the height is read, so the height is measured against the
             // width fixed above. The +12 again covers the insets.
-            text.horizontalOverflow = HorizontalWrapMode.Overflow;
+            text.horizontalOverflow = HorizontalWrapMode.Wrap;
             var height = text.preferredHeight + 12;
             TipsRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
             // The pivot matches the anchor. For a top-row anchor (aY=1) the box is pushed up by
