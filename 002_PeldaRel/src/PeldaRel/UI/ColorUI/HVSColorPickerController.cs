@@ -23,6 +23,8 @@ namespace PeldaRel.UI.ColorUI
 
         private Color oldColor = Color.black;
 
+        private bool colorAssigned;
+
         private float H;
 
         private float V;
@@ -68,6 +70,7 @@ namespace PeldaRel.UI.ColorUI
                 m_RGBColor = value;
                 currentColor = value;
                 I = 0;
+                colorAssigned = true;
                 RefreshRGB();
                 RefreshIntensity();
             }
@@ -88,6 +91,7 @@ namespace PeldaRel.UI.ColorUI
             {
                 m_HDRColor = value;
                 currentColor = ColorTool.HDR(m_HDRColor, out I);
+                colorAssigned = true;
                 RefreshRGB();
             }
         }
@@ -99,7 +103,10 @@ namespace PeldaRel.UI.ColorUI
             base.Start();
 
             // oldColor starts as black, so the picker opens on black until a caller sets a colour.
-            SetColor(oldColor);
+            if (!colorAssigned)
+            {
+                SetColor(oldColor);
+            }
 
             // 强度
             intensitySlider.SetMinMax(-10, 10, true);

@@ -45,6 +45,9 @@ namespace PeldaRel.UI.ColorUI
         // 刷新调色界面
         bool isUpdate;
 
+        // Set by SetColor, so Start keeps a colour the owner gave before the first frame.
+        bool colorAssigned;
+
         // 刷新函数
         public Action<Color> DrawColor;
 
@@ -86,7 +89,10 @@ namespace PeldaRel.UI.ColorUI
 
             alphaBox.RefreshValue = OnAlphaBoxRefreshValue;
 
-            Color = Color.red;
+            if (!colorAssigned)
+            {
+                Color = Color.red;
+            }
 
             RecommendItems.SetColors(new List<Color> {
                 new Color(1,0x11/255.0f,0),
@@ -236,6 +242,7 @@ namespace PeldaRel.UI.ColorUI
 
         public void SetColor(Color color)
         {
+            colorAssigned = true;
             Color = color;
         }
 
