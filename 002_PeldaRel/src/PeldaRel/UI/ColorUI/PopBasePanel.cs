@@ -30,6 +30,8 @@ namespace PeldaRel.UI.ColorUI
 
         public System.Action onClose;
 
+        private bool positioned;
+
         protected override void Start()
         {
             base.Start();
@@ -38,8 +40,11 @@ namespace PeldaRel.UI.ColorUI
             closeButton.OnClick = OnClose;
             closeButton.isSelect = false;
 
-            // Default offset, applied once when the panel starts.
-            SetPosition(new Vector2(100, -100));
+            // Default offset, applied when the panel starts unless a position was already set.
+            if (!positioned)
+            {
+                SetPosition(new Vector2(100, -100));
+            }
         }
 
         /// <summary>
@@ -61,6 +66,7 @@ namespace PeldaRel.UI.ColorUI
         /// </summary>
         public void SetPosition(Vector2 position = default)
         {
+            positioned = true;
             if (position == default)
             {
                 panel.anchoredPosition = new Vector2(0, 0);
@@ -78,11 +84,13 @@ namespace PeldaRel.UI.ColorUI
         public void SetPosition(Vector2 buttonPosition, Rect buttonRect, RectTransform windowRect)
         {
             Vector2 position = default;
+            positioned = true;
 
 
             Vector2 local;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(
                 windowRect, buttonPosition, null, out local);
+            buttonPosition = local - windowRect.rect.min;
 
             int quadrant = 0;
             // If the panel would run past the window's right edge, it opens to the left of the
