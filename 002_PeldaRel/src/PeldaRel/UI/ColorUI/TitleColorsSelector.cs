@@ -21,9 +21,12 @@ namespace PeldaRel.UI.ColorUI
 
         private void Start()
         {
-            items = new List<ColorButton>();
-            // Any colours set in the inspector are dropped at Start.
-            colors = new List<Color>();
+            if (items == null)
+            {
+                items = new List<ColorButton>();
+                // Any colours set in the inspector are dropped at Start, unless a call has set colours already.
+                colors = new List<Color>();
+            }
             text.text = title;
         }
 
