@@ -14,12 +14,13 @@ namespace PeldaRel.UI.Common
 
         /// <summary>
         /// With this constructor size stays zero, so the sprite's native size is used, and the
-        /// colour is left at its default.
+        /// colour is white, so the sprite shows untinted.
         /// </summary>
         public Icon(string iconName, string spriteName)
         {
             this.iconName = iconName;
             this.spriteName = spriteName;
+            this.color = Color.white;
         }
 
         public Icon(string iconName, string spriteName, Color color, Vector2 size = new Vector2())
