@@ -146,11 +146,12 @@ namespace PeldaRel.UI
                 case ListViewType.Grid:
                     float width = this.Rect.rect.width;
                     // In grid mode, for example with a width of 200 and a Size.x plus Spacing.x of
-                    // 105, a caret at x = 105 moves down instead of right. x is not reset to 0
+                    // 105, a caret at x = 105 moves down instead of right. x is reset to 0
                     // when it does.
                     if (caret.x + Size.x + Spacing.x > width)
                     {
                         expendVer.Invoke();
+                        copied.x = 0;
                     }
                     else
                     {
