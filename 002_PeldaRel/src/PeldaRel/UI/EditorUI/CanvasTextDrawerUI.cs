@@ -62,6 +62,7 @@ namespace PeldaRel.UI.EditorUI
             }
             if (isNewAssetType)
             {
+                isDownloadFinished = false;
                 CoroutineProcessor.Begin(ReloadCategory(), "重新加载二级资源分类");
                 isNewAssetType = false;
             }
