@@ -55,7 +55,7 @@ namespace PeldaRel.UI.EditorUI
 
         private UGUILayoutOption leftPanel_opt, mainPanel_opt, rightPanel_opt, bottomPanel_opt;
 
-        private layoutArg defLayout;
+        private layoutArg defLayout = new MainEditorUILayoutArgs();
         private layoutArg editorLayoutTweened;
         private MainEditorUILayoutArgs editorLayout;
         private int updatedWidth;
