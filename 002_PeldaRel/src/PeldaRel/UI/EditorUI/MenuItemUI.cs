@@ -200,6 +200,7 @@ namespace PeldaRel.UI.EditorUI
                 // right edge.
                 rect.anchorMin = Vector2.right;
                 rect.anchorMax = Vector2.one;
+                rect.pivot = new Vector2(1, 0.5f);
                 rect.offsetMin = Vector2.zero;
                 rect.offsetMax = Vector2.zero;
                 rect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 110);
