@@ -108,7 +108,7 @@ namespace PeldaRel.UI.EditorUI
             // The thumbnail is fetched asynchronously, so the item shows its previous texture
             // until the download callback arrives.
             DownloadMgr.DownloadThumbnailAsync(info.thumbnailPath,
-                (t2d) => { thumbnail.texture = t2d; });
+                (t2d) => { if (historyInfo.thumbnailPath == info.thumbnailPath) thumbnail.texture = t2d; });
         }
 
 

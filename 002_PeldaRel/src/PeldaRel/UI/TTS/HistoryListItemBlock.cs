@@ -44,13 +44,18 @@ namespace PeldaRel.UI.TTS
             icon.sprite = sprite;
         }
 
+        string roleUrl;
+
         /// <summary>
-        /// The icon stays unchanged until the thumbnail download calls back.
+        /// The icon stays unchanged until the thumbnail download calls back; a late answer for an
+        /// earlier url of a re-bound row is ignored.
         /// </summary>
         public void SetRoleUrl(string path)
         {
+            roleUrl = path;
             DownloadMgr.DownloadThumbnailAsync(path, (t) =>
             {
+                if (roleUrl != path) return;
                 // Uses the whole texture with a centred pivot.
                 Sprite sprite = Sprite.Create(t, new Rect(0.0f, 0.0f, t.width, t.height), Vector2.one * 0.5f);             
                 SetRoleIcon(sprite);
