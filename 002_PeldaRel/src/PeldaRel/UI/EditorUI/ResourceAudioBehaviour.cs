@@ -160,6 +160,7 @@ namespace PeldaRel.UI.EditorUI
         {
             base.Recycle();
             Meta = null;
+            audioClip = null;
         }
 
         void onSetMeta()
