@@ -337,7 +337,10 @@ namespace PeldaRel.UI {
             // Skips the network when the cache file is already usable.
             if (GetFileReadyState()) { yield break; }
 
-            DownloadMgr.DownloadItsCache(url, this.onFileDownloadingLog, this.onDownloadFileFinished);
+            // Progress and completion are ignored once the tile has been pointed at another url.
+            var forUrl = url;
+            DownloadMgr.DownloadItsCache(url, (m, p) => { if (url == forUrl) onFileDownloadingLog(m, p); },
+                (d, r) => { if (url == forUrl) onDownloadFileFinished(d, r); });
         }
 
         /// <summary>

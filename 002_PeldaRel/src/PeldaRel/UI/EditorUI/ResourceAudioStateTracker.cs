@@ -75,6 +75,11 @@ namespace PeldaRel.UI.EditorUI
                 GlobalCanvas.MessageBox("出错啦,o(╯□╰)o", "下载音频失败,错误:" + msg);
                 return;
             }
+            // Ignores completion once the cell has been pointed at a different asset.
+            if (downloading != audioAsset)
+            {
+                return;
+            }
             // Re-checks the cache state before the owner builds the meta.
             Track(audioAsset);
             parent.AssetDownloadFinished();
