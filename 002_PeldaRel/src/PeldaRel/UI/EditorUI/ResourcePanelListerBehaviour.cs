@@ -41,6 +41,7 @@ namespace PeldaRel.UI.EditorUI
         private long LoadedHash;
         private float contentHeight;
         private float lastScrollViewHeight;
+        private float lastScrollViewWidth;
         private float Scrollable;
 
         public float ScrollSpeed = 135f;
@@ -131,12 +132,13 @@ namespace PeldaRel.UI.EditorUI
         {
             // When the viewport height changes, the scroll geometry is rebuilt. RefreshList resets
             // the offset to zero, so the current offset is saved first and restored afterwards.
-            if (Rect.rect.height != lastScrollViewHeight)
+            if (Rect.rect.height != lastScrollViewHeight || Rect.rect.width != lastScrollViewWidth)
             {
                 lastScrollViewHeight = Rect.rect.height;
+                lastScrollViewWidth = Rect.rect.width;
                 float tweenbusyty = this.m_ScrollOffset;
                 RefreshList();
-                this.scrollTween = this.m_ScrollOffset = tweenbusyty;
+                this.scrollTween = this.m_ScrollOffset = Mathf.Clamp(tweenbusyty, -Scrollable, 0f);
                 setScrollValue(-scrollTween / Scrollable);
                 updateListViewImmediately();
             }
@@ -207,6 +209,8 @@ namespace PeldaRel.UI.EditorUI
         void AfterUpdateVirtualView()
         {
             int currentCount = currentView.Count;
+            maxLineCount = (int)(this.Rect.rect.width / ChildSize.x);
+            if (maxLineCount < 1) maxLineCount = 1;
             int lineCount;
             // Row count is rounded up: 5 items with 2 per row give 3 rows.
             if (currentCount % maxLineCount == 0)
