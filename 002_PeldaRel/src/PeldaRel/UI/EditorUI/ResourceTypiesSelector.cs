@@ -144,6 +144,7 @@ namespace PeldaRel.UI.EditorUI
 
         private void setActivedToggle(ToggleUI actived)
         {
+            selectedType = actived.name;
             onSelectTypeChanged.Invoke(actived.name);
         }
 
