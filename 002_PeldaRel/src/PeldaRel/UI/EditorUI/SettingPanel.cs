@@ -68,7 +68,7 @@ namespace PeldaRel.UI.EditorUI
                 ReplacePnl(0);
             }
 
-            if (Element)
+            if (Element && Element.gameObject.GetComponent<RectMask2D>() == null)
             {
                 // The negative right and bottom padding widens the mask by one unit on those
                 // sides.
