@@ -28,6 +28,7 @@ namespace PeldaRel.UI.EvravelEditor
             if (Element == null)
             {
                 var block = UIMgr.Load<ExportButtonBlock>(Parent.Rect);
+                Element = block;
                 block.SetArgs(label);
                 ColorProfile colors = AM3D.program.App.Setting.Get<ColorProfile>();
                 block.onChanged.AddListener(this.toggleValueChanged);
