@@ -22,7 +22,7 @@ namespace PeldaRel.UI.EvravelEditor
         public bool IsOn { get { return isON; } }
         protected override void Start()
         {
-            AM3D.program.App.Setting.Get<UGUITextPreset>("NormalTextStyle").color = activedColor;
+            label.color = AM3D.program.App.Setting.Get<UGUITextPreset>("NormalTextStyle").color;
             onGraphicStateChanged();
         }
 
