@@ -27,13 +27,14 @@ namespace PeldaRel.UI.EvravelEditor
         protected override IEnumerator checkMe()
         {
             // Each layout pass runs this again, so SetArgs, drawTime and SetImage reapply and
-            // another click listener is added.
+            // the click listener is re-registered once.
             yield return new WaitForEndOfFrame();
             if(!view)
                 view = UIMgr.Load<ExportCoverButtonBlock>(this.Parent.Rect);
             view.SetArgs(buttonText);
             view.drawTime(time);
             view.SetImage(path);
+            view.unityEvent.RemoveListener(toggleValueChanged);
             view.unityEvent.AddListener(toggleValueChanged);
         }
 
