@@ -29,9 +29,9 @@ namespace PeldaRel.UI.EvravelEditor
         protected override IEnumerator checkMe()
         {
             yield return new WaitForEndOfFrame();
-            // Element is never assigned here, so this check passes on every layout pass and
-            // another block is loaded each time.
-            if (this.Element == null)
+            // Element is never assigned here, so suggestionBlock keeps a later layout pass
+            // from loading another block.
+            if (this.Element == null && suggestionBlock == null)
             {
                 var toggle = UIMgr.Load<ExportCoverSuggestionBlock>(this.Parent.Rect);
                 suggestionBlock = toggle;
