@@ -4,8 +4,8 @@ using UnityGUIFramework.Core;
 namespace PeldaRel.UI.EvravelEditor
 {
     /// <summary>
-    /// Builds one static text row; the block is never stored in Element, so each layout pass loads
-    /// another.
+    /// Builds one static text row; the block is stored in Element, so later layout passes reuse
+    /// it.
     /// </summary>
     public class ExportTextLabel : UGUIElement
     {
@@ -21,6 +21,7 @@ namespace PeldaRel.UI.EvravelEditor
             {
                 var toggle = UIMgr.Load<ExportTextLabelBlock>(Parent.Rect);
                 toggle.SetArgs(label);
+                Element = toggle;
             }
             
         }
