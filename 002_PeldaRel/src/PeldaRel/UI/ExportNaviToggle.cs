@@ -39,6 +39,7 @@ namespace PeldaRel.UI
                 p.SetArgs(label);
                 p.SetToggleActive(defaultValue);
                 toggle = p;
+                Element = p;
             }
         }
 
