@@ -76,12 +76,13 @@ namespace PeldaRel.UI
 
         protected override void onPointerDown()
         {
-            // After re-testing, the method calls itself. If TestAssetState still returns Unknow,
-            // this recursion does not stop.
+            // After re-testing, the method calls itself only when TestAssetState returns a
+            // definite state.
             if (currentState == AnimizAssetState.Unknow)
             {
                 ReTestState();
-                onPointerDown();
+                if (currentState != AnimizAssetState.Unknow)
+                    onPointerDown();
             }
             else
             {
@@ -131,10 +132,9 @@ namespace PeldaRel.UI
             // reset explicitly here.
             onSetNewAssetState(AnimizAssetState.Unknow);
 
-            // The state is tested against the incoming argument, because this.data still holds the
-            // previous asset at this point.
-            ReTestState();
+            // The state is tested once this.data holds the incoming asset.
             this.data = data;
+            ReTestState();
             fontTitleText.text = data.name;
         }
 
