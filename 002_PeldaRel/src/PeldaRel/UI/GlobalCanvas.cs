@@ -239,7 +239,7 @@ namespace PeldaRel.UI
             }
             else
             {
-                Singleton.loginWindow.SetVisible(false);
+                Singleton.m_loginWindow?.SetVisible(false);
             }
         }
 
