@@ -85,6 +85,9 @@ public class HomeTests
                 Record(home, "城市夜景", 2);
                 Record(home, "产品介绍", 1);
                 Record(home, "城市白天", 3);
+                // a record cut short and an empty one are passed over
+                File.WriteAllText(Path.Combine(home, "万彩3D", "Temp", "History", "断.json"), "{\"Name\":\"断");
+                File.WriteAllText(Path.Combine(home, "万彩3D", "Temp", "History", "空.json"), "");
             });
         string Names(string dump) => string.Join(",", new[] { "产品介绍", "城市夜景", "城市白天" }
             .Where(n => dump.Contains($"projectName text=\"{n}\"")).OrderBy(n => dump.IndexOf(n, StringComparison.Ordinal)));

@@ -101,13 +101,21 @@ namespace PeldaRel.UI.Home
         private List<RecentProjectData> GetDataFromFile()
         {
             var query = new List<RecentProjectData>();
-            // Every file in the history folder is parsed as JSON; a file that does not parse
-            // throws here and aborts the redraw.
+            // Every file in the history folder is parsed as JSON; a file that cannot be read or
+            // parsed is logged and skipped; an empty one, which parses as null, is skipped.
             var filePaths = Directory.GetFiles(storagePath);
             for (int i = 0, length = filePaths.Length; i < length; i++)
             {
-                var record = JsonMapper.ToObject<RecentProjectData>(File.ReadAllText(filePaths[i]));
-                query.Add(record);
+                try
+                {
+                    var record = JsonMapper.ToObject<RecentProjectData>(File.ReadAllText(filePaths[i]));
+                    if (record != null)
+                        query.Add(record);
+                }
+                catch (Exception e)
+                {
+                    EvravelDebug.LogError(string.Format("读取最近工程记录{0}异常，错误信息如下：\n{1}", filePaths[i], e));
+                }
             }
 
             return query;
