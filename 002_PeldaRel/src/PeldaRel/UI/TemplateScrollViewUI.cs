@@ -265,8 +265,18 @@ namespace PeldaRel.UI
 		/// </summary>
 		private void UpdateScrollView()
 		{
-			// Content that fits in the view is not scrollable at all.
-			if (scrollableHeight <= 0) return;
+			// Content that fits in the view is not scrollable at all; an offset left from before
+			// is reset.
+			if (scrollableHeight <= 0)
+			{
+				if (totalOffset != 0 || frameTotalOffset != 0)
+				{
+					totalOffset = frameTotalOffset = 0;
+					isAnimatable = false;
+					DrawScrollView();
+				}
+				return;
+			}
 
 			float scrollData;
 			scrollData = Input.mouseScrollDelta.y;

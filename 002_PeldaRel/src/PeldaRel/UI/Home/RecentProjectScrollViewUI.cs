@@ -87,6 +87,13 @@ namespace PeldaRel.UI.Home
             // animates.
             if (scrollableHeight <= 0)
             {
+                if (totalOffset != 0 || frameTotalOffset != 0)
+                {
+                    totalOffset = 0;
+                    frameTotalOffset = 0;
+                    isAnimate = false;
+                    UpdateScrollView();
+                }
                 return;
             }
             if (isAnimate)
