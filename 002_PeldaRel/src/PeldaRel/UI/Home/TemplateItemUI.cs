@@ -146,7 +146,11 @@ namespace PeldaRel.UI.Home
                 // lastClickTime stops a third click from counting again.
                 if (Time.time - lastClickTime < 0.5f)
                 {
-                    OnDownload();
+                    GetTemplateStatus();
+                    if (templateStatus == TemplateStatus.NotDownload)
+                    {
+                        OnDownload();
+                    }
                     lastClickTime = 0;
                 }
                 else
