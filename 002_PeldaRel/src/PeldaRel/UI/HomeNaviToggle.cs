@@ -35,7 +35,7 @@ namespace PeldaRel.UI
         protected override IEnumerator checkMe()
         {
             yield return null;
-            if (Element == null)
+            if (Element == null && toggle == null)
             {
                 CreateElement();
             }
