@@ -115,6 +115,9 @@ namespace PeldaRel.UI {
                 statecode = sc;
                 GenericStateChanged();
             }
+        }
+
+        private void Update() {
             // Double-click detection: two presses within 0.2 seconds while hovering an asset that
             // is not downloaded start the download. Resetting lastClickTime to 0 stops a third
             // press from counting as another double click.
