@@ -31,6 +31,9 @@ namespace PeldaRel.UI.Setting
         {
             base.SetData(property);
             this.property = property as IProperty<Vector3>;
+            xNumber = (int)this.property.Value.x;
+            yNumber = (int)this.property.Value.y;
+            zNumber = (int)this.property.Value.z;
             // Percentage makes each axis range 0..1, so the int values built later can only be 0
             // or 1.
             x.Type = NumberFieldType.Percentage;
@@ -64,8 +67,8 @@ namespace PeldaRel.UI.Setting
         }
         protected override void RefreshData()
         {
-            // Built from the three cached ints; an axis not edited since SetData keeps 0, not the
-            // loaded value.
+            // Built from the three cached ints; an axis not edited since SetData keeps the loaded
+            // value as a whole number.
             var value = new Vector3((int)xNumber, (int)yNumber, (int)zNumber);
             property.Value = value;
             base.RefreshData();
