@@ -46,9 +46,14 @@ namespace PeldaRel.UI.Setting
             }
             else
             {
-                // Convert.ToSingle throws on text that isn't a number; nothing here catches it, so
-                // the field keeps the bad text.
-                Property.Value = System.Convert.ToSingle(text);//直接赋值
+                // Text that isn't a number is discarded and the field reverts to the stored value.
+                float parsed;
+                if (!float.TryParse(text, out parsed))
+                {
+                    value.text = Property.Value.ToString();
+                    return;
+                }
+                Property.Value = parsed;//直接赋值
                 // Rewrites the field from the stored float so the display matches the parsed
                 // value, e.g. "1.50" shows as "1.5".
                 value.text = Property.Value.ToString();
