@@ -16,9 +16,10 @@ namespace PeldaRel.UI.Setting
         protected override void Start()
         {
             InitListener();
-            // Placeholder property so callbacks have a target before SetData runs; SetData
-            // replaces it.
-            property = new AmbientLightingProperty(new AmbientLighting());
+            // Placeholder property so callbacks have a target when SetData has not run yet (it
+            // usually runs before Start); SetData replaces it.
+            if (property == null)
+                property = new AmbientLightingProperty(new AmbientLighting());
         }
 
         public override void SetData(IProperty property)

@@ -13,7 +13,8 @@ namespace PeldaRel.UI.Setting
     {
         [SerializeField] private SettingIconTextDropDown dropdown;
         /// <summary>
-        /// Serialized placeholder shown at Start before SetData replaces it with the style name.
+        /// Serialized placeholder shown at Start when no property has been bound yet; SetData
+        /// (often called before Start) shows the style name instead.
         /// </summary>
         [SerializeField] private string text;//输入框传入进来的文本样式
 
@@ -23,10 +24,12 @@ namespace PeldaRel.UI.Setting
         /// </summary>
         public Action<string> onDownClick;
         private bool isSettingData = false;//判断是否在被赋值来控制是否传data值
+        private bool hasData = false;
 
         protected override void Start()
         {
-            dropdown.SetText(text);
+            if (!hasData)
+                dropdown.SetText(text);
             InitListener();
         }
 
@@ -39,6 +42,7 @@ namespace PeldaRel.UI.Setting
         public override void SetData(IProperty property)
         {
             isSettingData = true;
+            hasData = true;
             base.SetData(property);
             dropdown.SetText(Property.Value.Name);
             dropdown.SetIconUrl(Property.Value.Thumbnail);
