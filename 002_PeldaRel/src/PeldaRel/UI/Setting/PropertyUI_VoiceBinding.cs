@@ -79,6 +79,7 @@ namespace PeldaRel.UI.Setting
         private void OnPlayButtonClicked()
         {
             // The entity is looked up on each play, so it follows the current binding ID.
+            isResetData = false;
             voiceEntity = Editor.TTSModule.GetVoiceEntity(value.ID);
             if (voiceEntity == null)
             {
