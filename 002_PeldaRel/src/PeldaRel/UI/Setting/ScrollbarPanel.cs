@@ -56,7 +56,7 @@ namespace PeldaRel.UI.Setting
 
         private void RefreshBar()
         {
-            if (Rect.rect.height > content.rect.height)
+            if (Rect.rect.height >= content.rect.height)
             {
                 scrollbar.size = 0;
                 content.anchoredPosition = new Vector2(0, 0);
@@ -90,12 +90,12 @@ namespace PeldaRel.UI.Setting
             float max = content.rect.height - Rect.rect.height;
             if (max < min) yPos = 0;
 
-            if (yPos < min) yPos = min;
+            else if (yPos < min) yPos = min;
             else if (yPos > max) yPos = max;
 
             Vector2 anchoredPosition = new Vector2(content.anchoredPosition.x, yPos);
             content.anchoredPosition = anchoredPosition;
-            scrollbar.value = yPos / (max - min);
+            scrollbar.value = max > min ? yPos / (max - min) : 0;
         }
 
 
