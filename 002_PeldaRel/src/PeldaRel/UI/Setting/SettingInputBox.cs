@@ -92,7 +92,7 @@ namespace PeldaRel.UI.Setting
         /// </summary>
         internal void DragSetNumber(float value)
         {
-            string v = (curreentNum + value).ToString();
+            string v = ((curreentNum + value) * scale).ToString();
             DrawEnd(v);
         }
         private void DrawEnd(string value)
@@ -113,7 +113,10 @@ namespace PeldaRel.UI.Setting
 
             // Typed text is in display units; e.g. scale 100 and "50" store 0.5, then clamp to
             // MinNumber..MaxNumber.
-            float valueRef = float.Parse(value) / scale;
+            float parsed;
+            if (!float.TryParse(value, out parsed))
+                parsed = 0;
+            float valueRef = parsed / scale;
             valueRef = valueRef < MinNumber ? MinNumber : valueRef > MaxNumber ? MaxNumber : valueRef;
             // Unlike SetNumber, this path does not round to the "round" digit count.
             input.text = (valueRef * scale) + symbol;
