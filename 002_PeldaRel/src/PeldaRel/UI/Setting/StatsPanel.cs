@@ -52,7 +52,7 @@ namespace PeldaRel.UI.Setting
             {
                 oldHeight = Rect.rect.height;
                 // If everything fits, the bar shows no handle and content snaps to the top.
-                if (Rect.rect.height > content.rect.height)
+                if (Rect.rect.height >= content.rect.height)
                 {
                     scrollbar.size = 0;
                     content.anchoredPosition = new Vector2(0, 0);
@@ -88,9 +88,13 @@ namespace PeldaRel.UI.Setting
             float yPos = content.anchoredPosition.y + scrollDelta;
             float min = 0;
             float max = content.rect.height - Rect.rect.height;
-            // Content shorter than the panel is pinned at 0; the ratio below then divides by a
-            // negative range or zero.
-            if (max < min) yPos = 0;
+            // Content no taller than the panel is pinned at 0 and the bar reset, skipping the ratio.
+            if (max <= min)
+            {
+                content.anchoredPosition = new Vector2(content.anchoredPosition.x, 0);
+                scrollbar.value = 0;
+                return;
+            }
 
             if (yPos < min) yPos = min;
             else if (yPos > max) yPos = max;
