@@ -53,8 +53,8 @@ namespace PeldaRel.UI.Setting
         }
 
         /// <summary>
-        /// Choosing a preset only moves the sliders, for example up gives x 0.5 and y 0.9. Any type
-        /// not listed keeps the previous numbers.
+        /// Choosing a preset moves the sliders and the subtitle, for example up gives x 0.5 and
+        /// y 0.9. Any type not listed keeps the previous numbers.
         /// </summary>
         private void DrawPosition(Position2DType type)
         {
@@ -84,6 +84,7 @@ namespace PeldaRel.UI.Setting
             }
             upDown.SetValue(upDownNum);
             leftRight.SetValue(leftRightNum);
+            PeldaRelEditor.Editor?.Subtitles?.SetSubtitlePosition(panelId, type, leftRightNum, upDownNum);
         }
 
         private void DrawUpDown(float value)
