@@ -40,8 +40,8 @@ namespace PeldaRel.UI.Setting
         {
             var panel = GlobalCanvas.Singleton.OpenHVSPopPanel(box.Rect);
             panel.SetColor(color);
-            // Popup picks go to SetColor, which updates the display without reporting the change.
-            panel.onDrawColor = SetColor;
+            // Popup picks go to SetColor, which updates the display, and then the change is reported.
+            panel.onDrawColor = c => { SetColor(c); RefreshData(); };
         }
     }
 }
