@@ -64,16 +64,14 @@ namespace UnityEngine.UI
         public Direction direction { get; set; }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
         /// <summary>Clamped to 0..1.</summary>
-        public float value
+        public float value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+        void Set(float value, bool sendCallback)
         {
-            get => m_Value;
-            set
-            {
-                var v = Mathf.Clamp01(value);
-                if (m_Value == v) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
+            var v = Mathf.Clamp01(value);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
         }
     }
 

@@ -101,7 +101,7 @@ namespace PeldaRel.UI.ShortcutKey
                     new Vector2(0, curPosY + -scrollDeltaY * scrollSpeed * Time.deltaTime);
                 // The scrollbar value is the position before this frame's move, as a fraction of
                 // endPosY.
-                scrollBar.value = curPosY / endPosY;
+                scrollBar.SetValueWithoutNotify(curPosY / endPosY);
                 timer += Time.deltaTime;
                 if (timer >= scrollTime)
                 {
