@@ -175,9 +175,8 @@ namespace PeldaRel.UI
             {
                 int i = item.Key;
                 // Rows outside the window, or past the current count after subtitles were removed,
-                // go back to the pool; index 0 is also recycled here and re-created by the loop
-                // below.
-                if (i < startindex || i >= endindex || (i <= 0 || i >= core.subtitleCount))
+                // go back to the pool.
+                if (i < startindex || i >= endindex || (i < 0 || i >= core.subtitleCount))
                 {
                     workingKeys.Add(item.Key);
 
@@ -268,10 +267,13 @@ namespace PeldaRel.UI
             {
                 // Wheel up is positive, so it is negated: scrolling up lowers the offset.
                 var wheelOffset = -UserInputUtility.GetMouseWheel();
-                destinateOffset = scrollOffset + 35 * wheelOffset * ScrollSpeed;
-                // lastScrollValue is set together with the bar so the check below doesn't read
-                // this write back as a user drag.
-                lastScrollValue = scrollbar.value = destinateOffset / this.Scrollable;
+                if (wheelOffset != 0f)
+                {
+                    destinateOffset = scrollOffset + 35 * wheelOffset * ScrollSpeed;
+                    // lastScrollValue is set together with the bar so the check below doesn't read
+                    // this write back as a user drag.
+                    lastScrollValue = scrollbar.value = destinateOffset / this.Scrollable;
+                }
             }
 
             // Any other change to the bar came from the user dragging it, and moves the
