@@ -84,11 +84,15 @@ namespace PeldaRel.UI
         }
 
         /// <summary>
-        /// Clamps only one axis per event (else-if); a position left out of bounds is corrected on
-        /// the next drag event.
+        /// Applies the pointer delta, then clamps each axis so the window stays on the canvas.
         /// </summary>
         public override void OnDrag(PointerEventData eventData)
         {
+            //平稳拖动
+            Vector2 draggingPos = new Vector2(eventData.delta.x, eventData.delta.y);
+            // The pointer delta is added before the clamp, so the window never exceeds the bounds.
+            Rect.anchoredPosition += draggingPos;
+
             //在边界不能小于0
             if (Rect.anchoredPosition.x < minX)
             {
@@ -98,7 +102,7 @@ namespace PeldaRel.UI
             {
                 Rect.anchoredPosition = new Vector2(maxX, Rect.anchoredPosition.y);
             }
-            else if (Rect.anchoredPosition.y < minY)
+            if (Rect.anchoredPosition.y < minY)
             {
                 Rect.anchoredPosition = new Vector2(Rect.anchoredPosition.x, minY);
             }
@@ -106,12 +110,6 @@ namespace PeldaRel.UI
             {
                 Rect.anchoredPosition = new Vector2(Rect.anchoredPosition.x, maxY);
             }
-
-            //平稳拖动
-            Vector2 draggingPos = new Vector2(eventData.delta.x, eventData.delta.y);
-            // The pointer delta is added after the clamp, so the window can exceed the bounds by
-            // up to one event's delta.
-            Rect.anchoredPosition += draggingPos;
         }
 
         /// <summary>
