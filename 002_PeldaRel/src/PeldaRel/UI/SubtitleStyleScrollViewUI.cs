@@ -44,7 +44,7 @@ namespace PeldaRel.UI
         [SerializeField]private float animationSpeed = 10;
         private bool isDirty;
         private bool isAnimation;
-        private bool draggable;
+        private bool draggable = true;
         private float totalOffset;
         private float frameTotalOffset;
 
@@ -243,6 +243,7 @@ namespace PeldaRel.UI
                 if (clip.Asset == selectedSubtitleStyle)
                 {
                     itemUI.SetUIState(true);
+                    selectedItemUI = itemUI;
                 }
             }
         }
