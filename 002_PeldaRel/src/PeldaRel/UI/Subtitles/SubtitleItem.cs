@@ -38,7 +38,7 @@ namespace PeldaRel.UI.Subtitles
             delete.OnClick = OnDeleteClick;
             addBtn.OnClick = OnAddClick;
             speech.OnClick = speechButtonClick;
-            data = new SubtitleItemData();
+            if (data == null) data = new SubtitleItemData();
 
             RefreshItem();
         }
