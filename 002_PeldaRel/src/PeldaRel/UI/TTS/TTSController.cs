@@ -705,7 +705,14 @@ namespace PeldaRel.UI.TTS
             // the coroutine.
             Task.Run(() =>
             {
-                response = EvravelUtil.GetToken(uid, (sid) => { });
+                try
+                {
+                    response = EvravelUtil.GetToken(uid, (sid) => { });
+                }
+                catch (Exception ex)
+                {
+                    EvravelDebug.LogError(ex.Message);
+                }
                 continueOperate = true;
             });
 
@@ -714,6 +721,12 @@ namespace PeldaRel.UI.TTS
                 yield return new WaitForEndOfFrame();
             }
             continueOperate = false;
+            if (response?.data == null)
+            {
+                LockPnl(true);
+                isDone = true;
+                yield break;
+            }
             string token = response.data.token;
             string ts = EvravelUtil.ComputeTimeTick_ms_Unix().ToString();
 
@@ -721,13 +734,26 @@ namespace PeldaRel.UI.TTS
             ResponseTTSTaskResult previewPost = null;
             Task.Run(() =>
             {
-                previewPost = EvravelTTSUtil.CreateTTSTask(config, ts, token);
+                try
+                {
+                    previewPost = EvravelTTSUtil.CreateTTSTask(config, ts, token);
+                }
+                catch (Exception ex)
+                {
+                    EvravelDebug.LogError(ex.Message);
+                }
                 continueOperate = true;
             });
 
             while (!continueOperate)
             {
                 yield return new WaitForEndOfFrame();
+            }
+            if (previewPost?.data == null)
+            {
+                LockPnl(true);
+                isDone = true;
+                yield break;
             }
             taskResponse = previewPost;
 
@@ -739,11 +765,12 @@ namespace PeldaRel.UI.TTS
             var taskId = taskResponse.data.taskId;
             ttsTask.TaskID = taskId;
             ResponseTTSTask res = null;
-            // Polling has no delay or attempt limit; it ends only when the state reports a
-            // non-blank audio URL.
+            // Polling has no delay or attempt limit; it ends when the state reports a non-blank
+            // audio URL, or gives up (unlocking the panel) when a query fails.
             while (!hasAudioUrl)
             {
                 bool isStateDone = false;
+                res = null;
 
 
                 Task.Run(() =>
@@ -761,6 +788,12 @@ namespace PeldaRel.UI.TTS
                 while (!isStateDone)
                 {
                     yield return new WaitForEndOfFrame();
+                }
+                if (res?.data == null)
+                {
+                    LockPnl(true);
+                    isDone = true;
+                    yield break;
                 }
                 if (!string.IsNullOrWhiteSpace(res.data.audioUrl))
                 {
@@ -892,6 +925,8 @@ namespace PeldaRel.UI.TTS
             // GetTempFileName creates an empty file; the downloaded mp3 is copied over it once
             // synthesis finishes.
             string tempFile = Path.GetTempFileName();
+            string savePath = null;
+            bool audioReady = false;
             TTSData ttsData = CreateTTSData();
             // Downloads are always requested as mp3, whatever format the user chose, to match the
             // mp3 path used for the file.
@@ -910,6 +945,11 @@ namespace PeldaRel.UI.TTS
                     currentAudition = audio;
                     File.Copy(ttsTask.LocalUrl, tempFile, true);
                     page.DownloadedFun?.Invoke(tempFile);
+                    audioReady = true;
+                    if (savePath != null)
+                    {
+                        Storage.Move(tempFile, savePath);
+                    }
                     TTSHistoryMgr.SaveTTSHistoryData(ttsData,()=> {
                         page.CheckedHistory();
                         page.historyPop.RefreshList(); });
@@ -919,19 +959,26 @@ namespace PeldaRel.UI.TTS
             {
                 EvravelDebug.Log("未选中下载地址");
             }
-            // The save dialog opens at once, without waiting for synthesis; the chosen path
-            // receives whatever tempFile holds when it is moved.
+            // The save dialog opens at once, without waiting for synthesis; the file is moved to
+            // the chosen path once the synthesized audio is in tempFile.
             FileBrowserUtil.SaveAudioFile((fileName) => {
-                Storage.Move(tempFile, fileName);
+                if (audioReady)
+                {
+                    Storage.Move(tempFile, fileName);
+                }
+                else
+                {
+                    savePath = fileName;
+                }
             });
         }
         private IEnumerator GetData()
         {
             bool isDone = false;
             // Data loading gets 5 seconds of game time; after that the UI shows the loading state
-            // and the whole load restarts after 1 second.
+            // and the whole load restarts after 1 second, once the previous load has ended.
             float timeOut = Time.time + 5;
-            Task.Run(() =>
+            var loadTask = Task.Run(() =>
             {
                 // Token and TimeTick are read on the worker thread, so their network calls run off
                 // the main thread too.
@@ -991,6 +1038,10 @@ namespace PeldaRel.UI.TTS
                 EvravelDebug.Log("获取数据超时");
                 SetRelatedDubbingUIActive(false);
                 yield return new WaitForSeconds(1);
+                while (!loadTask.IsCompleted)
+                {
+                    yield return new WaitForEndOfFrame();
+                }
                 yield return GetData();
             }
         }
