@@ -145,6 +145,7 @@ namespace PeldaRel.UI.TTS
                 if (size.y - padding * 2 < ContentHeight)
                 {
                     bar.Size = (size.y - padding * 2) / ContentHeight;
+                    bar.Visible = true;
                 } 
                 else
                 {
@@ -499,8 +500,8 @@ namespace PeldaRel.UI.TTS
                 block.onRefresh = onRefersh;
                 block.SetBarNumber(value);
                 block.SetBarSize(size);
-                // The bar starts hidden. RefreshBar only ever hides it, so any later showing comes
-                // from elsewhere.
+                // The bar starts hidden. RefreshBar shows it when the content is taller than the
+                // view.
                 Visible = false;
                 if (customOptions != null)
                 {
