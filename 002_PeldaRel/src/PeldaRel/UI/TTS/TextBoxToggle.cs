@@ -58,6 +58,7 @@ namespace PeldaRel.UI.TTS
                     toggle.Element.enabled = false;
                     continue;
                 }
+                toggle.Element.enabled = true;
                 toggle.Rect.sizeDelta = new Vector2((this.size.x - 2) / arr.Length, toggle.Rect.sizeDelta.y);
                 toggle.SetName(arr[children.IndexOf(toggle)].name);
             }
