@@ -123,7 +123,7 @@ namespace PeldaRel.UI
 
         private void OnRequestTemplate(AnimizQueryResponse response)
         {
-            if(response.code.ToLower( ) == "ok" || response.code.ToLower() != "")
+            if(response.code.ToLower( ) == "ok")
             {
                 var infoCount = response.data.total;
                 // Rounds up for the page count: 2500 templates gives 2 + 1 = 3 pages.
