@@ -140,7 +140,8 @@ namespace PeldaRel.UI
 		/// <param name="assetInfos"></param>
 		internal void SetTemplateData(AnimizAssetInfo[] assetInfos)
 		{
-			this.assetInfos = assetInfos;
+			// A missing list counts as empty, so later redraws show the empty state.
+			this.assetInfos = assetInfos = assetInfos ?? new AnimizAssetInfo[0];
 
 			var count = assetInfos.Length;
 			for (int i = 0; i < count; i++)
@@ -232,7 +233,7 @@ namespace PeldaRel.UI
             {
 				loadingFlag.Element?.gameObject.SetActive(false);
 			}
-            else if(templateRequest.State == RequestState.Failed)
+            else if(templateRequest?.State == RequestState.Failed)
             {
 				loadingFlag.Element?.gameObject.SetActive(false);
 				reloadButton.Element?.gameObject.SetActive(true);
