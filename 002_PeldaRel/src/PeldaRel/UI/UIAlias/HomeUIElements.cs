@@ -199,8 +199,8 @@ namespace PeldaRel.UI.UIAlias
 
             rect.pivot = Vector2.zero;
             // The label starts 10 px plus the sprite width from the left and ends 10 px from the
-            // right; this reads spr, so a sprite that fails to load breaks the layout here.
-            rect.offsetMin = new Vector2(10 + spr.rect.width, 0);
+            // right; a sprite that fails to load counts as zero width here.
+            rect.offsetMin = new Vector2(10 + (spr != null ? spr.rect.width : 0f), 0);
             rect.offsetMax = new Vector2(-10, 0);
         }
     }
