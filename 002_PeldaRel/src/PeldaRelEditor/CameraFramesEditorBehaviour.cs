@@ -65,7 +65,7 @@ namespace PeldaRel
         {
             CameraFramesEditor.SingltInstance.UpdateTemproryTex(RT, detail);
             previewImage.texture = RT;
-            no_previewImage.gameObject.SetActive(true);
+            no_previewImage.gameObject.SetActive(false);
         }
 
         private void SetAngleVal(float arg0)
