@@ -85,7 +85,7 @@ public static class PostProcessingExtendClass
 			write_value = obj.GetValue<Spline>().ToString();
 			break;
 			case "TextureParameter":
-			write_value = obj.GetValue<Texture>().ToString();
+			write_value = obj.GetValue<Texture>() != null ? obj.GetValue<Texture>().ToString() : string.Empty;
 			break;
 
 
