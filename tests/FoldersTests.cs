@@ -56,6 +56,20 @@ public class FFmpegLogTests
     }
 
     [Fact]
+    public void UnderACommaDecimalLocaleTheLogAndTheMixersOptionsStillUseADot()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.True(FFmpegLogAnalyzer.tryReadDuration("  Duration: 00:01:30.50, start: 0.000000, bitrate: 1661 kb/s", out var sec));
+            Assert.Equal(90.5f, sec, 3);
+            Assert.Contains("|fade_in=0.2|", new AudioMixOption("a.wav", 0) { fadein = 0.2f }.ToString());
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void ParamsAreTheCommaPartsSplitAtTheFirstColon()
     {
         var ps = FFmpegLogParam.ConvertToParams("Stream #0:0: Video: h264,size=384kB");
@@ -88,7 +102,7 @@ public class FFmpegCommandTests
     public void DownResolutionChainsItsFiltersAndPutsTheHardwareDecoderBeforeTheInput()
     {
         var one = new Args { InputFilePath = "in.mp4", OutputFilePath = "out.mp4", Width = 640, Height = 360 };
-        Assert.Equal("-hide_banner -i \"in.mp4\" -vf \"[0:v]scale=640:360[scaled]\" -y \"out.mp4\"", one.CompleteFFmpegCMD());
+        Assert.Equal("-hide_banner -i \"in.mp4\" -vf \"[0:v]scale=640:360[scaled]\" -b:v 1000k -b:a 128k -ar 44100 -y \"out.mp4\"", one.CompleteFFmpegCMD());
 
         var mark = Path.GetTempFileName();
         try
@@ -102,7 +116,7 @@ public class FFmpegCommandTests
             };
             Assert.Equal("-hwaccel cuda -c:v h264_cuvid -hide_banner -i \"in.mp4\" -i \"" + mark + "\""
                 + " -filter_complex \"[0:v]scale=640:360[scaled];[scaled]crop=320:200:4:8[cropped];[cropped][1:v]overlay=10:main_h-overlay_h-10[watermark]\""
-                + " -map \"[watermark]\" -c:v h264_nvenc -y \"out.mp4\"", chain.CompleteFFmpegCMD());
+                + " -map \"[watermark]\" -map 0:a? -c:v h264_nvenc -b:v 1000k -b:a 128k -ar 44100 -y \"out.mp4\"", chain.CompleteFFmpegCMD());
             // a watermark file that is missing is left out
             chain.Watermark.FileName = mark + ".missing";
             Assert.DoesNotContain("overlay", chain.CompleteFFmpegCMD());
@@ -169,6 +183,13 @@ public class FFmpegRunTests : IClassFixture<FFmpegRunFixture>, IDisposable
         // the accelerators are listed without ffmpeg's heading
         var accels = FFMPEG_Util.TryReadFFmpegHardwareFeatures();
         Assert.DoesNotContain(accels, a => a.StartsWith("Hardware") || a != a.Trim());
+        // a report longer than the pipe holds (400 tags) is read while ffmpeg writes it
+        var tags = Path.Combine(fx.Dir, "tags.txt");
+        File.WriteAllLines(tags, new[] { ";FFMETADATA1" }.Concat(Enumerable.Range(0, 400).Select(i => $"k{i}=" + new string('a', 250))));
+        var tagged = Path.Combine(fx.Dir, "tagged.mkv");
+        Process.Start(new ProcessStartInfo("/usr/bin/ffmpeg", $"-loglevel error -i \"{fx.Video}\" -i \"{tags}\" -map_metadata 1 -c copy \"{tagged}\"") { UseShellExecute = false }).WaitForExit();
+        var read = System.Threading.Tasks.Task.Run(() => FFMPEG_Util.TryParseVideoMeta(tagged, out _));
+        Assert.True(read.Wait(TimeSpan.FromSeconds(60)) && read.Result);
     }
 
     [Fact]

@@ -310,8 +310,8 @@ namespace PeldaRel
             VisionGraphicBehaviour[] behaviours = (ActiveCanvas as Component).GetComponentsInChildren<VisionGraphicBehaviour>();
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
-            // Only items under the pointer are kept, in sibling order, so highlighting follows the
-            // hierarchy.
+            // Only items under the pointer are kept, in sibling order (top-most first), so
+            // highlighting follows the hierarchy.
             result.RemoveAll(item => !item.Raycast(loaction, camera));
             result.Sort(SortItByHierarchyIndex);
             HightlightedObjects(result.ToArray());
@@ -328,8 +328,8 @@ namespace PeldaRel
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
             result.RemoveAll(g => !g.Raycast(loaction, camera));
-            // Holds the chosen item, not a length: the lowest sibling index among the hits, or
-            // null to clear the selection when nothing is hit.
+            // Holds the chosen item, not a length: the highest sibling index among the hits (the
+            // item drawn on top), or null to clear the selection when nothing is hit.
             VisionGraphicBehaviour length = null;
             if(result != null && result.Count > 0)
             {
@@ -389,7 +389,7 @@ namespace PeldaRel
         }
         private int SortItByHierarchyIndex(VisionGraphicBehaviour x, VisionGraphicBehaviour y)
         {
-            return x.transform.GetSiblingIndex().CompareTo(y.transform.GetSiblingIndex());
+            return y.transform.GetSiblingIndex().CompareTo(x.transform.GetSiblingIndex());
         }
 
         /// <summary>
@@ -463,12 +463,13 @@ namespace PeldaRel
 
 
             Vector2 relap = relaps * 2;
-            Vector2 mask = dragMask;
+            Vector2 mask = new Vector2(Mathf.Abs(relaps.x), Mathf.Abs(relaps.y));
 
             // Half the drag moves the centre while the full drag grows the size, so the opposite
             // edge stays in place. Example: a 40 px drag along X adds 40 to the width and moves
             // the centre by 20.
-            Vector2 move = currentTrail * mask;
+            Vector2 localMove = currentTrail * mask;
+            Vector2 move = vector * localMove.x + vVector * localMove.y;
             Vector2 scale = currentTrail * relap;
             this.MakeMove(move);
 

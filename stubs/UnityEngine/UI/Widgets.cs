@@ -32,6 +32,7 @@ namespace UnityEngine.UI
         public float minValue { get => m_Min; set { m_Min = value; Set(m_Value, true); } }
         public float maxValue { get => m_Max; set { m_Max = value; Set(m_Value, true); } }
         public virtual float value { get => m_Value; set => Set(value, true); }
+        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
         protected virtual void Set(float input, bool sendCallback)
         {
             var v = Mathf.Clamp(input, Math.Min(m_Min, m_Max), Math.Max(m_Min, m_Max));
@@ -63,16 +64,14 @@ namespace UnityEngine.UI
         public Direction direction { get; set; }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
         /// <summary>Clamped to 0..1.</summary>
-        public float value
+        public float value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(float input) => Set(input, false);
+        void Set(float value, bool sendCallback)
         {
-            get => m_Value;
-            set
-            {
-                var v = Mathf.Clamp01(value);
-                if (m_Value == v) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
+            var v = Mathf.Clamp01(value);
+            if (m_Value == v) return;
+            m_Value = v;
+            if (sendCallback) onValueChanged.Invoke(v);
         }
     }
 
@@ -117,17 +116,15 @@ namespace UnityEngine.UI
         public Text captionText { get; set; }
         public List<OptionData> options { get => m_Options; set { m_Options = value; RefreshShownValue(); } }
 
-        public int value
+        public int value { get => m_Value; set => Set(value, true); }
+        public void SetValueWithoutNotify(int input) => Set(input, false);
+        void Set(int value, bool sendCallback)
         {
-            get => m_Value;
-            set
-            {
-                var v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
-                if (m_Value == v) return;
-                m_Value = v;
-                RefreshShownValue();
-                onValueChanged.Invoke(v);
-            }
+            var v = Mathf.Clamp(value, 0, Math.Max(0, m_Options.Count - 1));
+            if (m_Value == v) return;
+            m_Value = v;
+            RefreshShownValue();
+            if (sendCallback) onValueChanged.Invoke(v);
         }
 
         /// <summary>Shows the chosen option's text in the caption.</summary>

@@ -57,7 +57,7 @@ namespace PeldaRel.UI
         private void Update()
         {
             // Progress is polled every frame, and only while downloading. OnDownloadFinished is
-            // what moves the row to Ready.
+            // what moves the row out of Downloading.
             if (currentState == AnimizAssetState.Downloading)
             {
                 downloadProgressImg.fillAmount = PeldaRelEditor.Editor.FontCenter.QueryDownloadProgress(data);
@@ -76,12 +76,13 @@ namespace PeldaRel.UI
 
         protected override void onPointerDown()
         {
-            // After re-testing, the method calls itself. If TestAssetState still returns Unknow,
-            // this recursion does not stop.
+            // After re-testing, the method calls itself only when TestAssetState returns a
+            // definite state.
             if (currentState == AnimizAssetState.Unknow)
             {
                 ReTestState();
-                onPointerDown();
+                if (currentState != AnimizAssetState.Unknow)
+                    onPointerDown();
             }
             else
             {
@@ -131,20 +132,20 @@ namespace PeldaRel.UI
             // reset explicitly here.
             onSetNewAssetState(AnimizAssetState.Unknow);
 
-            // The state is tested against the incoming argument, because this.data still holds the
-            // previous asset at this point.
-            ReTestState();
+            // The state is tested once this.data holds the incoming asset.
             this.data = data;
+            ReTestState();
             fontTitleText.text = data.name;
         }
 
         internal void OnDownloadFinished(AnimizAssetInfo data)
         {
             // FontCenter may report completion for any asset, so only the row currently showing
-            // that asset switches to Ready.
+            // that asset is re-tested: Ready when the file is there, Notdownload when a failed
+            // download left none.
             if (Data == data)
             {
-                currentState = AnimizAssetState.Ready;
+                ReTestState();
             }
         }
 

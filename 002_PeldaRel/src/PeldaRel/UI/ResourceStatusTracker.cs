@@ -115,6 +115,9 @@ namespace PeldaRel.UI {
                 statecode = sc;
                 GenericStateChanged();
             }
+        }
+
+        private void Update() {
             // Double-click detection: two presses within 0.2 seconds while hovering an asset that
             // is not downloaded start the download. Resetting lastClickTime to 0 stops a third
             // press from counting as another double click.
@@ -337,7 +340,10 @@ namespace PeldaRel.UI {
             // Skips the network when the cache file is already usable.
             if (GetFileReadyState()) { yield break; }
 
-            DownloadMgr.DownloadItsCache(url, this.onFileDownloadingLog, this.onDownloadFileFinished);
+            // Progress and completion are ignored once the tile has been pointed at another url.
+            var forUrl = url;
+            DownloadMgr.DownloadItsCache(url, (m, p) => { if (url == forUrl) onFileDownloadingLog(m, p); },
+                (d, r) => { if (url == forUrl) onDownloadFileFinished(d, r); });
         }
 
         /// <summary>

@@ -140,7 +140,8 @@ namespace PeldaRel.UI
 		/// <param name="assetInfos"></param>
 		internal void SetTemplateData(AnimizAssetInfo[] assetInfos)
 		{
-			this.assetInfos = assetInfos;
+			// A missing list counts as empty, so later redraws show the empty state.
+			this.assetInfos = assetInfos = assetInfos ?? new AnimizAssetInfo[0];
 
 			var count = assetInfos.Length;
 			for (int i = 0; i < count; i++)
@@ -232,7 +233,7 @@ namespace PeldaRel.UI
             {
 				loadingFlag.Element?.gameObject.SetActive(false);
 			}
-            else if(templateRequest.State == RequestState.Failed)
+            else if(templateRequest?.State == RequestState.Failed)
             {
 				loadingFlag.Element?.gameObject.SetActive(false);
 				reloadButton.Element?.gameObject.SetActive(true);
@@ -265,8 +266,18 @@ namespace PeldaRel.UI
 		/// </summary>
 		private void UpdateScrollView()
 		{
-			// Content that fits in the view is not scrollable at all.
-			if (scrollableHeight <= 0) return;
+			// Content that fits in the view is not scrollable at all; an offset left from before
+			// is reset.
+			if (scrollableHeight <= 0)
+			{
+				if (totalOffset != 0 || frameTotalOffset != 0)
+				{
+					totalOffset = frameTotalOffset = 0;
+					isAnimatable = false;
+					DrawScrollView();
+				}
+				return;
+			}
 
 			float scrollData;
 			scrollData = Input.mouseScrollDelta.y;
