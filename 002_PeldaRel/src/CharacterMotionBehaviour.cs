@@ -1,180 +1,390 @@
-using Evravel.Data.Character;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Evravel.Data.Character;
 using UnityEngine;
+using PeldaRel.UI;
 
-public class CharacterAnimateScripts : MonoBehaviour
+[AddComponentMenu("__hide__/角色动画控制组件")]
+public class CharacterMotionBehaviour : CharacterBehaviourComponent<CharacterMotion>
 {
+    float animateTime;
+    float addmotionTime;
+    string updatedAnimName = string.Empty;
+    string flashPose = string.Empty;
+    Animator[] animators;
+    UnityAnimatorUpdator m_AnimUpdater;
 
-}
-
-/// <summary>
-/// Drives an Animator from timeline time. Speed 0 holds a frozen pose for scrubbing, and speed 1
-/// lets it run during playback.
-/// </summary>
-public class UnityAnimatorUpdator
-{
-    private CharacterMotionBehaviour behaviour;
-    private Animator anim;
-    private AnimationStateInfo updatedStateInfo;
-    private string updatedState = string.Empty;
-    private int lastSwFrame;
-    private AnimationStateInfo defaultMotionInfo;
-    public UnityAnimatorUpdator(Animator anim, CharacterMotionBehaviour com)
+    UnityAnimatorUpdator AnimUpdater
     {
-        this.behaviour = com;
-        this.anim = anim;
-        // Root motion is off so clips never move the transform. Speed starts at 0, so nothing
-        // advances until a caller sets it.
-        anim.applyRootMotion = false;
-        anim.speed = 0;
-    }
-
-    public void GetReadyPlaying()
-    {
-        
-    }
-
-    public void FinishedPlaying()
-    {
-    }
-
-    public void Smooth(CharacterMotion motion, float t)
-    {
-        anim.speed = 1;
-        var loop = motion.loopAnimate;
-        // The crossfade only fires when the motion name differs from the current state.
-        var ready = setNewState(motion.motion, out var has);
-        var seek = t - motion.start;
-        if(ready)
+        get
         {
-            if(has)
+            // Built on first access, so the Animator on this object must exist by then; the child
+            // Animator list is filled at the same moment.
+            if (m_AnimUpdater == null)
             {
-                float progress = 0;
-                if(seek < 0)
-                {
-                    // Times before the motion's start show its first frame.
-                    seek = 0;
-                }
-                if (loop)
-                {
-                    // Normalized time: seek 5s on a 2s clip gives 2.5 % 1 = 0.5.
-                    progress = seek / updatedStateInfo.destinationState.length % 1;
-                }
+                Animator speaker = this.GetComponent<Animator>();
+                animators = this.GetComponentsInChildren<Animator>();
+                m_AnimUpdater = new UnityAnimatorUpdator(speaker, this);
+            }
+
+            return m_AnimUpdater;
+        }
+    }
+
+    List<AnimationStateInfo> AnimationStates;
+
+    #region 功能函数
+
+    protected override void onInitialized()
+    {
+    }
+
+    public override void Init(VisionCharacter data)
+    {
+        loadAnimationStates();
+        // Only Trigger parameters become selectable motions; names starting with "_hide" are
+        // internal switches such as speaking and blinking and are left out.
+        var parameters = AnimUpdater.GetAnimator().parameters.Where(param => param.type == AnimatorControllerParameterType.Trigger).Where(param => !param.name.StartsWith("_hide")).ToArray();
+        Role.Motions = new string[parameters.Length];
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            Role.Motions[i] = parameters[i].name;
+        }
+    }
+
+    public List<string> TestAnimateFeatures()
+    {
+        var features = new List<string>();
+        AnimatorControllerParameter[] parameters = AnimUpdater.GetAnimator().parameters;
+        features.Add("trigger-animator-controller");
+        AnimatorControllerParameter parameter;
+        // Mouth shape counts as a feature only when "_hide_speaking" exists and is a Bool; a
+        // parameter of the same name with another type is ignored.
+        parameter = parameters.FirstOrDefault(p => p.name == "_hide_speaking");
+        if (parameter != null && parameter.type == AnimatorControllerParameterType.Bool)//兼容v0.1 框架驱动口型框架
+        {
+            features.Add("mouthshape");
+        }
+        parameter = parameters.FirstOrDefault(p => p.name == "_hide_blink");
+        if (parameter != null && parameter.type == AnimatorControllerParameterType.Trigger)//兼容v0.1 眨眼动画框架驱动
+        {
+            features.Add("blink");
+        }
+
+        return features;
+    }
+    #endregion
+
+    #region 播放流程
+
+    public override void Prepare()
+    {
+        // Cleared so the first seek of this play starts with no remembered animation name.
+        updatedAnimName = string.Empty;
+        float time = Player.Time.time;
+        CharacterMotion clip = GetMotionClipAt(time);
+        if (clip != null)
+        {
+            // With no clip under the playhead the character falls back to idle, so playback always
+            // starts from a defined pose.
+            AnimUpdater.Flash(clip, time);
+        }
+        else
+        {
+            AnimUpdater.Idle(true, time);
+        }
+        AnimUpdater.GetReadyPlaying();
+    }
+
+    public override void Seek(float time) => SeekAnimate(time);
+
+
+    public override void QuitPlay()
+    {
+        flashPose = string.Empty;
+        AnimUpdater.FinishedPlaying();
+    }
+    #endregion
+
+    #region 内部方法
+
+    internal virtual string GetDefaultMotion()
+    {
+        return Role.ReferenceFile.GetBaseMotion();
+    }
+
+    internal virtual void ReloadAnimatoinStates(ResourceContentCharacter reschar)
+    {
+        if (AnimationStates == null)
+        {
+            AnimationStates = new List<AnimationStateInfo>();
+        }
+        // An empty or missing list leaves the current states untouched, so a bad reload never
+        // wipes states that were loaded before.
+        if (reschar.animationInfos != null && reschar.animationInfos.Count > 0)
+        {
+            AnimationStates.Clear(); ;
+            AnimationStates.AddRange(reschar.animationInfos);
+        }
+        else
+        {
+            if (AnimationStates.Count == 0)
+            {
+                EvravelDebug.Log("error loading animation infos because source dat is empty");
+            }
+        }
+    }
+
+    void loadAnimationStates()
+    {
+        AnimationStates = new List<AnimationStateInfo>();
+        try
+        {
+            if (Role.Source == null)
+            {
+                EvravelDebug.LogError("无法获取数据源, 为动画列表做准备");
+                throw new System.Exception("角色动画信息数据缺失.");
+            }
+            ResourceContentCharacter data = Role.Source;
+            AnimationStates.AddRange(data.animationInfos);
+
+        }
+        catch
+        {
+            foreach (AnimationClip clip in AnimUpdater.GetAnimator().runtimeAnimatorController.animationClips)
+            {
+                AnimationStates.Add(new AnimationStateInfo(clip));
+            }
+        }
+    }
+
+    internal void MarkNewStart(float time)
+    {
+        addmotionTime = time;
+    }
+
+    internal void AddMotion(string motionName, float start = -1)
+    {
+        if (!tryFindAnimationState(motionName, out AnimationStateInfo state))
+        {
+            EvravelDebug.LogError($"没有为{motionName}找到动画的元数据, 无法创建新的动画");
+            return;
+        }
+        if (start < 0)
+        {
+            start = Player.Time.time;
+        }
+        float end = start + state.destinationState.length;
+        AddAnimationClip(state, start, end);
+    }
+
+    internal void AddMotion(string motionName, float start, float end)
+    {
+        tryAddAnimByAnimName(motionName, start, end);
+    }
+
+    public bool tryFindAnimationState(string animName, out AnimationStateInfo info)
+    {
+        info = AnimationStates.FirstOrDefault(state => state.isNameEquals(animName));
+        if (info == null)
+        {
+            return false;
+        }
+        return true;
+    }
+
+    void SeekAnimate(float time)
+    {
+        // Inactive objects are skipped, so a hidden character keeps its last pose until it is
+        // shown again.
+        if (!this.gameObject.activeInHierarchy)
+        {
+            return;
+        }
+        if (AnimUpdater == null)
+        {
+            EvravelDebug.LogError("Anim Updator is null");
+            return;
+        }
+        try
+        {
+            CharacterMotion clip = GetMotionClipAt(time);
+            if (clip != null)
+            {
+                // While playing, the updater is asked to Smooth into the clip; when scrubbing it
+                // Flashes straight to the pose at that time.
+                if (Player.isPlaying)
+                    AnimUpdater.Smooth(clip, time);
                 else
                 {
-                    progress = Mathf.Clamp01(seek / updatedStateInfo.destinationState.length);
+                    AnimUpdater.Flash(clip, time);
                 }
-                anim.CrossFade(updatedStateInfo.stateName, 0.25f, -1, progress);
-                EvravelDebug.Tips($"闪动到{updatedStateInfo.stateName} - {progress}", "#193");
             }
             else
             {
-                EvravelDebug.TipsError("错误：更新动画，但是无动画信息");
+                AnimUpdater.Idle(Player.isPlaying, time);
+            }
+
+            //贴图烘焙碰撞体, 实时更新;如果在输出视频, 就不更新;
+            if (!VideoOutputUtil.isVideoRendering)
+            {
+                foreach (var item in Role.CastsSkinned)
+                {
+                    item.RebakeMeshCollider();
+                }
             }
         }
-
+        catch (Exception ex)
+        {
+            EvravelDebug.LogError("Seek Anim failure");
+            EvravelDebug.Exception(ex);
+        }
     }
 
-    public void Flash(CharacterMotion motion, float t)
+    internal void ChangeAnimateAtTime()
     {
-        // The return value is ignored, so the pose is re-applied on every call. For an unchanged
-        // state the previous lookup is reused, and has tells whether it found the state.
-        setNewState(motion.motion, out var has);
-        anim.speed = 0;
-        var loop = motion.loopAnimate;
-        var seek = t - motion.start;
-        if (has)
+        // Throws when no motion lies under the playhead; callers should check alradyHasMotion
+        // first.
+        CharacterMotion foundMotionClip = getMotionAtThisTime();
+        CharacterAnimationsWindow.singleton.RenewAnimate(Role, (newMotion) => { foundMotionClip.motion = newMotion; Role.ReferenceTimeline.ComputeNeedToDrawItem(); }, foundMotionClip.motion);
+        EvravelDebug.LogError("重新设置动画");
+    }
+
+    internal bool alradyHasMotion()
+    {
+        return getMotionAtThisTime() != null;
+    }
+
+    CharacterMotion getMotionAtThisTime()
+    {
+        float time = Player.Time.time;
+        return GetMotionClipAt(time);
+    }
+
+    CharacterMotion GetMotionClipAt(float time)
+    {
+        // Of overlapping clips, the one that starts latest wins: the sort below is descending by
+        // start.
+        List<CharacterClipRange> targetClips = GetList().FindAll(c => c.PointIn(time));
+        if (targetClips.Count > 1)
         {
-            float progress = 0;
-            if (seek < 0)
+            targetClips.Sort(sortClipsByTime);
+        }
+        return targetClips.FirstOrDefault() as CharacterMotion;
+    }
+
+    int sortClipsByTime(CharacterClipRange x, CharacterClipRange y)
+    {
+        return y.start.CompareTo(x.start);
+    }
+
+    internal AnimationClipInfo GetAnimation(string animName)
+    {
+        if (tryFindAnimationState(animName, out AnimationStateInfo state))
+        {
+            return state?.destinationState;
+        }
+        else
+        {
+            EvravelDebug.LogError("NOT ANIM FOUND:" + animName);
+            return null;
+        }
+    }
+
+    internal void CheckAnimateForNavi(CharacterMotivate nav, Action callback)
+    {
+        var start = nav.start;
+        var end = nav.end;
+        bool canCallback = false;
+        // The callback coroutine waits until dialogFinished runs; every path below must call it,
+        // or the callback never fires.
+        Func<bool> locker = () => !canCallback;
+        Action dialogFinished = () => { canCallback = true; };
+        CoroutineProcessor.Begin(callbackWhenReady(locker, callback), "");
+        // A dialog or an auto-created motion is offered only when no motion clip crosses the
+        // path's time range.
+        if (GetList().Where(motion => motion.Cross(nav)).ToList().Count == 0)
+        {
+            //没有动画覆盖
+            if (PeldaRel.AM3D.program.Setting.Role_AddMotionWhileCreatePath_DialogIgnore)
             {
-                seek = 0;
-            }
-            if (loop)
-            {
-                progress = seek / updatedStateInfo.destinationState.length % 1;
+                CreateMotionForMotivateIfAllow(nav, dialogFinished);
             }
             else
             {
-                progress = Mathf.Clamp01(seek / updatedStateInfo.destinationState.length);
-            }
-            var stateName = updatedStateInfo.stateName;
-            // Layer -1 plays the first state with this name.
-            anim.Play(stateName, -1, progress);
-        }
-    }
-
-    public void Idle(bool isPlaying, float time)
-    {
-        var defaultMotion = behaviour.GetDefaultMotion();
-        // The default state is looked up again only when its name changes.
-        if (defaultMotionInfo == null || !defaultMotionInfo.isNameEquals(defaultMotion))
-        {
-            behaviour.tryFindAnimationState(defaultMotion, out defaultMotionInfo);
-        }
-        bool hasAnimation, ready;
-        ready = setNewState(defaultMotion, out hasAnimation);
-        if (isPlaying)
-        {
-            anim.speed = 1;
-            if (ready && hasAnimation)
-            {
-                anim.CrossFade(updatedStateInfo.stateName, 0.1f);
+                // The answer is saved as the default for next time before the motion is created,
+                // so ticking the toggle hides this dialog afterwards.
+                GlobalCanvas.MessageBox_YesNoToggle("检测到创建移动路径，但是没有设置对应动画\n是否创建对应时间段的动画？", "下次不再提示", false, "创建路径", (order, toggleval) =>
+                {
+                    PeldaRelEditor.Editor.Setting.Role_AddMotionWhileCreatePath_DialogIgnore = toggleval;
+                    PeldaRelEditor.Editor.Setting.Role_AddMotionWhileCreatePath = order;
+                    CreateMotionForMotivateIfAllow(nav, dialogFinished);
+                });
             }
         }
         else
         {
-            anim.speed = 0;
-            if (defaultMotionInfo != null)
+            dialogFinished.Invoke();
+        }
+    }
+
+    private void CreateMotionForMotivateIfAllow(CharacterMotivate nav, Action finished)
+    {
+        if (PeldaRelEditor.Editor.Setting.Role_AddMotionWhileCreatePath)
+        {
+            CharacterAnimationsWindow.singleton.RenewAnimate(Role, finished, (animName) =>
             {
-                if (hasAnimation)
-                {
-                    var length = defaultMotionInfo.destinationState.length;
-                    float progress = 0;
-                    // Idle loops. Time 3.5s on a 2s clip gives 0.75.
-                    progress = time / updatedStateInfo.destinationState.length % 1;
-                    anim.Play(updatedStateInfo.stateName, -1, progress);
-                }
-            }
+                float start = nav.start;
+                float end = nav.end;
+                tryAddAnimByAnimName(animName, start, end);
+            });
         }
-    }
-
-    /// <summary>
-    /// Returns false if stateName is already current. Otherwise it refreshes the lookup and clears
-    /// pending triggers for the old and new names. Triggers share names with states.
-    /// </summary>
-    private bool setNewState(string stateName, out bool hasAnimationInfo)
-    {
-        hasAnimationInfo = updatedStateInfo != null;
-        if (string.Equals(updatedState, stateName))
+        else
         {
-            return false;
+            finished.Invoke();
         }
-        lastSwFrame = Time.frameCount;
-        hasAnimationInfo = behaviour.tryFindAnimationState(stateName, out updatedStateInfo);
-        if (!string.IsNullOrEmpty(updatedState))
+    }
+
+    private void tryAddAnimByAnimName(string animName, float start, float end)
+    {
+        if (!tryFindAnimationState(animName, out AnimationStateInfo state))
         {
-            anim.ResetTrigger(updatedState);
+            EvravelDebug.LogError($"Find not anim for {animName} with {this.name} , can not create animation");
+            return;
         }
-        updatedState = stateName;
-        anim.ResetTrigger(updatedState);
-        return true;
+        AddAnimationClip(state, start, end);
     }
 
-    public Animator GetAnimator()
+    void AddAnimationClip(AnimationStateInfo state, float start, float end)
     {
-        return anim;
+        EvravelDebug.LogWarning($"add {state.stateName} , {start}-{end}");
+        CharacterMotion motion = new CharacterMotion(state);
+        motion.start = start;
+        motion.end = end;
+        GetList().Add(motion);
+        SetDirty();
+        Role.ReferenceTimeline.animTimeline.UpdateVirtualView();
     }
 
-    internal void UpdateState(string trigger)
+    static System.Collections.IEnumerator callbackWhenReady(Func<bool> locker, Action callback)
     {
-        anim?.SetTrigger(trigger);
+        while (locker.Invoke())
+        {
+            // Checks once per frame, at the end of the frame.
+            yield return new WaitForEndOfFrame();
+        }
+        callback();
+    }
+    #endregion
+
+    internal void DoString(string trigger)
+    {
+        AnimUpdater.UpdateState(trigger);
     }
 
-    internal void PlayStateName(string stateName)
+    internal void PlayState(string stateName)
     {
-        anim.speed = 1;
-        // The state name doubles as the trigger name.
-        anim.SetTrigger(stateName);
+        AnimUpdater.PlayStateName(stateName);
     }
 }

@@ -1,81 +1,50 @@
-using System;
+using System.Collections.Generic;
 
 namespace QualaDex.Jobs
 {
-    public enum JobStatus
-    {
-        Unknow,
-
-        Init,
-
-        Prepared,
-
-        Processing,
-
-        Cancel,
-
-        /// <summary>
-        /// 任务失败
-        /// </summary>
-        Failure,
-
-        /// <summary>
-        /// 任务已跳过
-        /// </summary>
-        Skipped,
-
-        /// <summary>
-        /// 任务成功完成
-        /// </summary>
-        Successed
-
-    }
-
     /// <summary>
-    /// Job whose processing step is running the given callback.
+    /// A job that runs its child jobs in order, one after another, on the same call.
     /// </summary>
-    class JobAction : Job
+    public class Jobs<T> : Job where T : Job
     {
-        public JobAction(string jobName, Action callback) : this(callback)
+        protected List<T> jobs = new List<T>();
+        public string GroupName { get; set; }
+
+        public void Add(T job)
         {
-            JobName = jobName;
+            jobs.Add(job);
         }
-        public JobAction(Action callback) : base()
+
+        public bool Remove(T job)
         {
-            this.callback = callback;
+            return jobs.Remove(job);
         }
+
+        public bool Contains(T job)
+        {
+            return jobs.Contains(job);
+        }
+
         protected override void OnProcessing()
         {
-            callback();
-        }
-
-        Action callback;
-    }
-
-    class JobCenter
-    {
-        internal static void Exception(Exception e)
-        {
-        }
-    }
-
-    /// <summary>
-    /// 简易的作业列表
-    /// </summary>
-    public class JobList : Jobs<Job>
-    {
-        /// <summary>
-        /// The name uses tick count mod 65535, so two names can repeat.
-        /// </summary>
-        public Job Add(Action call)
-        {
-            return Add(string.Format("unnamed-job-{0}", DateTime.Now.Ticks % 65535), call);
-        }
-        public Job Add(string jobName, Action call)
-        {
-            var job = new JobAction(call) { JobName = jobName };
-            Add(job);
-            return job;
+            JobName = GroupName;
+            // Kept as float so k / count divides in floating point: the 2nd of 4 jobs sets
+            // Progress to 0.5.
+            float count = jobs.Count;
+            int k = 0;
+            for (int i = 0; i < count; i++)
+            {
+                k++;
+                var job = jobs[i];
+                job.Prepare();
+                // While a child runs, JobName reads "Group - child"; afterwards it goes back to
+                // GroupName.
+                JobName = GroupName + " - " + job.JobName;
+                job.Processing();
+                Progress = k / count;
+            }
+            JobName = GroupName;
         }
     }
+
 }

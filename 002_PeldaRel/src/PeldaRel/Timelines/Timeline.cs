@@ -2,235 +2,157 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QualaDex;
+using UnityEngine;
+using PeldaRel.EditorUI;
+using Action = System.Action;
 
 namespace PeldaRel.Timelines
 {
 	/// <summary>
-	/// 针对时间轴每一行内容的操作宿主.
+	/// 时间轴每一行
 	/// </summary>
-	public abstract class Timeline<T> : Timeline where T : StateCodeObject
+	public abstract class Timeline
 	{
 		/// <summary>
-		/// Maps each data source item to the uid of the clip created from it; the same uid keys
-		/// updateVirtualView.
+		/// 获取每一行的唯一标识符.
 		/// </summary>
-		Dictionary<T, long> mapping = new();
+		public readonly long UID;
 
 		/// <summary>
-		/// protect from reentrant;
+		/// 每一行时间轴的类型.
 		/// </summary>
-		protected int version = 1;
+		public abstract string ContentType { get; }
 
+		/// <summary>
+		/// 当前模块的名称, 由模块的管理器负责.
+		/// </summary>
+		public string Name { get; set; } = "timeline";
+
+		/// <summary>
+		/// 获取全部的时间轴内容
+		/// </summary>
+		public abstract List<TimelineClip> TimelineClips { get; }
+
+		/// <summary>
+		/// 给当前的模块重新塑造UI效果
+		/// 根据具体的Feature类型不同不同(比如切换吸附类型), 由编辑器的UI配置方法调用;，实例化完毕 TimelineEditorUI之后调用该方法
+		/// </summary>
+		/// <param name="features"></param>
+		public virtual void Renew(KnownTimelineFeatures[] features)
+		{
+
+		}
+
+		/// <summary>
+		/// 筛选出来需要显示的时间轴.
+		/// </summary>
+		/// <returns>默认的筛选器逻辑上一直存在</returns>
+		public abstract List<TimelineClip> ComputeNeedToDrawItem();
+
+		/// <summary>
+		/// 获取每一行使用的UI预制
+		/// </summary>
+		/// <returns></returns>
+		public abstract TimelineClipUI GetPrefab();
+
+		/// <summary>
+		/// 删除时间轴; 并且对应地删除数据源
+		/// </summary>
+		/// <param name="clip">被删除的时间轴</param>
+		public abstract void Delete(TimelineClip clip);
+
+		/// <summary>
+		/// 通用时间轴内容
+		/// </summary>
+		public const string GenericContentType = "Generic";
+
+		/// <summary>
+		/// 是否使用高亮颜色渲染
+		/// <para>该功能在未来或被移除</para>
+		/// </summary>
+		public virtual bool UseSelectableColor => false;
+
+		/// <summary>
+		/// Starts at the minimum; the setter clamps every later value to at least 24.
+		/// </summary>
+		private float m_Height = MinimalTimelineHeight;
+
+		/// <summary>
+		/// 该行时间轴的高度
+		/// </summary>
+		public virtual float Height { get => m_Height; set => m_Height = Math.Max(value, MinimalTimelineHeight); }
+
+		/// <summary>
+		/// 时间轴显示的最小高度.
+		/// </summary>
+		public const int MinimalTimelineHeight = 24;
+
+		/// <summary>
+		/// 获取每一行时间轴的状态码
+		/// </summary>
+		public virtual long StateCode => CSharpUtil_2023Y8M4D151907.MixHash(UID, m_Height);
+
+		/// <summary>
+		/// Y 轴位置
+		/// </summary>
+		public float PositionY { get; set; }
+
+		/// <summary>
+		/// 选中状态
+		/// </summary>
+		public virtual bool IsSelected { get; set; }
+
+		public readonly Color normalColor = new(0.15294118f, 0.15294118f, 0.16470589f);
+
+		public readonly Color activeColor = new(0.18823529f, 0.18823529f, 0.21176471f);
+
+		static System.Random random;
+
+		/// <summary>
+		/// The UID mixes the current tick count with a random double from one shared Random, so
+		/// rows created in the same tick still differ.
+		/// </summary>
 		public Timeline()
 		{
-			updateVirtualView = new();
-			m_TimelineClips = new();
-		}
-
-		/// <summary>
-		/// 删除数据源
-		/// </summary>
-		/// <param name="data">传入时间轴关联的数据</param>
-		protected abstract void DeleteSource(T data);
-
-		/// <summary>
-		/// 列出全部的数据源
-		/// </summary>
-		/// <returns>数据源列表</returns>
-		protected abstract List<T> ListSource();
-
-		/// <summary>
-		/// 从数据源中创建时间轴元素.
-		/// </summary>
-		/// <param name="item">数据源的单个元素</param>
-		/// <returns>从该元素中创建出来的时间.</returns>
-		protected abstract TimelineClip<T> CreateFrom(T item);
-
-		Dictionary<long, TimelineClip<T>> updateVirtualView;
-
-		/// <summary>
-		/// Mixing in version makes the state code change after every view rebuild, even when the
-		/// source list is unchanged.
-		/// </summary>
-		public override long StateCode => CSharpUtil_2023Y8M4D151907.MixHash(UID, version);
-
-		List<TimelineClip> m_TimelineClips;
-
-		public override List<TimelineClip> TimelineClips => m_TimelineClips;
-
-		/// <summary>
-		/// An empty view with a non-empty source means TryUpdateViewVirtual has not run yet; an
-		/// empty list is returned instead of throwing.
-		/// </summary>
-		public override List<TimelineClip> ComputeNeedToDrawItem()
-		{
-			if (updateVirtualView.Count == 0)
+			if (random == null)
 			{
-				if (ListSource()?.Count > 0)
-				{
-					EvravelDebug.LogError("VirtualView没有正确的创建. 这是严重不正确的.因为数据源是非空的.");
-				}
-
-				return new();
+				random = new();
 			}
-			return new(updateVirtualView.Values.ToList().Where(displayConditionRiched));
+
+			var time = DateTime.Now.Ticks;
+			UID = CSharpUtil_2023Y7M11D183118.ComputeHash(time, random.NextDouble());
 		}
 
 		/// <summary>
-		/// Keeps clips overlapping the visible window; the ends are inclusive, so a clip ending
-		/// exactly at RepresentStart is still drawn.
+		/// Height, Name and PositionY are mixed in so TimelineSnap changes when a row is resized,
+		/// renamed or moved, while Equals compares only UID.
 		/// </summary>
-		protected virtual bool displayConditionRiched(TimelineClip<T> arg)
+		public override int GetHashCode()
 		{
-			var editor = PeldaRelEditor.Editor;
-			var tls = editor.TimelineSystem;
+			return CSharpUtil_2023Y8M4D151907.MixHash(
+				CSharpUtil_2023Y8M4D151907.MixHash(
+					CSharpUtil_2023Y8M4D151907.MixHash(
+						UID, Height), Name)
+				, PositionY
+				).GetHashCode();
+		}
 
-			var repStart = tls.RepresentStart;
-			var repEnd = tls.RepresentEnd;
-
-			if (arg.EndTime < repStart)
+		public override bool Equals(object obj)
+		{
+			if (obj == null)
 			{
 				return false;
 			}
 
-			if (arg.StartTime > repEnd)
+			if (this == obj)
 			{
-
-				return false;
+				return true;
 			}
 
-			return true;
+			// Equality depends only on UID.
+			return obj is Timeline && (obj as Timeline).UID == UID;
 		}
 
-		protected List<T> GetMappingKeys()
-		{
-			return mapping.Keys.ToList();
-		}
-
-		protected long GetMappingID(T asset)
-		{
-			// Throws KeyNotFoundException for an item that has no clip yet.
-			return mapping[asset];
-		}
-
-		protected TimelineClip<T> GetTimelineClipByUID(long uid)
-		{
-			return updateVirtualView[uid];
-		}
-
-		protected virtual void TryUpdateViewVirtual()
-		{
-			version++;
-
-			var source = ListSource();
-			var display = mapping.Keys.ToList();
-
-			if (source == null)
-			{
-				EvravelDebug.LogError("未能获取到数据源;这是一个不正确的操作;" + Name);
-				source = new();
-			}
-
-			if (display == null)
-			{
-				EvravelDebug.LogError("无法获取到已经显示了的内容");
-				display = new();
-			}
-
-			// Index 0 holds the items to remove and index 1 the items to create.
-			var result = CSharpUtil_2023Y9M22D165622.CompareListsForDuplicatesAndNew(source, display);
-			var deletes = result[0];
-			var needtocreates = result[1];
-			////扔掉那些不再需要显示的数据。
-			foreach (var del in deletes)
-			{
-				// Deletes come before creates, so an item removed from the source cannot leave a
-				// stale uid behind for a new clip.
-				long id = mapping[del];
-				m_TimelineClips.Remove(updateVirtualView[id]);
-				updateVirtualView.Remove(id);
-				mapping.Remove(del);
-			}
-
-			////创建那些新的数据.
-			foreach (var news in needtocreates)
-			{
-				// Guards against the same item appearing twice among the creates; mapping.Add
-				// would throw on a duplicate key.
-				if (mapping.ContainsKey(news))
-				{
-					continue;
-				}
-
-				var virtualItem = CreateFrom(news);
-				var id = virtualItem.uid;
-				mapping.Add(news, id);
-				m_TimelineClips.Add(virtualItem);
-				updateVirtualView.Add(id, virtualItem);
-			}
-
-			//更新数据
-			foreach(var kv in updateVirtualView)
-			{
-				// Every clip, old or new, reloads from its source on each rebuild.
-				kv.Value.ReloadData();
-			}
-
-			UpdateMagneticPins();
-		}
-
-		protected Magnetic.MagneticSnapPins[] pins;
-
-		/// <summary>
-		/// 这个方法中，需要自行处理磁吸选项的初始化操作.
-		/// </summary>
-		protected virtual void UpdateMagneticPins()
-		{
-			//Yeah: just empty;
-		}
-
-		/// <summary>
-		/// The view is rebuilt even when the clip type does not match, so the row always reflects
-		/// its source afterwards.
-		/// </summary>
-		public override void Delete(TimelineClip clip)
-		{
-			if (clip is TimelineClip<T> T_item)
-			{
-				DeleteClip(T_item);
-			}
-			else
-			{
-				EvravelDebug.LogError("删除失败, 不是该类型的,");
-			}
-
-			TryUpdateViewVirtual();
-		}
-
-		protected virtual void DeleteClip(TimelineClip<T> aclip)
-		{
-			var data = aclip.value;
-
-			if (data != null)
-			{
-				// The deletion runs through SafeRun, so a throwing DeleteSource is reported and
-				// the rebuild still follows.
-				Program.SafeRun(DeleteSource, data, "时间轴删除原始数据的时候发生了错误");
-			}
-			else
-			{
-				EvravelDebug.LogError("删除失败, 该时间轴片段没有原始数据");
-			}
-		}
-
-		public override void Select(TimelineClip clip)
-		{
-			PeldaRelEditor.Editor.Selection.Select(clip, SelectionMode.Replace);
-		}
-
-		public void UpdateVirtualView()
-		{
-			TryUpdateViewVirtual();
-		}
+		public abstract void Select(TimelineClip clip);
 	}
 }

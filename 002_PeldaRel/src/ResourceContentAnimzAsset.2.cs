@@ -1,4 +1,0 @@
-using TriLibCore;
-using UnityEngine;
-using UnityEngine.Networking;
-using PeldaRel;
