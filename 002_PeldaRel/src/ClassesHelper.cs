@@ -108,6 +108,6 @@ internal static class ClassesHelper
     }
     public static void Test(TestableMethod method,string testName="")
     {
-        CSharpUtil_2023Y8M4D151907.Watch(method, testName);
+        MixHashUtil.Watch(method, testName);
     }
 }

@@ -13,7 +13,7 @@ public class Subtitle : ClipRange, StateCodeObject
     /// </summary>
     public int GetStateCode()
     {
-        return CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(index, content), (Vector3)offset).GetHashCode();
+        return MixHashUtil.MixHash(MixHashUtil.MixHash(index, content), (Vector3)offset).GetHashCode();
     }
     /// <summary>
     /// True only when the TTS module holds audio for TTSObjectID.

@@ -93,7 +93,7 @@ namespace PeldaRel
             var dist = new Dictionary<string, ParticleClip>();
             foreach (var item in particles)
             {
-                var fileName = CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(item.start, item.end), item.LinkedMD5), item.transform.Position).ToString();
+                var fileName = MixHashUtil.MixHash(MixHashUtil.MixHash(MixHashUtil.MixHash(item.start, item.end), item.LinkedMD5), item.transform.Position).ToString();
                 if (!dist.ContainsKey(fileName)) { dist.Add(fileName, item); } else { EvravelDebug.TipsError("这应该是一个重复的项目"); };
             }
             // Input order can be lost here, because Dictionary.Values makes no ordering promise.

@@ -131,15 +131,15 @@ namespace PeldaRel
         private long ComputeLigthValues()
         {
             return
-                CSharpUtil_2023Y8M4D151907.MixHash
+                MixHashUtil.MixHash
                 (
-                CSharpUtil_2023Y8M4D151907.MixHash
+                MixHashUtil.MixHash
                 (
-                CSharpUtil_2023Y8M4D151907.MixHash
+                MixHashUtil.MixHash
                 (
-                    CSharpUtil_2023Y8M4D151907.MixHash
+                    MixHashUtil.MixHash
                     (
-                    CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(GL_Data.angle, this.GL_Data.size), this.GL_Data.intensity),
+                    MixHashUtil.MixHash(MixHashUtil.MixHash(GL_Data.angle, this.GL_Data.size), this.GL_Data.intensity),
                     this.GL_Data.mainLight),
                     this.AL_Data.ambientEquatorColor),
                     this.AL_Data.ambientGroundColor),

@@ -42,7 +42,7 @@ namespace PeldaRel.Common
                 long item = poolInjectDatas.GetHashCode();
                 foreach (var data in poolInjectDatas)
                 {
-                    item = CSharpUtil_2023Y8M4D151907.MixHash(item, data.GetHashCode());
+                    item = MixHashUtil.MixHash(item, data.GetHashCode());
                 }
                 return item;
             }), onChangeCallback);
@@ -61,7 +61,7 @@ namespace PeldaRel.Common
                 {
                     if (data != null)
                     {
-                        item = CSharpUtil_2023Y8M4D151907.MixHash(item, data.GetHashCode());
+                        item = MixHashUtil.MixHash(item, data.GetHashCode());
                     }
                 }
                 return item;

@@ -124,7 +124,7 @@ namespace PeldaRel.EditorUI {
             Vector2 containerSize = Rect.rect.size;
             // Comparing a hash of the size instead of the two floats makes any change in width or
             // height count as a new layout.
-            long hash = CSharpUtil_2023Y8M4D151907.MixHash(containerSize.x, containerSize.y);
+            long hash = MixHashUtil.MixHash(containerSize.x, containerSize.y);
             if (hash != presetContainerHash) {
                 presetContainerHash = hash;
                 onSetNewGraphicConfig();
@@ -274,7 +274,7 @@ namespace PeldaRel.EditorUI {
         /// <param name="preffer"></param>
         private void privateUpdateTempTexture(Vector2Int preffer) {
             // 此处有额外的判定，以防止不确定的重新计算，导致长度位数溢出
-            long hash = CSharpUtil_2023Y8M4D151907.MixHash(preffer.x, preffer.y);
+            long hash = MixHashUtil.MixHash(preffer.x, preffer.y);
             // This second check against the last allocated size guards against a rebuild when the
             // texture was released elsewhere but the size is unchanged; in that case mrt stays as
             // it was.

@@ -405,7 +405,7 @@ namespace PeldaRel.EditorUI
             if (!PeldaRelEditor.isEditorReady) return 0;
             if (Rect)
             {
-                return CSharpUtil_2023Y8M4D151907.MixHash(virtualPanelHeight.GetHashCode(), (Rect).rect.height.GetHashCode());
+                return MixHashUtil.MixHash(virtualPanelHeight.GetHashCode(), (Rect).rect.height.GetHashCode());
             }
             else
             {
@@ -492,15 +492,15 @@ namespace PeldaRel.EditorUI
             if (!PeldaRelEditor.isEditorReady) return 0;
             var thisSys = PeldaRelEditor.Editor?.TimelineSystem;
             if (thisSys == null) return 0;
-            return CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(thisSys.TimelineScale, Rect.RectViewHash()), Player.Time.Max);
+            return MixHashUtil.MixHash(MixHashUtil.MixHash(thisSys.TimelineScale, Rect.RectViewHash()), Player.Time.Max);
         }
 
         private long ComputeGUIViewState()
         {
-            return CSharpUtil_2023Y8M4D151907.MixHash(
-                CSharpUtil_2023Y8M4D151907.MixHash(
-                    CSharpUtil_2023Y8M4D151907.MixHash(
-                        CSharpUtil_2023Y8M4D151907.MixHash(PeldaRelEditor.Editor.TimelineSystem.TimelineSnap, m_ScrollY + 592)
+            return MixHashUtil.MixHash(
+                MixHashUtil.MixHash(
+                    MixHashUtil.MixHash(
+                        MixHashUtil.MixHash(PeldaRelEditor.Editor.TimelineSystem.TimelineSnap, m_ScrollY + 592)
                         , sys.RepresentStart + 255),
                     sys.TimelineScale + 255)
                 , Rect.RectViewHash());

@@ -52,7 +52,7 @@ namespace PeldaRel.Timelines
 		/// Mixing in version makes the state code change after every view rebuild, even when the
 		/// source list is unchanged.
 		/// </summary>
-		public override long StateCode => CSharpUtil_2023Y8M4D151907.MixHash(UID, version);
+		public override long StateCode => MixHashUtil.MixHash(UID, version);
 
 		List<TimelineClip> m_TimelineClips;
 
@@ -138,7 +138,7 @@ namespace PeldaRel.Timelines
 			}
 
 			// Index 0 holds the items to remove and index 1 the items to create.
-			var result = CSharpUtil_2023Y9M22D165622.CompareListsForDuplicatesAndNew(source, display);
+			var result = ListCompareUtil.CompareListsForDuplicatesAndNew(source, display);
 			var deletes = result[0];
 			var needtocreates = result[1];
 			////扔掉那些不再需要显示的数据。

@@ -90,7 +90,7 @@ namespace PeldaRel.Timelines
 		/// <summary>
 		/// 获取每一行时间轴的状态码
 		/// </summary>
-		public virtual long StateCode => CSharpUtil_2023Y8M4D151907.MixHash(UID, m_Height);
+		public virtual long StateCode => MixHashUtil.MixHash(UID, m_Height);
 
 		/// <summary>
 		/// Y 轴位置
@@ -120,7 +120,7 @@ namespace PeldaRel.Timelines
 			}
 
 			var time = DateTime.Now.Ticks;
-			UID = CSharpUtil_2023Y7M11D183118.ComputeHash(time, random.NextDouble());
+			UID = ViewHashUtil.ComputeHash(time, random.NextDouble());
 		}
 
 		/// <summary>
@@ -129,9 +129,9 @@ namespace PeldaRel.Timelines
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return CSharpUtil_2023Y8M4D151907.MixHash(
-				CSharpUtil_2023Y8M4D151907.MixHash(
-					CSharpUtil_2023Y8M4D151907.MixHash(
+			return MixHashUtil.MixHash(
+				MixHashUtil.MixHash(
+					MixHashUtil.MixHash(
 						UID, Height), Name)
 				, PositionY
 				).GetHashCode();

@@ -33,7 +33,7 @@ namespace PeldaRel.Timelines
 			long thined = 0;
 			do
 			{
-				thined = CSharpUtil_2023Y8M4D151907.MixHash(TimelineClipCounter, DateTime.Now.Ticks.GetHashCode());
+				thined = MixHashUtil.MixHash(TimelineClipCounter, DateTime.Now.Ticks.GetHashCode());
 			} while (guids.Contains(thined));
 
 			uid = thined;

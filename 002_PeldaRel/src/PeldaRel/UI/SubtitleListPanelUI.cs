@@ -90,7 +90,7 @@ namespace PeldaRel.UI
 
             // Rebuild only when the count, playhead time or scroll offset changes; a hash
             // collision would skip a needed refresh for one frame.
-            int newHash = CSharpUtil_2023Y8M4D151907.MixHash(CSharpUtil_2023Y8M4D151907.MixHash(core.subtitleCount, Player.Time.time), scrollOffset).GetHashCode();
+            int newHash = MixHashUtil.MixHash(MixHashUtil.MixHash(core.subtitleCount, Player.Time.time), scrollOffset).GetHashCode();
             if(newHash != stateCode)
             {
                 stateCode = newHash;

@@ -75,10 +75,10 @@ namespace PeldaRel.RoleModule.Properties
             _txtinfo_monitor = DataStatusMonitor.Monitoring(()=> 
             {
                 var tinfo = tInfo.Value;
-                return CSharpUtil_2023Y8M4D151907.MixHash(
-                    CSharpUtil_2023Y8M4D151907.MixHash(
-                        CSharpUtil_2023Y8M4D151907.MixHash(
-                            CSharpUtil_2023Y8M4D151907.MixHash(tinfo.fontSize, tinfo.fontColor),
+                return MixHashUtil.MixHash(
+                    MixHashUtil.MixHash(
+                        MixHashUtil.MixHash(
+                            MixHashUtil.MixHash(tinfo.fontSize, tinfo.fontColor),
                             tinfo.style),
                         tinfo.align),
                     tinfo.Content);

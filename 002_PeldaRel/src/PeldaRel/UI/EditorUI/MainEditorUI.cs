@@ -8,7 +8,7 @@ using static UnityGUIFramework.Core.UGUILayoutOptions;
 using UnityGUIFramework.Essential;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using static CSharpUtil_2023Y7M11D183118;
+using static ViewHashUtil;
 using UnityEngine.UI;
 using PeldaRel.BuildBoard.SpecialUI;
 using PeldaRel.EditorUI;

@@ -146,7 +146,7 @@ namespace PeldaRel.UI.EditorUI
             // Hashes the rect and the scroll offset, so any move, resize or scroll schedules a
             // layout pass on the next Update.
             long HC = Rect.RectViewHash();
-            HC = CSharpUtil_2023Y7M11D183118.ComputeHash(HC, this.m_ScrollOffset);
+            HC = ViewHashUtil.ComputeHash(HC, this.m_ScrollOffset);
             if (LoadedHash != HC)
             {
                 LoadedHash = HC;

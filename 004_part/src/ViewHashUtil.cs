@@ -3,7 +3,7 @@ using UnityEngine;
 /// Extension helpers that fold layout state into a 64-bit value for cheap change detection; equal
 /// inputs give equal hashes, but different layouts can collide.
 /// </summary>
-public static class CSharpUtil_2023Y7M11D183118
+public static class ViewHashUtil
 {
     /// <summary>
     /// @202507141446 计算Hash(排除了和sibling的索引关系)

@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using UnityEngine;
-public static class CSharpUtil_2023Y8M4D151907
+public static class MixHashUtil
 {
 
     /// <summary>

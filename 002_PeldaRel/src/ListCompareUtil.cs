@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PeldaRel.Timelines;
 
-public static class CSharpUtil_2023Y9M22D165622
+public static class ListCompareUtil
 {
     /// <summary>
     /// Always returns two empty lists, whatever the inputs.
