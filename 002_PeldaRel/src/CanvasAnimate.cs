@@ -15,7 +15,7 @@ public class ICanvasAnimate
 
     private uint m_StoredSpeed = 1000;
 
-    public float Speed { get { return (float)m_StoredSpeed / SpeedMutiple; } }
+    public float Speed { get { return m_StoredSpeed / SpeedMutiple; } }
     /// <summary>
     /// Length is content time; Duration is wall time at this speed. For example, Length 2 at Speed
     /// 0.5 gives a Duration of 4.

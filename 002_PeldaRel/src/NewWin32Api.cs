@@ -628,7 +628,7 @@ public class NewWin32Api : IWindowManager
 
             // The full-screen size is scaled by UIScale. For example, a width of 1920 at scale
             // 1.25 gives 2400.
-            currentDisplayer = new Rectangle(0, 0, (int)((decimal)ScreenWidth * workingArea.UIScale), (int)((decimal)WorkingAreaHeight * workingArea.UIScale));
+            currentDisplayer = new Rectangle(0, 0, (int)(ScreenWidth * workingArea.UIScale), (int)(WorkingAreaHeight * workingArea.UIScale));
             currentDisplayer.Location = new Point()
             {
                 X = workingArea.X,

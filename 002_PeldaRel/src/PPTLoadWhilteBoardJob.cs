@@ -26,7 +26,7 @@ internal class PPTLoadWhilteBoardJob : Jobs<PPTLoadWhilteBoardJobStep>
 			step.Prepare();
 			base.JobName = base.GroupName + " - " + step.JobName;
 			yield return step.ProcessingAsync(args);
-			base.Progress = (float)current / total;
+			base.Progress = current / total;
 			EvravelDebug.Tips(base.JobName + " finished.");
 			if (!isContinue(args))
 			{

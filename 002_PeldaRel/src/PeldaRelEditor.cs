@@ -474,7 +474,7 @@ class PeldaRelEditor
             void OnSwitchMainEditor()
             {
                 Player.Stop();
-                Selection.Select((ISelectableObject[])null);
+                Selection.Select(null);
             }
 
 

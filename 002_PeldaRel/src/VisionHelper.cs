@@ -96,9 +96,7 @@ public static class VisionHelper
         {
             return false;
         }
-        // Keys is expected to be a List<RoleNaviPathKey>. For any other collection type, this
-        // as-cast yields null.
-        var points = path.Keys as List<RoleNaviPathKey>;
+        var points = path.Keys;
         if (path.Keys.Count > 2 || points.Count==0)
         {
             return false;

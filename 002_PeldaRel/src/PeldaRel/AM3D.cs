@@ -67,7 +67,7 @@ namespace PeldaRel
             program = new PeldaRelProgram();
             program.MainWindowHwd = NewWin32Api.GetMainWindowHwd();
             w32 = new NewWin32Api(program.MainWindowHwd);
-            program.WmdMgr = w32 as IWindowManager;
+            program.WmdMgr = w32;
 
             UpdateLoadingView();
 

@@ -13,7 +13,7 @@ namespace PeldaRel
                 case "AnimSc_T01_ActiveGameObject": return new AnimSc_T01_ActiveGameObject(null);
                 case "AnimSc_T01_DeactiveGameObject": return new AnimSc_T01_DeactiveGameObject(null);
                 case "AnimSc_T01_MoveGameobjects":
-                    return new AnimSc_T01_MoveGameobjects((AnimateTransformAnimate)null);
+                    return new AnimSc_T01_MoveGameobjects(null);
                 default: return null;
             }
         }

@@ -307,7 +307,7 @@ namespace PeldaRel
         {
             var loaction = PeldaRelEditor.Editor.CameraModule.ViewPortPointerLocation();
 
-            VisionGraphicBehaviour[] behaviours = (ActiveCanvas as Component).GetComponentsInChildren<VisionGraphicBehaviour>();
+            VisionGraphicBehaviour[] behaviours = ActiveCanvas.GetComponentsInChildren<VisionGraphicBehaviour>();
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
             // Only items under the pointer are kept, in sibling order (top-most first), so
@@ -324,7 +324,7 @@ namespace PeldaRel
         {
             var loaction = PeldaRelEditor.Editor.CameraModule.ViewPortPointerLocation();
 
-            VisionGraphicBehaviour[] behaviours = (ActiveCanvas as Component).GetComponentsInChildren<VisionGraphicBehaviour>();
+            VisionGraphicBehaviour[] behaviours = ActiveCanvas.GetComponentsInChildren<VisionGraphicBehaviour>();
             var camera = PeldaRelEditor.Editor.CameraModule.EditorCamera;
             List<VisionGraphicBehaviour> result = new List<VisionGraphicBehaviour>(behaviours);
             result.RemoveAll(g => !g.Raycast(loaction, camera));

@@ -34,7 +34,7 @@ namespace PeldaRel
                 {
                     sfxInit();
                 }
-                return ((ParticleClip)m_Clip);
+                return m_Clip;
             }
         }
         internal override string contentType => type;

@@ -53,7 +53,7 @@ namespace PeldaRel
 				{
 					return new ISelectableObject[0];
 				}
-				return objects.ToArray() as ISelectableObject[];
+				return objects.ToArray();
 			}
 		}
 		public ISelectableObject activeObject

@@ -40,7 +40,7 @@ namespace PeldaRel
         {
             var element = PeldaRelEditor.Editor.TTSModule.GetTimelineClipPrefab();
             element.data = audioBehaviour.Reference.data;
-            return element as TimelineClipUI;
+            return element;
         }
 
         protected override TimelineClip<AudioSourceMajor> CreateFrom(AudioSourceMajor item)

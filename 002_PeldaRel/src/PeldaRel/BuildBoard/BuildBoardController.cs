@@ -198,7 +198,7 @@ namespace PeldaRel.BuildBoard
 			list.Add(NameField);
 			list.Add(beginTime);
 			// The refit option is offered only when the board ends after the project length.
-			if (end > (float)Player.CaptureMaxLength)
+			if (end > Player.CaptureMaxLength)
 			{
 				list.Add(new Property_Text($"检测到当前结束：{end:F1}秒,可自适应"));
 				list.Add(runtimeClamp);
@@ -308,7 +308,7 @@ namespace PeldaRel.BuildBoard
 			// the user is asked whether to extend it.
 			float num = board.StartTime;
 			num += board.Duration;
-			if (num > (float)Player.CaptureMaxLength)
+			if (num > Player.CaptureMaxLength)
 			{
 				GlobalCanvas.MessageBoxYesNo($"检测到结束在:{num:F1}秒 , 是否增加工程时长", delegate(bool re)
 				{

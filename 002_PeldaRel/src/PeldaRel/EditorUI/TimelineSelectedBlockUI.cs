@@ -126,7 +126,7 @@ namespace PeldaRel.EditorUI
 
             try
             {
-                doubleClickResponse = traceUI as IDoubleClickResponsor;
+                doubleClickResponse = traceUI;
                 if (doubleClickResponse == null)
                 {
                     doubleClickResponse = traceClip as IDoubleClickResponsor;

@@ -282,7 +282,7 @@ namespace PeldaRel.Module
 
                     if (tsk.total != 0)
                     {
-                        return (float)((double)request.downloadedBytes / tsk.total);
+                        return (float)(request.downloadedBytes / tsk.total);
                     }
                 }
                 return rate;

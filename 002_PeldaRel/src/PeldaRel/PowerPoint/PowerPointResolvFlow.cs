@@ -463,10 +463,10 @@ namespace PeldaRel.PowerPoint
             // ppt-info.json
             string jsonPath = targetFolder;
             JsonData jsonInfo = File.ReadAllText(jsonPath + "/ppt-info.json").ToObject();
-            foreach (JsonData element in (IEnumerable)jsonInfo["slides"])
+            foreach (JsonData element in jsonInfo["slides"])
             {
                 string name = (string)element["name"];
-                JsonData data = (JsonData)element["data"];
+                JsonData data = element["data"];
                 string mediaMobPath = (string)data["highPath"];
                 if (string.IsNullOrEmpty(mediaMobPath) || !IsInsideFolder(targetFolder, mediaMobPath))
                 {

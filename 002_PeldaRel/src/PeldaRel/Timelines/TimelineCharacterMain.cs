@@ -32,7 +32,7 @@ namespace PeldaRel.Timelines
         /// </summary>
         protected override TClipUI GetRoleSubmodulePrefab<TClipUI>()
         {
-            TimelineCharacterSubmoduleClipUI_Main prefab = base.GetRoleSubmodulePrefab<TimelineCharacterSubmoduleClipUI_Main>() as TimelineCharacterSubmoduleClipUI_Main ;
+            TimelineCharacterSubmoduleClipUI_Main prefab = base.GetRoleSubmodulePrefab<TimelineCharacterSubmoduleClipUI_Main>() ;
             Image[] imgs = prefab.GetComponentsInChildren<Image>();
             Text[] txts = prefab.GetComponentsInChildren<Text>();
 

@@ -171,7 +171,7 @@ namespace PeldaRel.Timelines {
 				var layout = PeldaRelEditor.Editor.TimelineGUI.Rect;
 
                 var contenttype = "char_sub_" + typeof ( T ).Name;
-                prefab = GenericTimelineClipUI.Create<TClip> ( layout, contenttype ) as TimelineCharacterSubmoduleClipUI;
+                prefab = GenericTimelineClipUI.Create<TClip> ( layout, contenttype );
                 prefab.SetContentType ( contenttype );
 				prefab.name = contenttype;
 				prefab.gameObject.SetActive ( false );

@@ -43,7 +43,7 @@ namespace PeldaRel.Timelines {
 		public override void OnDoubleClick () {
             
 			var parent = clip.Parent as TimelineCharacterPath;
-			EvravelDebug.LogError ((parent as object).GetType().Name);
+			EvravelDebug.LogError (parent.GetType().Name);
 			if ( isRotate ) {
 				parent.TouchToEditRotateAction ( clipReference );
 				EvravelDebug.LogError ( "旋转路径编辑器" );

@@ -252,7 +252,7 @@ namespace PeldaRel.Timelines
 		{
 			get
 			{
-				long value = (long)spacing ^ (long)1001131L;
+				long value = (long)spacing ^ 1001131L;
 
 				if (this.Timelines != null)
 				{

@@ -119,7 +119,7 @@ namespace PeldaRel.UI
                 Actived = Color.white
             };
 
-            titleText = new Label("字幕配音", 15, FontStyle.Normal, 1f, false, TextAnchor.MiddleLeft, HorizontalWrapMode.Overflow, VerticalWrapMode.Overflow, (Font)null, false, true, UGUILayoutOptions.Size(60, 13, TextAnchor.MiddleLeft, 12));
+            titleText = new Label("字幕配音", 15, FontStyle.Normal, 1f, false, TextAnchor.MiddleLeft, HorizontalWrapMode.Overflow, VerticalWrapMode.Overflow, null, false, true, UGUILayoutOptions.Size(60, 13, TextAnchor.MiddleLeft, 12));
 
             Sprite closeSprite = ResMgr.Load<Sprite>("CloseWindow");
             closeButton = new Button("", closeSprite, Close, Vector2.zero, false, UGUILayoutOptions.Size(12, 12, TextAnchor.MiddleRight, 6));

@@ -70,7 +70,7 @@ namespace PeldaRel.UI.EditorUI
             if (active)
             {
                 exportPanel.SetVisible(true);
-                var exRect = ((RectTransform) exportPanel.Element.Rect);
+                var exRect = exportPanel.Element.Rect;
                 // Starts from 10x10 and tweens to 580x746 over 0.1s, so the page grows open;
                 // hiding is immediate.
                 exRect.sizeDelta = new Vector2(10, 10);
@@ -309,9 +309,9 @@ namespace PeldaRel.UI.EditorUI
             get
             {
                 float Left, Right, Low;
-                Left = ((RectTransform) leftPanel.Rect).rect.width;
-                Right = ((RectTransform) rightPanel.Rect).rect.width;
-                Low = ((RectTransform) bottomPanel.Rect).rect.height;
+                Left = leftPanel.Rect.rect.width;
+                Right = rightPanel.Rect.rect.width;
+                Low = bottomPanel.Rect.rect.height;
                 // Read back from the measured panel rects, truncated to ints.
                 return new layoutArg { spacing = 5, Left = (int)Left, Right = (int)Right, Low = (int)Low };
             }

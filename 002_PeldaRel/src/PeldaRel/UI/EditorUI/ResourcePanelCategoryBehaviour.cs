@@ -73,7 +73,7 @@ namespace PeldaRel.UI.EditorUI
 				}
 				else
 				{
-					var ui = Source.Pool.Pop() as ResourceCategoryUI;
+					var ui = Source.Pool.Pop();
 					ui.Prepare();
 					ui.Renew(each);
 					nowWidth -= ui.Rect.rect.width;

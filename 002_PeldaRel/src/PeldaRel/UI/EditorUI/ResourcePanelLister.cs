@@ -95,7 +95,7 @@ namespace PeldaRel.UI.EditorUI
 			yield return btn2.CheckUI();
 			audioPrefab.PlayButton.MainGraphic.sprite = msp;
 			var timetext = new Label("<color=white>0:0</color>/--:--", ResMgr.GenericColors["文本图标"], 13, FontStyle.Normal, 1f, true,
-				TextAnchor.MiddleRight, HorizontalWrapMode.Overflow, VerticalWrapMode.Overflow, (Font)null, false, true);
+				TextAnchor.MiddleRight, HorizontalWrapMode.Overflow, VerticalWrapMode.Overflow, null, false, true);
 			timetext.Parent = audioRootUI;
 			yield return timetext.CheckUI();
 			audioPrefab.AudioTimeTextLabel = timetext.Text;

@@ -112,7 +112,7 @@ namespace PeldaRel.UI.EditorUI
         {
             yield return base.CreateElements();
 
-            toggleGroupUI = (Element as Component).RawComponent<ToggleGroupUI>();
+            toggleGroupUI = Element.RawComponent<ToggleGroupUI>();
             if (!toggleGroupUI)
             {
                 Debug.LogError("this should not happen");

@@ -69,7 +69,7 @@ namespace PeldaRel.UI.Setting
         {
             // Built from the three cached ints; an axis not edited since SetData keeps the loaded
             // value as a whole number.
-            var value = new Vector3((int)xNumber, (int)yNumber, (int)zNumber);
+            var value = new Vector3(xNumber, yNumber, zNumber);
             property.Value = value;
             base.RefreshData();
             // Assigns Value, then calls Set with the same vector so the change goes through the

@@ -107,8 +107,8 @@ namespace PeldaRel.UI.Setting
             {
                 float width = rect.rect.width;
 
-                float toLeft = ((float)i / (float)list.Count) * width;
-                float toRight = width - (((float)(i + 1) / (float)list.Count) * width);
+                float toLeft = ((float)i / list.Count) * width;
+                float toRight = width - (((float)(i + 1) / list.Count) * width);
                 RectTransform r = tabs[i].Rect;
 
                 r.offsetMin = new Vector2(toLeft, 0);
