@@ -61,16 +61,16 @@ public partial class Storage
 		{
 			try
 			{
-				FileInfo fileInfo = new FileInfo(to);
+				FileInfo targetInfo = new FileInfo(to);
 				// The target folder is created first because File.Copy throws if it is missing.
-				if (!fileInfo.Directory.Exists)
+				if (!targetInfo.Directory.Exists)
 				{
-					fileInfo.Directory.Create();
+					targetInfo.Directory.Create();
 				}
-				FileInfo fileInfo2 = new FileInfo(from);
-				if (!fileInfo2.Directory.Exists)
+				FileInfo sourceInfo = new FileInfo(from);
+				if (!sourceInfo.Directory.Exists)
 				{
-					fileInfo2.Directory.Create();
+					sourceInfo.Directory.Create();
 				}
 				File.Copy(from, to, overwrite);
 				return true;
@@ -88,13 +88,13 @@ public partial class Storage
 		{
 			if (!string.IsNullOrWhiteSpace(folderName))
 			{
-				DirectoryInfo arg = new DirectoryInfo(folderName);
+				DirectoryInfo folder = new DirectoryInfo(folderName);
 				// A folder that does not exist is a no-op rather than an error.
-				if (!arg.Exists)
+				if (!folder.Exists)
 				{
 					return;
 				}
-				Program.SafeRun(ClearFolder, arg, "清理文件夹时发生了错误");
+				Program.SafeRun(ClearFolder, folder, "清理文件夹时发生了错误");
 			}
 		}
 
@@ -123,10 +123,10 @@ public partial class Storage
 			// returned. The original stays.
 			if (string.IsNullOrEmpty(Path.GetExtension(file)))
 			{
-				string text = file + ".mp4";
+				string mp4File = file + ".mp4";
 				EvravelDebug.TipsWarning("视频不合规:" + file);
-				Copy(file, text);
-				return text;
+				Copy(file, mp4File);
+				return mp4File;
 			}
 			return file;
 		}
@@ -163,9 +163,9 @@ public partial class Storage
 				Directory.CreateDirectory(folderName);
 				return true;
 			}
-			catch (Exception handler)
+			catch (Exception ex)
 			{
-				Program.HandleException(handler);
+				Program.HandleException(ex);
 				return false;
 			}
 		}
@@ -179,12 +179,12 @@ public partial class Storage
 					File.Delete(file);
 				}
 			}
-			catch (Exception handler)
+			catch (Exception ex)
 			{
-				EvravelDebug.Exception(handler);
+				EvravelDebug.Exception(ex);
 				// Each "yes" calls Delete again, so a lasting failure keeps asking until the user
 				// declines.
-				GlobalCanvas.MessageBoxYesNo("清理文件失败,重试吗? 错误代码:" + handler.Message, delegate(bool yes)
+				GlobalCanvas.MessageBoxYesNo("清理文件失败,重试吗? 错误代码:" + ex.Message, delegate(bool yes)
 				{
 					if (yes)
 					{
@@ -218,29 +218,28 @@ public partial class Storage
 			{
 				return string.Empty;
 			}
-			string text = extension.ToLower();
+			string lowerExtension = extension.ToLower();
 			// The comparison ignores case, so ("a.MP4", "mp4") comes back unchanged. ("a", "mp4")
 			// becomes "a.mp4", and an empty or whitespace argument gives an empty string.
-			if (fileName.ToLower().EndsWith(text))
+			if (fileName.ToLower().EndsWith(lowerExtension))
 			{
 				return fileName;
 			}
-			if (!text.StartsWith("."))
+			if (!lowerExtension.StartsWith("."))
 			{
-				text = "." + text;
+				lowerExtension = "." + lowerExtension;
 			}
-			return fileName + text;
+			return fileName + lowerExtension;
 		}
 
 		public static string CreateATempFolder()
 		{
 			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			string text = "Temp";
 			string shortId = UidGenerator.GetShortId();
-			string text2 = Path.Combine(text, shortId);
-			text2 = Path.Combine(Environment.CurrentDirectory, text2);
-			EnsureFolder(text2);
-			return text2;
+			string folder = Path.Combine("Temp", shortId);
+			folder = Path.Combine(Environment.CurrentDirectory, folder);
+			EnsureFolder(folder);
+			return folder;
 		}
 
 		public static void UsingVideoCache(string url, UsingVideoCacheCallback callback)
@@ -248,23 +247,23 @@ public partial class Storage
 			// The cache folder is resolved and created once, then reused for later calls.
 			if (string.IsNullOrEmpty(video_cache_folder))
 			{
-				string text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "AppData\\Local\\Temp\\am3d\\video_preview");
-				EnsureFolder(text);
-				video_cache_folder = text;
+				string cacheFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "AppData\\Local\\Temp\\am3d\\video_preview");
+				EnsureFolder(cacheFolder);
+				video_cache_folder = cacheFolder;
 			}
 			// Only the URL's file name keys the cache, so two URLs ending in the same name share
 			// one cached file.
 			string fileName = Path.GetFileName(url);
-			string text2 = Path.Combine(video_cache_folder, fileName);
+			string cachedFile = Path.Combine(video_cache_folder, fileName);
 			// An existing file is returned as is, without checking its content.
-			if (File.Exists(text2))
+			if (File.Exists(cachedFile))
 			{
 				EvravelDebug.TODO("判断文件是否可用");
-				callback(isSuccess: true, text2);
+				callback(isSuccess: true, cachedFile);
 			}
 			else
 			{
-				downloadAndPlay(url, text2, callback);
+				downloadAndPlay(url, cachedFile, callback);
 			}
 		}
 
@@ -293,24 +292,24 @@ public partial class Storage
 
 		internal static void EnsureAudioFile(ref string file, AudioType type)
 		{
-			string text = file;
+			string targetFile = file;
 			// A path containing '+' is swapped for a fresh temp file name before the extension is
 			// added.
 			if (file.Contains("+"))
 			{
-				text = Path.GetTempFileName();
+				targetFile = Path.GetTempFileName();
 			}
 			string extension = VisionHelper.GetExtension(type);
-			if (!text.ToLower().EndsWith(extension))
+			if (!targetFile.ToLower().EndsWith(extension))
 			{
-				text = text + "." + extension;
+				targetFile = targetFile + "." + extension;
 			}
 			// The file is copied and the ref argument rewritten only when the path changed; the
 			// original file is left in place.
-			if (!string.Equals(file, text))
+			if (!string.Equals(file, targetFile))
 			{
-				Copy(file, text);
-				file = text;
+				Copy(file, targetFile);
+				file = targetFile;
 			}
 		}
 }
@@ -427,16 +426,16 @@ public static class ZalnefenDataHelp
 
 	public static TextAnchor Convert(this TMPro.TextAlignmentOptions align)
 	{
-		int num = 0;
-		int num2 = 0;
+		int column = 0;
+		int row = 0;
 		int flags = (int)align;
 		// The TMP alignment value is read as flags: bit 1 means left and bit 4 means right,
 		// otherwise the column is center. Bit 256 means top and bit 1024 means bottom, otherwise
 		// the row is middle. The anchor index is row*3+column, so 514 (2+512) gives row 1, column
 		// 1, which is 4, MiddleCenter.
-		num = (((flags & 1) != 0) ? 0 : (((flags & 4) != 0) ? 2 : 1));
-		num2 = (((flags & 256) != 0) ? 0 : (((flags & 1024) != 0) ? 2 : 1));
-		return (TextAnchor)(num2 * 3 + num);
+		column = (((flags & 1) != 0) ? 0 : (((flags & 4) != 0) ? 2 : 1));
+		row = (((flags & 256) != 0) ? 0 : (((flags & 1024) != 0) ? 2 : 1));
+		return (TextAnchor)(row * 3 + column);
 	}
 
 	public static TMPro.TextAlignmentOptions Convert(this TextAnchor align)
@@ -444,11 +443,11 @@ public static class ZalnefenDataHelp
 		// This is the inverse of the flag reading above. Anchor 4 gives row 1 and column 1, so the
 		// result is (1<<1) + (256<<1) = 2 + 512 = 514. Row 0 maps to the top bit and row 2 to the
 		// bottom bit.
-		int num = (int)align / 3;
-		int num2 = (int)align % 3;
-		int num3 = 1 << num2;
-		int num4 = 256 << num;
-		return (TMPro.TextAlignmentOptions)(num3 + num4);
+		int row = (int)align / 3;
+		int column = (int)align % 3;
+		int columnBit = 1 << column;
+		int rowBit = 256 << row;
+		return (TMPro.TextAlignmentOptions)(columnBit + rowBit);
 	}
 
 	public static TMPro.FontStyles convertTMPro(this PeldaRel.Datas.FontStyle style)
@@ -490,11 +489,11 @@ public static class ZalnefenDataHelp
 	public static void RotateBy(this RectTransform rect, Vector2 center, float degree)
 	{
 		// Degrees are converted to radians, so 90 becomes about 1.5708.
-		__Matrix2D _Matrix2D = new __Matrix2D(3.1415927f * degree / 180f);
+		__Matrix2D rotation = new __Matrix2D(3.1415927f * degree / 180f);
 		// The offset is taken from the pivot and rotated, then the pivot is added back. The
 		// position therefore orbits the center and keeps its distance from it.
-		Vector2 vector = rect.anchoredPosition - center;
-		rect.anchoredPosition = _Matrix2D.Multiply(vector) + center;
+		Vector2 offset = rect.anchoredPosition - center;
+		rect.anchoredPosition = rotation.Multiply(offset) + center;
 		// Only the z angle grows by the same degrees. Any x or y rotation is dropped when the
 		// euler angles are rebuilt.
 		float z = rect.localEulerAngles.z + degree;
