@@ -107,8 +107,7 @@ namespace PeldaRel.BuildBoard
 				{
 					// Video time is relative to the stage start, e.g. with the stage beginning at
 					// 12s, a seek to 15s plays the video from 3s.
-					float num = board.BeginTimeOf(seekIndex);
-					float playingTime = time - num;
+					float playingTime = time - board.BeginTimeOf(seekIndex);
 					string stageUID = currentPlaying.StageUID;
 					if (videoCaches.ContainsKey(stageUID))
 					{
@@ -152,12 +151,12 @@ namespace PeldaRel.BuildBoard
 
 		internal override VisionFile GetConfigFile()
 		{
-			PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas.BuildBoardFile obj = new PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas.BuildBoardFile
+			PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas.BuildBoardFile configFile = new PeldaRel.Assets.Core.PeldaRel.Module.BuildBoard.Datas.BuildBoardFile
 			{
 				Name = $"boarddata_{timelineData.ObjectID}.json"
 			};
-			obj.SetBuildBoardData(timelineData);
-			return obj;
+			configFile.SetBuildBoardData(timelineData);
+			return configFile;
 		}
 
 		protected override void onMarkAsDetroyed()
@@ -283,15 +282,15 @@ namespace PeldaRel.BuildBoard
 			EvravelDebug.TipsWarning("需要确保内容加载完毕之后, 其自身是可用的.例如贴图缓存之类的内容");
 			bindTimeline.setController(this);
 			// Iterates a copy, so changes to the stage list during the loop do not disturb it.
-			List<BoardStage> list = new List<BoardStage>(dat.Board.Stages);
-			int count = list.Count;
+			List<BoardStage> stages = new List<BoardStage>(dat.Board.Stages);
+			int count = stages.Count;
 			for (int i = 0; i < count; i++)
 			{
-				BoardStage boardStage = list[i];
+				BoardStage boardStage = stages[i];
 				if (boardStage.Media.Type == BoardGraphicType.Video)
 				{
-					BuildBoardControllerVideo value = MediaCenter.CreateVideoPlayController(this, boardStage);
-					videoCaches.AddOrCover(boardStage.StageUID, value);
+					BuildBoardControllerVideo controller = MediaCenter.CreateVideoPlayController(this, boardStage);
+					videoCaches.AddOrCover(boardStage.StageUID, controller);
 				}
 				on_add_new_stage(boardStage);
 			}
@@ -306,15 +305,15 @@ namespace PeldaRel.BuildBoard
 		{
 			// Board end is the start delay plus the total stage duration; above the project length
 			// the user is asked whether to extend it.
-			float num = board.StartTime;
-			num += board.Duration;
-			if (num > Player.CaptureMaxLength)
+			float boardEnd = board.StartTime;
+			boardEnd += board.Duration;
+			if (boardEnd > Player.CaptureMaxLength)
 			{
-				GlobalCanvas.MessageBoxYesNo($"检测到结束在:{num:F1}秒 , 是否增加工程时长", delegate(bool re)
+				GlobalCanvas.MessageBoxYesNo($"检测到结束在:{boardEnd:F1}秒 , 是否增加工程时长", delegate(bool re)
 				{
 					if (re)
 					{
-						Player.CaptureMaxLength = (int)(num + 0.5f) + 2;
+						Player.CaptureMaxLength = (int)(boardEnd + 0.5f) + 2;
 						PeldaRelEditor.Editor.PropertiesDrawer.RefreshPanel();
 					}
 					else
@@ -390,9 +389,9 @@ namespace PeldaRel.BuildBoard
 		/// <summary>
 		/// Undo callback: true adds the stage at the end, false removes it by reference.
 		/// </summary>
-		private bool __do_add_or_remove_stage(BoardStage stage, bool arg2)
+		private bool __do_add_or_remove_stage(BoardStage stage, bool add)
 		{
-			if (arg2)
+			if (add)
 			{
 				board.Stages.Add(stage);
 				on_add_new_stage(stage);
@@ -402,7 +401,7 @@ namespace PeldaRel.BuildBoard
 				board.Stages.Remove(stage);
 			}
 			timelineData.Refresh();
-			EvravelDebug.Tips(((arg2 ? "添加" : "移除") ?? "") + " Stage:" + stage.StageUID);
+			EvravelDebug.Tips(((add ? "添加" : "移除") ?? "") + " Stage:" + stage.StageUID);
 			board.onEditStages();
 			return true;
 		}
@@ -411,19 +410,19 @@ namespace PeldaRel.BuildBoard
 		/// Undo callback for positional inserts; removal takes out whatever is at the stored
 		/// position, so the list must match its state after the insert.
 		/// </summary>
-		private bool __do_insert_or_remove_stage(InsertArgs arg1, bool arg2)
+		private bool __do_insert_or_remove_stage(InsertArgs insert, bool add)
 		{
-			if (arg2)
+			if (add)
 			{
-				board.Stages.Insert(arg1.position, arg1.stage);
-				on_add_new_stage(arg1.stage);
+				board.Stages.Insert(insert.position, insert.stage);
+				on_add_new_stage(insert.stage);
 			}
 			else
 			{
-				board.Stages.RemoveAt(arg1.position);
+				board.Stages.RemoveAt(insert.position);
 			}
 			timelineData.Refresh();
-			EvravelDebug.Tips(((arg2 ? "添加" : "移除") ?? "") + " Stage:" + arg1.stage.StageUID + $" , 在位置:{arg1.position}");
+			EvravelDebug.Tips(((add ? "添加" : "移除") ?? "") + " Stage:" + insert.stage.StageUID + $" , 在位置:{insert.position}");
 			board.onEditStages();
 			return true;
 		}
@@ -439,7 +438,7 @@ namespace PeldaRel.BuildBoard
 			}
 			if (stage.Media is BoardVideo videoStage)
 			{
-				BuildBoardControllerVideo controller = videoCaches.Where(@this => @this.Key == videoStage.StageUID).FirstOrDefault().Value;
+				BuildBoardControllerVideo controller = videoCaches.Where(entry => entry.Key == videoStage.StageUID).FirstOrDefault().Value;
 				if (controller != null)
 				{
 					controller.OnCreateNew();
@@ -507,10 +506,10 @@ namespace PeldaRel.BuildBoard
 				{
 				case BoardGraphicType.Image:
 				{
-					BoardImage obj = currentPlaying.Media as BoardImage;
+					BoardImage image = currentPlaying.Media as BoardImage;
 					int width = (int)originalSize.x;
 					int height = (int)originalSize.y;
-					obj.Create(width, height);
+					image.Create(width, height);
 					break;
 				}
 				}
@@ -537,15 +536,15 @@ namespace PeldaRel.BuildBoard
 				return null;
 			}
 			int count = board.Stages.Count;
-			float num = time - board.StartTime;
+			float remaining = time - board.StartTime;
 			for (seekIndex = 0; seekIndex < count; seekIndex++)
 			{
 				BoardStage boardStage = board.Stages[seekIndex];
-				if (boardStage.Duration >= num)
+				if (boardStage.Duration >= remaining)
 				{
 					return boardStage;
 				}
-				num -= boardStage.Duration;
+				remaining -= boardStage.Duration;
 			}
 			return null;
 		}
@@ -556,12 +555,12 @@ namespace PeldaRel.BuildBoard
 			if (GetComponentsInChildren<Collider>().Length == 0)
 			{
 				Bounds bounds = this.CalculateBounds(0.1f);
-				GameObject gameObject = new GameObject("ColliderBody");
-				gameObject.transform.SetParent(transform);
-				gameObject.transform.position = Vector3.zero;
-				gameObject.transform.rotation = Quaternion.identity;
-				gameObject.transform.localScale = Vector3.one;
-				BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+				GameObject colliderBody = new GameObject("ColliderBody");
+				colliderBody.transform.SetParent(transform);
+				colliderBody.transform.position = Vector3.zero;
+				colliderBody.transform.rotation = Quaternion.identity;
+				colliderBody.transform.localScale = Vector3.one;
+				BoxCollider boxCollider = colliderBody.AddComponent<BoxCollider>();
 				boxCollider.size = bounds.size;
 				boxCollider.center = bounds.center;
 				SceneObjectBehaviourCastCollider.Register(base.gameObject, boxCollider);
@@ -584,9 +583,9 @@ namespace PeldaRel.BuildBoard
 				int width = mainTexture.width;
 				int height = mainTexture.height;
 				originalSize = new Vector2(width, height);
-				int gCD = GetGCD(width, height);
-				widRatio = width / gCD;
-				heiRatio = height / gCD;
+				int gcd = GetGCD(width, height);
+				widRatio = width / gcd;
+				heiRatio = height / gcd;
 			}
 		}
 
@@ -594,14 +593,14 @@ namespace PeldaRel.BuildBoard
 		{
 			try
 			{
-				Transform transform = FindToEnd(base.transform, "panel");
-				if (transform == null)
+				Transform panel = FindToEnd(base.transform, "panel");
+				if (panel == null)
 				{
 					tryFallbackMaterialsOnPanel();
 					return;
 				}
-				targetObject = transform;
-				Material[] materials = transform.GetComponent<MeshRenderer>().materials;
+				targetObject = panel;
+				Material[] materials = panel.GetComponent<MeshRenderer>().materials;
 				foreach (Material material in materials)
 				{
 					if (isPanelMaterial(material))
@@ -620,8 +619,8 @@ namespace PeldaRel.BuildBoard
 
 		private void tryFallbackMaterialsOnPanel()
 		{
-			MeshRenderer[] componentsInChildren = GetComponentsInChildren<MeshRenderer>();
-			targetMaterial = (from r in componentsInChildren.SelectMany((MeshRenderer r) => r.materials)
+			MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer>();
+			targetMaterial = (from r in renderers.SelectMany((MeshRenderer r) => r.materials)
 				where isPanelMaterial(r)
 				select r).FirstOrDefault();
 			if ((bool)targetMaterial)
@@ -639,18 +638,18 @@ namespace PeldaRel.BuildBoard
 			{
 				return null;
 			}
-			Transform transform = root.Find(name);
-			if (transform != null)
+			Transform found = root.Find(name);
+			if (found != null)
 			{
-				return transform;
+				return found;
 			}
 			int childCount = root.childCount;
 			for (int i = 0; i < childCount; i++)
 			{
-				transform = FindToEnd(root.GetChild(i), name);
-				if (transform != null)
+				found = FindToEnd(root.GetChild(i), name);
+				if (found != null)
 				{
-					return transform;
+					return found;
 				}
 			}
 			return null;
@@ -660,9 +659,9 @@ namespace PeldaRel.BuildBoard
 		{
 			while (b != 0)
 			{
-				int num = b;
+				int previous = b;
 				b = a % b;
-				a = num;
+				a = previous;
 			}
 			return a;
 		}
