@@ -37,32 +37,32 @@ namespace PeldaRel.BuildBoard
 
 		public bool Available => readyToPlay;
 
-		private void Player_prepareCompleted(VideoPlayer a)
+		private void Player_prepareCompleted(VideoPlayer source)
 		{
 			// A board wider than 100 px overrides the video size. The size is then clamped, and
 			// the texture is made again only when its size changes.
-			int num = (int)player.width;
-			int num2 = (int)player.height;
+			int width = (int)player.width;
+			int height = (int)player.height;
 			if (BoardSize.x > 100f)
 			{
-				num = (int)BoardSize.x;
-				num2 = (int)BoardSize.y;
+				width = (int)BoardSize.x;
+				height = (int)BoardSize.y;
 			}
-			num = Mathf.Clamp(num, 128, 4608);
-			num2 = Mathf.Clamp(num2, 64, 2304);
-			if (renderTexture != null && (num != renderTexture.width || num2 != renderTexture.height))
+			width = Mathf.Clamp(width, 128, 4608);
+			height = Mathf.Clamp(height, 64, 2304);
+			if (renderTexture != null && (width != renderTexture.width || height != renderTexture.height))
 			{
 				RenderTexture.ReleaseTemporary(renderTexture);
 				renderTexture = null;
 			}
 			if (renderTexture == null)
 			{
-				renderTexture = RenderTexture.GetTemporary(num, num2);
+				renderTexture = RenderTexture.GetTemporary(width, height);
 			}
 			video.currentTexture = (player.targetTexture = renderTexture);
 			readyToPlay = true;
 			seekComplete = true;
-			EvravelDebug.Tips($"Craete RT:{num}:{num2}");
+			EvravelDebug.Tips($"Craete RT:{width}:{height}");
 		}
 
 		public void Seek(float time)
@@ -80,17 +80,16 @@ namespace PeldaRel.BuildBoard
 		{
 			if (player.isPlaying)
 			{
-				float num = time - (float)player.time;
-				if (num < -0.1f || num > 1f)
+				float gap = time - (float)player.time;
+				if (gap < -0.1f || gap > 1f)
 				{
 					player.time = time;
 				}
-				else if (num > 0.5f)
+				else if (gap > 0.5f)
 				{
-					float num2 = Mathf.Clamp(num * num * 0.5f, 0f, 2f);
-					float num3 = 1f + num2;
-					player.playbackSpeed = num3;
-					EvravelDebug.Tips("Flush Speed: " + num3 + " , Miss  " + num);
+					float speed = 1f + Mathf.Clamp(gap * gap * 0.5f, 0f, 2f);
+					player.playbackSpeed = speed;
+					EvravelDebug.Tips("Flush Speed: " + speed + " , Miss  " + gap);
 				}
 				else if (player.playbackSpeed != 1f)
 				{
