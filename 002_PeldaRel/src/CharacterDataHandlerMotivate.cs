@@ -11,12 +11,12 @@ public class CharacterDataHandlerMotivate : CharacterDataTypeHandler<CharacterMo
     public override CharacterMotivate Convert(LitJson.JsonData data)
     {
         CharacterMotivate characterMotivate = new CharacterMotivate();
-        LitJson.JsonData val = data["Type"];
+        LitJson.JsonData typeValue = data["Type"];
         // A string Type that does not parse as a NaviType falls back to NaviPath; a numeric Type
         // is cast as is, with no range check.
-        if (val.IsString)
+        if (typeValue.IsString)
         {
-            if (Enum.TryParse<NaviType>((string)val, out NaviType result))
+            if (Enum.TryParse<NaviType>((string)typeValue, out NaviType result))
             {
                 characterMotivate.Type = result;
             }
@@ -25,28 +25,27 @@ public class CharacterDataHandlerMotivate : CharacterDataTypeHandler<CharacterMo
                 characterMotivate.Type = NaviType.NaviPath;
             }
         }
-        else if (val.IsInt)
+        else if (typeValue.IsInt)
         {
-            characterMotivate.Type = (NaviType)(int)val;
+            characterMotivate.Type = (NaviType)(int)typeValue;
         }
         characterMotivate.isLocal = (bool)data["isLocal"];
-        LitJson.JsonData val2 = data["Keys"];
-        int count = val2.Count;
+        LitJson.JsonData keys = data["Keys"];
+        int count = keys.Count;
         // Keys with no "time" are skipped, but version is still incremented once per entry, so
         // three entries give version + 3 whatever is kept.
         if (count > 0)
         {
-            int num = 0;
-            while (num < count)
+            int i = 0;
+            while (i < count)
             {
-                LitJson.JsonData dat = val2[num];
+                LitJson.JsonData dat = keys[i];
                 if (tryConvert(dat, out var key))
                 {
                     characterMotivate.Keys.Add(key);
                 }
                 characterMotivate.version++;
-                int num2 = num + 1;
-                num = num2;
+                i++;
             }
         }
         return characterMotivate;
