@@ -87,8 +87,8 @@ public class DialogRoleText : CharacterDialog, IPointerClickHandler, IEventSyste
         CharacterAnimateScripts[] components = base.gameObject.GetComponents<CharacterAnimateScripts>();
         if (components != null && components.Length != 0)
         {
-            int num = components.Length;
-            for (int i = 0; i < num; i++)
+            int count = components.Length;
+            for (int i = 0; i < count; i++)
             {
                 Object.DestroyImmediate(components[i]);
             }
