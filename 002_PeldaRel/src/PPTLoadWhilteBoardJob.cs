@@ -21,8 +21,7 @@ internal class PPTLoadWhilteBoardJob : Jobs<PPTLoadWhilteBoardJobStep>
 		while (i < total)
 		{
 			PPTLoadWhilteBoardJobStep step = jobs[i];
-			int num = current;
-			current = num + 1;
+			current++;
 			step.Prepare();
 			base.JobName = base.GroupName + " - " + step.JobName;
 			yield return step.ProcessingAsync(args);
@@ -33,8 +32,7 @@ internal class PPTLoadWhilteBoardJob : Jobs<PPTLoadWhilteBoardJobStep>
 				EvravelDebug.TipsError("执行PPT插入任务失败, 停止:" + base.JobName);
 				yield break;
 			}
-			num = i;
-			i = num + 1;
+			i++;
 		}
 		base.JobName = base.GroupName;
 	}
