@@ -191,26 +191,26 @@ namespace Evravel
             OnColorUpdate();
         }
 
-        private void SubmitHexColorString(string arg0)
+        private void SubmitHexColorString(string hex)
         {
-            if (string.IsNullOrEmpty(arg0))
+            if (string.IsNullOrEmpty(hex))
             {
                 OnsubmitEmptyHexColorString();
                 return;
             }
             // Expands short input to six hex digits before splitting into R, G and B pairs.
-            string titlestring = arg0;
+            string titlestring = hex;
             {
                 // A single character without '#' is repeated six times, e.g. "a" becomes "aaaaaa".
-                if (arg0.Length == 1)
+                if (hex.Length == 1)
                 {//for we didnt handle length=1,its a static color
-                    if (arg0 == "#")
+                    if (hex == "#")
                     {
                         OnsubmitEmptyHexColorString();
                         return;
                     }
-                    arg0 = arg0 + arg0 + arg0;
-                    titlestring = arg0 + arg0;
+                    hex = hex + hex + hex;
+                    titlestring = hex + hex;
                 }
                 else
                 {
@@ -289,12 +289,12 @@ namespace Evravel
         {
             // Truncates rather than rounds, e.g. 0.5 becomes 127 = "7F"; values up to 15 are
             // padded to two digits.
-            int num = (int)(value * 255);
-            if (num <= 15)
+            int byteValue = (int)(value * 255);
+            if (byteValue <= 15)
             {
-                return "0" + num.ToString("X");
+                return "0" + byteValue.ToString("X");
             }
-            return num.ToString("X");
+            return byteValue.ToString("X");
         }
         private void OnsubmitEmptyHexColorString()
         {
@@ -302,18 +302,18 @@ namespace Evravel
         }
         public const string pattern = "[^0123456789abcdefABCDEF]";
 
-        private void ValidateHexString(string arg0)
+        private void ValidateHexString(string input)
         {
             if (m_ignore_inputValidate)
             {
                 return;
             }
             // Keeps only the part before the first space, dropping the alpha percentage suffix.
-            arg0 = arg0.Split(' ')[0];
-            arg0 = arg0.ToUpper();
+            input = input.Split(' ')[0];
+            input = input.ToUpper();
             // Removes non-hex characters and adds '#'; the result is capped at '#' plus six
             // digits.
-            string title = "#" + Regex.Replace(arg0, pattern, string.Empty);
+            string title = "#" + Regex.Replace(input, pattern, string.Empty);
             if (title.Length > 7)
             {
                 title = title.Substring(0, 7);
@@ -322,9 +322,9 @@ namespace Evravel
             HexInputField.MoveTextEnd(false);
         }
 
-        private void OnHUEChanged(float arg0)
+        private void OnHUEChanged(float hueValue)
         {
-            svImage.materialForRendering.SetFloat("_Hue", arg0);
+            svImage.materialForRendering.SetFloat("_Hue", hueValue);
             UpdatePointerColor();
             UpdateColorByHSV();
         }
