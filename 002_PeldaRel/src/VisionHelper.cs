@@ -122,9 +122,9 @@ public static class VisionHelper
         vector = new Vector2();
         if (value.StartsWith("(") && value.EndsWith(")"))
         {
-            string[] array = value.Substring(1, value.Length - 2).Split(',');
-            float x = float.Parse(array[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
-            float y = float.Parse(array[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            string[] parts = value.Substring(1, value.Length - 2).Split(',');
+            float x = float.Parse(parts[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            float y = float.Parse(parts[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
             vector = new Vector2(x, y);
             return true;
         }
@@ -140,10 +140,10 @@ public static class VisionHelper
         vector = new Vector3();
         if (value.StartsWith("(") && value.EndsWith(")"))
         {
-            string[] array = value.Substring(1, value.Length - 2).Split(',');
-            float x = float.Parse(array[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
-            float y = float.Parse(array[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
-            float z = float.Parse(array[2].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            string[] parts = value.Substring(1, value.Length - 2).Split(',');
+            float x = float.Parse(parts[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            float y = float.Parse(parts[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            float z = float.Parse(parts[2].Trim(), System.Globalization.CultureInfo.InvariantCulture);
             vector = new Vector3(x, y, z);
             return true;
         }
@@ -681,8 +681,8 @@ public static class VisionHelper
     }
     private static string GetRGBHexString(float value)
     {
-        int num = (int)(value * 255.0f);
-        return (num <= 15) ? "0" + num.ToString("X") : num.ToString("X");
+        int byteValue = (int)(value * 255.0f);
+        return (byteValue <= 15) ? "0" + byteValue.ToString("X") : byteValue.ToString("X");
     }
 
 
