@@ -34,10 +34,10 @@ public class VmdWindowDragResize : UnityEngine.EventSystems.UIBehaviour, IPointe
     {
         get
         {
-            float num = Input.mousePosition.y;
-            if(num < 0)
+            float y = Input.mousePosition.y;
+            if(y < 0)
             { return false; }
-            if (num > RESIZE_EDGE_PIXELS)
+            if (y > RESIZE_EDGE_PIXELS)
             { return false; }
             float x = Screen.width - Input.mousePosition.x;
             if (x < 0)
@@ -46,7 +46,7 @@ public class VmdWindowDragResize : UnityEngine.EventSystems.UIBehaviour, IPointe
             { return false; }
             // Corner zone: both offsets are within 6 px and inside a quarter circle of radius 6,
             // e.g. 4,4 gives 32 < 36 (hit), 5,5 gives 50 (miss).
-            return x * x + num * num < RESIZE_EDGE_PIXELS * RESIZE_EDGE_PIXELS;
+            return x * x + y * y < RESIZE_EDGE_PIXELS * RESIZE_EDGE_PIXELS;
         }
     }
 
