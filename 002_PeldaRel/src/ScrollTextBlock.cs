@@ -579,11 +579,11 @@ public class ScrollTextBlock : Interactable
         void RefreshText()
         {
             shortText.alignment = longText.alignment;
-            var num = CountLostWord(text);
+            var fitCount = CountLostWord(text);
             // A result of -1 (box of zero size) keeps the full text, but isLong is still set;
-            // num-1 leaves room for the "...".
-            if (num > 0)
-                shortText.text = text.Substring(0, num - 1) + "...";
+            // fitCount-1 leaves room for the "...".
+            if (fitCount > 0)
+                shortText.text = text.Substring(0, fitCount - 1) + "...";
             isLong = true;
         }
     }
