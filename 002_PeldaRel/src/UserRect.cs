@@ -40,12 +40,12 @@ using UnityEngine;
 
             // Absolute offsets fold all four quadrants into one test: inside only if both are
             // under half the size, e.g. width 100 means |dx| < 50.
-            Vector2 vector = Input.mousePosition - transform.position;
-            vector.x = Mathf.Abs(vector.x);
-            vector.y = Mathf.Abs(vector.y);
-            if (vector.x < (rect.rect.size.x / 2f))
+            Vector2 offset = Input.mousePosition - transform.position;
+            offset.x = Mathf.Abs(offset.x);
+            offset.y = Mathf.Abs(offset.y);
+            if (offset.x < (rect.rect.size.x / 2f))
             {
-                return vector.y < (rect.rect.size.y / 2f);
+                return offset.y < (rect.rect.size.y / 2f);
             }
 
             return false;
