@@ -448,7 +448,7 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         string group = "其他";
         string[] splitresult = new[] { "" };
         int priority = 0;
-        bool flag = false;
+        bool needSplit = false;
         try
         {
             var read = content.Split('-');
@@ -466,14 +466,14 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
                     splitresult[i] = read[i + 1];
                 }
             }
-            flag = true;
+            needSplit = true;
         }
         catch
         {
             return ("其他", new[] { content }, 0, false, content);
         }
 
-        return (group, splitresult, priority, flag, content);
+        return (group, splitresult, priority, needSplit, content);
     }
     void UpdateGroupInfo()
     {
