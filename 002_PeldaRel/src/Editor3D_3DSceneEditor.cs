@@ -220,11 +220,11 @@ public class Editor3D_3DSceneEditor : editorbase
         }
 
         // With no loader for the type, a message is shown instead of importing.
-        var flag = SceneLoaderAttribute.GetLoader(type);
+        var loader = SceneLoaderAttribute.GetLoader(type);
 
-        if (flag !=null)
+        if (loader !=null)
         {
-            yield return flag.loadAdditveStaticSceneAsync(filename, root, stageName);
+            yield return loader.loadAdditveStaticSceneAsync(filename, root, stageName);
         }
         else
         {
@@ -266,11 +266,11 @@ public class Editor3D_3DSceneEditor : editorbase
            
             var filename = openFiles[i];
             SceneSourceType type = GetTypeFromFile(filename);
-            var flag = SceneLoaderAttribute.GetLoader(type);
+            var loader = SceneLoaderAttribute.GetLoader(type);
 
-            if (flag != null)
+            if (loader != null)
             {
-                 yield return flag.loadAdditveStaticSceneAsync(filename, root, "");             
+                 yield return loader.loadAdditveStaticSceneAsync(filename, root, "");             
                 finish++;
             }
             else
