@@ -40,8 +40,7 @@ namespace ExAsset
         private void ClearDirty()
         {
             m_IsDirty = false;
-            var vector3 = new Vector3(x.Value, y.Value, z.Value);
-            reference.Value = vector3;
+            reference.Value = new Vector3(x.Value, y.Value, z.Value);
             reference.OnValueChanged?.Invoke();
         }
         /// <summary>
