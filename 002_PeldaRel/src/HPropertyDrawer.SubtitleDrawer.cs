@@ -67,22 +67,22 @@ public class HiePropertties_SubtitleDrawer : MonoBehaviour
         isDirty = false;
         var srt = SubtitlePlayer.Srt;
         if (srt == null) return;
-        var array = srt.list;
+        var subtitles = srt.list;
         // Sorts the shared list itself by start time, so every other reader sees the new order.
-        array.Sort(sortSrtParamByTime);
-        var length = array.Count;
+        subtitles.Sort(sortSrtParamByTime);
+        var length = subtitles.Count;
         ds.ClearAlreadyDisplay();
         if (length > 0)
         {
             // Indices are 1-based and follow start time, for example the earliest line is "# 1".
-            for (int i = 0; i < length; i++) { array[i].index = i + 1; }
+            for (int i = 0; i < length; i++) { subtitles[i].index = i + 1; }
 
-            var current = array[0];
+            var current = subtitles[0];
             // With a single line the upper bound is Player.CaptureMaxLength; with more it is the
             // next line's start.
             float time_min = Player.CaptureMaxLength;
             float time_max = 0;
-            if (length > 1) time_min = array[1].start;
+            if (length > 1) time_min = subtitles[1].start;
             var clip = ds.GetT();
             DrawClip(current, clip, time_max, time_min);
 
@@ -91,16 +91,16 @@ public class HiePropertties_SubtitleDrawer : MonoBehaviour
                 // Middle lines are bounded by the previous end and the next start.
                 for (int i = 1; i < (length - 1); i++)
                 {
-                    var prev_cp = array[i - 1];
-                    var mycp = array[i];
-                    var next_cp = array[i + 1];
+                    var prev_cp = subtitles[i - 1];
+                    var mycp = subtitles[i];
+                    var next_cp = subtitles[i + 1];
                     time_max = prev_cp.end;
                     time_min = next_cp.start;
                     DrawClip(mycp, ds.GetT(), time_max, time_min);
                 }
 
-                var last_cp = array[array.Count - 1];
-                time_max = array[array.Count - 2].end;
+                var last_cp = subtitles[subtitles.Count - 1];
+                time_max = subtitles[subtitles.Count - 2].end;
                 // The last line has no next start, so ushort.MaxValue is its upper bound.
                 time_min = ushort.MaxValue;
                 DrawClip(last_cp, ds.GetT(), time_max, time_min);
