@@ -431,11 +431,10 @@ namespace PeldaRel
             RectTransform transform = target.Rect;
             Vector2 currentTrail = data.position - data.pressPosition;
 
-            var flag = anchor;
             // Handle index 0..8 laid out as a 3x3 grid; column gives X factor 0.5, 0, -0.5 and row
             // gives Y factor 0.5, 0, -0.5.
-            var relapsFactorX = ((int)flag % 3 - 1) / 2.0f; // 1 0 -1   012 345 678
-            var relapsFactorY = -((int)flag / 3 - 1) / 2.0f; // 1 0 -1
+            var relapsFactorX = ((int)anchor % 3 - 1) / 2.0f; // 1 0 -1   012 345 678
+            var relapsFactorY = -((int)anchor / 3 - 1) / 2.0f; // 1 0 -1
 
             Vector2 relaps = new Vector2(relapsFactorX, relapsFactorY);
             Vector2 dragMask = Vector2.one * 0.5f;
@@ -447,7 +446,7 @@ namespace PeldaRel
             float r = Mathf.Deg2Rad;
             float delta = angle * r;
             float vDelta = (angle + 90) * r;
-            Vector2 vector = new Vector2(Mathf.Cos(delta), Mathf.Sin(delta));
+            Vector2 hVector = new Vector2(Mathf.Cos(delta), Mathf.Sin(delta));
             Vector2 vVector = new Vector2(Mathf.Cos(vDelta), Mathf.Sin(vDelta));
 
             var matrix = new ZalnefenDataHelp.__Matrix2D(-delta);
@@ -455,7 +454,7 @@ namespace PeldaRel
             // The pointer drag is projected onto the item's rotated axes, so resizing follows the
             // item's own orientation.
             relapsFactorY = Vector2.Dot(vVector, currentTrail);
-            relapsFactorX = Vector2.Dot(vector, currentTrail);
+            relapsFactorX = Vector2.Dot(hVector, currentTrail);
 
             currentTrail = new Vector2(relapsFactorX, relapsFactorY);
 
@@ -469,7 +468,7 @@ namespace PeldaRel
             // edge stays in place. Example: a 40 px drag along X adds 40 to the width and moves
             // the centre by 20.
             Vector2 localMove = currentTrail * mask;
-            Vector2 move = vector * localMove.x + vVector * localMove.y;
+            Vector2 move = hVector * localMove.x + vVector * localMove.y;
             Vector2 scale = currentTrail * relap;
             this.MakeMove(move);
 
