@@ -277,7 +277,7 @@ namespace PeldaRel.FIleBrowser
         /// <returns>文件是否已存在</returns>
         private bool SearchFile(string key)
         {
-            bool flag = false;
+            bool exists = false;
 
             DirectoryInfo directoryInfo = new DirectoryInfo(fileBrowser.searchBarControl.searchBarUI.GetCurFolderPath());
             var files = directoryInfo.GetFiles();
@@ -288,13 +288,13 @@ namespace PeldaRel.FIleBrowser
                 // text, and the comparison is case-sensitive.
                 if (file.Name.Equals(fileNameInputField.text))
                 {
-                    flag = true;
+                    exists = true;
                     RecordSearchHistory(key);
                     break;
                 }
             }
 
-            return flag;
+            return exists;
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace PeldaRel.FIleBrowser
             savePath = Path.Combine(savePath, fileNameInputField.text);
 
             //后缀格式是否符合规范
-            bool flag = false;
+            bool extensionMatches = false;
             GetExtension();
             // The extension comparison is exact and case-sensitive. For example, with filter
             // ".fbx" and input "a.FBX", the name counts as not matching.
@@ -439,13 +439,13 @@ namespace PeldaRel.FIleBrowser
             {
                 if (Path.GetExtension(savePath) == extension)
                 {
-                    flag = true;
+                    extensionMatches = true;
                     break;
                 }
             }
 
             //文件格式不符合规范
-            if (!flag)
+            if (!extensionMatches)
             {
                 string path = Path.GetDirectoryName(savePath);
                 string fileName = Path.GetFileNameWithoutExtension(savePath);
