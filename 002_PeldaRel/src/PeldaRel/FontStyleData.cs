@@ -330,11 +330,9 @@ namespace PeldaRel
         /// </summary>
         public void LoadPropsertiesFromCurrentTemplate(Material target)
         {
-            ShaderPropertyBlock[] array = this.Properties;
-            foreach (ShaderPropertyBlock shaderPropertyBlock in array)
+            foreach (ShaderPropertyBlock shaderPropertyBlock in this.Properties)
             {
-                ShaderProperty[] array2 = shaderPropertyBlock.Fields;
-                foreach (ShaderProperty shaderProperty in array2)
+                foreach (ShaderProperty shaderProperty in shaderPropertyBlock.Fields)
                 {
                     switch (shaderProperty.Type)
                     {
@@ -443,33 +441,29 @@ namespace PeldaRel
         /// </summary>
         public static FontStyleData CreateFrom(Material fontMaterial)
         {
-            string str = fontMaterial.shader.name;
+            string shaderName = fontMaterial.shader.name;
             FontStyleData sdfStyle = null;
-            bool flag = str != null;
-            if (flag)
+            if (shaderName != null)
             {
-                string a = str;
-                bool flag2 = a == FontStyleData.SHADER_SDF;
-                if (flag2)
+                if (shaderName == FontStyleData.SHADER_SDF)
                 {
                     sdfStyle = FontStyleData.Template_TMPro_SDF();
                 }
                 else
                 {
-                    bool flag3 = a == FontStyleData.SHADER_SDF_MOBILE;
-                    if (flag3)
+                    if (shaderName == FontStyleData.SHADER_SDF_MOBILE)
                     {
                         sdfStyle = FontStyleData.Template_TMPro_SDF_Mobile();
                     }
                     else
                     {
-                        Debug.LogError(str + " is not suppoerted");
+                        Debug.LogError(shaderName + " is not suppoerted");
                     }
                 }
             }
             else
             {
-                Debug.LogError(str + " is not suppoerted");
+                Debug.LogError(shaderName + " is not suppoerted");
             }
             // A failure while reading the material is swallowed, and the style is still returned.
             // Fields read before the failure hold material values, and the rest keep the template
