@@ -174,9 +174,9 @@ namespace PeldaRel.Module.BuildBoard
 
         private int SortSlide(SlideInfo x, SlideInfo y)
         {
-            int num1 = int.Parse(x.name.Substring(1));
-            int num2 = int.Parse(y.name.Substring(1));
-            return num1.CompareTo(num2);
+            int xNumber = int.Parse(x.name.Substring(1));
+            int yNumber = int.Parse(y.name.Substring(1));
+            return xNumber.CompareTo(yNumber);
         }
     }
 
