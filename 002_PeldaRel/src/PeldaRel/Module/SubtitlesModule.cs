@@ -560,9 +560,8 @@ namespace PeldaRel.Module
             // The span is shared evenly per character, newlines included. For example, 10
             // characters over 5 s gives 0.5 s each.
             var unitLength = (reference.end - start) / text.Length;
-            var array = text.Split('\n');
             var last = start;
-            foreach (var str in array)
+            foreach (var str in text.Split('\n'))
             {
                 var lenghtOfStr = str.Length * unitLength;
                 var strAfterTrim = str.Trim();
