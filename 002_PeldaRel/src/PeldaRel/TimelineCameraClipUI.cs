@@ -213,9 +213,9 @@ namespace PeldaRel
             // Only the horizontal offset is used; the clip moves along the timeline and never
             // vertically.
             float xdelta = (eventData.position - eventData.pressPosition).x;
-            var vector = Rect.anchoredPosition;
-            vector.x = xdelta + anchorpx;
-            Rect.anchoredPosition = vector;
+            var position = Rect.anchoredPosition;
+            position.x = xdelta + anchorpx;
+            Rect.anchoredPosition = position;
         }
 
         public override void OnEndDrag(PointerEventData eventData)
