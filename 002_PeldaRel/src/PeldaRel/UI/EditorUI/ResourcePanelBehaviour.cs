@@ -134,15 +134,15 @@ namespace PeldaRel.UI.EditorUI
             int total = 0;
             // Partial-match results are added first, so Distinct keeps the partial-match copy of
             // an asset found by both searches.
-            var array = responseB?.data?.list;
-            if (array != null){
-                allAssets.AddRange(array);
+            var assets = responseB?.data?.list;
+            if (assets != null){
+                allAssets.AddRange(assets);
                 total += responseB.data.total;
             }
 
-            array = responseA?.data?.list;
-            if (array != null){
-                allAssets.AddRange(array);
+            assets = responseA?.data?.list;
+            if (assets != null){
+                allAssets.AddRange(assets);
                 total += responseA.data.total;
             }
 
@@ -294,13 +294,13 @@ namespace PeldaRel.UI.EditorUI
             isDirty = true;
         }
 
-        private void submitKw(string obj)
+        private void submitKw(string keyword)
         {
             this.resourcePanelDrawer.ResetSelectedCategory();
             // Must match the name given to the "all" entry in ResourcePanelCategory.DrawOptions,
             // so that it resolves to rootCategory.
             activedCatName = "全部";// Reset!
-            submitKeyword = obj;
+            submitKeyword = keyword;
             drawer.ClearList();
             isDirty = true;
         }
