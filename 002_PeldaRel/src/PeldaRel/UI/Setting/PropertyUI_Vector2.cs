@@ -105,9 +105,9 @@ namespace PeldaRel.UI.Setting
         {
             // Boxes are filled from the property; edits come back through RefreshBoxX/Y only
             // outside SetData.
-            Vector2 vector2 =Property.Value ;
-            X.SetNumber(vector2.x);
-            Y.SetNumber(vector2.y);
+            Vector2 value =Property.Value ;
+            X.SetNumber(value.x);
+            Y.SetNumber(value.y);
         }
 
         /// <summary>
