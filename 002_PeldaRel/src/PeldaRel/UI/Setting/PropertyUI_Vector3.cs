@@ -158,10 +158,10 @@ namespace PeldaRel.UI.Setting
 
         protected override void onSetProperty()
         {
-            Vector3 vector3 = get_value();
-            X.SetNumber(vector3.x);
-            Y.SetNumber(vector3.y);
-            Z.SetNumber(vector3.z);
+            Vector3 value = get_value();
+            X.SetNumber(value.x);
+            Y.SetNumber(value.y);
+            Z.SetNumber(value.z);
         }
 
         /// <summary>
