@@ -484,13 +484,13 @@ public class Timeline_Camera : MonoBehaviour, IPlayableObject
     /// </summary>
     private void UpdateCameraPosition(float time)
     {
-        var array = m_Config.flags;
+        var flags = m_Config.flags;
         FlagsDetail lastFlag = null;
         FlagsDetail nextFlag = null;
 
-        for (int i = 0; i < array.Count; i++)
+        for (int i = 0; i < flags.Count; i++)
         {
-            var flag = array[i];
+            var flag = flags[i];
 
             if (flag.time <= time)
             {
