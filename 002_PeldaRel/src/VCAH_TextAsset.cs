@@ -13,34 +13,34 @@ public class VCAH_TextAsset : IVisionCharacterAssetHandler
     public void Handle(UnityEngine.Object asset, ResourceContentCharacter data)
     {
         TextAsset textAsset = asset as TextAsset;
-        string text = textAsset?.name;
-        if (string.IsNullOrEmpty(text))
+        string fileName = textAsset?.name;
+        if (string.IsNullOrEmpty(fileName))
         {
             EvravelDebug.LogWarning("Meet an empty file name text asset.");
             return;
         }
-        switch (text.ToLower())
+        switch (fileName.ToLower())
         {
             // config has no try block, so malformed JSON reaches the caller. Emotions are
             // appended, so loading twice duplicates them.
             case "config":
                 {
-                    string text3 = textAsset.text;
-                    LitJson.JsonData obj2 = LitJson.JsonMapper.ToObject(text3);
-                    string text4 = "Emotions";
-                    if (obj2.Keys.Contains(text4))
+                    string json = textAsset.text;
+                    LitJson.JsonData configData = LitJson.JsonMapper.ToObject(json);
+                    string emotionsKey = "Emotions";
+                    if (configData.Keys.Contains(emotionsKey))
                     {
-                        JsonData val = obj2[text4];
-                        int count = val.Count;
+                        JsonData emotions = configData[emotionsKey];
+                        int count = emotions.Count;
                         for (int j = 0; j < count; j++)
                         {
-                            EmotionDetail emotionDetail = EmotionDetail.CreateFrom(val[j]);
+                            EmotionDetail emotionDetail = EmotionDetail.CreateFrom(emotions[j]);
                             data.CharacterData.Emotions.Add(emotionDetail);
                         }
                     }
                     else
                     {
-                        EvravelDebug.Log("Unable load as emotions " + text3);
+                        EvravelDebug.Log("Unable load as emotions " + json);
                     }
                     break;
                 }
@@ -49,13 +49,13 @@ public class VCAH_TextAsset : IVisionCharacterAssetHandler
             case "features":
                 try
                 {
-                    string[] features2 = VisionHelper.ToObject<string[]>(textAsset.text);
-                    data.CharacterData.Features = features2;
+                    string[] features = VisionHelper.ToObject<string[]>(textAsset.text);
+                    data.CharacterData.Features = features;
                 }
-                catch (Exception e3)
+                catch (Exception e)
                 {
                     EvravelDebug.LogError("读取features 出错.");
-                    EvravelDebug.Exception(e3);
+                    EvravelDebug.Exception(e);
                     EvravelDebug.Log(textAsset.text);
                 }
                 break;
@@ -64,10 +64,10 @@ public class VCAH_TextAsset : IVisionCharacterAssetHandler
                 {
                     HandleAsCharDataJson(textAsset.text, data);
                 }
-                catch (Exception e2)
+                catch (Exception e)
                 {
                     EvravelDebug.LogError("读取CharacterDataObject出错.");
-                    EvravelDebug.Exception(e2);
+                    EvravelDebug.Exception(e);
                     EvravelDebug.Log(textAsset.text);
                 }
                 break;
