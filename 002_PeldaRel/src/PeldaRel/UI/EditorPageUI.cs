@@ -122,7 +122,7 @@ namespace PeldaRel.UI {
             // the caller's value.
             appframeSet = Application.targetFrameRate;
             yield return null;
-            Application.targetFrameRate = 9999;
+            Application.targetFrameRate = PeldaRelProgram.MaxFrameRate;
         }
 
         internal FloatingToolBar FloatingToolBar {
