@@ -299,7 +299,7 @@ namespace PeldaRel.UI
             //启动的时候，解除帧数限制
             appframeSet = Application.targetFrameRate;
             // The saved limit is lifted while the UI loads, and RunProgressFinished puts it back.
-            Application.targetFrameRate = 9999;
+            Application.targetFrameRate = PeldaRelProgram.MaxFrameRate;
             yield break;
         }
 
