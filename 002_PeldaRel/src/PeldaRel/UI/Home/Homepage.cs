@@ -34,16 +34,16 @@ namespace PeldaRel.UI.Home
                 UGUILayoutOptions.AutoLayoutHorizon(5, AutoLayoutAlign.Middle));
 
             UGUILayout editBar = new UGUILayout("EditBar",
-                UGUILayoutOptions.Height(100, 5 + defaultTitleBarHeight + 20),
+                UGUILayoutOptions.Height(100, distanceFromTop + defaultTitleBarHeight + distanceFromLeft),
                 UGUILayoutOptions.AutoLayoutHorizon(25, AutoLayoutAlign.Middle));
 
             UGUILayout titleBar2 = new UGUILayout("TitleBar2",
-                UGUILayoutOptions.Height(defaultTitleBarHeight, 5 + defaultTitleBarHeight + distanceFromLeft * 2 + verticalGapBetweenTitleBar),
+                UGUILayoutOptions.Height(defaultTitleBarHeight, distanceFromTop + defaultTitleBarHeight + distanceFromLeft * 2 + verticalGapBetweenTitleBar),
                 UGUILayoutOptions.AutoLayoutHorizon(5, AutoLayoutAlign.Middle));
 
             templateScrollView = new TemplateScrollView("Template Scroll View",
                 UGUILayoutOptions.Background(Color.clear),
-                UGUILayoutOptions.Padding(0, 0, 5 + defaultTitleBarHeight * 2 + distanceFromLeft * 3 + verticalGapBetweenTitleBar, 0));
+                UGUILayoutOptions.Padding(0, 0, distanceFromTop + defaultTitleBarHeight * 2 + distanceFromLeft * 3 + verticalGapBetweenTitleBar, 0));
 
             Label titleBar1Label = new Label("主页", "TitleTextStyle",
                 new Vector2(48f, 35f));
