@@ -21,7 +21,7 @@ namespace PeldaRel.UI.Common
             base.Start();
             foreach (AppResolution res in Enum.GetValues(typeof(AppResolution)))
             {
-                var size = new Vector2Int((int)res, (int)res == 1366 ? 768 : (int)res * 9 / 16);
+                var size = new Vector2Int((int)res, res == AppResolution._1366x768 ? 768 : (int)res * 9 / 16);
                 AddItem($"{size.x}x{size.y}", () => Choose(Global.Program.UIScale, size));
             }
             foreach (AppUiScale scale in Enum.GetValues(typeof(AppUiScale)))
