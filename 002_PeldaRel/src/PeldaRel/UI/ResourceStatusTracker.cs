@@ -295,7 +295,7 @@ namespace PeldaRel.UI {
         }
 
         bool getIsInteracting() {
-            return this.GraphicState != 0;
+            return this.GraphicState != GraphicState.None;
         }
         void SetAssetState(AnimizAssetState newState) {
             if(m_State != newState) {
