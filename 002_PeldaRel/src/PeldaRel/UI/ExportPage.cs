@@ -156,9 +156,9 @@ namespace PeldaRel.UI
             exportPreview = new ExportPreview("浏览", GetDefaultSaveLocating(), OnClickPreview);
             
             // UI formats: MP4 AVI FLV
-            var MP4 = new CheckToggle("MP4", 1, Limit.free);
-            var AVI = new CheckToggle("AVI", 2, Limit.free);
-            var FLV = new CheckToggle("FLV", 3, Limit.free);
+            var MP4 = new CheckToggle("MP4", (int)VideoFormat.MP4, Limit.free);
+            var AVI = new CheckToggle("AVI", (int)VideoFormat.AVI, Limit.free);
+            var FLV = new CheckToggle("FLV", (int)VideoFormat.FLV, Limit.free);
             videoFormatTab = new CheckToggleGroupTab("tab", new Vector2(520, 16), GetLevel, MP4, AVI, FLV);
             videoFormatTab.Action = OnChangeVideoFormat;
             
@@ -175,12 +175,12 @@ namespace PeldaRel.UI
             videoFrameRateTab = new CheckToggleGroupTab("tab", new Vector2(520, 48),GetLevel, FPH15,FPH24,FPH25,FPH30,FPH90,FPH60,FPH120);   
             
             // 450P, 720P, 1080(HD), HD 2K, HD 4K, 自定义
-            var resolution450P = new CheckToggle("450P", 0, Limit.free);
-            var resolution720P = new CheckToggle("720P", 1, Limit.free);
-            var resolution1080P = new CheckToggle("1080(HD)", 2, Limit.vip);
-            var resolution2K = new CheckToggle("HD 2K", 3, Limit.vip);
-            var resolution4K = new CheckToggle("HD 4K", 4, Limit.vip);
-            var resolutionCustom = new CheckToggle("自定义", -1, Limit.vip);
+            var resolution450P = new CheckToggle("450P", (int)ExportResolution.p450, Limit.free);
+            var resolution720P = new CheckToggle("720P", (int)ExportResolution.p720, Limit.free);
+            var resolution1080P = new CheckToggle("1080(HD)", (int)ExportResolution.p1080, Limit.vip);
+            var resolution2K = new CheckToggle("HD 2K", (int)ExportResolution.UHD2_5K, Limit.vip);
+            var resolution4K = new CheckToggle("HD 4K", (int)ExportResolution.UHD4K, Limit.vip);
+            var resolutionCustom = new CheckToggle("自定义", (int)ExportResolution.Custom, Limit.vip);
             videoResolutionTab = new CheckToggleGroupTab("tab", new Vector2(520, 48),GetLevel, resolution450P,resolution720P,resolution1080P,resolution2K,resolution4K,resolutionCustom);
 
             coverListItem.AddElementsToContent(coverButton, coverSuggestion);
