@@ -38,7 +38,7 @@ namespace PeldaRel.BuildBoard.SpecialUI
         /// </summary>
         private EditorDecision lastBlockReason;
         
-        protected override int B { get { return 170; } }
+        protected override int B { get { return BuildBoardEditorPanel.PANEL_HEIGHT; } }
 
         public BuildBoardEditor()
         {
