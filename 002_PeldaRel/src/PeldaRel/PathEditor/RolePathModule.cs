@@ -253,12 +253,12 @@ namespace PeldaRel.PathEditor
         {
             // Assumes 2 m per second, e.g. 5 m of distance reads as 2.5 s.
             float dis = GetDestnationLength();
-            float tim = dis / 2;
+            float tim = dis / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;
             return "长度<color=orange>" + dis.ToString("0.00") + "</color>,需要耗时<color=orange>" + tim.ToString("0.0") + "</color>秒";
         }
         private float GetMayUseTime()
         {
-            return GetDestnationLength() / 2;
+            return GetDestnationLength() / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace PeldaRel.PathEditor
 
                     // New key time is the path end plus travel at 2 m/s measured from the
                     // character, not from the last key, e.g. 6 m adds 3 s.
-                    float dt = (p1 - p0).magnitude / 2;//默认每秒行进2米
+                    float dt = (p1 - p0).magnitude / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;//默认每秒行进2米
                     RoleNaviPathKey addPoint = new RoleNaviPathKey()
                     {
                         position = p1,
