@@ -319,13 +319,13 @@ namespace Obsolute
             float leng = GetDestnationLength();
             // Travel time assumes a speed of 2 units per second, for example 7 units gives 3.5 s.
             // The same speed is used when keys are added.
-            float time2Dest = leng / 2;
+            float time2Dest = leng / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;
             return $"长度<color=orange>{leng.ToString("0.00")}</color>,需要耗时<color=orange>{time2Dest.ToString("0.0")}</color>秒";
         }
 
         private float GetMayUseTime()
         {
-            return GetDestnationLength() / 2;
+            return GetDestnationLength() / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;
         }
 
         private float GetDestnationLength()
@@ -387,7 +387,7 @@ namespace Obsolute
                     Vector3 dest = info.point;
                     // Duration is measured from the role's current position, not the last key. It
                     // is added to the path end, so at speed 2 a 10-unit hop adds 5 s.
-                    float time2Dest = (dest - last).magnitude / 2;
+                    float time2Dest = (dest - last).magnitude / CharacterBehaviour.CHARACTER_MOVE_BASE_SPEED;
                     RoleNaviPathKey psc = new RoleNaviPathKey()
                         { position = dest, rotation = Quaternion.identity, time = now + time2Dest };
                     if (motiv.Keys.Count > 0)
