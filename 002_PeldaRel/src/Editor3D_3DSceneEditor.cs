@@ -211,8 +211,8 @@ public class Editor3D_3DSceneEditor : editorbase
             yield break;
         }
 
-        // 0 means Unknow, so the type is taken from the file extension.
-        if (type == 0)
+        // With the type Unknow, it is taken from the file extension.
+        if (type == SceneSourceType.Unknow)
         {
             string extension = Path.GetExtension(filename);
             type = SceneSourceType.VMap;
