@@ -89,9 +89,9 @@ public class CanvasLayerCustom : ICanvasLayer
         return backgroundImageEnabled;
     }
 
-    private void backgroundEnableStateChanged(bool arg0)
+    private void backgroundEnableStateChanged(bool isEnabled)
     {
-        backGroundImage.gameObject.SetActive(arg0);
+        backGroundImage.gameObject.SetActive(isEnabled);
     }
 
     /// <summary>
@@ -108,9 +108,9 @@ public class CanvasLayerCustom : ICanvasLayer
         return backgroundColor;
     }
 
-    private void onBackGroundColorChanged(Color arg0)
+    private void onBackGroundColorChanged(Color newColor)
     {
-        backGroundImage.color = arg0;
+        backGroundImage.color = newColor;
     }
 
     /// <summary>
