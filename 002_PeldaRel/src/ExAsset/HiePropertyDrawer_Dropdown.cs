@@ -20,10 +20,10 @@ namespace ExAsset
             // no second listener.
             dropdown.onValueChanged.AddListener(TrySubmitoptions);
         }
-        void TrySubmitoptions(int arg0)
+        void TrySubmitoptions(int optionIndex)
         {
             // Stores the visible option text, so the property never holds the index.
-            reference.Value = dropdown.options[arg0].text;
+            reference.Value = dropdown.options[optionIndex].text;
             TryUpdateCaptionsString();
         }
         public override void SetProperty(HieProperty_Dropdown property)
