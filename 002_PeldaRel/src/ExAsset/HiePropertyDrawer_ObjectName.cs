@@ -17,11 +17,11 @@ namespace ExAsset
             objectNameField.onEndEdit.AddListener(nameFieldEndEdit);
         }
 
-        void nameFieldEndEdit(string arg0)
+        void nameFieldEndEdit(string newName)
         {
             // Assumes SetProperty ran before the user finishes editing; otherwise reference is
             // null.
-            reference.Value = arg0;
+            reference.Value = newName;
         }
 
         public override void SetProperty(HieProperty_ObjectTitle property)
