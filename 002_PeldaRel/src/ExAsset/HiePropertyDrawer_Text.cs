@@ -25,9 +25,9 @@ namespace ExAsset
         /// <summary>
         /// Live write, so the target updates while the user is typing.
         /// </summary>
-        void InputTextChanged(string arg0)
+        void InputTextChanged(string newText)
         {
-            reference.Value = arg0;
+            reference.Value = newText;
         }
 
         public override void SetProperty(HieProperty_Text property)
@@ -37,9 +37,9 @@ namespace ExAsset
             input.text = reference.Value;
         }
 
-        void TrySubmitValue(string arg0)
+        void TrySubmitValue(string newText)
         {
-            reference.Value = arg0;
+            reference.Value = newText;
             Debug.LogWarning("TODO:创建Edit 的UndoRedo");
         }
     }
