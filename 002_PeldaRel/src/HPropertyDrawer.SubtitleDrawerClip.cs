@@ -160,10 +160,10 @@ public class HiePropertties_SubtitleDrawerClip : GridLayoutChildCustom, IRecycla
         ParentRedraw();
     }
 
-    private void txtInputSubmitValue(string arg0)
+    private void txtInputSubmitValue(string subtitleText)
     {
         makeStringChangedRecord();
-        txtInputeChanged(arg0);
+        txtInputeChanged(subtitleText);
     }
     private void makeStringChangedRecord()
     { 
@@ -171,18 +171,18 @@ public class HiePropertties_SubtitleDrawerClip : GridLayoutChildCustom, IRecycla
 
     }
 
-    private void txtInputeChanged(string arg0)
+    private void txtInputeChanged(string subtitleText)
     {
         // Trailing whitespace is removed before the text is stored on the subtitle.
-        arg0 = arg0.TrimEnd();
-        UptateTTSTipsText(arg0);
-        reference.content = arg0;
+        subtitleText = subtitleText.TrimEnd();
+        UptateTTSTipsText(subtitleText);
+        reference.content = subtitleText;
         dataDirty();
     }
 
-    private void UptateTTSTipsText(string arg0)
+    private void UptateTTSTipsText(string subtitleText)
     {
-        computeStringSpeechDaration(arg0);
+        computeStringSpeechDaration(subtitleText);
     }
 
     /// <summary>
