@@ -40,21 +40,21 @@ public class HiePropertyDrawer_RangeField : HiePropertyDrawer_MAT_MODULE_FIELD
         slider.maxValue = max;
     }
 
-    private void NumberValueChanged(float arg0)
+    private void NumberValueChanged(float newValue)
     {
         // The equality checks stop each control's change from echoing back into the other.
-        if (slider.value != arg0)
+        if (slider.value != newValue)
         {
-            slider.value = arg0;
+            slider.value = newValue;
         }
         OnValueChanged();
     }
 
-    private void SliderValueChanged(float arg0)
+    private void SliderValueChanged(float newValue)
     {
-        if (number.Value != arg0)
+        if (number.Value != newValue)
         {
-            number.Value = arg0;
+            number.Value = newValue;
         }
         OnValueChanged();
     }
