@@ -40,33 +40,33 @@ public class MaterialSDF_ShadowModule : MaterialSDF_Module
         Softness.onValueChanged.AddListener(softnessChanged);
     }
 
-    private void colorChanged(Color arg0)
+    private void colorChanged(Color newColor)
     {
-        Material.SetColor(underlayColor, arg0);
+        Material.SetColor(underlayColor, newColor);
         onValueChanged?.Invoke();
     }
 
-    private void offsetXChanged(float arg0)
+    private void offsetXChanged(float offsetX)
     {
-        Material.SetFloat(underlayOffsetX, arg0);
+        Material.SetFloat(underlayOffsetX, offsetX);
         onValueChanged?.Invoke();
     }
 
-    private void offsetYChanged(float arg0)
+    private void offsetYChanged(float offsetY)
     {
-        Material.SetFloat(underlayOffsetY, arg0);
+        Material.SetFloat(underlayOffsetY, offsetY);
         onValueChanged?.Invoke();
     }
 
-    private void dilateChanged(float arg0)
+    private void dilateChanged(float dilate)
     {
-        Material.SetFloat(underlayDilate, arg0);
+        Material.SetFloat(underlayDilate, dilate);
         onValueChanged?.Invoke();
     }
 
-    private void softnessChanged(float arg0)
+    private void softnessChanged(float softness)
     {
-        Material.SetFloat(underlaySoftness, arg0);
+        Material.SetFloat(underlaySoftness, softness);
         onValueChanged?.Invoke();
     }
 
