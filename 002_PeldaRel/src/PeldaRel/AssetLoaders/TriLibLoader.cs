@@ -307,18 +307,18 @@ namespace PeldaRel.AssetLoaders
                 currentLoading.onException?.Invoke(e);
         }
 
-        private void onProgress(AssetLoaderContext context, float arg2)
+        private void onProgress(AssetLoaderContext context, float progress)
         {
             if (currentLoading.onProgressed != null)
-                currentLoading.onProgressed("导入" + currentLoading.name + "中", arg2);
+                currentLoading.onProgressed("导入" + currentLoading.name + "中", progress);
             else
-                PeldaRelEditor.Editor.Utility.DisplayProgressBar("导入模型中...", currentLoading.name, arg2);
+                PeldaRelEditor.Editor.Utility.DisplayProgressBar("导入模型中...", currentLoading.name, progress);
 
-            currentLoading.progress = arg2;
+            currentLoading.progress = progress;
 
             // Compares exactly with 1; a final progress that stops short of 1 never finishes the
             // task.
-            if (arg2 == 1)
+            if (progress == 1)
             {
                 if (context.RootGameObject == null)
                 {
