@@ -273,13 +273,13 @@ namespace PeldaRel.EditorUI
         }
 
 
-        protected virtual void graphicStateChanged(GraphicState arg0)
+        protected virtual void graphicStateChanged(GraphicState state)
         {
             // Hover highlight is skipped for selected clips so the selection frame alone is shown.
             if (!clip.IsSelected)
-                PeldaRelEditor.Editor.TimelineEditor.MarkHover(this, arg0.HasFlag(GraphicState.Active));
+                PeldaRelEditor.Editor.TimelineEditor.MarkHover(this, state.HasFlag(GraphicState.Active));
 
-            PeldaRelEditor.Editor.TimelineSystem.MouseChange(this, arg0);
+            PeldaRelEditor.Editor.TimelineSystem.MouseChange(this, state);
         }
 
 
