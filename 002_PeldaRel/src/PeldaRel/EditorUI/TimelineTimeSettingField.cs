@@ -100,15 +100,15 @@ namespace PeldaRel.EditorUI
         /// <summary>
         /// 当输入框确认输入时触发的回调函数
         /// </summary>
-        /// <param name="arg0">输入框文本内容有改变</param>
-        private void SubmitTimeInputField(string arg0)
+        /// <param name="timeText">输入框文本内容有改变</param>
+        private void SubmitTimeInputField(string timeText)
         {
             int duration = 0;
             // A bare number is seconds, clamped to 1 through 65535; "m:s" and "h:m:s" are summed
             // into seconds.
-            if (arg0.Contains(":") == false)
+            if (timeText.Contains(":") == false)
             {
-                if (int.TryParse(arg0, out int result))
+                if (int.TryParse(timeText, out int result))
                 {
                     duration = result;
                     if (duration < 1)
@@ -118,14 +118,14 @@ namespace PeldaRel.EditorUI
                 }
                 else
                 {
-                    Debug.LogError("error time string" + arg0);
+                    Debug.LogError("error time string" + timeText);
                     return;
                 }
 
             }
             else
             {
-                var split = arg0.Split(':');
+                var split = timeText.Split(':');
                 if (split.Length == 2)
                 {
                     if (int.TryParse(split[0], out int min) && int.TryParse(split[1], out int sec))
@@ -138,7 +138,7 @@ namespace PeldaRel.EditorUI
                         return;
                     }
                 }
-                else if (arg0.Length >= 3)
+                else if (timeText.Length >= 3)
                 {
                     if (int.TryParse(split[0], out int hour)
                         && int.TryParse(split[1], out int min)
@@ -154,7 +154,7 @@ namespace PeldaRel.EditorUI
                 }
                 else
                 {
-                    Debug.LogError("error time string" + arg0);
+                    Debug.LogError("error time string" + timeText);
                     return;
                 }
             }
@@ -164,19 +164,19 @@ namespace PeldaRel.EditorUI
         /// <summary>
         /// 约束输入框输入的值
         /// </summary>
-        private void limitedInputFieldsValues(string arg0)
+        private void limitedInputFieldsValues(string timeText)
         {
             if (TimeTextInput.isFocused == false)
                 return;
             // Makes . , ; count as colons; the result is then cleaned of every character except
             // digits and colons.
-            arg0 = Regex.Replace(arg0, @"[.,;]", ":");
+            timeText = Regex.Replace(timeText, @"[.,;]", ":");
             // Setting text fires onValueChanged again; the flag stops that nested call from
             // recursing.
             if (isInfManaged == true)
                 return;
             isInfManaged = true;
-            TimeTextInput.text = Regex.Replace(arg0, pattern, string.Empty);
+            TimeTextInput.text = Regex.Replace(timeText, pattern, string.Empty);
             isInfManaged = false;
         }
     }
