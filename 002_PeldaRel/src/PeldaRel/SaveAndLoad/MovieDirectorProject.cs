@@ -114,9 +114,9 @@ namespace PeldaRel.SaveAndLoad
         }
         //背景音乐:
         // 设置背景音乐音量
-        internal void SetBackGroundMusicVolume(float arg0)
+        internal void SetBackGroundMusicVolume(float volume)
         {
-            this.bgmVolume = arg0;
+            this.bgmVolume = volume;
         }
         internal float GetBackGroundMusicVolume()
         {
