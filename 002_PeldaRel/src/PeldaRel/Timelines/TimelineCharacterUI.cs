@@ -67,10 +67,10 @@ namespace PeldaRel.Timelines {
 			}
         }
 
-		private void submitNewRoleName (string arg0) {
+		private void submitNewRoleName (string newName) {
             var record = PeldaRelEditor.Editor.History.CreateRecord (
                 RoleTimeline.Role, // 操作对象
-                arg0, // 新的名字
+                newName, // 新的名字
                 RoleTimeline.Role.name, // 旧的名字
                 rec => ( ( CharacterBehaviour ) rec.Target ).SetName ( ( string ) rec.NewState ),
                 rec => ( ( CharacterBehaviour ) rec.Target ).SetName ( ( string ) rec.OldState ),
