@@ -27,16 +27,16 @@ namespace PeldaRel.UI.EditorUI
         {
             onGraphicStateChanged.AddListener(graphicStateChanged);
         }
-        private void graphicStateChanged(GraphicState arg0)
+        private void graphicStateChanged(GraphicState state)
         {
             // Disabled leaves the transparent colour; every state other than Normal or Disabled
             // counts as hovered.
             var c = new Color(0, 0, 0, 0);
-            if (arg0 == GraphicState.Normal)
+            if (state == GraphicState.Normal)
             {
                 c = normal;
             }
-            else if (arg0 != GraphicState.Disabled)
+            else if (state != GraphicState.Disabled)
             {
                 c = hovered;
             }
