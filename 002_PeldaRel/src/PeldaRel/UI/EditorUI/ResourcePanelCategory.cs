@@ -73,11 +73,11 @@ namespace PeldaRel.UI.EditorUI
             });
         }
 
-        private void onToggleWasSelectANewCat(ToggleUI arg0)
+        private void onToggleWasSelectANewCat(ToggleUI activeToggle)
         {
             // The toggle's GameObject name is passed on as the category name, which ReloadItems
             // compares with CategoryInfo.name.
-            OnActiveNewCategory?.Invoke(arg0.name);
+            OnActiveNewCategory?.Invoke(activeToggle.name);
         }
 
         private IEnumerator SyncListAsync()
