@@ -86,8 +86,8 @@ namespace PeldaRel.UI.EvravelEditor
         /// Only the on edge is forwarded; switching off happens when the group selects another
         /// toggle and is not reported.
         /// </summary>
-        private void toggleValueChanged(bool arg0) {
-            if(arg0)
+        private void toggleValueChanged(bool isOn) {
+            if(isOn)
                 callback?.Invoke(this);
         }
 
