@@ -30,10 +30,10 @@ namespace PeldaRel.UI.Setting
             Property.SubmitName();
         }
 
-        private void namefieldValueChanged(string arg0)
+        private void namefieldValueChanged(string newName)
         {
             // Every keystroke writes the property; SubmitName is only called when editing ends.
-            Property.Value = arg0;
+            Property.Value = newName;
         }
     }
 }
