@@ -40,14 +40,14 @@ public class PropertyPop_Spacing : MonoBehaviour
         titile.text = title;
     }
 
-    private void UpdateSliderValue(float arg0)
+    private void UpdateSliderValue(float newValue)
     {
-        slider.value = Mathf.Clamp(arg0, min, max);
+        slider.value = Mathf.Clamp(newValue, min, max);
     }
 
-    private void UpdateValue(float arg0)
+    private void UpdateValue(float newValue)
     {
-        value = arg0;
+        value = newValue;
     }
 
     internal void SetOff()
