@@ -92,15 +92,15 @@ public class VisionImportorTrilib : VisionImportorBase
         onDoneWithError();
     }
 
-    private void onProgress(TriLibCore.AssetLoaderContext arg1, float arg2)
+    private void onProgress(TriLibCore.AssetLoaderContext arg1, float progress)
     {
-        Progress = arg2;
+        Progress = progress;
         if (objectLoading && showDialog)
         {
-            Editor.Utility.DisplayProgressBar("导入模型中...", title, arg2);
+            Editor.Utility.DisplayProgressBar("导入模型中...", title, progress);
         }
         // Completion is detected by progress reaching exactly 1.0.
-        if (arg2 == 1.0f)
+        if (progress == 1.0f)
         {
             try
             {
