@@ -40,9 +40,9 @@ public class CachedVideoPlayerDemo : MonoBehaviour
         NoneTex.gameObject.SetActive(targetex.texture == null);
     }
 
-    private void sliderValueChanged(float arg0)
+    private void sliderValueChanged(float sliderFraction)
     {
-        var time = arg0 * cache.Length;
+        var time = sliderFraction * cache.Length;
         RefreshOn(time);
 
     }
