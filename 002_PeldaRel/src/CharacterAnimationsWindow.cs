@@ -298,11 +298,11 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         isKeywordFilterChanged = true;
     }
 
-    void ScrollValueChanged(float arg0)
+    void ScrollValueChanged(float scrollbarValue)
     {
         if (draggable)
         {
-            var target = arg0;
+            var target = scrollbarValue;
             // Converts the 0..1 scrollbar value into pixels. For example, 0.5 with Scrollable 200
             // gives an offset of 100.
             offset = target * Scrollable;
@@ -636,11 +636,11 @@ public class CharacterAnimationsWindow_AnimateLi : MonoBehaviour, IRecyclable, P
         button.onValueChanged.AddListener(NotifyWindowSelectThisAnimate);
     }
 
-    private void NotifyWindowSelectThisAnimate(bool arg0)
+    private void NotifyWindowSelectThisAnimate(bool isOn)
     {
         // Only switching on plays the motion. The highlight, however, moves to this item on every
         // value change.
-        if (arg0)
+        if (isOn)
         {
             Ctrl.ActAnimate(Info.animateName,txt.text);
         }
