@@ -64,9 +64,9 @@ public class ColorPickerHDRIntensity : MonoBehaviour
         graphic4.color = VisionHelper.HDR(hdr, 2).gamma;
     }
 
-    private void valuefieldValueChanged(string arg0)
+    private void valuefieldValueChanged(string text)
     {
-        if (float.TryParse(arg0, out var p))
+        if (float.TryParse(text, out var p))
         {
             // setValueInside writes the text back without notify, so this runs only for typed
             // text; an unchanged value is skipped.
@@ -77,9 +77,9 @@ public class ColorPickerHDRIntensity : MonoBehaviour
         }
     }
 
-    private void slidervalueChanged(float arg0)
+    private void slidervalueChanged(float sliderValue)
     {
-        setValueInside(arg0);
+        setValueInside(sliderValue);
     }
 
     private float getValueInside()
