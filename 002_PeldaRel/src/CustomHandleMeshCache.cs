@@ -53,9 +53,9 @@ public class CustomHandleMeshCache : MonoBehaviour
 			// no batch.
 			if (component.mesh && item.material)
 			{
-				RenderTransformedMeshesBatch item2 = new RenderTransformedMeshesBatch(component.mesh, item.material);
-				item2.Transforms.Add(component.transform);
-				Batches.Add(item2);
+				RenderTransformedMeshesBatch batch = new RenderTransformedMeshesBatch(component.mesh, item.material);
+				batch.Transforms.Add(component.transform);
+				Batches.Add(batch);
 			}
 		}
 	}
