@@ -23,15 +23,15 @@ namespace ExAsset
             timeEnd.OnValueChanged.AddListener(onEndTimeChanged);
         }
 
-        private void onEndTimeChanged(float arg0)
+        private void onEndTimeChanged(float endTime)
         {
-            clip.end = arg0;
+            clip.end = endTime;
             OnUpdateClipTime();
         }
 
-        private void onStartTimeChanged(float arg0)
+        private void onStartTimeChanged(float startTime)
         {
-            clip.start = arg0;
+            clip.start = startTime;
             OnUpdateClipTime();
         }
 
