@@ -13,16 +13,16 @@ namespace ExAsset
         [SerializeField] HiePropertyDrawer_NumberField field;
         [SerializeField] Slider slider;
 
-        private void FieldValueChanged(float arg0)
+        private void FieldValueChanged(float newValue)
         {
             if (reference != null)
-                reference.Value = arg0;
+                reference.Value = newValue;
             UpdateValues();
         }
 
-        private void SliderValueChanged(float arg0)
+        private void SliderValueChanged(float sliderValue)
         {
-            FieldValueChanged(arg0);
+            FieldValueChanged(sliderValue);
         }
 
         public override void SetProperty(HieProperty_LightDirection property)
