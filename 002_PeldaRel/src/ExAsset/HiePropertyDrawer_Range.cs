@@ -27,9 +27,9 @@ namespace ExAsset
             field.OnValueChanged.AddListener(FieldValueChanged);
         }
 
-        private void FieldValueChanged(float arg0)
+        private void FieldValueChanged(float newValue)
         {
-            reference.Value = arg0;
+            reference.Value = newValue;
             UpdateValues();
         }
 
@@ -37,9 +37,9 @@ namespace ExAsset
         /// Slider edits take the same path as typed edits, so both controls always end on the
         /// stored value.
         /// </summary>
-        private void SliderValueChanged(float arg0)
+        private void SliderValueChanged(float sliderValue)
         {
-            FieldValueChanged(arg0);
+            FieldValueChanged(sliderValue);
         }
 
         public override void SetProperty(HieProperty_Range property)
