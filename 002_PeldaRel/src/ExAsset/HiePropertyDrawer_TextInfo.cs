@@ -50,19 +50,19 @@ namespace ExAsset
             FontColor.UpdatePickingState = GetColorPickerAlive;
         }
 
-        private void fontAlignmentChanged(int arg0)
+        private void fontAlignmentChanged(int alignment)
         {
             if(!canUpdateValueNow()) return;
             
             // The int from the geometry control is cast straight to the TextMesh Pro alignment
             // value.
-            reference.txtComponent.alignment = (TextAlignmentOptions) arg0;
+            reference.txtComponent.alignment = (TextAlignmentOptions) alignment;
         }
 
-        private void fontStyleChanged(FontStyles arg0)
+        private void fontStyleChanged(FontStyles fontStyle)
         {
             if(!canUpdateValueNow()) return;
-            reference.txtComponent.fontStyle = arg0;
+            reference.txtComponent.fontStyle = fontStyle;
         }
 
         bool GetColorPickerAlive()
@@ -80,17 +80,17 @@ namespace ExAsset
             Evravel.ColorPicker.Picker.SetOn(reference.txtComponent.color);
         }
         
-        void fontColorValueChanged(UnityEngine.Color arg0)
+        void fontColorValueChanged(UnityEngine.Color color)
         {
             if(!canUpdateValueNow()) return;
             
-            reference.txtComponent.color= arg0;
+            reference.txtComponent.color= color;
         }
 
-        void fontSizeChanged(float arg0)
+        void fontSizeChanged(float newFontSize)
         {
             if(!canUpdateValueNow()) return;
-            reference.txtComponent.fontSize = arg0;
+            reference.txtComponent.fontSize = newFontSize;
         }
 
         bool canUpdateValueNow()
