@@ -10,13 +10,13 @@ namespace ExAsset
     public class HiePropertyDrawer_bool : CalraRio.PropertyDrawer<HieProperty_bool>
     {
         Toggle toggle;
-        void toggleValueChanged(bool arg0)
+        void toggleValueChanged(bool isOn)
         {
             // Equal values are ignored, so setting isOn to the same value does not raise
             // OnValueChanged.
-            if (reference.Value != arg0)
+            if (reference.Value != isOn)
             {
-                reference.Value = arg0;
+                reference.Value = isOn;
                 // Invoked without a null check, so OnValueChanged must be assigned before the
                 // toggle changes.
                 reference.OnValueChanged.Invoke();
