@@ -20,9 +20,9 @@ public class HiePropertties_DialogsPrefabsClip : MonoBehaviour, IRecyclable
     }
     private Action<string> callback;
 
-    private void dialogValueChanged(bool arg0)
+    private void dialogValueChanged(bool isOn)
     {
-        if (arg0)
+        if (isOn)
         {
             // Only the toggle turning on reports, and reference must already be set by SetDialog.
             callback?.Invoke(reference.name);
