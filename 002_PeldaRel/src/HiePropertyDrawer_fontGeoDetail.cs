@@ -321,27 +321,27 @@ public class HiePropertyDrawer_fontGeoDetail : MonoBehaviour
     /// Only the toggle turning on counts, so turning a toggle off inside a group does not reapply
     /// alignment.
     /// </summary>
-    private void SetAlignFlush(bool arg0)
+    private void SetAlignFlush(bool isOn)
     {
-        if (arg0)
+        if (isOn)
             SetAlign(TextAlignmentOptions.TopFlush);
     }
 
-    private void SetAlignRight(bool arg0)
+    private void SetAlignRight(bool isOn)
     {
-        if (arg0)
+        if (isOn)
             SetAlign(TextAlignmentOptions.TopRight);
     }
 
-    private void SetAlignLeft(bool arg0)
+    private void SetAlignLeft(bool isOn)
     {
-        if (arg0)
+        if (isOn)
             SetAlign(TextAlignmentOptions.TopLeft);
     }
 
-    private void SetAlignCenter(bool arg0)
+    private void SetAlignCenter(bool isOn)
     {
-        if (arg0)
+        if (isOn)
             SetAlign(TextAlignmentOptions.Top);
     }
 
