@@ -49,27 +49,27 @@ public class MaterialSDF_FaceModule : MaterialSDF_Module
         }
     }
 
-    private void softnessValueChanged(float arg0)
+    private void softnessValueChanged(float softness)
     {
-        Material.SetFloat(faceSoftness, arg0);
+        Material.SetFloat(faceSoftness, softness);
         onValueChanged?.Invoke();
 
     }
 
-    private void dilateValueChanged(float arg0)
+    private void dilateValueChanged(float dilate)
     {
-        Material.SetFloat(faceDilate, arg0);
+        Material.SetFloat(faceDilate, dilate);
         onValueChanged?.Invoke();
     }
 
-    private void texChanged(Texture arg0)
+    private void texChanged(Texture texture)
     {
-        Material.SetTexture(mainTex, arg0);
+        Material.SetTexture(mainTex, texture);
         onValueChanged?.Invoke();
     }
-    private void colorChanged(Color arg0)
+    private void colorChanged(Color color)
     {
-        Material.SetColor(faceColor, arg0);
+        Material.SetColor(faceColor, color);
         onValueChanged?.Invoke();
     }
     protected override HiePropertyDrawer_MAT_MODULE_FIELD[] GetFields()
