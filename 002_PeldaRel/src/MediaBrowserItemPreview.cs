@@ -18,11 +18,11 @@ public class MediaBrowserItemPreview : Interactable, IObjectPoolObject
 		onGraphicStateChanged.AddListener(graphicStateChanged);
 	}
 
-	private void graphicStateChanged(GraphicState arg0)
+	private void graphicStateChanged(GraphicState state)
 	{
 		// Selection shows by making the background fully opaque; any other state makes it fully
 		// transparent.
-		var a = arg0.HasFlag(GraphicState.selected) ? 1f : 0;
+		var a = state.HasFlag(GraphicState.selected) ? 1f : 0;
 		var c = mainGraphic.color;
 		c.a = a;
 		mainGraphic.color = c;
