@@ -56,12 +56,12 @@ namespace PeldaRel.BuildBoard.SpecialUI
 
         public IProperty[] Properties => currentProperties;
 
-        private void onDurationValueChanged(float arg0)
+        private void onDurationValueChanged(float duration)
         {
             // The value is clamped again here, so a value beyond the field's range cannot reach
             // the stage.
-            arg0 = Mathf.Clamp(arg0, 0.1f, 3600);
-            this.stage.Duration = arg0;
+            duration = Mathf.Clamp(duration, 0.1f, 3600);
+            this.stage.Duration = duration;
         }
 
         private void callChangeStageAsImage()
