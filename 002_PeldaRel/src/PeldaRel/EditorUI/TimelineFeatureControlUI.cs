@@ -105,13 +105,13 @@ namespace PeldaRel.EditorUI
             /// Ignores toggle changes while the button is inactive, so changes made on pooled or
             /// hidden buttons do not reach listeners.
             /// </summary>
-            private void tryCallbackParent(bool arg0)
+            private void tryCallbackParent(bool isOn)
             {
                 if (!gameObject.activeInHierarchy)
                     return;
                 // Writes the new state into the shared feature object before notifying, so
                 // listeners read the updated Enabled value.
-                Feature.Enabled = arg0;
+                Feature.Enabled = isOn;
                 parent.onFeaturesUpdated.Invoke(Feature);
             }
 
