@@ -104,9 +104,9 @@ namespace PeldaRel
             return Editor.SceneRoot.VisualEffectPPV.weight;
         }
 
-        private void SetFilterWeight(float arg0)
+        private void SetFilterWeight(float filterWeight)
         {
-            Editor.SceneRoot.VisualEffectPPV.weight = arg0;
+            Editor.SceneRoot.VisualEffectPPV.weight = filterWeight;
         }
 
         private void ClearPostProcessing()
