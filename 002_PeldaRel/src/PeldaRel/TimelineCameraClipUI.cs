@@ -159,9 +159,9 @@ namespace PeldaRel
         /// <summary>
         /// Any index other than 0 maps to Roaming.
         /// </summary>
-        private void changeFlagType(int arg0)
+        private void changeFlagType(int optionIndex)
         {
-            if (arg0 == 0)
+            if (optionIndex == 0)
             {
                 Flag = CameraFlag.Flash;
             }
