@@ -41,7 +41,7 @@ namespace PeldaRel.UI
             onGraphicStateChanged.AddListener(graphicStateChanged);
         }
 
-        private void graphicStateChanged(GraphicState arg0)
+        private void graphicStateChanged(GraphicState state)
         {
             if (mainGraphic == null)
             {
@@ -57,7 +57,7 @@ namespace PeldaRel.UI
             mainGraphic.color = Color.white;
             Color color = this.Colors.Normal;
 
-            switch (arg0)
+            switch (state)
             {
                 case GraphicState.Hovered:
                 case GraphicState.HoverPressed:
