@@ -57,14 +57,14 @@ namespace PeldaRel.UI.EditorUI
             onStateChanged();
         }
 
-        private void onProgress(string arg1, float arg2)
+        private void onProgress(string arg1, float progress)
         {
             // Ignores progress once the cell has been pointed at a different asset.
             if (downloading != audioAsset)
             {
                 return;
             }
-            downloadProgressField.fillAmount = arg2;
+            downloadProgressField.fillAmount = progress;
         }
 
         private void onFinished(bool done,string msg)
