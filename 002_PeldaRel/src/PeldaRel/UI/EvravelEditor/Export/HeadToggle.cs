@@ -38,10 +38,10 @@ namespace PeldaRel.UI.EvravelEditor.Export
             }
         }
 
-        private void ToggleValueChanged(bool arg0)
+        private void ToggleValueChanged(bool isOn)
         {
             // Off events are ignored; only activation reaches the callback.
-            if(arg0)callback?.Invoke(this);
+            if(isOn)callback?.Invoke(this);
         }
 
         /// <summary>
