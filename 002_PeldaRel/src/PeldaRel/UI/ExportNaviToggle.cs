@@ -43,11 +43,11 @@ namespace PeldaRel.UI
             }
         }
 
-        void toggleValueChanged(bool arg0)
+        void toggleValueChanged(bool isOn)
         {
             // The callback is called only when the toggle is switched on, not when it is switched
             // off.
-            if (arg0)
+            if (isOn)
             {
                 callback?.Invoke(this);
             }
