@@ -68,21 +68,21 @@ namespace PeldaRel
             no_previewImage.gameObject.SetActive(false);
         }
 
-        private void SetAngleVal(float arg0)
-            => set_angle(arg0);
+        private void SetAngleVal(float sliderAngle)
+            => set_angle(sliderAngle);
 
-        private void SetFovVal(float arg0)
-            => set_fov(arg0);
+        private void SetFovVal(float sliderFov)
+            => set_fov(sliderFov);
 
-        private void SetAngleTex(string arg0)
+        private void SetAngleTex(string angleText)
         {
-            if (float.TryParse(arg0, out float val))
+            if (float.TryParse(angleText, out float val))
                 set_angle(val);
         }
 
-        private void SetFovTex(string arg0)
+        private void SetFovTex(string fovText)
         {
-            if (float.TryParse(arg0, out float val))
+            if (float.TryParse(fovText, out float val))
                 set_fov(val);
         }
 
