@@ -44,9 +44,9 @@ public class PropertyPop_FontStyleEditor : PropertyPop
     /// Typed values outside min to max are clamped before reaching the slider, e.g. 1.7 with max 1
     /// becomes 1.
     /// </summary>
-    private void UpdateSliderValue(float arg0)
+    private void UpdateSliderValue(float fieldValue)
     {
-        valueSlider.value = Mathf.Clamp(arg0, min, max);
+        valueSlider.value = Mathf.Clamp(fieldValue, min, max);
     }
 
     private void UpdateValue1(float arg0)
