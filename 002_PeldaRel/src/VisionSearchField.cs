@@ -37,14 +37,14 @@ public class VisionSearchField:MonoBehaviour
         submitValue(keywordField.text);
     }
 
-    private void kwvalueSubmit(string arg0)
+    private void kwvalueSubmit(string keyword)
     {
-        submitValue(arg0);
+        submitValue(keyword);
     }
 
-    private void kwvalueChanged(string arg0)
+    private void kwvalueChanged(string keyword)
     {
-        OnKeyWordChanged?.Invoke(arg0);
+        OnKeyWordChanged?.Invoke(keyword);
     }
 
     private void submitValue(string val){
