@@ -62,7 +62,7 @@ namespace UnityGUIFramework.Essential
         /// Priority is disabled, then on, then pointer state. Any pointer activity maps to Hovered;
         /// unmatched values end as Unknow.
         /// </summary>
-        private void pointerStateChanged(GraphicState arg0)
+        private void pointerStateChanged(GraphicState pointerState)
         {
 
             if (isDisabled)
@@ -75,7 +75,7 @@ namespace UnityGUIFramework.Essential
                 join(ToggleState.Actived);
                 return;
             }
-            switch (arg0)
+            switch (pointerState)
             {
                 case GraphicState.None:
                     join(ToggleState.Normal);
