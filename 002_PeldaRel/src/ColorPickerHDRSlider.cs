@@ -57,9 +57,9 @@ public class ColorPickerHDRSlider : MonoBehaviour
         }
     }
 
-    private void InputValueChanged(string arg0)
+    private void InputValueChanged(string text)
     {
-        if (int.TryParse(arg0, out int p))
+        if (int.TryParse(text, out int p))
         {
             if (p != value)
             {
@@ -89,11 +89,11 @@ public class ColorPickerHDRSlider : MonoBehaviour
         if (!callbackLock) onValueChanged?.Invoke(value);
     }
 
-    private void SliderValueChanged(float arg0)
+    private void SliderValueChanged(float sliderValue)
     {
-        if (value != arg0)
+        if (value != sliderValue)
         {
-            setValueInside((int)arg0);
+            setValueInside((int)sliderValue);
         }
     }
 
