@@ -90,16 +90,16 @@ public class DataDrawerWorkFlow<Tvalue, TDrawItem> where TDrawItem : MonoBehavio
     float scroll_destnate2;
     float Scrollable;
 
-    private void scrollvalueChanged(float arg0)
+    private void scrollvalueChanged(float scrollValue)
     {
         // This ignores the change that ScrollPanel itself causes when it writes
         // panelScrollbar.value.
-        if (scroll_readvalue == arg0)
+        if (scroll_readvalue == scrollValue)
             return;
-        scroll_readvalue = arg0;
+        scroll_readvalue = scrollValue;
         // The normalised scrollbar value is turned into a pixel offset within the scrollable
         // range.
-        scroll_destnate2 = arg0 * Scrollable;
+        scroll_destnate2 = scrollValue * Scrollable;
     }
 
     private float offset = 0;
