@@ -83,18 +83,18 @@ namespace ExAsset
             rectBaseDataChanged();
         }
 
-        private void nameFieldValueChanged(string arg0)
+        private void nameFieldValueChanged(string text)
         {
-            reference.setName(arg0);
+            reference.setName(text);
         }
 
         /// <summary>
         /// The rotate pop-up gets the toggle that opened it; turning the toggle off closes the
         /// pop-up.
         /// </summary>
-        private void rotateCtrlValueChanged(bool arg0)
+        private void rotateCtrlValueChanged(bool isOn)
         {
-            if (arg0)
+            if (isOn)
             {
                 rotate.SetOn(this.rotateOptions);
                 return;
@@ -102,9 +102,9 @@ namespace ExAsset
             rotate.SetOff();
         }
 
-        private void layCtrlValueChanged(bool arg0)
+        private void layCtrlValueChanged(bool isOn)
         {
-            if (arg0)
+            if (isOn)
             {
                 layer.SetOn();
                 return;
@@ -225,9 +225,9 @@ namespace ExAsset
             this.rect.sizeDelta = value;
         }
 
-        internal void setName(string arg0)
+        internal void setName(string newName)
         {
-            this.rect.name = arg0;
+            this.rect.name = newName;
         }
 
         internal string GetName()
