@@ -43,11 +43,11 @@ namespace ExAsset
                 throw new Exception("this reference color property is null can not draw into property window");
         }
 
-        private void AlphaValueChanged(float arg0)
+        private void AlphaValueChanged(float alphaPercent)
         {
             Color c = Color;
             // The alpha field works in percent, so 50 becomes an alpha of 0.5.
-            c.a = arg0 / 100.0f;
+            c.a = alphaPercent / 100.0f;
             Color = c;
         }
 
@@ -97,15 +97,15 @@ namespace ExAsset
             Evravel.ColorPicker.Picker.ApplyTargetPosition(pos - new Vector2(20,-60f));
         }
 
-        private void ValidateHexString(string arg0)
+        private void ValidateHexString(string text)
         {
             if (m_ignore_inputValidate)
                 return;
             // Upper-casing first means the filtered text always shows capital digits.
-            arg0 = arg0.ToUpper();
+            text = text.ToUpper();
 
             //filter unexcept string
-            string filterResult = $"#{Regex.Replace(arg0, pattern, string.Empty)}";
+            string filterResult = $"#{Regex.Replace(text, pattern, string.Empty)}";
             // Caps the text at "#" plus six digits, so alpha digits typed after the colour are
             // dropped.
             if (filterResult.Length > 7)
@@ -123,14 +123,14 @@ namespace ExAsset
         /// Pads a partial hex string to six digits, then reads RGB; alpha is always 1. A lone "#"
         /// gives white.
         /// </summary>
-        Color GetColorByHexString(string arg0)
+        Color GetColorByHexString(string hex)
         {
-            string temp = arg0;
-            if (arg0.Length == 1)
+            string temp = hex;
+            if (hex.Length == 1)
             {
-                if (arg0 == "#") return Color.white;
-                arg0 = arg0 + arg0 + arg0;
-                temp = arg0 + arg0;
+                if (hex == "#") return Color.white;
+                hex = hex + hex + hex;
+                temp = hex + hex;
             }
             else
             {
@@ -189,12 +189,12 @@ namespace ExAsset
             return c;
         }
 
-        private void SubmitHexColorString(string arg0)
+        private void SubmitHexColorString(string text)
         {
             // An empty submission is read as white.
-            if (string.IsNullOrEmpty(arg0))
-                arg0 = "#FFFFFF";
-            var result = GetColorByHexString(arg0);
+            if (string.IsNullOrEmpty(text))
+                text = "#FFFFFF";
+            var result = GetColorByHexString(text);
             SetColor(result);
         }
 
