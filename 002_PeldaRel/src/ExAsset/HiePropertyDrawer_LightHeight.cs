@@ -12,16 +12,16 @@ namespace ExAsset
         [SerializeField] HiePropertyDrawer_NumberField field;
         [SerializeField] Slider slider;
 
-        private void FieldValueChanged(float arg0)
+        private void FieldValueChanged(float height)
         {
             if (reference != null)
-                reference.Value = arg0;
+                reference.Value = height;
             UpdateValues();
         }
 
-        private void SliderValueChanged(float arg0)
+        private void SliderValueChanged(float height)
         {
-            FieldValueChanged(arg0);
+            FieldValueChanged(height);
         }
 
         public override void Refresh()
