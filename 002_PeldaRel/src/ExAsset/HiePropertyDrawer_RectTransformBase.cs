@@ -71,9 +71,9 @@ namespace ExAsset
         /// Field drives the rotation, then the slider is resynced from the angle Unity reports
         /// back.
         /// </summary>
-        void FieldValueChanged(float arg0)
+        void FieldValueChanged(float angleZ)
         {
-            SetAngleZ(arg0);
+            SetAngleZ(angleZ);
             UpdateSliderValue(computeAngleZ());
             OnValueChange();
         }
@@ -88,9 +88,9 @@ namespace ExAsset
         /// <summary>
         /// Mirror of FieldValueChanged, with the slider as the source.
         /// </summary>
-        void SliderValueChanged(float arg0)
+        void SliderValueChanged(float angleZ)
         {
-            SetAngleZ(arg0);
+            SetAngleZ(angleZ);
             UpdateFieldValue(computeAngleZ());
             OnValueChange();
         }
