@@ -113,15 +113,15 @@ namespace ExAsset
         /// A typed value may fall outside the current decade, so the matching toggle is chosen
         /// again, which also clamps it.
         /// </summary>
-        private void fieldValueChanged(float arg0)
+        private void fieldValueChanged(float newValue)
         {
-            reference.Value = arg0;
+            reference.Value = newValue;
             ResetEnumsValue();
         }
 
-        private void sliderValueChanged(float arg0)
+        private void sliderValueChanged(float newValue)
         {
-            reference.Value = arg0;
+            reference.Value = newValue;
             Refresh();
         }
 
