@@ -33,10 +33,10 @@ public class HiePropertyDrawer_ColorHDR : MonoBehaviour, IPointerClickHandler {
         block.onColorChanged.AddListener(blockColorChanged);
 	}
 
-    private void blockColorChanged(Color arg0)
+    private void blockColorChanged(Color color)
     {
         // Edits made in the block are written straight back through the setter.
-        Color = arg0;
+        Color = color;
     }
 
     public void OnPointerClick(PointerEventData eventData)
