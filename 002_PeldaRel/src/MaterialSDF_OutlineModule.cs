@@ -33,21 +33,21 @@ public class MaterialSDF_OutlineModule : MaterialSDF_Module
         }
     }
 
-    private void colorChanged(Color arg0)
+    private void colorChanged(Color color)
     {
-        Material.SetColor(outlineColor, arg0);
+        Material.SetColor(outlineColor, color);
         onValueChanged?.Invoke();
     }
 
-    private void texChanged(Texture arg0)
+    private void texChanged(Texture texture)
     {
-        Material.SetTexture(outlineTex, arg0);
+        Material.SetTexture(outlineTex, texture);
         onValueChanged?.Invoke();
     }
 
-    private void thicknessChanged(float arg0)
+    private void thicknessChanged(float thickness)
     {
-        Material.SetFloat(outlineWidth, arg0);
+        Material.SetFloat(outlineWidth, thickness);
         onValueChanged?.Invoke();
     }
 
