@@ -46,33 +46,33 @@ public class MaterialSDF_GlowModule : MaterialSDF_Module
         Power.onValueChanged.AddListener(GlowPowerChanged);
     }
 
-    private void GlowPowerChanged(float arg0)
+    private void GlowPowerChanged(float power)
     {
-        Material.SetFloat(glowPower, arg0);
+        Material.SetFloat(glowPower, power);
         onValueChanged?.Invoke();
     }
 
-    private void GlowOuterChanged(float arg0)
+    private void GlowOuterChanged(float outer)
     {
-        Material.SetFloat(glowOuter, arg0);
+        Material.SetFloat(glowOuter, outer);
         onValueChanged?.Invoke();
     }
 
-    private void GlowInnerChanged(float arg0)
+    private void GlowInnerChanged(float inner)
     {
-        Material.SetFloat(glowInner, arg0);
+        Material.SetFloat(glowInner, inner);
         onValueChanged?.Invoke();
     }
 
-    private void GlowOffsetChanged(float arg0)
+    private void GlowOffsetChanged(float offset)
     {
-        Material.SetFloat(glowOffset, arg0);
+        Material.SetFloat(glowOffset, offset);
         onValueChanged?.Invoke();
     }
 
-    private void GlowColorChanged(Color arg0)
+    private void GlowColorChanged(Color color)
     {
-        Material.SetColor(glowColor, arg0);
+        Material.SetColor(glowColor, color);
         onValueChanged?.Invoke();
     }
 
