@@ -183,12 +183,12 @@ namespace PeldaRel.BuildBoard.SpecialUI
             parent.Select(this);
         }
 
-        private void updateGraphicState(GraphicState arg0)
+        private void updateGraphicState(GraphicState state)
         {
             var tobeSet = this.Selected;
             // Selected tiles always use the Selected color; unselected tiles use it too while
             // hovered or pressed, and revert to normal only in the Normal state.
-            if (!IsSelected && arg0 == GraphicState.Normal)
+            if (!IsSelected && state == GraphicState.Normal)
             {
                 tobeSet = this.normal;
             }
