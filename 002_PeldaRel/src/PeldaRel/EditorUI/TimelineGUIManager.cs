@@ -361,18 +361,18 @@ namespace PeldaRel.EditorUI
             }
         }
 
-        private void OnScrollXChanged(float arg0)
+        private void OnScrollXChanged(float scrollValue)
         {
             // The bar drives both the stored target and the system's visible start, so they stay
             // equal.
-            sys.RepresentStart = ClampX = arg0 * m_ScrollRangeSecX;
+            sys.RepresentStart = ClampX = scrollValue * m_ScrollRangeSecX;
         }
 
-        private void OnScrollYChanged(float arg0)
+        private void OnScrollYChanged(float scrollValue)
         {
             // NaN values are ignored so ClampY never becomes NaN.
-            if (float.IsNaN(arg0)) return;
-            ClampY = ScrollRangeY * arg0;
+            if (float.IsNaN(scrollValue)) return;
+            ClampY = ScrollRangeY * scrollValue;
         }
 
         private void UpdatePanelHeight(float height)
