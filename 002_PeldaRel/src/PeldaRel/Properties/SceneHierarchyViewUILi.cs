@@ -166,12 +166,12 @@ namespace PeldaRel.Properties
 
         #region 过程函数
 
-        void CallSubmitNewName(string arg0)
+        void CallSubmitNewName(string newName)
         {
             var obj = Object.target;
             // The rename is recorded in the editor history and applied through Redo with the value
-            // in arg0.
-            PeldaRelEditor.Editor.History.CreateRecord_AUTO(obj, arg0, obj.name, (m, s) =>
+            // in newName.
+            PeldaRelEditor.Editor.History.CreateRecord_AUTO(obj, newName, obj.name, (m, s) =>
                 {
                     m.name = s;
                     return true;
