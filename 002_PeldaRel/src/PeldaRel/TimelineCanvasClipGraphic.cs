@@ -131,11 +131,11 @@ namespace PeldaRel
         /// x is the start and y is the end; both the clip and Source.referenceClip are updated
         /// before the animation info is recomputed.
         /// </summary>
-        void OnSetTimelineClipStartAndEnd(UnityEngine.Vector2 arg0)
+        void OnSetTimelineClipStartAndEnd(UnityEngine.Vector2 startAndEnd)
         {
             isDirty = true;
-            StartTime = arg0.x;
-            EndTime = arg0.y;
+            StartTime = startAndEnd.x;
+            EndTime = startAndEnd.y;
             Source.referenceClip.start = StartTime;
             Source.referenceClip.end = EndTime;
             OnAfterEdit();
