@@ -123,11 +123,11 @@ namespace PeldaRel.UI.EditorUI
         {
             Group.Click(this);
         }
-        void onCursorStateChange(GraphicState arg0)
+        void onCursorStateChange(GraphicState cursorState)
         {
             // Hovering any item reports to the bar, so moving across items switches the open
             // dropdown while it is focused.
-            Group.Tell(this, arg0.HasFlag(GraphicState.Highlighted));
+            Group.Tell(this, cursorState.HasFlag(GraphicState.Highlighted));
         }
         public void Init()
         {
