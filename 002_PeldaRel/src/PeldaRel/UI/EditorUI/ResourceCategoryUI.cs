@@ -21,7 +21,7 @@ namespace PeldaRel.UI.EditorUI
             onStateChanged.AddListener(toggleStateChanged);
         }
 
-        void toggleStateChanged(ToggleState arg0)
+        void toggleStateChanged(ToggleState state)
         {
             // The graphics are reset to white so the cross-fade goes to the profile color itself;
             // with useRGB set, it is mixed from white.
@@ -32,7 +32,7 @@ namespace PeldaRel.UI.EditorUI
             var fcolors = AM3D.program.App.Setting.Get<ColorProfile>("素材分类Toggle字体颜色");
             Color color = Color.black;
             Color fcolor = Color.black;
-            switch (arg0)
+            switch (state)
             {
                 case ToggleState.Normal:
                     color = colors["Normal"];
