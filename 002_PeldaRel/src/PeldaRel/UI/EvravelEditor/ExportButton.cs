@@ -35,9 +35,9 @@ namespace PeldaRel.UI.EvravelEditor
                 UGUILayoutOptions.MarkAsAutoLayoutElement(block.Rect);
             }
         }
-        private void toggleValueChanged(bool arg0)
+        private void toggleValueChanged(bool isOn)
         {
-            if (arg0)
+            if (isOn)
             {
                 callback?.Invoke(this);
             }
