@@ -56,10 +56,10 @@ namespace PeldaRel.UI
             this.toggle = toggle;
         }
 
-        private void toggleValueChanged(bool arg0)
+        private void toggleValueChanged(bool isOn)
         {
             // Turning off is ignored, so in a group only the newly selected toggle reports.
-            if (arg0)
+            if (isOn)
             {
                 callback?.Invoke(this);
             }
