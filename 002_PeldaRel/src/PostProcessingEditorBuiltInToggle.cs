@@ -16,9 +16,9 @@ public class PostProcessingEditorBuiltInToggle : MonoBehaviour
         PostProcessingEditor.AeSwitch = this;
     }
 
-    private void toggleValueChanged(bool arg0)
+    private void toggleValueChanged(bool isOn)
     {
-        PostProcessingEditor.SetOutputPostProcessingSetting(arg0);
+        PostProcessingEditor.SetOutputPostProcessingSetting(isOn);
     }
 
     internal void SetDisable()
