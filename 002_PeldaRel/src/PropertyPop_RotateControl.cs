@@ -221,14 +221,14 @@ public class PropertyPop_RotateControl : PropertyPop, IPointerClickHandler
         return center;
     }
 
-    void fieldValueChanged(float arg0)
+    void fieldValueChanged(float fieldValue)
     {
         if (lockField)
         {
             return;
         }
         // Normalises to -180 to 180, e.g. -190 gives 170 and 200 gives -160.
-        var angle = arg0 % 360;
+        var angle = fieldValue % 360;
         if(angle< 0) angle += 360;
         if(angle> 180) angle -= 360;
         rotationSlider.value = angle;
