@@ -22,8 +22,8 @@ public class ToggleGraphic: UnityEngine.MonoBehaviour
 	/// The graphic is shown only when the toggle state equals isOn, so isOn picks which state shows
 	/// it.
 	/// </summary>
-	private void toggleValueChanged(bool arg0)
+	private void toggleValueChanged(bool toggleIsOn)
 	{
-		graphic.enabled = arg0 == isOn;
+		graphic.enabled = toggleIsOn == isOn;
 	}
 }
