@@ -302,10 +302,9 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
     {
         if (draggable)
         {
-            var target = scrollbarValue;
             // Converts the 0..1 scrollbar value into pixels. For example, 0.5 with Scrollable 200
             // gives an offset of 100.
-            offset = target * Scrollable;
+            offset = scrollbarValue * Scrollable;
             UpdateLayout();
         }
     }
