@@ -431,8 +431,8 @@ namespace PeldaRel.EditorScene
             if (targetGo)
             {
 
-                Collider[] componentsInChildren = targetGo.transform.GetComponentsInChildren<Collider>();
-                ignores = componentsInChildren.Select(c => c.transform).ToArray();
+                Collider[] colliders = targetGo.transform.GetComponentsInChildren<Collider>();
+                ignores = colliders.Select(c => c.transform).ToArray();
             }
         }
 
