@@ -472,12 +472,12 @@ namespace PeldaRel.UI
 
         private static void genCircleImage()
         {
-            GameObject gameObject = new GameObject();
+            GameObject circleTimer = new GameObject();
             Canvas c = Singleton.TopmostCanvas.Canvas;
             var parent = CursorGraphic;
-            gameObject.transform.SetParent(c.transform);
-            gameObject.AddComponent<CircleTimerGraphic>().Init();
-            gameObject.name = "CircleTimerGraphic";
+            circleTimer.transform.SetParent(c.transform);
+            circleTimer.AddComponent<CircleTimerGraphic>().Init();
+            circleTimer.name = "CircleTimerGraphic";
         }
         /// <summary>
         /// Full-stretch cover on the topmost canvas, painted in the main background colour.
