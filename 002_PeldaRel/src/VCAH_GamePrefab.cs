@@ -8,15 +8,15 @@ public class VCAH_GamePrefab : IVisionCharacterAssetHandler
     /// </summary>
     public void Handle(Object asset, ResourceContentCharacter data)
     {
-        GameObject gameObject = asset as GameObject;
-        string text = gameObject?.name;
-        if (string.IsNullOrEmpty(text))
+        GameObject prefab = asset as GameObject;
+        string assetName = prefab?.name;
+        if (string.IsNullOrEmpty(assetName))
         {
             EvravelDebug.Log("Character Bundle Contains un named asset (GO)");
         }
-        else if (text == "Character" || text == "character")
+        else if (assetName == "Character" || assetName == "character")
         {
-            data.Character.Character = gameObject;
+            data.Character.Character = prefab;
         }
     }
 }
