@@ -48,13 +48,13 @@ public class CustomHandleMeshCache : MonoBehaviour
         foreach (MeshRenderer item in renderers)
 		{
 			// Each renderer is assumed to have a MeshFilter beside it; one without it fails here.
-			MeshFilter component = item.GetComponent<MeshFilter>();
+			MeshFilter meshFilter = item.GetComponent<MeshFilter>();
 			// Reading mesh and material gives per-renderer instances; renderers lacking either get
 			// no batch.
-			if (component.mesh && item.material)
+			if (meshFilter.mesh && item.material)
 			{
-				RenderTransformedMeshesBatch batch = new RenderTransformedMeshesBatch(component.mesh, item.material);
-				batch.Transforms.Add(component.transform);
+				RenderTransformedMeshesBatch batch = new RenderTransformedMeshesBatch(meshFilter.mesh, item.material);
+				batch.Transforms.Add(meshFilter.transform);
 				Batches.Add(batch);
 			}
 		}
