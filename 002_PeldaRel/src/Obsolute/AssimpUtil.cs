@@ -86,7 +86,7 @@ namespace Obsolute
         /// </summary>
         public static GameObject LoadMeshFrom(string fileName, Material defaultMaterial)
         {
-            GameObject gameObject = new GameObject("root_" + Path.GetFileNameWithoutExtension(fileName));
+            GameObject root = new GameObject("root_" + Path.GetFileNameWithoutExtension(fileName));
             DecompressDetails detail = new DecompressDetails();
             AssimpContext assimpContext = new AssimpContext();
             // The import runs synchronously on the calling thread. The call blocks until the whole
@@ -94,7 +94,7 @@ namespace Obsolute
             Scene scene = assimpContext.ImportFile(fileName);
             if (scene.HasMeshes)
             {
-                LoadMeshes(defaultMaterial, gameObject, scene, detail);
+                LoadMeshes(defaultMaterial, root, scene, detail);
             }
             else
             {
@@ -103,7 +103,7 @@ namespace Obsolute
             // The message is only set when meshes were loaded, so on the no-mesh path this logs an
             // empty value.
             UnityEngine.Debug.Log(detail.meshTask.message);
-            return gameObject;
+            return root;
         }
 
         /// <summary>
