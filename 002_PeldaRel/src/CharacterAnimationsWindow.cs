@@ -298,14 +298,13 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         isKeywordFilterChanged = true;
     }
 
-    void ScrollValueChanged(float arg0)
+    void ScrollValueChanged(float scrollbarValue)
     {
         if (draggable)
         {
-            var target = arg0;
             // Converts the 0..1 scrollbar value into pixels. For example, 0.5 with Scrollable 200
             // gives an offset of 100.
-            offset = target * Scrollable;
+            offset = scrollbarValue * Scrollable;
             UpdateLayout();
         }
     }
@@ -448,7 +447,7 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
         string group = "其他";
         string[] splitresult = new[] { "" };
         int priority = 0;
-        bool flag = false;
+        bool needSplit = false;
         try
         {
             var read = content.Split('-');
@@ -466,14 +465,14 @@ public class CharacterAnimationsWindow : RectMonoBehaviour
                     splitresult[i] = read[i + 1];
                 }
             }
-            flag = true;
+            needSplit = true;
         }
         catch
         {
             return ("其他", new[] { content }, 0, false, content);
         }
 
-        return (group, splitresult, priority, flag, content);
+        return (group, splitresult, priority, needSplit, content);
     }
     void UpdateGroupInfo()
     {
@@ -636,11 +635,11 @@ public class CharacterAnimationsWindow_AnimateLi : MonoBehaviour, IRecyclable, P
         button.onValueChanged.AddListener(NotifyWindowSelectThisAnimate);
     }
 
-    private void NotifyWindowSelectThisAnimate(bool arg0)
+    private void NotifyWindowSelectThisAnimate(bool isOn)
     {
         // Only switching on plays the motion. The highlight, however, moves to this item on every
         // value change.
-        if (arg0)
+        if (isOn)
         {
             Ctrl.ActAnimate(Info.animateName,txt.text);
         }

@@ -48,14 +48,14 @@ public class CustomHandleMeshCache : MonoBehaviour
         foreach (MeshRenderer item in renderers)
 		{
 			// Each renderer is assumed to have a MeshFilter beside it; one without it fails here.
-			MeshFilter component = item.GetComponent<MeshFilter>();
+			MeshFilter meshFilter = item.GetComponent<MeshFilter>();
 			// Reading mesh and material gives per-renderer instances; renderers lacking either get
 			// no batch.
-			if (component.mesh && item.material)
+			if (meshFilter.mesh && item.material)
 			{
-				RenderTransformedMeshesBatch item2 = new RenderTransformedMeshesBatch(component.mesh, item.material);
-				item2.Transforms.Add(component.transform);
-				Batches.Add(item2);
+				RenderTransformedMeshesBatch batch = new RenderTransformedMeshesBatch(meshFilter.mesh, item.material);
+				batch.Transforms.Add(meshFilter.transform);
+				Batches.Add(batch);
 			}
 		}
 	}

@@ -21,20 +21,18 @@ internal class PPTLoadWhilteBoardJob : Jobs<PPTLoadWhilteBoardJobStep>
 		while (i < total)
 		{
 			PPTLoadWhilteBoardJobStep step = jobs[i];
-			int num = current;
-			current = num + 1;
+			current++;
 			step.Prepare();
 			base.JobName = base.GroupName + " - " + step.JobName;
 			yield return step.ProcessingAsync(args);
-			base.Progress = (float)current / total;
+			base.Progress = current / total;
 			EvravelDebug.Tips(base.JobName + " finished.");
 			if (!isContinue(args))
 			{
 				EvravelDebug.TipsError("执行PPT插入任务失败, 停止:" + base.JobName);
 				yield break;
 			}
-			num = i;
-			i = num + 1;
+			i++;
 		}
 		base.JobName = base.GroupName;
 	}

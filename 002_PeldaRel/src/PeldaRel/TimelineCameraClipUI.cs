@@ -159,9 +159,9 @@ namespace PeldaRel
         /// <summary>
         /// Any index other than 0 maps to Roaming.
         /// </summary>
-        private void changeFlagType(int arg0)
+        private void changeFlagType(int optionIndex)
         {
-            if (arg0 == 0)
+            if (optionIndex == 0)
             {
                 Flag = CameraFlag.Flash;
             }
@@ -213,9 +213,9 @@ namespace PeldaRel
             // Only the horizontal offset is used; the clip moves along the timeline and never
             // vertically.
             float xdelta = (eventData.position - eventData.pressPosition).x;
-            var vector = Rect.anchoredPosition;
-            vector.x = xdelta + anchorpx;
-            Rect.anchoredPosition = vector;
+            var position = Rect.anchoredPosition;
+            position.x = xdelta + anchorpx;
+            Rect.anchoredPosition = position;
         }
 
         public override void OnEndDrag(PointerEventData eventData)
