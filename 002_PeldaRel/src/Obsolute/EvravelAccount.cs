@@ -104,10 +104,10 @@ namespace Obsolute
             new Thread(() =>
             {
                 // State stays at the registering value for the whole blocking request; it is reset
-                // to signed-out only after the reply is parsed, so a parse exception leaves it
-                // unchanged.
+                // to signed-out after the reply is parsed, or when the request or the parse fails.
                 AccountState = AccountState.注册中;
-
+                try
+                {
                 // The reply is parsed twice: the outer document's first node carries a text value
                 // that is itself an XML document.
                 XmlDocument xmlDocument = new XmlDocument();
@@ -124,12 +124,18 @@ namespace Obsolute
                 // document, which must contain Status and Message child elements.
                 XmlNode Response = xmlDocument2.LastChild;
 
-                // A non-numeric Status throws here, and the callback is then never invoked.
+                // A non-numeric Status throws here, and the callback then gets -1 and the error.
                 int response = int.Parse(Response["Status"].InnerText);
                 string message = (Response["Message"]).InnerText;
 
                 AccountState = AccountState.未登录;
                 onregisterResponse.Invoke(response, message);
+                }
+                catch (Exception e)
+                {
+                    AccountState = AccountState.未登录;
+                    onregisterResponse.Invoke(-1, e.Message);
+                }
             })
             { IsBackground = true }.Start();
         }
