@@ -100,8 +100,8 @@ namespace PeldaRel
                     toLoad.Add(role);
                 }
             }
-            // Each role instantiated through onCreateCharacter lowers this counter by one.
-            // WaitRolesLoadFinished ends once it reaches 0.
+            // Each role instantiated through onCreateCharacter, or failing to load or
+            // instantiate, lowers this counter by one. WaitRolesLoadFinished ends once it reaches 0.
             roleLoads = toLoad.Count; //角色加载计数器
             if (roleLoads > 0)
             {
@@ -337,8 +337,10 @@ namespace PeldaRel
                 }
                 else
                 {
-                    // On failure the callback is not invoked, so the caller gets no result.
+                    // On failure the callback is not invoked, so the caller gets no result; the
+                    // load still counts as done for WaitRolesLoadFinished.
                     EvravelDebug.LogError($"角色数据:{loaded.file}使用失败, 原因是:{loaded.error}");
+                    roleLoads--;
                 }
             }
 
@@ -359,6 +361,7 @@ namespace PeldaRel
             if (role.Character?.Character == null)
             {
                 EvravelDebug.LogError("这个角色对象没有实体, 这是错误的. ");
+                roleLoads--;
                 return;
             }
 
@@ -367,6 +370,7 @@ namespace PeldaRel
             if (obj == null || ctrl == null)
             {
                 EvravelDebug.LogError("角色对象生成失败.");
+                roleLoads--;
                 return;
             }
 
