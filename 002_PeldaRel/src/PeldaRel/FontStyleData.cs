@@ -341,7 +341,7 @@ namespace PeldaRel
                             break;
 
                         case ShaderPropertyType.Texture:
-                            shaderProperty.Value = (ShaderProperty.ShaderValue)target.GetColor(shaderProperty.FieldName);
+                            shaderProperty.ReadFrom(target);
                             break;
 
                         case ShaderPropertyType.Float:

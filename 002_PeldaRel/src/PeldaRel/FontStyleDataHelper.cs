@@ -19,7 +19,8 @@ namespace PeldaRel
                     mat.SetFloat(property.FieldName, (float)property.Value);
                     break;
                 case ShaderPropertyType.Texture:
-                    var texture = PeldaRelEditor.Editor.FontCenter.GetTexture((string)property.Value);
+                    // A texture set keeps its id in its texture record; a plain id is the value's text.
+                    var texture = PeldaRelEditor.Editor.FontCenter.GetTexture(property.Value.GetTextureInfo()?.TexID ?? (string)property.Value);
                     mat.SetTexture(property.FieldName, texture);
                     break;
                 case ShaderPropertyType.Color:
@@ -43,8 +44,7 @@ namespace PeldaRel
 
         public static Material material(this FontStyleData data)
         {
-            // The shader is looked up by data.Name here, while ApplyTo uses data.Shader.
-            var mat = new Material(Shader.Find(data.Name));
+            var mat = new Material(Shader.Find(data.Shader));
             foreach (var feat in data.Optional)
             {
                 mat.EnableKeyword(feat);
@@ -91,8 +91,7 @@ namespace PeldaRel
             var material = font.material;
             EvravelDebug.TipsError($"apply new text style data.");
 
-            TMPro.TMP_Text text = null;
-            text.fontSharedMaterial = material;
+            data.ApplyTo(material);
         }
 
         public static void UsePreset(this TMPro.TMP_Text txt, FontStyleData data)
