@@ -821,17 +821,16 @@ namespace PeldaRel.Module
         /// <param name="file"></param>
         internal void LoadFromFile(VisionFileSrt file)
         {
-            // The file is replaced even when its list is empty. In that case the styles and
-            // position are simply not applied.
+            // The file is replaced and the timeline redrawn even when its list is empty. In that
+            // case the styles and position are simply not applied.
             m_File = file;
             var srtList = file?.list;
+            timeline.UpdateVirtualView();
 
             if (srtList == null || srtList.Count == 0)
             {
                 return;
             }
-
-            timeline.UpdateVirtualView();
 
             //样式
             SetFontStats("", file.fontStyle);
