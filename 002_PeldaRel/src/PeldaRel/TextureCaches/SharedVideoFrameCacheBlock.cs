@@ -60,10 +60,11 @@ namespace PeldaRel.TextureCaches
 				task.state = ExtraState.finished;
 			};
 
+			// Set before the extraction starts, as its exit callback may run before the call returns.
+			task.state = ExtraState.running;
 			// The pattern "%04d" and the prefix must match the name format used in time2framefile.
 			ExtraOneSecondVideoFrames(m_File, sec, CacheLocation, "%04d", ExtraFramesLogProcess, onExit, ".jpg",
 				string.Format("{0}_{1}_", frame_prefix, sec), fps);
-			task.state = ExtraState.running;
 
 			// Blocks the calling thread in 200 ms steps until the exit callback sets finished, so
 			// touch runs only after extraction has ended.
