@@ -30,8 +30,9 @@ namespace PeldaRel.UI.ServiceUI
                 AM3D.program.App.Setting.Get<UGUITextPreset>(new string[] { textStyle }).ApplyTo(this.text);
             }
             this.onClick = onClick;
-            // Each Initialize call adds another listener, so initializing twice makes one click
-            // invoke onClick twice.
+            // The listener is taken off first, so a button initialized again still calls onClick
+            // once per click.
+            button.onClick.RemoveListener(OnClick);
             button.onClick.AddListener(OnClick);
         }
 
