@@ -110,9 +110,9 @@ namespace PeldaRel.UI.Setting
             TextToTime(start, out int second);
             // On a parse failure the out value stays 0, so a bad entry sets the time to zero.
             Property.Value.start = second;
-            Property.OnValueChanged();
             this.start.text = SecondToTime(second);//设置输出格式
             AdjustEndTime();
+            Property.OnValueChanged();
         }
 
         /// <summary>
@@ -123,9 +123,9 @@ namespace PeldaRel.UI.Setting
         {
             TextToTime(end, out int second);
             Property.Value.end = second;
-            Property.OnValueChanged();
             this.end.text = SecondToTime(second);
             AdjustEndTime();
+            Property.OnValueChanged();
         }
 
         /// <summary>
