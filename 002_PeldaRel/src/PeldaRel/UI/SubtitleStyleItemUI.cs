@@ -55,9 +55,10 @@ namespace PeldaRel.UI
             name = styleName.text = item.Asset.name;
             Rect.anchoredPosition = item.anchorPosition;
 
-            // The style file is looked up by the file-name part of the asset URL inside the
-            // download folder. It must already exist there, or ReadAllText throws.
-            string url = Path.GetFileName(item.Asset.url);
+            // The style file is looked up in the download folder under the name the panel saved it
+            // as: its etag with .vtsd, or without an etag the file-name part of the asset URL. It
+            // must already exist there, or ReadAllText throws.
+            string url = DownloadMgr.TryResolveLocalFile(item.Asset.url, out var etag) ? etag + ".vtsd" : Path.GetFileName(item.Asset.url);
             string styleFile = Path.Combine(Storage.Download, folderName, url);
             // The file is re-read and its material reapplied only when the entry is reused for a
             // different file. A reused entry with the same path keeps its parsed data.
