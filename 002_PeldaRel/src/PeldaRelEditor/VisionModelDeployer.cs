@@ -114,7 +114,8 @@ namespace PeldaRel
 
         internal override void Disable(string detips = "placetip")
         {
-            base.Disable(detips);
+            // The deployer shows only "placetip", also when a left click confirms through the base.
+            base.Disable("placetip");
         }
 
         /// <summary>
