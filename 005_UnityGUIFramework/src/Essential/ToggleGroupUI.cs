@@ -105,7 +105,6 @@ namespace UnityGUIFramework.Essential
             {
                 return;
             }
-            isChecking = true;
             if (toggles == null || toggles.Count == 0)
             {
                 return;
@@ -114,6 +113,7 @@ namespace UnityGUIFramework.Essential
             {
                 return;
             }
+            isChecking = true;
             // Turns every other member off. SetIsOn only raises events for toggles whose value
             // actually changes.
             foreach (var tg in toggles)
