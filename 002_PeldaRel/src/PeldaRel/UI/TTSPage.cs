@@ -296,10 +296,8 @@ namespace PeldaRel.UI
                         o.Apply(this);
                     }
                 }
+                InitAudioPlayer();
             }
-            // Called on every check, not just the first, so each call adds another AudioSource to
-            // the same GameObject and overwrites source.
-            InitAudioPlayer();
         }
          
         protected override IEnumerator AfterCheckUI()
