@@ -48,9 +48,11 @@ namespace QualaDex.Jobs
             }
             catch (QualaDex.Exceptions.EvravelException ex)
             {
-                // A EvravelException goes only to the built-in handler, which skips OnFailure and
-                // leaves Status at Processing. Only other exceptions mark Failure.
+                // A EvravelException goes to the built-in handler instead of the job center, and
+                // marks Failure as any other exception does.
                 QualaDex.Exceptions.ExceptionHandler.HandleBuildIn(ex);
+                OnFailure();
+                this.Status = JobStatus.Failure;
             }
             catch (Exception ex)
             {
