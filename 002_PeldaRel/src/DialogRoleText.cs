@@ -107,12 +107,12 @@ public class DialogRoleText : CharacterDialog, IPointerClickHandler, IEventSyste
     }
 
     /// <summary>
-    /// Size is computed before the style is applied, so a change of font or font size applied here
-    /// is not yet reflected in the size.
+    /// The style is applied before the size is computed, so the bubble fits the text in its new
+    /// font and font size.
     /// </summary>
     internal void SetDirty()
     {
-        RecomputeSize();
         UpdateProperties(sourceContent.data);
+        RecomputeSize();
     }
 }
