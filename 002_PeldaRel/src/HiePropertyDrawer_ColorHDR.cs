@@ -45,8 +45,9 @@ public class HiePropertyDrawer_ColorHDR : MonoBehaviour, IPointerClickHandler {
 
     private void colorPickerHDRPickFinished(Color c, float intensity)
     {
-        var pickColorFinished = new System.Action<Color, float>(colorPickerHDRPickFinished);
-        GlobalCanvas.PickColorHDR(block.HDRBase, block.Intensity, pickColorFinished);
+        // The block raises onColorChanged, which writes the picked colour through the setter.
+        block.HDRBase = c;
+        block.Intensity = intensity;
     }
 
     internal void SetColorRef(System.Func<Color> get, System.Action<Color> set)
