@@ -52,10 +52,10 @@ namespace PeldaRel.Medias.Audio
             if (options.offset != 0 || options.duration >0) 
             {
                 sampler = sampler.Skip(TimeSpan.FromSeconds(options.offset));
-                // Duration 0 with a non-zero offset makes this Take zero seconds, so the clip
-                // becomes silent.
-                sampler = sampler.Take(TimeSpan.FromSeconds(Math.Min(options.duration,fileDuration - options.offset)));
-                fileDuration = Math.Min(options.duration,fileDuration - options.offset);
+                // Duration 0 with a non-zero offset takes the rest of the file after the offset.
+                var part = options.duration > 0 ? Math.Min(options.duration, fileDuration - options.offset) : fileDuration - options.offset;
+                sampler = sampler.Take(TimeSpan.FromSeconds(part));
+                fileDuration = part;
             }
 
             // 截取轨道
