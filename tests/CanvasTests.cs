@@ -662,6 +662,17 @@ public class CanvasTests : EngineTest, IDisposable
             again.SetText(saved);
             Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold),
                 (again.TextComponent.fontMaterial.shader.name, again.TextComponent.fontMaterial.GetColor("_FaceColor")));
+
+            // the style's own material, and a font asset's, take its shader and colour
+            again.TextComponent.UsePreset(preset);
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold), (again.TextComponent.fontSharedMaterial.shader.name, again.TextComponent.fontSharedMaterial.GetColor("_FaceColor")));
+            preset.ApplyTo(again.TextComponent.font);
+            Assert.Equal((PeldaRel.FontStyleData.SHADER_SDF, Gold), (again.TextComponent.font.material.shader.name, again.TextComponent.font.material.GetColor("_FaceColor")));
+
+            // a style read off a material keeps its face texture
+            material.SetTexture(PeldaRel.FontStyleData._FaceTex, new Texture2D(2, 2));
+            var read = PeldaRel.FontStyleData.CreateFrom(material);
+            Assert.NotEmpty(read.Properties[0].Fields[0].Value.GetTextureInfo().TexID);
         }
         finally { ClearEditor(); }
     }

@@ -139,6 +139,12 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.NotNull(role.BlinkCtrl);
         var timeline = Editor.TimelineSystem.Timelines.OfType<PeldaRel.Timelines.TimelineCharacter>().Single(t => t.Role == role);
         Assert.Same(role, timeline.Role);
+
+        // saved, a character whose file is gone fails to restore, and the project's load still ends
+        foreach (var file in Editor.RoleCenter.CollectRoleFiles()) file.Flush();
+        role.ReferenceFile.fileGuid = Guid.NewGuid().ToString("N");
+        Editor.RoleCenter.RestoreRoles();
+        Run(Editor.RoleCenter.WaitRolesLoadFinished());
     }
 
     [Fact]
@@ -169,6 +175,12 @@ public class CharacterTests : EngineTest, IDisposable
         Assert.Equal(1f, animator.GetFloat("_hide_happiness"));
         Player.Seek(3.2f);
         Assert.Contains(role.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "你好");
+        // the bubble, refreshed after its style's font size changes, fits the text at the new size
+        var bubble = role.GetComponentInChildren<DialogRoleText>();
+        bubble.sourceContent.data.fontSize *= 2;
+        bubble.Refresh();
+        Assert.Equal(bubble.GetComponentInChildren<TMPro.TMP_Text>().preferredHeight + bubble.sizeOffset.y, ((RectTransform)bubble.transform).sizeDelta.y);
+        bubble.sourceContent.data.fontSize /= 2;
 
         // the selected dialog is deleted
         dialogs.CreateOrSelectDialogs(3.2f);

@@ -280,11 +280,37 @@ public class AudioMixdownTests
                     Assert.All(buffer, s => Assert.InRange(s, 0.2f, 0.3f));
                 }
             }
+            // Duration 0 after an offset is the rest of the file, looped as well.
+            AudioMixNAudio.Process(new List<AudioMixOption>
+            {
+                new AudioMixOption("a.wav", 0) { offset = 1, start = 0, end = 3, loop = true },
+            });
+            using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
+            {
+                var buffer = new float[2000];
+                mixed.CurrentTime = TimeSpan.FromSeconds(2.5);
+                Assert.Equal(buffer.Length, mixed.Read(buffer, 0, buffer.Length));
+                Assert.All(buffer, s => Assert.InRange(s, 0.2f, 0.3f));
+            }
             Assert.Throws<ArgumentOutOfRangeException>(() => AudioMixNAudio.Process(new List<AudioMixOption>
             {
                 new AudioMixOption("a.wav", 1) { offset = -1, end = 1 },
             }));
         }
+    }
+}
+
+public class RegistrationTests
+{
+    [Fact]
+    public void ARegistrationThatReachesNoServerEndsSignedOutWithTheCallback()
+    {
+        IEvravelAccount account = new Obsolute.EvravelAccount();
+        var answered = new System.Threading.ManualResetEventSlim();
+        var status = 0;
+        account.Register((code, message) => { status = code; answered.Set(); });
+        Assert.True(answered.Wait(30000));
+        Assert.Equal((-1, AccountState.未登录), (status, account.GetAccountState()));
     }
 }
 

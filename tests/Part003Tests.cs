@@ -19,11 +19,14 @@ public class JobListTests
         var jobs = new ApplicationJobs("start");
         jobs.Add("one", () => ran.Add("one"));
         var failing = jobs.Add("two", () => throw new InvalidOperationException());
+        var refused = jobs.Add("refused", () => throw new QualaDex.Exceptions.JobProcessingException(null));
         var last = jobs.Add("three", () => ran.Add("three"));
         jobs.Prepare();
         jobs.Processing();
         Assert.Equal(new[] { "one", "three" }, ran);
         Assert.Equal(JobStatus.Failure, failing.Status);
+        // The framework's own exception fails its job too.
+        Assert.Equal(JobStatus.Failure, refused.Status);
         Assert.Equal(JobStatus.Successed, last.Status);
         Assert.Equal(1f, jobs.Progress);
         Assert.Equal(JobStatus.Successed, jobs.Status);

@@ -161,6 +161,10 @@ public class UGUITreeTests : EngineTest
         Assert.Equal(new[] { false, false, true }, toggles.Select(t => t.ToggleCom.IsOn));
         toggles[2].ToggleCom.OnPointerDown(Pointer);
         Assert.True(toggles[2].ToggleCom.IsOn);
+        // A toggle from outside the group changes nothing, and the group goes on switching the others off.
+        panel.Element.GetComponent<ToggleGroupUI>().SetActived(null);
+        toggles[1].ToggleCom.OnPointerDown(Pointer);
+        Assert.Equal(new[] { false, true, false }, toggles.Select(t => t.ToggleCom.IsOn));
     }
 
     public class Target { public float value; public Vector2 Position { get; set; } }

@@ -103,6 +103,27 @@ public class UiTests : EngineTest, IDisposable
     static IEnumerable<UGUIElement> Descendants(UGUIElement e) => e.Children.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
     [Fact]
+    public void AClipsStartTypedPastItsEndMovesTheEndOnBeforeTheChangeIsReported()
+    {
+        var item = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("EditorUI/SettingUI/Item/ClipRange")).GetComponent<PeldaRel.UI.Setting.PropertyUI_ClipRange>();
+        item.SetData(new PeldaRel.Properties.Property_ClipRange(new PeldaRel.Properties.ClipRangeData("片段", 0, 10, 1)));
+        PlayerLoop.RunFrames(1);
+        item.transform.Find("start").GetComponent<UnityEngine.UI.InputField>().onEndEdit.Invoke("20");
+        Assert.Equal("更改时间范围为：20-21", logs.Last(l => l.StartsWith("更改时间范围为")));
+    }
+
+    [Fact]
+    public void TheUpdateWindowsButtonTurnedIntoTheCancelButtonCancelsOncePerClick()
+    {
+        var button = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ServiceUI/Button")).GetComponent<PeldaRel.UI.ServiceUI.UpdateButtonCom>();
+        var calls = new List<string>();
+        button.Initialize("Update Later Button", Color.white, true, () => calls.Add("later"), "稍后更新", "");
+        button.Initialize("Cancel Update Button", Color.white, false, () => calls.Add("cancel"), "取消更新", "");
+        button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(new[] { "cancel" }, calls);
+    }
+
+    [Fact]
     public void ExportGivesAnUnsignedUserOnlyTheFreeOptionsAndSendsHimToLogin()
     {
         // The login prompt greys the screen with the overlay's mask, the last part the overlay builds here.
