@@ -360,10 +360,15 @@ public class ServicesTests : EngineTest, IDisposable
             "click 类型选择器/图像", "wait 30", "wait-for-object right-arrow/Image/Status", "wait 200", "click right-arrow/Image/Status", "wait-for-no-object right-arrow/Image/Status/downloadButton",
             "click right-arrow/Image/Status", "wait-for 注册图像内容",
             "click 类型选择器/文本", "wait 30", "wait-for-object 白色标题/Image/Status", "wait 200", "click 白色标题/Image/Status", "wait-for-no-object 白色标题/Image/Status/downloadButton",
-            "click 白色标题/Image/Status", "wait-for 注册文本内容", "wait 30", "dump 新建画布");
+            "click 白色标题/Image/Status", "wait-for 注册文本内容", "wait 30", "dump 新建画布",
+            // the same text style, downloaded by the subtitle settings, is chosen from their style list
+            "click 编辑", "wait 10", "click 编辑字幕", "wait 60", "click 字幕外观", "wait 30", "click SubtitlesSettingPanel/font/style/dropdown", "wait 30",
+            "click 白色标题/selectedButton", "wait 30", "dump SubtitlesSettingPanel/font/style");
         var canvas = Printed(output, 0).Split('\n').Select(l => l.Trim()).ToList();
         Assert.Single(canvas.Where(l => l == "right-arrow"));
         Assert.Single(canvas.Where(l => l == "新建文本（白色标题）"));
+        Assert.Contains("shortText text=\"白色标题\"", Printed(output, 1));
+        Assert.DoesNotContain("Exception", output.Substring(output.IndexOf("click 编辑字幕", StringComparison.Ordinal)));
     }
 
     /// <summary>A canvas text's style: its font drop-down opens the font list (which stays open through the press that
