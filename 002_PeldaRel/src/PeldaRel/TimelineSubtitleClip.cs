@@ -170,19 +170,27 @@ namespace PeldaRel
             Editor.History.CreateRecord(this, true, false, RedoDelete, UndoDelete).Redo();
         }
 
+        private int boundVoiceID;
+
         private bool UndoDelete(Record record)
         {
+            // The voice that the delete unbound is bound to the subtitle again, in both modules.
+            if (boundVoiceID != 0) subtitleClip.value.TTSObjectID = boundVoiceID;
             Editor.Subtitles.Add(subtitleClip.value);
+            if (boundVoiceID != 0) Editor.TTSModule.AddBindVoice(Editor.TTSModule.GetVoiceEntity(boundVoiceID)?.Reference);
             return true;
         }
 
         private bool RedoDelete(Record record)
         {
             // The voice binding is removed from both modules before the clip, so no binding
-            // remains without its subtitle.
+            // remains without its subtitle; its id is kept for undo.
+            boundVoiceID = 0;
             if (subtitleClip.value.IsVoiceBound())
             {
+                boundVoiceID = subtitleClip.value.TTSObjectID;
                 Editor.TTSModule.RemoveBoundVoice(subtitleClip.value.TTSObjectID);
+                Editor.Subtitles.GetProperty(subtitleClip.value);
                 Editor.Subtitles.RemoveBoundVoice();
             }
             base.DoDelete();

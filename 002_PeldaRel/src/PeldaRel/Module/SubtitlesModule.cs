@@ -616,12 +616,14 @@ namespace PeldaRel.Module
         public void Add(Subtitle subtitle)
         {
             Subtitles.Add(subtitle);
+            if (subtitle.TTSObjectID != 0) boundSubtitles?.Add(subtitle);
             timeline.UpdateVirtualView();
             Editor.Touch();
         }
         public void Remove(Subtitle subtitle)
         {
             Subtitles.Remove(subtitle);
+            boundSubtitles?.Remove(subtitle);
             timeline.UpdateVirtualView();
             Editor.Touch();
 
@@ -640,13 +642,13 @@ namespace PeldaRel.Module
             SyncTimeRange(subtitle, voiceData);
 
             subtitle.TTSObjectID = voiceData.ObjectID;
-            // The list is created lazily here. It stays empty if it was never filled from the
-            // file, so IsVoiceBound will not rebuild it afterwards.
+            // The list is built from the file here when no one has built it yet; that takes in
+            // this subtitle too, as its id is already set.
             if (boundSubtitles == null)
             {
-                boundSubtitles = new List<Subtitle>();
+                InitBoundSubtitles();
             }
-            boundSubtitles.Add(subtitle);
+            if (!boundSubtitles.Contains(subtitle)) boundSubtitles.Add(subtitle);
         }
 
         /// <summary>
@@ -719,7 +721,7 @@ namespace PeldaRel.Module
         internal void RemoveBoundVoice()
         {
             properties.Current.TTSObjectID = 0;
-            boundSubtitles.Remove(properties.Current);
+            boundSubtitles?.Remove(properties.Current);
         }
 
         internal bool IsVoiceBound(int voiceID)
@@ -824,6 +826,7 @@ namespace PeldaRel.Module
             // The file is replaced and the timeline redrawn even when its list is empty. In that
             // case the styles and position are simply not applied.
             m_File = file;
+            boundSubtitles = null;
             var srtList = file?.list;
             timeline.UpdateVirtualView();
 
