@@ -32,8 +32,10 @@ namespace PeldaRel.UI.ServiceUI
 
         private void Close()
         {
-            // Only deactivates, so Start's text and listener are not set again on reopening.
+            // Only deactivates, so Start's text and listener are not set again on reopening; the
+            // grey backdrop that Open showed goes with it.
             gameObject.SetActive(false);
+            GlobalCanvas.SetGreyBackgroundActive(false);
         }
     }
 }
