@@ -10,7 +10,7 @@ namespace UnityGUIFramework.Essential
     /// </summary>
     public class InputField : UGUIEssential
     {
-        public ButtonColorBlock Transition;
+        public ButtonColorBlock Transition = ButtonColorBlock.Default;
         public Sprite background;
         public ButtonColorBlock SearchIconColors = ButtonColorBlock.Light;
 
