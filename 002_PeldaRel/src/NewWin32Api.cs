@@ -421,8 +421,8 @@ public class NewWin32Api : IWindowManager
             Y = NorScreen.Y;
             m_IsFullScreen = false;
 
-            // Restoring caps both size and position at two thirds of the display. On a 1920x1080
-            // display the window is at most 1280x720.
+            // Restoring caps both size and position at two thirds of the display, the position
+            // from the display's origin. On a 1920x1080 display the window is at most 1280x720.
             var maxX = currentDisplayer.Width * 2 / 3;
             var maxY = currentDisplayer.Height * 2 / 3;
 
@@ -430,10 +430,10 @@ public class NewWin32Api : IWindowManager
                 Width = maxX;
             if (Height > maxY)
                 Height = maxY;
-            if (X > maxX)
-                X = maxX;
-            if (Y > maxY)
-                Y = maxY;
+            if (X > currentDisplayer.X + maxX)
+                X = currentDisplayer.X + maxX;
+            if (Y > currentDisplayer.Y + maxY)
+                Y = currentDisplayer.Y + maxY;
             RemoveBorder();
         }
     }
