@@ -50,7 +50,7 @@ namespace PeldaRel.AssetLoaders
                 formats = formats,
                 source = source,
                 name = source.Name,
-                onFinished = (go) => data.WriteToTransform(go.transform)
+                onFinished = (go) => { if (go) data.WriteToTransform(go.transform); }
             });
         }
 
@@ -73,7 +73,7 @@ namespace PeldaRel.AssetLoaders
                 formats = formats,
                 source = source,
                 name = source.name,
-                onFinished = (go) => data.WriteToTransform(go.transform)
+                onFinished = (go) => { if (go) data.WriteToTransform(go.transform); }
             });
         }
 
