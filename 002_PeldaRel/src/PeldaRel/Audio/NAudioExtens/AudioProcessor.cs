@@ -59,7 +59,13 @@ namespace PeldaRel.Audio.NAudioExtens
                     // 如果设置了淡出，才创建淡出效果
                     if (audioOptions.fadeout > 0)
                     {
-                        audioSampleProvider = new FadeInOutSampleProvider(audioSampleProvider);
+                        // The fade-out begins fadeout seconds before the clip's end: the part before
+                        // it is read first, then the rest of the same source through the fade.
+                        var length = audioFile.TotalTime.TotalSeconds + Math.Max(audioOptions.offset, 0);
+                        if (audioOptions.duration > 0) length = Math.Min(length, audioOptions.duration);
+                        var fadeOutProvider = new FadeInOutSampleProvider(audioSampleProvider);
+                        fadeOutProvider.BeginFadeOut(audioOptions.fadeout * 1000);
+                        audioSampleProvider = new OffsetSampleProvider(audioSampleProvider) { Take = TimeSpan.FromSeconds(Math.Max(length - audioOptions.fadeout, 0)) }.FollowedBy(fadeOutProvider);
                     }
 
                     // A volume of 1 skips the wrapper because the gain would leave the samples
