@@ -156,6 +156,10 @@ namespace PeldaRel
                     ActiveCanvas.RemoveChild(target);
                     Selection.Select(null);
                 }
+                else
+                {
+                    ActiveCanvas.AddChild(target);
+                }
             } catch (Exception e)
             {
                 EvravelDebug.LogError(e);
