@@ -28,12 +28,11 @@ namespace PeldaRel.UI.EvravelEditor
 
             group = EvravelHelper.RawComponent<ExportNaviToggleGroup>(this.transform.parent);
             group.Add(this);
-            // The preset is changed before the null check below, so a missing preset throws here.
             var preset = AM3D.program.App.Setting.Get<UGUITextPreset>("NormalTextStyle");
-            preset.fontSize = 15;
-            preset.align = TextAnchor.UpperLeft;
             if (preset != null)
             {
+                preset.fontSize = 15;
+                preset.align = TextAnchor.UpperLeft;
                 preset.ApplyTo(label);
                 activedColor = preset.color;
             }
