@@ -338,7 +338,7 @@ namespace PeldaRel.UI {
             }
 
             // Skips the network when the cache file is already usable.
-            if (GetFileReadyState()) { yield break; }
+            if (GetFileReadyState()) { SetAssetState(AnimizAssetState.Ready); yield break; }
 
             // Progress and completion are ignored once the tile has been pointed at another url.
             var forUrl = url;
