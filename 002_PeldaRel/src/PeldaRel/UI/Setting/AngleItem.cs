@@ -34,11 +34,10 @@ namespace PeldaRel.UI.Setting
             xNumber = (int)this.property.Value.x;
             yNumber = (int)this.property.Value.y;
             zNumber = (int)this.property.Value.z;
-            // Percentage makes each axis range 0..1, so the int values built later can only be 0
-            // or 1.
-            x.Type = NumberFieldType.Percentage;
-            y.Type = NumberFieldType.Percentage;
-            z.Type = NumberFieldType.Percentage;
+            // Degree makes each axis range 0..360 in whole degrees.
+            x.Type = NumberFieldType.Degree;
+            y.Type = NumberFieldType.Degree;
+            z.Type = NumberFieldType.Degree;
 
             x.SetValue(this.property.Value.x);
             y.SetValue(this.property.Value.y);
