@@ -7,7 +7,7 @@ namespace ExAsset
     /// <summary>
     /// Panel for the three-colour ambient light in the scene's render settings.
     /// </summary>
-    public class HiePropertyDrawer_AmbientLighting : PropertyDrawer<HieProperty_AmbientTriHDR>
+    public class HiePropertyDrawer_AmbientLight : PropertyDrawer<HieProperty_AmbientTriHDR>
     {
         [SerializeField]
         HiePropertyDrawer_ColorHDR sky;
