@@ -266,12 +266,15 @@ namespace PeldaRel
                         var texId = textureSector.TexID;
                         Texture tex = null;
 
-                        // The material only gets a looked-up texture when the id is non-empty and
-                        // does not read as Base64. A Base64 id leaves tex null, so the texture
-                        // slot is cleared.
+                        // A non-empty id that does not read as Base64 is looked up; a Base64 id is
+                        // the texture that ReadFrom captured, loaded from its bytes.
                         if (!string.IsNullOrEmpty(texId) && !texId.TryValidBase64String(out var bytes))
                         {
                             tex = Editor.MediaCenter.GetTextureByID(texId);
+                        }
+                        else if (!string.IsNullOrEmpty(texId))
+                        {
+                            tex = (Texture2D)Value;
                         }
 
                         var speed = textureSector.Speed;
