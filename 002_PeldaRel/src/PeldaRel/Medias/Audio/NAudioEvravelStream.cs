@@ -40,9 +40,13 @@ namespace PeldaRel.Medias.Audio
 
             // 调整音频速度
             if (options.speed != 1.0f) {
-                // Speed is applied as a pitch factor on the samples; the length used for the
-                // repeat math below does not change.
-                sampler = new SmbPitchShiftingSampleProvider(sampler) {  PitchFactor = options.speed };
+                // The samples are read as if recorded at speed times the rate and resampled back,
+                // so the clip plays faster and lasts fileDuration / speed, as the repeat math
+                // below counts it (offset and duration are then in that time); the pitch factor
+                // puts the pitch back.
+                var faster = new RawSourceWaveStream(reader, WaveFormat.CreateIeeeFloatWaveFormat((int)(reader.WaveFormat.SampleRate * options.speed), reader.WaveFormat.Channels));
+                sampler = new SmbPitchShiftingSampleProvider(new WdlResamplingSampleProvider(faster.ToSampleProvider(), reader.WaveFormat.SampleRate)) {  PitchFactor = 1 / options.speed };
+                fileDuration /= options.speed;
             }
             // 截取音频
             if (options.offset < 0 || options.duration < 0)
