@@ -24,14 +24,14 @@ public class HiePropertyDrawer_RangeField : HiePropertyDrawer_MAT_MODULE_FIELD
     }
 
     /// <summary>
-    /// The range is set after the value, so the slider may clamp the value against its previous
+    /// The range is set before the value, so the slider clamps the value against the new
     /// range.
     /// </summary>
     public void SetValue(float value, float min, float max)
     {
+        SetRange(min, max);
         number.Value = value;
         slider.value = value;
-        SetRange(min, max);
     }
 
     public void SetRange(float min, float max)
