@@ -673,6 +673,10 @@ public class CanvasTests : EngineTest, IDisposable
             material.SetTexture(PeldaRel.FontStyleData._FaceTex, new Texture2D(2, 2));
             var read = PeldaRel.FontStyleData.CreateFrom(material);
             Assert.NotEmpty(read.Properties[0].Fields[0].Value.GetTextureInfo().TexID);
+            // and gives it to another material
+            var other = new Material(material.shader);
+            read.ApplyTo(other);
+            Assert.Equal((2, 2), (other.GetTexture(PeldaRel.FontStyleData._FaceTex).width, other.GetTexture(PeldaRel.FontStyleData._FaceTex).height));
         }
         finally { ClearEditor(); }
     }

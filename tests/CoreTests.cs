@@ -298,6 +298,33 @@ public class AudioMixdownTests
             }));
         }
     }
+
+    [Fact]
+    public void AClipAtTwiceTheSpeedLastsHalfAsLongAndAFadeOutEndsAClipQuietly()
+    {
+        using (new TempWorkDir())
+        {
+            Directory.CreateDirectory("Temp");
+            WriteTone("Temp/a.wav", 44100, 2, 0.5f, 0.5f);
+            AudioMixNAudio.Process(new List<AudioMixOption> { new AudioMixOption("a.wav", 0) { start = 0, end = 4, speed = 2 } });
+            using (var mixed = new AudioFileReader("Temp\\mxaudio.wav"))
+            {
+                Assert.InRange(mixed.TotalTime.TotalSeconds, 0.95, 1.05);
+            }
+            // the processor's fade-out: full level at first, faded in the last of its second
+            new PeldaRel.Audio.NAudioExtens.AudioProcessor().ProcessAndMixAudio(new List<AudioMixOption> { new AudioMixOption { filename = "Temp/a.wav", fadeout = 1 } }, "faded.wav");
+            using (var faded = new AudioFileReader("faded.wav"))
+            {
+                var buffer = new float[2000];
+                faded.CurrentTime = TimeSpan.FromSeconds(0.5);
+                faded.Read(buffer, 0, buffer.Length);
+                Assert.All(buffer, s => Assert.InRange(s, 0.45f, 0.55f));
+                faded.CurrentTime = TimeSpan.FromSeconds(1.9);
+                faded.Read(buffer, 0, buffer.Length);
+                Assert.All(buffer, s => Assert.InRange(s, 0f, 0.1f));
+            }
+        }
+    }
 }
 
 public class RegistrationTests

@@ -146,6 +146,8 @@ public class UGUITreeTests : EngineTest
         Assert.Equal(new[] { "cat" }, typed);
         Assert.Equal(new[] { "cat" }, submitted);
         Assert.Equal("cat", ui.TextComponent.text);
+        // with no transition set, its background takes the default colours
+        Assert.Equal(ButtonColorBlock.Default.Normal, ui.Input.colors.normalColor);
     }
 
     [Fact]

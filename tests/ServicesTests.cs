@@ -117,6 +117,12 @@ public class ServicesTests : EngineTest, IDisposable
         Overlay();
         GlobalCanvas.Singleton.OpenUpdateWindow();
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.LattestVersionWindow.Element?.gameObject.activeInHierarchy == true));
+        // its confirm button closes it and the grey backdrop behind it
+        Assert.True(GlobalCanvas.GetForgroundPopUpState());
+        PlayerLoop.RunFrames(2);
+        GlobalCanvas.Singleton.LattestVersionWindow.Element.transform.Find("confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.False(GlobalCanvas.Singleton.LattestVersionWindow.Element.gameObject.activeSelf);
+        Assert.False(GlobalCanvas.GetForgroundPopUpState());
     }
 
     [Fact]
@@ -181,6 +187,11 @@ public class ServicesTests : EngineTest, IDisposable
         Assert.True(PlayerLoop.RunUntil(() => tracker.State == AnimizAssetState.Ready));
         Assert.Equal(File.ReadAllBytes(Path.Combine(content, "library/package/家具/方桌.zip")), File.ReadAllBytes(tracker.LocalFile));
         Assert.EndsWith(".zip", tracker.LocalFile);
+        // asked again with its file in the cache, it is ready without a second download
+        var downloads = Asked("/library/package/" + Uri.EscapeDataString("家具") + "/" + Uri.EscapeDataString("方桌") + ".zip");
+        tracker.transform.Find("downloadButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.True(PlayerLoop.RunUntil(() => tracker.State == AnimizAssetState.Ready));
+        Assert.Equal(downloads, Asked("/library/package/" + Uri.EscapeDataString("家具") + "/" + Uri.EscapeDataString("方桌") + ".zip"));
     }
 
     [Fact]
