@@ -116,6 +116,45 @@ public class CharacterTests : EngineTest, IDisposable
         return Editor.RoleCenter.Roles.Single(r => r.name == name);
     }
 
+    /// <summary>The subtitle module's record of the subtitles that have a voice, as the TTS module asks it.</summary>
+    [Fact]
+    public void ASubtitlesVoiceCountsAsBoundUntilItsSubtitleIsDeletedItsVoiceRemovedOrAnotherFileLoaded()
+    {
+        var editor = PlantEditor();
+        // the subtitle panel, as the module registers it by name
+        var panel = (PeldaRel.UI.SubtitlesPage)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(PeldaRel.UI.SubtitlesPage));
+        panel.name = "字幕设置";
+        typeof(GlobalCanvas).GetField("subtitlesPanel", Private).SetValue(GlobalCanvas.Singleton, panel);
+        var subtitles = new PeldaRel.Module.SubtitlesModule();
+        typeof(PeldaRelEditor).GetField("subtitlesModule", Private).SetValue(editor, subtitles);
+        // a file loaded, then its subtitles (a file's styles are applied only by the editor's subtitle player)
+        void Load(params int[] voices)
+        {
+            var file = new VisionFileSrt();
+            subtitles.LoadFromFile(file);
+            for (int i = 0; i < voices.Length; i++) file.list.Add(new Subtitle { start = i, end = i + 1, content = "字幕" + i, TTSObjectID = voices[i] });
+        }
+        Load(7);
+        Assert.True(subtitles.IsVoiceBound(7));
+        // another file's subtitles, one deleted
+        Load(0, 9);
+        Assert.False(subtitles.IsVoiceBound(7));
+        Assert.True(subtitles.IsVoiceBound(9));
+        subtitles.Remove(subtitles.Subtitles[1]);
+        Assert.False(subtitles.IsVoiceBound(9));
+        // a voice taken off before anything asked
+        Load(5);
+        subtitles.GetProperty(subtitles.Subtitles[0]);
+        subtitles.RemoveBoundVoice();
+        Assert.Equal(0, subtitles.Subtitles[0].TTSObjectID);
+        // a voice bound first keeps the file's bound voices
+        Load(3, 0);
+        subtitles.GetProperty(subtitles.Subtitles[1]);
+        subtitles.AddBindVoice(new TTSAudioClip { ObjectID = 4, start = 1, end = 2 });
+        Assert.True(subtitles.IsVoiceBound(3));
+        Assert.True(subtitles.IsVoiceBound(4));
+    }
+
     [Fact]
     public void ACharacterBundleIsImportedWithItsTracksAndAnotherFileFails()
     {
