@@ -101,6 +101,12 @@ public class StageTests : EngineTest, IDisposable
         File.WriteAllText(bad, "these are notes, not a model");
         Assert.Null(Load(bad));
         Assert.Contains(log, l => l.Contains("No suitable reader found"));
+        // placed at a point, as the library places a model, it fails the same and its placing is not run on nothing
+        log.Clear();
+        new PeldaRel.AssetLoaders.trilibloader().Push(bad, "fbx", new Evravel.AnimizRest.AnimizAssetInfo { name = "notes.fbx" }, new TransformData());
+        Assert.True(PlayerLoop.RunUntil(() => log.Any(l => l.Contains("模型导入失败...notes.fbx")), 30));
+        PlayerLoop.RunFrames(10);
+        Assert.DoesNotContain(log, l => l.Contains("加载内容失败啦"));
     }
 
     [Fact]
