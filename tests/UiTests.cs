@@ -113,6 +113,21 @@ public class UiTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void AMaterialsRangeFieldTakesAValueOfItsNewRangeBeyondTheOldOne()
+    {
+        Resource("Test/RangeField.prefab", "GameObject \"RangeField\"\n  RectTransform\n"
+            + "  HiePropertyDrawer_RangeField slider=@slider:UnityEngine.UI.Slider number=@number:HiePropertyDrawer_NumberField\n"
+            + "  GameObject \"slider\"\n    RectTransform\n    UnityEngine.UI.Slider\n"
+            + "  GameObject \"number\"\n    RectTransform\n    HiePropertyDrawer_NumberField input=@number/input:UnityEngine.UI.InputField tips=@number/tips:UnityEngine.UI.Text\n"
+            + "    GameObject \"input\"\n      RectTransform\n      UnityEngine.UI.InputField\n    GameObject \"tips\"\n      RectTransform\n      UnityEngine.UI.Text\n");
+        var field = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Test/RangeField")).GetComponent<HiePropertyDrawer_RangeField>();
+        PlayerLoop.RunFrames(1);
+        field.SetValue(5, 0, 10);
+        Assert.Equal(5, field.Value);
+        Assert.Equal(5, field.transform.Find("slider").GetComponent<UnityEngine.UI.Slider>().value);
+    }
+
+    [Fact]
     public void TheUpdateWindowsButtonTurnedIntoTheCancelButtonCancelsOncePerClick()
     {
         var button = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("ServiceUI/Button")).GetComponent<PeldaRel.UI.ServiceUI.UpdateButtonCom>();
