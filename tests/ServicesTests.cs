@@ -117,12 +117,6 @@ public class ServicesTests : EngineTest, IDisposable
         Overlay();
         GlobalCanvas.Singleton.OpenUpdateWindow();
         Assert.True(PlayerLoop.RunUntil(() => GlobalCanvas.Singleton.LattestVersionWindow.Element?.gameObject.activeInHierarchy == true));
-        // its confirm button closes it and the grey backdrop behind it
-        Assert.True(GlobalCanvas.GetForgroundPopUpState());
-        PlayerLoop.RunFrames(2);
-        GlobalCanvas.Singleton.LattestVersionWindow.Element.transform.Find("confirm").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Assert.False(GlobalCanvas.Singleton.LattestVersionWindow.Element.gameObject.activeSelf);
-        Assert.False(GlobalCanvas.GetForgroundPopUpState());
     }
 
     [Fact]

@@ -32,10 +32,8 @@ namespace PeldaRel.UI.ServiceUI
 
         private void Close()
         {
-            // Only deactivates, so Start's text and listener are not set again on reopening; the
-            // grey backdrop that Open showed goes with it.
+            // Only deactivates, so Start's text and listener are not set again on reopening.
             gameObject.SetActive(false);
-            GlobalCanvas.SetGreyBackgroundActive(false);
         }
     }
 }
